@@ -1,0 +1,13 @@
+namespace Branevia.Pepe.Battle.Model
+{
+    /// <summary>
+    /// Character role.
+    /// </summary>
+    public enum ECharacterArchetype
+    {
+        None,
+        Attacker,
+        Defender,
+        Support
+    }
+}

@@ -1,0 +1,11 @@
+namespace Branevia.Pepe.Battle.Skills.Effect.Model
+{
+    /// <summary>
+    /// Perpetrator is the default.
+    /// </summary>
+    public enum EHealEffectStatSource
+    {
+        Perpetrator,
+        Target
+    }
+}

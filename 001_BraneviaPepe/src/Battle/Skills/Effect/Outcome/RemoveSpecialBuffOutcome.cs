@@ -1,0 +1,36 @@
+using Branevia.Pepe.Battle.Model;
+using Branevia.Pepe.Battle.Skills.Effect.Model;
+
+namespace Branevia.Pepe.Battle.Skills.Effect.Outcome
+{
+	/// <summary>
+	/// Record of a special buff being removed.
+	/// </summary>
+	public class RemoveSpecialBuffOutcome : BaseEffectOutcome
+	{
+		public string SkillId { get; private set; }
+
+		/// <summary>
+		/// Accepts the granting effect as well as a removal effect, so removal can be logged from
+		/// either.
+		/// </summary>
+		public RemoveSpecialBuffOutcome(GrantSpecialBuffEffect effect, PrankCharacter perpetrator,
+				PrankCharacter target) : base(effect, perpetrator, target)
+		{
+			SkillId = (effect == null) ? string.Empty : effect.SkillId;
+		}
+
+		public RemoveSpecialBuffOutcome(RemoveSpecialBuffEffect effect, PrankCharacter perpetrator, PrankCharacter target)
+				: base(effect, perpetrator, target)
+		{
+			// A null effect gives an empty SkillId instead of throwing.
+			SkillId = (effect == null) ? string.Empty : effect.SkillId;
+		}
+
+		public override string ToString()
+		{
+			return string.Format("Remove special buff: Perp: {0} - Target: {1} - Skill: {2}",
+					Perpetrator.UniqueId, Target.UniqueId, SkillId);
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using Branevia.Pepe.Battle.Model;
+using Branevia.Pepe.Battle.Skills.Effect.Model;
+using Branevia.Pepe.Battle.Skills.Enumeration;
+
+namespace Branevia.Pepe.Battle.Skills.Effect.Outcome
+{
+	/// <summary>
+	/// Record of a status effect moving from one character to another.
+	/// </summary>
+	public class StealStatusOutcome : BaseEffectOutcome
+	{
+		/// <summary>
+		/// The status effect type that was stolen.
+		/// </summary>
+		public EStatusEffectType StatusEffectType { get; private set; }
+
+		public StealStatusOutcome(BaseEffect effect, PrankCharacter perpetrator, PrankCharacter target)
+				: base(effect, perpetrator, target)
+		{
+			// The effect must be a StatusEffectUnit; any other type throws InvalidCastException.
+			StatusEffectType = ((StatusEffectUnit)effect).StatusEffectType;
+		}
+
+		public override string ToString()
+		{
+			return string.Format("Stolen: {0} ({1}) -> ({2})", StatusEffectType, Perpetrator.UniqueId, Target.UniqueId);
+		}
+	}
+}

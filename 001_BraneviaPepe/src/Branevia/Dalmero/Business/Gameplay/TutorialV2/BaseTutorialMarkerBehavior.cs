@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Branevia.Dalmero.Business.Gameplay.TutorialV2
+{
+    public abstract class BaseTutorialMarkerBehavior : MonoBehaviour
+    {
+        /// <summary>
+        /// Removes only this behaviour; subclasses restore what they changed before calling this.
+        /// </summary>
+        public virtual void Release()
+        {
+            Destroy(this);
+        }
+    }
+}

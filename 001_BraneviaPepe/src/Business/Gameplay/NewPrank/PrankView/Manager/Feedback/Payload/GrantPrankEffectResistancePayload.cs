@@ -1,0 +1,63 @@
+using Branevia.Pepe.Battle.Model;
+using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
+using Branevia.Pepe.Battle.Skills.Effect.Outcome;
+using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
+
+namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback.Payload
+{
+    /// <summary>
+    /// Floating text for a granted prank-effect resistance.
+    /// </summary>
+    public class GrantPrankEffectResistancePayload : FeedbackPayload, IFeedbackPayloadMerger<GrantPrankEffectResistancePayload>
+    {
+        #region Constructor
+
+        public GrantPrankEffectResistancePayload(ISceneObject target, GrantPrankEffectResistanceOutcome grantPrankEffectResistanceOutcome) :
+            base(target, grantPrankEffectResistanceOutcome.FeedbackStep)
+        {
+            ResistanceType = grantPrankEffectResistanceOutcome.PrankEffectResist;
+            Power = grantPrankEffectResistanceOutcome.ResistPower;
+        }
+
+        /// <summary>
+        /// Used only by Merge to build the combined payload.
+        /// </summary>
+        private GrantPrankEffectResistancePayload(EPrankEffectResist resistanceType, float power, ISceneObject sceneObject, int feedbackStep) :
+            base(sceneObject, feedbackStep)
+        {
+            ResistanceType = resistanceType;
+            Power = power;
+        }
+
+        #endregion Constructor
+
+        #region Properties
+
+        public EPrankEffectResist ResistanceType { get; private set; }
+
+        public float Power { get; private set; }
+
+        #endregion Properties
+
+        #region IFeedbackPayloadMerger Implementation
+
+        public GrantPrankEffectResistancePayload Merge(GrantPrankEffectResistancePayload other)
+        {
+            // Only same-target, same-step grants of the same resistance type combine; other types
+            // stay separate.
+            if (!MayBeMergedWith(other) || ResistanceType != other.ResistanceType)
+            {
+                return null;
+            }
+            // Powers add, e.g. 0.2 and 0.3 show as one grant of 0.5.
+            return new GrantPrankEffectResistancePayload(ResistanceType, Power + other.Power, SceneObject, FeedbackStep);
+        }
+
+        #endregion IFeedbackPayloadMerger Implementation
+
+        public override void DispatchFeedback(DispatcherData dispatcherData)
+        {
+            ((ICharacterTextFeedbackController)dispatcherData.UIView).ShowGrantResistanceText(SceneObject, this);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Branevia.Pepe.Business.UI.Store.V2
+{
+    public class PurchasedItemViewData
+    {
+    }
+}

@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using System.Linq;
+using System;
+
+namespace Branevia.Pepe.Common.AssetFileSystem
+{
+    [System.Serializable]
+    public class BundleEntry
+    {
+        public enum Statuses
+        {
+            DoNotDownload,
+            OptionalContent,
+            MandatoryContent,
+            InitialContent
+        }
+
+        public enum Priorities
+        {
+            VeryLow,
+            Low,
+            Medium,
+            High,
+            VeryHigh
+        }
+
+        public enum Types
+        {
+            StandardBundle,
+            MainBundle,
+        }
+
+        public string LocalPath;
+        public Types Type;
+        public Statuses Status;
+        public Priorities Priority;
+        public int Size; // in bytes
+        public uint IntegrityCheck;
+        public bool ContainsBlocker;
+        public float StartTime;
+        public float EndTime;
+
+        public BundleEntry()
+        {
+
+        }
+            
+        /// <summary>
+        /// Labels select enum values by exact name match; an unmatched label set falls back to the
+        /// given default.
+        /// </summary>
+        public BundleEntry(string localPath, List<string> labels, long size, uint integrityCheck)
+        {
+            LocalPath = localPath;
+            Type = GetEnumFlag(labels, Types.StandardBundle);
+            // A main bundle is always initial content regardless of its labels.
+            Status = Type == Types.MainBundle ? Statuses.InitialContent : GetEnumFlag(labels, Statuses.MandatoryContent);
+            Priority = GetEnumFlag(labels, Priorities.Medium);
+            // Truncates sizes above int.MaxValue bytes.
+            Size = (int)size;
+            IntegrityCheck = integrityCheck;
+        }
+
+        private static T GetEnumFlag<T>(IEnumerable<string> list, T defaultValue)
+        {
+            // When several labels match, the first in label order wins.
+            string typeString = list.Intersect(Enum.GetNames(typeof(T))).FirstOrDefault();
+            return typeString != null ? (T) Enum.Parse(typeof(T), typeString) : defaultValue;
+        }
+    }
+}

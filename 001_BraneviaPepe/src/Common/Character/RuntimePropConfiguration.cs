@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Branevia.Pepe.Common.Character
+{
+	public class RuntimePropConfiguration : MonoBehaviour
+	{
+		public GameObject PropReference;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Branevia.Pepe.Common.MVVM.Bindings
+{
+    public enum EPivotAxis
+    {
+        None,
+        X,
+        Y
+    }
+}

@@ -1,0 +1,10 @@
+namespace Branevia.Pepe.Common.MVVM.Bindings
+{
+    public enum ERectTransformProperty
+    {
+        AnchorMin,
+        AnchorMax,
+        SizeDelta,
+        LocalScale
+    }
+}

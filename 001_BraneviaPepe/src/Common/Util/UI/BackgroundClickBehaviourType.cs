@@ -1,0 +1,9 @@
+namespace Branevia.Pepe.Common.Util.UI
+{
+    public enum BackgroundClickBehaviourType
+    {
+        ChangeState,
+        DisableLayer,
+        CallMethod
+    }
+}

@@ -1,0 +1,10 @@
+namespace Branevia.Pepe.Core.Audio
+{
+	public enum EAudioMixerParameter
+	{
+		MusicVolume,
+		SfxVolume,
+		AmbiencesVolume,
+		ObjectsAmbiencesVolume
+	}
+}

@@ -1,0 +1,8 @@
+namespace Branevia.Pepe.Core.Audio
+{
+	public enum EButtonClickSoundPlayerType
+	{
+		Basic,
+		Advanced
+	}
+}

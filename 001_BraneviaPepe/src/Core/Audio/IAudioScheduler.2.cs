@@ -1,0 +1,10 @@
+namespace Branevia.Pepe.Core.Audio
+{
+    /// <summary>
+    /// Adds a general Play that takes explicit flags and parameters.
+    /// </summary>
+    public interface IAudioScheduler : IAudioPlayerFacade
+    {
+        void Play(string audioId, AudioSchedulerFlags flags, AudioSchedulerParameters parameters);
+    }
+}

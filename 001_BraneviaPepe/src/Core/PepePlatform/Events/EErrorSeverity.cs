@@ -1,0 +1,9 @@
+namespace Branevia.Pepe.Core.PepePlatform.Events
+{
+    public enum EErrorSeverity
+    {
+        Info,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,9 @@
+namespace Branevia.Pepe.Core.PepePlatform.Facade
+{
+    public enum EClientCrashErrorType
+    {
+        InternetError,
+        UnhandledException,
+        ServiceError
+    }
+}

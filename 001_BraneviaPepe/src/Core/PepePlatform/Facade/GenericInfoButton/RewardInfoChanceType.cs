@@ -1,0 +1,10 @@
+namespace Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton
+{
+    public enum RewardInfoChanceType
+    {
+        Guaranteed,
+        OneGuaranteed,
+        Possible,
+        Jackpot,
+    }
+}

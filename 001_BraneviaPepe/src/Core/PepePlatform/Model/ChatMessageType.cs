@@ -1,0 +1,11 @@
+using Branevia.Pepe.Core.PepePlatform.Services.Chat;
+
+namespace Branevia.Pepe.Core.PepePlatform.Model
+{
+    public enum ChatMessageType
+    {
+        OtherPlayerMessage,
+        LocalPlayerMessage,
+        SystemMessage,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
+{
+	public enum EGachaWedgeType
+	{
+		Common,
+		Jackpot
+	}
+}

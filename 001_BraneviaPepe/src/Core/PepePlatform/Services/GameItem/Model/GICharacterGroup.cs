@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using Pepe.Client.Services.Transport.Data.Game.Item.Character.Group;
+
+namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
+{
+    /// <summary>
+    /// Named group of characters with a member id list and the usual instance and level limits.
+    /// </summary>
+    [Serializable]
+    public class GICharacterGroup : GIBaseItem
+    {
+        public GICharacterGroup(TCharacterGroup obj)
+        {
+            Name = obj.Name;
+            Id = obj.Id;
+            MaximumInstances = obj.MaximumInstances;
+            RequiredPlayerLevel = obj.RequiredPlayerLevel;
+            // Keeps the transport list itself, so later changes to that list show through
+            // MemberIds.
+            MemberIds = obj.MemberIds;
+        }
+
+        public override GameItemType Type
+        {
+            get { return GameItemType.CharacterGroup; }
+        }
+
+        public IEnumerable<string> MemberIds { get; private set; }
+    }
+}

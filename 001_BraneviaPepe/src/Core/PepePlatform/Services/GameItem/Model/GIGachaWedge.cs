@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using Pepe.Client.Services.Transport.Data.Game.Item.Gacha;
+
+namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
+{
+    /// <summary>
+    /// Gacha wedge holding its type and its assets keyed by asset type.
+    /// </summary>
+    public class GIGachaWedge
+    {
+        public GIGachaWedge(TGachaWedge obj)
+        {
+            AssetsMap = GIAsset.CreateAssetMap(obj.AssetsMap);
+            Type = obj.Type;
+        }
+
+        public Dictionary<EAssetType, string> AssetsMap;
+        public EGachaWedgeType Type;
+    }
+}

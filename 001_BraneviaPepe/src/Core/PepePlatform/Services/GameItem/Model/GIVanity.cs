@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using Pepe.Client.Services.Transport.Data.Game.Item.Placeable.Vanity;
+
+namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
+{
+    /// <summary>
+    /// Placeable vanity item whose fields are read once from the server object at construction.
+    /// </summary>
+    [Serializable]
+    public class GIVanity : GIBaseItem
+    {
+        public GIVanity(TVanity obj)
+        {
+            Name = obj.Name;
+            Id = obj.Id;
+            MaximumInstances = obj.MaximumInstances;
+            RequiredPlayerLevel = obj.RequiredPlayerLevel;
+            RelatedRegionList = obj.RelatedRegionList;
+        }
+
+        public override GameItemType Type
+        {
+            get { return GameItemType.Vanity; }
+        }
+
+        /// <summary>
+        /// The server's list is assigned directly, not copied.
+        /// </summary>
+        public IEnumerable<string> RelatedRegionList { get; private set; }
+    }
+}

@@ -1,0 +1,15 @@
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents.Merchandisings.Base;
+using Pepe.Client.Services.Transport.Data.Game.Item.Liveops.Event.Merchandising;
+
+namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents.Merchandisings
+{
+	/// <summary>
+	/// Interstitial placement; behaviour comes entirely from the base class.
+	/// </summary>
+	public class Interstitial : Merchandising
+	{
+		public Interstitial(TMerchandisingElement tMerchandisingElement) : base(tMerchandisingElement)
+		{
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace Branevia.Pepe.Core.PepePlatform.Services.Store
+{
+	/// <summary>
+	/// AmazonAppStore is the zero value, so an unset store type defaults to it.
+	/// </summary>
+	public enum EExternalStoreType
+	{
+		AmazonAppStore,
+		AppleAppStore,
+		GoogleAppStore
+	}
+}

@@ -1,0 +1,9 @@
+using Branevia.Pepe.Business.Gameplay.Inventory;
+
+/// <summary>
+/// Carries the crate item returned by a crate purchase.
+/// </summary>
+public class CratePurchaseResult
+{
+  public PlayerItemCrate Crate;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no fields or behaviour.
+/// </summary>
+public class Drop : MonoBehaviour
+{
+}
