@@ -1,0 +1,258 @@
+// Stand-in for the Unity engine: animation (Animator, clips, curves, state machine behaviours). Parameters and states are kept; nothing is played.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AnimatorCullingMode
+    {
+        AlwaysAnimate = 0,
+        CullUpdateTransforms = 1,
+        CullCompletely = 2
+    }
+
+    public enum WrapMode
+    {
+        Once = 1,
+        Loop = 2,
+        PingPong = 4,
+        Default = 0,
+        ClampForever = 8
+    }
+
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time;
+        public float value;
+        public float inTangent;
+        public float outTangent;
+
+        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
+        }
+    }
+
+    /// <summary>Evaluated as cubic Hermite segments between its keys, clamped outside them.</summary>
+    [Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys = new Keyframe[0];
+
+        public AnimationCurve() { }
+
+        public AnimationCurve(params Keyframe[] keys) { this.keys = (Keyframe[])keys.Clone(); }
+
+        public int length => keys.Length;
+
+        public Keyframe this[int index] => keys[index];
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            float tangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
+        }
+
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+            => new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+
+        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
+
+        public int AddKey(Keyframe key)
+        {
+            var list = new List<Keyframe>(keys) { key };
+            list.Sort((a, b) => a.time.CompareTo(b.time));
+            keys = list.ToArray();
+            return list.IndexOf(key);
+        }
+
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return 0f;
+            if (time <= keys[0].time) return keys[0].value;
+            Keyframe last = keys[keys.Length - 1];
+            if (time >= last.time) return last.value;
+            for (int i = 0; i < keys.Length - 1; i++)
+            {
+                Keyframe a = keys[i], b = keys[i + 1];
+                if (time > b.time) continue;
+                float dt = b.time - a.time;
+                if (dt <= 0f) return b.value;
+                float t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
+                float m0 = a.outTangent * dt, m1 = b.inTangent * dt;
+                return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * m0 + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * m1;
+            }
+            return last.value;
+        }
+    }
+
+    public sealed class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public float time { get; set; }
+        public string stringParameter { get; set; }
+        public float floatParameter { get; set; }
+        public int intParameter { get; set; }
+        public Object objectReferenceParameter { get; set; }
+    }
+
+    public sealed class AnimationClip : Object
+    {
+        readonly List<AnimationEvent> animationEvents = new List<AnimationEvent>();
+
+        public float length { get; set; }
+        public float frameRate { get; set; } = 60f;
+        public bool legacy { get; set; }
+        public WrapMode wrapMode { get; set; }
+        public bool isLooping => wrapMode == WrapMode.Loop;
+        public AnimationEvent[] events
+        {
+            get => animationEvents.ToArray();
+            set
+            {
+                animationEvents.Clear();
+                animationEvents.AddRange(value);
+            }
+        }
+
+        public void AddEvent(AnimationEvent evt) => animationEvents.Add(evt);
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+    }
+
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        readonly Dictionary<AnimationClip, AnimationClip> overrides = new Dictionary<AnimationClip, AnimationClip>();
+
+        public AnimatorOverrideController() { }
+
+        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+        public AnimationClip this[AnimationClip clip]
+        {
+            get => clip != null && overrides.TryGetValue(clip, out AnimationClip o) ? o : null;
+            set { if (clip != null) overrides[clip] = value; }
+        }
+
+        public int overridesCount => overrides.Count;
+
+        public void GetOverrides(List<KeyValuePair<AnimationClip, AnimationClip>> overridesList)
+        {
+            overridesList.Clear();
+            overridesList.AddRange(overrides);
+        }
+
+        public void ApplyOverrides(IList<KeyValuePair<AnimationClip, AnimationClip>> overridesList)
+        {
+            foreach (var pair in overridesList) this[pair.Key] = pair.Value;
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal int m_Name;
+        internal float m_NormalizedTime;
+        internal float m_Length;
+
+        public int fullPathHash => m_Name;
+        public int shortNameHash => m_Name;
+        public float normalizedTime => m_NormalizedTime;
+        public float length => m_Length;
+        public float speed => 1f;
+        public bool loop => false;
+        public bool IsName(string name) => Animator.StringToHash(name) == m_Name;
+        public bool IsTag(string tag) => false;
+    }
+
+    public struct AnimatorClipInfo
+    {
+        internal AnimationClip m_Clip;
+        public AnimationClip clip => m_Clip;
+        public float weight => 1f;
+    }
+
+    /// <summary>Keeps its parameters, controller and the state that Play set; no state machine runs.</summary>
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+        int state;
+        float stateStart;
+
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                uint crc = 0xFFFFFFFF;
+                foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name ?? ""))
+                {
+                    crc ^= b;
+                    for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+                }
+                return (int)~crc;
+            }
+        }
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public float speed { get; set; } = 1f;
+        public AnimatorCullingMode cullingMode { get; set; }
+        public bool applyRootMotion { get; set; }
+        public bool isInitialized => isActiveAndEnabled && runtimeAnimatorController != null;
+        public bool hasBoundPlayables => false;
+
+        T Get<T>(int id) => parameters.TryGetValue(id, out object v) && v is T t ? t : default;
+
+        public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
+        public void SetTrigger(int id) => parameters[id] = true;
+        public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
+        public void ResetTrigger(int id) => parameters[id] = false;
+        public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
+        public void SetBool(int id, bool value) => parameters[id] = value;
+        public bool GetBool(string name) => Get<bool>(StringToHash(name));
+        public bool GetBool(int id) => Get<bool>(id);
+        public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
+        public void SetFloat(int id, float value) => parameters[id] = value;
+        public float GetFloat(string name) => Get<float>(StringToHash(name));
+        public float GetFloat(int id) => Get<float>(id);
+        public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
+        public void SetInteger(int id, int value) => parameters[id] = value;
+        public int GetInteger(string name) => Get<int>(StringToHash(name));
+        public int GetInteger(int id) => Get<int>(id);
+
+        public void Play(string stateName) => Play(StringToHash(stateName), -1, 0f);
+        public void Play(string stateName, int layer) => Play(StringToHash(stateName), layer, 0f);
+        public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName), layer, normalizedTime);
+        public void Play(int stateNameHash, int layer, float normalizedTime)
+        {
+            state = stateNameHash;
+            stateStart = Time.time;
+        }
+
+        public void Rebind() => parameters.Clear();
+
+        public void Update(float deltaTime) { }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+            => new AnimatorStateInfo { m_Name = state, m_NormalizedTime = Time.time - stateStart, m_Length = 1f };
+
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+    }
+
+    /// <summary>A script on an animator state; with no state machine running, its callbacks are never called.</summary>
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+}

@@ -1,0 +1,54 @@
+// Stand-in for the Unity engine: audio holders. Sources keep their clip, volume and play state; nothing is heard.
+namespace UnityEngine
+{
+    public sealed class AudioClip : Object
+    {
+        public float length { get; set; }
+        public int samples { get; set; }
+        public int channels { get; set; } = 1;
+        public int frequency { get; set; } = 44100;
+    }
+
+    public sealed class AudioSource : Behaviour
+    {
+        float startedAt = -1f;
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float spatialBlend { get; set; }
+        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
+
+        /// <summary>Playing from Play until the clip's length has passed (or Stop); a looping source plays until Stop.</summary>
+        public bool isPlaying => startedAt >= 0f && (loop || clip == null || Time.time - startedAt < clip.length);
+
+        public float time
+        {
+            get => startedAt < 0f ? 0f : Time.time - startedAt;
+            set => startedAt = Time.time - value;
+        }
+
+        public void Play() => startedAt = Time.time;
+        public void Stop() => startedAt = -1f;
+        public void Pause() => startedAt = -1f;
+        public void UnPause() => startedAt = Time.time;
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+    }
+
+    public sealed class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixerGroup : Object
+    {
+    }
+}
