@@ -94,6 +94,7 @@ namespace UnityEngine
 
     public sealed class AnimationEvent
     {
+        public AnimatorClipInfo animatorClipInfo { get; internal set; }
         public string functionName { get; set; }
         public float time { get; set; }
         public string stringParameter { get; set; }
@@ -122,6 +123,20 @@ namespace UnityEngine
         }
 
         public void AddEvent(AnimationEvent evt) => animationEvents.Add(evt);
+
+        readonly Dictionary<string, AnimationCurve> curves = new Dictionary<string, AnimationCurve>();
+
+        /// <summary>Keeps the curve (its last key sets the clip's length); nothing plays it.</summary>
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            string key = relativePath + "/" + type?.FullName + "." + propertyName;
+            if (curve == null) curves.Remove(key);
+            else
+            {
+                curves[key] = curve;
+                if (curve.length > 0) length = Math.Max(length, curve[curve.length - 1].time);
+            }
+        }
     }
 
     public class RuntimeAnimatorController : Object
@@ -143,6 +158,26 @@ namespace UnityEngine
         {
             get => clip != null && overrides.TryGetValue(clip, out AnimationClip o) ? o : null;
             set { if (clip != null) overrides[clip] = value; }
+        }
+
+        public AnimationClip this[string name]
+        {
+            get
+            {
+                foreach (var pair in overrides)
+                    if (pair.Key.name == name) return pair.Value;
+                return null;
+            }
+            set
+            {
+                AnimationClip original = null;
+                foreach (AnimationClip c in overrides.Keys)
+                    if (c.name == name) original = c;
+                if (original == null && runtimeAnimatorController != null)
+                    foreach (AnimationClip c in runtimeAnimatorController.animationClips)
+                        if (c != null && c.name == name) original = c;
+                if (original != null) overrides[original] = value;
+            }
         }
 
         public int overridesCount => overrides.Count;
@@ -239,6 +274,9 @@ namespace UnityEngine
         }
 
         public void Rebind() => parameters.Clear();
+
+        /// <summary>No state machine runs, so no state holds a behaviour.</summary>
+        public T GetBehaviour<T>() where T : StateMachineBehaviour => null;
 
         public void Update(float deltaTime) { }
 

@@ -119,6 +119,15 @@ namespace UnityEngine
 
 namespace UnityEngine.AI
 {
+    public enum ObstacleAvoidanceType
+    {
+        NoObstacleAvoidance = 0,
+        LowQualityObstacleAvoidance = 1,
+        MedQualityObstacleAvoidance = 2,
+        GoodQualityObstacleAvoidance = 3,
+        HighQualityObstacleAvoidance = 4
+    }
+
     public sealed class NavMeshPath
     {
         public Vector3[] corners { get; internal set; } = new Vector3[0];
@@ -134,6 +143,9 @@ namespace UnityEngine.AI
         public float angularSpeed { get; set; } = 120f;
         public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
+        public bool autoBraking { get; set; } = true;
+        public float baseOffset { get; set; }
+        public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
         public bool isStopped { get; set; }
         public bool updateRotation { get; set; } = true;
         public bool updatePosition { get; set; } = true;

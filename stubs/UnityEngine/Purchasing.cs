@@ -144,6 +144,12 @@ namespace UnityEngine.Purchasing
     public interface ITransactionHistoryExtensions : IStoreExtension
     {
         PurchaseFailureDescription GetLastPurchaseFailureDescription();
+        StoreSpecificPurchaseErrorCode GetLastStoreSpecificPurchaseErrorCode();
+    }
+
+    public enum StoreSpecificPurchaseErrorCode
+    {
+        Unknown = 0
     }
 
     public class PurchaseFailureDescription
@@ -258,6 +264,8 @@ namespace UnityEngine.Purchasing
             public void ConfirmPendingPurchase(Product product) => pending.Remove(product);
 
             public PurchaseFailureDescription GetLastPurchaseFailureDescription() => lastFailure;
+
+            public StoreSpecificPurchaseErrorCode GetLastStoreSpecificPurchaseErrorCode() => StoreSpecificPurchaseErrorCode.Unknown;
         }
 
         sealed class ExtensionProvider : IExtensionProvider, IAppleExtensions

@@ -33,6 +33,8 @@ namespace UnityEngine
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain) { }
+
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width;
@@ -59,6 +61,13 @@ namespace UnityEngine
 
         public void Apply() { }
 
+        /// <summary>Nothing is rendered: the pixels read are clear.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            for (int y = 0; y < (int)source.height; y++)
+                for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.clear);
+        }
+
         public bool LoadImage(byte[] data)
         {
             encoded = data;
@@ -68,13 +77,27 @@ namespace UnityEngine
         public byte[] EncodeToPNG() => encoded ?? new byte[0];
     }
 
+    public enum RenderTextureFormat
+    {
+        ARGB32 = 0,
+        Depth = 1,
+        Default = 7
+    }
+
     public sealed class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth)
+        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             this.width = width;
             this.height = height;
+            this.depth = depth;
+            this.format = format;
         }
+
+        public int depth { get; set; }
+        public RenderTextureFormat format { get; set; }
 
         public static RenderTexture active { get; set; }
 
@@ -176,6 +199,8 @@ namespace UnityEngine
         public void SetTexture(int nameID, Texture value) => properties[nameID] = value;
         public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name));
         public Texture GetTexture(int nameID) => Get<Texture>(nameID);
+        public void SetTextureOffset(string name, Vector2 value) => properties[Shader.PropertyToID(name + "_ST.offset")] = value;
+        public Vector2 GetTextureOffset(string name) => Get<Vector2>(Shader.PropertyToID(name + "_ST.offset"));
         public void EnableKeyword(string keyword) => properties[Shader.PropertyToID("keyword:" + keyword)] = true;
         public void DisableKeyword(string keyword) => properties.Remove(Shader.PropertyToID("keyword:" + keyword));
         public bool IsKeywordEnabled(string keyword) => properties.ContainsKey(Shader.PropertyToID("keyword:" + keyword));
@@ -205,6 +230,8 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
+        public Vector3[] normals { get; set; } = new Vector3[0];
+        public int vertexCount => vertices.Length;
         public int[] triangles { get; set; } = new int[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Color[] colors { get; set; } = new Color[0];
@@ -229,7 +256,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        Material[] materials = new Material[0];
+        Material[] materialList = new Material[0];
         readonly MaterialPropertyBlock block = new MaterialPropertyBlock();
 
         public bool enabled { get; set; } = true;
@@ -241,14 +268,22 @@ namespace UnityEngine
 
         public Material sharedMaterial
         {
-            get => materials.Length > 0 ? materials[0] : null;
-            set => materials = new[] { value };
+            get => materialList.Length > 0 ? materialList[0] : null;
+            set
+            {
+                materialList = new[] { value };
+                ownMaterial = ownMaterials = false;
+            }
         }
 
         public Material[] sharedMaterials
         {
-            get => (Material[])materials.Clone();
-            set => materials = (Material[])value.Clone();
+            get => (Material[])materialList.Clone();
+            set
+            {
+                materialList = (Material[])value.Clone();
+                ownMaterial = ownMaterials = false;
+            }
         }
 
         /// <summary>As in the engine: reading it gives this renderer its own copy of the shared material.</summary>
@@ -256,14 +291,40 @@ namespace UnityEngine
         {
             get
             {
-                if (materials.Length == 0 || materials[0] == null) return null;
-                if (!ownMaterial) { materials[0] = new Material(materials[0]); ownMaterial = true; }
-                return materials[0];
+                if (materialList.Length == 0 || materialList[0] == null) return null;
+                if (!ownMaterial) { materialList[0] = new Material(materialList[0]); ownMaterial = true; }
+                return materialList[0];
             }
-            set { sharedMaterial = value; ownMaterial = true; }
+            set
+            {
+                materialList = new[] { value };
+                ownMaterial = true;
+            }
         }
 
         bool ownMaterial;
+
+        /// <summary>As in the engine: reading them gives this renderer its own copies of the shared materials.</summary>
+        public Material[] materials
+        {
+            get
+            {
+                if (!ownMaterials)
+                {
+                    for (int i = 0; i < materialList.Length; i++)
+                        if (materialList[i] != null) materialList[i] = new Material(materialList[i]);
+                    ownMaterials = ownMaterial = true;
+                }
+                return (Material[])materialList.Clone();
+            }
+            set
+            {
+                materialList = (Material[])value.Clone();
+                ownMaterials = ownMaterial = true;
+            }
+        }
+
+        bool ownMaterials;
 
         public void SetPropertyBlock(MaterialPropertyBlock properties) => properties.CopyTo(block);
 
@@ -328,6 +389,15 @@ namespace UnityEngine
         }
     }
 
+    public enum CameraClearFlags
+    {
+        Skybox = 1,
+        Color = 2,
+        SolidColor = 2,
+        Depth = 3,
+        Nothing = 4
+    }
+
     public sealed class Camera : Behaviour
     {
         static readonly List<Camera> all = new List<Camera>();
@@ -365,6 +435,20 @@ namespace UnityEngine
         public Color backgroundColor { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture { get; set; }
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public RenderTexture activeTexture => targetTexture;
+        Matrix4x4? customProjection;
+
+        public Matrix4x4 projectionMatrix
+        {
+            get => customProjection ?? Projection();
+            set => customProjection = value;
+        }
+
+        public void ResetProjectionMatrix() => customProjection = null;
+
+        public void ResetWorldToCameraMatrix() { }
+
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 
@@ -396,7 +480,7 @@ namespace UnityEngine
         {
             Vector3 view = transform.InverseTransformPoint(position);
             view.z = -view.z;
-            Vector3 clip = Projection().MultiplyPoint(view);
+            Vector3 clip = projectionMatrix.MultiplyPoint(view);
             return new Vector3((clip.x + 1f) / 2f * pixelWidth, (clip.y + 1f) / 2f * pixelHeight, -view.z);
         }
 

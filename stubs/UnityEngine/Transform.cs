@@ -83,6 +83,14 @@ namespace UnityEngine
 
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
+        public Vector3 TransformVector(Vector3 vector) => rotation * Vector3.Scale(lossyScale, vector);
+
+        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
+        {
+            this.position = position;
+            this.rotation = rotation;
+        }
+
         public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
         public Transform parent
@@ -219,6 +227,14 @@ namespace UnityEngine
             Quaternion r = Quaternion.Euler(eulers);
             if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * r;
             else rotation = r * rotation;
+        }
+
+        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
+
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        {
+            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
+            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);

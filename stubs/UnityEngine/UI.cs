@@ -78,6 +78,17 @@ namespace UnityEngine
         public int vertical => top + bottom;
     }
 
+    [Flags]
+    public enum AdditionalCanvasShaderChannels
+    {
+        None = 0,
+        TexCoord1 = 1,
+        TexCoord2 = 2,
+        TexCoord3 = 4,
+        Normal = 8,
+        Tangent = 16
+    }
+
     /// <summary>A screen-space canvas on a root object covers the screen (one unit a pixel, origin at the lower left).</summary>
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
@@ -104,6 +115,7 @@ namespace UnityEngine
         }
 
         public Camera worldCamera { get; set; }
+        public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
         public float planeDistance { get; set; } = 100f;
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
@@ -140,7 +152,16 @@ namespace UnityEngine
         public void SetColor(Color color) => this.color = color;
         public Color GetColor() => color;
         public bool cull { get; set; }
-        public void Clear() { }
+        public bool hasMoved => false;
+        public int materialCount { get; set; }
+        public Mesh mesh { get; private set; }
+        public Rect? clipRect { get; private set; }
+        public void Clear() { mesh = null; }
+        public void SetMesh(Mesh mesh) => this.mesh = mesh;
+        public void SetMaterial(Material material, int index) { }
+        public void SetMaterial(Material material, Texture texture) { }
+        public void EnableRectClipping(Rect rect) => clipRect = rect;
+        public void DisableRectClipping() => clipRect = null;
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -872,6 +893,8 @@ namespace UnityEngine.UI
         {
         }
 
+        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+
         [SerializeField] protected string m_Text = "";
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
@@ -897,6 +920,7 @@ namespace UnityEngine.UI
 
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public OnValidateInput onValidateInput { get; set; }
         public int characterLimit { get; set; }
         public ContentType contentType { get; set; }
         public LineType lineType { get; set; }
@@ -1118,6 +1142,21 @@ namespace UnityEngine.UI
 
     public class RectMask2D : UIBehaviour
     {
+        /// <summary>Its rect in the space of its canvas.</summary>
+        public Rect canvasRect
+        {
+            get
+            {
+                var rt = (RectTransform)transform;
+                Canvas canvas = GetComponentInParent<Canvas>();
+                var corners = new Vector3[4];
+                rt.GetWorldCorners(corners);
+                Transform space = canvas != null ? canvas.rootCanvas.transform : null;
+                Vector2 min = space != null ? (Vector2)space.InverseTransformPoint(corners[0]) : (Vector2)corners[0];
+                Vector2 max = space != null ? (Vector2)space.InverseTransformPoint(corners[2]) : (Vector2)corners[2];
+                return new Rect(min, max - min);
+            }
+        }
     }
 
     public class Mask : UIBehaviour
