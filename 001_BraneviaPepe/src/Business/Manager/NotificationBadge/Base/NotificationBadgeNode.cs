@@ -18,7 +18,7 @@ namespace Branevia.Pepe.Business.Manager.NotificationBadge.Base
         protected readonly LinkedList<NotificationBadgeNode> _children = new LinkedList<NotificationBadgeNode>();
         protected bool _isSummableNode = true;
 
-        protected NotificationBadgeNode(string nodeId, bool autoReset = false, long expireTime = 0)
+        protected NotificationBadgeNode(string nodeId = null, bool autoReset = false, long expireTime = 0)
         {
             NodeId = nodeId;
             Active = true;
