@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2
 {
     public abstract class BaseTutorialMarkerBehavior : MonoBehaviour
     {

@@ -1,7 +1,7 @@
-using Branevia.Dalmero.Common.MVVM;
+using Branevia.Pepe.Common.MVVM;
 using UnityEngine;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Markers
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers
 {
     public class DynamicTutorialMarker : Binding, ITutorialMarker
     {

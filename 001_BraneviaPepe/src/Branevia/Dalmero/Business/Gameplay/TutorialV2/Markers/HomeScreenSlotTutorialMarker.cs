@@ -1,9 +1,9 @@
-using Branevia.Dalmero.Business.Gameplay.HomeScreen;
+using Branevia.Pepe.Business.Gameplay.HomeScreen;
 using Branevia.Messaging;
 using Frictionless;
 using UnityEngine;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Markers
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers
 {
     [RequireComponent(typeof(BaseHomeScreenSlot))]
     public class HomeScreenSlotTutorialMarker : StaticTutorialMarker

@@ -2,7 +2,7 @@ using Branevia.Messaging;
 using Frictionless;
 using UnityEngine;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Markers
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers
 {
     [RequireComponent(typeof(ITutorialMarker))]
     public class MarkerHideBehaviour : MonoBehaviour

@@ -1,7 +1,7 @@
 using JetBrains.Annotations;
 using UnityEngine;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Markers
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers
 {
     /// <summary>
     /// Marker that is registered when the component starts, and unregistered when destroyed.

@@ -1,8 +1,8 @@
 using JetBrains.Annotations;
-using Branevia.Dalmero.Common.Util;
+using Branevia.Pepe.Common.Util;
 using UnityEngine;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Markers
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers
 {
     public class WorldTutorialMarker : MonoBehaviour, ITutorialMarker, ICharacterPrefabComponent
     {

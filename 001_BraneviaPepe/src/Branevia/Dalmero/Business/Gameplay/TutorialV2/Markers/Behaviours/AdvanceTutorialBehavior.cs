@@ -1,9 +1,9 @@
-using Branevia.Dalmero.Business.Gameplay.CityBuilding;
-using Branevia.Dalmero.Business.Gameplay.CityBuilding.Events;
-using Branevia.Dalmero.Business.Gameplay.HomeScreen;
-using Branevia.Dalmero.Business.Gameplay.IntegrationFacade;
-using Branevia.Dalmero.Common.MVVM;
-using Branevia.Dalmero.Common.Util;
+using Branevia.Pepe.Business.Gameplay.CityBuilding;
+using Branevia.Pepe.Business.Gameplay.CityBuilding.Events;
+using Branevia.Pepe.Business.Gameplay.HomeScreen;
+using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
+using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Common.Util;
 using Branevia.Messaging;
 using Frictionless;
 using JetBrains.Annotations;
@@ -11,7 +11,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Markers.Behaviours
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers.Behaviours
 {
     // ReSharper disable once InconsistentNaming
     public class AdvanceTutorialBehavior : BaseTutorialMarkerBehavior, IPointerClickHandler

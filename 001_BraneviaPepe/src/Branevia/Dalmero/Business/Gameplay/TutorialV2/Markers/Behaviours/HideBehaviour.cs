@@ -1,6 +1,6 @@
 using JetBrains.Annotations;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Markers.Behaviours
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers.Behaviours
 {
     public class HideBehaviour : BaseTutorialMarkerBehavior
     {

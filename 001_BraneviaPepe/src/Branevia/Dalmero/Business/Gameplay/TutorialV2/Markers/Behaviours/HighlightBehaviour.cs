@@ -1,11 +1,11 @@
 using System.Collections;
-using Branevia.Dalmero.Common.Scripts;
+using Branevia.Pepe.Common.Scripts;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Branevia.Util;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Markers.Behaviours
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers.Behaviours
 {
     // ReSharper disable once InconsistentNaming
     public class HighlightBehaviour : BaseTutorialMarkerBehavior, IBeginDragHandler, IDragHandler, IEndDragHandler

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Markers.Behaviours
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers.Behaviours
 {
 	public class HighlightBehaviourSetup : MonoBehaviour
 	{

@@ -1,10 +1,10 @@
-using Branevia.Dalmero.Business.Gameplay.CityBuilding.Events;
-using Branevia.Dalmero.Business.Gameplay.HomeScreen;
+using Branevia.Pepe.Business.Gameplay.CityBuilding.Events;
+using Branevia.Pepe.Business.Gameplay.HomeScreen;
 using Branevia.Messaging;
 using JetBrains.Annotations;
 using UnityEngine;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Markers.Behaviours
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers.Behaviours
 {
 	public class LookAtBehaviour : BaseTutorialMarkerBehavior
 	{

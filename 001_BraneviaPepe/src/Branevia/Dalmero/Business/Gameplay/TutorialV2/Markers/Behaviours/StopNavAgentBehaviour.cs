@@ -1,7 +1,7 @@
-using Branevia.Dalmero.Business.Gameplay.CityBuilding.Characters;
+using Branevia.Pepe.Business.Gameplay.CityBuilding.Characters;
 using JetBrains.Annotations;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Markers.Behaviours
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers.Behaviours
 {
 	public class StopNavAgentBehaviour : BaseTutorialMarkerBehavior
 	{

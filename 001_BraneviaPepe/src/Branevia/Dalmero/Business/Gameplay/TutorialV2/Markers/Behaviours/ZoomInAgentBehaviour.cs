@@ -1,8 +1,8 @@
-using Branevia.Dalmero.Business.Gameplay.CityBuilding.Events;
+using Branevia.Pepe.Business.Gameplay.CityBuilding.Events;
 using Branevia.Messaging;
 using JetBrains.Annotations;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Markers.Behaviours
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers.Behaviours
 {
 	public class ZoomInAgentBehaviour : BaseTutorialMarkerBehavior
 	{

@@ -1,11 +1,11 @@
 using System;
-using Branevia.Dalmero.Core.DalmeroPlatform;
-using Branevia.Dalmero.Core.DalmeroPlatform.Facade;
-using Branevia.Dalmero.Core.DalmeroPlatform.Services.GameItem;
-using Branevia.Dalmero.Core.DalmeroPlatform.Services.GameItem.Model;
+using Branevia.Pepe.Core.PepePlatform;
+using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Frictionless;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Recovery.Requirements
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Recovery.Requirements
 {
     [Serializable]
     public class BankStatusConstraint : BaseRequirementConstraint

@@ -1,9 +1,9 @@
-using Branevia.Dalmero.Core.DalmeroPlatform;
-using Branevia.Dalmero.Core.DalmeroPlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform;
+using Branevia.Pepe.Core.PepePlatform.Facade;
 using Frictionless;
 using LitJson;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Recovery.Requirements
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Recovery.Requirements
 {
     public abstract class BaseRequirementConstraint : IStepRequirementConstraint
     {

@@ -1,12 +1,12 @@
 using System;
-using Branevia.Dalmero.Core.DalmeroPlatform;
-using Branevia.Dalmero.Core.DalmeroPlatform.Facade;
-using Branevia.Dalmero.Core.DalmeroPlatform.Services.GameItem;
-using Branevia.Dalmero.Core.DalmeroPlatform.Services.GameItem.BattleModes;
-using Branevia.Dalmero.Core.DalmeroPlatform.Services.GameItem.Model;
+using Branevia.Pepe.Core.PepePlatform;
+using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem.BattleModes;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Frictionless;
 
-namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Recovery.Requirements
+namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Recovery.Requirements
 {
     [Serializable]
     public class CampaignStageConstraint : BaseRequirementConstraint
@@ -67,7 +67,7 @@ namespace Branevia.Dalmero.Business.Gameplay.TutorialV2.Recovery.Requirements
             return false;
         }
 
-        private bool MeetRequirement(Branevia.Dalmero.Business.Gameplay.Inventory.Campaign.StageInfo stage, bool hasEnergy)
+        private bool MeetRequirement(Branevia.Pepe.Business.Gameplay.Inventory.Campaign.StageInfo stage, bool hasEnergy)
         {
             switch (Validation)
             {
