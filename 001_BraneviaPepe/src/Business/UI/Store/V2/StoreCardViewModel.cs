@@ -15,6 +15,7 @@ using Branevia.Pepe.Core.CoreContext.Identity;
 using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
 using Branevia.Pepe.Core.PepePlatform.Facade.Store;
 using Branevia.Pepe.Core.PepePlatform.Services.Advertisement;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.GameItemStore;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Util;
