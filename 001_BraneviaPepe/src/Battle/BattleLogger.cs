@@ -158,7 +158,7 @@ namespace Branevia.Pepe.Battle
             });
 
             var logRightTeamSplit = false;
-            var characters = actionTimerUpdateFlowEvent.Characters;
+            var characters = actionTimerUpdateFlowEvent.AllCharacters;
             // Assumes characters are ordered Team1 then Team2; the "Right Team" header is written
             // once at the first Team2 entry.
             if (characters.Count > 0 && characters[0].Team == EPrankTeam.Team1)
@@ -219,7 +219,7 @@ namespace Branevia.Pepe.Battle
                 stringBuilder.Append("\nLeft Team: ");
                 getLogString.Invoke(prankModel.Team1[0], stringBuilder);
 
-                for (var i = 1; i < prankModel.Team1.Length; ++i)
+                for (var i = 1; i < prankModel.Team1.Count; ++i)
                 {
                     stringBuilder.Append(" | ");
                     getLogString.Invoke(prankModel.Team1[i], stringBuilder);
@@ -228,7 +228,7 @@ namespace Branevia.Pepe.Battle
                 stringBuilder.Append("\nRight Team: ");
                 getLogString.Invoke(prankModel.Team2[0], stringBuilder);
 
-                for (var i = 1; i < prankModel.Team2.Length; ++i)
+                for (var i = 1; i < prankModel.Team2.Count; ++i)
                 {
                     stringBuilder.Append(" | ");
                     getLogString.Invoke(prankModel.Team2[i], stringBuilder);

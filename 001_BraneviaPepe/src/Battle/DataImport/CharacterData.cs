@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Branevia.Pepe.Battle.Common;
 using Branevia.Pepe.Battle.Skills;
 
 namespace Branevia.Pepe.Battle.DataImport
@@ -14,6 +15,27 @@ namespace Branevia.Pepe.Battle.DataImport
         public AttributeData()
         {
 
+        }
+
+        /// <summary>
+        /// The multiplier arrays start at level (or quality) 1.
+        /// </summary>
+        public AttributeData(int baseValue, CustomFloat[] qualityMultiplier, CustomFloat[] levelMultiplier)
+        {
+            BaseValue = baseValue;
+            QualityCurve = CreateCurve(qualityMultiplier);
+            LevelCurve = CreateCurve(levelMultiplier);
+        }
+
+        private static Curve CreateCurve(CustomFloat[] valuesFromLevelOne)
+        {
+            var curve = new Curve();
+            for (int i = 0; i < valuesFromLevelOne.Length; i++)
+            {
+                curve.Add(i + 1, valuesFromLevelOne[i].ToFloat());
+            }
+
+            return curve;
         }
     }
 
@@ -40,6 +62,31 @@ namespace Branevia.Pepe.Battle.DataImport
         public CharacterData()
         {
             this.Attributes = new Dictionary<ECharacterStat, AttributeData>();
+        }
+
+        public CharacterData(string characterId, string characterName, string[] combatTags, string[] statsScreenTags,
+            string[] nemesisTags, string[] startingSkillIds, string[] evoSkillIdUnlocks, AttributeData attack,
+            AttributeData defense, AttributeData health, AttributeData speed, AttributeData critical)
+            : this()
+        {
+            CharacterId = characterId;
+            CharacterName = characterName;
+            Tags.AddRange(combatTags);
+            StatsTags.AddRange(statsScreenTags);
+            NemesisTags.AddRange(nemesisTags);
+            StartingSkills.AddRange(startingSkillIds);
+            SkillsUnlockedAtEvo.AddRange(evoSkillIdUnlocks);
+            SetAttributeData(ECharacterStat.Attack, attack);
+            SetAttributeData(ECharacterStat.Defense, defense);
+            SetAttributeData(ECharacterStat.MaxHealth, health);
+            SetAttributeData(ECharacterStat.Speed, speed);
+            SetAttributeData(ECharacterStat.CriticalChance, critical);
+        }
+
+        private void SetAttributeData(ECharacterStat characterStat, AttributeData data)
+        {
+            data.Name = characterStat.ToString();
+            this.Attributes[characterStat] = data;
         }
 
         /// <summary>

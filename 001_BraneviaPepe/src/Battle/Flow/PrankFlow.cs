@@ -6,7 +6,6 @@ using Branevia.Pepe.Battle.Flow.Strategies;
 using Branevia.Pepe.Battle.Model;
 using Branevia.Pepe.Battle.Skills;
 using Branevia.Pepe.Battle.Skills.Effect.Outcome;
-using Branevia.Pepe.Battle.Skills.Static;
 
 namespace Branevia.Pepe.Battle.Flow
 {

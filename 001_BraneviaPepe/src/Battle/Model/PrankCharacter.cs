@@ -97,7 +97,7 @@ namespace Branevia.Pepe.Battle.Model
         public PrankCharacter(string gameItemId, string gameItemName, string regionId, int level, int quality, int evolution, EPrankTeam team, PrankCharacterStats baseStats, PrankCharacterTags initialTags, IEnumerable<PrankActiveSkill> initialActiveSkills, IEnumerable<PrankPassiveSkill> initialPassiveSkills, IList<string> nemesisTags)
         {
             // Example: name "Bob", counter 3, left team gives "bob3_l".
-            UniqueId = (gameItemName + _uniqueIdIndex++ + (team == EPrankTeam.Left ? "_L" : "_R")).ToLowerInvariant();
+            UniqueId = (gameItemName + _uniqueIdIndex++ + (team == EPrankTeam.Team1 ? "_L" : "_R")).ToLowerInvariant();
             GameItemId = gameItemId;
             Name = gameItemName;
             Level = level;
@@ -370,7 +370,7 @@ namespace Branevia.Pepe.Battle.Model
                                  + "\n<b>Lifesteal %:</b> {16:0.##%}/{17:0.##%}"
                                  + "\n{18}</color>",
                 Name,
-                Team == EPrankTeam.Left ? "PLAYER" : "CPU",
+                Team == EPrankTeam.Team1 ? "PLAYER" : "CPU",
                 Stats.Health.CurrentValue,
                 Stats.Health.BaseValue,
                 Stats.Attack.CurrentValue,

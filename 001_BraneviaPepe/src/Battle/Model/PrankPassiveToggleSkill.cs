@@ -1,7 +1,6 @@
 using Branevia.Pepe.Battle.Skills;
 using Branevia.Pepe.Battle.Skills.Condition;
 using Branevia.Pepe.Battle.Skills.Effect;
-using Branevia.Pepe.Battle.Skills.Target;
 using Branevia.Pepe.Battle.Skills.Trigger;
 
 namespace Branevia.Pepe.Battle.Model {

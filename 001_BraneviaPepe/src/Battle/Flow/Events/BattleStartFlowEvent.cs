@@ -14,5 +14,10 @@ namespace Branevia.Pepe.Battle.Flow.Events
         }
         
         public IList<PrankCharacter> AllCharacters { get; private set; }
+
+        /// <summary>
+        /// Every character's description, one after another, for the battle log.
+        /// </summary>
+        public string CharacterLog => string.Join("\n", AllCharacters);
     }
 }

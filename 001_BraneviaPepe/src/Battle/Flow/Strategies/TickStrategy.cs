@@ -5,7 +5,6 @@ using Branevia.Pepe.Battle.DataImport;
 using Branevia.Pepe.Battle.Exceptions;
 using Branevia.Pepe.Battle.Flow.Events;
 using Branevia.Pepe.Battle.Model;
-using Branevia.Pepe.Battle.Skills.Static;
 
 namespace Branevia.Pepe.Battle.Flow.Strategies
 {

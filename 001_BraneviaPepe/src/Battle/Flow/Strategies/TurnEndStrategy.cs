@@ -1,7 +1,6 @@
 using Branevia.Pepe.Battle.Flow.Events;
 using Branevia.Pepe.Battle.Model;
 using Branevia.Pepe.Battle.Skills;
-using Branevia.Pepe.Battle.Skills.Static;
 
 namespace Branevia.Pepe.Battle.Flow.Strategies
 {

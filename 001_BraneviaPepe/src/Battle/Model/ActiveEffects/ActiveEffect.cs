@@ -26,7 +26,7 @@ namespace Branevia.Pepe.Battle.Model.ActiveEffects
             // Extend in case the character is already attacking 
             var durationTickEvent = effect.Duration.TickEvent;
             var currentCharacter = triggerContext.PrankModel.TurnOwner;
-            if (durationTickEvent == EDurationTickEvent.Attack && ReferenceEquals(target, currentCharacter))
+            if (durationTickEvent == EDurationTickEvent.Skill && ReferenceEquals(target, currentCharacter))
             {
                 RemainingTicks++;
             }

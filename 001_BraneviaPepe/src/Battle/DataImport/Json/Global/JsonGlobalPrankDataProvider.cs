@@ -25,6 +25,14 @@ namespace Branevia.Pepe.Battle.DataImport.Json.Global
             JsonGlobalPrankDataFileParser.ParseFile(json, jsonParser, _globalVariableMap);
         }
 
+        /// <summary>
+        /// Over values already read, e.g. from the global variables sheet of a stats file.
+        /// </summary>
+        public JsonGlobalPrankDataProvider(Dictionary<EGlobalPrankVariable, CustomFloat> globalVariableMap)
+        {
+            _globalVariableMap = new Dictionary<EGlobalPrankVariable, CustomFloat>(globalVariableMap, GlobalPrankVariableEqualityComparer.Instance);
+        }
+
         //--------------------------------------------------------------------------------------------------------------
         // Utility Functions:
         //--------------------------------------------------------------------------------------------------------------
@@ -49,5 +57,7 @@ namespace Branevia.Pepe.Battle.DataImport.Json.Global
         }
 
         public CustomFloat this[EGlobalPrankVariable variable] => GetGlobalVariableValue(variable);
+
+        float IGlobalPrankDataProvider.this[EGlobalPrankVariable variable] => (float) GetGlobalVariableValue(variable);
     }
 }

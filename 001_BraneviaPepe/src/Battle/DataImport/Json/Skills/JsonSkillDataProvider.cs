@@ -177,7 +177,7 @@ namespace Branevia.Pepe.Battle.DataImport.Json.Skills
         {
             // The pooled list goes back to the pool on dispose, so skill references are copied
             // into the dictionary before leaving the using block.
-            using (var loadedSkillList = BattlePooledList<ISkill>.Get())
+            using (var loadedSkillList = PooledList<ISkill>.Get())
             {
                 JsonSkillFileParser.ParseFile(json, _jsonParser, loadedSkillList);
                 lock (_loadedSkillsLock)

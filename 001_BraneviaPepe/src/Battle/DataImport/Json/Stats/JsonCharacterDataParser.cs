@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Branevia.Pepe.Battle.Common;
-using Branevia.Pepe.Battle.DataImport.Assets.Providers.Character;
+using Branevia.Pepe.Battle.Skills;
 
 namespace Branevia.Pepe.Battle.DataImport.Json.Stats
 {
@@ -144,6 +144,125 @@ namespace Branevia.Pepe.Battle.DataImport.Json.Stats
                 _loadedCharacters.Add(characterId, characterData);
             }
             return characterData;
+        }
+
+        //--------------------------------------------------------------------------------------------------------------
+        // One character's data:
+        //--------------------------------------------------------------------------------------------------------------
+        private readonly CharacterData _characterData;
+        private readonly IPrankSkillDataProvider _skillDataProvider;
+
+        /// <summary>
+        /// The provider of one character's data; the skill provider tells which skills an unlocked
+        /// skill upgrades.
+        /// </summary>
+        public JsonCharacterDataProvider(CharacterData characterData, IPrankSkillDataProvider skillDataProvider)
+        {
+            _characterData = characterData;
+            _skillDataProvider = skillDataProvider;
+        }
+
+        public string CharacterName => _characterData.CharacterName;
+        public string CharacterId => _characterData.CharacterId;
+        public List<string> Tags => _characterData.Tags;
+        public List<string> StatsTags => _characterData.StatsTags;
+        public List<string> Nemesis => _characterData.NemesisTags;
+
+        /// <summary>
+        /// The base value scaled by the level and quality curves, plus the evolution curve; e.g.
+        /// 100 x 1.2 x 1.5 + 10 gives 190.
+        /// </summary>
+        public int GetStat(ECharacterStat attribute, int quality, int level, int evolution)
+        {
+            AttributeData attributeData = _characterData.GetAttributeData(attribute);
+            float value = attributeData.BaseValue;
+            if (attributeData.LevelCurve != null)
+            {
+                value *= attributeData.LevelCurve.Evaluate(level);
+            }
+
+            if (attributeData.QualityCurve != null)
+            {
+                value *= attributeData.QualityCurve.Evaluate(quality);
+            }
+
+            if (attributeData.EvolutionCurve != null)
+            {
+                value += attributeData.EvolutionCurve.Evaluate(evolution);
+            }
+
+            return BattleMath.RoundToInt(value);
+        }
+
+        /// <summary>
+        /// Only the gain of this evolution step: curve values 10 at evolution 1 and 25 at 2 give 15
+        /// for evolution 2.
+        /// </summary>
+        public int GetEvolutionBonus(ECharacterStat attribute, int evolution)
+        {
+            Curve evolutionCurve = _characterData.GetAttributeData(attribute).EvolutionCurve;
+            if (evolutionCurve == null)
+            {
+                return 0;
+            }
+
+            return BattleMath.RoundToInt(evolutionCurve.Evaluate(evolution) - evolutionCurve.Evaluate(evolution - 1));
+        }
+
+        public void GetEvolutionSkillUnlocks(List<string> skillUnlocks)
+        {
+            skillUnlocks.AddRange(_characterData.SkillsUnlockedAtEvo);
+        }
+
+        /// <summary>
+        /// The starting skills and those unlocked up to this evolution. An unlocked skill that
+        /// upgrades another (its Dependency) takes that skill's place.
+        /// </summary>
+        public void GetSkillsAtEvolution(int evolution, List<string> skills)
+        {
+            skills.AddRange(_characterData.StartingSkills);
+            for (int i = 0; i <= evolution && i < _characterData.SkillsUnlockedAtEvo.Count; i++)
+            {
+                string skillId = _characterData.SkillsUnlockedAtEvo[i];
+                if (!IsValidSkillId(skillId))
+                {
+                    continue;
+                }
+
+                string dependency = _skillDataProvider.GetSkill(skillId).Dependency;
+                if (!string.IsNullOrEmpty(dependency))
+                {
+                    skills.RemoveAll(x => string.Equals(x, dependency, StringComparison.OrdinalIgnoreCase));
+                }
+
+                skills.Add(skillId);
+            }
+        }
+
+        public void GetSkillsAtEvolutionAsync(int evolution, List<string> skills, Action callback)
+        {
+            GetSkillsAtEvolution(evolution, skills);
+            callback?.Invoke();
+        }
+
+        public void GetAllUnlockableSkills(List<string> unlockableSkills)
+        {
+            unlockableSkills.AddRange(_characterData.StartingSkills);
+            for (int i = 0; i < _characterData.SkillsUnlockedAtEvo.Count; i++)
+            {
+                if (IsValidSkillId(_characterData.SkillsUnlockedAtEvo[i]))
+                {
+                    unlockableSkills.Add(_characterData.SkillsUnlockedAtEvo[i]);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Empty slots and "none" mark evolutions that unlock no skill.
+        /// </summary>
+        private static bool IsValidSkillId(string skillId)
+        {
+            return !string.IsNullOrEmpty(skillId) && !skillId.Trim().Equals("none", StringComparison.OrdinalIgnoreCase);
         }
     }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Branevia.Pepe.Battle.Skills.Constraint;
 using Branevia.Pepe.Battle.Model;
 using Branevia.Pepe.Battle.Skills.Effect;
 

@@ -23,7 +23,7 @@ namespace Branevia.Pepe.Battle.Skills.Effect.Handler
 
             // A positive power is checked against the speed-up resist; zero or negative power is
             // checked against the speed-down resist.
-            EPrankEffectResist resistToCheck = effect.Power > 0 ? EPrankEffectResist.SpeedAdd : EPrankEffectResist.SpeedSub;
+            EPrankEffectResist resistToCheck = effect.Power > 0 ? EPrankEffectResist.ActionTimerUp : EPrankEffectResist.ActionTimerDown;
 
             IPrankResistanceValidator resistanceValidator = triggerContext.PrankModel.ResistanceValidator;
 

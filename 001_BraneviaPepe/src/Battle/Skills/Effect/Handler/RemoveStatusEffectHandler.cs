@@ -64,8 +64,8 @@ namespace Branevia.Pepe.Battle.Skills.Effect.Handler
                     // suggests.
                     EPrankEffectResist statusEffectResistanceType = EStatusEffectSetExtensionMethods.Contains(EStatusEffectSet.PositiveStatusEffects,
                         positiveStatusEffect.Effect.StatusEffectType)
-                        ? EPrankEffectResist.PositiveStatusResistance
-                        : EPrankEffectResist.NegativeStatusResistance;
+                        ? EPrankEffectResist.RemovePositiveStatusEffect
+                        : EPrankEffectResist.RemoveNegativeStatusEffect;
                 
                     if (resistanceValidator.HasResisted(target, statusEffectResistanceType))
                     {

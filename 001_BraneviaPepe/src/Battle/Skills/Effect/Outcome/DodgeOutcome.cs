@@ -1,4 +1,3 @@
-using Branevia.Pepe.Battle.Actors;
 using Branevia.Pepe.Battle.Model;
 
 namespace Branevia.Pepe.Battle.Skills.Effect.Outcome
