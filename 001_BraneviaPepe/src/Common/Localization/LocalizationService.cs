@@ -14,6 +14,8 @@ using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Enumeration;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using UnityEngine;
+using EGlobalPrankVariable = Branevia.Pepe.Battle.DataImport.EGlobalPrankVariable;
+using IGlobalPrankDataProvider = Branevia.Pepe.Battle.DataImport.IGlobalPrankDataProvider;
 
 namespace Branevia.Pepe.Common.Localization
 {
