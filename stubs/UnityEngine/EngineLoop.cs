@@ -29,6 +29,9 @@ namespace UnityEngine
     {
         static string dataFolder;
         static bool inStep;
+
+        /// <summary>The thread that runs the frames (the first to call Step); 0 before that.</summary>
+        internal static int MainThreadId { get; private set; }
         static float fixedTime;
 
         static readonly List<GameObject> objects = new List<GameObject>();
@@ -65,6 +68,7 @@ namespace UnityEngine
         {
             if (inStep) throw new InvalidOperationException("EngineLoop.Step was called from inside a frame.");
             inStep = true;
+            if (MainThreadId == 0) MainThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
             try
             {
                 Time.BeginFrame();
@@ -115,6 +119,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             while (posted.TryDequeue(out _)) { }
             fixedTime = 0f;
+            MainThreadId = 0;
             SceneManager.ResetAll();
             Time.ResetAll();
             PlayerPrefs.ResetCache();
@@ -236,8 +241,11 @@ namespace UnityEngine
             switch (obj)
             {
                 case GameObject go:
+                    if (go.destroying) return;
+                    go.destroying = true;
                     var tree = new List<GameObject>();
                     CollectTree(go, tree);
+                    foreach (GameObject g in tree) g.destroying = true;
                     if (go.registered && go.activeInHierarchy)
                         foreach (GameObject g in tree)
                             foreach (Component c in g.components.ToArray())
@@ -260,6 +268,8 @@ namespace UnityEngine
                     Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
                     break;
                 case Component component:
+                    if (component.destroying) return;
+                    component.destroying = true;
                     if (component is MonoBehaviour mb)
                     {
                         Deactivate(mb);

@@ -12,6 +12,7 @@ namespace UnityEngine
         static int nextInstanceId;
 
         [NonSerialized] internal bool destroyed;
+        [NonSerialized] internal bool destroying;
         [NonSerialized] int instanceId = System.Threading.Interlocked.Increment(ref nextInstanceId);
         [NonSerialized] string objectName = "";
 

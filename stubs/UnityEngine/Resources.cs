@@ -55,7 +55,7 @@ namespace UnityEngine
             typeof(GameObject), typeof(Sprite), typeof(Texture), typeof(AnimationClip), typeof(Material), typeof(AudioClip),
             typeof(RuntimeAnimatorController), typeof(Font), typeof(Mesh), typeof(Shader)
         };
-        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        static readonly Dictionary<string, List<Object>> cache = new Dictionary<string, List<Object>>();
         static readonly Dictionary<string, Type> scriptTypes = new Dictionary<string, Type>();
         static string folder;
 
@@ -93,10 +93,12 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
-            string key = systemTypeInstance.FullName + ":" + path;
-            if (cache.TryGetValue(key, out Object cached) && cached) return cached;
+            if (!cache.TryGetValue(path ?? "", out List<Object> loaded)) cache[path ?? ""] = loaded = new List<Object>();
+            loaded.RemoveAll(o => !o);
+            foreach (Object o in loaded)
+                if (systemTypeInstance.IsInstanceOfType(o)) return o;
             Object asset = LoadNew(path, systemTypeInstance);
-            if (asset != null) cache[key] = asset;
+            if (asset != null) loaded.Add(asset);
             return asset;
         }
 
@@ -211,15 +213,15 @@ namespace UnityEngine
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
             var list = new List<Object>(EngineLoop.LiveObjects(type, true));
-            foreach (Object o in cache.Values)
-                if (o && type.IsInstanceOfType(o) && !list.Contains(o)) list.Add(o);
+            foreach (List<Object> loaded in cache.Values)
+                foreach (Object o in loaded)
+                    if (o && type.IsInstanceOfType(o) && !list.Contains(o)) list.Add(o);
             return list.ToArray();
         }
 
         public static void UnloadAsset(Object assetToUnload)
         {
-            foreach (var pair in new List<KeyValuePair<string, Object>>(cache))
-                if (ReferenceEquals(pair.Value, assetToUnload)) cache.Remove(pair.Key);
+            foreach (List<Object> loaded in cache.Values) loaded.RemoveAll(o => ReferenceEquals(o, assetToUnload));
         }
 
         /// <summary>Assets in use stay loaded: here that is every one, so nothing is unloaded.</summary>

@@ -164,8 +164,10 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
 
+        /// <summary>As in the engine, only messages logged on the frame loop's thread reach logMessageReceived.</summary>
         internal static void RaiseLogMessage(string condition, string stackTrace, LogType type)
         {
+            if (EngineLoop.MainThreadId != 0 && EngineLoop.MainThreadId != System.Threading.Thread.CurrentThread.ManagedThreadId) return;
             LogCallback handlers = logMessageReceived;
             if (handlers == null) return;
             try { handlers(condition, stackTrace, type); }

@@ -293,19 +293,11 @@ namespace UnityEngine.UI
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
         public Canvas canvas => GetComponentInParent<Canvas>();
 
-        /// <summary>Builds the mesh of a quad over the rect and lets the mesh effects on the object change it.</summary>
-        public virtual void SetVerticesDirty()
-        {
-            if (!isActiveAndEnabled) return;
-            using (var vh = new VertexHelper())
-            {
-                OnPopulateMesh(vh);
-                foreach (IMeshModifier m in GetComponents<IMeshModifier>())
-                    if (!(m is Behaviour b) || b.isActiveAndEnabled) m.ModifyMesh(vh);
-            }
-        }
+        /// <summary>Nothing is drawn: no mesh is rebuilt.</summary>
+        public virtual void SetVerticesDirty() { }
 
         public virtual void SetMaterialDirty() { }
+
         public virtual void SetAllDirty()
         {
             SetMaterialDirty();
@@ -314,27 +306,12 @@ namespace UnityEngine.UI
 
         public virtual void SetLayoutDirty() { }
 
-        protected virtual void OnPopulateMesh(VertexHelper vh)
-        {
-            vh.Clear();
-            Rect r = rectTransform != null ? rectTransform.rect : new Rect(0, 0, 0, 0);
-            Color32 c = color;
-            vh.AddVert(new Vector3(r.xMin, r.yMin), c, new Vector2(0, 0));
-            vh.AddVert(new Vector3(r.xMin, r.yMax), c, new Vector2(0, 1));
-            vh.AddVert(new Vector3(r.xMax, r.yMax), c, new Vector2(1, 1));
-            vh.AddVert(new Vector3(r.xMax, r.yMin), c, new Vector2(1, 0));
-            vh.AddTriangle(0, 1, 2);
-            vh.AddTriangle(2, 3, 0);
-        }
-
         public virtual void SetNativeSize() { }
 
         public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
 
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
             => canvasRenderer.SetColor(targetColor);
-
-        protected override void OnEnable() => SetAllDirty();
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -1189,16 +1166,6 @@ namespace UnityEngine.UI
         public virtual void ModifyMesh(Mesh mesh) { }
 
         public abstract void ModifyMesh(VertexHelper vh);
-
-        protected override void OnEnable()
-        {
-            if (graphic != null) graphic.SetVerticesDirty();
-        }
-
-        protected override void OnDisable()
-        {
-            if (graphic != null) graphic.SetVerticesDirty();
-        }
     }
 
     public class Shadow : BaseMeshEffect
