@@ -1,8 +1,8 @@
 using Frictionless;
 using Branevia.Pepe.Business.Management;
 using Branevia.Pepe.Common.Localization;
-using Branevia.Pepe.Common.MVVM.ViewModel;
-using Branevia.Pepe.Common.MVVM.ViewModel.Converters;
+using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using UnityEngine;
 

@@ -7,7 +7,7 @@ using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 using Branevia.Pepe.Business.Gameplay.StoreLink;
 using Branevia.Pepe.Business.Management;
 using Branevia.Pepe.Business.Manager.NotificationBadge;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.Util.UI;
 using Branevia.Pepe.Core.PepePlatform.Events;

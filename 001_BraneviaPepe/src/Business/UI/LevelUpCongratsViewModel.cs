@@ -1,5 +1,5 @@
-using Branevia.Pepe.Common.MVVM.ViewModel;
-using Branevia.Pepe.Common.MVVM.ViewModel.Converters;
+using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Frictionless;
 

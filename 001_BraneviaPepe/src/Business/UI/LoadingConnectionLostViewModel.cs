@@ -1,8 +1,8 @@
 using Frictionless;
 using Branevia.Pepe.Business.Gameplay.Analytics;
 using Branevia.Pepe.Business.Management;
-using Branevia.Pepe.Common.MVVM.ViewModel;
-using Branevia.Pepe.Common.MVVM.ViewModel.Converters;
+using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Common.MVVM;
 
 namespace Branevia.Pepe.Business.UI
 {

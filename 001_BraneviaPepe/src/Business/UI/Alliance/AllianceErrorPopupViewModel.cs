@@ -1,7 +1,7 @@
 using Branevia.Messaging;
 using Branevia.Pepe.Business.UI.Common;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.UI;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Model;

@@ -2,7 +2,7 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.UI.Alliance.Data;
 using Branevia.Pepe.Business.UI.Alliance.Data.SO;
 using Branevia.Pepe.Business.UI.Alliance.Messages;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 
 namespace Branevia.Pepe.Business.UI.Alliance
 {

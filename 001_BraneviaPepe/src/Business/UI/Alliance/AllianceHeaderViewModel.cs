@@ -1,7 +1,7 @@
 using Branevia.Messaging;
 using Branevia.Pepe.Business.UI.Alliance.Messages;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.UI.Base;
 
 namespace Branevia.Pepe.Business.UI.Alliance

@@ -2,7 +2,7 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.UI.Common;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.MVVM.Bindings;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.UI;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Core.PepePlatform.Events;

@@ -12,7 +12,7 @@ using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Common.Extensions;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM.Helpers;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;

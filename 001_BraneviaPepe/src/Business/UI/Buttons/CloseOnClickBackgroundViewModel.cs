@@ -1,5 +1,5 @@
 using Branevia.Pepe.Business.Gameplay.StoreLink;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.UI.Base;
 using Frictionless;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 
 namespace Branevia.Pepe.Business.UI.COPPA {
     public class AgeChoiceViewModel : ViewModel {

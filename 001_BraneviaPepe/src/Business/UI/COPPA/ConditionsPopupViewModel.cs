@@ -1,4 +1,4 @@
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using UnityEngine;
 
 namespace Branevia.Pepe.Business.UI.COPPA {

@@ -7,7 +7,7 @@ using Branevia.Pepe.Business.Gameplay.StoreLink;
 using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Core.PepePlatform.Services.Inventory;
 using Frictionless;

@@ -1,5 +1,5 @@
 using Branevia.Pepe.Business.Gameplay.Inventory;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 
 namespace Branevia.Pepe.Business.UI.Character
 {

@@ -4,7 +4,7 @@ using Branevia.Pepe.Business.UI.CharacterEvolution.Model;
 using Branevia.Pepe.Business.UI.CharacterStats.Model;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM.Bindings.CommonData;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Common.Util;
 using Frictionless;

@@ -1,5 +1,5 @@
 using Branevia.Pepe.Business.UI.CharacterEvolution.Model;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.UI.Base;
 

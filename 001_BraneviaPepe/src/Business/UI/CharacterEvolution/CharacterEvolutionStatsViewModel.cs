@@ -1,7 +1,7 @@
 using Branevia.Pepe.Battle.Skills;
 using Branevia.Pepe.Business.UI.CharacterEvolution.Model;
 using Branevia.Pepe.Common.Localization;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Frictionless;
 
 namespace Branevia.Pepe.Business.UI.CharacterEvolution

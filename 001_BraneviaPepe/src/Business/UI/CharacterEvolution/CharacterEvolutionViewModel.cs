@@ -5,7 +5,7 @@ using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.UI.CharacterEvolution.Model;
 using Branevia.Pepe.Common.MVVM.Helpers;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Frictionless;
 using UnityEngine;
 

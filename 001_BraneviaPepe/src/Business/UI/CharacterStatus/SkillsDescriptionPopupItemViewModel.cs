@@ -1,7 +1,7 @@
 using Branevia.Pepe.Business.UI.CharacterStats.Model;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Frictionless;
 
 namespace Branevia.Pepe.Business.UI.CharacterStatus

@@ -5,7 +5,7 @@ using Branevia.Pepe.Business.UI.CharacterStats;
 using Branevia.Pepe.Business.UI.CharacterStats.Model;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Common.Localization;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Frictionless;
 using UnityEngine;
 

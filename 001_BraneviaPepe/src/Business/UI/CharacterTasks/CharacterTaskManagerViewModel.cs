@@ -1,7 +1,7 @@
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Common.MVVM.Helpers;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Frictionless;
 using UnityEngine;
 

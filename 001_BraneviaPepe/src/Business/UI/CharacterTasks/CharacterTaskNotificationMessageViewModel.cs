@@ -2,7 +2,7 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Events;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM.Bindings.Util;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Facade.CityBuilder;
 using Frictionless;
 using System.Collections;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Frictionless;
 

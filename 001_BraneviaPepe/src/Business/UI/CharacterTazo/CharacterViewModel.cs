@@ -8,7 +8,7 @@ using Branevia.Pepe.Business.UI.Collection;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM.Bindings;
 using Branevia.Pepe.Common.MVVM.Bindings.CommonData;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.UI.Base;
 using Frictionless;

@@ -1,4 +1,4 @@
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Mission;
 using JetBrains.Annotations;
 using UnityEngine;

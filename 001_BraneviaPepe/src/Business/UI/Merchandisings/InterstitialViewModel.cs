@@ -1,7 +1,7 @@
 using Frictionless;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.AssetBundleSystem;
-using Branevia.Pepe.Common.MVVM.ViewModel.Converters;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents;

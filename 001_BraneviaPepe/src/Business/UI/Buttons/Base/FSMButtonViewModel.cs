@@ -1,6 +1,6 @@
 using Branevia.Pepe.Common.FSM;
 using Branevia.Pepe.Common.FSM.Decorators;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 
 namespace Branevia.Pepe.Business.UI.Buttons.Base {
     public abstract class FSMButtonViewModel : FSMViewModel {

@@ -3,7 +3,7 @@ using Branevia.Messaging;
 using Branevia.Pepe.Common.FSM;
 using Branevia.Pepe.Common.FSM.Decorators;
 using Branevia.Pepe.Common.Localization;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Services.Inventory.Response;

@@ -8,7 +8,7 @@ using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 using Branevia.Pepe.Business.Sound;
 using Branevia.Pepe.Business.UI.ConstructGrid;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using JetBrains.Annotations;
 using UnityEngine;

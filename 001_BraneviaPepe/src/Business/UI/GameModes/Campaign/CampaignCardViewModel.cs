@@ -4,7 +4,7 @@ using Branevia.Pepe.Business.Manager.NotificationBadge.Campaign;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.Util.UI;
 using Branevia.Pepe.Core.PepePlatform.Facade;

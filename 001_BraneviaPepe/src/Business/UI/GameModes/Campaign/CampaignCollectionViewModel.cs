@@ -4,7 +4,7 @@ using Branevia.Pepe.Business.Gameplay.Inventory.Campaign;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Frictionless;
 

@@ -3,7 +3,7 @@ using Branevia.Pepe.Business.Gameplay.Inventory.Campaign;
 using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.MVVM.ViewModel;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.BattleModes;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.BattleModes.Requirements;

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
-using Branevia.Pepe.Common.MVVM.ViewModel;
-using Branevia.Pepe.Common.MVVM.ViewModel.Converters;
+using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util.UI;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.Leaderboards;
