@@ -6,7 +6,7 @@ namespace Branevia.Pepe.Business.UI
     /// IMPORTANT: The value of these constants should be the same as the name of the prefab of the panel the 
     /// state will show
     /// </summary>
-    public sealed class UIStateConstants
+    public class UIStateConstants
     {
 
         //Reserved

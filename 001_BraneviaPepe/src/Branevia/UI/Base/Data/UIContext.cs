@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Branevia.UI.Base.Data
+{
+    /// <summary>
+    /// Named string values handed to a UI state's views ({"context", "SHOP_GEMS"}).
+    /// </summary>
+    public class UIContext : Dictionary<string, string>
+    {
+    }
+}
