@@ -1,11 +1,11 @@
-using System.Collections.Generic;
+using Branevia.DataStructures;
 
 namespace Branevia.UI.Base.Data
 {
     /// <summary>
     /// Named string values handed to a UI state's views ({"context", "SHOP_GEMS"}).
     /// </summary>
-    public class UIContext : Dictionary<string, string>
+    public class UIContext : SerializableDictionary<string, string>
     {
     }
 }

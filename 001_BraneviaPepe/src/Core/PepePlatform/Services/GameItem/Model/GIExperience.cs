@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Branevia.Pepe.Common.Util.Collections;
+using Branevia.DataStructures.Utilities;
 using Pepe.Client.Services.Transport.Data.Game.Item.LevelCurve.Rewarded;
 using UnityEngine;
 
