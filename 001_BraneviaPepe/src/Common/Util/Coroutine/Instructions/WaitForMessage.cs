@@ -15,11 +15,6 @@ namespace Branevia.Pepe.Common.Util.Coroutine.Instructions
             MessageRouter.AddListener<T>(OnMessage);
         }
 
-        /// <summary>
-        /// The message that ended the wait.
-        /// </summary>
-        public T Message { get; private set; }
-
         public override bool keepWaiting
         {
             get { return !_received; }
@@ -27,7 +22,6 @@ namespace Branevia.Pepe.Common.Util.Coroutine.Instructions
 
         private void OnMessage(T message)
         {
-            Message = message;
             _received = true;
             MessageRouter.RemoveListener<T>(OnMessage);
         }
