@@ -13,7 +13,7 @@ namespace Branevia.Pepe.Common.Util
         private const int Hour = 60 * Minute;
         private const int Day = 24 * Hour;
 
-        public static string FormatTime(double seconds, LocalizationService localization = null)
+        public static string FormatTime(double seconds, BaseLocalizationService localization = null)
         {
             long total = seconds > 0 ? (long)seconds : 0;
             long days = total / Day;
@@ -42,7 +42,7 @@ namespace Branevia.Pepe.Common.Util
         /// <summary>
         /// The cap's localized text once the duration reaches the cap, the duration otherwise.
         /// </summary>
-        public static string FormatTimeWithCap(double seconds, LocalizationService localization, double capSeconds, string capLocalizationKey)
+        public static string FormatTimeWithCap(double seconds, BaseLocalizationService localization, double capSeconds, string capLocalizationKey)
         {
             if (seconds >= capSeconds)
             {
