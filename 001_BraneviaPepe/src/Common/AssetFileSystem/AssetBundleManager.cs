@@ -6,12 +6,10 @@ using System.Collections;
 using Frictionless;
 using System.Collections.Generic;
 using Branevia.Pepe.Core.PepePlatform.Facade;
-using Branevia.Pepe.Core.PepePlatform.Localization;
 using Branevia.Pepe.Core.PepePlatform.Services.Leanplum;
 using Branevia.Pepe.Business.UI.Common.Dialog;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
 using Branevia.Pepe.Common.Util;
-using Branevia.Pepe.Common.Log;
 using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Common.FileManagement;
 using Branevia.Pepe.Common.FileManagement.GameContent.Bundles;
@@ -194,7 +192,7 @@ namespace Branevia.Pepe.Common.AssetFileSystem
             for (int i = 0; i < bundleEntries.Count; i++)
             {
                 //If its a online file that's not downloaded we queue it for download.
-                if (bundleEntries[i].Status != BundleStatus.Local && !FileSystem.ContainsEntry(bundleEntries[i].LocalPath))
+                if (bundleEntries[i].Status != BundleEntry.Statuses.DoNotDownload && !FileSystem.ContainsEntry(bundleEntries[i].LocalPath))
                 {
                     _downloadQueue.Add(bundleEntries[i]);
                 }

@@ -155,7 +155,7 @@ namespace Branevia.Pepe.Common.AssetFileSystem
 
             // Keeps bundles with a status that are not already stored, sorted by type, then
             // status, then priority, all highest first.
-            _downloadQueue = new Queue<BundleEntry>(bundleEntries.Where(bundle => (bundle.Status != BundleEntry.Statuses.None) && !_fileSystem.ContainsEntry(bundle.LocalPath)).
+            _downloadQueue = new Queue<BundleEntry>(bundleEntries.Where(bundle => (bundle.Status != BundleEntry.Statuses.DoNotDownload) && !_fileSystem.ContainsEntry(bundle.LocalPath)).
                 OrderByDescending(item=>item.Type).ThenByDescending(item=>item.Status).ThenByDescending(item=>item.Priority));
 
             EventProxy.StartCoroutine(DownloadCoroutine());
