@@ -9,23 +9,4 @@ namespace Branevia.Pepe.Common.FileInputOutput
     {
         public bool Exists { get; protected set; }
     }
-
-    /// <summary>
-    /// A check that ends when Finish gives its answer.
-    /// </summary>
-    public class StreamingFileExistsOperation : FileExistsOperation
-    {
-        private volatile bool _finished;
-
-        public override bool keepWaiting
-        {
-            get { return !_finished; }
-        }
-
-        public void Finish(bool exists)
-        {
-            Exists = exists;
-            _finished = true;
-        }
-    }
 }
