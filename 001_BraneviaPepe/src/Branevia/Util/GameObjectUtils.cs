@@ -7,7 +7,7 @@ namespace Branevia.Util
         /// <summary>
         /// Puts the object and everything below it on the layer.
         /// </summary>
-        public static void SetLayerRecursive(GameObject gameObject, int layer)
+        public static void SetLayerRecursive(this GameObject gameObject, int layer)
         {
             if (gameObject == null)
             {

@@ -7,7 +7,7 @@ namespace Branevia.Pepe.Common.Util
         /// <summary>
         /// Badge text, where null means no badge. With maxVal 3: 2 gives "2" and 5 gives "3+".
         /// </summary>
-        public static string[] Format(int val, int maxVal = 3)
+        public static string[] Format(this int val, int maxVal = 3)
         {
             return val == 0 ? null : new[] { val > maxVal ? $"{maxVal}+" : val.ToString() };
         }
@@ -15,7 +15,7 @@ namespace Branevia.Pepe.Common.Util
         /// <summary>
         /// A null item, or a quantity of zero or less, gives no badge.
         /// </summary>
-        public static string[] Format(PlayerItem playerItem, int maxVal = 3)
+        public static string[] Format(this PlayerItem playerItem, int maxVal = 3)
         {
             return playerItem == null || playerItem.Quantity <= 0 ? null : new[] { playerItem.Quantity > maxVal ? $"{maxVal}+" : playerItem.Quantity.ToString() };
         }
@@ -23,12 +23,12 @@ namespace Branevia.Pepe.Common.Util
         /// <summary>
         /// Any nonzero value shows the fixed message.
         /// </summary>
-        public static string[] Format(int val, string messageOnNotEmpty)
+        public static string[] Format(this int val, string messageOnNotEmpty)
         {
             return val == 0 ? null : new[] { messageOnNotEmpty };
         }
 
-        public static string[] FormatSingle(int val)
+        public static string[] FormatSingle(this int val)
         {
             return Format(val, "!");
         }
@@ -36,7 +36,7 @@ namespace Branevia.Pepe.Common.Util
         /// <summary>
         /// Only positive values show the claim mark.
         /// </summary>
-        public static string[] FormatClaimable(int value)
+        public static string[] FormatClaimable(this int value)
         {
             return value > 0 ? new[] { "v" } : null;
         }

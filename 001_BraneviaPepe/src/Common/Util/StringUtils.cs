@@ -33,7 +33,7 @@ namespace Branevia.Pepe.Common.Util
         /// "12.3M". The digit is truncated, not rounded, and a zero digit is omitted ("1034" gives
         /// "1k").
         /// </summary>
-        public static string ToUnitPresentation(string value, int minLength = 4, int minSeparator = 0)
+        public static string ToUnitPresentation(this string value, int minLength = 4, int minSeparator = 0)
         {
             if (value.Length < minLength)
             {
@@ -62,7 +62,7 @@ namespace Branevia.Pepe.Common.Util
             return _stringBuilder.ToString();
         }
 
-        public static string ToUnitPresentationCommaOnly(int value)
+        public static string ToUnitPresentationCommaOnly(this int value)
         {
             return ToUnitPresentationCommaOnly(value.ToString());
         }

@@ -10,7 +10,7 @@ namespace Branevia.Pepe.Common.MVVM.Attributes
     {
         public readonly string Name;
 
-        public BindingModelAttribute(string name)
+        public BindingModelAttribute(string name = null)
         {
             Name = name;
         }

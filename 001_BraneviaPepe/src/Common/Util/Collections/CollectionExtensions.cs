@@ -9,5 +9,13 @@ namespace Branevia.Pepe.Common.Util.Collections
         {
             return source == null || !source.Any();
         }
+
+        /// <summary>
+        /// Sets the key's value, adding the key when it is new.
+        /// </summary>
+        public static void AddOrUpdate<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue value)
+        {
+            dictionary[key] = value;
+        }
     }
 }
