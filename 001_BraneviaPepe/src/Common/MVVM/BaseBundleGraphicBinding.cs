@@ -1,6 +1,5 @@
 using System;
 using Branevia.Messaging;
-using Branevia.Pepe.Common.Actions.Bindings;
 using Branevia.Pepe.Common.AssetBundleSystem;
 using JetBrains.Annotations;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Branevia.Pepe.Common.Actions.Bindings;
 using Branevia.Pepe.Common.MVVM.Attributes;
 using Branevia.Pepe.Common.AssetBundleSystem;
 using UnityEngine;

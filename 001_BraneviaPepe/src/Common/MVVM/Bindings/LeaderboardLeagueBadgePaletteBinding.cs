@@ -19,7 +19,7 @@ namespace Branevia.Pepe.Common.MVVM.Bindings{
         public BadgeBindingType BindingType;
         public uint ColorIndex;
         public Outline OutlineComponent;
-        public Shadow ShadowComponent;
+        public UnityEngine.UI.Shadow ShadowComponent;
     }
 
     /// <summary>
