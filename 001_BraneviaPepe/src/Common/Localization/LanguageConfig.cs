@@ -11,24 +11,22 @@ namespace Branevia.Pepe.Common.Localization
         public SystemLanguage Language;
         public string FontMappingBundlePath;
 
+        /// <summary>
+        /// Scripts that the default fonts lack.
+        /// </summary>
+        private static readonly string[] _exoticLanguages =
+        {
+            "Japanese", "Korean", "Chinese", "ChineseSimplified", "ChineseTraditional", "Russian", "Thai", "Arabic"
+        };
+
         public static LanguageConfig For(SystemLanguage language)
         {
-            string fontMapping = null;
-            switch (language)
+            string name = language.ToString();
+            return new LanguageConfig
             {
-                case SystemLanguage.Japanese:
-                case SystemLanguage.Korean:
-                case SystemLanguage.Chinese:
-                case SystemLanguage.ChineseSimplified:
-                case SystemLanguage.ChineseTraditional:
-                case SystemLanguage.Russian:
-                case SystemLanguage.Thai:
-                case SystemLanguage.Arabic:
-                    fontMapping = "fonts/" + language.ToString().ToLowerInvariant();
-                    break;
-            }
-
-            return new LanguageConfig { Language = language, FontMappingBundlePath = fontMapping };
+                Language = language,
+                FontMappingBundlePath = System.Array.IndexOf(_exoticLanguages, name) >= 0 ? "fonts/" + name.ToLowerInvariant() : null
+            };
         }
     }
 }
