@@ -1,6 +1,5 @@
 using System;
 using Branevia.Pepe.Common.Decoupling;
-using Branevia.Pepe.Common.JSON;
 
 namespace Branevia.Pepe.Common.FileManagement
 {

@@ -47,7 +47,7 @@ namespace Branevia.Pepe.Common.MVVM.Bindings
 
 		private void OnAssetLoaded(IDownloadableAsset<Texture2D> downloadableAsset)
 		{
-			base.SetValue(new RawImageBindingSetup(downloadableAsset.Asset == null ? ERawImageBindingState.NotAvailableAnymore : ERawImageBindingState.Succeed, downloadableAsset.Asset));
+			base.SetValue(new RawImageBindingSetup(downloadableAsset.Asset == null ? ERawImageBindingState.Off : ERawImageBindingState.On, downloadableAsset.Asset));
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using Branevia.Pepe.Business.UI.Alliance.Data.SO;
 using Branevia.Pepe.Common.MVVM.Bindings;
-using Branevia.Pepe.Common.MVVM.Bindings.Base;
 
 namespace Branevia.Pepe.Common.MVVM.Bindings
 {

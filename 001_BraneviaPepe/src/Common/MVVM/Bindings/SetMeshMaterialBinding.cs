@@ -70,5 +70,6 @@ namespace Branevia.Pepe.Common.MVVM.Bindings
     public Mesh Mesh;
     public Material Material;
     public Texture Texture;
+    public Color Color;
   }
 }
