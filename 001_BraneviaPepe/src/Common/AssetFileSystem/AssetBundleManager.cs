@@ -11,6 +11,7 @@ using Branevia.Pepe.Business.UI.Common.Dialog;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.AssetBundleSystem;
+using Branevia.Pepe.Common.AssetBundleSystem.Variants;
 using Branevia.Pepe.Common.FileManagement;
 using Branevia.Pepe.Common.FileManagement.GameContent.Bundles;
 using Branevia.Pepe.Common.Localization;
