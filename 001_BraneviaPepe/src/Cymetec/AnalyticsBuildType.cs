@@ -7,6 +7,7 @@ namespace Cymetec
     {
         Debug,
         Production,
-        AdHoc
+        AdHoc,
+        PROD = Production
     }
 }

@@ -7,6 +7,8 @@ namespace TelriLia
         /// </summary>
         none,
         mopub,
-        upsight
+        upsight,
+        MOPUB,
+        TAPJOY
     }
 }

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cymetec;
-using Cymetec.InitInternal;
 using Cymetec.CymetecAnalytics;
-using Cymetec.UI;
 using TelriLia.funnel;
 using TelriLia.Scripts.Ads.Util;
 using TelriLia.Settings;
@@ -13,7 +11,6 @@ using UnityEngine;
 using UnityEngine.Scripting;
 using EventPayload = Cymetec.CymetecAnalytics.EventPayload;
 using Input = UnityEngine.Input;
-using SystemInfo = TelriLia.Scripts.Ads.Util.SystemInfo;
 
 namespace TelriLia
 {

@@ -1,3 +1,5 @@
+using TelriLia.Settings;
+
 namespace TelriLia
 {
     public class BannerAdsManager : AdTypeManager
