@@ -1,4 +1,4 @@
-using Ralvira.Frictionless;
+using Frictionless;
 
 #pragma warning disable 0618
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Praxis.Model;
 using UnityEngine;
 using UnityEngine.Profiling;
-using Ralvira.Frictionless;
+using Frictionless;
 
 namespace Ralvira.Api
 {
@@ -85,7 +85,7 @@ namespace Ralvira.Api
 			// Format "n" gives 32 hex digits with no hyphens, which is also passed to the provider
 			// as the state parameter.
 			request.preregistrationId = Guid.NewGuid().ToString("n");
-			RalviraApi api = Ralvira.Frictionless.ServiceFactory.Instance.Resolve<RalviraApi>();
+			RalviraApi api = Frictionless.ServiceFactory.Instance.Resolve<RalviraApi>();
 			api.Post<RalviraResponse>("users/preregister", request, delegate(RalviraResponse response) 
 			{
 				// handle error response
@@ -114,7 +114,7 @@ namespace Ralvira.Api
 			// preregister
 			PreregisterRequest request = new PreregisterRequest();
 			request.preregistrationId = Guid.NewGuid().ToString("n");
-			RalviraApi api = Ralvira.Frictionless.ServiceFactory.Instance.Resolve<RalviraApi>();
+			RalviraApi api = Frictionless.ServiceFactory.Instance.Resolve<RalviraApi>();
 			api.Post<RalviraResponse>("users/preregister", request, delegate(RalviraResponse response) 
 			{
 				// handle error response
@@ -144,7 +144,7 @@ namespace Ralvira.Api
 			float startTime = Time.realtimeSinceStartup;
 			// One instance is reused for every 2-second pause.
 			WaitForSeconds waiter = new WaitForSeconds(2);
-			RalviraApi api = Ralvira.Frictionless.ServiceFactory.Instance.Resolve<RalviraApi>();
+			RalviraApi api = Frictionless.ServiceFactory.Instance.Resolve<RalviraApi>();
 			// Stops once a token is stored or 60 seconds of real time have passed;
 			// realtimeSinceStartup ignores Time.timeScale and pauses.
 			while (!IsLoggedIn && Time.realtimeSinceStartup - startTime < 60)
