@@ -42,10 +42,10 @@ public class AnalyticsService : MonoBehaviour
 
 
     // URL to base of analytics service endpoints
-    private const string baseEventsUri = ".event.collector.example/event";
+    private static string baseEventsUri { get { return CymetecPlatform.Instance.SDKConfig.AnalyticsEventsUri; } }
 
     // URL to endpoint responsible for creating application request tokens
-    private const string baseRegistrarUri = ".register.collector.example/register";
+    private static string baseRegistrarUri { get { return CymetecPlatform.Instance.SDKConfig.AnalyticsRegistrarUri; } }
 
     // header key to api token
     private const string titanAuthHeaderKey = "x-cymetec-titan-auth";

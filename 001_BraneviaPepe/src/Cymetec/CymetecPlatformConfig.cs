@@ -89,7 +89,26 @@ namespace Cymetec
 
         [SerializeField]
         private bool _productionMode = true;
+
+        // Where the analytics, segment and SDK config services are: settings, so a run points
+        // them at a server it can reach.
+        [SerializeField]
+        private string _analyticsEventsUri;
+
+        [SerializeField]
+        private string _analyticsRegistrarUri;
+
+        [SerializeField]
+        private string _segmentsUrl;
+
+        [SerializeField]
+        private string _sdkConfigUrl;
         #endregion
+
+        public string AnalyticsEventsUri { get { return _analyticsEventsUri; } }
+        public string AnalyticsRegistrarUri { get { return _analyticsRegistrarUri; } }
+        public string SegmentsUrl { get { return _segmentsUrl; } }
+        public string SdkConfigUrl { get { return _sdkConfigUrl; } }
 
         /// <summary>
         /// Decodes a Base64 key holding UTF-8 JSON and copies its fields into this asset. Any

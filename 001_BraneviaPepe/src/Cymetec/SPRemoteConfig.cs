@@ -34,7 +34,7 @@ namespace Cymetec
         }
 
         private const string VERSION = "v1";
-        private const string URL_ROOT = "https://config.sdk-service.example";
+        private static string URL_ROOT { get { return CymetecPlatform.Instance.SDKConfig.SdkConfigUrl; } }
         private ConfigLoadedCallback configLoadedCallback;
 
         /// <summary>

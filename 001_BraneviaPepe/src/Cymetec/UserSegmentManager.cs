@@ -9,7 +9,7 @@ namespace Cymetec
     /// </summary>
     public class UserSegmentManager
     {
-        private const string URL_ROOT = "https://segments.example/segments/user";
+        private static string URL_ROOT { get { return CymetecPlatform.Instance.SDKConfig.SegmentsUrl; } }
         private const string LAST_SEGMENT_CHECK = "SP.Segment.Check";
         private const string LAST_SEGMENT_DATA = "SP.Segment.Data";
 
