@@ -4,6 +4,7 @@ using System.Linq;
 using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps.Alliance;
 using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Enumeration;
+using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Model;
 using Pepe.Client.Services.Transport.Data.Player.Item.Alliance;
 
 namespace Branevia.Pepe.Business.Gameplay.Inventory
@@ -24,6 +25,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
         public string FlagPaletteId;
         public EStateInAlliance State;
         public List<SharedItemAllianceEvent> Events = new List<SharedItemAllianceEvent>();
+        public List<AlliancePlayer> Players = new List<AlliancePlayer>();
 
         public PlayerItemAlliance()
         {
@@ -45,6 +47,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
             FlagPaletteId = obj.FlagPaletteId;
             State = ThriftNames.ToEnum<EStateInAlliance>(obj.State);
             Events = obj.Events != null ? obj.Events.Select(e => new SharedItemAllianceEvent(e)).ToList() : new List<SharedItemAllianceEvent>();
+            Players = obj.Players != null ? obj.Players.Select(p => new AlliancePlayer(p)).ToList() : new List<AlliancePlayer>();
         }
 
         public override void Copy(PlayerModel src)
@@ -65,6 +68,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
             FlagPaletteId = item.FlagPaletteId;
             State = item.State;
             Events = item.Events;
+            Players = item.Players;
         }
     }
 }

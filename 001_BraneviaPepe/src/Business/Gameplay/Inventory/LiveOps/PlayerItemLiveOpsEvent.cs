@@ -2,6 +2,7 @@ using System;
 using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents.Base;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Player.Config.Liveops.Event;
 
@@ -13,7 +14,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory.LiveOps
     /// date).
     /// </summary>
     [Serializable]
-    public class PlayerItemLiveOpsEvent : PlayerItem
+    public class PlayerItemLiveOpsEvent : PlayerItem, IComparable<PlayerItemLiveOpsEvent>
     {
         public long StartDate;
         public long StartedDate;
@@ -111,6 +112,22 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory.LiveOps
         public bool IsCountingDownToChangeState()
         {
             return GetDateToChangeState() > Now;
+        }
+
+        /// <summary>
+        /// Events of higher priority come first, then those that start sooner.
+        /// </summary>
+        public int CompareTo(PlayerItemLiveOpsEvent other)
+        {
+            if (other == null)
+            {
+                return -1;
+            }
+
+            var mine = GetGameItem<GILiveOpsEvent>();
+            var theirs = other.GetGameItem<GILiveOpsEvent>();
+            int byPriority = (theirs != null ? theirs.Priority : 0).CompareTo(mine != null ? mine.Priority : 0);
+            return byPriority != 0 ? byPriority : StartDate.CompareTo(other.StartDate);
         }
 
         public override void Copy(PlayerModel src)
