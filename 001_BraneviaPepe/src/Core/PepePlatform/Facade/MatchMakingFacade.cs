@@ -336,11 +336,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
             PepePlatformFacade.Instance().MakeRequest(request);
         }
 
-        private static bool HasEnoughCharacters()
+        private bool HasEnoughCharacters()
         {
-            var facade = ServiceFactory.Instance.Resolve<MatchMakingFacade>();
             int characters = ServiceFactory.Instance.Resolve<InventoryFacade>().GetItemsByType(EPlayerItemType.Character).Count;
-            return facade.BattleConfig == null || characters >= facade.BattleConfig.MinCharactersPerTeam;
+            return BattleConfig == null || characters >= BattleConfig.MinCharactersPerTeam;
         }
     }
 }
