@@ -132,7 +132,7 @@ namespace Branevia.Pepe.Core.PepePlatform
             // Only runs cleanup when matchmaking is Idle, so item removals don't reach the cache
             // in the middle of matching. Skipped runs are not queued; the next scheduled tick
             // tries again.
-            if (ServiceFactory.Instance.Resolve<MatchMakingFacade>().Status == EMatchingStatus.Idle) {
+            if (ServiceFactory.Instance.Resolve<MatchMakingFacade>().Status == Model.EMatchmakingStatus.Idle) {
                 CleanUp();
             }
         }

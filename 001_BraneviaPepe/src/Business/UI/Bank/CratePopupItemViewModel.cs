@@ -91,7 +91,7 @@ namespace Branevia.Pepe.Business.UI.Bank
 
                     // A new crate is fetched from delivery only when none is pending and no match
                     // is running.
-                    if(facade.NewCrate == null && _match.Status == EMatchStatus.None)
+                    if(facade.NewCrate == null && _match.Status == EMatchmakingStatus.Idle)
                         facade.GetFromDeliverySystem();
 
                     base.AssignCrate();

@@ -59,7 +59,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Revenge
 
       // While matchmaking is not connected the poll is skipped, and the next scheduled call
       // retries.
-      if (ServiceFactory.Instance.Resolve<MatchMakingFacade>().Status != MatchMakingFacade.EStatus.Connected)
+      if (ServiceFactory.Instance.Resolve<MatchMakingFacade>().Status != Model.EMatchmakingStatus.Idle)
       {
         return;
       }
