@@ -14,7 +14,6 @@ using Branevia.Pepe.Business.Management;
 using Branevia.Pepe.Core.PepePlatform.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.Matchmaking.V1;
-using Branevia.Pepe.Core.PepePlatform.Services.Matchmaking.V1.Models.Contract;
 using Frictionless;
 using Pepe.Client.Services;
 using Pepe.Client.Services.Common.Model.Response;
