@@ -325,7 +325,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI
 
         /// <summary>
         /// Each public Show*Text method forwards to a RaiseTextFeedbackMessage overload; overload
-        /// resolution on the payload type picks the matching generic TextFeedbackMessage&lt;T&gt;.
+        /// resolution on the payload type picks the matching TextFeedbackMessage struct of that payload.
         /// </summary>
         public void ShowDamageText(ISceneObject sceneObject, DamageFeedbackPayload feedbackPayload)
         {
@@ -382,14 +382,14 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI
         }
 
         /// <summary>
-        /// One non-generic overload per payload type keeps T fixed to the exact payload class, so
-        /// listeners subscribe per TextFeedbackMessage&lt;T&gt;; adding a new payload type needs a
-        /// new overload here and in the public method.
+        /// One overload per payload type raises that payload's own message struct, which is what
+        /// listeners subscribe to; adding a new payload type needs a new overload here and in the
+        /// public method.
         /// </summary>
         private static void RaiseTextFeedbackMessage(ISceneObject sceneObject, DamageFeedbackPayload feedbackPayload)
         {
             MessageRouter.RaiseMessage(
-                new TextFeedbackMessage<DamageFeedbackPayload>
+                new TextFeedbackMessageDamageFeedbackPayload
                 {
                     SceneObject = sceneObject,
                     FeedbackPayload = feedbackPayload
@@ -400,7 +400,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI
         private static void RaiseTextFeedbackMessage(ISceneObject sceneObject, HealFeedbackPayload feedbackPayload)
         {
             MessageRouter.RaiseMessage(
-                new TextFeedbackMessage<HealFeedbackPayload>
+                new TextFeedbackMessageHealFeedbackPayload
                 {
                     SceneObject = sceneObject,
                     FeedbackPayload = feedbackPayload
@@ -411,7 +411,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI
         private static void RaiseTextFeedbackMessage(ISceneObject sceneObject, ApplyStatusEffectFeedbackPayload feedbackPayload)
         {
             MessageRouter.RaiseMessage(
-                new TextFeedbackMessage<ApplyStatusEffectFeedbackPayload>
+                new TextFeedbackMessageApplyStatusEffectFeedbackPayload
                 {
                     SceneObject = sceneObject,
                     FeedbackPayload = feedbackPayload
@@ -422,7 +422,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI
         private static void RaiseTextFeedbackMessage(ISceneObject sceneObject, CounterFeedbackPayload feedbackPayload)
         {
             MessageRouter.RaiseMessage(
-                new TextFeedbackMessage<CounterFeedbackPayload>
+                new TextFeedbackMessageCounterFeedbackPayload
                 {
                     SceneObject = sceneObject,
                     FeedbackPayload = feedbackPayload
@@ -433,7 +433,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI
         private static void RaiseTextFeedbackMessage(ISceneObject sceneObject, CooldownFeedbackPayload feedbackPayload)
         {
             MessageRouter.RaiseMessage(
-                new TextFeedbackMessage<CooldownFeedbackPayload>
+                new TextFeedbackMessageCooldownFeedbackPayload
                 {
                     SceneObject = sceneObject,
                     FeedbackPayload = feedbackPayload
@@ -444,7 +444,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI
         private static void RaiseTextFeedbackMessage(ISceneObject sceneObject, GrantPrankEffectResistancePayload feedbackPayload)
         {
             MessageRouter.RaiseMessage(
-                new TextFeedbackMessage<GrantPrankEffectResistancePayload>
+                new TextFeedbackMessageGrantPrankEffectResistancePayload
                 {
                     SceneObject = sceneObject,
                     FeedbackPayload = feedbackPayload
@@ -455,7 +455,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI
         private static void RaiseTextFeedbackMessage(ISceneObject sceneObject, GrantStatusEffectResistancePayload feedbackPayload)
         {
             MessageRouter.RaiseMessage(
-                new TextFeedbackMessage<GrantStatusEffectResistancePayload>
+                new TextFeedbackMessageGrantStatusEffectResistancePayload
                 {
                     SceneObject = sceneObject,
                     FeedbackPayload = feedbackPayload
@@ -466,7 +466,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI
         private static void RaiseTextFeedbackMessage(ISceneObject sceneObject, PrankEffectResistedPayload feedbackPayload)
         {
             MessageRouter.RaiseMessage(
-                new TextFeedbackMessage<PrankEffectResistedPayload>
+                new TextFeedbackMessagePrankEffectResistedPayload
                 {
                     SceneObject = sceneObject,
                     FeedbackPayload = feedbackPayload
@@ -477,7 +477,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI
         private static void RaiseTextFeedbackMessage(ISceneObject sceneObject, StatusEffectResistedPayload feedbackPayload)
         {
             MessageRouter.RaiseMessage(
-                new TextFeedbackMessage<StatusEffectResistedPayload>
+                new TextFeedbackMessageStatusEffectResistedPayload
                 {
                     SceneObject = sceneObject,
                     FeedbackPayload = feedbackPayload

@@ -2,7 +2,6 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
 using Branevia.Pepe.Business.Gameplay.NewPrank.Skills;
 using Branevia.Pepe.Business.Gameplay.NewPrank.Skills.Effect;
-using InteractionTutorial.Model;
 using UnityEngine;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI

@@ -1,7 +1,6 @@
 using Branevia.Pepe.Battle.Model;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Animation;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Vfx;
-using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Room;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
 
