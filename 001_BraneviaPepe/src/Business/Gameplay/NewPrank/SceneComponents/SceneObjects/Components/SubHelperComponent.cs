@@ -1,0 +1,6 @@
+namespace Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Components
+{
+    public class SubHelperComponent : HelperComponent, ISubHelperComponent
+    {
+    }
+}
