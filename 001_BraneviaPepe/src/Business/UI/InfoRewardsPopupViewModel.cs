@@ -20,9 +20,6 @@ using Branevia.Pepe.Core.PepePlatform.Services.Leaderboards;
 using Branevia.UI.Base;
 using Frictionless;
 using UnityEngine;
-using UI.Common;
-using UI.Common.SceneEvents;
-using UI.Common.SceneEvents.Messages;
 
 namespace Branevia.Pepe.Business.UI
 {

@@ -1,5 +1,4 @@
 using Frictionless;
-using Branevia.Pepe.Business.Gameplay.Analytics;
 using Branevia.Pepe.Business.Management;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.MVVM;

@@ -1,12 +1,10 @@
 using System.Linq;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
-using Branevia.Pepe.Business.Gameplay.IntegrationFacade.LiveOps;
 using Branevia.Pepe.Business.Management;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.Services;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Misc;
 using Branevia.UI.Base;

@@ -5,7 +5,6 @@ using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
 using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
-using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Container;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using UnityEngine;
 

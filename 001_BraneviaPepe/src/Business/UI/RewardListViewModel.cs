@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using Branevia.Pepe.Common.MVVM.Bindings.EconomyAnimation;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.MVVM.Bindings.CommonData;
-using Branevia.Pepe.Common.MVVM.Bindings.DropEntity;
-using Branevia.Pepe.Common.MVVM.Bindings.StatBlock;
 using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
 using CommonData = Branevia.Pepe.Common.MVVM.Bindings.CommonData;
 using Frictionless;

@@ -4,7 +4,6 @@ using Branevia.Pepe.Business.Gameplay.TownRaid;
 using Branevia.Pepe.Common;
 using Branevia.Pepe.Common.CharacterBuild;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.MVVM.AssetProvider;
 using Branevia.Pepe.Common.MVVM.Bindings.CommonData;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.Util.UI;

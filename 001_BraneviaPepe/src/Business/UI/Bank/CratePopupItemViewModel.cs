@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Branevia.Pepe.Business.Management;
-using Branevia.Pepe.Business.UI.CityBuilder;
 using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util;

@@ -3,7 +3,6 @@ using System.Linq;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
-using Branevia.Pepe.Business.Gameplay.IntegrationFacade.World;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;

@@ -1,6 +1,5 @@
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
-using Branevia.Pepe.Business.Gameplay.Rank.Model;
 using Branevia.Pepe.Business.UI.BattleLog.Model;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;

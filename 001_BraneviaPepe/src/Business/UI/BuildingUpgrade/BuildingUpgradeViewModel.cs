@@ -9,7 +9,6 @@ using Branevia.Pepe.Business.UI.Materials;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.AssetBundleSystem;
-using Branevia.Pepe.Common.Extensions;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM.Helpers;
 using Branevia.Pepe.Common.MVVM;

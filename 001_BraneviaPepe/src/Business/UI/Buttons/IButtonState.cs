@@ -1,4 +1,3 @@
-using Branevia.Pepe.Common.CGHelperClass;
 using Branevia.Pepe.Common.FSM;
 
 namespace Branevia.Pepe.Business.UI.Buttons

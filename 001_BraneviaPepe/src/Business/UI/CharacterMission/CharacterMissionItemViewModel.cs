@@ -4,7 +4,6 @@ using System.Linq;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.UI.CharactersMission;
 using Branevia.Pepe.Business.UI.UIMessages;
-using Branevia.Pepe.Common.Debug;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util;

@@ -1,6 +1,5 @@
 using Branevia.Pepe.Battle.Skills;
 using Branevia.Pepe.Business.UI.CharacterStats.Model;
-using Branevia.Pepe.Business.UI.CommonRenderers;
 using Branevia.Pepe.Common.MVVM;
 using UnityEngine;
 using UnityEngine.UI;

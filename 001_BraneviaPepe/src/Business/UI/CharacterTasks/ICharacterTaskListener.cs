@@ -1,5 +1,4 @@
 using System;
-using Branevia.Pepe.Core.PepePlatform.Services.CharacterActions.Model;
 using Pepe.Client.Services.Transport.character;
 
 namespace Branevia.Pepe.Business.UI.CharacterTasks

@@ -1,10 +1,8 @@
-using Branevia.Pepe.Business.Gameplay.Character.Events;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.Gameplay.TownRaid;
 using Branevia.Pepe.Business.UI.CharacterEvolution;
-using Branevia.Pepe.Business.UI.Collection;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM.Bindings;
 using Branevia.Pepe.Common.MVVM.Bindings.CommonData;

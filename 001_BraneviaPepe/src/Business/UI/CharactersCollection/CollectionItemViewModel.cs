@@ -1,5 +1,4 @@
 using System.Text;
-using Branevia.Pepe.Business.Gameplay.Characters;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.Manager.NotificationBadge;

@@ -5,14 +5,12 @@ using System.Linq;
 using UnityEngine;
 
 using Frictionless;
-using Branevia.Framework;
 using Branevia.Messaging;
 using Branevia.UI.Base;
 using Branevia.UI.Base.Data;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Events;
-using Branevia.Pepe.Core.PepePlatform.Enumerators;
 using Branevia.Pepe.Core.PepePlatform.Mission;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;

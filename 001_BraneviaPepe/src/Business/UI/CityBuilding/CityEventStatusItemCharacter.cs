@@ -1,5 +1,4 @@
 using Branevia.Messaging;
-using Branevia.Pepe.Business.Game.CommonDefs;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Characters;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;

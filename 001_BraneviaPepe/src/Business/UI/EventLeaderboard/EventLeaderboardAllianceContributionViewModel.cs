@@ -10,7 +10,6 @@ using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Services.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Services.Leaderboards;
-using Branevia.Pepe.Core.PepePlatform.Util.Device;
 using Frictionless;
 using UnityEngine;
 

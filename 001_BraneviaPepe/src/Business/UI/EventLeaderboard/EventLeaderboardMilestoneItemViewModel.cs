@@ -10,7 +10,6 @@ using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
-using Branevia.Pepe.Core.PepePlatform.Services.Package.Model;
 using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
 
 namespace Branevia.Pepe.Business.UI.EventLeaderboard

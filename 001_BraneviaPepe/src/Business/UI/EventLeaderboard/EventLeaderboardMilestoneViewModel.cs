@@ -10,9 +10,7 @@ using Branevia.Pepe.Common.MVVM.Bindings;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.Util.UI;
 using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
-using Branevia.Pepe.Core.PepePlatform.Model.Package;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
-using Branevia.Pepe.Core.PepePlatform.Services.Package.Model;
 using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
 
 namespace Branevia.Pepe.Business.UI.EventLeaderboard

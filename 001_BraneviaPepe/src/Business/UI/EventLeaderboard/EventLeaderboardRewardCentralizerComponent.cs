@@ -1,4 +1,3 @@
-using Branevia.Pepe.Common.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Branevia.Pepe.Common.MVVM;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
-using Branevia.Pepe.Core.PepePlatform.Facade.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
 
 namespace Branevia.Pepe.Business.UI.EventLeaderboard

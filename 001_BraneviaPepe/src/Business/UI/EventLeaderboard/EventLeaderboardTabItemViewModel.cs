@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util.UI;
-using Branevia.Pepe.Business.UI.Main.Model;
 using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
 using Frictionless;
@@ -11,7 +10,6 @@ using Branevia.Pepe.Business.UI.EventLeaderboard.Messages;
 using Branevia.Messaging;
 using Branevia.Util;
 using Branevia.Pepe.Common.Util;
-using Branevia.Analytics;
 using Branevia.UI.Base;
 
 namespace Branevia.Pepe.Business.UI.EventLeaderboard

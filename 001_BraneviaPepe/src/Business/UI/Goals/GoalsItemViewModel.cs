@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Branevia.Messaging;
-using Branevia.Pepe.Business.Gameplay.GameModes;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
 using Branevia.Pepe.Business.Manager.DeepLink;

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Business.Manager.UIManager;
 using Branevia.Pepe.Business.UI.Common;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
-using Branevia.Pepe.Business.Gameplay.NodeMap;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests;
-using Branevia.Pepe.Core.PepePlatform.Services.SharedItemConfig;
 using Frictionless;
 using UnityEngine;
 using EventQuestItemList = System.Collections.Generic.List<Branevia.Pepe.Business.UI.Goals.EventQuestItemViewModelData>;

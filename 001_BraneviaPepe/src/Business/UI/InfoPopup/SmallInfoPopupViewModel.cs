@@ -3,7 +3,6 @@ using Frictionless;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Business.UI.Gameplay.Gacha;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;

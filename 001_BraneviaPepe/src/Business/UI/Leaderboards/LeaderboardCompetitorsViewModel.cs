@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Branevia.Pepe.Business.UI.EventLeaderboard;
-using Branevia.Pepe.Common.Extension;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Services.Leaderboards;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Branevia.Pepe.Common.Extension;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Facade.Leaderboards;

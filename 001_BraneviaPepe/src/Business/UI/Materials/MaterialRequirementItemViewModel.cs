@@ -9,9 +9,7 @@ using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Business.Gameplay.RecipeChecker;
-using Branevia.Pepe.Business.Gameplay.ResourceGenerator;
 using Branevia.Pepe.Business.UI;
-using Branevia.Pepe.Core.PepePlatform.Services.Sector.Model;
 using Object = System.Object;
 
 namespace Branevia.Pepe.Business.UI.Materials

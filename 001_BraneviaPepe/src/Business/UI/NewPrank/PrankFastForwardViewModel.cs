@@ -5,7 +5,6 @@ using Branevia.Pepe.Business.Gameplay.NewPrank;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.InputHandler;
 using Branevia.Pepe.Business.Manager;
 using Branevia.Pepe.Business.Manager.Audio;
-using Branevia.Pepe.Business.Manager.Audio.AudioConfig;
 using Branevia.Pepe.Common;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.Storage;

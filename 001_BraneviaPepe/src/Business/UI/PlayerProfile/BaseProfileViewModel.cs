@@ -1,6 +1,5 @@
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
 using Branevia.Pepe.Common.MVVM.Bindings;
-using Branevia.Pepe.Common.Profiling;
 using Frictionless;
 
 namespace Branevia.Pepe.Business.UI.PlayerProfile

@@ -3,8 +3,6 @@ using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.Services.Inventory;
-using Branevia.Pepe.Common.UI;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.Util.UI;
 using Frictionless;

@@ -8,7 +8,6 @@ using Branevia.Pepe.Core.PepePlatform.Facade.Store;
 using Branevia.UI.Base;
 using Frictionless;
 using UnityEngine;
-using Branevia.Pepe.Business.BattlePass.Notification;
 
 namespace Branevia.Pepe.Business.UI.Store
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Branevia.Pepe.Business.Gameplay.Enumerations;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps;
@@ -18,7 +17,6 @@ using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.LiveOps;
-using Branevia.Pepe.Core.PepePlatform.Util.Assets;
 using Branevia.UI.Base;
 using Branevia.Util;
 using Branevia.Pepe.Business.UI.Bank;

@@ -7,7 +7,6 @@ using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.Gameplay.StoreLink;
 using Branevia.Pepe.Business.UI.CharacterStats.Model;
 using Branevia.Pepe.Common.Localization;
-using Branevia.Pepe.Common.Logging;
 using Branevia.Pepe.Common.MVVM.Bindings;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;

@@ -1,5 +1,4 @@
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
-using Branevia.Pepe.Core.PepePlatform.Facade.Dto;
 
 namespace Branevia.Pepe.Business.UI.CharacterEvolution.Model {
     /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.UI.CharacterStats.Model;
-using Branevia.Pepe.Business.UI.Progression.Model;
 
 namespace Branevia.Pepe.Business.UI.CharacterStats.Messages
 {

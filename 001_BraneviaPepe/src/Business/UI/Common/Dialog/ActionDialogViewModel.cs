@@ -1,5 +1,4 @@
 using System;
-using Branevia.Pepe.Common.ToolBox;
 using Branevia.Pepe.Common.Util.UI;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.UI.Base;

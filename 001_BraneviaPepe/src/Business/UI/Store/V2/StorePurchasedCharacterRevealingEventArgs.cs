@@ -1,4 +1,3 @@
-using Branevia.Pepe.Core.PepePlatform.Services.Store.Models;
 
 namespace Branevia.Pepe.Business.UI.Store.V2
 {

@@ -1,5 +1,4 @@
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.MVVM.Listeners;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Business.UI.Rewards;
 using Branevia.Pepe.Misc.AnimationHelpers;

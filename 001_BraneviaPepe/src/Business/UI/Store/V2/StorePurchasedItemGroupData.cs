@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Branevia.Pepe.Common.Helpers;
 using Branevia.DataStructures.Utilities.Sorting;
 using Branevia.DataStructures.Utilities;
 

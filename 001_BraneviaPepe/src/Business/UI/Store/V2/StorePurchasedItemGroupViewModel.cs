@@ -5,8 +5,6 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.UI.Rewards;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.Set;
-using Branevia.Pepe.Core.PepePlatform.Services.EnergySaveTime;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.Store;
 using Branevia.UI.Base;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
-using Branevia.Pepe.Business.UI.Map;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Facade.Store;
 using Frictionless;

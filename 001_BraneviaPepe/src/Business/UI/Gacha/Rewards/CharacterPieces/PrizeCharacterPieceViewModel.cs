@@ -1,10 +1,8 @@
 extern alias JetBrainsAnnotations;
 using System.Collections;
-using Branevia.Pepe.Business.Gameplay.CharacterProgress;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Common.CharacterBuild;
-using Branevia.Pepe.Common.Foundation.Service;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
