@@ -206,7 +206,7 @@ namespace Branevia.Pepe.Business.UI {
             }
 
             if (_uiFacade.UiState == UiStateHelper.EndMatch && UIManagerUtils.IsAtUIState(UIManagerStates.SET_DEFENDERS)) {
-                UIManager.Instance.DisableLayer(UILayer.DEFAULT);
+                UIManager.Instance.DisableLayer((int)eLayers.DEFAULT);
                 UIManager.Instance.ChangeState(UIManagerStates.CRATES_POPUP);
             }
         }

@@ -44,7 +44,7 @@ namespace Branevia.Pepe.Business.UI
 			{
 				_requested = true;
 				//Make sure players with spaces can only have non space prefix and sufix
-				PlayerName.Value = InputFieldBinding.SafeTrim(PlayerName.Value);
+				PlayerName.Value = Pepe.Common.MVVM.Bindings.InputFieldBinding.SafeTrim(PlayerName.Value);
 				AccountSystem.Instance.ChangePlayerName(PlayerName.Value, response =>
 				{
 					MessageRouter.RaiseMessage<PlayerNameMessage>(new PlayerNameMessage());

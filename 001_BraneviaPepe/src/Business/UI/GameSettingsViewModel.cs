@@ -11,6 +11,7 @@ using Branevia.UI.Base;
 using Frictionless;
 using JetBrains.Annotations;
 using UnityEngine;
+using Branevia.Util;
 
 namespace Branevia.Pepe.Business.UI
 {

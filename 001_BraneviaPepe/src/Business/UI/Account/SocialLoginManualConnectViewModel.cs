@@ -4,7 +4,6 @@ using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
 using Branevia.UI.Base;
-using Branevia.UI.Base.Implementation;
 using Branevia.Util;
 using Frictionless;
 
@@ -24,7 +23,7 @@ namespace Branevia.Pepe.Business.UI.Account
         public PropertyBinding<string> PlayerLevel;
 
         private ManualConnectData _data;
-        private const int _confirmationLayer = (int) UILayerEnum.Confirmation;
+        private const int _confirmationLayer = UILayerConstants.YES_NO_DIALOGUE_LAYER;
 
         public override void SetData(object data)
         {

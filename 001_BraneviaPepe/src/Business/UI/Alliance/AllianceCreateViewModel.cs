@@ -18,6 +18,7 @@ using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Recipes;
 using Branevia.UI.Base;
 using Frictionless;
 using UnityEngine;
+using Branevia.Pepe.Common.Util.UI;
 
 namespace Branevia.Pepe.Business.UI.Alliance
 {
@@ -172,10 +173,10 @@ namespace Branevia.Pepe.Business.UI.Alliance
 			// LoadAllianceDataFromFacade shows as "none".
 			int.TryParse(AllianceMinTrophyCount.Value, out int minTrophyValue);
 
-			AllianceName.Value = InputFieldBinding.SafeTrim(AllianceName.Value);
+			AllianceName.Value = Pepe.Common.MVVM.Bindings.InputFieldBinding.SafeTrim(AllianceName.Value);
 			_allianceFacade.AllianceData.Name = AllianceName.Value;
 
-			AllianceMessage.Value = InputFieldBinding.SafeTrim(AllianceMessage.Value);
+			AllianceMessage.Value = Pepe.Common.MVVM.Bindings.InputFieldBinding.SafeTrim(AllianceMessage.Value);
 			// SafeTrim may return null; the description is always stored as a string.
 			_allianceFacade.AllianceData.Description = AllianceMessage.Value ?? string.Empty;
 
@@ -198,7 +199,7 @@ namespace Branevia.Pepe.Business.UI.Alliance
 		void AllianceCreateFinished()
 		{
 			_isProcessingCreateAlliance = false;
-			UIManager.Instance.DisableLayer(UILayers.ModalDim);
+			UIManager.Instance.DisableLayer((int)eLayers.POPUP);
 		}
 
 		void CleanAllianceCreationValues()

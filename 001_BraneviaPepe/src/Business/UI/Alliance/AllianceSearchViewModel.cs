@@ -62,7 +62,7 @@ namespace Branevia.Pepe.Business.UI.Alliance
 
 			// The trimmed query is written back so the input field shows exactly what was
 			// searched.
-			Query.Value = InputFieldBinding.SafeTrim (Query.Value);
+			Query.Value = Pepe.Common.MVVM.Bindings.InputFieldBinding.SafeTrim (Query.Value);
 			
 			_allianceFacade.DoSearchAlliances (Query.Value, EndSearch);
 		}

@@ -110,7 +110,7 @@ namespace Branevia.Pepe.Business.UI.Bank
 
         private void OnCrateLoaded(IAssetHandle obj)
         {
-            var assetFacade = ServiceFactory.Instance.Resolve<Common.Assets.AssetFacade>();
+            var assetFacade = ServiceFactory.Instance.Resolve<Pepe.Common.Assets.AssetFacade>();
             var crateSprite = assetFacade.GetSpriteFromAssetHandle(obj);
 
             CrateIcon.Value = assetFacade.SafeLoadCrateSprite(crateSprite);

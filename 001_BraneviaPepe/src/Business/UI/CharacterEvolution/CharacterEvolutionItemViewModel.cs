@@ -191,9 +191,9 @@ namespace Branevia.Pepe.Business.UI.CharacterEvolution
 
         #region Private Features
 
-        private Common.MVVM.Bindings.CharacterSkinInfo GetUpdatedSkinInfo()
+        private Pepe.Common.MVVM.Bindings.CharacterSkinInfo GetUpdatedSkinInfo()
         {
-            Common.MVVM.Bindings.CharacterSkinInfo skinInfo = _evolutionData.SkinUnlock;
+            Pepe.Common.MVVM.Bindings.CharacterSkinInfo skinInfo = _evolutionData.SkinUnlock;
             if (skinInfo != null)
             {
                 // Mutates the shared skin info in place, so the lock flag follows the model's

@@ -70,8 +70,7 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
             _charInfo = _cityFacade.GetCharacterData();
             
             UpdateCharacterInfo();
-            // Passes -1 as the second argument to SelectCharacter.
-            _collectionFacade.SelectCharacter(_charInfo.GameItem.Id, -1);
+            _collectionFacade.SelectCharacter(_charInfo.GameItem.Id);
         }
 
         public override void OnHide()
@@ -168,19 +167,19 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
             var houseDataInfo = _charInfo.GetHouseDataInfo();
             // A house item with empty ClientData is taken as owned but not yet placed; if one
             // exists it is edited, otherwise a new building is added.
-            var playerHouseItem = houseDataInfo.PlayerItems.FirstOrDefault(i => string.IsNullOrEmpty(i.ClientData));
+            var playerHouseItem = houseDataInfo.PlayerItem != null && string.IsNullOrEmpty(houseDataInfo.PlayerItem.ClientData) ? houseDataInfo.PlayerItem : null;
 
             // Too little gold sends the player to the gold store instead of starting placement.
             if (houseDataInfo.PurchaseCost > houseDataInfo.Gold)
             {
-                _storeLink.LinkToStore(RecipeChecker.EStoreElement.Gold);
+                _storeLink.LinkToStore(Gameplay.RecipeChecker.EStoreElement.Gold);
                 return;
             }
             
             if (playerHouseItem == null)
                 MessageRouter.RaiseMessage(new EventBuilding_AddBuilding { GameItemID = houseDataInfo.GameItem.Id , ViewportPosition = _viewportPosition });
             else
-                MessageRouter.RaiseMessage(new EventEdit_StartEdit { PlayerItemID = playerHouseItem.PlayerItemId, ViewportPosition = _viewportPosition });
+                MessageRouter.RaiseMessage(new EventEdit_StartEdit { ItemId = playerHouseItem.ItemId });
         }
     }
 }

@@ -218,7 +218,7 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
             yield return null;
             // Possible items are de-duplicated by name; guaranteed items are kept as they are, so
             // one name can appear in both.
-            drops.AddRange(_mission.CharacterPlayerAction.GameItem.RewardReference.PossibleItems.DistinctBy(i => i.GameItem.Name));
+            drops.AddRange(_mission.CharacterPlayerAction.GameItem.RewardReference.PossibleItems.DistinctBy(i => i.GetGameItem().Name));
             yield return null;
             drops.Sort(_characterMissionRewardComparer);
 
@@ -230,8 +230,8 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
                 rewardItems.Add(new MissionRewardItem
                 {
                     EvoLevel = 0,
-                    GameItemId = rewardDrop.GameItem.Id,
-                    IsCharacter = rewardDrop.GameItem is GICharacterPiece,
+                    GameItemId = rewardDrop.GetGameItem().Id,
+                    IsCharacter = rewardDrop.GetGameItem() is GICharacterPiece,
                     IsSpecial = rewardDrop.IsSpecial
                 });
                 yield return null;
@@ -325,7 +325,7 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
     class CharacterMissionRewardComparer : IComparer<RewardDrop>
     {
         private readonly List<System.Type> _typeOrder;
-        private readonly List<Core.PepePlatform.Services.GameItem.TokenBehaviour> _tokenOrder;
+        private readonly List<TokenBehaviour> _tokenOrder;
         private readonly List<Core.PepePlatform.Services.GameItem.EResourceQualifier> _characterPieceOrder;
 
         public CharacterMissionRewardComparer()
@@ -340,11 +340,11 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
                 typeof(GIAccountExperience)
             };
 
-            _tokenOrder = new List<Core.PepePlatform.Services.GameItem.TokenBehaviour>
+            _tokenOrder = new List<TokenBehaviour>
             {
-                Core.PepePlatform.Services.GameItem.TokenBehaviour.PremiumSpinRefill,
-                Core.PepePlatform.Services.GameItem.TokenBehaviour.SpinRefill,
-                Core.PepePlatform.Services.GameItem.TokenBehaviour.PvP
+                TokenBehaviour.PremiumSpinRefill,
+                TokenBehaviour.SpinRefill,
+                TokenBehaviour.PvP
             };
             
             _characterPieceOrder = new List<Core.PepePlatform.Services.GameItem.EResourceQualifier>
@@ -364,51 +364,51 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
 
             if (aOrderIndex == bOrderIndex)
             {
-                if (a.GameItem is GICurrency)
+                if (a.GetGameItem() is GICurrency)
                 {
-                    var aBehaviour = ((GICurrency)a.GameItem).Behaviour;
-                    var bBehaviour = ((GICurrency)b.GameItem).Behaviour;
+                    var aBehaviour = ((GICurrency)a.GetGameItem()).Behaviour;
+                    var bBehaviour = ((GICurrency)b.GetGameItem()).Behaviour;
 
                     if (aBehaviour == bBehaviour)
-                        return string.Compare(a.GameItem.Name, b.GameItem.Name, System.StringComparison.OrdinalIgnoreCase);
+                        return string.Compare(a.GetGameItem().Name, b.GetGameItem().Name, System.StringComparison.OrdinalIgnoreCase);
                     // Between currencies with different behaviours, the one whose behaviour is 0
                     // comes first.
                     return (int) aBehaviour == 0 ? -1 : 1;
                 }
 
-                if (a.GameItem is GIToken)
+                if (a.GetGameItem() is GIToken)
                 {
-                    var aOrderTokenIndex = GetTokenOrderIndex(((GIToken) a.GameItem).Behaviour);
-                    var bOrderTokenIndex = GetTokenOrderIndex(((GIToken) b.GameItem).Behaviour);
+                    var aOrderTokenIndex = GetTokenOrderIndex(((GIToken) a.GetGameItem()).Behaviour);
+                    var bOrderTokenIndex = GetTokenOrderIndex(((GIToken) b.GetGameItem()).Behaviour);
 
                     if (aOrderTokenIndex == bOrderTokenIndex)
-                        return string.Compare(a.GameItem.Name, b.GameItem.Name, System.StringComparison.OrdinalIgnoreCase);
+                        return string.Compare(a.GetGameItem().Name, b.GetGameItem().Name, System.StringComparison.OrdinalIgnoreCase);
                     // Token behaviours not in the list get index -1 and sort before PvP refills
                     // and spin refills.
                     return aOrderTokenIndex - bOrderTokenIndex;
                 }
 
-                if (a.GameItem is GICharacterPiece)
+                if (a.GetGameItem() is GICharacterPiece)
                 {
-                    var aCharacterPieceOrderIndex = GetCharacterPieceOrderIndex(((GICharacterPiece)a.GameItem).Qualifier);
-                    var bCharacterPieceOrderIndex = GetCharacterPieceOrderIndex(((GICharacterPiece)b.GameItem).Qualifier);
+                    var aCharacterPieceOrderIndex = GetCharacterPieceOrderIndex(((GICharacterPiece)a.GetGameItem()).Qualifier);
+                    var bCharacterPieceOrderIndex = GetCharacterPieceOrderIndex(((GICharacterPiece)b.GetGameItem()).Qualifier);
 
                     if (aCharacterPieceOrderIndex == bCharacterPieceOrderIndex)
-                        return string.Compare(a.GameItem.Name, b.GameItem.Name, System.StringComparison.OrdinalIgnoreCase);
+                        return string.Compare(a.GetGameItem().Name, b.GetGameItem().Name, System.StringComparison.OrdinalIgnoreCase);
                     // Rarer pieces come first: VeryRare sorts before Common.
                     return aCharacterPieceOrderIndex - bCharacterPieceOrderIndex;
                 }
 
-                if (a.GameItem is GIMaterial)
+                if (a.GetGameItem() is GIMaterial)
                 {
                     // Materials compare names case-sensitively, while currencies, tokens and
                     // pieces ignore case.
-                    return string.Compare(a.GameItem.Name, b.GameItem.Name, System.StringComparison.Ordinal);
+                    return string.Compare(a.GetGameItem().Name, b.GetGameItem().Name, System.StringComparison.Ordinal);
                 }
-                if (a.GameItem is GIPotion)
+                if (a.GetGameItem() is GIPotion)
                 {
-                    var aPotionExp = ((GIPotion)a.GameItem).ExperiencePoints;
-                    var bPotionExp = ((GIPotion)b.GameItem).ExperiencePoints;
+                    var aPotionExp = ((GIPotion)a.GetGameItem()).ExperiencePoints;
+                    var bPotionExp = ((GIPotion)b.GetGameItem()).ExperiencePoints;
                     // Potions with fewer experience points come first.
                     return aPotionExp - bPotionExp;
                 }
@@ -420,16 +420,16 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
 
             // Reached for experience and unlisted types whose index matches; they are ordered by
             // name.
-            return string.Compare(a.GameItem.Name, b.GameItem.Name, System.StringComparison.Ordinal);
+            return string.Compare(a.GetGameItem().Name, b.GetGameItem().Name, System.StringComparison.Ordinal);
         }
 
         private int GetTypeOrderIndex(RewardDrop drop)
         {
-            var type = drop.GameItem.GetType();
+            var type = drop.GetGameItem().GetType();
             return _typeOrder.IndexOf(type);
         }
 
-        private int GetTokenOrderIndex(Core.PepePlatform.Services.GameItem.TokenBehaviour tokenBehaviour)
+        private int GetTokenOrderIndex(TokenBehaviour tokenBehaviour)
         {
             return _tokenOrder.IndexOf(tokenBehaviour);
         }

@@ -46,7 +46,7 @@ namespace Branevia.Pepe.Business.UI.Merchandisings
     {
       // The load is async and the callback keeps the merchandising it was started for, so
       // subclasses can discard results that arrive after their selection has changed.
-      string merchandisingAsset = Frictionless.ServiceFactory.Instance.Resolve<Common.Assets.AssetFacade>().GetMerchandisingAsset(merchandising, EAssetType.Model);
+      string merchandisingAsset = Frictionless.ServiceFactory.Instance.Resolve<Pepe.Common.Assets.AssetFacade>().GetMerchandisingAsset(merchandising, EAssetType.Model);
       AssetBundleLoadFacade.AssetLoader.LoadAssetAsync(merchandisingAsset, assetHandle => OnMerchandisingLoaded(assetHandle, merchandising));
     }
 
@@ -79,7 +79,7 @@ namespace Branevia.Pepe.Business.UI.Merchandisings
   /// </summary>
   public class MerchandisingViewModel : ViewModel
   {
-    public ViewModel.PropertyBinding<Common.MVVM.Bindings.RawImageBindingSetup> Icon;
+    public ViewModel.PropertyBinding<Pepe.Common.MVVM.Bindings.RawImageBindingSetup> Icon;
     public ViewModel.PropertyBinding<string> Title;
     public ViewModel.PropertyBinding<string> Description;
     public ViewModel.PropertyBinding<string> RemainingTime;
@@ -100,7 +100,7 @@ namespace Branevia.Pepe.Business.UI.Merchandisings
 
       if ( _locale == null )
       {
-        _locale = Frictionless.ServiceFactory.Instance.Resolve<Common.Localization.LocalizationService>();
+        _locale = Frictionless.ServiceFactory.Instance.Resolve<Pepe.Common.Localization.LocalizationService>();
         _liveOps = Frictionless.ServiceFactory.Instance.Resolve<LiveOpsEventFacade>();
       }
 
@@ -119,29 +119,29 @@ namespace Branevia.Pepe.Business.UI.Merchandisings
 
       // Zero makes the next Update refresh the countdown at once.
       _lastRefresh = 0f;
-      Common.Assets.AssetFacade assetFacade = Frictionless.ServiceFactory.Instance.Resolve<Common.Assets.AssetFacade>();
+      Pepe.Common.Assets.AssetFacade assetFacade = Frictionless.ServiceFactory.Instance.Resolve<Pepe.Common.Assets.AssetFacade>();
       // Releases the previous icon before loading the new one, so rebinding the same view does not
       // leak handles.
       ClearAssetHandle(ref _iconAssetHandle);
       ClearDownloadableAsset(ref _iconDownloadableHandle);
 
-      Title.Value = Common.Localization.LocalizationFacade.GetLocalizationKey(_merchandising, "TITLE", assetFacade, EAssetType.TitleKey);
-      Description.Value = Common.Localization.LocalizationFacade.GetLocalizationKey(_merchandising, "DESCRIPTION", assetFacade, EAssetType.DescriptionKey);
+      Title.Value = Pepe.Common.Localization.LocalizationFacade.GetLocalizationKey(_merchandising, "TITLE", assetFacade, EAssetType.TitleKey);
+      Description.Value = Pepe.Common.Localization.LocalizationFacade.GetLocalizationKey(_merchandising, "DESCRIPTION", assetFacade, EAssetType.DescriptionKey);
 
       // The icon starts Off and becomes Loading only when there is a source: a remote IconUrl wins
       // over the bundled icon asset.
-      Icon.Value = new Common.MVVM.Bindings.RawImageBindingSetup(Common.MVVM.Bindings.ERawImageBindingState.Off);
+      Icon.Value = new Pepe.Common.MVVM.Bindings.RawImageBindingSetup(Pepe.Common.MVVM.Bindings.ERawImageBindingState.Off);
       if ( !string.IsNullOrEmpty(_merchandising.IconUrl) )
       {
-        Icon.Value = new Common.MVVM.Bindings.RawImageBindingSetup(Common.MVVM.Bindings.ERawImageBindingState.Loading);
-        _iconDownloadableHandle = Common.DownloadableAsset.DownloadableAssetSystem.Instance.LoadAsset(_merchandising.IconUrl, Common.DownloadableAsset.DownloadableAssetConversion.ToTexture2D, OnIconDownloaded);
+        Icon.Value = new Pepe.Common.MVVM.Bindings.RawImageBindingSetup(Pepe.Common.MVVM.Bindings.ERawImageBindingState.Loading);
+        _iconDownloadableHandle = Pepe.Common.DownloadableAsset.DownloadableAssetSystem.Instance.LoadAsset(_merchandising.IconUrl, Pepe.Common.DownloadableAsset.DownloadableAssetConversion.ToTexture2D, OnIconDownloaded);
       }
       else
       {
         string iconAsset = assetFacade.GetMerchandisingAsset(_merchandising, EAssetType.Icon);
         if ( !string.IsNullOrEmpty(iconAsset) )
         {
-          Icon.Value = new Common.MVVM.Bindings.RawImageBindingSetup(Common.MVVM.Bindings.ERawImageBindingState.Loading);
+          Icon.Value = new Pepe.Common.MVVM.Bindings.RawImageBindingSetup(Pepe.Common.MVVM.Bindings.ERawImageBindingState.Loading);
           _iconAssetHandle = AssetBundleLoadFacade.AssetLoader.LoadAssetAsync(iconAsset, OnIconLoaded);
         }
       }
@@ -151,18 +151,18 @@ namespace Branevia.Pepe.Business.UI.Merchandisings
       HasLimitedTime.Value = timeRemaining >= 0;
       if ( HasLimitedTime.Value )
       {
-        RemainingTime.Value = Common.Util.TimeFormat.FormatTime(timeRemaining, Frictionless.ServiceFactory.Instance.Resolve<Common.Localization.LocalizationService>());
+        RemainingTime.Value = Pepe.Common.Util.TimeFormat.FormatTime(timeRemaining, Frictionless.ServiceFactory.Instance.Resolve<Pepe.Common.Localization.LocalizationService>());
       }
     }
 
     private void OnIconLoaded(IAssetHandle assetHandle)
     {
-      Icon.Value = new Common.MVVM.Bindings.RawImageBindingSetup(Common.MVVM.Bindings.ERawImageBindingState.On, assetHandle.Asset as Texture2D);
+      Icon.Value = new Pepe.Common.MVVM.Bindings.RawImageBindingSetup(Pepe.Common.MVVM.Bindings.ERawImageBindingState.On, assetHandle.Asset as Texture2D);
     }
 
-    private void OnIconDownloaded(Common.DownloadableAsset.IDownloadableAsset<Texture2D> downloadableasset)
+    private void OnIconDownloaded(Pepe.Common.DownloadableAsset.IDownloadableAsset<Texture2D> downloadableasset)
     {
-      Icon.Value = new Common.MVVM.Bindings.RawImageBindingSetup(Common.MVVM.Bindings.ERawImageBindingState.On, downloadableasset.Asset);
+      Icon.Value = new Pepe.Common.MVVM.Bindings.RawImageBindingSetup(Pepe.Common.MVVM.Bindings.ERawImageBindingState.On, downloadableasset.Asset);
     }
 
     /// <summary>
@@ -199,7 +199,7 @@ namespace Branevia.Pepe.Business.UI.Merchandisings
     /// </summary>
     protected virtual bool HandleClick()
     {
-      string deeplink = Frictionless.ServiceFactory.Instance.Resolve<Common.Assets.AssetFacade>().GetMerchandisingAsset(_merchandising, EAssetType.DeepLink);
+      string deeplink = Frictionless.ServiceFactory.Instance.Resolve<Pepe.Common.Assets.AssetFacade>().GetMerchandisingAsset(_merchandising, EAssetType.DeepLink);
 
       if ( string.IsNullOrEmpty(deeplink) )
       {
@@ -229,7 +229,7 @@ namespace Branevia.Pepe.Business.UI.Merchandisings
       // showing "0".
       if ( timeRemaining > 0 )
       {
-        RemainingTime.Value = Common.Util.TimeFormat.FormatTime(timeRemaining, _locale);
+        RemainingTime.Value = Pepe.Common.Util.TimeFormat.FormatTime(timeRemaining, _locale);
       }
       else
       {
@@ -262,7 +262,7 @@ namespace Branevia.Pepe.Business.UI.Merchandisings
       assetHandle = null;
     }
 
-    private static void ClearDownloadableAsset<T>(ref Common.DownloadableAsset.IDownloadableAsset<T> downloadableAsset)
+    private static void ClearDownloadableAsset<T>(ref Pepe.Common.DownloadableAsset.IDownloadableAsset<T> downloadableAsset)
     {
       if ( downloadableAsset == null )
       {
@@ -276,11 +276,11 @@ namespace Branevia.Pepe.Business.UI.Merchandisings
     private const float _refreshPeriod = 1f;
     private float _lastRefresh;
 
-    private Common.Localization.LocalizationService _locale;
+    private Pepe.Common.Localization.LocalizationService _locale;
     private LiveOpsEventFacade _liveOps;
     private Gameplay.Inventory.LiveOps.PlayerItemLiveOpsEvent _eventPlayerItem;
 
     private IAssetHandle _iconAssetHandle;
-    private Common.DownloadableAsset.IDownloadableAsset<Texture2D> _iconDownloadableHandle;
+    private Pepe.Common.DownloadableAsset.IDownloadableAsset<Texture2D> _iconDownloadableHandle;
   }
 }

@@ -319,7 +319,7 @@ namespace Branevia.Pepe.Business.UI.ResourcesPopup
             }
         }
 
-        private void OnCrateLoaded(Common.AssetBundleSystem.IAssetHandle obj)
+        private void OnCrateLoaded(Pepe.Common.AssetBundleSystem.IAssetHandle obj)
         {
             var sprite = _assetsFacade.GetSpriteFromAssetHandle(obj);
             Image.Value = _assetsFacade.SafeLoadCrateSprite(sprite);

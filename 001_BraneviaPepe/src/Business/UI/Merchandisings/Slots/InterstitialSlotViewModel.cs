@@ -26,7 +26,7 @@ namespace Branevia.Pepe.Business.UI.Merchandisings.Slots
       KeyValuePair<Interstitial, IAssetHandle> interstitialAssetPair = Frictionless.ServiceFactory.Instance.Resolve<LiveOpsEventService>().GetNextLoadedInterstitial();
       if ( interstitialAssetPair.Key == null || interstitialAssetPair.Value == null )
       {
-        UIBase.UIManager.Instance.DisableLayer(UIBase.ELayer.UI_INTERSTITIAL);
+        UIBase.UIManager.Instance.DisableLayer(UILayerConstants.INTERSTITIAL_POPUP_LAYER);
         return;
       }
 

@@ -23,7 +23,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces
         public PropertyBinding<bool> Special;
         public PropertyBinding<int> Rarity;
         public PropertyBinding<int> EvoLevel;
-        public PropertyBinding<Common.MVVM.Bindings.CommonData.Indexed2DValue> TazoIndex;
+        public PropertyBinding<Pepe.Common.MVVM.Bindings.CommonData.Indexed2DValue> TazoIndex;
         public PropertyBinding<int> PrizeAmount;
         public PropertyBinding<string> PrizeName;
         public PropertyBinding<int> Pieces;

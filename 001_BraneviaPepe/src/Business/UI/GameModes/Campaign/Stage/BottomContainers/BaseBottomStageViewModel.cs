@@ -29,7 +29,7 @@ namespace Branevia.Pepe.Business.UI.GameModes.Campaign.Stage.BottomContainers
     /// Shared bottom panel for a stage: auto-win toggle state plus enabled and disabled updates.
     /// Subclasses decide what selecting a stage does.
     /// </summary>
-    public abstract class BaseBottomStageViewModel : Common.MVVM.ViewModel
+    public abstract class BaseBottomStageViewModel : Pepe.Common.MVVM.ViewModel
     {
         public PropertyBinding<Boolean> HasAutoWin;
         public PropertyBinding<Boolean> CanAutoWin;
