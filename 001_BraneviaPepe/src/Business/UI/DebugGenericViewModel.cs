@@ -348,7 +348,7 @@ namespace Branevia.Pepe.Business.UI
         public void OnForceUpdate()
         {
             var serviceErrorNotifier = ServiceFactory.Instance.Resolve<ServiceErrorNotifier>();
-            var error = new ServerError(EServiceErrorGroup.Account, TECustomErrorType.INVALID_PLAYER_CLIENT);
+            var error = new ServerError(EServiceErrorGroup.Account, TECustomErrorType.INVALID_PLAYER_CLIENT, null);
             serviceErrorNotifier.NotifyServiceError(error);
         }
 
@@ -365,7 +365,7 @@ namespace Branevia.Pepe.Business.UI
 
             ServiceFactory.Instance.Resolve<ClientServices>().CriticalError(
                 null,
-                new ServerError(EServiceErrorGroup.Unknown, (TECustomErrorType)values.GetValue(randomIndex)));
+                new ServerError(EServiceErrorGroup.Unknown, (TECustomErrorType)values.GetValue(randomIndex), null));
         }
 
         public void OnResetGame()

@@ -203,7 +203,7 @@ namespace Branevia.Pepe.Business.UI
                     crate.OwnerId == AccountSystem.Instance.Owner &&
                     !deliverySystem.FromDelivery(crate))
                 {
-                    queueService.Enqueue(new CrateAssignmentQueueCommand(crate), forceRecycle:true);
+                    queueService.Enqueue(new CrateAssignmentQueueCommand(crate), showImmediately:true);
                     return;
                 }
             }

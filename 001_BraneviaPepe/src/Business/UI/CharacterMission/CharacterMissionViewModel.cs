@@ -446,7 +446,7 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
         public void UpgradeBuilding()
         {
             var character = _inventory.GetItem(_charInfo.HouseId);
-            _cityFacade.SelectCityItem(character.PlayerItemId);  
+            _cityFacade.SelectCityItemByPlayerItemId(character.PlayerItemId);  
             UIManager.Instance.ChangeState("BUILDING_UPGRADE");
         }
         #endregion UI Events

@@ -1,4 +1,4 @@
-using Branevia.Frictionless;
+using Frictionless;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Events;
 using Branevia.Pepe.Business.Gameplay.StoreLink;

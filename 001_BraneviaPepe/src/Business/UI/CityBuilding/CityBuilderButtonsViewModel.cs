@@ -166,7 +166,7 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
         {
             // A building counts only if it has an available owner and it can either be bought
             // (offered and affordable) or upgraded.
-            var buildingsAvailable = _buildings.GetBuildingsList().Count(i => i.HasAnyAvailableOwner && ((i.IsPurchaseAvailable && i.CanPurchase) || i.CanUpgradeThisBuilding));
+            var buildingsAvailable = _buildings.GetBuildingsList(Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype.All).Count(i => i.HasAnyAvailableOwner && ((i.IsPurchaseAvailable && i.CanPurchase) || i.CanUpgradeThisBuilding));
             ShopNotificationText.Value = buildingsAvailable.Format();
         }
 

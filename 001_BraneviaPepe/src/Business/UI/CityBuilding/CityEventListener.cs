@@ -339,7 +339,7 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
 			}
 		}
 
-		private void OnAfterViewStateChange(string old, string current, int layer, UIContext context)
+		private void OnAfterViewStateChange(string old, string current, int layer, object context)
 		{
 			// Notifications are rebuilt every time the view returns to the city, but only after
 			// the first pass has finished.
@@ -374,7 +374,7 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
 		{
 			MessageRouter.RaiseMessage(new EventCharacterBillboardTapped { ItemId = playerItem.ItemId });
 
-			_cityFacade.SelectCityItem(playerItem.PlayerItemId);
+			_cityFacade.SelectCityItemByPlayerItemId(playerItem.PlayerItemId);
 			_uiManager.ChangeState("CHARACTER_MISSIONS", false, null);
 		}
 
@@ -386,7 +386,7 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
 			if (entity)
 			{
 				MessageRouter.RaiseMessage(new EventTapping { ItemId = bank.ItemId });
-				_cityFacade.SelectCityItem(bank.PlayerItemId);
+				_cityFacade.SelectCityItemByPlayerItemId(bank.PlayerItemId);
 			}
 			_bankFacade.SelectBank(bank.ItemId);
 			_uiManager.ChangeState("BANK_INFO", false, null);

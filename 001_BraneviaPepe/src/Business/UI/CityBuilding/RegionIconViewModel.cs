@@ -66,7 +66,7 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
         private void CheckIfUnlocked()
         {
             InventoryFacade inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
-            var playerItems = inventory.GetItemsByType(Enumerations.EPlayerItemType.Region);
+            var playerItems = inventory.GetItemsByType(Gameplay.Inventory.Enumerations.EPlayerItemType.Region);
             var exists = playerItems.Any(s => s.ItemId.Equals(RegionId));
             if (exists)
             {

@@ -24,7 +24,7 @@ namespace Branevia.Pepe.Business.UI.EndMatch
     
         public void ShowEndMatch(StageInfo currentStage)
         {
-            UIManager.Instance.ChangeState("END_MATCH", contextData: currentStage);
+            UIManager.Instance.ChangeState("END_MATCH", currentStage);
         }
 
         public void StartEndMatch()
@@ -84,7 +84,7 @@ namespace Branevia.Pepe.Business.UI.EndMatch
                         CrateItem = (GICrate)ServiceFactory.Instance.Resolve<GameItemFacade>().GetGameItemById(crateId, GameItemType.Crate),
                         PrankWonCrateFx = true,
                     };
-                    UIManager.Instance.ChangeState("CRATES_POPUP", contextData: context);
+                    UIManager.Instance.ChangeState("CRATES_POPUP", context);
                 }
             } 
         }

@@ -31,6 +31,9 @@ namespace Branevia.Pepe.Business.UI.NewPrank
         [SerializeField, UsedImplicitlyAttribute]
         private RectTransform _characterButtonParent;
 
+        [SerializeField, UsedImplicitlyAttribute]
+        private Camera _uiCamera;
+
         /// <summary>
         ///     Create view model instance.
         /// </summary>

@@ -27,6 +27,10 @@ namespace Branevia.Pepe.Business.UI.NewPrank {
 
         [SerializeField]
         [UsedImplicitly]
+        Camera _uiCamera;
+
+        [SerializeField]
+        [UsedImplicitly]
         CharacterStatusBarViewModel _statusBarPrefab;
 
         [SerializeField]

@@ -37,6 +37,9 @@ namespace Branevia.Pepe.Business.UI.NewPrank {
         [SerializeField] private RectTransform _feedbackParentTransform;
 
         [UsedImplicitly]
+        [SerializeField] private Camera _uiCamera;
+
+        [UsedImplicitly]
         [SerializeField] private PrankTextFeedback _damageFeedbackPrefab;
         
         [UsedImplicitly]

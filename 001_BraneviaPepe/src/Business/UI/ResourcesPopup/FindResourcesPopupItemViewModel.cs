@@ -253,7 +253,7 @@ namespace Branevia.Pepe.Business.UI.ResourcesPopup
             CrateRarity.Value = (int)source.Rarity;
 
             //Load the sprite
-            _assetsFacade.GetAssetFromAssetMapByType(source.Name, source.AssetsMap, OnCrateLoaded);
+            _assetsFacade.GetAssetFromAssetMapByType(source.Name, source.AssetsMap, OnCrateLoaded, EAssetType.Icon);
             EnableCrateStolen.Value = false;
             CrateStolenIcon.Value = false;
 
@@ -389,7 +389,7 @@ namespace Branevia.Pepe.Business.UI.ResourcesPopup
         public void OnClickGo()
         {
             UIStateResolver uiStateResolver = ServiceFactory.Instance.Resolve<UIStateResolver>();
-            Branevia.UI.Base.UIManager.Instance.DisableLayer(ENavLayers.DIALOG);
+            Branevia.UI.Base.UIManager.Instance.DisableLayer((int)Pepe.Common.Util.UI.eLayers.POPUP);
             switch (_item.Type)
             {
                 case ESourceType.Crate:

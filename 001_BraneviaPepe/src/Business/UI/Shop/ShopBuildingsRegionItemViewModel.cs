@@ -1,26 +1,24 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Branevia.Pepe.Business.Gameplay.CommonRequirement;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.RecipeChecker;
 using Branevia.Pepe.Business.Manager.NotificationBadge;
 using Branevia.Pepe.Business.UI.Common;
-using Branevia.Pepe.Common.Injection;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
-using Branevia.Pepe.Core.PepePlatform.Impl.Service.Unity;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Util;
 using Frictionless;
 using JetBrains.Annotations;
 using UnityEngine;
+using Branevia.Messaging;
 
 namespace Branevia.Pepe.Business.UI.Shop
 {
@@ -118,7 +116,7 @@ namespace Branevia.Pepe.Business.UI.Shop
 			int totalHouses = 0;
 			int houseItemsOnInventory = 0;
 			
-			var buildingsList = ServiceFactory.Instance.Resolve<BuildingFacade>().GetBuildingsList(EBuildingSubtype.House);
+			var buildingsList = ServiceFactory.Instance.Resolve<BuildingFacade>().GetBuildingsList(Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype.House);
 			for (int i = 0; i < buildingsList.Count; i++)
 			{
 				var buildingData = buildingsList[i];

@@ -291,7 +291,7 @@ namespace Branevia.Pepe.Business.UI.TopBar
                     {
                         NewEventGlow.Value = true;
                     }
-                    Notification.Value = InGameNotificationUtils.FormatSingle();
+                    Notification.Value = InGameNotificationUtils.FormatSingle(1);
                 }
                 else
                 {

@@ -165,7 +165,7 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
             var playerItemState = _allianceEventPlayerItem.GetCurrentState();
             // None counts as "not yet set", so the first call always pushes the state bindings and
             // refreshes the layout.
-            if (_currentState == ELiveOpsEventState.None || playerItemState != _currentState)
+            if (_currentState == ELiveOpsEventState.Unknown || playerItemState != _currentState)
             {
                 _currentState = playerItemState;
                 UpdateStateBindings();

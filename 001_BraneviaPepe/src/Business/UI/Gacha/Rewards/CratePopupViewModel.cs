@@ -369,7 +369,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
             UIManager.Instance.OnAfterViewStateChange += OnAfterViewStateChange;
         }
 
-        private void OnAfterViewStateChange(string old, string current, int layer, UIContext context)
+        private void OnAfterViewStateChange(string old, string current, int layer, object context)
         {
             // Leaving an error or maintenance screen hides this popup so it is not left showing
             // behind the next state.

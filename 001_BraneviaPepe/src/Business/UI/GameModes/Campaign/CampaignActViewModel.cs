@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Branevia.Messaging;
-using Branevia.Pepe.Business.Gameplay.Inventory.Base;
 using Branevia.Pepe.Business.Gameplay.Inventory.Campaign;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Common;
@@ -14,6 +13,7 @@ using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.BattleModes;
 using Frictionless;
+using UnityEngine;
 
 namespace Branevia.Pepe.Business.UI.GameModes.Campaign
 {
@@ -28,6 +28,8 @@ namespace Branevia.Pepe.Business.UI.GameModes.Campaign
         public PropertyBinding<string> CampaignImagePath;
         public PropertyBinding<List<StageInfo>> Stages;
         public PropertyBinding<string> Timer;
+
+        [SerializeField] private RectTransform _coverCardRectTransform;
 
         private readonly CampaignActRewardUpdatedMessage _rewardUpdatedMessage = new CampaignActRewardUpdatedMessage();
 

@@ -580,7 +580,7 @@ namespace Branevia.Pepe.Business.UI.Store.V2
 
         private void UpdateTimeRemaining(int remainingTime)
         {
-            RemainingTime.Value = remainingTime.FormatTime(_localizationService.Value);
+            RemainingTime.Value = TimeFormat.FormatTime(remainingTime, _localizationService.Value);
         }
 
         public void OnInfoClicked()

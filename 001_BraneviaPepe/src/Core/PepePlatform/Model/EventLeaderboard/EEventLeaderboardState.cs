@@ -7,6 +7,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard
 		Claim,
 		DidNotParticipate,
 		Claimed,
-		Ended
+		Ended,
+		Created
 	}
 }
