@@ -59,19 +59,14 @@ namespace UnityEngine
         static readonly Dictionary<string, Type> scriptTypes = new Dictionary<string, Type>();
         static string folder;
 
-        /// <summary>001_BraneviaPepe/Resources, found by walking up from the current directory and from AppContext.BaseDirectory.</summary>
+        /// <summary>001_BraneviaPepe/Resources (see <see cref="Application.dataPath"/>), or null when it does not exist.</summary>
         internal static string Folder
         {
             get
             {
                 if (folder != null) return folder;
-                foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-                    for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-                    {
-                        string candidate = Path.Combine(dir.FullName, "001_BraneviaPepe", "Resources");
-                        if (Directory.Exists(candidate)) return folder = candidate;
-                    }
-                return null;
+                string candidate = Path.Combine(Application.dataPath, "Resources");
+                return Directory.Exists(candidate) ? folder = candidate : null;
             }
         }
 

@@ -155,7 +155,8 @@ namespace UnityEngine
         Unknown = 42
     }
 
-    /// <summary>A desktop player (not the editor) on this machine; its data folders live under <see cref="EngineLoop.DataFolder"/>.</summary>
+    /// <summary>A desktop player (not the editor) on this machine: persistentDataPath and temporaryCachePath are folders under
+    /// <see cref="EngineLoop.DataFolder"/>; dataPath is the game's folder.</summary>
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -211,7 +212,24 @@ namespace UnityEngine
 
         public static string temporaryCachePath => Folder("cache");
 
-        public static string dataPath => Folder("data");
+        static string projectFolder;
+
+        /// <summary>The game's folder, as the project's Assets folder is in the editor: 001_BraneviaPepe, found by walking up from
+        /// the current directory and from the program's directory (else DataFolder/data). Resources and StreamingAssets are in it.</summary>
+        public static string dataPath
+        {
+            get
+            {
+                if (projectFolder != null) return projectFolder;
+                foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+                    for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                    {
+                        string candidate = Path.Combine(dir.FullName, "001_BraneviaPepe");
+                        if (Directory.Exists(candidate)) return projectFolder = candidate;
+                    }
+                return Folder("data");
+            }
+        }
 
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 
