@@ -78,6 +78,7 @@ namespace UnityEngine
                 copy.instanceId = System.Threading.Interlocked.Increment(ref nextInstanceId);
                 copy.objectName = original.name + "(Clone)";
                 ObjectCloner.DeepCopyCollections(copy);
+                copy.Cloned();
                 return copy;
             }
 
@@ -144,7 +145,8 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        internal Object ShallowCopy() => (Object)MemberwiseClone();
+        /// <summary>Called on a copy made by Instantiate of a non-GameObject object, to copy what it must not share.</summary>
+        internal virtual void Cloned() { }
     }
 
     /// <summary>Copies a GameObject tree as the engine's Instantiate does: serialized fields are copied, references

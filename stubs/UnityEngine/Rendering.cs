@@ -148,7 +148,9 @@ namespace UnityEngine
     /// <summary>Keeps the properties set on it.</summary>
     public class Material : Object
     {
-        readonly Dictionary<int, object> properties = new Dictionary<int, object>();
+        Dictionary<int, object> properties = new Dictionary<int, object>();
+
+        internal override void Cloned() => properties = new Dictionary<int, object>(properties);
 
         public Material(Shader shader) { this.shader = shader; }
 
