@@ -263,9 +263,9 @@ namespace UnityEngine
             {
                 if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType());
                 if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
-                if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)) return true;
+                if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
                 if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t)) return false;
-                if (t.IsGenericType && !(t.IsValueType && t.Assembly == typeof(Object).Assembly)) return false;
+                if (t.Namespace != null && t.Namespace.StartsWith("System", StringComparison.Ordinal)) return false;
                 if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return true;
                 return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsInterface;
             }
