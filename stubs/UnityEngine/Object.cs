@@ -196,11 +196,25 @@ namespace UnityEngine
                 }
         }
 
+        /// <summary>Whether the engine serializes a field of this type: primitives, enums, strings, engine structs, [Serializable]
+        /// classes and structs, one-dimensional arrays and Lists of those, and (with <paramref name="objects"/>) engine objects.</summary>
+        internal static bool IsSerializableType(Type t, bool objects)
+        {
+            if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType(), objects);
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0], objects);
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
+            if (typeof(Object).IsAssignableFrom(t)) return objects;
+            if (typeof(Delegate).IsAssignableFrom(t)) return false;
+            if (t.Namespace != null && t.Namespace.StartsWith("System", StringComparison.Ordinal)) return false;
+            if (t.IsValueType && t.Assembly == EngineAssembly) return true;
+            return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsInterface;
+        }
+
         static bool IsCopied(FieldInfo f)
         {
             if (f.IsStatic || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsLiteral) return false;
             if (f.DeclaringType.Assembly == EngineAssembly) return true;
-            if (f.IsInitOnly) return false;
+            if (f.IsInitOnly || !IsSerializableType(f.FieldType, true)) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 
@@ -212,7 +226,6 @@ namespace UnityEngine
                     if (!IsCopied(f)) continue;
                     object v = f.GetValue(src);
                     if (v is Events.UnityEventBase || v is Delegate) continue;
-                    if (v is IDictionary && f.DeclaringType.Assembly != EngineAssembly) continue;
                     f.SetValue(dst, CloneValue(v, map, depth + 1));
                 }
         }

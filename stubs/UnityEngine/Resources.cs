@@ -251,7 +251,7 @@ namespace UnityEngine
                     {
                         if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.IsLiteral) continue;
                         if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
-                        if (!IsSerializableType(f.FieldType) || !seen.Add(f.Name)) continue;
+                        if (!ObjectCloner.IsSerializableType(f.FieldType, false) || !seen.Add(f.Name)) continue;
                         JsonProperty p = CreateProperty(f, memberSerialization);
                         p.Readable = p.Writable = true;
                         props.Add(p);
@@ -259,16 +259,6 @@ namespace UnityEngine
                 return props;
             }
 
-            static bool IsSerializableType(Type t)
-            {
-                if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType());
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
-                if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
-                if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t)) return false;
-                if (t.Namespace != null && t.Namespace.StartsWith("System", StringComparison.Ordinal)) return false;
-                if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return true;
-                return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsInterface;
-            }
         }
 
         static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
