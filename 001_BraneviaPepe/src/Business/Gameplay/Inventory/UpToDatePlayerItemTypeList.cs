@@ -1,77 +1,83 @@
 using System;
 using System.Collections.Generic;
-using Branevia.Messaging;
+using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Events;
+using Frictionless;
 
 namespace Branevia.Pepe.Business.Gameplay.Inventory
 {
     /// <summary>
-    /// The player items of one kind, kept in step with the inventory while enabled: items of the
-    /// kind that an inventory message brings are put in place of the ones with the same player
-    /// item id (or added), removed ids are taken out, and onUpdated is called after each message
-    /// that touched the list.
+    /// The player's items of type T, kept up to date with the inventory while enabled: items the
+    /// inventory receives are added (or kept, when already here), removed ones are dropped, and
+    /// onUpdated is called after each change.
     /// </summary>
     public class UpToDatePlayerItemTypeList<T> : List<T> where T : PlayerItem
     {
         private readonly Action _onUpdated;
+        private IPlayerInventory _inventory;
         private bool _enabled;
 
         public UpToDatePlayerItemTypeList(IEnumerable<T> items, Action onUpdated, bool enabled)
             : base(items)
         {
-            RemoveAll(item => item == null);
+            RemoveAll(i => i == null);
             _onUpdated = onUpdated;
             SetEnabled(enabled);
         }
 
         public void SetEnabled(bool enabled)
         {
-            if (enabled == _enabled)
+            if (_enabled == enabled)
             {
                 return;
             }
 
             _enabled = enabled;
+            if (_inventory == null)
+            {
+                _inventory = ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>();
+            }
+
             if (enabled)
             {
-                MessageRouter.AddListener<InventoryItemsMessage>(OnInventoryItemsMessage);
+                _inventory.InventoryListeners += OnInventoryItemsMessage;
             }
             else
             {
-                MessageRouter.RemoveListener<InventoryItemsMessage>(OnInventoryItemsMessage);
+                _inventory.InventoryListeners -= OnInventoryItemsMessage;
             }
         }
 
         private void OnInventoryItemsMessage(InventoryItemsMessage message)
         {
             bool changed = false;
+            if (message.RemovedItemIds != null && message.RemovedItemIds.Count > 0)
+            {
+                changed |= RemoveAll(i => message.RemovedItemIds.Contains(i.PlayerItemId)) > 0;
+            }
+
             if (message.Items != null)
             {
-                foreach (PlayerItem playerItem in message.Items)
+                foreach (var received in message.Items)
                 {
-                    T item = playerItem as T;
+                    var item = received as T;
                     if (item == null)
                     {
                         continue;
                     }
 
-                    int index = FindIndex(current => current.PlayerItemId == item.PlayerItemId);
-                    if (index >= 0)
+                    int index = FindIndex(i => i.PlayerItemId == item.PlayerItemId);
+                    if (index < 0)
                     {
-                        this[index] = item;
+                        Add(item);
                     }
                     else
                     {
-                        Add(item);
+                        this[index] = item;
                     }
 
                     changed = true;
                 }
-            }
-
-            if (message.RemovedItemIds != null)
-            {
-                changed |= RemoveAll(item => message.RemovedItemIds.Contains(item.PlayerItemId)) > 0;
             }
 
             if (changed && _onUpdated != null)
