@@ -1,5 +1,11 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Branevia.Messaging;
+using Branevia.Pepe.Common.MVVM;
+using Branevia.UI.Base;
+using Branevia.UI.Base.Config;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Pepe.Tests
@@ -22,8 +28,34 @@ namespace Pepe.Tests
         {
         }
 
+        public class ColorViewModel : ViewModel
+        {
+            public PropertyBinding<Color> Tint;
+        }
+
+        public class RecordingViewModel : ViewModel
+        {
+            public readonly List<string> Calls = new List<string>();
+
+            public override void SetData(object data)
+            {
+                Calls.Add("SetData:" + data);
+            }
+
+            public override void OnShow()
+            {
+                Calls.Add("OnShow");
+            }
+
+            public override void OnHide()
+            {
+                Calls.Add("OnHide");
+            }
+        }
+
         public FrameworkTests()
         {
+            EngineLoop.Reset();
             MessageRouter.Reset();
         }
 
@@ -42,6 +74,80 @@ namespace Pepe.Tests
             MessageRouter.RemoveListener(derived);
             MessageRouter.RaiseMessage(new DerivedMessage());
             Assert.Equal(new[] { "derived" }, received);
+        }
+
+        [Fact]
+        public void ViewModelPropertyChangeUpdatesTheBoundComponent()
+        {
+            GameObject view = new GameObject("view");
+            ColorViewModel viewModel = view.AddComponent<ColorViewModel>();
+            GameObject imageObject = new GameObject("image");
+            imageObject.transform.SetParent(view.transform);
+            Image image = imageObject.AddComponent<Image>();
+            viewModel.Tint.Value = Color.red;
+            // The engine sets serialized fields before Awake; so does this.
+            ColorBinding binding = AddComponentWithField<ColorBinding>(imageObject, "_bindingPropertyName", "Tint");
+            EngineLoop.Step();
+            Assert.Equal(Color.red, image.color);
+
+            viewModel.Tint.Value = Color.blue;
+
+            Assert.Equal(Color.blue, image.color);
+            Assert.NotNull(binding);
+        }
+
+        [Fact]
+        public void ChangeStateMovesBetweenStatesAndTellsTheirViews()
+        {
+            GameObject root = new GameObject("ui");
+            root.SetActive(false);
+            UIConfiguration configuration = root.AddComponent<UIConfiguration>();
+            configuration.Layer = 0;
+            configuration.States.AddRange(new[] { "HOME", "SHOP" });
+            RecordingViewModel home = AddView(root, "HOME");
+            RecordingViewModel shop = AddView(root, "SHOP");
+            UIManager uiManager = root.AddComponent<UIManager>();
+            root.SetActive(true);
+            EngineLoop.Step();
+            List<string> changes = new List<string>();
+            uiManager.OnAfterViewStateChange += (previous, next, layer, context) => changes.Add(previous + ">" + next + "@" + layer);
+
+            uiManager.ChangeState("HOME");
+            uiManager.ChangeState("SHOP", "gems");
+
+            Assert.Equal(new[] { "NONE>HOME@0", "HOME>SHOP@0" }, changes);
+            Assert.Equal(new List<string> { "SHOP" }, uiManager.CurrentStates);
+            Assert.Equal(new[] { "SetData:", "OnShow", "OnHide" }, home.Calls);
+            Assert.Equal(new[] { "SetData:gems", "OnShow" }, shop.Calls);
+            Assert.False(home.gameObject.activeSelf);
+            Assert.True(shop.gameObject.activeSelf);
+        }
+
+        private static RecordingViewModel AddView(GameObject root, string state)
+        {
+            GameObject view = new GameObject(state);
+            view.transform.SetParent(root.transform);
+            view.AddComponent<ViewConfiguration>().ShowOnStateList.Add(state);
+            return view.AddComponent<RecordingViewModel>();
+        }
+
+        private static T AddComponentWithField<T>(GameObject gameObject, string field, object value) where T : Component
+        {
+            bool active = gameObject.activeSelf;
+            gameObject.SetActive(false);
+            T component = gameObject.AddComponent<T>();
+            for (System.Type type = typeof(T); type != null; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (info != null)
+                {
+                    info.SetValue(component, value);
+                    break;
+                }
+            }
+
+            gameObject.SetActive(active);
+            return component;
         }
     }
 }
