@@ -7,7 +7,7 @@ namespace Branevia.Pepe.Common.Util
         /// <summary>
         /// The sprite covers the whole texture with a centred pivot. A null texture gives null.
         /// </summary>
-        public static Sprite CreateSprite(Texture2D texture)
+        public static Sprite CreateSprite(this Texture2D texture)
         {
             if (texture == null)
             {
