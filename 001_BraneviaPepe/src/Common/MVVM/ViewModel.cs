@@ -80,7 +80,7 @@ namespace Branevia.Pepe.Common.MVVM
                 foreach (FieldInfo field in type.GetFields(_fieldFlags | BindingFlags.DeclaredOnly))
                 {
                     if (typeof(IPropertyBinding).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
-                        && !field.FieldType.IsInterface && field.GetValue(this) == null)
+                        && field.FieldType.GetConstructor(Type.EmptyTypes) != null && field.GetValue(this) == null)
                     {
                         field.SetValue(this, Activator.CreateInstance(field.FieldType));
                     }
