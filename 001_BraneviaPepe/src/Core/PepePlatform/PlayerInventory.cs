@@ -647,7 +647,7 @@ namespace Branevia.Pepe.Core.PepePlatform
             
             MessageRouter.RaiseMessage(new LevelUpMessage {
                 Experience = rcvdItems
-                .FirstOrDefault(i => i.Type == EPlayerItemType.Experience),
+                .FirstOrDefault(i => i.Type == EPlayerItemType.Experience) as PlayerItemExperience,
                 ItemDrops = rewardDrops,
                 ModifiedItems = rcvdItems
             });

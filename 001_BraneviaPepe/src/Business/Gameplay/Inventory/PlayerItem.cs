@@ -14,6 +14,11 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
         public int Quantity;
         public string ClientData;
 
+        /// <summary>
+        /// Made by the tutorial on the client, not received from the server.
+        /// </summary>
+        public bool IsTutorialItem;
+
         [NonSerialized]
         private GIModel _gameItem;
 
@@ -46,6 +51,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
 
             Quantity = item.Quantity;
             ClientData = item.ClientData;
+            IsTutorialItem = item.IsTutorialItem;
         }
 
         public override string ToString()

@@ -13,7 +13,6 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
         public string PlayerCharacterId;
         public long StartMillis;
         public long CompleteMillis;
-        public bool IsTutorialItem;
 
         public PlayerItemAction()
         {
@@ -43,7 +42,6 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
             PlayerCharacterId = item.PlayerCharacterId;
             StartMillis = item.StartMillis;
             CompleteMillis = item.CompleteMillis;
-            IsTutorialItem = item.IsTutorialItem;
         }
     }
 }

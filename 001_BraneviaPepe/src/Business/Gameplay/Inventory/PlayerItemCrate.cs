@@ -18,7 +18,6 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
         public ECrateState State;
         public ECrateContestState ContestState;
         public bool Opened;
-        public bool IsTutorialItem;
         public long ReadyAtMillis;
         public string OwnerId;
         public string ContestantId;
@@ -115,7 +114,6 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
             State = crate.State;
             ContestState = crate.ContestState;
             Opened = crate.Opened;
-            IsTutorialItem = crate.IsTutorialItem;
             ReadyAtMillis = crate.ReadyAtMillis;
             OwnerId = crate.OwnerId;
             ContestantId = crate.ContestantId;

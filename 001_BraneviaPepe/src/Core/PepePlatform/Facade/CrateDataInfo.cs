@@ -55,7 +55,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
         /// <summary>
         /// How long the crate takes to open once its timer starts.
         /// </summary>
-        public long TimeToOpenMillis
+        public long OriginalTimeToOpenMillis
         {
             get { return GameItem != null ? GameItem.TimeToOpenMillis : 0; }
         }
@@ -70,7 +70,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
             {
                 if (PlayerItemCrate.ReadyAtMillis <= 0)
                 {
-                    return TimeToOpenMillis;
+                    return OriginalTimeToOpenMillis;
                 }
 
                 return Math.Max(0, PlayerItemCrate.GetTimeToOpen());
@@ -89,7 +89,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
         {
             get
             {
-                long total = TimeToOpenMillis;
+                long total = OriginalTimeToOpenMillis;
                 if (total <= 0)
                 {
                     return _crateFacade.GetCrateCostToOpen(Id);

@@ -8,7 +8,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade {
     /// receiver can show the change rather than only the new total.
     /// </summary>
     public class LevelUpMessage {
-        public PlayerItem Experience;
+        public PlayerItemExperience Experience;
         public List<PlayerItem> NewRegions {
             set;
             get;
