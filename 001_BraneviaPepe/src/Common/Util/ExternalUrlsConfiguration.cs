@@ -20,5 +20,10 @@ namespace Branevia.Pepe.Common.Util
         public string Facebook = "https://www.facebook.com/ExampleGame/";
         public string Twitter = "https://twitter.com/examplegame";
         public string Instagram = "https://www.instagram.com/examplegame/";
+
+        /// <summary>
+        /// Where the player asks for help.
+        /// </summary>
+        public string Support = "mailto:support@studio.example";
     }
 }
