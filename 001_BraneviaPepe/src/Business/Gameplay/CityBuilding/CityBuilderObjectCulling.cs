@@ -72,12 +72,12 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding
             }
         }
 
+        /// <summary>
+        /// Stops culling the canvas; whether it shows is then the caller's.
+        /// </summary>
         public void UnregisterCanvas(Canvas canvas)
         {
-            if (_canvases.Remove(canvas) && canvas != null)
-            {
-                canvas.enabled = true;
-            }
+            _canvases.Remove(canvas);
         }
 
         private void LateUpdate()
