@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Branevia.Pepe.Business.UI.Store
 {
-	public class StoreProduct : ModelReference
+	public class StoreProduct : ProductReference
 	{
 		private GIBaseProduct _baseProduct;
 
