@@ -1,6 +1,7 @@
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Entities;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Events;
+using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Prank.Data;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;

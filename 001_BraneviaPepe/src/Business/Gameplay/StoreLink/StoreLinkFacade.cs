@@ -56,7 +56,7 @@ namespace Branevia.Pepe.Business.Gameplay.StoreLink {
 		/// Picks the first short currency; Gold when nothing is short.
 		/// </summary>
 		private EStoreElement CurrentSessionType(IList<RecipeIngredient> requiredItems) {
-			var insufficientSessions = RecipeChecker.RecipeChecker.GetInsufficientStoreElements(requiredItems);
+			var insufficientSessions = Gameplay.RecipeChecker.RecipeChecker.GetInsufficientStoreElements(requiredItems);
 			return insufficientSessions.Count > 0 ? insufficientSessions.First() : EStoreElement.Gold;
 		}
 

@@ -173,7 +173,7 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
             // Too little gold sends the player to the gold store instead of starting placement.
             if (houseDataInfo.PurchaseCost > houseDataInfo.Gold)
             {
-                _storeLink.LinkToStore(RecipeChecker.EStoreElement.Gold);
+                _storeLink.LinkToStore(Gameplay.RecipeChecker.EStoreElement.Gold);
                 return;
             }
             

@@ -1,3 +1,4 @@
+using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using System.Collections.Generic;
 using Branevia.Pepe.Business.Manager.NotificationBadge;
 using JetBrains.Annotations;

@@ -72,23 +72,23 @@ namespace Branevia.Pepe.Business.UI.Store
 
 			switch (sessionType)
 			{
-				case RecipeChecker.EStoreElement.Gold:
+				case Gameplay.RecipeChecker.EStoreElement.Gold:
 					Title.Value    = _goldTitle;
 					Message.Value  = _goldMessage;
 					Icon.Value     = _goldIcon;
 					break;
-				case RecipeChecker.EStoreElement.Gem:
+				case Gameplay.RecipeChecker.EStoreElement.Gem:
 					Title.Value    = _gemsTitle;
 					Message.Value  = _gemsMessage;
 					Icon.Value     = _gemsIcon;
 					IsGems.Value   = true;
 					break;
-				case RecipeChecker.EStoreElement.NormalTicket:
+				case Gameplay.RecipeChecker.EStoreElement.NormalTicket:
 					Title.Value    = _normalTicketsTitle;
 					Message.Value  = _normalTicketsMessage;
 					Icon.Value     = _normalTicketsIcon;
 					break;
-				case RecipeChecker.EStoreElement.GoldenTicket:
+				case Gameplay.RecipeChecker.EStoreElement.GoldenTicket:
 					Title.Value    = _goldenTicketsTitle;
 					Message.Value  = _goldenTicketsMessage;
 					Icon.Value     = _goldenTicketsIcon;

@@ -1,3 +1,4 @@
+using Branevia.Pepe.Battle.Skills;
 using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.Prank.Setup;
 using Branevia.Pepe.Common.CharacterBuild.Data;

@@ -1,3 +1,4 @@
+using Branevia.Pepe.Misc;
 using System;
 using System.Collections;
 using System.Collections.Generic;
