@@ -62,7 +62,7 @@ namespace Branevia.Pepe.Business.UI {
 
             IsHomeEnabled.Value = _stateManager.CurrentState != GameState.Pranking;
             
-            ShowHomeIcon.Value = _uiFacade.GetLastHomeWorldState() == UIManagerStates.HOME;
+            ShowHomeIcon.Value = _uiFacade.GetLastHomeWorldState() == UIStateConstants.HOME;
         }
 
         private void Initialize() {
@@ -97,14 +97,14 @@ namespace Branevia.Pepe.Business.UI {
             // home.
             var setDefendersHistory = _uiFacade.History[0]
                 .OrderBy(i => i.Order)
-                .FirstOrDefault(i => i.State.Contains(UIManagerStates.SET_DEFENDERS));
+                .FirstOrDefault(i => i.State.Contains(UIStateConstants.SET_DEFENDERS));
             ActivateClose.Value = ((setDefendersHistory == null || setDefendersHistory.Order >= 1) && !_storeLink.ShouldHideHomeButton());
         }
 
         private void CheckBackButtonBehavior() {
             // Back button shows on the set-defenders screen reached from an end of match, or
             // during a store link session.
-            bool isSetDefendersClone = _uiFacade.UiState == UiStateHelper.EndMatch && UIManagerUtils.IsAtUIState(UIManagerStates.SET_DEFENDERS);
+            bool isSetDefendersClone = _uiFacade.UiState == UiStateHelper.EndMatch && UIManagerUtils.IsAtUIState(UIStateConstants.SET_DEFENDERS);
             ActivateLeftDefender.Value = isSetDefendersClone || _storeLink.IsRunning();
         }
 
@@ -138,33 +138,33 @@ namespace Branevia.Pepe.Business.UI {
             if (UIManager.Instance.CurrentStates.Count > 0) {
                 string currentScreen = UIManager.Instance.CurrentStates.Last();
                 switch (currentScreen) {
-                    case UIManagerStates.GACHA:
+                    case UIStateConstants.GACHA:
                         ignoreCount = notificationBadgebadgeManager.GetNotificationValue<GachasNotificationBadgeNode>();
                         break;
-                    case UIManagerStates.SHOP:
+                    case UIStateConstants.SHOP:
                         ignoreCount = notificationBadgebadgeManager.GetNotificationValue<ShopNotificationBadgeNode>();
                         break;
-                    case UIManagerStates.COLLECTION:
+                    case UIStateConstants.COLLECTION:
                         ignoreCount = notificationBadgebadgeManager.GetNotificationValue<CollectionNotificationBadgeNode>();
                         break;
-                    case UIManagerStates.DAILY_GOALS:
+                    case UIStateConstants.DAILY_GOALS:
                         ignoreCount = notificationBadgebadgeManager.GetNotificationValue<DailyGoalsNotificationBadgeNode>();
                         break;
-                    case UIManagerStates.ACHIEVEMENTS:
+                    case UIStateConstants.ACHIEVEMENTS:
                         ignoreCount = notificationBadgebadgeManager.GetNotificationValue<QuestsNotificationBadgeNode>();
                         break;
-                    case UIManagerStates.EVENT_QUESTS:
+                    case UIStateConstants.EVENT_QUESTS:
                         ignoreCount = notificationBadgebadgeManager.GetNotificationValue<EventQuestsNotificationBadgeNode>();
                         break;
-                    case UIManagerStates.BATTLE_LOG:
+                    case UIStateConstants.BATTLE_LOG:
                         ignoreCount = notificationBadgebadgeManager.GetNotificationValue<DefenseLogNotificationBadgeNode>();
                         break;
-                    case UIManagerStates.PRIZE_BATTLE:
+                    case UIStateConstants.PRIZE_BATTLE:
                         ignoreCount = notificationBadgebadgeManager.GetNotificationValue<BattleModesNotificationBadgeNode>();
                         break;
                     // Prize crate and bank manager popup share the bank manager badge.
-                    case UIManagerStates.PRIZE_CRATE:
-                    case UIManagerStates.BANK_MANAGER_POPUP:
+                    case UIStateConstants.PRIZE_CRATE:
+                    case UIStateConstants.BANK_MANAGER_POPUP:
                         ignoreCount = notificationBadgebadgeManager.GetNotificationValue<BankManagerNotificationBadgeNode>();
                         break;
                 }
@@ -183,7 +183,7 @@ namespace Branevia.Pepe.Business.UI {
             _uiFacade.UiState = UiStateHelper.None;
             
             // Returns to whichever home world was last used, as recorded in ShowHomeIcon on show.
-            UIManager.Instance.ChangeState(ShowHomeIcon.Value ? UIManagerStates.HOME : UIManagerStates.CITY_BUILDER);
+            UIManager.Instance.ChangeState(ShowHomeIcon.Value ? UIStateConstants.HOME : UIStateConstants.CITY_BUILDER);
         }
 
         public void BtnBackDefender() {
@@ -192,7 +192,7 @@ namespace Branevia.Pepe.Business.UI {
                 // builder, and nothing else runs.
                 if (_stateManager.CurrentState != GameState.Pranking) {
                     if (!_storeLink.ExitStoreSession()) {
-                        UIManager.Instance.ChangeState(UIManagerStates.CITY_BUILDER);
+                        UIManager.Instance.ChangeState(UIStateConstants.CITY_BUILDER);
                     }
 
                     return;
@@ -200,14 +200,14 @@ namespace Branevia.Pepe.Business.UI {
 
                 // While pranking, the store session stays open on the set-defenders screen so the
                 // end-match handling below can take over.
-                if (!UIManagerUtils.IsAtUIState(UIManagerStates.SET_DEFENDERS)) {
+                if (!UIManagerUtils.IsAtUIState(UIStateConstants.SET_DEFENDERS)) {
                     _storeLink.ExitStoreSession();
                 }
             }
 
-            if (_uiFacade.UiState == UiStateHelper.EndMatch && UIManagerUtils.IsAtUIState(UIManagerStates.SET_DEFENDERS)) {
+            if (_uiFacade.UiState == UiStateHelper.EndMatch && UIManagerUtils.IsAtUIState(UIStateConstants.SET_DEFENDERS)) {
                 UIManager.Instance.DisableLayer(UILayer.DEFAULT);
-                UIManager.Instance.ChangeState(UIManagerStates.CRATES_POPUP);
+                UIManager.Instance.ChangeState(UIStateConstants.CRATES_POPUP);
             }
         }
     }

@@ -161,11 +161,11 @@ namespace Branevia.Pepe.Business.UI.BuildingUpgrade {
             // builder when no origin was given.
             if (_building.MaximumLevel(_playerItemId)) {
                 switch (_uiStateOrigin) {
-                    case UIManagerStates.CHARACTER_MISSIONS:
+                    case UIStateConstants.CHARACTER_MISSIONS:
                         UIManager.Instance.ChangeState(_uiStateOrigin, false, _buildingId);
                         break;
                     
-                    case UIManagerStates.BUILDING_SELECTED:
+                    case UIStateConstants.BUILDING_SELECTED:
                         UIManager.Instance.ChangeState(_uiStateOrigin, false, true);
                         break;
                     
@@ -173,7 +173,7 @@ namespace Branevia.Pepe.Business.UI.BuildingUpgrade {
                         if (!string.IsNullOrEmpty(_uiStateOrigin)) {
                             UIManager.Instance.ChangeState(_uiStateOrigin);
                         } else {
-                            UIManager.Instance.ChangeState(UIManagerStates.CITY_BUILDER);
+                            UIManager.Instance.ChangeState(UIStateConstants.CITY_BUILDER);
                         }
                         break;
                 }

@@ -1,3 +1,4 @@
+using Branevia.Pepe.Business.UI;
 using System.Collections.Generic;
 using Branevia.UI.Base;
 
@@ -10,7 +11,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Queue.Commands
     public class BattleModesChangeStateCommand : ChangeStateFromHomeScreenCommand
     {
         private static readonly List<string> _validStates = new List<string>
-            {UIStates.HOME, "LOADING_01", UIStates.LOADING_ROADRUNNER};
+            {UIStateConstants.HOME, "LOADING_01", UIStateConstants.LOADING_ROADRUNNER};
 
         public BattleModesChangeStateCommand(string uiState) : base(uiState, EQueuePriority.PrioritizedChangeUiState, true)
         {

@@ -1,3 +1,4 @@
+using Branevia.Pepe.Business.UI;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.UI.CharacterManualClaim;
@@ -19,7 +20,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Queue.Commands
         private Pepe.Business.Gameplay.IntegrationFacade.Data.CharacterDataInfo _characterDataInfo;
 
         public CharacterManualClaimQueueCommand(string characterItemId) :
-            base(UIStates.MANUAL_CLAIM, EQueuePriority.ManualClaim)
+            base(UIStateConstants.MANUAL_CLAIM, EQueuePriority.ManualClaim)
         {
             _characterItemId = characterItemId;
             _characterFacade = ServiceFactory.Instance.Resolve<CharacterFacade>();

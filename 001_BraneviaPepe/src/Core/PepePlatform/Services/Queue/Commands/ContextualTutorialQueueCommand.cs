@@ -1,3 +1,4 @@
+using Branevia.Pepe.Business.UI;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
@@ -40,7 +41,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Queue.Commands
         {
             // City builder must be the only UI state, while other target states need only be
             // present.
-            return base.CanExecute() && (_uiState == UIStates.CITY_BUILDER ? UIManagerUtils.IsAtCityBuilderUIStateOnly() :
+            return base.CanExecute() && (_uiState == UIStateConstants.CITY_BUILDER ? UIManagerUtils.IsAtCityBuilderUIStateOnly() :
                        UIManagerUtils.IsAtUIState(_uiState));
         }
 
