@@ -1,119 +1,17 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using Branevia.Util;
-using UnityEngine;
 using UnityEngine.Networking;
 
 namespace Branevia.Pepe.Common.DownloadableAsset
 {
     /// <summary>
-    /// Downloads assets (icons and the like) from an address, each address once: the bytes are
-    /// kept, and each request gets its own converted asset through its callback.
+    /// Downloads assets by URL (icons and banners of the live content) and hands them over
+    /// converted: the handle comes back at once, and the callback gets it once the download ends,
+    /// with a null Asset when it failed. An unloaded handle gets no callback.
     /// </summary>
     public class DownloadableAssetSystem
     {
-        private static DownloadableAssetSystem _instance;
-
-        public static DownloadableAssetSystem Instance
-        {
-            get { return _instance ?? (_instance = new DownloadableAssetSystem()); }
-        }
-
-        private readonly Dictionary<string, byte[]> _downloaded = new Dictionary<string, byte[]>();
-        private readonly Dictionary<string, List<Action<byte[]>>> _pending = new Dictionary<string, List<Action<byte[]>>>();
-        private int _generation;
-
-        /// <summary>
-        /// Starts loading the asset at the address; the callback gets it once it is there. Unload
-        /// the handle when the asset is no longer shown.
-        /// </summary>
-        public IDownloadableAsset<T> LoadAsset<T>(string url, IDownloadableAssetConversion<T> conversion, DownloadableAssetCallback<T> callback)
-        {
-            var handle = new Handle<T>(conversion);
-            GetBytes(url, data =>
-            {
-                if (handle.Unloaded || data == null)
-                {
-                    return;
-                }
-
-                handle.Asset = conversion.Convert(data);
-                if (callback != null)
-                {
-                    callback(handle);
-                }
-            });
-            return handle;
-        }
-
-        /// <summary>
-        /// Forgets every download, and drops the answers of those still running.
-        /// </summary>
-        public void Reset()
-        {
-            _generation++;
-            _downloaded.Clear();
-            _pending.Clear();
-        }
-
-        private void GetBytes(string url, Action<byte[]> onDone)
-        {
-            byte[] data;
-            if (string.IsNullOrEmpty(url))
-            {
-                return;
-            }
-
-            if (_downloaded.TryGetValue(url, out data))
-            {
-                onDone(data);
-                return;
-            }
-
-            List<Action<byte[]>> waiting;
-            if (_pending.TryGetValue(url, out waiting))
-            {
-                waiting.Add(onDone);
-                return;
-            }
-
-            _pending[url] = new List<Action<byte[]>> { onDone };
-            EventProxy.StartCoroutine(Download(url, _generation));
-        }
-
-        private IEnumerator Download(string url, int generation)
-        {
-            var request = UnityWebRequest.Get(url);
-            yield return request.SendWebRequest();
-
-            if (generation != _generation)
-            {
-                yield break;
-            }
-
-            byte[] data = null;
-            if (request.isNetworkError || request.isHttpError)
-            {
-                Debug.LogWarningFormat("[DownloadableAssetSystem] Could not download '{0}': {1}", url, request.error);
-            }
-            else
-            {
-                data = request.downloadHandler.data;
-                _downloaded[url] = data;
-            }
-
-            List<Action<byte[]>> waiting;
-            if (_pending.TryGetValue(url, out waiting))
-            {
-                _pending.Remove(url);
-                foreach (var onDone in waiting)
-                {
-                    onDone(data);
-                }
-            }
-        }
-
         private class Handle<T> : IDownloadableAsset<T>
         {
             private readonly IDownloadableAssetConversion<T> _conversion;
@@ -129,16 +27,74 @@ namespace Branevia.Pepe.Common.DownloadableAsset
 
             public void Unload()
             {
-                if (Unloaded)
+                if (!Unloaded)
                 {
-                    return;
-                }
-
-                Unloaded = true;
-                if (Asset != null)
-                {
+                    Unloaded = true;
                     _conversion.Unload(Asset);
+                    Asset = default(T);
                 }
+            }
+        }
+
+        private static DownloadableAssetSystem _instance;
+
+        private readonly List<IDownloadableAsset> _pending = new List<IDownloadableAsset>();
+
+        public static DownloadableAssetSystem Instance
+        {
+            get { return _instance ?? (_instance = new DownloadableAssetSystem()); }
+        }
+
+        public IDownloadableAsset<T> LoadAsset<T>(string url, IDownloadableAssetConversion<T> conversion, DownloadableAssetCallback<T> callback)
+        {
+            Handle<T> handle = new Handle<T>(conversion);
+            _pending.Add(handle);
+            EventProxy.StartCoroutine(Download(url, conversion, callback, handle));
+            return handle;
+        }
+
+        /// <summary>
+        /// Drops the downloads under way: their handles are unloaded and get no callback.
+        /// </summary>
+        public void Reset()
+        {
+            foreach (IDownloadableAsset handle in _pending.ToArray())
+            {
+                handle.Unload();
+            }
+
+            _pending.Clear();
+        }
+
+        private IEnumerator Download<T>(string url, IDownloadableAssetConversion<T> conversion, DownloadableAssetCallback<T> callback, Handle<T> handle)
+        {
+            byte[] data = null;
+            if (!string.IsNullOrEmpty(url))
+            {
+                using (UnityWebRequest request = UnityWebRequest.Get(url))
+                {
+                    yield return request.SendWebRequest();
+                    if (!request.isNetworkError && !request.isHttpError)
+                    {
+                        data = request.downloadHandler.data;
+                    }
+                }
+            }
+
+            _pending.Remove(handle);
+            if (handle.Unloaded)
+            {
+                yield break;
+            }
+
+            if (data != null && data.Length > 0)
+            {
+                handle.Asset = conversion.Convert(data);
+            }
+
+            if (callback != null)
+            {
+                callback(handle);
             }
         }
     }
