@@ -1,7 +1,5 @@
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
-using Branevia.Pepe.Business.Gameplay.Prank.Util;
 using Branevia.Pepe.Business.Gameplay.StoreLink;
-using Branevia.Pepe.Business.Gameplay.Util;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
@@ -17,7 +15,6 @@ using Frictionless;
 using System.Collections;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
-using Branevia.Pepe.Core.PepePlatform.Analytics.Router;
 
 namespace Branevia.Pepe.Business.Loading
 {

@@ -4,7 +4,6 @@ using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Manager.NotificationBadge;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.Inbox;
-using Branevia.Pepe.Core.PepePlatform.Facade.Player;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 
 namespace Branevia.Pepe.Business.Loading

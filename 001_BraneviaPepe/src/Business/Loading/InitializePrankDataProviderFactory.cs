@@ -1,4 +1,3 @@
-using Branevia.Pepe.Business.Gameplay.Prank.Util;
 using System.Collections;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Branevia.Pepe.Business.Gameplay.Loyalty;
 using Branevia.Pepe.Business.Gameplay.Prank.Data;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
 using Branevia.Pepe.Business.Loading.Steps;

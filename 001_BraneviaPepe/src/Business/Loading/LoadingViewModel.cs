@@ -9,7 +9,6 @@ using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util;
 using Frictionless;
 using JetBrains.Annotations;
-using Cymetec.Translations;
 using UnityEngine;
 
 namespace Branevia.Pepe.Business.Loading

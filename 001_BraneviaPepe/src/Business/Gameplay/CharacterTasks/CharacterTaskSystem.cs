@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Branevia.Pepe.Business.Gameplay.CityBuilding.Buildings;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;

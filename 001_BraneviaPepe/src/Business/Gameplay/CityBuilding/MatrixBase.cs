@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Entities;
-using Branevia.Pepe.Common.Mapping;
 using Frictionless;
 using UnityEngine;
 

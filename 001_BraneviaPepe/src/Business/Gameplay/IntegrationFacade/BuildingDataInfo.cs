@@ -1,22 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Branevia.Pepe.Business.Architecture.Communication;
-using Branevia.Pepe.Business.Architecture.Events;
-using Branevia.Pepe.Business.Common;
-using Branevia.Pepe.Business.Common.Events;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.Gameplay.Inventory;
-using Branevia.Pepe.Business.Rewarding;
-using Branevia.Pepe.Business.Rewarding.Events;
-using Branevia.Pepe.Core.PepePlatform.Common;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Recipes;
-using Branevia.Pepe.Core.PepePlatform.Services.Player.Model;
-using Branevia.Pepe.Core.PepePlatform.Services.Reward.Model;
 using Object = UnityEngine.Object;
 
 namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade

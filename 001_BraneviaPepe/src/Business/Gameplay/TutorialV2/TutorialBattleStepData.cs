@@ -1,8 +1,6 @@
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.TutorialV2.Battle;
 using Branevia.Pepe.Business.UI.UIMessages;
-using Branevia.Pepe.Common.Dialog;
-using Branevia.Pepe.Core.PepePlatform.Services.Battle;
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;

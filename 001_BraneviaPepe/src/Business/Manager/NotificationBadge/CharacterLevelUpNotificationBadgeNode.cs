@@ -6,13 +6,11 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
-using Branevia.Pepe.Business.Gameplay.Level;
 using Branevia.Pepe.Business.Manager.NotificationBadge.Base;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.Inventory;
-using Assets.Scripts.Manager;
 
 using Frictionless;
 

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 
 using Branevia.Messaging;
-using Branevia.Pepe.Business.Extensions;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.Manager.NotificationBadge.Base;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
-using Branevia.Pepe.Core.Game.Manager.Game;
 using Branevia.Pepe.Core.PepePlatform.Services;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests;

@@ -1,7 +1,6 @@
 using System;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.UI.EndMatch;
-using Branevia.Pepe.Business.UI.EndMatch.Data;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Core.Audio;
 using Frictionless;

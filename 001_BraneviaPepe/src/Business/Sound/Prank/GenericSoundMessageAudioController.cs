@@ -1,6 +1,5 @@
 using System;
 using Branevia.Messaging;
-using Branevia.Pepe.Business.UI.EndMatch.Data;
 using UnityEngine;
 
 namespace Branevia.Pepe.Business.Sound.Prank

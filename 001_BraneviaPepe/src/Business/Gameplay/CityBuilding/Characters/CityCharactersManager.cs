@@ -11,7 +11,6 @@ using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
-using Branevia.Pepe.Business.Manager.TransactionManager;
 using Branevia.Pepe.Business.UI.CharacterEvolution;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.AssetBundleSystem;

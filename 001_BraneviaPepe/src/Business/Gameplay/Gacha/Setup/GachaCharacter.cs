@@ -1,4 +1,3 @@
-using Branevia.Pepe.Common.Extensions.Level.Gacha;
 using UnityEngine;
 
 namespace Branevia.Pepe.Business.Gameplay.Gacha.Setup

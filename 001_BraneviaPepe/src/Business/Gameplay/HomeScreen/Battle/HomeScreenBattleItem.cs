@@ -1,4 +1,3 @@
-using Branevia.MVP;
 using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.Leaderboards;

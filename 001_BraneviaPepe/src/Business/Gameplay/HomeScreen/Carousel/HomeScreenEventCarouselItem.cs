@@ -5,7 +5,6 @@ using Branevia.Pepe.Business.Manager.DeepLink;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents;
 using Branevia.Pepe.Core.PepePlatform.Services.LiveOps;
-using Branevia.Pepe.Core.PepePlatform.Services.ServiceStubs;
 using Frictionless;
 using System.Collections.Generic;
 using UnityEngine;

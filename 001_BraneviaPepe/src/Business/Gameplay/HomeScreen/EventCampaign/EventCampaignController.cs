@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Messaging;
-using Branevia.Pepe.Budget;
 using Branevia.Pepe.Business.Gameplay.Inventory.Campaign;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Core.PepePlatform.Services.BattleMode;

@@ -2,7 +2,6 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Inventory.Campaign;
 using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps;
-using Branevia.Pepe.Business.Gameplay.Notifications.Campaign;
 using Branevia.Pepe.Business.Manager;
 using Branevia.Pepe.Business.Manager.NotificationBadge;
 using Branevia.Pepe.Business.Manager.NotificationBadge.Campaign;

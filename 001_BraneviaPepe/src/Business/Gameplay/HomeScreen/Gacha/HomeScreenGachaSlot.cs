@@ -1,14 +1,11 @@
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.Inventory;
-using Branevia.Pepe.Business.Gameplay.Shop.Gacha;
 using Branevia.Pepe.Business.Manager.NotificationBadge;
-using Branevia.Pepe.Business.Manager.NotificationBadge.Gachas;
 using Branevia.Pepe.Business.UI.Common;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Common.Events;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Core.PepePlatform.Facade;
-using Branevia.Pepe.Core.PepePlatform.Services.Gacha.Gui;
 using Frictionless;
 using UnityEngine;
 

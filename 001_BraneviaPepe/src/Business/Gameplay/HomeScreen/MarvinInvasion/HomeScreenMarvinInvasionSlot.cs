@@ -3,7 +3,6 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.Inventory.Campaign;
 using Branevia.Pepe.Business.Manager.NotificationBadge;
 using Branevia.Pepe.Business.Manager.NotificationBadge.Campaign;
-using Branevia.Pepe.Business.UI.Dialogs;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Common.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;

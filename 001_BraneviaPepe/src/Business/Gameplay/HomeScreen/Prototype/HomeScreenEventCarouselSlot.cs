@@ -1,5 +1,4 @@
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Carousel;
-using Branevia.UI.HomeScreen;
 using UnityEngine;
 
 namespace Branevia.Pepe.Business.Gameplay.HomeScreen.Prototype

@@ -3,7 +3,6 @@
 
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Manager.NotificationBadge;
-using Branevia.Pepe.Business.UI.Dialogs;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.UI.Base;
 

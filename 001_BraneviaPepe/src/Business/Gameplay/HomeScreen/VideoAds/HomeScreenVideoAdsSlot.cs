@@ -1,7 +1,6 @@
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.Util.UI;
-using Branevia.Pepe.Core.Util.Timer;
 using Branevia.Pepe.Core.PepePlatform.Services.Advertisement;
 using Branevia.UI.Base;
 using Branevia.Util;

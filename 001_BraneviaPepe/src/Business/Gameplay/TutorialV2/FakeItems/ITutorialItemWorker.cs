@@ -1,4 +1,3 @@
-using Branevia.Pepe.Business.Gameplay.Entity.ItemDrop.Data;
 using Branevia.Pepe.Core.PepePlatform.Mission;
 
 namespace Branevia.Pepe.Business.Gameplay.TutorialV2.FakeItems

@@ -4,7 +4,6 @@ using LitJson;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
-using Branevia.Pepe.Business.Gameplay.NewPrank.Helpers;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 
 namespace Branevia.Pepe.Business.Gameplay.TutorialV2.FakeItems

@@ -1,4 +1,3 @@
-using Branevia.Pepe.Business.Gameplay.UriConstants;
 
 namespace Branevia.Pepe.Business.Manager.DeepLink.Parser
 {

@@ -1,4 +1,3 @@
-using Branevia.Business.Manager.DeepLink.Data;
 using Branevia.DataStructures;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Manager.DeepLink.Commands;
