@@ -114,10 +114,10 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView
 		public void AddCharacter(string sceneObjectIdentifier, string characterId, string characterName,
 			int characterSkin, EPrankTeam team, int teamOrder, Action<ISceneObject> callback)
 		{
-			var addCallback = team == EPrankTeam.Attacker ?
+			var addCallback = team == EPrankTeam.Team1 ?
 				(Action<int, string, CharacterData>)_prankViewManager.AddAttacker :
 				_prankViewManager.AddDefender;
-			var layer = team == EPrankTeam.Attacker ?
+			var layer = team == EPrankTeam.Team1 ?
 				PrankViewConstants.AttackerSceneLayer :
 				PrankViewConstants.DefenderSceneLayer;
 

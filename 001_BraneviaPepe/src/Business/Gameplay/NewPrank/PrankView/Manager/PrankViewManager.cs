@@ -8,7 +8,6 @@ using Branevia.Pepe.Battle.Skills;
 using Branevia.Pepe.Battle.Skills.Effect;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Loader.Data;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Animation;
-using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Background;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Character;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.CameraView;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback;

@@ -116,7 +116,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Reaction
             if (reactionDictionary.TryGetValue(reactionType, out string reaction) && !string.IsNullOrEmpty(reaction))
             {
                 _executingReaction.Add(characterId);
-                _animationManager.PlayAnimation(characterId, reaction, blend: false, needToWait: needToWait);
+                _animationManager.PlayAnimation(characterId, reaction, useBlend: false, needToWait: needToWait);
             }
         }
 

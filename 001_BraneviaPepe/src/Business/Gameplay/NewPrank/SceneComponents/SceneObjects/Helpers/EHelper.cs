@@ -49,7 +49,8 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.
         Def_Area_Stage,
         Def_Area,
         Atk_Area_Stage,
-        Atk_Area
+        Atk_Area,
+        Undefined
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using Branevia.Pepe.Business.Gameplay.NewPrank.Config;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Components;
 using Branevia.Pepe.Business.Gameplay.NewPrank.Skills;
 using JetBrains.Annotations;

@@ -78,14 +78,14 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback.Pa
                     dispatcherData.AnimationManager.PlayAnimation(SceneObject.Identifier, "stunned", true, false);
             }
 
-            if (_sourceEvent == EActiveEffectEvent.ActiveEffectApplied)
+            if (_sourceEvent == EActiveEffectEvent.Apply)
                 dispatcherData.BattleEffectFeedbackManager.PlayEffectFeedback(StatusEffectType.ToString(), SceneObject, ChangeCount);
         }
 
         private static EBuffPolarity GetBuffPolarity(EStatusEffectType statusEffectType)
         {
             return EStatusEffectSetExtensionMethods.Contains(EStatusEffectSet.PositiveStatusEffects, statusEffectType)
-                ? EBuffPolarity.Positive : EBuffPolarity.Negative;
+                ? EBuffPolarity.Buff : EBuffPolarity.Debuff;
         }
     }
 }
