@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Branevia.Pepe.Battle;
+using Branevia.Pepe.Battle.DataImport.Json;
+using Branevia.Pepe.Battle.Flow;
+using Branevia.Pepe.Battle.Flow.Events;
+using Branevia.Pepe.Battle.Model;
+using Xunit;
+
+namespace Pepe.Tests
+{
+    public class BattleTests
+    {
+        /// <summary>
+        /// Reads JSON with the engine's JsonUtility, as the program's UnityJsonParserWrapper does
+        /// (that class joins the build with PrankDataProviderFactory.cs, which waits for the static
+        /// content managers).
+        /// </summary>
+        private class JsonUtilityParser : IJsonParser
+        {
+            public T FromJson<T>(string json) => UnityEngine.JsonUtility.FromJson<T>(json);
+        }
+
+        /// <summary>
+        /// The battle data the program ships, read the way PrankDataProviderFactory reads it.
+        /// </summary>
+        private static JsonPrankDataProvider LoadBattleData()
+        {
+            string folder = Path.Combine(FindRepositoryRoot(), "001_BraneviaPepe", "StreamingAssets");
+            return new JsonPrankDataProvider(Path.Combine(folder, "PrankStatsData", "Content", "temp_combat_attributes_v2.json"),
+                Path.Combine(folder, "PrankSkillsData", "Content") + Path.DirectorySeparatorChar, new JsonUtilityParser());
+        }
+
+        private static string FindRepositoryRoot()
+        {
+            DirectoryInfo directory = new DirectoryInfo(System.AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(directory.FullName, "Pepe.sln")))
+            {
+                directory = directory.Parent;
+            }
+            return directory.FullName;
+        }
+
+        private static BattleTeam Team(params string[] characterIds)
+        {
+            int count = characterIds.Length;
+            return new BattleTeam
+            {
+                CharacterIds = characterIds,
+                CharacterNames = characterIds.Select(x => x.Substring(x.IndexOf('_') + 1)).ToArray(),
+                Regions = Enumerable.Repeat("region_city", count).ToArray(),
+                Levels = Enumerable.Repeat(1, count).ToArray(),
+                Qualities = Enumerable.Repeat(1, count).ToArray(),
+                Evolutions = Enumerable.Repeat(0, count).ToArray()
+            };
+        }
+
+        /// <summary>
+        /// Starts a battle of brawler and sneak against guard; every flow event the battle raises
+        /// is collected in events.
+        /// </summary>
+        private static BattleInstance StartBattle(List<BasePrankFlowEvent> events)
+        {
+            var data = new BattleInstanceData(Team("hero_brawler", "hero_sneak"), Team("hero_guard"), 20240601, null, "region_city", LoadBattleData());
+            var battle = new BattleInstance(data);
+            battle.BattleEvent += (sender, e) => events.Add(e.PrankFlowEvent);
+            battle.StartBattle();
+            return battle;
+        }
+
+        [Fact]
+        public void BattleFromDataRunsToTheEndAndNamesTheTeamStillStanding()
+        {
+            var events = new List<BasePrankFlowEvent>();
+            BattleInstance battle = StartBattle(events);
+
+            int inputs = 0;
+            while (battle.BattleState != EBattleState.Ended)
+            {
+                Assert.Equal(EBattleState.WaitingForInput, battle.BattleState);
+                Assert.True(inputs < 200, "the battle does not end");
+
+                var input = (WaitForInputPrankFlowEvent) events.Last(x => x is WaitForInputPrankFlowEvent);
+                PrankCharacter owner = input.TurnOwner;
+                PrankActiveSkill skill = owner.ActiveSkills.Last(x => x.IsAvailable(owner.IsSilenced));
+                input.Input(input.ValidTargets[0], skill.Id);
+                inputs++;
+            }
+
+            Assert.Equal(inputs, battle.BattleInputs.Count);
+            Assert.Contains(events, x => x is CharacterSkillPrankFlowEvent);
+            Assert.Contains(events, x => x is KOPrankFlowEvent);
+
+            bool team1Standing = battle.PrankModel.Team1.Any(x => !x.IsKnockedOut);
+            bool team2Standing = battle.PrankModel.Team2.Any(x => !x.IsKnockedOut);
+            Assert.NotEqual(team1Standing, team2Standing);
+            Assert.Equal(team1Standing ? EPrankTeam.Team1 : EPrankTeam.Team2, battle.GetWinnerTeam());
+        }
+
+        [Fact]
+        public void SkillTheTurnOwnerDoesNotHoldPassesTheTurnWithoutEffect()
+        {
+            var events = new List<BasePrankFlowEvent>();
+            BattleInstance battle = StartBattle(events);
+
+            var input = (WaitForInputPrankFlowEvent) events.Last();
+            PrankCharacter owner = input.TurnOwner;
+            PrankCharacter target = input.ValidTargets[0];
+            string otherSkill = target.ActiveSkills[0].Id;
+            Assert.DoesNotContain(owner.ActiveSkills, x => x.Id == otherSkill);
+            int targetHealth = target.Stats.Health.CurrentValue;
+            int[] cooldowns = owner.ActiveSkills.Select(x => x.CurrentCooldown).ToArray();
+            events.Clear();
+
+            input.Input(target, otherSkill);
+
+            // The input is recorded, no skill runs and no cooldown starts; the flow moves on to the
+            // next turn, which waits for input again.
+            Assert.Equal(otherSkill, battle.BattleInputs.Single().SkillId);
+            Assert.DoesNotContain(events, x => x is CharacterSkillPrankFlowEvent);
+            Assert.Equal(targetHealth, target.Stats.Health.CurrentValue);
+            Assert.Equal(cooldowns, owner.ActiveSkills.Select(x => x.CurrentCooldown).ToArray());
+            Assert.Contains(events, x => x is StateChangePrankFlowEvent change && change.FromState == EPrankFlowState.Prank && change.ToState == EPrankFlowState.TurnEnd);
+            Assert.Equal(EBattleState.WaitingForInput, battle.BattleState);
+            Assert.IsType<WaitForInputPrankFlowEvent>(events.Last());
+        }
+    }
+}
