@@ -1,0 +1,12 @@
+// The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
+using Pepe.Client.Services.Common;
+
+namespace Pepe.Client.Services.Transport.Data.Game.Config.Alliance
+{
+    public class TAllianceConfig : ThriftStruct
+    {
+        [ThriftField(1)] public string Id { get; set; }
+        [ThriftField(2)] public int MaxAllianceSize { get; set; }
+        [ThriftField(3)] public string Name { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+// The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
+using Pepe.Client.Services.Common;
+
+namespace Pepe.Client.Services.Transport.Data.Game.Config.Character
+{
+    public class TCharacterConfig : ThriftStruct
+    {
+        [ThriftField(1)] public string Id { get; set; }
+        [ThriftField(2)] public int LevelCap { get; set; }
+        [ThriftField(3)] public int MaximumQuality { get; set; }
+        [ThriftField(4)] public string Name { get; set; }
+    }
+}

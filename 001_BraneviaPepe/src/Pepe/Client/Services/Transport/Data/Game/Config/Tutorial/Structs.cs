@@ -1,0 +1,14 @@
+// The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
+using System.Collections.Generic;
+using Pepe.Client.Services.Common;
+
+namespace Pepe.Client.Services.Transport.Data.Game.Config.Tutorial
+{
+    public class TTutorialConfig : ThriftStruct
+    {
+        [ThriftField(1)] public string Id { get; set; }
+        [ThriftField(2)] public string Metadata { get; set; }
+        [ThriftField(3)] public string Name { get; set; }
+        [ThriftField(4)] public List<string> TutorialSteps { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+// The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
+using System.Collections.Generic;
+using Pepe.Client.Services.Common;
+using Pepe.Client.Services.Transport.Data.Game.Config.Asset;
+
+namespace Pepe.Client.Services.Transport.Data.Game.Item.LevelCurve.Rewarded
+{
+    public class TRewardedLevelCurve : ThriftStruct
+    {
+        [ThriftField(1)] public Dictionary<TEAssetType, string> AssetsMap { get; set; }
+        [ThriftField(2)] public string Id { get; set; }
+        [ThriftField(3)] public int MaxLevel { get; set; }
+        [ThriftField(4)] public string Name { get; set; }
+        [ThriftField(5)] public short RequiredPlayerLevel { get; set; }
+        [ThriftField(6)] public Dictionary<short, TRewardedLevelCurveEntry> RewardedLevelCurveEntries { get; set; }
+    }
+
+    public class TRewardedLevelCurveEntry : ThriftStruct
+    {
+        [ThriftField(1)] public string RewardReference { get; set; }
+        [ThriftField(2)] public int Value { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+// The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
+using System.Collections.Generic;
+using Pepe.Client.Services.Common;
+using Pepe.Client.Services.Transport.Data.Game.Config.Asset;
+
+namespace Pepe.Client.Services.Transport.Data.Game.Item.Placeable.Building.House
+{
+    public class THouse : ThriftStruct
+    {
+        [ThriftField(1)] public Dictionary<TEAssetType, string> AssetsMap { get; set; }
+        [ThriftField(2)] public int CoordX { get; set; }
+        [ThriftField(3)] public int CoordZ { get; set; }
+        [ThriftField(4)] public string Id { get; set; }
+        [ThriftField(5)] public string Name { get; set; }
+        [ThriftField(6)] public List<string> OwnerIds { get; set; }
+        [ThriftField(7)] public List<string> RelatedRegionList { get; set; }
+        [ThriftField(8)] public short RequiredPlayerLevel { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+// The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
+using System.Collections.Generic;
+using Pepe.Client.Services.Common;
+using Pepe.Client.Services.Transport.Data.Player.Persisted.Battle;
+using Pepe.Client.Services.Transport.Data.Utils;
+
+namespace Pepe.Client.Services.Transport.Data.Player.Item.BattleLog
+{
+    public class TPlayerDefenseLogEntry : ThriftStruct
+    {
+        [ThriftField(1)] public int AttackerLevel { get; set; }
+        [ThriftField(2)] public string AttackerName { get; set; }
+        [ThriftField(3)] public string BankId { get; set; }
+        [ThriftField(4)] public long CreatedOn { get; set; }
+        [ThriftField(5)] public List<TItemDrop> DefenderReward { get; set; }
+        [ThriftField(6)] public string Id { get; set; }
+        [ThriftField(7)] public int NumberOfStars { get; set; }
+        [ThriftField(8)] public List<TPlayerCharacterSnapshot> AttackerCharacters { get; set; }
+        [ThriftField(9)] public List<TPlayerCharacterSnapshot> DefenderCharacters { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+// The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
+using System.Collections.Generic;
+using Pepe.Client.Services.Common;
+
+namespace Pepe.Client.Services.Transport.Data.Player.Item.Region
+{
+    public class TListPlayerRegionResponse : ThriftStruct
+    {
+        [ThriftField(1)] public List<TPlayerRegion> PlayerRegionList { get; set; }
+    }
+
+    public class TPlayerRegion : ThriftStruct
+    {
+        [ThriftField(1)] public string ClientData { get; set; }
+        [ThriftField(2)] public string Id { get; set; }
+        [ThriftField(3)] public string ItemId { get; set; }
+        [ThriftField(4)] public int Quantity { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+// The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
+using Pepe.Client.Services.Common;
+
+namespace Pepe.Client.Services.Transport.Data.Utils
+{
+    public class TItemDrop : ThriftStruct
+    {
+        [ThriftField(1)] public int Amount { get; set; }
+        [ThriftField(2)] public bool IsSpecial { get; set; }
+        [ThriftField(3)] public string ItemId { get; set; }
+    }
+}

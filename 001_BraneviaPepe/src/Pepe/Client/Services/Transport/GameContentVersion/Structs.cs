@@ -1,0 +1,27 @@
+// The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
+using System.Collections.Generic;
+using Pepe.Client.Services.Common;
+
+namespace Pepe.Client.Services.Transport.GameContentVersion
+{
+    public enum TEGameContentType
+    {
+        FreeToPlayTutorialV2 = 1,
+    }
+
+    public class TGameContentInfo : ThriftStruct
+    {
+        [ThriftField(1)] public string CdnPath { get; set; }
+        [ThriftField(2)] public Dictionary<TEGameContentType, string> GameContentVersion { get; set; }
+    }
+
+    public class TGetGameContentVersionConfigRequest : ThriftStruct
+    {
+        [ThriftField(1)] public string ClientVersion { get; set; }
+    }
+
+    public class TGetGameContentVersionConfigResponse : ThriftStruct
+    {
+        [ThriftField(1)] public TGameContentInfo GameContentInfo { get; set; }
+    }
+}

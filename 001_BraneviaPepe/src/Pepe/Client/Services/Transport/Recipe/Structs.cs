@@ -1,0 +1,13 @@
+// The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
+using System.Collections.Generic;
+using Pepe.Client.Services.Common;
+using Pepe.Client.Services.Transport.Data.Utils;
+
+namespace Pepe.Client.Services.Transport.Recipe
+{
+    public class TProcessRecipeResponse : ThriftStruct
+    {
+        [ThriftField(1)] public List<TItemDrop> ItemDrops { get; set; }
+        [ThriftField(2)] public List<string> ModifiedPlayerModelIds { get; set; }
+    }
+}
