@@ -718,7 +718,7 @@ namespace Branevia.Pepe.Core.PepePlatform
         {
             // A null RemovedItemsIds is passed on as null, which CacheUpdate treats the same as an
             // empty list.
-            return CacheUpdate(Thrift2PlayerItem(obj.ModifiedModels), (ICollection<string>) obj.RemovedItemsIds == null ? null : obj.RemovedItemsIds.ToList());
+            return CacheUpdate(Thrift2PlayerItem(obj.ModifiedPlayerModels), (ICollection<string>) obj.RemovedItemsIds == null ? null : obj.RemovedItemsIds.ToList());
         }
 
         /// <summary>

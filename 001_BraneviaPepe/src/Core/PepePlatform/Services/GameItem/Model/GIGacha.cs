@@ -14,7 +14,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         {
             AssetsMap = GameItemUtilities.CreateAssetMap(obj.AssetsMap);
 
-            Type = obj.Type;
+            Type = (EGachaWedgeType)obj.Type;
         }
     }
 
