@@ -7,7 +7,7 @@ namespace Branevia.Pepe.Battle.Common
     /// A List that returns itself to a per-type static pool on Dispose; use with using and don't
     /// keep references after disposal.
     /// </summary>
-    internal class PooledList<T> : List<T>, IDisposable
+    public class PooledList<T> : List<T>, IDisposable
     {
         private PooledList(int capacity): base(capacity) {}
 

@@ -21,6 +21,7 @@ using Branevia.Pepe.Business.Gameplay.Prank.Data;
 using Frictionless;
 using UnityEngine;
 using Cymetec;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Common.Assets {
     public class AssetFacade {

@@ -8,6 +8,7 @@ using Branevia.Util;
 using UnityEngine;
 using Branevia.Pepe.Common.Character.VO;
 using Frictionless;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Common.CharacterBuild
 {
@@ -204,8 +205,8 @@ namespace Branevia.Pepe.Common.CharacterBuild
             {
                 _freeMethod = freeMethod;
                 Id = id;
-                AssetHandleList = Branevia.DataStructures.PooledList<Branevia.Pepe.Common.AssetBundleSystem.IAssetHandle>.Get();
-                InstanceHandleList = Branevia.DataStructures.PooledList<Branevia.Pepe.Common.AssetBundleSystem.IInstanceHandle<UnityEngine.GameObject>>.Get();
+                AssetHandleList = Branevia.Pepe.Battle.Common.PooledList<Branevia.Pepe.Common.AssetBundleSystem.IAssetHandle>.Get();
+                InstanceHandleList = Branevia.Pepe.Battle.Common.PooledList<Branevia.Pepe.Common.AssetBundleSystem.IInstanceHandle<UnityEngine.GameObject>>.Get();
             }
 
             public string Id { get; private set; }

@@ -7,6 +7,7 @@ using Branevia.DataStructures;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.CharacterBuild;
 using Frictionless;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.Gacha {
 	/// <summary>

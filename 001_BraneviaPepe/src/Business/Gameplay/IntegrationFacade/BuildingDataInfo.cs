@@ -292,7 +292,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
         {
             // A pooled list avoids allocating on every HasAnyAvailableOwner read; disposing
             // returns it to the pool.
-            using (var owners = Branevia.DataStructures.PooledList<CharacterDataInfo>.Get())
+            using (var owners = Branevia.Pepe.Battle.Common.PooledList<CharacterDataInfo>.Get())
             {
                 GetOwnersNonAlloc(owners);
                 for (var i = 0; i < owners.Count; ++i)

@@ -21,6 +21,7 @@ using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Util;
 using UnityEngine;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
 {

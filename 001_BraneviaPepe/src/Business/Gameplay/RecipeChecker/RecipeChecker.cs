@@ -5,6 +5,7 @@ using Branevia.Pepe.Core.PepePlatform.Facade.Store;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Recipes;
 using Branevia.Util;
 using Frictionless;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.RecipeChecker
 {

@@ -4,6 +4,7 @@ using Branevia.Pepe.Business.Manager.NotificationBadge.Base;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Frictionless;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Manager.NotificationBadge
 {

@@ -3,6 +3,7 @@ using Branevia.DataStructures;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Manager.NotificationBadge.Base;
 using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Manager.NotificationBadge
 {

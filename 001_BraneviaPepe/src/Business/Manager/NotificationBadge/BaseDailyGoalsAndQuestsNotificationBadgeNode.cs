@@ -5,6 +5,7 @@ using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Manager.NotificationBadge.Base;
 using Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests;
 using Frictionless;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Manager.NotificationBadge
 {

@@ -8,6 +8,7 @@ using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Core.PepePlatform.Facade.Store;
 using Frictionless;
 using UnityEngine;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Manager.NotificationBadge
 {

@@ -7,6 +7,7 @@ using Branevia.Pepe.Business.Manager.NotificationBadge.Base;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Manager.NotificationBadge
 {

@@ -8,6 +8,7 @@ using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.Store;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Frictionless;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Manager.NotificationBadge
 {

@@ -25,6 +25,7 @@ using Branevia.Pepe.Common.Util.UI;
 using Branevia.DataStructures;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Util;
 using Branevia.Util;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.UI.Bank
 {

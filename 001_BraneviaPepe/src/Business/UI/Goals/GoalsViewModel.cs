@@ -203,7 +203,7 @@ namespace Branevia.Pepe.Business.UI.Goals
                 
                 // The pooled list is returned to the pool on dispose. Its items are copied into
                 // the output with AddRange before that happens.
-                using (var eventQuestCards = Branevia.DataStructures.PooledList<EventQuestItemViewModelData>.Get())
+                using (var eventQuestCards = Branevia.Pepe.Battle.Common.PooledList<EventQuestItemViewModelData>.Get())
                 {
                     if (isBeforeQuestCompletedCard)
                     {

@@ -20,6 +20,7 @@ using Frictionless;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.UI.TopBar
 {

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Serialization;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Common.CharacterPostprocessor.Components
 {

@@ -22,6 +22,7 @@ using Branevia.UI.Base;
 using Branevia.DataStructures;
 using Frictionless;
 using UnityEngine;
+using Branevia.Pepe.Battle.Common;
 #pragma warning disable 618
 
 namespace Branevia.Pepe.Core.PepePlatform.Facade

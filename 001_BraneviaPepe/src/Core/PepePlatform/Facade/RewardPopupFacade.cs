@@ -11,6 +11,7 @@ using Branevia.Pepe.Core.TriggerableController;
 using Branevia.UI.Base;
 using Frictionless;
 using Branevia.DataStructures;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Core.PepePlatform.Facade
 {

@@ -14,6 +14,7 @@ using Branevia.Pepe.Business.Loading;
 using Branevia.Util;
 
 using UnityEngine;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.Maestro
 {

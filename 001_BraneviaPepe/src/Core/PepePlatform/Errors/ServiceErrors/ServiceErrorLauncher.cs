@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Branevia.DataStructures;
 using Pepe.Client.Services.Common.Model.Response;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors
 {

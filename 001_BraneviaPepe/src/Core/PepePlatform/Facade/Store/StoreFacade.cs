@@ -28,6 +28,7 @@ using JetBrains.Annotations;
 using Branevia.DataStructures;
 using Branevia.DataStructures.Utilities;
 using Branevia.DataStructures.Utilities.Sorting;
+using Branevia.Pepe.Battle.Common;
 
 
 namespace Branevia.Pepe.Core.PepePlatform.Facade.Store

@@ -24,6 +24,7 @@ using PusherClient;
 using Thrift.Protocol;
 using UnityEngine;
 using MiniJSON = PusherClient.MiniJSON.Json;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.Chat {
     public class ChatServiceOnline : BaseChatService  {

@@ -13,6 +13,7 @@ using Pepe.Client.Services.Transport.Data.Utils;
 using Pepe.Client.Services.Transport.Inbox;
 using Pepe.Client.Services.Transport.Inbox.Claim;
 using Thrift.Protocol;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.Inbox
 {

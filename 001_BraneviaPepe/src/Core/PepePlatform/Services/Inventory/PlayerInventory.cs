@@ -107,6 +107,7 @@ using Pepe.Client.Services.Transport.Recipe.Placeable.Building;
 using Pepe.Client.Services.Transport.Simple;
 using Thrift.Protocol;
 using UnityEngine;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.Inventory
 {

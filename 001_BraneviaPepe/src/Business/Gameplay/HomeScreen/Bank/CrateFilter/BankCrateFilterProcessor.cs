@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Branevia.DataStructures;
 using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.HomeScreen.Bank.CrateFilter
 {

@@ -8,6 +8,7 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.Messages;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Audio;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Reaction;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.InputHandler
 {

@@ -7,6 +7,7 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Components;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Helpers;
 using Branevia.Pepe.Business.Gameplay.NewPrank.Exceptions.PrankView;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Scene
 {

@@ -4,6 +4,7 @@ using Branevia.DataStructures;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Components;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.CommandHandler.CommandProcessors
 {

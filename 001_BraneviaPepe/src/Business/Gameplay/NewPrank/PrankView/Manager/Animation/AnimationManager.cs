@@ -6,6 +6,7 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Scene;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Components;
 using UnityEngine;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Animation
 {

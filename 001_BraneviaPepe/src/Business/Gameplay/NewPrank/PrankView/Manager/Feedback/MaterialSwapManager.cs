@@ -6,6 +6,7 @@ using Branevia.Util;
 using Branevia.Pepe.Common.Util.Collections;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
 using UnityEngine;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
 {

@@ -7,6 +7,7 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Comp
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Helpers;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Props;
 using UnityEngine;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Props
 {

@@ -9,6 +9,7 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Help
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Spawners;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Stages;
 using UnityEngine;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Scene
 {

@@ -12,6 +12,7 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.Setup;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Frictionless;
 using UnityEngine;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.UI
 {

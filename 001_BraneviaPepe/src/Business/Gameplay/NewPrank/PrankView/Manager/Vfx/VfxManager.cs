@@ -9,6 +9,7 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Vfx;
 using Branevia.Util;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Vfx
 {
