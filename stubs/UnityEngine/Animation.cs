@@ -11,15 +11,6 @@ namespace UnityEngine
         CullCompletely = 2
     }
 
-    public enum WrapMode
-    {
-        Once = 1,
-        Loop = 2,
-        PingPong = 4,
-        Default = 0,
-        ClampForever = 8
-    }
-
     [Serializable]
     public struct Keyframe
     {
@@ -59,9 +50,6 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
         }
 
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-            => new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-
         public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
 
         public int AddKey(Keyframe key)
@@ -98,9 +86,7 @@ namespace UnityEngine
         public string functionName { get; set; }
         public float time { get; set; }
         public string stringParameter { get; set; }
-        public float floatParameter { get; set; }
         public int intParameter { get; set; }
-        public Object objectReferenceParameter { get; set; }
     }
 
     public sealed class AnimationClip : Object
@@ -110,8 +96,6 @@ namespace UnityEngine
         public float length { get; set; }
         public float frameRate { get; set; } = 60f;
         public bool legacy { get; set; }
-        public WrapMode wrapMode { get; set; }
-        public bool isLooping => wrapMode == WrapMode.Loop;
         public AnimationEvent[] events
         {
             get => animationEvents.ToArray();
@@ -187,11 +171,6 @@ namespace UnityEngine
             overridesList.Clear();
             overridesList.AddRange(overrides);
         }
-
-        public void ApplyOverrides(IList<KeyValuePair<AnimationClip, AnimationClip>> overridesList)
-        {
-            foreach (var pair in overridesList) this[pair.Key] = pair.Value;
-        }
     }
 
     public struct AnimatorStateInfo
@@ -201,13 +180,11 @@ namespace UnityEngine
         internal float m_Length;
 
         public int fullPathHash => m_Name;
-        public int shortNameHash => m_Name;
         public float normalizedTime => m_NormalizedTime;
         public float length => m_Length;
         public float speed => 1f;
         public bool loop => false;
         public bool IsName(string name) => Animator.StringToHash(name) == m_Name;
-        public bool IsTag(string tag) => false;
     }
 
     public struct AnimatorClipInfo
@@ -241,16 +218,12 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
         public AnimatorCullingMode cullingMode { get; set; }
-        public bool applyRootMotion { get; set; }
         public bool isInitialized => isActiveAndEnabled && runtimeAnimatorController != null;
-        public bool hasBoundPlayables => false;
 
         T Get<T>(int id) => parameters.TryGetValue(id, out object v) && v is T t ? t : default;
 
         public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
         public void SetTrigger(int id) => parameters[id] = true;
-        public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
-        public void ResetTrigger(int id) => parameters[id] = false;
         public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => parameters[id] = value;
         public bool GetBool(string name) => Get<bool>(StringToHash(name));
@@ -290,7 +263,6 @@ namespace UnityEngine
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 }

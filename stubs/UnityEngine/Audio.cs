@@ -17,9 +17,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         /// <summary>Playing from Play until the clip's length has passed (or Stop); a looping source plays until Stop.</summary>
@@ -34,7 +31,6 @@ namespace UnityEngine
         public void Play() => startedAt = Time.time;
         public void Stop() => startedAt = -1f;
         public void Pause() => startedAt = -1f;
-        public void UnPause() => startedAt = Time.time;
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }

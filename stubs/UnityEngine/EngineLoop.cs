@@ -521,13 +521,6 @@ namespace UnityEngine
                 if (e.owner == (object)owner && (method == null || e.method == method)) e.cancelled = true;
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in invokes)
-                if (!e.cancelled && e.owner == (object)owner && (method == null || e.method == method)) return true;
-            return false;
-        }
-
         static void RunInvokes()
         {
             foreach (InvokeEntry e in invokes.ToArray())

@@ -27,8 +27,6 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() => listeners.Clear();
 
-        public int GetPersistentEventCount() => 0;
-
         /// <summary>Calls each listener that was added when the call began, in order.</summary>
         protected void InvokeAll(Action<Delegate> call)
         {

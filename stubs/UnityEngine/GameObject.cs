@@ -70,8 +70,6 @@ namespace UnityEngine
             if (registered && was != activeInHierarchy) EngineLoop.HierarchyActiveChanged(this, !was);
         }
 
-        public bool CompareTag(string tag) => this.tag == tag;
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type componentType)
@@ -299,8 +297,6 @@ namespace UnityEngine
             else base.SetName(value);
         }
 
-        public bool CompareTag(string tag) => gameObjectRef.tag == tag;
-
         public T GetComponent<T>() => gameObjectRef.GetComponent<T>();
         public Component GetComponent(Type type) => gameObjectRef.GetComponent(type);
         public T[] GetComponents<T>() => gameObjectRef.GetComponents<T>();
@@ -375,10 +371,6 @@ namespace UnityEngine
         public void CancelInvoke() => EngineLoop.CancelInvoke(this, null);
 
         public void CancelInvoke(string methodName) => EngineLoop.CancelInvoke(this, methodName);
-
-        public bool IsInvoking() => EngineLoop.IsInvoking(this, null);
-
-        public bool IsInvoking(string methodName) => EngineLoop.IsInvoking(this, methodName);
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -35,12 +35,6 @@ namespace UnityEngine
         public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
         public GradientMode mode;
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
-
         public Color Evaluate(float time)
         {
             Color c = Color.white;
@@ -155,8 +149,6 @@ namespace UnityEngine
 
         public string[] GetAllAssetNames() => new string[0];
 
-        public string[] GetAllScenePaths() => new string[0];
-
         public void Unload(bool unloadAllLoadedObjects) => destroyed = true;
     }
 
@@ -175,14 +167,6 @@ namespace UnityEngine
     {
         public string[] GetAllAssetBundles() => new string[0];
         public string[] GetAllDependencies(string assetBundleName) => new string[0];
-        public string[] GetDirectDependencies(string assetBundleName) => new string[0];
-        public Hash128 GetAssetBundleHash(string assetBundleName) => default;
-    }
-
-    public struct Hash128
-    {
-        public bool isValid => false;
-        public override string ToString() => "00000000000000000000000000000000";
     }
 
     /// <summary>This player has no Java VM: a class can be named, every call throws.</summary>
@@ -220,8 +204,6 @@ namespace UnityEngine
         }
 
         TouchScreenKeyboard(string text) { this.text = text; }
-
-        public static bool isSupported => false;
 
         public static TouchScreenKeyboard Open(string text) => new TouchScreenKeyboard(text);
 
@@ -286,8 +268,6 @@ namespace UnityEngine.Profiling
     {
         public static long GetMonoUsedSizeLong() => GC.GetTotalMemory(false);
         public static long GetMonoHeapSizeLong() => GC.GetGCMemoryInfo().HeapSizeBytes;
-        public static void BeginSample(string name) { }
-        public static void EndSample() { }
     }
 }
 

@@ -124,11 +124,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbDELETE = "DELETE";
-        public const string kHttpVerbHEAD = "HEAD";
 
         readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>();
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
@@ -153,18 +148,18 @@ namespace UnityEngine.Networking
             this.uploadHandler = uploadHandler;
         }
 
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null);
 
         public static UnityWebRequest Post(string uri, string postData)
         {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
+            var r = new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(),
                 new UploadHandlerRaw(Encoding.UTF8.GetBytes(Uri.EscapeDataString(postData ?? "").Replace("%20", "+"))) { contentType = "application/x-www-form-urlencoded" });
             return r;
         }
 
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), null);
+            var r = new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), null);
             if (formData != null)
             {
                 byte[] data = formData.data;
@@ -173,49 +168,24 @@ namespace UnityEngine.Networking
             return r;
         }
 
-        public static UnityWebRequest Put(string uri, byte[] bodyData)
-            => new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-
         public static string EscapeURL(string s) => WWW.EscapeURL(s);
 
         public string url { get; set; }
-        public string method { get; set; } = kHttpVerbGET;
+        public string method { get; set; } = "GET";
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public int timeout { get; set; }
-        public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; } = true;
-        public int redirectLimit { get; set; } = 32;
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
 
         public bool isDone => result != null;
         public bool isNetworkError => result != null && result.networkError;
         public bool isHttpError => result != null && !result.networkError && result.code >= 400;
         public bool isError => isNetworkError;
-        public bool isModifiable => operation == null;
         public string error => result?.error;
         public long responseCode => result?.code ?? -1;
         public ulong downloadedBytes => (ulong)(result?.data?.Length ?? 0);
-        public ulong uploadedBytes => (ulong)(result != null ? uploadHandler?.data?.Length ?? 0 : 0);
         public float downloadProgress => isDone ? 1f : operation == null ? -1f : 0f;
-        public float uploadProgress => isDone ? 1f : operation == null ? -1f : 0f;
 
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
-
-        public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out string v) ? v : null;
-
-        public string GetResponseHeader(string name)
-        {
-            if (result == null) return null;
-            foreach (var h in result.headers)
-                if (string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)) return h.Value;
-            return null;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders() => result == null ? null : new Dictionary<string, string>(result.headers, StringComparer.OrdinalIgnoreCase);
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -247,64 +217,12 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine
 {
+    /// <summary>A form with no fields (the code adds none): an empty url-encoded body.</summary>
     public class WWWForm
     {
-        readonly List<KeyValuePair<string, byte[]>> fields = new List<KeyValuePair<string, byte[]>>();
-        readonly List<string> fileNames = new List<string>();
-        readonly List<string> mimeTypes = new List<string>();
-        readonly string boundary = "----" + Guid.NewGuid().ToString("N");
-        bool multipart;
+        public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = "application/x-www-form-urlencoded" };
 
-        public void AddField(string fieldName, string value) => Add(fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null);
-
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-
-        public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream");
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-        {
-            multipart = true;
-            Add(fieldName, contents, fileName, mimeType);
-        }
-
-        void Add(string name, byte[] value, string fileName, string mimeType)
-        {
-            fields.Add(new KeyValuePair<string, byte[]>(name, value));
-            fileNames.Add(fileName);
-            mimeTypes.Add(mimeType);
-        }
-
-        public Dictionary<string, string> headers => new Dictionary<string, string>
-        {
-            ["Content-Type"] = multipart ? "multipart/form-data; boundary=\"" + boundary + "\"" : "application/x-www-form-urlencoded"
-        };
-
-        public byte[] data
-        {
-            get
-            {
-                var ms = new MemoryStream();
-                void Write(string s) { byte[] b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
-                for (int i = 0; i < fields.Count; i++)
-                {
-                    if (multipart)
-                    {
-                        Write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + fields[i].Key + "\"");
-                        if (fileNames[i] != null) Write("; filename=\"" + fileNames[i] + "\"\r\nContent-Type: " + mimeTypes[i]);
-                        Write("\r\n\r\n");
-                        ms.Write(fields[i].Value, 0, fields[i].Value.Length);
-                        Write("\r\n");
-                    }
-                    else
-                    {
-                        if (i > 0) Write("&");
-                        Write(WWW.EscapeURL(fields[i].Key) + "=" + WWW.EscapeURL(Encoding.UTF8.GetString(fields[i].Value)));
-                    }
-                }
-                if (multipart && fields.Count > 0) Write("--" + boundary + "--\r\n");
-                return ms.ToArray();
-            }
-        }
+        public byte[] data => new byte[0];
     }
 
     /// <summary>The old web request: GET, or POST when it has a body; the "STATUS" response header holds the status line.</summary>
@@ -337,7 +255,6 @@ namespace UnityEngine
         public string error => result?.error;
         public byte[] bytes => result?.data ?? new byte[0];
         public string text => Encoding.UTF8.GetString(bytes);
-        public int bytesDownloaded => bytes.Length;
 
         public Dictionary<string, string> responseHeaders
         {
@@ -369,7 +286,5 @@ namespace UnityEngine
         }
 
         public static string EscapeURL(string s) => s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+");
-
-        public static string UnEscapeURL(string s) => s == null ? null : Uri.UnescapeDataString(s.Replace("+", " "));
     }
 }

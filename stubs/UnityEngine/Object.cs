@@ -131,20 +131,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (Object o in EngineLoop.LiveObjects(typeof(T), false)) list.Add((T)o);
-            return list.ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            var list = new List<Object>();
-            foreach (Object o in EngineLoop.LiveObjects(type, false)) list.Add(o);
-            return list.ToArray();
-        }
-
         /// <summary>Called on a copy made by Instantiate of a non-GameObject object, to copy what it must not share.</summary>
         internal virtual void Cloned() { }
     }

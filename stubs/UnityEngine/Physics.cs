@@ -11,14 +11,12 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         internal virtual bool Raycast(Ray ray, float maxDistance, out RaycastHit hit)
         {
@@ -72,15 +70,12 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5;
+        const int DefaultRaycastLayers = -5;
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 
@@ -141,17 +136,10 @@ namespace UnityEngine.AI
 
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
-        public float acceleration { get; set; } = 8f;
-        public float stoppingDistance { get; set; }
         public bool autoBraking { get; set; } = true;
         public float baseOffset { get; set; }
         public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
         public bool isStopped { get; set; }
-        public bool updateRotation { get; set; } = true;
-        public bool updatePosition { get; set; } = true;
-        public bool isOnNavMesh => true;
-        public bool hasPath => moving;
-        public bool pathPending => false;
         public Vector3 velocity { get; set; }
         public float remainingDistance => moving ? Vector3.Distance(transform.position, destinationPoint) : 0f;
 
@@ -173,14 +161,6 @@ namespace UnityEngine.AI
             path.corners = new[] { transform.position, targetPosition };
             return true;
         }
-
-        public bool SetPath(NavMeshPath path)
-        {
-            if (path.corners.Length == 0) return false;
-            return SetDestination(path.corners[path.corners.Length - 1]);
-        }
-
-        public void ResetPath() => moving = false;
 
         public bool Warp(Vector3 newPosition)
         {

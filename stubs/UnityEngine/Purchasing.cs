@@ -90,10 +90,8 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
-        public bool availableToPurchase => true;
         public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
     public class ProductCollection
@@ -104,7 +102,6 @@ namespace UnityEngine.Purchasing
 
         public Product[] all => products.ToArray();
         public HashSet<Product> set => new HashSet<Product>(products);
-        public Product WithID(string id) => products.Find(p => p.definition.id == id);
         public Product WithStoreSpecificID(string id) => products.Find(p => p.definition.storeSpecificId == id);
     }
 
@@ -138,7 +135,6 @@ namespace UnityEngine.Purchasing
     public interface IAppleExtensions : IStoreExtension
     {
         void RegisterPurchaseDeferredListener(Action<Product> callback);
-        void RestoreTransactions(Action<bool> callback);
     }
 
     public interface ITransactionHistoryExtensions : IStoreExtension
@@ -228,7 +224,7 @@ namespace UnityEngine.Purchasing
 
             public ProductCollection products { get; }
 
-            public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
+            public void InitiatePurchase(string productId) => InitiatePurchase(Array.Find(products.all, p => p.definition.id == productId));
 
             public void InitiatePurchase(Product product)
             {
@@ -284,7 +280,6 @@ namespace UnityEngine.Purchasing
             /// <summary>Nothing is ever deferred here.</summary>
             public void RegisterPurchaseDeferredListener(Action<Product> callback) { }
 
-            public void RestoreTransactions(Action<bool> callback) => EngineLoop.Post(() => callback?.Invoke(true));
         }
     }
 }

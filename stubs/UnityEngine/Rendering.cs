@@ -45,18 +45,9 @@ namespace UnityEngine
 
         public TextureFormat format { get; }
 
-        public Color GetPixel(int x, int y) => pixels.Length == 0 ? Color.clear : pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-
         public void SetPixel(int x, int y, Color color)
         {
             if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
-        }
-
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors.Length == pixels.Length) pixels = (Color[])colors.Clone();
         }
 
         public void Apply() { }
@@ -177,8 +168,6 @@ namespace UnityEngine
             set => SetTexture("_MainTex", value);
         }
 
-        public int renderQueue { get; set; } = -1;
-
         T Get<T>(int id) => properties.TryGetValue(id, out object v) && v is T t ? t : default;
 
         public bool HasProperty(string name) => properties.ContainsKey(Shader.PropertyToID(name));
@@ -194,18 +183,13 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value) => properties[nameID] = value;
         public Color GetColor(string name) => properties.TryGetValue(Shader.PropertyToID(name), out object v) ? (Color)v : Color.white;
         public Color GetColor(int nameID) => properties.TryGetValue(nameID, out object v) ? (Color)v : Color.white;
-        public void SetVector(string name, Vector4 value) => properties[Shader.PropertyToID(name)] = value;
-        public void SetVector(int nameID, Vector4 value) => properties[nameID] = value;
-        public Vector4 GetVector(string name) => Get<Vector4>(Shader.PropertyToID(name));
         public void SetTexture(string name, Texture value) => properties[Shader.PropertyToID(name)] = value;
         public void SetTexture(int nameID, Texture value) => properties[nameID] = value;
         public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name));
         public Texture GetTexture(int nameID) => Get<Texture>(nameID);
         public void SetTextureOffset(string name, Vector2 value) => properties[Shader.PropertyToID(name + "_ST.offset")] = value;
-        public Vector2 GetTextureOffset(string name) => Get<Vector2>(Shader.PropertyToID(name + "_ST.offset"));
         public void EnableKeyword(string keyword) => properties[Shader.PropertyToID("keyword:" + keyword)] = true;
         public void DisableKeyword(string keyword) => properties.Remove(Shader.PropertyToID("keyword:" + keyword));
-        public bool IsKeywordEnabled(string keyword) => properties.ContainsKey(Shader.PropertyToID("keyword:" + keyword));
     }
 
     public sealed class MaterialPropertyBlock
@@ -219,7 +203,6 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value) => values[nameID] = value;
         public void SetTexture(string name, Texture value) => values[Shader.PropertyToID(name)] = value;
         public void SetTexture(int nameID, Texture value) => values[nameID] = value;
-        public void SetVector(int nameID, Vector4 value) => values[nameID] = value;
         public void Clear() => values.Clear();
 
         internal void CopyTo(MaterialPropertyBlock other)
@@ -246,14 +229,6 @@ namespace UnityEngine
             uv = new Vector2[0];
             colors = new Color[0];
         }
-
-        public void RecalculateBounds()
-        {
-            if (vertices.Length == 0) { bounds = new Bounds(); return; }
-            var b = new Bounds(vertices[0], Vector3.zero);
-            foreach (Vector3 v in vertices) b.Encapsulate(v);
-            bounds = b;
-        }
     }
 
     public class Renderer : Component
@@ -264,8 +239,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
         public Material sharedMaterial
@@ -329,8 +302,6 @@ namespace UnityEngine
         bool ownMaterials;
 
         public void SetPropertyBlock(MaterialPropertyBlock properties) => properties.CopyTo(block);
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest) => block.CopyTo(dest);
     }
 
     public class MeshRenderer : Renderer
@@ -345,7 +316,6 @@ namespace UnityEngine
     public class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
         public void Clear() { }
     }
 
@@ -376,19 +346,6 @@ namespace UnityEngine
             int i = Array.IndexOf(Builtin, layerName);
             return string.IsNullOrEmpty(layerName) ? -1 : i;
         }
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < Builtin.Length ? Builtin[layer] : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
-        }
     }
 
     public enum CameraClearFlags
@@ -418,7 +375,7 @@ namespace UnityEngine
                 {
                     all.RemoveAll(c => c.destroyed);
                     foreach (Camera c in all)
-                        if (c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c;
+                        if (c.isActiveAndEnabled && c.tag == "MainCamera") return c;
                 }
                 return null;
             }
@@ -433,7 +390,6 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         public float aspect { get; set; } = (float)Screen.width / Screen.height;
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
         public Color backgroundColor { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture { get; set; }
@@ -504,14 +460,6 @@ namespace UnityEngine
             Vector3 dir = transform.TransformDirection(new Vector3(x * t * aspect, y * t, 1f));
             return new Ray(transform.position, dir);
         }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            Ray r = ScreenPointToRay(position);
-            return orthographic ? r.origin + r.direction * (position.z - nearClipPlane) : r.GetPoint(position.z / Vector3.Dot(r.direction, transform.forward));
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position) => ScreenToWorldPoint(new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z));
 
         public void Render() { }
     }

@@ -91,7 +91,7 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
+        const float maximumDeltaTime = 1f / 3f;
 
         /// <summary>Waits for the frame's turn (~60 fps) and advances the clocks.</summary>
         internal static void BeginFrame()
@@ -350,7 +350,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel => "Desktop";
-        public static string deviceName => Environment.MachineName;
         public static string operatingSystem => RuntimeInformation.OSDescription;
         public static int processorCount => Environment.ProcessorCount;
         public static int processorFrequency => 0;
@@ -403,9 +402,5 @@ namespace UnityEngine
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
         public static bool GetKeyDown(KeyCode key) => false;
         public static bool GetButtonDown(string buttonName) => false;
-        public static Vector3 mousePosition => Vector3.zero;
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
     }
 }

@@ -18,9 +18,7 @@ namespace UnityEngine.SceneManagement
 
         public string name => SceneManager.Data(handle)?.name;
         public string path => SceneManager.Data(handle) == null ? null : "Scenes/" + name + ".unity";
-        public int buildIndex => SceneManager.Data(handle)?.buildIndex ?? -1;
         public bool isLoaded => SceneManager.Data(handle)?.loaded ?? false;
-        public int rootCount => GetRootGameObjects().Length;
 
         public bool IsValid() => SceneManager.Data(handle) != null;
 
@@ -73,8 +71,6 @@ namespace UnityEngine.SceneManagement
         static Scene? loading;
 
         public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
-        public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
 
         static SceneManager() => ResetAll();
 
@@ -121,9 +117,7 @@ namespace UnityEngine.SceneManagement
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded) return false;
-            Scene previous = active;
             active = scene;
-            if (previous != scene) activeSceneChanged?.Invoke(previous, scene);
             return true;
         }
 
@@ -194,7 +188,6 @@ namespace UnityEngine.SceneManagement
             scenes.Remove(d);
             d.loaded = false;
             if (active == scene && scenes.Count > 0) SetActiveScene(new Scene(scenes[0].handle));
-            sceneUnloaded?.Invoke(scene);
         }
 
         /// <summary>Runs the loads asked for (an async one waits while its allowSceneActivation is false).</summary>

@@ -91,8 +91,6 @@ namespace UnityEngine
             this.rotation = rotation;
         }
 
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
         public Transform parent
         {
             get => parentRef;

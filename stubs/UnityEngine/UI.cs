@@ -50,14 +50,6 @@ namespace UnityEngine
         EmailAddress = 7
     }
 
-    public enum FontStyle
-    {
-        Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        BoldAndItalic = 3
-    }
-
     [Serializable]
     public class RectOffset
     {
@@ -116,14 +108,8 @@ namespace UnityEngine
 
         public Camera worldCamera { get; set; }
         public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
-        public float planeDistance { get; set; } = 100f;
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool pixelPerfect { get; set; }
-        public float scaleFactor { get; set; } = 1f;
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
 
         public Canvas rootCanvas
         {
@@ -148,14 +134,13 @@ namespace UnityEngine
         Color color = Color.white;
 
         public void SetAlpha(float alpha) => this.alpha = alpha;
-        public float GetAlpha() => alpha;
         public void SetColor(Color color) => this.color = color;
         public Color GetColor() => color;
         public bool cull { get; set; }
         public bool hasMoved => false;
         public int materialCount { get; set; }
         public Mesh mesh { get; private set; }
-        public Rect? clipRect { get; private set; }
+        Rect? clipRect;
         public void Clear() { mesh = null; }
         public void SetMesh(Mesh mesh) => this.mesh = mesh;
         public void SetMaterial(Material material, int index) { }
@@ -169,26 +154,11 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 }
 
 namespace UnityEngine.UI
 {
-    public interface IMeshModifier
-    {
-        void ModifyMesh(VertexHelper verts);
-    }
-
-    public interface ILayoutElement
-    {
-        float minWidth { get; }
-        float preferredWidth { get; }
-        float flexibleWidth { get; }
-        float minHeight { get; }
-        float preferredHeight { get; }
-        float flexibleHeight { get; }
-    }
 
     [Serializable]
     public struct UIVertex
@@ -199,8 +169,6 @@ namespace UnityEngine.UI
         public Color32 color;
         public Vector2 uv0;
         public Vector2 uv1;
-
-        public static UIVertex simpleVert => new UIVertex { color = new Color32(255, 255, 255, 255), normal = Vector3.back, tangent = new Vector4(1, 0, 0, -1) };
     }
 
     /// <summary>The vertices and triangles of a graphic's mesh, as the mesh effects change them.</summary>
@@ -210,7 +178,6 @@ namespace UnityEngine.UI
         readonly List<int> indices = new List<int>();
 
         public int currentVertCount => vertices.Count;
-        public int currentIndexCount => indices.Count;
 
         public void Clear()
         {
@@ -220,23 +187,6 @@ namespace UnityEngine.UI
 
         public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = vertices[i];
         public void SetUIVertex(UIVertex vertex, int i) => vertices[i] = vertex;
-        public void AddVert(UIVertex v) => vertices.Add(v);
-
-        public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
-        {
-            UIVertex v = UIVertex.simpleVert;
-            v.position = position;
-            v.color = color;
-            v.uv0 = uv0;
-            vertices.Add(v);
-        }
-
-        public void AddTriangle(int idx0, int idx1, int idx2)
-        {
-            indices.Add(idx0);
-            indices.Add(idx1);
-            indices.Add(idx2);
-        }
 
         public void GetUIVertexStream(List<UIVertex> stream)
         {
@@ -270,7 +220,6 @@ namespace UnityEngine.UI
             set
             {
                 m_Color = value;
-                SetVerticesDirty();
             }
         }
 
@@ -280,46 +229,23 @@ namespace UnityEngine.UI
             set
             {
                 m_Material = value;
-                SetMaterialDirty();
             }
         }
 
-        public virtual Material materialForRendering => material;
-        public static Material defaultGraphicMaterial => null;
         public virtual Material defaultMaterial => null;
         public virtual Texture mainTexture => null;
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public RectTransform rectTransform => transform as RectTransform;
-        public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
         public Canvas canvas => GetComponentInParent<Canvas>();
 
-        /// <summary>Nothing is drawn: no mesh is rebuilt.</summary>
-        public virtual void SetVerticesDirty() { }
-
-        public virtual void SetMaterialDirty() { }
-
-        public virtual void SetAllDirty()
-        {
-            SetMaterialDirty();
-            SetVerticesDirty();
-        }
-
-        public virtual void SetLayoutDirty() { }
-
         public virtual void SetNativeSize() { }
-
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
-
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-            => canvasRenderer.SetColor(targetColor);
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
-    public class Text : MaskableGraphic, ILayoutElement
+    public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = "";
 
@@ -330,22 +256,15 @@ namespace UnityEngine.UI
             {
                 if (m_Text == value) return;
                 m_Text = value ?? "";
-                SetVerticesDirty();
             }
         }
 
         public Font font { get; set; }
-        public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; }
+        const int FontSize = 14;
         public TextAnchor alignment { get; set; }
         public HorizontalWrapMode horizontalOverflow { get; set; }
         public VerticalWrapMode verticalOverflow { get; set; }
         public bool resizeTextForBestFit { get; set; }
-        public int resizeTextMinSize { get; set; } = 10;
-        public int resizeTextMaxSize { get; set; } = 40;
-        public bool supportRichText { get; set; } = true;
-        public float lineSpacing { get; set; } = 1f;
-        public bool alignByGeometry { get; set; }
 
         /// <summary>A monospaced guess: half the font size a character, one line height a line.</summary>
         public virtual float preferredWidth
@@ -353,19 +272,19 @@ namespace UnityEngine.UI
             get
             {
                 float widest = 0;
-                foreach (string line in m_Text.Split('\n')) widest = Math.Max(widest, line.Length * fontSize * 0.5f);
+                foreach (string line in m_Text.Split('\n')) widest = Math.Max(widest, line.Length * FontSize * 0.5f);
                 return widest;
             }
         }
 
-        public virtual float preferredHeight => m_Text.Split('\n').Length * fontSize * lineSpacing;
+        public virtual float preferredHeight => m_Text.Split('\n').Length * FontSize;
         public virtual float minWidth => 0;
         public virtual float minHeight => 0;
         public virtual float flexibleWidth => -1;
         public virtual float flexibleHeight => -1;
     }
 
-    public class Image : MaskableGraphic, ILayoutElement
+    public class Image : MaskableGraphic
     {
         public enum Type
         {
@@ -373,15 +292,6 @@ namespace UnityEngine.UI
             Sliced = 1,
             Tiled = 2,
             Filled = 3
-        }
-
-        public enum FillMethod
-        {
-            Horizontal = 0,
-            Vertical = 1,
-            Radial90 = 2,
-            Radial180 = 3,
-            Radial360 = 4
         }
 
         [SerializeField] Sprite m_Sprite;
@@ -393,7 +303,6 @@ namespace UnityEngine.UI
             set
             {
                 m_Sprite = value;
-                SetAllDirty();
             }
         }
 
@@ -404,12 +313,7 @@ namespace UnityEngine.UI
         }
 
         public Type type { get; set; }
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
         public float fillAmount { get; set; } = 1f;
-        public bool fillClockwise { get; set; } = true;
-        public int fillOrigin { get; set; }
-        public bool preserveAspect { get; set; }
-        public bool fillCenter { get; set; } = true;
         public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
 
         public override void SetNativeSize()
@@ -436,11 +340,9 @@ namespace UnityEngine.UI
             set
             {
                 m_Texture = value;
-                SetMaterialDirty();
             }
         }
 
-        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
         public override Texture mainTexture => m_Texture;
 
         public override void SetNativeSize()
@@ -449,32 +351,8 @@ namespace UnityEngine.UI
         }
     }
 
-    [Serializable]
-    public struct ColorBlock
-    {
-        public Color normalColor { get; set; }
-        public Color highlightedColor { get; set; }
-        public Color pressedColor { get; set; }
-        public Color disabledColor { get; set; }
-        public float colorMultiplier { get; set; }
-        public float fadeDuration { get; set; }
-
-        public static ColorBlock defaultColorBlock => new ColorBlock
-        {
-            normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f),
-            disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1f, fadeDuration = 0.1f
-        };
-    }
-
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, ISelectHandler
     {
-        public enum Transition
-        {
-            None = 0,
-            ColorTint = 1,
-            SpriteSwap = 2,
-            Animation = 3
-        }
 
         [SerializeField] bool m_Interactable = true;
 
@@ -482,15 +360,6 @@ namespace UnityEngine.UI
         {
             get => m_Interactable;
             set => m_Interactable = value;
-        }
-
-        public Graphic targetGraphic { get; set; }
-        public Transition transition { get; set; } = Transition.ColorTint;
-        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
-        public Image image
-        {
-            get => targetGraphic as Image;
-            set => targetGraphic = value;
         }
 
         /// <summary>Interactable, and no CanvasGroup above it says otherwise.</summary>
@@ -503,7 +372,6 @@ namespace UnityEngine.UI
                 if (g != null && g.enabled)
                 {
                     if (!g.interactable) return false;
-                    if (g.ignoreParentGroups) break;
                 }
             }
             return true;
@@ -519,7 +387,7 @@ namespace UnityEngine.UI
         public virtual void OnSelect(BaseEventData eventData) { }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -544,7 +412,6 @@ namespace UnityEngine.UI
             if (eventData == null || eventData.button == PointerEventData.InputButton.Left) Press();
         }
 
-        public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
     public class Toggle : Selectable, IPointerClickHandler
@@ -554,17 +421,10 @@ namespace UnityEngine.UI
         {
         }
 
-        public enum ToggleTransition
-        {
-            None = 0,
-            Fade = 1
-        }
-
         [SerializeField] bool m_IsOn;
         [SerializeField] ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
         public Graphic graphic;
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
 
         public bool isOn
         {
@@ -572,7 +432,7 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
+        internal void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
         void Set(bool value, bool notify)
         {
@@ -583,7 +443,6 @@ namespace UnityEngine.UI
                 m_IsOn = true;
                 m_Group.NotifyToggleOn(this, notify);
             }
-            if (graphic != null) graphic.canvasRenderer.SetAlpha(m_IsOn ? 1f : 0f);
             if (notify) onValueChanged.Invoke(m_IsOn);
         }
 
@@ -636,16 +495,16 @@ namespace UnityEngine.UI
             set => m_AllowSwitchOff = value;
         }
 
-        public void RegisterToggle(Toggle toggle)
+        internal void RegisterToggle(Toggle toggle)
         {
             if (!toggles.Contains(toggle)) toggles.Add(toggle);
         }
 
-        public void UnregisterToggle(Toggle toggle) => toggles.Remove(toggle);
+        internal void UnregisterToggle(Toggle toggle) => toggles.Remove(toggle);
 
-        public void NotifyToggleOn(Toggle toggle) => NotifyToggleOn(toggle, true);
+        internal void NotifyToggleOn(Toggle toggle) => NotifyToggleOn(toggle, true);
 
-        public void NotifyToggleOn(Toggle toggle, bool sendCallback)
+        internal void NotifyToggleOn(Toggle toggle, bool sendCallback)
         {
             foreach (Toggle t in toggles.ToArray())
                 if (t != toggle)
@@ -656,8 +515,6 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() => toggles.Exists(t => t.isOn);
-
-        public IEnumerable<Toggle> ActiveToggles() => toggles.FindAll(t => t.isOn);
 
         public void SetAllTogglesOff() => SetAllTogglesOff(true);
 
@@ -733,8 +590,6 @@ namespace UnityEngine.UI
             set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
         }
 
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
         protected virtual void Set(float input, bool sendCallback)
         {
             float v = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
@@ -745,33 +600,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
-    {
-        [Serializable]
-        public class ScrollEvent : UnityEvent<float>
-        {
-        }
-
-        float m_Value;
-        public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
-        public float size { get; set; } = 0.2f;
-
-        public float value
-        {
-            get => m_Value;
-            set
-            {
-                float v = Mathf.Clamp01(value);
-                if (m_Value == v) return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
-            }
-        }
-    }
-
     /// <summary>Keeps its scroll position (0..1 on each axis) and velocity; dragging moves nothing by itself.</summary>
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IInitializePotentialDragHandler, IScrollHandler
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public enum MovementType
         {
@@ -798,12 +629,7 @@ namespace UnityEngine.UI
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
         public bool inertia { get; set; } = true;
-        public float decelerationRate { get; set; } = 0.135f;
-        public float scrollSensitivity { get; set; } = 1f;
-        public float elasticity { get; set; } = 0.1f;
         public Vector2 velocity { get; set; }
-        public Scrollbar horizontalScrollbar { get; set; }
-        public Scrollbar verticalScrollbar { get; set; }
 
         public Vector2 normalizedPosition
         {
@@ -828,16 +654,12 @@ namespace UnityEngine.UI
             set => normalizedPosition = new Vector2(position.x, value);
         }
 
-        public void StopMovement() => velocity = Vector2.zero;
-
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) => velocity = Vector2.zero;
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }
-        public virtual void OnScroll(PointerEventData data) { }
     }
 
-    public class InputField : Selectable, ISubmitHandler
+    public class InputField : Selectable
     {
         public enum ContentType
         {
@@ -851,13 +673,6 @@ namespace UnityEngine.UI
             Password = 7,
             Pin = 8,
             Custom = 9
-        }
-
-        public enum LineType
-        {
-            SingleLine = 0,
-            MultiLineSubmit = 1,
-            MultiLineNewline = 2
         }
 
         [Serializable]
@@ -883,15 +698,12 @@ namespace UnityEngine.UI
             set => SetText(value, true);
         }
 
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
-
         void SetText(string value, bool sendCallback)
         {
             value = value ?? "";
             if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
             if (m_Text == value) return;
             m_Text = value;
-            if (textComponent != null) textComponent.text = contentType == ContentType.Password ? new string('*', value.Length) : value;
             if (sendCallback) m_OnValueChanged.Invoke(m_Text);
         }
 
@@ -900,11 +712,7 @@ namespace UnityEngine.UI
         public OnValidateInput onValidateInput { get; set; }
         public int characterLimit { get; set; }
         public ContentType contentType { get; set; }
-        public LineType lineType { get; set; }
-        public TouchScreenKeyboardType keyboardType { get; set; }
-        public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
-        public bool readOnly { get; set; }
         public bool isFocused => focused;
 
         public void ActivateInputField() => focused = IsActive() && IsInteractable();
@@ -916,11 +724,6 @@ namespace UnityEngine.UI
             m_OnEndEdit.Invoke(m_Text);
         }
 
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            focused = true;
-            DeactivateInputField();
-        }
     }
 
     public class Dropdown : Selectable, IPointerClickHandler
@@ -950,8 +753,6 @@ namespace UnityEngine.UI
         List<OptionData> m_Options = new List<OptionData>();
 
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-        public Text captionText { get; set; }
-        public Image captionImage { get; set; }
 
         public List<OptionData> options
         {
@@ -959,7 +760,6 @@ namespace UnityEngine.UI
             set
             {
                 m_Options = value;
-                RefreshShownValue();
             }
         }
 
@@ -969,73 +769,50 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-
         void Set(int input, bool sendCallback)
         {
             int v = m_Options.Count == 0 ? 0 : Mathf.Clamp(input, 0, m_Options.Count - 1);
             if (m_Value == v) return;
             m_Value = v;
-            RefreshShownValue();
             if (sendCallback) onValueChanged.Invoke(m_Value);
-        }
-
-        public void RefreshShownValue()
-        {
-            OptionData data = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value] : null;
-            if (captionText != null) captionText.text = data?.text ?? "";
-            if (captionImage != null) captionImage.sprite = data?.image;
         }
 
         public void AddOptions(List<OptionData> options)
         {
             m_Options.AddRange(options);
-            RefreshShownValue();
         }
 
         public void AddOptions(List<string> options)
         {
             foreach (string s in options) m_Options.Add(new OptionData(s));
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<Sprite> options)
-        {
-            foreach (Sprite s in options) m_Options.Add(new OptionData(s));
-            RefreshShownValue();
         }
 
         public void ClearOptions()
         {
             m_Options.Clear();
             m_Value = 0;
-            RefreshShownValue();
         }
 
         public virtual void OnPointerClick(PointerEventData eventData) { }
     }
 
-    public class LayoutElement : UIBehaviour, ILayoutElement
+    public class LayoutElement : UIBehaviour
     {
-        public virtual bool ignoreLayout { get; set; }
         public virtual float minWidth { get; set; } = -1;
         public virtual float minHeight { get; set; } = -1;
         public virtual float preferredWidth { get; set; } = -1;
         public virtual float preferredHeight { get; set; } = -1;
         public virtual float flexibleWidth { get; set; } = -1;
         public virtual float flexibleHeight { get; set; } = -1;
-        public virtual int layoutPriority { get; set; } = 1;
     }
 
     /// <summary>Keeps its settings; children are not moved (nothing is laid out or drawn).</summary>
     [RequireComponent(typeof(RectTransform))]
-    public abstract class LayoutGroup : UIBehaviour, ILayoutElement
+    public abstract class LayoutGroup : UIBehaviour
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
-        [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
 
         public RectOffset padding { get => m_Padding; set => m_Padding = value; }
-        public TextAnchor childAlignment { get => m_ChildAlignment; set => m_ChildAlignment = value; }
         public virtual float minWidth => m_Padding.horizontal;
         public virtual float minHeight => m_Padding.vertical;
         public virtual float preferredWidth => m_Padding.horizontal;
@@ -1044,17 +821,11 @@ namespace UnityEngine.UI
         public virtual float flexibleHeight => -1;
         public virtual void SetLayoutHorizontal() { }
         public virtual void SetLayoutVertical() { }
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
-        public bool childForceExpandWidth { get; set; } = true;
-        public bool childForceExpandHeight { get; set; } = true;
-        public bool childControlWidth { get; set; } = true;
-        public bool childControlHeight { get; set; } = true;
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -1067,19 +838,6 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner
-        {
-            UpperLeft = 0,
-            UpperRight = 1,
-            LowerLeft = 2,
-            LowerRight = 3
-        }
-
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1
-        }
 
         public enum Constraint
         {
@@ -1088,8 +846,6 @@ namespace UnityEngine.UI
             FixedRowCount = 2
         }
 
-        public Corner startCorner { get; set; }
-        public Axis startAxis { get; set; }
         public Vector2 cellSize { get; set; } = new Vector2(100, 100);
         public Vector2 spacing { get; set; }
         public Constraint constraint { get; set; }
@@ -1098,15 +854,7 @@ namespace UnityEngine.UI
 
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode
-        {
-            Unconstrained = 0,
-            MinSize = 1,
-            PreferredSize = 2
-        }
 
-        public FitMode horizontalFit { get; set; }
-        public FitMode verticalFit { get; set; }
         public virtual void SetLayoutHorizontal() { }
         public virtual void SetLayoutVertical() { }
     }
@@ -1114,7 +862,6 @@ namespace UnityEngine.UI
     public static class LayoutRebuilder
     {
         public static void MarkLayoutForRebuild(RectTransform rect) { }
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
     }
 
     public class RectMask2D : UIBehaviour
@@ -1136,34 +883,12 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Mask : UIBehaviour
-    {
-        public bool showMaskGraphic { get; set; } = true;
-    }
-
-    public class CanvasScaler : UIBehaviour
-    {
-        public enum ScaleMode
-        {
-            ConstantPixelSize = 0,
-            ScaleWithScreenSize = 1,
-            ConstantPhysicalSize = 2
-        }
-
-        public ScaleMode uiScaleMode { get; set; }
-        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
-        public float matchWidthOrHeight { get; set; }
-        public float scaleFactor { get; set; } = 1f;
-    }
-
     /// <summary>The base of the effects that change a graphic's mesh.</summary>
-    public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
+    public abstract class BaseMeshEffect : UIBehaviour
     {
         Graphic m_Graphic;
 
         protected Graphic graphic => m_Graphic ?? (m_Graphic = GetComponent<Graphic>());
-
-        public virtual void ModifyMesh(Mesh mesh) { }
 
         public abstract void ModifyMesh(VertexHelper vh);
     }
@@ -1172,7 +897,6 @@ namespace UnityEngine.UI
     {
         public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
         public Vector2 effectDistance { get; set; } = new Vector2(1f, -1f);
-        public bool useGraphicAlpha { get; set; } = true;
 
         /// <summary>Adds a shifted, tinted copy of the mesh under it.</summary>
         public override void ModifyMesh(VertexHelper vh)
@@ -1186,7 +910,7 @@ namespace UnityEngine.UI
                 UIVertex s = v;
                 s.position += (Vector3)effectDistance;
                 Color32 c = effectColor;
-                if (useGraphicAlpha) c.a = (byte)(c.a * v.color.a / 255);
+                c.a = (byte)(c.a * v.color.a / 255);
                 s.color = c;
                 result.Add(s);
             }
