@@ -187,6 +187,8 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
 
+        public string GetResponseHeader(string name) => result != null && result.headers.TryGetValue(name, out string v) ? v : null;
+
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its field cannot be modified");
