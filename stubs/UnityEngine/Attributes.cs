@@ -4,7 +4,6 @@ using System;
 namespace UnityEngine
 {
     /// <summary>A private field that the engine serializes (JsonUtility, Instantiate copy it).</summary>
-    [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute
     {
     }

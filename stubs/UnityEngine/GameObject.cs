@@ -200,9 +200,15 @@ namespace UnityEngine
         public T[] GetComponentsInParent<T>(bool includeInactive)
         {
             var list = new List<T>();
-            for (Transform t = transformRef; t != null; t = t.parentRef)
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
+            GetComponentsInParent(includeInactive, list);
             return list.ToArray();
+        }
+
+        public void GetComponentsInParent<T>(bool includeInactive, List<T> results)
+        {
+            results.Clear();
+            for (Transform t = transformRef; t != null; t = t.parentRef)
+                if (includeInactive || t.gameObject.activeInHierarchy) results.AddRange(t.gameObject.GetComponents<T>());
         }
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
@@ -311,6 +317,7 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => gameObjectRef.GetComponentInParent<T>();
         public T[] GetComponentsInParent<T>() => gameObjectRef.GetComponentsInParent<T>();
         public T[] GetComponentsInParent<T>(bool includeInactive) => gameObjectRef.GetComponentsInParent<T>(includeInactive);
+        public void GetComponentsInParent<T>(bool includeInactive, List<T> results) => gameObjectRef.GetComponentsInParent(includeInactive, results);
 
         public void SendMessage(string methodName) => gameObjectRef.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => gameObjectRef.SendMessage(methodName, value);
