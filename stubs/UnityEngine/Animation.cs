@@ -257,6 +257,8 @@ namespace UnityEngine
             => new AnimatorStateInfo { m_Name = state, m_NormalizedTime = Time.time - stateStart, m_Length = 1f };
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+
+        public void GetCurrentAnimatorClipInfo(int layerIndex, List<AnimatorClipInfo> clips) => clips.Clear();
     }
 
     /// <summary>A script on an animator state; with no state machine running, its callbacks are never called.</summary>

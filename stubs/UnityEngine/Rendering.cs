@@ -52,6 +52,8 @@ namespace UnityEngine
 
         public void Apply() { }
 
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+
         /// <summary>Nothing is rendered: the pixels read are clear.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {

@@ -68,7 +68,11 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentRef == null ? m_LocalScale : Vector3.Scale(parentRef.lossyScale, m_LocalScale);
 
-        public Vector3 forward => rotation * Vector3.forward;
+        public Vector3 forward
+        {
+            get => rotation * Vector3.forward;
+            set => rotation = Quaternion.LookRotation(value);
+        }
         public Vector3 up => rotation * Vector3.up;
         public Vector3 right => rotation * Vector3.right;
 
