@@ -70,8 +70,6 @@ namespace UnityEngine
             if (registered && was != activeInHierarchy) EngineLoop.HierarchyActiveChanged(this, !was);
         }
 
-        public bool CompareTag(string tag) => this.tag == tag;
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type componentType)
@@ -202,9 +200,15 @@ namespace UnityEngine
         public T[] GetComponentsInParent<T>(bool includeInactive)
         {
             var list = new List<T>();
-            for (Transform t = transformRef; t != null; t = t.parentRef)
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
+            GetComponentsInParent(includeInactive, list);
             return list.ToArray();
+        }
+
+        public void GetComponentsInParent<T>(bool includeInactive, List<T> results)
+        {
+            results.Clear();
+            for (Transform t = transformRef; t != null; t = t.parentRef)
+                if (includeInactive || t.gameObject.activeInHierarchy) results.AddRange(t.gameObject.GetComponents<T>());
         }
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
@@ -299,8 +303,6 @@ namespace UnityEngine
             else base.SetName(value);
         }
 
-        public bool CompareTag(string tag) => gameObjectRef.tag == tag;
-
         public T GetComponent<T>() => gameObjectRef.GetComponent<T>();
         public Component GetComponent(Type type) => gameObjectRef.GetComponent(type);
         public T[] GetComponents<T>() => gameObjectRef.GetComponents<T>();
@@ -315,6 +317,7 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => gameObjectRef.GetComponentInParent<T>();
         public T[] GetComponentsInParent<T>() => gameObjectRef.GetComponentsInParent<T>();
         public T[] GetComponentsInParent<T>(bool includeInactive) => gameObjectRef.GetComponentsInParent<T>(includeInactive);
+        public void GetComponentsInParent<T>(bool includeInactive, List<T> results) => gameObjectRef.GetComponentsInParent(includeInactive, results);
 
         public void SendMessage(string methodName) => gameObjectRef.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => gameObjectRef.SendMessage(methodName, value);
@@ -375,10 +378,6 @@ namespace UnityEngine
         public void CancelInvoke() => EngineLoop.CancelInvoke(this, null);
 
         public void CancelInvoke(string methodName) => EngineLoop.CancelInvoke(this, methodName);
-
-        public bool IsInvoking() => EngineLoop.IsInvoking(this, null);
-
-        public bool IsInvoking(string methodName) => EngineLoop.IsInvoking(this, methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
