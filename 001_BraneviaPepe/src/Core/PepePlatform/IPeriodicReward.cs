@@ -8,7 +8,7 @@ namespace Branevia.Pepe.Core.PepePlatform
     /// </summary>
     public abstract class IPeriodicReward : IClientSubService
     {
-        protected IPeriodicReward(global::Pepe.Client.Services.ClientServices pParent) : base(pParent)
+        protected IPeriodicReward(ClientServices pParent) : base(pParent)
         {
         }
     }

@@ -7,6 +7,7 @@ using Pepe.Client.Services.Transport.Data.Game.Item;
 using Pepe.Client.Services.Transport.Data.Game.Item.Consumable.Resource.Currency;
 using Pepe.Client.Services.Transport.Data.Game.Item.Consumable.Token;
 using Pepe.Client.Services.Transport.Data.Game.Item.Crate;
+using Pepe.Client.Services.Transport.Data.Game.Item.Store;
 using Pepe.Client.Services.Transport.Data.Game.Item.Tutorial;
 using Pepe.Client.Services.Transport.Data.Player.Item.Store;
 using UnityEngine;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pepe.Client.Services.Transport.Data.Game.Config.Gacha;
+using Pepe.Client.Services.Transport.Data.Prioritization;
 using Pepe.Client.Services.Transport.Data.Reference.Prioritization;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model

@@ -11,7 +11,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         public GIGachaWedge(TGachaWedge obj)
         {
             AssetsMap = GIAsset.CreateAssetMap(obj.AssetsMap);
-            Type = obj.Type;
+            Type = (EGachaWedgeType)obj.Type;
         }
 
         public Dictionary<EAssetType, string> AssetsMap;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Pepe.Client.Services.Transport.Data.Game.Item.Store;
+using Pepe.Client.Services.Transport.Data.Prioritization;
 using Pepe.Client.Services.Transport.Data.Reference.Prioritization;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model

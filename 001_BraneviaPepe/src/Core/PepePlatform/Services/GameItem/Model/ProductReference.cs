@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Pepe.Client.Services.Transport.Data.Game.Item.Store.Product;
+using Pepe.Client.Services.Transport.Data.Prioritization;
 using Pepe.Client.Services.Transport.Data.Reference.Prioritization;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model

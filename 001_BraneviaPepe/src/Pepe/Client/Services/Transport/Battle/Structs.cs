@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using Pepe.Client.Services.Common;
 using Pepe.Client.Services.Transport.Battle.Input;
 using Pepe.Client.Services.Transport.Data.Utils;
+using Pepe.Client.Services.Transport.Matchmaking.V1;
 
 namespace Pepe.Client.Services.Transport.Battle
 {
-    public class TDefender : ThriftStruct
-    {
-    }
-
     public class TEndRaidRequest : ThriftStruct
     {
         [ThriftField(1)] public Dictionary<string, int> AttackerCharactersPower { get; set; }
@@ -36,7 +33,7 @@ namespace Pepe.Client.Services.Transport.Battle
 
     public class TRevengeInfoResponse : ThriftStruct
     {
-        [ThriftField(1)] public List<TDefender> DefenderList { get; set; }
+        [ThriftField(1)] public List<TMatchmakingDefender> DefenderList { get; set; }
         [ThriftField(2)] public int Level { get; set; }
         [ThriftField(3)] public string Name { get; set; }
         [ThriftField(4)] public string PlayerId { get; set; }

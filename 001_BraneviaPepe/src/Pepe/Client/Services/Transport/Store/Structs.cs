@@ -22,6 +22,5 @@ namespace Pepe.Client.Services.Transport.Store
         ERROR_UPDATING_STORE_PURCHASE_LOG = 16,
         Ok = 17,
         ProductAlreadyPurchased = 18,
-        From = 19,
     }
 }

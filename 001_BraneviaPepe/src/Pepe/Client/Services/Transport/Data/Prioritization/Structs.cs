@@ -7,16 +7,20 @@ namespace Pepe.Client.Services.Transport.Data.Prioritization
 {
     public enum TEPrioritizedElementDescriptionType
     {
-        Currency = 1,
-        Text = 2,
-        TEXT = 3,
+        TEXT = 1,
+        CURRENCY = 2,
+        Currency = CURRENCY,
+        Text = TEXT,
     }
 
     public enum TEPrioritizedElementVisibility
     {
-        Available = 1,
-        Blocked = 2,
-        Unavailable = 3,
+        AVAILABLE = 1,
+        BLOCKED = 2,
+        UNAVAILABLE = 3,
+        Available = AVAILABLE,
+        Blocked = BLOCKED,
+        Unavailable = UNAVAILABLE,
     }
 
     public class TPrioritizedModelReference : ThriftStruct

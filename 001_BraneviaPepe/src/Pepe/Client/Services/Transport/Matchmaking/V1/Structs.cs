@@ -1,7 +1,6 @@
 // The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
 using System.Collections.Generic;
 using Pepe.Client.Services.Common;
-using Pepe.Client.Services.Transport.Battle;
 
 namespace Pepe.Client.Services.Transport.Matchmaking.V1
 {
@@ -18,7 +17,7 @@ namespace Pepe.Client.Services.Transport.Matchmaking.V1
         [ThriftField(1)] public string ActiveTitle { get; set; }
         [ThriftField(2)] public bool Bot { get; set; }
         [ThriftField(3)] public string CrateIdentifier { get; set; }
-        [ThriftField(4)] public List<TDefender> DefenderList { get; set; }
+        [ThriftField(4)] public List<TMatchmakingDefender> DefenderList { get; set; }
         [ThriftField(5)] public int Level { get; set; }
         [ThriftField(6)] public string MatchmakingId { get; set; }
         [ThriftField(7)] public int MaxTrophiesAwarded { get; set; }

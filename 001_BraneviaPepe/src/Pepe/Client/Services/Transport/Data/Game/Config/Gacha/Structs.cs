@@ -7,15 +7,8 @@ namespace Pepe.Client.Services.Transport.Data.Game.Config.Gacha
 {
     public class TGachaPrioritization : ThriftStruct
     {
-        [ThriftField(1)] public List<TGachaReferenceGroup> GachaReferenceGroupList { get; set; }
+        [ThriftField(1)] public List<TPrioritizedModelReferenceGroup> GachaReferenceGroupList { get; set; }
         [ThriftField(2)] public string Id { get; set; }
         [ThriftField(3)] public string Name { get; set; }
-    }
-
-    public class TGachaReferenceGroup : ThriftStruct
-    {
-        [ThriftField(1)] public List<TPrioritizedModelReference> PrioritizedModelReferences { get; set; }
-        [ThriftField(2)] public string Tag { get; set; }
-        [ThriftField(3)] public int Weight { get; set; }
     }
 }

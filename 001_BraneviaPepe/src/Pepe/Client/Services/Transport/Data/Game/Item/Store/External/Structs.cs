@@ -9,7 +9,6 @@ namespace Pepe.Client.Services.Transport.Data.Game.Item.Store.External
         AMAZON_APP_STORE = 1,
         APPLE_APP_STORE = 2,
         GOOGLE_APP_STORE = 3,
-        From = 4,
     }
 
     public class TExternalPriceReferences : ThriftStruct

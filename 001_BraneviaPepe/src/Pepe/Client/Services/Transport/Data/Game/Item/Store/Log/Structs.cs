@@ -8,6 +8,5 @@ namespace Pepe.Client.Services.Transport.Data.Game.Item.Store.Log
         DELIVERED = 2,
         FAILED = 3,
         REQUESTED = 4,
-        From = 5,
     }
 }

@@ -1,7 +1,6 @@
 // The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
 using System.Collections.Generic;
 using Pepe.Client.Services.Common;
-using Pepe.Client.Services.Transport.Battle;
 using Pepe.Client.Services.Transport.Data.Game.Config.Asset;
 
 namespace Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2.Stage
@@ -25,7 +24,7 @@ namespace Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2.Stage
         [ThriftField(15)] public int StartCountToNextStage { get; set; }
         [ThriftField(16)] public string SubsequentHashReference { get; set; }
         [ThriftField(17)] public string SubsequentRewardReference { get; set; }
-        [ThriftField(18)] public List<TDefender> Defenders { get; set; }
+        [ThriftField(18)] public List<TStageDefender> Defenders { get; set; }
     }
 
     public class TStageDefender : ThriftStruct
