@@ -152,7 +152,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests
         {
             _claimmingCount--;
             var errorDetails = $" | [OnClaimErrorResponse()] Claim failed! dailyGoalOrQuest = {dailyGoalOrQuest}";
-            bool claimedAlreadyError = errorResponse.customError.Type == (int)ExternalServiceErrors.QuestAlreadyClaimed;
+            bool claimedAlreadyError = (int)errorResponse.customError.Type == (int)ExternalServiceErrors.QuestAlreadyClaimed;
             var errorGroup = claimedAlreadyError ? EServiceErrorGroup.QuestsAlreadyClaimed : EServiceErrorGroup.ClaimingFailed;
 
             EGoalQuestState newState = EGoalQuestState.Claimable;

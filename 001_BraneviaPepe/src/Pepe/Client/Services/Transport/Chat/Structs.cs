@@ -4,6 +4,17 @@ using Pepe.Client.Services.Common;
 
 namespace Pepe.Client.Services.Transport.Chat
 {
+    public static class ChannelTypeConstants
+    {
+        /// <summary>The prefix of the Pusher channel name of each chat channel type; the id follows it.</summary>
+        public static readonly Dictionary<TEChannelType, string> channelTypePrefixes = new Dictionary<TEChannelType, string>
+        {
+            { TEChannelType.GLOBAL, "private-global-" },
+            { TEChannelType.PERSONAL, "private-personal-" },
+            { TEChannelType.ALLIANCE, "private-alliance-" }
+        };
+    }
+
     public class TChannelMessage : ThriftStruct
     {
         [ThriftField(1)] public string Message { get; set; }

@@ -64,8 +64,9 @@ namespace Pepe.Client.Services.Transport.error
         USER_TITAN_ALREADY_LOGIN = 51,
         USER_TITAN_DEVICE_ALREADY_REGISTERED = 52,
         USER_UNDER_ATTACK = 53,
-        ALLIANCE_PLAYER_NOT_AllOWED_TO_UPDATE = 54,
-        ALLIANCE_PLAYER_NOT_AllOWED_TO_UPDATE_POLICY = 55,
-        PepeBusinessLogicError = 56,
+        QUEST_ALREADY_CLAIMED = 54,
+        ALLIANCE_PLAYER_NOT_AllOWED_TO_UPDATE = 55,
+        ALLIANCE_PLAYER_NOT_AllOWED_TO_UPDATE_POLICY = 56,
+        PepeBusinessLogicError = 57,
     }
 }
