@@ -132,7 +132,7 @@ namespace Branevia.Pepe.Core.PepePlatform
             // Only runs cleanup when matchmaking is Idle, so item removals don't reach the cache
             // in the middle of matching. Skipped runs are not queued; the next scheduled tick
             // tries again.
-            if (ServiceFactory.Instance.Resolve<MatchMakingFacade>().Status == EMatchingStatus.Idle) {
+            if (ServiceFactory.Instance.Resolve<MatchMakingFacade>().Status == Model.EMatchmakingStatus.Idle) {
                 CleanUp();
             }
         }
@@ -647,7 +647,7 @@ namespace Branevia.Pepe.Core.PepePlatform
             
             MessageRouter.RaiseMessage(new LevelUpMessage {
                 Experience = rcvdItems
-                .FirstOrDefault(i => i.Type == EPlayerItemType.Experience),
+                .FirstOrDefault(i => i.Type == EPlayerItemType.Experience) as PlayerItemExperience,
                 ItemDrops = rewardDrops,
                 ModifiedItems = rcvdItems
             });

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Branevia.Pepe.Business.Management;
-using Branevia.Pepe.Business.UI.CityBuilder;
 using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util;
@@ -91,7 +90,7 @@ namespace Branevia.Pepe.Business.UI.Bank
 
                     // A new crate is fetched from delivery only when none is pending and no match
                     // is running.
-                    if(facade.NewCrate == null && _match.Status == EMatchStatus.None)
+                    if(facade.NewCrate == null && _match.Status == EMatchmakingStatus.Idle)
                         facade.GetFromDeliverySystem();
 
                     base.AssignCrate();

@@ -6,12 +6,10 @@ using Branevia.Pepe.Core.PepePlatform.Facade;
 using Frictionless;
 using UnityEngine;
 using Branevia.Pepe.Common.AssetBundleSystem;
-using Branevia.Pepe.Common.MVVM.ViewModel;
-using Branevia.Pepe.Common.MVVM.ViewModel.Converters;
+using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Business.Gameplay.RecipeChecker;
-using Branevia.Pepe.Business.Gameplay.ResourceGenerator;
 using Branevia.Pepe.Business.UI;
-using Branevia.Pepe.Core.PepePlatform.Services.Sector.Model;
 using Object = System.Object;
 
 namespace Branevia.Pepe.Business.UI.Materials
