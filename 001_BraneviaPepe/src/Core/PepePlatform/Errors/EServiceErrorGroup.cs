@@ -43,6 +43,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Errors
         SoloStarCrate,
         HomeScreenCharactersSlots,
         PlayerProfile,
-        EventLeaderboard
+        EventLeaderboard,
+        PlayerGoal
     }
 }

@@ -40,7 +40,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Mission
 		private void ShowErrorResponse(ErrorResponse response)
 		{
 			NotifyCriticalError(Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors.ServiceErrorFactory.Instance.GetServiceError(
-				Branevia.Pepe.Core.PepePlatform.Errors.EServiceErrorGroup.Mission, response));
+				Branevia.Pepe.Core.PepePlatform.Errors.EServiceErrorGroup.CharacterTask, response));
 		}
 
 		/// <summary>

@@ -12,12 +12,12 @@ namespace Branevia.Pepe.Core.PepePlatform.Errors.ErrorHandlers
         public abstract void HandleError(BaseServiceError error);
 
         /// <summary>
-        /// A None behaviour is only logged as a warning and never raised. Every other behaviour is
+        /// A LogWarning behaviour is only logged as a warning and never raised. Every other behaviour is
         /// raised, and CriticalError is also logged as an error.
         /// </summary>
         protected static void SendErrorMessage(EServiceErrorGroup service, int errorCode, ErrorNotificationMessage notification)
         {
-            if (notification.Behaviour == EErrorBehaviour.None)
+            if (notification.Behaviour == EErrorBehaviour.LogWarning)
             {
                 string strErrorCode = "(" + errorCode;
                 // For code 299 the log adds the notification's Code and its name. For example, 299

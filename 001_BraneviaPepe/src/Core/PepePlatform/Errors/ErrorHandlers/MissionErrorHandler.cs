@@ -10,11 +10,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Errors.ErrorHandlers {
     public class MissionErrorHandler : BaseServiceErrorHandler  {
 	
 	/// <summary>
-	/// Claims only server-side errors from the Mission group; client-side errors go to other
+	/// Claims only server-side errors from the CharacterTask (mission) group; client-side errors go to other
 	/// handlers.
 	/// </summary>
 	public override bool CanHandle(BaseServiceError error) {
-	    return error is ServerError && error.Service == EServiceErrorGroup.Mission;
+	    return error is ServerError && error.Service == EServiceErrorGroup.CharacterTask;
 	}
 
 	public override void HandleError(BaseServiceError error) {
@@ -33,7 +33,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Errors.ErrorHandlers {
 		Message = pError.Message,
 		Service = error.Service
 	    };
-	    SendErrorMessage(EServiceErrorGroup.Mission, error.ErrorCode, playerErrorMessage);
+	    SendErrorMessage(EServiceErrorGroup.CharacterTask, error.ErrorCode, playerErrorMessage);
 	}
     }
 }

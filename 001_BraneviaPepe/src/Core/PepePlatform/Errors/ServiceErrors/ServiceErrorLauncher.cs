@@ -52,7 +52,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors
             // The callback runs only after the notifier has been invoked, so handlers see the
             // error before the caller continues.
             BaseServiceError error = ServiceErrorFactory.Instance.GetServiceError(
-                serviceGroup: _serviceGroup, errorResponse: errorResponse);
+                serviceError: _serviceGroup, serviceErrorResponse: errorResponse);
             _serviceErrorNotifier(obj: error);
 
             if (callback != null)

@@ -1,11 +1,18 @@
 // The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
 using System.Collections.Generic;
 using Pepe.Client.Services.Common;
-using Pepe.Client.Services.Transport.Data.Player.Persisted.Battle;
 using Pepe.Client.Services.Transport.Data.Utils;
 
 namespace Pepe.Client.Services.Transport.Data.Player.Item.BattleLog
 {
+    public class TPlayerCharacterSnapshot : ThriftStruct
+    {
+        [ThriftField(1)] public string CharacterItemId { get; set; }
+        [ThriftField(2)] public int Level { get; set; }
+        [ThriftField(3)] public int Evolution { get; set; }
+        [ThriftField(4)] public int Quality { get; set; }
+    }
+
     public class TPlayerDefenseLogEntry : ThriftStruct
     {
         [ThriftField(1)] public int AttackerLevel { get; set; }

@@ -8,14 +8,6 @@ namespace Pepe.Client.Services.Transport.Data.Player.Persisted.Battle
     {
     }
 
-    public class TPlayerCharacterSnapshot : ThriftStruct
-    {
-        [ThriftField(1)] public string CharacterItemId { get; set; }
-        [ThriftField(2)] public int Level { get; set; }
-        [ThriftField(3)] public int Evolution { get; set; }
-        [ThriftField(4)] public int Quality { get; set; }
-    }
-
     public class TPlayerDefenseLogList : ThriftStruct
     {
         [ThriftField(1)] public List<TCompetitivePlayDefenseLogEntry> CompetitivePlayDefenseLogEntryList { get; set; }
