@@ -70,8 +70,7 @@ namespace Pepe.Client.Services.Common.Executor
         private IEnumerator RequestCoroutine()
         {
             _webRequest = UnityWebRequest.Post(_request.GetPath(), new WWWForm());
-            _webRequest.uploadHandler = new UploadHandlerRaw(_request.GetRequestBuffer());
-            _webRequest.SetRequestHeader("Content-Type", ThriftMediaType);
+            _webRequest.uploadHandler = new UploadHandlerRaw(_request.GetRequestBuffer()) { contentType = ThriftMediaType };
             _webRequest.SetRequestHeader("Accept", ThriftMediaType);
             foreach (var pair in _request.Headers)
             {
