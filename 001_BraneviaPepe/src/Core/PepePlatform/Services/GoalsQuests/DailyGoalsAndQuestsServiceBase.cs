@@ -152,8 +152,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests
         {
             _claimmingCount--;
             var errorDetails = $" | [OnClaimErrorResponse()] Claim failed! dailyGoalOrQuest = {dailyGoalOrQuest}";
-            bool claimedAlreadyError = errorResponse.customError.Type == (int)ExternalServiceErrors.QuestAlreadyClaimed;
-            var errorGroup = claimedAlreadyError ? EServiceErrorGroup.QuestsAlreadyClaimed : EServiceErrorGroup.ClaimingFailed;
+            bool claimedAlreadyError = (int)errorResponse.customError.Type == (int)ExternalServiceErrors.QuestAlreadyClaimed;
+            var errorGroup = claimedAlreadyError ? EServiceErrorGroup.PossibleDoubleClaimDailyQuestsOrQuests : EServiceErrorGroup.DailyQuestsAndQuests;
 
             EGoalQuestState newState = EGoalQuestState.Claimable;
             if(claimedAlreadyError)
