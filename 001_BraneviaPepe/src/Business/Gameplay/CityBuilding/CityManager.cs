@@ -437,7 +437,7 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding
                 if ( ( crate.State == ECrateState.Unassigned && crate.ContestState != ECrateContestState.RevengeAvailable ) ||
                        crate.State == ECrateState.Fake ||
                      crate.State == ECrateState.Opened ||
-                     ( crate.ContestState == ECrateContestState.Normal ) ||
+                     ( crate.ContestState == ECrateContestState.NotContested ) ||
                      !itsMyCrate && ( ( crate.ContestState == ECrateContestState.RevengeAvailable && crate.State == ECrateState.Assigned ) ||
                                       ( crate.State == ECrateState.Assigned && ( crate.ReadyAtMillis <= _serverTime.ServerTime() ) ) ) )
                 {

@@ -18,7 +18,7 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding
     //count the vertices and triangle indices needed for every cell that gets a quad
     for (int iter0 = 0; iter0 < cellMatrix.GetLength (0); iter0++) {
       for (int iter1 = 0; iter1 < cellMatrix.GetLength (1); iter1++) {
-        if (cellMatrix [iter0 , iter1] == CellState.None)
+        if (cellMatrix [iter0 , iter1] == CellState.Removed)
           continue;
 
         if (cellMatrix [iter0 , iter1] == CellState.Open && excludeOpen)
@@ -42,7 +42,7 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding
     counter = 0;
     for (int iter0 = 0; iter0 < cellMatrix.GetLength (0); iter0++) {
       for (int iter1 = 0; iter1 < cellMatrix.GetLength (1); iter1++) {
-        if (cellMatrix [iter0 , iter1] == CellState.None)
+        if (cellMatrix [iter0 , iter1] == CellState.Removed)
           continue;
 
         if (cellMatrix [iter0 , iter1] == CellState.Open && excludeOpen)

@@ -9,5 +9,6 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
         Unassigned,
         Assigned,
         Opened,
+        Fake,
     }
 }

@@ -58,7 +58,7 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2
 			_arrowRelativePosition = arrowRelativePositions;
 			_ratio = ratio;
 			
-			if (_targetGameObject != null && arrowRelativePositions != ETutorialArrowBehaviour.None)
+			if (_targetGameObject != null && arrowRelativePositions != ETutorialArrowBehaviour.NoArrow)
 			{
 				_offset                = arrowOffset;
 				

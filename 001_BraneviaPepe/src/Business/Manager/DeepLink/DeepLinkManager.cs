@@ -118,7 +118,7 @@ namespace Branevia.Pepe.Business.Manager.DeepLink
         {
             // Until Initialize runs, the state stays Off; Block and UnBlock only switch between
             // Blocked and Ready.
-            if (_invoker.State != EDeepLinkInvokerState.Off)
+            if (_invoker.State != EDeepLinkInvokerState.Initializing)
             {
                 _invoker.State = EDeepLinkInvokerState.Blocked;
             }
@@ -126,7 +126,7 @@ namespace Branevia.Pepe.Business.Manager.DeepLink
 
         public void UnBlock()
         {
-            if (_invoker.State != EDeepLinkInvokerState.Off)
+            if (_invoker.State != EDeepLinkInvokerState.Initializing)
             {
                 _invoker.State = EDeepLinkInvokerState.Ready;
             }
@@ -135,7 +135,7 @@ namespace Branevia.Pepe.Business.Manager.DeepLink
         public void Initialize()
         {
             // Only moves Off to Ready. Calling it again does nothing and leaves Blocked in place.
-            if (_invoker.State == EDeepLinkInvokerState.Off)
+            if (_invoker.State == EDeepLinkInvokerState.Initializing)
             {
                 _invoker.State = EDeepLinkInvokerState.Ready;
             }

@@ -49,5 +49,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory.Enumerations
         CoppaUnlocker,
         SoloStarCrateUnlocker,
         PlayerTitle,
+        Revenge,
+        DefenseLog,
     }
 }

@@ -52,7 +52,7 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Agents
 
         public void SetAgent(ETutorialCharacterBehaviour behaviour)
         {
-            if (behaviour == ETutorialCharacterBehaviour.None)
+            if (behaviour == ETutorialCharacterBehaviour.NoCharacter)
                 return;
 
             if(_agentsLoadingInfo == null)
