@@ -69,6 +69,7 @@ using ErrorResponse = Pepe.Client.Services.Common.Model.Response.ErrorResponse;
 using TPlayerAction = Pepe.Client.Services.Transport.Data.Player.Item.Mission.Action.TPlayerAction;
 using TPlayerRevenge = Pepe.Client.Services.Transport.Data.Player.Item.Pvp.Component.Revenge.TPlayerRevenge;
 using TPlayerVanity = Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Vanity.TPlayerVanity;
+using EBuildingSubtype = Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
 
 namespace Branevia.Pepe.Core.PepePlatform
 {

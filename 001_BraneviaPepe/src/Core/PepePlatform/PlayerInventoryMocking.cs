@@ -12,6 +12,7 @@ using Branevia.Util;
 using Frictionless;
 using Pepe.Client.Services.Common.Model.Response;
 using UnityEngine;
+using EBuildingSubtype = Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
 
 namespace Branevia.Pepe.Core.PepePlatform
 {

@@ -13,6 +13,8 @@ using Branevia.UI.Base;
 using Branevia.UI.Base.Data;
 using Frictionless;
 using UnityEngine;
+using EBuildingSubtype = Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
+using EStoreIdentifier = Branevia.Pepe.Business.Gameplay.Inventory.EStoreIdentifier;
 
 
 namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade

@@ -3,6 +3,8 @@ using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 
 namespace Branevia.Pepe.Business.Gameplay.Inventory
 {
+    using EBuildingSubtype = Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
+
     /// <summary>
     /// A building the player owns, at its level.
     /// </summary>

@@ -5,6 +5,8 @@ using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.Bank;
 
 namespace Branevia.Pepe.Business.Gameplay.Inventory
 {
+    using EBuildingSubtype = Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
+
     /// <summary>
     /// A bank of the player: the crates it holds and the characters that defend them.
     /// </summary>

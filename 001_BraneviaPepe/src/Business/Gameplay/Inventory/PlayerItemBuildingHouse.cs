@@ -3,6 +3,8 @@ using Branevia.Pepe.Business.Gameplay.CityBuilding.Entities;
 
 namespace Branevia.Pepe.Business.Gameplay.Inventory
 {
+    using EBuildingSubtype = Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
+
     /// <summary>
     /// A house of the player's city, placed at Coord.
     /// </summary>

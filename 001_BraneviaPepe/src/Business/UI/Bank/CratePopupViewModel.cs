@@ -20,6 +20,7 @@ using Branevia.UI.Base.Data;
 using Branevia.Util;
 using Frictionless;
 using IntServices = Branevia.Pepe.Core.PepePlatform.Services.GameItem;
+using EStoreIdentifier = Branevia.Pepe.Business.Gameplay.Inventory.EStoreIdentifier;
 
 namespace Branevia.Pepe.Business.UI.Bank
 {

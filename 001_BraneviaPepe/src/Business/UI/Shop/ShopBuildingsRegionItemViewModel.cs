@@ -21,6 +21,7 @@ using Branevia.Util;
 using Frictionless;
 using JetBrains.Annotations;
 using UnityEngine;
+using EBuildingSubtype = Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
 
 namespace Branevia.Pepe.Business.UI.Shop
 {

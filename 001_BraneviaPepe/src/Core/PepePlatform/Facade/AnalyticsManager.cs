@@ -32,6 +32,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
     #region
 
     using Branevia.Pepe.Core.PepePlatform.Services.Tutorial;
+using EStoreIdentifier = Branevia.Pepe.Business.Gameplay.Inventory.EStoreIdentifier;
 
     #endregion
 

@@ -28,6 +28,7 @@ using JetBrains.Annotations;
 using Branevia.DataStructures;
 using Branevia.DataStructures.Utilities;
 using Branevia.DataStructures.Utilities.Sorting;
+using EStoreIdentifier = Branevia.Pepe.Business.Gameplay.Inventory.EStoreIdentifier;
 
 
 namespace Branevia.Pepe.Core.PepePlatform.Facade.Store

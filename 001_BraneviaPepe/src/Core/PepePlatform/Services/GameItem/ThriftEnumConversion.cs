@@ -10,6 +10,7 @@ using Pepe.Client.Services.Transport.Data.Game.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Game.Item.Tutorial;
 using Pepe.Client.Services.Transport.Data.Player.Item.Store;
 using UnityEngine;
+using EStoreIdentifier = Branevia.Pepe.Business.Gameplay.Inventory.EStoreIdentifier;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
 {

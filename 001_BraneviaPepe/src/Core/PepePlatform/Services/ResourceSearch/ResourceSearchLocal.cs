@@ -16,6 +16,7 @@ using Frictionless;
 using Pepe.Client.Services;
 using Pepe.Client.Services.Service.ReverseLookup;
 using Pepe.Client.Services.Transport.ReverseLookup;
+using EBuildingSubtype = Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.ResourceSearch
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
+using EStoreIdentifier = Branevia.Pepe.Business.Gameplay.Inventory.EStoreIdentifier;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.Store
 {

@@ -18,6 +18,7 @@ using Pepe.Client.Services.Transport.Store;
 using Pepe.Client.Services.Transport.Data.Game.Item;
 using Pepe.Client.Services.Transport.Data.Game.Item.Store.Log.Conversion;
 using Frictionless;
+using EStoreIdentifier = Branevia.Pepe.Business.Gameplay.Inventory.EStoreIdentifier;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.Store
 {
