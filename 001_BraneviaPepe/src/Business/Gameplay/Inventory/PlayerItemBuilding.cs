@@ -3,15 +3,13 @@ using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 
 namespace Branevia.Pepe.Business.Gameplay.Inventory
 {
-    using EBuildingSubtype = Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
-
     /// <summary>
     /// A building the player owns, at its level.
     /// </summary>
     [Serializable]
     public class PlayerItemBuilding : PlayerItem
     {
-        public EBuildingSubtype SubType;
+        public Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype SubType;
         public int Level;
 
         public PlayerItemBuilding()

@@ -5,8 +5,6 @@ using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.Bank;
 
 namespace Branevia.Pepe.Business.Gameplay.Inventory
 {
-    using EBuildingSubtype = Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
-
     /// <summary>
     /// A bank of the player: the crates it holds and the characters that defend them.
     /// </summary>
@@ -20,7 +18,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
 
         public PlayerItemBuildingBank()
         {
-            SubType = EBuildingSubtype.Bank;
+            SubType = Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype.Bank;
         }
 
         public PlayerItemBuildingBank(TPlayerBank obj) : this(obj, null)

@@ -3,8 +3,6 @@ using Branevia.Pepe.Business.Gameplay.CityBuilding.Entities;
 
 namespace Branevia.Pepe.Business.Gameplay.Inventory
 {
-    using EBuildingSubtype = Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
-
     /// <summary>
     /// A house of the player's city, placed at Coord.
     /// </summary>
@@ -15,7 +13,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
 
         public PlayerItemBuildingHouse()
         {
-            SubType = EBuildingSubtype.House;
+            SubType = Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype.House;
         }
 
         public override void Copy(PlayerModel src)
