@@ -1,4 +1,3 @@
-using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.AssetMapHolder;
 
@@ -10,13 +9,13 @@ namespace Branevia.Pepe.Common.Localization
     /// </summary>
     public static class LocalizationFacade
     {
-        public static string GetLocalizationKey<T>(T item, string keyType, AssetFacade assetFacade, EAssetType assetType)
+        public static string GetLocalizationKey<T>(T item, string keyType, Assets.AssetFacade assetFacade, EAssetType assetType)
             where T : ILocalizableItem, IAssetMapHolder
         {
             return GetLocalizationKey(item, keyType, assetFacade, item, assetType);
         }
 
-        public static string GetLocalizationKey(ILocalizableItem item, string keyType, AssetFacade assetFacade, IAssetMapHolder source, EAssetType assetType)
+        public static string GetLocalizationKey(ILocalizableItem item, string keyType, Assets.AssetFacade assetFacade, IAssetMapHolder source, EAssetType assetType)
         {
             if (source != null && source.AssetsMap != null && source.AssetsMap.ContainsKey(assetType))
             {
