@@ -62,7 +62,7 @@ namespace Branevia.Pepe.Business.Gameplay.HomeScreen.MarvinInvasion
 
             // Reads the first chapter, so a valid campaign is assumed to have at least one
             // chapter.
-            return campaign.GameItem.CampaignType == CampaignType.Normal && !campaign.Chapters[0].GameItem.IsDailyChallenge;
+            return campaign.GameItem.CampaignType == Core.PepePlatform.Services.GameItem.BattleModes.GICampaign.ECampaignType.Fixed && !campaign.Chapters[0].GameItem.IsDailyChallenge;
         }
 
         protected override void OnEnable()

@@ -238,7 +238,7 @@ namespace Branevia.Pepe.Business.Gameplay.HomeScreen.Transition
             MessageRouter.RaiseMessage(new SetInputMessage{ Input = InputSystem.CityInput });
             // Runs on the event proxy because the coroutine deactivates this object, which would
             // stop its own coroutines.
-            EventProxy.StartCoroutine(SwitchToCityCamera);
+            EventProxy.StartCoroutine(SwitchToCityCamera());
         }
 
         public IEnumerator DisableHomeScreen()

@@ -27,7 +27,7 @@ namespace Branevia.Pepe.Business.Gameplay.StoreLink.Session {
 			}
 			// The state change waits one frame in a coroutine instead of running inside the cancel
 			// call.
-			EventProxy.StartCoroutine(ChangeStateCoroutine);
+			EventProxy.StartCoroutine(ChangeStateCoroutine());
 		}
 
 		private IEnumerator ChangeStateCoroutine() {
