@@ -117,7 +117,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
         {
             // Upgrade recipes are searched first, then the unlock recipe; an unknown id returns
             // null.
-            var recipe = _upgradeRecipes.Find(i => i.Id == recipeId) ??
+            var recipe = (GIRecipe)_upgradeRecipes.Find(i => i.Id == recipeId) ??
                          (_unlockRecipe.Id == recipeId ? _unlockRecipe : null);
 
             return null == recipe ? null : recipe.Ingredients.Select(i => new MaterialDataInfo(_gameItemFacade.GetGameItemById(i.ItemId, GameItemType.Unknown), i.Amount, _inventoryFacade)).ToList();
@@ -125,6 +125,14 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
 
         public GIRegion Region { get; private set; }
         public PlayerItemBuilding PlayerItem { get; private set; }
+
+        /// <summary>
+        /// Every building of this kind the player owns.
+        /// </summary>
+        public List<PlayerItemBuilding> PlayerItems
+        {
+            get { return _inventoryFacade.GetItemsByType(Inventory.Enumerations.EPlayerItemType.Building).OfType<PlayerItemBuilding>().Where(i => i.ItemId == GameItem.Id).ToList(); }
+        }
         public GIBuilding GameItem { get; private set; }
         public string GoldId
         {

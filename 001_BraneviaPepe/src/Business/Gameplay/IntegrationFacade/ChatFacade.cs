@@ -92,7 +92,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
             // Timestamped with server time so local and remote messages order consistently.
             var chatMessage = new ChatMessage(user, message, globalTimeFacade.ServerTime(), ChatMessageType.LocalPlayerMessage, userAlias);
 
-            chatService.SendMessage(channelName, chatMessage);
+            chatService.SendMessage(channelName, chatMessage, null);
         }
 
         public void SubscribeToChannel(string channelName)
