@@ -18,7 +18,7 @@ using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Common.Util;
 using Frictionless;
-using Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 
 namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
@@ -116,7 +116,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
 
                     // The handle is kept so ReleaseCityEntities can free a build that is still in
                     // flight. The completion callback removes it again.
-                    var charInstanceHandle = _characterFactory.BuildCharacter(item.Id, instanceHandle => BuildCharacterCallback(instanceHandle, item), skin: skin);
+                    var charInstanceHandle = _characterFactory.BuildCharacter(item.Id, instanceHandle => BuildCharacterCallback(instanceHandle, item), null, skin: skin);
                     _charactersInstanceHandles.Add(charInstanceHandle);
                 }
             }

@@ -85,7 +85,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade {
         }
 
         private void OnClaimResponse( PlayerGoal goal ) {
-            MessageRouter.RaiseMessage(new RewardDropMessage(goal.Rewards));
+            MessageRouter.RaiseMessage(new RewardDropMessage(goal.PlayerItemId, goal.Rewards));
         }
 
         private readonly IGoals _goalsService;

@@ -597,7 +597,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data
             }
             return 0;
         }
-        public struct UpgradeRecipesStruct
+        public class UpgradeRecipesStruct
         {
             public List<GIRecipeUpgradeCharacterLevel> Level;
             public List<GIRecipeUpgradeCharacterQuality> Quality;

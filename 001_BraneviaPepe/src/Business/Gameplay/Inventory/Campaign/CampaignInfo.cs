@@ -81,7 +81,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory.Campaign
         public bool IsAvailableDailyChallenge()
         {           
             return Status.Enabled &&
-                   !CollectionExtensions.IsNullOrEmpty(Chapters) &&
+                   !Branevia.Pepe.Common.Util.Collections.CollectionExtensions.IsNullOrEmpty(Chapters) &&
                    Chapters[0].IsChallenge;
         }
 
@@ -92,7 +92,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory.Campaign
         public bool IsAvailableMarvinInvasionCampaign()
         {
             return Status.Enabled &&
-                   !CollectionExtensions.IsNullOrEmpty(Chapters) &&
+                   !Branevia.Pepe.Common.Util.Collections.CollectionExtensions.IsNullOrEmpty(Chapters) &&
                    !Chapters[0].IsChallenge;
         }
 

@@ -2,7 +2,6 @@ using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Player.Item.Alliance;
-using TprTools;
 
 namespace Branevia.Pepe.Business.Gameplay.Inventory.LiveOps.Alliance
 {

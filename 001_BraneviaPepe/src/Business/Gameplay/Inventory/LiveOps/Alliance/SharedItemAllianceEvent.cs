@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Player.Item.Alliance;
-using TprTools;
 
 namespace Branevia.Pepe.Business.Gameplay.Inventory.LiveOps.Alliance
 {
