@@ -513,6 +513,17 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
             return null;
         }
 
+        /// <summary>
+        /// The bank keeps no defenders after its crate is gone.
+        /// </summary>
+        public void ResetDefenders()
+        {
+            if (PlayerItem != null)
+            {
+                PlayerItem.Defenders.Clear();
+            }
+        }
+
         public void AssignCrate(List<LocalTownRaidCharAttribs> defenders)
         {
             // Requires a pending new crate, an owned bank and at least MinCharactersPerTeam

@@ -88,6 +88,16 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
             return NewCrate;
         }
 
+        /// <summary>
+        /// Makes an already built crate (such as the tutorial's) the pending new crate.
+        /// </summary>
+        public CrateDataInfo RegisterNewCrate(CrateDataInfo newCrate)
+        {
+            OpeningCrate = null;
+            NewCrate = newCrate;
+            return NewCrate;
+        }
+
         public CrateDataInfo GetPlayerCrateByPlayerItemId(string cratePlayerItemId)
         {
             // Returns null when the id is unknown or the item is not a crate; otherwise caches one

@@ -37,7 +37,7 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2.FakeItems
             var bank = GetRelatedBank();
 
             // Opens directly through the crate facade, we want to avoid cases like using diamonds to open it
-            _crateFacade.OpenCrate(bank?.PlayerItem, PlayerItemCrate, null);
+            _crateFacade.OpenCrate(bank?.PlayerItem, PlayerItemCrate, null, null);
 
             if (bank != null)
             {

@@ -33,6 +33,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
                 Priority         = ctorData.Priority;
                 StepType         = ctorData.StepType;
                 RequiredItems    = ctorData.RequiredItems;
+                RewardReference  = ctorData.RewardReference;
             }
 
         /// <summary>
@@ -48,6 +49,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
             public int Priority;
             public ETutorialStepType StepType;
             public Dictionary<string, int> RequiredItems;
+            public string RewardReference;
 
             public TutorialStepCtorData(TTutorialStep tutorialStepData)
             {
@@ -58,6 +60,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
                 // Priority comes from ClientPriority, not from any other priority field.
                 Priority         = tutorialStepData.ClientPriority;
                 StepType         = ThriftEnumConversion.ToETutorialStepType(tutorialStepData.Type);
+                RewardReference  = tutorialStepData.RewardReference;
 
                 // RequiredItemsMap is read as an indexed list of id and amount pairs; a repeated
                 // item id makes Add throw.
@@ -92,6 +95,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         public Dictionary<string, int> RequiredItems { get; private set; }
 
         /// <summary>
+        /// The id of the reward the step gives, if any.
+        /// </summary>
+        public string RewardReference { get; private set; }
+
+        /// <summary>
         /// Dependencies and RequiredItems are shared by reference with the source step after
         /// copying.
         /// </summary>
@@ -109,6 +117,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
             Priority            = item.Priority;
             StepType            = item.StepType;
             RequiredItems       = item.RequiredItems;
+            RewardReference     = item.RewardReference;
             base.Copy(item);
         }
     }
