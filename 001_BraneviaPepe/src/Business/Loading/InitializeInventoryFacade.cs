@@ -66,7 +66,7 @@ namespace Branevia.Pepe.Business.Loading
 
             // Resource search depends on the store link facade just registered, so the two cannot
             // be swapped.
-            var resourceSearchFacade = new ResourceSearchFacade(_clientServices.Get<IResourceSearch>(), _inventoryFacade, storeLinkFacade);
+            var resourceSearchFacade = new ResourceSearchFacade(_clientServices.Get<Core.PepePlatform.Services.ResourceSearch.IResourceSearch>(), _inventoryFacade, storeLinkFacade);
             _serviceFactory.RegisterSingleton(resourceSearchFacade);
             yield return null;
 

@@ -129,7 +129,7 @@ namespace Branevia.Pepe.Core.PepePlatform
             RegisterService<BaseEventLeaderboardService>(new EventLeaderboardServiceOnline(this));
             RegisterService<BaseBattleModeService>(new BattleModeServiceOnline(this));
             RegisterService<IStoreService>(new StoreServiceOnline(this));
-            RegisterService<IResourceSearch>(new ResourceSearchLocal(this));
+            RegisterService<Services.ResourceSearch.IResourceSearch>(new Services.ResourceSearch.ResourceSearchLocal(this));
             RegisterService<ITutorialService>(new TutorialServiceOnline(this));
             RegisterService<IBattleLog>(new BattleLogOnline(this));
             RegisterService<IAllianceService>(new AllianceServiceOnline(this));
@@ -259,7 +259,7 @@ namespace Branevia.Pepe.Core.PepePlatform
                 !Get<IGacha>().AnalyticsInitComplete ||
                 !Get<CharacterTaskService>().AnalyticsInitComplete ||
                 !Get<IRevengeService>().AnalyticsInitComplete ||
-                !Get<IResourceSearch>().AnalyticsInitComplete ||
+                !Get<Services.ResourceSearch.IResourceSearch>().AnalyticsInitComplete ||
                 !Get<IStoreService>().AnalyticsInitComplete ||
                 !Get<IDailyGoalsService>().AnalyticsInitComplete ||
                 !Get<IPeriodicReward>().AnalyticsInitComplete ||
