@@ -59,19 +59,14 @@ namespace UnityEngine
         static readonly Dictionary<string, Type> scriptTypes = new Dictionary<string, Type>();
         static string folder;
 
-        /// <summary>001_BraneviaPepe/Resources, found by walking up from the current directory and from AppContext.BaseDirectory.</summary>
+        /// <summary>001_BraneviaPepe/Resources (see <see cref="Application.dataPath"/>), or null when it does not exist.</summary>
         internal static string Folder
         {
             get
             {
                 if (folder != null) return folder;
-                foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-                    for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-                    {
-                        string candidate = Path.Combine(dir.FullName, "001_BraneviaPepe", "Resources");
-                        if (Directory.Exists(candidate)) return folder = candidate;
-                    }
-                return null;
+                string candidate = Path.Combine(Application.dataPath, "Resources");
+                return Directory.Exists(candidate) ? folder = candidate : null;
             }
         }
 
@@ -256,7 +251,7 @@ namespace UnityEngine
                     {
                         if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.IsLiteral) continue;
                         if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
-                        if (!IsSerializableType(f.FieldType) || !seen.Add(f.Name)) continue;
+                        if (!ObjectCloner.IsSerializableType(f.FieldType, false) || !seen.Add(f.Name)) continue;
                         JsonProperty p = CreateProperty(f, memberSerialization);
                         p.Readable = p.Writable = true;
                         props.Add(p);
@@ -264,16 +259,6 @@ namespace UnityEngine
                 return props;
             }
 
-            static bool IsSerializableType(Type t)
-            {
-                if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType());
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
-                if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)) return true;
-                if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t)) return false;
-                if (t.IsGenericType && !(t.IsValueType && t.Assembly == typeof(Object).Assembly)) return false;
-                if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return true;
-                return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsInterface;
-            }
         }
 
         static readonly JsonSerializerSettings Settings = new JsonSerializerSettings

@@ -29,6 +29,7 @@ using Branevia.DataStructures;
 using Branevia.DataStructures.Utilities;
 using Branevia.DataStructures.Utilities.Sorting;
 using EStoreIdentifier = Branevia.Pepe.Business.Gameplay.Inventory.EStoreIdentifier;
+using Branevia.Pepe.Battle.Common;
 
 
 namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
