@@ -9,7 +9,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
     [Serializable]
     public class PlayerItemBuilding : PlayerItem
     {
-        public EBuildingSubtype SubType;
+        public Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype SubType;
         public int Level;
 
         public PlayerItemBuilding()
