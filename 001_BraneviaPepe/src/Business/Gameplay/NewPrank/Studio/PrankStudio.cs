@@ -11,7 +11,7 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Components;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Spawners;
-using Branevia.Pepe.Common.AssetBundleSystem.AssetBundleLoadFacade;
+using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.FileManagement;
 using Branevia.Pepe.Common.Util.Animation;

@@ -1,4 +1,4 @@
-using Branevia.Pepe.Business.Gameplay.NewPrank.Model;
+using Branevia.Pepe.Battle.Model;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.Studio {
 	/// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Branevia.DataStructures;
 using Branevia.Util;
 using Branevia.Pepe.Common.Util.Collections;
