@@ -647,7 +647,7 @@ namespace Branevia.Pepe.Core.PepePlatform
             
             MessageRouter.RaiseMessage(new LevelUpMessage {
                 Experience = rcvdItems
-                .FirstOrDefault(i => i.Type == EPlayerItemType.Experience),
+                .FirstOrDefault(i => i.Type == EPlayerItemType.Experience) as PlayerItemExperience,
                 ItemDrops = rewardDrops,
                 ModifiedItems = rcvdItems
             });
@@ -718,7 +718,7 @@ namespace Branevia.Pepe.Core.PepePlatform
         {
             // A null RemovedItemsIds is passed on as null, which CacheUpdate treats the same as an
             // empty list.
-            return CacheUpdate(Thrift2PlayerItem(obj.ModifiedModels), (ICollection<string>) obj.RemovedItemsIds == null ? null : obj.RemovedItemsIds.ToList());
+            return CacheUpdate(Thrift2PlayerItem(obj.ModifiedPlayerModels), (ICollection<string>) obj.RemovedItemsIds == null ? null : obj.RemovedItemsIds.ToList());
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ using Branevia.Pepe.Business.UI.Materials;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.AssetBundleSystem;
-using Branevia.Pepe.Common.Extensions;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM.Helpers;
 using Branevia.Pepe.Common.MVVM;
@@ -161,11 +160,11 @@ namespace Branevia.Pepe.Business.UI.BuildingUpgrade {
             // builder when no origin was given.
             if (_building.MaximumLevel(_playerItemId)) {
                 switch (_uiStateOrigin) {
-                    case UIManagerStates.CHARACTER_MISSIONS:
+                    case UIStateConstants.CHARACTER_MISSIONS:
                         UIManager.Instance.ChangeState(_uiStateOrigin, false, _buildingId);
                         break;
                     
-                    case UIManagerStates.BUILDING_SELECTED:
+                    case UIStateConstants.BUILDING_SELECTED:
                         UIManager.Instance.ChangeState(_uiStateOrigin, false, true);
                         break;
                     
@@ -173,7 +172,7 @@ namespace Branevia.Pepe.Business.UI.BuildingUpgrade {
                         if (!string.IsNullOrEmpty(_uiStateOrigin)) {
                             UIManager.Instance.ChangeState(_uiStateOrigin);
                         } else {
-                            UIManager.Instance.ChangeState(UIManagerStates.CITY_BUILDER);
+                            UIManager.Instance.ChangeState(UIStateConstants.CITY_BUILDER);
                         }
                         break;
                 }

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Business.Manager.UIManager;
 using Branevia.Pepe.Business.UI.Common;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
-using Branevia.Pepe.Business.Gameplay.NodeMap;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests;
-using Branevia.Pepe.Core.PepePlatform.Services.SharedItemConfig;
 using Frictionless;
 using UnityEngine;
 using EventQuestItemList = System.Collections.Generic.List<Branevia.Pepe.Business.UI.Goals.EventQuestItemViewModelData>;
@@ -206,7 +203,7 @@ namespace Branevia.Pepe.Business.UI.Goals
                 
                 // The pooled list is returned to the pool on dispose. Its items are copied into
                 // the output with AddRange before that happens.
-                using (var eventQuestCards = Branevia.DataStructures.PooledList<EventQuestItemViewModelData>.Get())
+                using (var eventQuestCards = Branevia.Pepe.Battle.Common.PooledList<EventQuestItemViewModelData>.Get())
                 {
                     if (isBeforeQuestCompletedCard)
                     {
