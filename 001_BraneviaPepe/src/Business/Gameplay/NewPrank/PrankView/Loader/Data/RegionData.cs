@@ -1,5 +1,4 @@
 using Branevia.Pepe.Business.Gameplay.Prank.Data;
-using Branevia.Pepe.Business.Gameplay.Prank.Model;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Loader.Data
 {
