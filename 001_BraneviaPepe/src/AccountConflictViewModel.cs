@@ -4,7 +4,6 @@ using Frictionless;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Account;
 using Branevia.Pepe.Core.PepePlatform.Account.Services;
-using Branevia.Pepe.Core.PepePlatform.Account.Services.Adapter.Facebook.API;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Util;
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;

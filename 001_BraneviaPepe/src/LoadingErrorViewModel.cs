@@ -28,7 +28,7 @@ public class LoadingErrorViewModel : ViewModel
         // The reset is tracked with the first current UI state, or "NONE" if there is none,
         // followed directly by the localized message text.
         string state = uiManager.CurrentStates.Count > 0 ? uiManager.CurrentStates[0] : "NONE";
-        AnalyticsManager.Instance.TrackClientReset(state + ErrorMsgDetails.Value);
+        AnalyticsManager.Instance.TrackClientReset(state + ErrorMsgDetails.Value, true);
 
         ServiceFactory.Instance.Resolve<PepeSceneManager>().ResetGame();
     }

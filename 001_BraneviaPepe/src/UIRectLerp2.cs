@@ -33,7 +33,7 @@ public class UIRectLerp2 : MonoBehaviour
 
 	void AdjustPosition()
   {
-		// Same result as UIRectLerp, per axis; e.g. ratio 0.5 between x 0 and 100, offset 40 at
+		// Same result as UIRectLerpGlobal, per axis; e.g. ratio 0.5 between x 0 and 100, offset 40 at
 		// ratio 0.5, gives x 70.
 		var x = Mathf.Lerp(positionStart.localPosition.x, positionEnd.localPosition.x, followRatio) + xOffset * xOffsetRatio;
 		var y = Mathf.Lerp(positionStart.localPosition.y, positionEnd.localPosition.y, followRatio) + yOffset * yOffsetRatio;

@@ -2,7 +2,6 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
 using Branevia.Pepe.Business.Management;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
-using Branevia.Pepe.Core.User;
 using Branevia.Util;
 using Frictionless;
 using JetBrains.Annotations;

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Branevia.Pepe.Common.Assets;
-using Branevia.Pepe.Common.Balance;
-using Branevia.Pepe.Common.Debug;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;

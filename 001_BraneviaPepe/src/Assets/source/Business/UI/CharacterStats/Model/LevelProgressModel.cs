@@ -2,7 +2,6 @@ using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
-using Branevia.Pepe.Core.PepePlatform.Services.Inventory.Model;
 using Frictionless;
 using UnityEngine;
 

@@ -1,5 +1,6 @@
 using Branevia.Pepe.Business.Gameplay.HomeScreen;
 using Branevia.Messaging;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Frictionless;
 using UnityEngine;
 
@@ -29,7 +30,7 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers
             if (enable)
             {
                 // Slots whose feature marker is allowed stay locked until that marker is
-                // activated; other slots stay locked until a GoToBuilding step finishes.
+                // activated; other slots stay locked until the on-rails tutorial (Basics) finishes.
                 if (tutorialFacade.IsFeatureMarkerActivated(marker))
                 {
                     _slot.ForceLockState(false);
@@ -57,7 +58,7 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers
 
         private void OnTutorialFinished(TutorialFinishedMessage msg)
         {
-            if (msg.StepType == TutorialManagerV2.EntityType.GoToBuilding)
+            if (msg.StepType == ETutorialStepType.Basics)
             {
                 _slot.ForceLockState(false);
             }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [ExecuteInEditMode]
-public class UIRectLerp : MonoBehaviour
+public class UIRectLerpGlobal : MonoBehaviour
 {
 	public RectTransform positionStart;
 	public RectTransform positionEnd;
