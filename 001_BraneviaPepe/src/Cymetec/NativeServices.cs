@@ -29,8 +29,8 @@ namespace Cymetec
         }
 
         /// <summary>
-        /// This always creates the Android implementation. NativeServicesStub is never selected
-        /// here.
+        /// Android gets the Android implementation; a player without the native layer gets
+        /// NativeServicesStub.
         /// </summary>
         private INativeServices Impl
         {
@@ -39,7 +39,7 @@ namespace Cymetec
                 if( servicesImpl == null )
                 {
                     // Created lazily, so no Java class is touched until the first service call.
-                    servicesImpl = new NativeServicesAndroid();
+                    servicesImpl = Application.platform == RuntimePlatform.Android ? (INativeServices) new NativeServicesAndroid() : new NativeServicesStub();
                 }
                 return servicesImpl;
             }

@@ -137,8 +137,11 @@ namespace TelriLia
             // duplicate managers in the catalog.
             if (!_initialized)
             {
-                _mopubAdapter = new AndroidMopubAdapter();
-                _tapjoyAdapter = new AndroidTapjoyAdapter();
+                // Without Android there is no Java VM to reach the networks' plug-ins: the networks
+                // are the stand-in that fills no ad.
+                bool onAndroid = Application.platform == RuntimePlatform.Android;
+                _mopubAdapter = onAndroid ? new AndroidMopubAdapter() : (MediatorAdapter) new NoFillAdapter(AdMediator.MOPUB);
+                _tapjoyAdapter = onAndroid ? new AndroidTapjoyAdapter() : (MediatorAdapter) new NoFillAdapter(AdMediator.TAPJOY);
                 _helper = new AndroidHelper();
 
                 _adManagerCatalog = new AdManagerCatalog();
@@ -160,8 +163,8 @@ namespace TelriLia
             // every manager has to be initialized again with it.
             if (_initialized == false || _debugMode != isDebug)
             {
-                // Only an Android configuration, adapters and helper are created here, whatever
-                // the platform.
+                // Only an Android configuration and helper are created here, whatever the
+                // platform.
                 _telriLiaSdkConfiguration = TelriLiaSDKConfigurationProvider.CreateAndroidConfiguration(isDebug);
 
                 _interstitialAdsManager.Init(this, _mopubAdapter, showOption, _helper, funnelFactory,
