@@ -91,7 +91,7 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
+        const float maximumDeltaTime = 1f / 3f;
 
         /// <summary>Waits for the frame's turn (~60 fps) and advances the clocks.</summary>
         internal static void BeginFrame()
@@ -155,7 +155,8 @@ namespace UnityEngine
         Unknown = 42
     }
 
-    /// <summary>A desktop player (not the editor) on this machine; its data folders live under <see cref="EngineLoop.DataFolder"/>.</summary>
+    /// <summary>A desktop player (not the editor) on this machine: persistentDataPath and temporaryCachePath are folders under
+    /// <see cref="EngineLoop.DataFolder"/>; dataPath is the game's folder.</summary>
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -211,7 +212,24 @@ namespace UnityEngine
 
         public static string temporaryCachePath => Folder("cache");
 
-        public static string dataPath => Folder("data");
+        static string projectFolder;
+
+        /// <summary>The game's folder, as the project's Assets folder is in the editor: 001_BraneviaPepe, found by walking up from
+        /// the current directory and from the program's directory (else DataFolder/data). Resources and StreamingAssets are in it.</summary>
+        public static string dataPath
+        {
+            get
+            {
+                if (projectFolder != null) return projectFolder;
+                foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+                    for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                    {
+                        string candidate = Path.Combine(dir.FullName, "001_BraneviaPepe");
+                        if (Directory.Exists(candidate)) return projectFolder = candidate;
+                    }
+                return Folder("data");
+            }
+        }
 
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 
@@ -332,7 +350,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel => "Desktop";
-        public static string deviceName => Environment.MachineName;
         public static string operatingSystem => RuntimeInformation.OSDescription;
         public static int processorCount => Environment.ProcessorCount;
         public static int processorFrequency => 0;
@@ -385,9 +402,5 @@ namespace UnityEngine
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
         public static bool GetKeyDown(KeyCode key) => false;
         public static bool GetButtonDown(string buttonName) => false;
-        public static Vector3 mousePosition => Vector3.zero;
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
     }
 }

@@ -1,7 +1,5 @@
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
-using Branevia.Pepe.Business.Gameplay.Prank.Util;
 using Branevia.Pepe.Business.Gameplay.StoreLink;
-using Branevia.Pepe.Business.Gameplay.Util;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
@@ -17,7 +15,6 @@ using Frictionless;
 using System.Collections;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
-using Branevia.Pepe.Core.PepePlatform.Analytics.Router;
 
 namespace Branevia.Pepe.Business.Loading
 {
@@ -69,7 +66,7 @@ namespace Branevia.Pepe.Business.Loading
 
             // Resource search depends on the store link facade just registered, so the two cannot
             // be swapped.
-            var resourceSearchFacade = new ResourceSearchFacade(_clientServices.Get<IResourceSearch>(), _inventoryFacade, storeLinkFacade);
+            var resourceSearchFacade = new ResourceSearchFacade(_clientServices.Get<Core.PepePlatform.Services.ResourceSearch.IResourceSearch>(), _inventoryFacade, storeLinkFacade);
             _serviceFactory.RegisterSingleton(resourceSearchFacade);
             yield return null;
 

@@ -69,6 +69,7 @@ using ErrorResponse = Pepe.Client.Services.Common.Model.Response.ErrorResponse;
 using TPlayerAction = Pepe.Client.Services.Transport.Data.Player.Item.Mission.Action.TPlayerAction;
 using TPlayerRevenge = Pepe.Client.Services.Transport.Data.Player.Item.Pvp.Component.Revenge.TPlayerRevenge;
 using TPlayerVanity = Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Vanity.TPlayerVanity;
+using EBuildingSubtype = Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
 
 namespace Branevia.Pepe.Core.PepePlatform
 {
@@ -647,7 +648,7 @@ namespace Branevia.Pepe.Core.PepePlatform
             
             MessageRouter.RaiseMessage(new LevelUpMessage {
                 Experience = rcvdItems
-                .FirstOrDefault(i => i.Type == EPlayerItemType.Experience),
+                .FirstOrDefault(i => i.Type == EPlayerItemType.Experience) as PlayerItemExperience,
                 ItemDrops = rewardDrops,
                 ModifiedItems = rcvdItems
             });
@@ -718,7 +719,7 @@ namespace Branevia.Pepe.Core.PepePlatform
         {
             // A null RemovedItemsIds is passed on as null, which CacheUpdate treats the same as an
             // empty list.
-            return CacheUpdate(Thrift2PlayerItem(obj.ModifiedModels), (ICollection<string>) obj.RemovedItemsIds == null ? null : obj.RemovedItemsIds.ToList());
+            return CacheUpdate(Thrift2PlayerItem(obj.ModifiedPlayerModels), (ICollection<string>) obj.RemovedItemsIds == null ? null : obj.RemovedItemsIds.ToList());
         }
 
         /// <summary>

@@ -1,22 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Branevia.Pepe.Business.Architecture.Communication;
-using Branevia.Pepe.Business.Architecture.Events;
-using Branevia.Pepe.Business.Common;
-using Branevia.Pepe.Business.Common.Events;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.Gameplay.Inventory;
-using Branevia.Pepe.Business.Rewarding;
-using Branevia.Pepe.Business.Rewarding.Events;
-using Branevia.Pepe.Core.PepePlatform.Common;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Recipes;
-using Branevia.Pepe.Core.PepePlatform.Services.Player.Model;
-using Branevia.Pepe.Core.PepePlatform.Services.Reward.Model;
 using Object = UnityEngine.Object;
 
 namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
@@ -126,7 +117,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
         {
             // Upgrade recipes are searched first, then the unlock recipe; an unknown id returns
             // null.
-            var recipe = _upgradeRecipes.Find(i => i.Id == recipeId) ??
+            var recipe = (GIRecipe)_upgradeRecipes.Find(i => i.Id == recipeId) ??
                          (_unlockRecipe.Id == recipeId ? _unlockRecipe : null);
 
             return null == recipe ? null : recipe.Ingredients.Select(i => new MaterialDataInfo(_gameItemFacade.GetGameItemById(i.ItemId, GameItemType.Unknown), i.Amount, _inventoryFacade)).ToList();
@@ -134,6 +125,14 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
 
         public GIRegion Region { get; private set; }
         public PlayerItemBuilding PlayerItem { get; private set; }
+
+        /// <summary>
+        /// Every building of this kind the player owns.
+        /// </summary>
+        public List<PlayerItemBuilding> PlayerItems
+        {
+            get { return _inventoryFacade.GetItemsByType(Inventory.Enumerations.EPlayerItemType.Building).OfType<PlayerItemBuilding>().Where(i => i.ItemId == GameItem.Id).ToList(); }
+        }
         public GIBuilding GameItem { get; private set; }
         public string GoldId
         {
@@ -301,7 +300,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
         {
             // A pooled list avoids allocating on every HasAnyAvailableOwner read; disposing
             // returns it to the pool.
-            using (var owners = Branevia.DataStructures.PooledList<CharacterDataInfo>.Get())
+            using (var owners = Branevia.Pepe.Battle.Common.PooledList<CharacterDataInfo>.Get())
             {
                 GetOwnersNonAlloc(owners);
                 for (var i = 0; i < owners.Count; ++i)

@@ -18,7 +18,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
 
         public PlayerItemBuildingBank()
         {
-            SubType = EBuildingSubtype.Bank;
+            SubType = Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype.Bank;
         }
 
         public PlayerItemBuildingBank(TPlayerBank obj) : this(obj, null)

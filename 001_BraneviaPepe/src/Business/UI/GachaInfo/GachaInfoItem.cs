@@ -1,8 +1,8 @@
 namespace Branevia.Pepe.Business.UI.GachaInfo
 {
     /// <summary>
-    /// One reward row of the prize wheel info: the item, its name, and the amount range that the
-    /// drops of that item give.
+    /// One item a gacha can drop, as its info list shows it: the amounts it drops in, whether it is
+    /// a character's pieces, and whether it is a special drop.
     /// </summary>
     public class GachaInfoItem
     {

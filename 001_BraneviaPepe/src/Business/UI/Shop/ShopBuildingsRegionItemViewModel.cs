@@ -19,6 +19,7 @@ using Frictionless;
 using JetBrains.Annotations;
 using UnityEngine;
 using Branevia.Messaging;
+using EBuildingSubtype = Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype;
 
 namespace Branevia.Pepe.Business.UI.Shop
 {
@@ -116,7 +117,7 @@ namespace Branevia.Pepe.Business.UI.Shop
 			int totalHouses = 0;
 			int houseItemsOnInventory = 0;
 			
-			var buildingsList = ServiceFactory.Instance.Resolve<BuildingFacade>().GetBuildingsList(Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype.House);
+			var buildingsList = ServiceFactory.Instance.Resolve<BuildingFacade>().GetBuildingsList(EBuildingSubtype.House);
 			for (int i = 0; i < buildingsList.Count; i++)
 			{
 				var buildingData = buildingsList[i];

@@ -3,7 +3,6 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.Inventory.Campaign;
 using Branevia.Pepe.Business.Manager.NotificationBadge;
 using Branevia.Pepe.Business.Manager.NotificationBadge.Campaign;
-using Branevia.Pepe.Business.UI.Dialogs;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Common.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
@@ -63,7 +62,7 @@ namespace Branevia.Pepe.Business.Gameplay.HomeScreen.MarvinInvasion
 
             // Reads the first chapter, so a valid campaign is assumed to have at least one
             // chapter.
-            return campaign.GameItem.CampaignType == CampaignType.Normal && !campaign.Chapters[0].GameItem.IsDailyChallenge;
+            return campaign.GameItem.CampaignType == Core.PepePlatform.Services.GameItem.BattleModes.GICampaign.ECampaignType.Fixed && !campaign.Chapters[0].GameItem.IsDailyChallenge;
         }
 
         protected override void OnEnable()

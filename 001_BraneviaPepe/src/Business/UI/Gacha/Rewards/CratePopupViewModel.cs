@@ -31,6 +31,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
     using System.Linq;
     using Branevia.UI.Base.Data;
     using UnityEngine;
+    using Branevia.Pepe.Misc;
 
     public class CratePopupViewModel : ViewModel {
         private const int _cratePopupLayer = 1;

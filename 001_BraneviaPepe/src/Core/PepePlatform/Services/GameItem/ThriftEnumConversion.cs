@@ -7,9 +7,11 @@ using Pepe.Client.Services.Transport.Data.Game.Item;
 using Pepe.Client.Services.Transport.Data.Game.Item.Consumable.Resource.Currency;
 using Pepe.Client.Services.Transport.Data.Game.Item.Consumable.Token;
 using Pepe.Client.Services.Transport.Data.Game.Item.Crate;
+using Pepe.Client.Services.Transport.Data.Game.Item.Store;
 using Pepe.Client.Services.Transport.Data.Game.Item.Tutorial;
 using Pepe.Client.Services.Transport.Data.Player.Item.Store;
 using UnityEngine;
+using EStoreIdentifier = Branevia.Pepe.Business.Gameplay.Inventory.EStoreIdentifier;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
 {

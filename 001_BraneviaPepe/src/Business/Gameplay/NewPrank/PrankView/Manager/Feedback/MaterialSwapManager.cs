@@ -1,11 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Branevia.DataStructures;
 using Branevia.Util;
 using Branevia.Pepe.Common.Util.Collections;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
 using UnityEngine;
+using Branevia.Pepe.Battle.Common;
 
 namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
 {
