@@ -446,7 +446,7 @@ namespace Branevia.Pepe.Business.UI.InfoPopup
 
         public void OnTimerEnded()
         {
-            UIManager.Instance.DisableLayer((int)eLayers.POPUP);
+            UIManager.Instance.DisableLayer((int)ELayerType.InfoPopup);
         }
         #endregion
     }

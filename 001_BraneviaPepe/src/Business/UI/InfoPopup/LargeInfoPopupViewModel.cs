@@ -122,7 +122,7 @@ namespace Branevia.Pepe.Business.UI.InfoPopup
             // reset.
             Reset();
             ResetButtons();
-            string currentUiState = UIManager.Instance.CurrentStates[(int)eLayers.POPUP];
+            string currentUiState = UIManager.Instance.CurrentStates[(int)ELayerType.InfoPopup];
             // An unknown state logs an error and leaves the popup empty. _strategy becomes null,
             // so the action handlers below would throw if invoked.
             if (!_strategies.TryGetValue(currentUiState,out _strategy))
@@ -190,7 +190,7 @@ namespace Branevia.Pepe.Business.UI.InfoPopup
                 _strategy.OnCloseAction();
             }
 
-            UIManager.Instance.DisableLayer((int)eLayers.POPUP);
+            UIManager.Instance.DisableLayer((int)ELayerType.InfoPopup);
         }
 
         public void OnSecondaryAction()
