@@ -10,7 +10,6 @@ using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents;
 using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Business.UI.Gameplay.Gacha;
 using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Business.UI.Store;
@@ -446,7 +445,7 @@ namespace Branevia.Pepe.Business.UI.InfoPopup
 
         public void OnTimerEnded()
         {
-            UIManager.Instance.DisableLayer((int)ELayerType.InfoPopup);
+            UIManager.Instance.DisableLayer((int)eLayers.POPUP);
         }
         #endregion
     }

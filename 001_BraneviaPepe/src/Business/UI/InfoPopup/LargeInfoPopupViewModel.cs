@@ -7,7 +7,6 @@ using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps.Alliance;
 using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps.Crate;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
-using Branevia.Pepe.Business.UI.Gameplay.Gacha;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using UnityEngine;
@@ -122,7 +121,7 @@ namespace Branevia.Pepe.Business.UI.InfoPopup
             // reset.
             Reset();
             ResetButtons();
-            string currentUiState = UIManager.Instance.CurrentStates[(int)ELayerType.InfoPopup];
+            string currentUiState = UIManager.Instance.CurrentStates[(int)eLayers.POPUP];
             // An unknown state logs an error and leaves the popup empty. _strategy becomes null,
             // so the action handlers below would throw if invoked.
             if (!_strategies.TryGetValue(currentUiState,out _strategy))
@@ -190,7 +189,7 @@ namespace Branevia.Pepe.Business.UI.InfoPopup
                 _strategy.OnCloseAction();
             }
 
-            UIManager.Instance.DisableLayer((int)ELayerType.InfoPopup);
+            UIManager.Instance.DisableLayer((int)eLayers.POPUP);
         }
 
         public void OnSecondaryAction()
