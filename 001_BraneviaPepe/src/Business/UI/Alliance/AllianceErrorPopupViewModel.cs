@@ -2,7 +2,6 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.UI.Common;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.UI;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
@@ -65,7 +64,7 @@ namespace Branevia.Pepe.Business.UI.Alliance
 			// mapping below wins for any case it handles.
 			if (1 == (null != _allianceFacade.AllianceTempInfo.EClientErrorType ? 1 : 0)) {
 				switch (_allianceFacade.AllianceTempInfo.EClientErrorType.Value) {
-					case ServiceErrors.EClientErrorType.AllianceSearchQueryMinLength:
+					case Core.PepePlatform.Errors.ServiceErrors.EClientErrorType.AllianceSearchQueryMinLength:
 						HeaderTitleLocKey.Value = _errorSearchQueryMinLengthHeaderLocKey;
 						ErrorMsgLocKey.Value = _errorSearchQueryMinLengthMsgLocKey;
 						break;

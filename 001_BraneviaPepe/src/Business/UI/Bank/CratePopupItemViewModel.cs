@@ -135,7 +135,7 @@ namespace Branevia.Pepe.Business.UI.Bank
             {
                 // Short-circuit order: the popup crate is opened only if the base open succeeded
                 // and popup data exists.
-                result = openMethod() && _popupData != null && _popupData.OpenCrate(_crate);
+                result = openMethod() && _popupData != null && _popupData.OpenCrate(_crate.GameItem);
             }
             catch (NullReferenceException ex)
             {

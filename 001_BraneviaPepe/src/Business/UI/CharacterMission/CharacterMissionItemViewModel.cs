@@ -218,7 +218,7 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
             yield return null;
             // Possible items are de-duplicated by name; guaranteed items are kept as they are, so
             // one name can appear in both.
-            drops.AddRange(_mission.CharacterPlayerAction.GameItem.RewardReference.PossibleItems.DistinctBy(i => i.GetGameItem().Name));
+            drops.AddRange(EnumerableExtensionMethods.DistinctBy(_mission.CharacterPlayerAction.GameItem.RewardReference.PossibleItems, i => i.GetGameItem().Name));
             yield return null;
             drops.Sort(_characterMissionRewardComparer);
 

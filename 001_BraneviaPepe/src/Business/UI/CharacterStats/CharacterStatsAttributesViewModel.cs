@@ -55,7 +55,7 @@ namespace Branevia.Pepe.Business.UI.CharacterStats
 		public PropertyBinding<int> Speed;
 		public PropertyBinding<bool> StatsUp;
 		public PropertyBinding<int> EvolutionLevel;
-		public PropertyBinding<CommonData.Indexed2DValue> TazoIndex;
+		public PropertyBinding<Pepe.Common.MVVM.Bindings.CommonData.Indexed2DValue> TazoIndex;
 		public PropertyBinding<string> Tags;
 		public PropertyBinding<ISkill> Archetype;
 		private readonly List<CharacterSkillModel> _personalitySkills;

@@ -5,6 +5,7 @@ using Branevia.UI.Base;
 using Frictionless;
 using JetBrains.Annotations;
 using UnityEngine;
+using Branevia.Pepe.Core.PepePlatform.Model;
 
 namespace Branevia.Pepe.Business.UI.Gacha.Rewards
 {
@@ -53,12 +54,12 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards
 			{
 				if (_popupData.CallCrate(_crateTargetTransform))
 				{
-					CrateIcon.Value = _assets.GetCrateIcon(_popupData.CrateItem);
+					CrateIcon.Value = _assets.GetGameItemSetupIconById(_popupData.CrateItem.Id);
 					BankSlotFree.Value = false;
 					CrateFacade crate = ServiceFactory.Instance.Resolve<CrateFacade>();
 					// Requests the next delivery only while in the lobby and only when no new
 					// crate is already waiting.
-					if (crate.NewCrate == null && _match.Status == MatchStatusE.LOBBY)
+					if (crate.NewCrate == null && _match.Status == EMatchmakingStatus.Idle)
 					{
 						crate.GetFromDeliverySystem();
 					}

@@ -1,15 +1,12 @@
 namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
     using Branevia.DataStructures;
     using Branevia.Messaging;
-    using Branevia.MiniJSON;
     using Branevia.Pepe.Business.Gameplay.Inventory;
     using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
     using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
     using Branevia.Pepe.Business.Gameplay.StoreLink;
     using Branevia.Pepe.Business.Management;
     using Branevia.Pepe.Business.Sound;
-    using Branevia.Pepe.Business.Tutorial;
-    using Branevia.Pepe.Business.UI.Dragon;
     using Branevia.Pepe.Business.UI.EndMatch;
     using Branevia.Pepe.Business.UI.Shop;
     using Branevia.Pepe.Common.AssetFacade;
@@ -18,7 +15,6 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
     using Branevia.Pepe.Common.Util;
     using Branevia.Pepe.Core.PepePlatform.Facade;
     using Branevia.Pepe.Core.PepePlatform.Model;
-    using Branevia.Pepe.Core.PepePlatform.Services.Date.Common;
     using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
     using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
     using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Recipes;
@@ -235,7 +231,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
                     _crateModel = Instantiate(_assetFacade.GetCratePrefab(_crate));
                 }
             }
-            else if (_match.Status != EMatchmakingStatus.None)
+            else if (_match.Status != EMatchmakingStatus.Idle)
             {
                 string crateId = _match.IsAttackingSafe ? _match.SafeReplacementCrateId : _match.SelectedRaidTarget.Crate.Id;
                 
@@ -623,7 +619,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
                         break;
                     case UiStateHelper.CrateShop:
                         UIManager.Instance.DisableLayer (1);
-                        var context = EStoreIdentifier.Crates;
+                        var context = Gameplay.Inventory.EStoreIdentifier.Crates;
                         _shopFacade.SelectStore (context);
 
                         UIManager.Instance.ChangeState ("SHOP_GENERIC", true,

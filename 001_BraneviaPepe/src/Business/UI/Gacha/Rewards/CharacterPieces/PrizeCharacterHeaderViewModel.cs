@@ -64,7 +64,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces
 
         private void OnCharacterPiecePrizeMessageReceived(CharacterPiecePrizeMessage obj)
         {
-            if (obj.State == EState.TriggerAnims && obj.Status == CharacterUnlockStatus.Unlocked)
+            if (obj.State == EState.TriggerAnims && obj.Status == EStatus.Enter)
             {
                 // TargetQuality is 1-based and the index is 0-based. For example, quality 2 gives
                 // index 1.
