@@ -262,7 +262,7 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
         {
             // The start is only attempted when the player has enough action points; otherwise the
             // not-enough-points UI state opens.
-            if (_mission.CharacterPlayerAction.GameItem.ActionAllocationPointsCost <= _inventoryFacade.PlayerExperience.PointsAvailable)
+            if (_mission.CharacterPlayerAction.GameItem.ActionAllocationPointsCost <= Frictionless.ServiceFactory.Instance.Resolve<Gameplay.CharacterTasks.CharacterTaskSystem>().AvailableSlotsCount)
             {
                 // The Go button is disabled at end of frame, not at once.
                 EventProxy.InvokeLater( new WaitForEndOfFrame(), () => GoButtonEnabled.Value = false);

@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using Branevia.Messaging;
 using Branevia.Pepe.Battle.Skills;
 using Branevia.Pepe.Business.Gameplay.NewPrank.Data;
-using Branevia.Pepe.Business.Gameplay.NewPrank.Skills;
+using Branevia.Pepe.Battle.Skills.Enumeration;
 using Branevia.Pepe.Common.MVVM;
 using UnityEngine;
-using ISkill = Branevia.Pepe.Battle.Skills.ISkill;
 
 namespace Branevia.Pepe.Business.UI.NewPrank
 {

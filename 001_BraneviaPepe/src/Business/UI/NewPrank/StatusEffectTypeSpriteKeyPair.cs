@@ -1,5 +1,5 @@
 using System;
-using Branevia.Pepe.Business.Gameplay.NewPrank.Skills;
+using Branevia.Pepe.Battle.Skills.Enumeration;
 using UnityEngine;
 
 namespace Branevia.Pepe.Business.UI.NewPrank

@@ -33,6 +33,8 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data
         public PlayerItemCharacter PlayerItem;
         public GIRegion RegionData;
         public string HouseId;
+        public Core.PepePlatform.Mission.PlayerAction CurrentCompletedAction { get; set; }
+        public bool ActiveMissionCompleteIcon { get; set; }
 
         public CharacterDataInfo(GICharacter gameItem, GameItemFacade gameItemFacade, InventoryFacade inventoryFacade, Branevia.Pepe.Common.Assets.AssetFacade assetFacade)
         {

@@ -276,7 +276,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
             } else if (_gachaFacade.LatestDrop != null && _gachaFacade.LatestDrop.ItemType == GameItemType.Crate) {
                 DebugLog.Message("from get latest gacha drop ", ELogCategory.Gacha);
                 PlayerItem crateItem = _inventory.GetItemsByType (EPlayerItemType.Crate)
-                    .FirstOrDefault (i => _gachaFacade.LatestDrop.ModifiedPlayerItemIds.Contains (i.PlayerItemId));
+                    .FirstOrDefault (i => i.ItemId == _gachaFacade.LatestDrop.ItemId);
                 if (crateItem != null) {
                     _currentCrate = _crateFacade.RegisterNewCrate (crateItem as PlayerItemCrate);
                 }
@@ -296,10 +296,10 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
                     TextTopTimer.Value = TimeFormat.FormatTime(timeSeconds);
                     
                     _recipeInstantOpenCrate = _gameItem.GetGameItemsByType<GIRecipeInstantOpenCrate>()
-                        .FirstOrDefault(i => i.ApplicableTo.Contains(_crate.Id));
+                        .FirstOrDefault(i => i.ApplicableToHash.Contains(_crate.HashId));
                     if (_recipeInstantOpenCrate != null)
                     {
-                        GIRecipeIngredient gemIngredient = _recipeInstantOpenCrate.Ingredients.FirstOrDefault(i => i.ItemId == _inventory.Currency.GemId);
+                        RecipeIngredient gemIngredient = _recipeInstantOpenCrate.Ingredients.FirstOrDefault(i => i.ItemId == _inventory.Currency.GemId);
                         if (gemIngredient != null)
                         {
                             // The recipe amount may be fractional; rounding up means the displayed
@@ -329,7 +329,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
                     TextGems.Value = gemCostToOpen.ToString();
 
                     _recipeInstantOpenCrate = _gameItem.GetGameItemsByType<GIRecipeInstantOpenCrate>()
-                        .FirstOrDefault(i => i.ApplicableTo.Contains(_crate.Id));
+                        .FirstOrDefault(i => i.ApplicableToHash.Contains(_crate.HashId));
 
                     // Opening is enabled even when no instant-open recipe is found for this crate.
                     OpenInteract.Value = true;
