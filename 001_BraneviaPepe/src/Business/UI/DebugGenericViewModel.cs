@@ -6,17 +6,12 @@ namespace Branevia.Pepe.Business.UI
     using global::Assets.source.Business.UI;
     using Branevia.Messaging;
     using Branevia.Pepe.Assets.source.Business.UI;
-    using Branevia.Pepe.Business.Gameplay.Campaigns.Sandbox;
     using Branevia.Pepe.Business.Gameplay.Inventory;
     using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
     using Branevia.Pepe.Business.Gameplay.NewPrank;
     using Branevia.Pepe.Business.Management;
     using Branevia.Pepe.Business.Manager.Data;
-    using Branevia.Pepe.Business.UI.Alerts;
-    using Branevia.Pepe.Business.UI.Popup;
     using Branevia.Pepe.Common.MVVM;
-    using Branevia.Pepe.Common.Popup;
-    using Branevia.Pepe.Common.Popup.Message;
     using Branevia.Pepe.Core.PepePlatform;
     using Branevia.Pepe.Core.PepePlatform.Errors;
     using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;

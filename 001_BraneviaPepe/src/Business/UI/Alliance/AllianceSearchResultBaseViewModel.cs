@@ -3,7 +3,6 @@ using Branevia.Pepe.Business.UI.Common;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.MVVM.Bindings;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.UI;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;

@@ -1,7 +1,6 @@
 using Branevia.Pepe.Business.UI.Common;
 using Branevia.Pepe.Common.MVVM.Bindings;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Common.Profiling;
 using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Enumeration;
 using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Model;
 using Branevia.Pepe.Core.PepePlatform.Facade;

@@ -16,14 +16,12 @@ using Branevia.UI.Base;
 using Frictionless;
 using UnityEngine;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
-using Branevia.Pepe.Core.PepePlatform.Server;
 using Branevia.Pepe.Core.PepePlatform.Services;
 using Branevia.Pepe.Common;
 using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.Util.UI;
 using Branevia.DataStructures;
-using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Util;
 using Branevia.Util;
 using Branevia.Pepe.Battle.Common;
 

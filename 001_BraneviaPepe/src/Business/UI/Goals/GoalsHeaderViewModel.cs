@@ -1,6 +1,5 @@
 namespace Branevia.Pepe.Business.UI.Goals
 {
-    using Branevia.Pepe.Common.Animation;
     using Branevia.UI.Base;
     using UnityEngine;
     using Branevia.Messaging;

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using Branevia.Pepe.Business.UI.GDC;
 using Branevia.Pepe.Business.UI.InfoPopup.Strategies;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util.UI;
 using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps.Alliance;
-using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps.Crate;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Business.UI.Store;
@@ -13,7 +11,6 @@ using UnityEngine;
 using Frictionless;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
-using Branevia.Pepe.Business.UI.Settings;
 using Branevia.UI.Base;
 
 namespace Branevia.Pepe.Business.UI.InfoPopup

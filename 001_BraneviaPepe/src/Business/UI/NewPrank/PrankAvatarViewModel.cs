@@ -1,13 +1,11 @@
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
-using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Flow.PlayerSquadCache;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.MVVM.Bindings.CommonData;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
-using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Repository;
 using Branevia.Util;
 using Frictionless;
 using JetBrains.Annotations;

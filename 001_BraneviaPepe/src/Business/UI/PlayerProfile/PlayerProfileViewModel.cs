@@ -13,7 +13,6 @@ using Branevia.Pepe.Core.PepePlatform.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.Leaderboards;
 using Branevia.Pepe.Core.PepePlatform.Services.PlayerProfile;
 using System;
-using Branevia.Pepe.Core.PepePlatform.Facade.Message;
 using Frictionless;
 using UnityEngine;
 using Branevia.UI.Base;

@@ -7,7 +7,6 @@ namespace Branevia.Pepe.Business.UI.ResourcesPopup
     using Branevia.Pepe.Common.Util;
     using Branevia.Pepe.Core.PepePlatform.Facade;
     using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
-    using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Container;
     using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
     using Branevia.Pepe.Battle.Skills;
     using Branevia.Pepe.Business.UI.CharacterStats.Model;
@@ -16,9 +15,6 @@ namespace Branevia.Pepe.Business.UI.ResourcesPopup
     using Branevia.Pepe.Battle;
     using Branevia.Pepe.Core.PepePlatform.Services.ResourceSearch;
     using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
-    using Branevia.Pepe.Battle.Skills.Behaviors;
-    using Branevia.Pepe.Battle.Skills.Modifiers;
-    using Branevia.Pepe.Common.Analytics.BattleSimulator;
     using Branevia.Pepe.Common.MVVM.Bindings.CommonData;
     using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
     using Branevia.Pepe.Core.PepePlatform.Services.EventLeaderboard;

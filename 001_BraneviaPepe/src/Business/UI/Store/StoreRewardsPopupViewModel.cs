@@ -18,8 +18,6 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
-using Branevia.Pepe.Core.PepePlatform.Services.CrateOffer;
-using Branevia.Pepe.Business.BattlePass.Notification;
 
 namespace Branevia.Pepe.Business.UI.Store
 {

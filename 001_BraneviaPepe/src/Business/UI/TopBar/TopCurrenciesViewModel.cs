@@ -2,7 +2,6 @@ using Branevia.DataStructures;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
-using Branevia.Pepe.Business.Gameplay.Progression;
 using Branevia.Pepe.Business.Gameplay.RecipeChecker;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Common.Localization;

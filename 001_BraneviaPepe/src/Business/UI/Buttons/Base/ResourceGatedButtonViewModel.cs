@@ -6,7 +6,6 @@ using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Events;
-using Branevia.Pepe.Core.PepePlatform.Services.Inventory.Response;
 using Frictionless;
 using JetBrains.Annotations;
 using UnityEngine;

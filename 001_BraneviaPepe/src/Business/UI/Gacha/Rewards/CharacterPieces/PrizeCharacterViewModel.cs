@@ -5,7 +5,6 @@ using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.UI.CharacterStats.Messages;
 using Branevia.Pepe.Common.CharacterBuild;
-using Branevia.Pepe.Common.Foundation.Service;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Misc;

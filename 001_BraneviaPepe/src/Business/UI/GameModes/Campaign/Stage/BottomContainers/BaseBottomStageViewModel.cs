@@ -3,24 +3,17 @@ using Branevia.Pepe.Core.PepePlatform.Facade;
 using Frictionless;
 using UnityEngine;
 using UnityEngine.UI;
-using UI_Framework;
 using Branevia.Pepe.Common.MVVM;
 using System;
 using Branevia.Pepe.Business.Manager.NotificationBadge;
 using Branevia.Pepe.Business.Manager.NotificationBadge.Campaign;
 using Branevia.Pepe.Common.Util;
 using Branevia.Util;
-using Branevia.Pepe.Business.Engagement;
-using Branevia.Pepe.Business.UI.PopUpQuests;
 using Branevia.Pepe.Common.Assets;
-using Branevia.Pepe.Common.Model.Properties.Definitions;
 using Branevia.Pepe.Common.Util.UI;
-using Branevia.Pepe.Core.BusinessProcedure.Login;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.BattleModes;
-using Branevia.Pepe.Core.PepePlatform.Services.GameItem.BattleModes.Stage;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
-using Branevia.Pepe.Core.PepePlatform.Services.GamePlay.Facade;
 using Branevia.UI.Base;
 
 namespace Branevia.Pepe.Business.UI.GameModes.Campaign.Stage.BottomContainers
