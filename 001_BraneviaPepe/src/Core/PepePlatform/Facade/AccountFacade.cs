@@ -289,7 +289,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
 
 		    // An unauthorized server response wipes all stored client data before the failure is
 		    // broadcast.
-		    if (serverError != null && serverError.ServerErrorType == EServerErrorType.ErrorAuthenticationUnauthorized)
+		    if (serverError != null && (int)serverError.ServerErrorType == (int)EServerErrorType.ErrorAuthenticationUnauthorized)
 		    {
 		        DeleteAccount();
 		    }

@@ -31,10 +31,12 @@ namespace Pepe.Client.Services
         public abstract void Setup(PlatformSetup setup);
 
         /// <summary>
-        /// Sends the request as the queue mode says; with <paramref name="immediate"/> it is sent
-        /// at once, past the queue and a suspension (logins, retries of handled errors).
+        /// Sends the request as the queue mode says. A request that sees to its auth token itself
+        /// (<paramref name="autoAuthToken"/>: the logins, and the requests an error handler sends
+        /// again) is sent at once, past the queue and a suspension, so a token refresh can go out
+        /// while the queue waits for it.
         /// </summary>
-        public abstract void MakeRequest<TR, TE>(Request<TR, TE> request, bool immediate = false) where TR : TBase where TE : ErrorResponse;
+        public abstract void MakeRequest<TR, TE>(Request<TR, TE> request, bool autoAuthToken = false) where TR : TBase where TE : ErrorResponse;
 
         /// <summary>Puts the request first in the queue, to be sent when the queue runs.</summary>
         public abstract void AddToTopOfQueue<TR, TE>(Request<TR, TE> request) where TR : TBase where TE : ErrorResponse;

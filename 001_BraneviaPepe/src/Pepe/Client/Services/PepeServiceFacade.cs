@@ -43,9 +43,9 @@ namespace Pepe.Client.Services
             _setup = setup;
         }
 
-        public override void MakeRequest<TR, TE>(Request<TR, TE> request, bool immediate = false)
+        public override void MakeRequest<TR, TE>(Request<TR, TE> request, bool autoAuthToken = false)
         {
-            if (immediate)
+            if (autoAuthToken)
             {
                 Send(request, false);
                 return;

@@ -10,7 +10,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
     {
         public GIGachaWedge(TGachaWedge obj)
         {
-            AssetsMap = GIAsset.CreateAssetMap(obj.AssetsMap);
+            AssetsMap = GameItemUtilities.CreateAssetMap(obj.AssetsMap);
             Type = (EGachaWedgeType)obj.Type;
         }
 

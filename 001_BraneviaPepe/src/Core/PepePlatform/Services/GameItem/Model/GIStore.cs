@@ -33,7 +33,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
             Name = store.Name;
             ProductReferenceGroups = ToModel(store.ProductReferenceGroupList);
             Priority = store.Priority;
-            AssetsMap = GIAsset.CreateAssetMap(store.AssetsMap);
+            AssetsMap = GameItemUtilities.CreateAssetMap(store.AssetsMap);
             StoreIdentifier = GetStoreType(store.StoreIdentifier);
             Version = store.Version;
         }

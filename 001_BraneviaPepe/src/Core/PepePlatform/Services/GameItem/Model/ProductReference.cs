@@ -19,7 +19,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
             Tag = modelReference.Tag;
             DescriptionType = GetDescriptionType(modelReference.DescriptionType);
             Description = modelReference.Description;
-            AssetsMap = GIAsset.CreateAssetMap(modelReference.AssetsMap);
+            AssetsMap = GameItemUtilities.CreateAssetMap(modelReference.AssetsMap);
             Weight = modelReference.Weight;
             Visibility = GetVisibility(modelReference.ElementVisibility);
             LevelRequirement = modelReference.LevelRequirement;

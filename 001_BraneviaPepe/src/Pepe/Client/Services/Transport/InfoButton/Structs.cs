@@ -1,7 +1,6 @@
 // The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
 using System.Collections.Generic;
 using Pepe.Client.Services.Common;
-using Pepe.Client.Services.Transport.InfoButton.Hash;
 
 namespace Pepe.Client.Services.Transport.InfoButton
 {
@@ -13,6 +12,11 @@ namespace Pepe.Client.Services.Transport.InfoButton
     public class TListRewardInfoResponse : ThriftStruct
     {
         [ThriftField(1)] public List<TRewardInfo> InfoList { get; set; }
+    }
+
+    public class TRewardInfo : ThriftStruct
+    {
+        [ThriftField(1)] public string RewardId { get; set; }
     }
 
     public class TRewardItem : ThriftStruct

@@ -32,7 +32,7 @@ namespace Pepe.Client.Services.Transport.Data.Prioritization
         [ThriftField(5)] public TEPrioritizedElementVisibility ElementVisibility { get; set; }
         [ThriftField(6)] public int LevelRequirement { get; set; }
         [ThriftField(7)] public Dictionary<string, string> LocalizationKeysMap { get; set; }
-        [ThriftField(8)] public string ModelReferenceIdentifier { get; set; }
+        [ThriftField(8)] public List<string> ModelReferenceIdentifier { get; set; }
         [ThriftField(9)] public long NextRotationTime { get; set; }
         [ThriftField(10)] public string Tag { get; set; }
         [ThriftField(11)] public short Weight { get; set; }

@@ -1,6 +1,7 @@
 // The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
 using System.Collections.Generic;
 using Pepe.Client.Services.Common;
+using Pepe.Client.Services.Transport.InfoButton;
 using Thrift.Collections;
 
 namespace Pepe.Client.Services.Transport.InfoButton.Hash
@@ -28,10 +29,5 @@ namespace Pepe.Client.Services.Transport.InfoButton.Hash
     public class TListRewardInfoRequest : ThriftStruct
     {
         [ThriftField(1)] public THashSet<string> RewardIdentifiers { get; set; }
-    }
-
-    public class TRewardInfo : ThriftStruct
-    {
-        [ThriftField(1)] public string RewardId { get; set; }
     }
 }
