@@ -13,7 +13,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
 
         public PlayerItemBuildingHouse()
         {
-            SubType = EBuildingSubtype.House;
+            SubType = Core.PepePlatform.Services.GameItem.Model.EBuildingSubtype.House;
         }
 
         public override void Copy(PlayerModel src)

@@ -11,6 +11,7 @@ using Pepe.Client.Services.Transport.Data.Game.Item.Store;
 using Pepe.Client.Services.Transport.Data.Game.Item.Tutorial;
 using Pepe.Client.Services.Transport.Data.Player.Item.Store;
 using UnityEngine;
+using EStoreIdentifier = Branevia.Pepe.Business.Gameplay.Inventory.EStoreIdentifier;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
 {
