@@ -7,6 +7,9 @@ namespace Pepe.Client.Services.Transport.GameContentVersion
     public enum TEGameContentType
     {
         FreeToPlayTutorialV2 = 1,
+        Localization = 2,
+        PrankSkills = 3,
+        PrankStats = 4,
     }
 
     public class TGameContentInfo : ThriftStruct

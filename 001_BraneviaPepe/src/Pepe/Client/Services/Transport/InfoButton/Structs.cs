@@ -17,6 +17,10 @@ namespace Pepe.Client.Services.Transport.InfoButton
     public class TRewardInfo : ThriftStruct
     {
         [ThriftField(1)] public string RewardId { get; set; }
+        [ThriftField(2)] public List<TRewardItem> Guaranteed { get; set; }
+        [ThriftField(3)] public List<TRewardItem> Jackpot { get; set; }
+        [ThriftField(4)] public List<TRewardItem> Possible { get; set; }
+        [ThriftField(5)] public List<List<TRewardItem>> OneGuaranteed { get; set; }
     }
 
     public class TRewardItem : ThriftStruct

@@ -58,5 +58,6 @@ namespace Pepe.Client.Services.Transport.Data.Game.Item.Tutorial
         [ThriftField(9)] public short RequiredPlayerLevel { get; set; }
         [ThriftField(10)] public TETutorialStepType Type { get; set; }
         [ThriftField(11)] public List<TQuantifiedGameItemReference> RequiredItemsMap { get; set; }
+        [ThriftField(12)] public string RewardReference { get; set; }
     }
 }

@@ -49,6 +49,20 @@ namespace Pepe.Client.Services.Transport.Data.Player.Item.Alliance
 
     public class TPlayerAlliance : ThriftStruct
     {
+        [ThriftField(1)] public string AllianceId { get; set; }
+        [ThriftField(2)] public string ClientData { get; set; }
+        [ThriftField(3)] public string Description { get; set; }
+        [ThriftField(4)] public string FlagPaletteId { get; set; }
+        [ThriftField(5)] public string FlagSourceId { get; set; }
+        [ThriftField(6)] public string Id { get; set; }
+        [ThriftField(7)] public string ItemId { get; set; }
+        [ThriftField(8)] public int MinimumEntryLevel { get; set; }
+        [ThriftField(9)] public int MinimumTrophyCount { get; set; }
+        [ThriftField(10)] public string Name { get; set; }
+        [ThriftField(11)] public int Quantity { get; set; }
+        [ThriftField(12)] public TEStateInAlliance State { get; set; }
+        [ThriftField(13)] public List<TAllianceEvent> Events { get; set; }
+        [ThriftField(14)] public List<TAlliancePlayer> Players { get; set; }
     }
 
     public class TPlayerScore : ThriftStruct

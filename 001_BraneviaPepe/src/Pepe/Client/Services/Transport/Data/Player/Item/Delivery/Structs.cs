@@ -20,9 +20,19 @@ namespace Pepe.Client.Services.Transport.Data.Player.Item.Delivery
 
     public class TPlayerDeliveryArea : ThriftStruct
     {
+        [ThriftField(1)] public string ClientData { get; set; }
+        [ThriftField(2)] public string Id { get; set; }
+        [ThriftField(3)] public string ItemId { get; set; }
+        [ThriftField(4)] public int Quantity { get; set; }
     }
 
     public class TPlayerDeliverySlot : ThriftStruct
     {
+        [ThriftField(1)] public string ClientData { get; set; }
+        [ThriftField(2)] public string Id { get; set; }
+        [ThriftField(3)] public string ItemId { get; set; }
+        [ThriftField(4)] public long NextDeliveryTime { get; set; }
+        [ThriftField(5)] public int Quantity { get; set; }
+        [ThriftField(6)] public string StoredCrate { get; set; }
     }
 }

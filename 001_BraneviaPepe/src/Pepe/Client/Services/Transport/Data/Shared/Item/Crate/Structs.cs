@@ -21,6 +21,15 @@ namespace Pepe.Client.Services.Transport.Data.Shared.Item.Crate
     {
     }
 
+    public enum TECrateContestState
+    {
+        NOT_CONTESTED = 1,
+        BEING_CONTESTED = 2,
+        CONTEST_WIN = 3,
+        REVENGE_AVAILABLE = 4,
+        SAFE = 5,
+    }
+
     public class TListSharedCrateRequest : ThriftStruct
     {
     }
@@ -34,5 +43,16 @@ namespace Pepe.Client.Services.Transport.Data.Shared.Item.Crate
     {
         [ThriftField(1)] public TECrateState CrateState { get; set; }
         [ThriftField(2)] public string ItemId { get; set; }
+        [ThriftField(3)] public TECrateContestState ContestState { get; set; }
+        [ThriftField(4)] public string ContestantId { get; set; }
+        [ThriftField(5)] public TSharedCrateContestant ContestantInfo { get; set; }
+        [ThriftField(6)] public string Id { get; set; }
+        [ThriftField(7)] public string OwnerId { get; set; }
+        [ThriftField(8)] public TSharedCrateContestant OwnerInfo { get; set; }
+        [ThriftField(9)] public long ReadyAtMillis { get; set; }
+    }
+
+    public class TSharedCrateContestant : ThriftStruct
+    {
     }
 }

@@ -40,6 +40,14 @@ namespace Pepe.Client.Services.Transport.Data.Player.Config.Liveops.Event
 
     public class TPlayerCrateInjectionLiveOpsEvent : ThriftStruct
     {
+        [ThriftField(1)] public long ClaimDate { get; set; }
+        [ThriftField(2)] public long EndDate { get; set; }
+        [ThriftField(3)] public string Id { get; set; }
+        [ThriftField(4)] public string LiveopsEventId { get; set; }
+        [ThriftField(5)] public long PreviewDelta { get; set; }
+        [ThriftField(6)] public long StartDate { get; set; }
+        [ThriftField(7)] public long StartedDate { get; set; }
+        [ThriftField(8)] public TELiveOpsEventState State { get; set; }
     }
 
     public class TPlayerLiveOpsEvent : ThriftStruct

@@ -21,5 +21,7 @@ namespace Pepe.Client.Services.Transport.Data.Player.Item.Reward.Periodic
         [ThriftField(2)] public long LastUpdate { get; set; }
         [ThriftField(3)] public int Quantity { get; set; }
         [ThriftField(4)] public TPeriodicReward CustomPeriodicReward { get; set; }
+        [ThriftField(5)] public string ClientData { get; set; }
+        [ThriftField(6)] public string Id { get; set; }
     }
 }

@@ -24,6 +24,13 @@ namespace Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.Ban
     public class TPlayerBank : ThriftStruct
     {
         [ThriftField(1)] public string ItemId { get; set; }
+        [ThriftField(2)] public string ClientData { get; set; }
+        [ThriftField(3)] public bool HadCrateStolen { get; set; }
+        [ThriftField(4)] public string Id { get; set; }
+        [ThriftField(5)] public int Level { get; set; }
+        [ThriftField(6)] public int Quantity { get; set; }
+        [ThriftField(7)] public List<string> Defenders { get; set; }
+        [ThriftField(8)] public List<string> PlayerCrateSlots { get; set; }
     }
 
     public class TUpdatePlayerBankDefendersRequest : ThriftStruct

@@ -4,6 +4,15 @@ using Pepe.Client.Services.Common;
 
 namespace Pepe.Client.Services.Transport.Data.Player.Item.Pvp.Component.Raid
 {
+    public enum TEPlayerRaidState
+    {
+        ATTACKED_LOSE = 1,
+        ATTACKED_WIN = 2,
+        ENDED = 3,
+        PRE_BATTLE = 4,
+        STARTED = 5,
+    }
+
     public class TListPlayerRaidResponse : ThriftStruct
     {
         [ThriftField(1)] public List<TPlayerRaid> PlayerRaidList { get; set; }
@@ -11,5 +20,10 @@ namespace Pepe.Client.Services.Transport.Data.Player.Item.Pvp.Component.Raid
 
     public class TPlayerRaid : ThriftStruct
     {
+        [ThriftField(1)] public string ClientData { get; set; }
+        [ThriftField(2)] public string Id { get; set; }
+        [ThriftField(3)] public string ItemId { get; set; }
+        [ThriftField(4)] public int Quantity { get; set; }
+        [ThriftField(5)] public TEPlayerRaidState State { get; set; }
     }
 }
