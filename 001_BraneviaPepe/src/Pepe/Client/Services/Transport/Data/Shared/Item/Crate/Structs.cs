@@ -54,5 +54,7 @@ namespace Pepe.Client.Services.Transport.Data.Shared.Item.Crate
 
     public class TSharedCrateContestant : ThriftStruct
     {
+        [ThriftField(1)] public string PlayerBankId { get; set; }
+        [ThriftField(2)] public List<string> Defenders { get; set; }
     }
 }
