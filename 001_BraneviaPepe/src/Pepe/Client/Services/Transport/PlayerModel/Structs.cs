@@ -128,7 +128,7 @@ namespace Pepe.Client.Services.Transport.PlayerModel
 
     public class TListPlayerNpmtRaidResponse : ThriftStruct
     {
-        [ThriftField(1)] public List<TPlayerRaid> PlayerNpmtRaidList { get; set; }
+        [ThriftField(1)] public List<TPlayerNpmtRaid> PlayerNpmtRaidList { get; set; }
     }
 
     public class TListPlayerPaymentCounterResponse : ThriftStruct

@@ -13,6 +13,22 @@ namespace Pepe.Client.Services.Transport.Data.Player.Item.BattleLog
         [ThriftField(4)] public int Quality { get; set; }
     }
 
+    public class TPlayerCompetitivePlayDefenseLogEntry : ThriftStruct
+    {
+        [ThriftField(1)] public List<TItemDrop> DefenderReward { get; set; }
+        [ThriftField(2)] public List<TPlayerCharacterSnapshot> AttackerCharacters { get; set; }
+        [ThriftField(3)] public List<TPlayerCharacterSnapshot> DefenderCharacters { get; set; }
+        [ThriftField(4)] public int AttackerLevel { get; set; }
+        [ThriftField(5)] public string AttackerName { get; set; }
+        [ThriftField(6)] public string AttackerPlayerId { get; set; }
+        [ThriftField(7)] public int AttackerTrophies { get; set; }
+        [ThriftField(8)] public string BankId { get; set; }
+        [ThriftField(9)] public long CreatedOn { get; set; }
+        [ThriftField(10)] public int EarnedTrophies { get; set; }
+        [ThriftField(11)] public string Id { get; set; }
+        [ThriftField(12)] public int NumberOfStars { get; set; }
+    }
+
     public class TPlayerDefenseLogEntry : ThriftStruct
     {
         [ThriftField(1)] public int AttackerLevel { get; set; }
@@ -24,5 +40,20 @@ namespace Pepe.Client.Services.Transport.Data.Player.Item.BattleLog
         [ThriftField(7)] public int NumberOfStars { get; set; }
         [ThriftField(8)] public List<TPlayerCharacterSnapshot> AttackerCharacters { get; set; }
         [ThriftField(9)] public List<TPlayerCharacterSnapshot> DefenderCharacters { get; set; }
+    }
+
+    public class TPlayerQuickPlayDefenseLogEntry : ThriftStruct
+    {
+        [ThriftField(1)] public List<TItemDrop> DefenderReward { get; set; }
+        [ThriftField(2)] public List<TPlayerCharacterSnapshot> AttackerCharacters { get; set; }
+        [ThriftField(3)] public List<TPlayerCharacterSnapshot> DefenderCharacters { get; set; }
+        [ThriftField(4)] public int AttackerLevel { get; set; }
+        [ThriftField(5)] public string AttackerName { get; set; }
+        [ThriftField(6)] public int AttackerTrophies { get; set; }
+        [ThriftField(7)] public string BankId { get; set; }
+        [ThriftField(8)] public long CreatedOn { get; set; }
+        [ThriftField(9)] public int EarnedTrophies { get; set; }
+        [ThriftField(10)] public string Id { get; set; }
+        [ThriftField(11)] public int NumberOfStars { get; set; }
     }
 }

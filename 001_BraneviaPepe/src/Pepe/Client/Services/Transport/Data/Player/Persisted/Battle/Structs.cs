@@ -7,6 +7,6 @@ namespace Pepe.Client.Services.Transport.Data.Player.Persisted.Battle
 {
     public class TPlayerDefenseLogList : ThriftStruct
     {
-        [ThriftField(1)] public List<TPlayerDefenseLogEntry> CompetitivePlayDefenseLogEntryList { get; set; }
+        [ThriftField(1)] public List<TPlayerCompetitivePlayDefenseLogEntry> CompetitivePlayDefenseLogEntryList { get; set; }
     }
 }

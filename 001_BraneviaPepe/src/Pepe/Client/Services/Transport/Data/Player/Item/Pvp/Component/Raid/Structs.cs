@@ -18,6 +18,15 @@ namespace Pepe.Client.Services.Transport.Data.Player.Item.Pvp.Component.Raid
         [ThriftField(1)] public List<TPlayerRaid> PlayerRaidList { get; set; }
     }
 
+    public class TPlayerNpmtRaid : ThriftStruct
+    {
+        [ThriftField(1)] public TEPlayerRaidState State { get; set; }
+        [ThriftField(2)] public string ClientData { get; set; }
+        [ThriftField(3)] public string Id { get; set; }
+        [ThriftField(4)] public string ItemId { get; set; }
+        [ThriftField(5)] public int Quantity { get; set; }
+    }
+
     public class TPlayerRaid : ThriftStruct
     {
         [ThriftField(1)] public string ClientData { get; set; }
