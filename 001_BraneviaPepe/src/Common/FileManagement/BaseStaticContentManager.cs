@@ -6,6 +6,7 @@ using System.Threading;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Tar;
 using Pepe.Client.Services.Transport;
+using GameContentVersion = Pepe.Client.Services.Transport.GameContentVersion;
 using UnityEngine.Networking;
 using Branevia.Pepe.Common.FileInputOutput;
 using Cymetec;

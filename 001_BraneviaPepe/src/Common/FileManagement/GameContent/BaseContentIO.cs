@@ -3,6 +3,7 @@ using System.IO;
 using Branevia.Pepe.Common.Decoupling;
 using Branevia.Pepe.Common.FileManagement;
 using Pepe.Client.Services.Transport;
+using GameContentVersion = Pepe.Client.Services.Transport.GameContentVersion;
 
 namespace Branevia.Pepe.Common.FileManagement.GameContent
 {

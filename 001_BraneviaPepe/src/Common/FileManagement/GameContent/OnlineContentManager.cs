@@ -1,5 +1,6 @@
 using Branevia.Pepe.Common.FileManagement.GameContent.Decoupling;
 using Pepe.Client.Services.Transport;
+using GameContentVersion = Pepe.Client.Services.Transport.GameContentVersion;
 using System;
 
 namespace Branevia.Pepe.Common.FileManagement.GameContent

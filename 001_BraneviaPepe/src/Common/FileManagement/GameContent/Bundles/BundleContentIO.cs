@@ -2,6 +2,7 @@ using Branevia.Pepe.Common.Decoupling;
 using Branevia.Pepe.Core.PepePlatform.Errors;
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 using Pepe.Client.Services.Transport;
+using GameContentVersion = Pepe.Client.Services.Transport.GameContentVersion;
 using System;
 using System.Collections;
 using System.Text;

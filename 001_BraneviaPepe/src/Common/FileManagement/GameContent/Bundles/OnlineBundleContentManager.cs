@@ -4,6 +4,7 @@ using Branevia.Pepe.Common.FileManagement.GameContent.Decoupling;
 using Branevia.Pepe.Core.PepePlatform.Errors;
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 using Pepe.Client.Services.Transport;
+using GameContentVersion = Pepe.Client.Services.Transport.GameContentVersion;
 using System.Collections.Generic;
 
 namespace Branevia.Pepe.Common.FileManagement.GameContent.Bundles

@@ -1,6 +1,7 @@
 using Branevia.Pepe.Common.Decoupling;
 using Branevia.Pepe.Common.FileInputOutput;
 using Pepe.Client.Services.Transport;
+using GameContentVersion = Pepe.Client.Services.Transport.GameContentVersion;
 using System;
 using System.Collections;
 using System.Text;

@@ -882,7 +882,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Inventory
             // is always placed first.
             var itemDrops = new List<GIItemDropEntity>(obj.ServiceResponse.ItemDrops.Count + 1)
             {
-                new GIItemDropEntity(ActionPointsId, 1)
+                new GIItemDropEntity(ActionPointsId, 1, false)
             };
             for (int i = 0; i < obj.ServiceResponse.ItemDrops.Count; i++)
             {

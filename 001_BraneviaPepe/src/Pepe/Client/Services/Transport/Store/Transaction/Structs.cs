@@ -12,7 +12,7 @@ namespace Pepe.Client.Services.Transport.Store.Transaction
         [ThriftField(3)] public string LocalCurrencyName { get; set; }
         [ThriftField(4)] public string StoreId { get; set; }
         [ThriftField(5)] public string StorePurchaseTransactionLogId { get; set; }
-        [ThriftField(6)] public string StoreVersion { get; set; }
+        [ThriftField(6)] public int StoreVersion { get; set; }
         [ThriftField(7)] public int UsdAmount { get; set; }
     }
 
