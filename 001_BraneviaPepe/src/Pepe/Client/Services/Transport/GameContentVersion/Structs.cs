@@ -6,10 +6,11 @@ namespace Pepe.Client.Services.Transport.GameContentVersion
 {
     public enum TEGameContentType
     {
-        FreeToPlayTutorialV2 = 1,
-        Localization = 2,
-        PrankSkills = 3,
-        PrankStats = 4,
+        BUNDLES = 1,
+        FreeToPlayTutorialV2 = 2,
+        Localization = 3,
+        PrankSkills = 4,
+        PrankStats = 5,
     }
 
     public class TGameContentInfo : ThriftStruct
