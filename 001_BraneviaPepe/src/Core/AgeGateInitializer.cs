@@ -26,12 +26,12 @@ namespace Branevia.Pepe.Core
 		public static int SelectedAge
 		{ 
 			// Zero means no age has been chosen.
-			get => _prefsService.GetInt(EPersistentDataKey.CoppaSelectedAge, 0); 
+			get => PlayerPrefsPersistenceService.GetInt(EPersistentDataKey.CoppaSelectedAge, 0); 
 			set
 			{
-				_prefsService.SetInt(EPersistentDataKey.CoppaSelectedAge, value);
+				PlayerPrefsPersistenceService.SetInt(EPersistentDataKey.CoppaSelectedAge, value);
 				// Saved immediately so the choice survives a crash or quit.
-				_prefsService.Save();
+				PlayerPrefsPersistenceService.Save();
 			}
 		}
 

@@ -66,7 +66,7 @@ namespace Branevia.Pepe.Core.Audio
 		/// <inheritdoc />
 		public void OnPointerClick(PointerEventData eventData)
 		{
-			if (_inputType != ESoundPlayerInputType.OnPointerClick)
+			if (_inputType != ESoundPlayerInputType.OnClick)
 			{
 				return;
 			}
@@ -94,7 +94,7 @@ namespace Branevia.Pepe.Core.Audio
 				return;
 			}
 
-			if (_buttonClickSoundPlayerType == EButtonClickSoundPlayerType.SingleState)
+			if (_buttonClickSoundPlayerType == EButtonClickSoundPlayerType.Basic)
 			{
 				_audioFacade.Play2D(_soundName, false);
 			}

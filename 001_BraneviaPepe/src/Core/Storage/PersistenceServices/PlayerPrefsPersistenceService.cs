@@ -5,7 +5,7 @@ using Branevia.Pepe.Common.Util;
 namespace Branevia.Pepe.Core.Storage.PersistenceServices
 {
 
-    public static class PlayerPrefsPersistenceService
+    public class PlayerPrefsPersistenceService
     {
         private static string GetKey(EPersistentDataKey dataKey)
         {
