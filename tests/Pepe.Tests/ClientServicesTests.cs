@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -13,9 +14,15 @@ using Pepe.Client.Services.Common.Setup.Model;
 using Pepe.Client.Services.Service.Alliance;
 using Pepe.Client.Services.Service.PlayerProfile;
 using Pepe.Client.Services.Transport.Alliance;
+using Pepe.Client.Services.Transport.Data.Game.Config.Asset;
+using Pepe.Client.Services.Transport.Data.Game.Item;
+using Pepe.Client.Services.Transport.Data.Game.Item.Character;
+using Pepe.Client.Services.Transport.Data.Player.Item.Character;
+using Pepe.Client.Services.Transport.PlayerModel;
 using Pepe.Client.Services.Transport.error;
 using Pepe.Client.Services.Transport.PlayerProfileRequest;
 using Pepe.Client.Services.Transport.PlayerProfileResponse;
+using Thrift.Collections;
 using Thrift.Protocol;
 using UnityEngine;
 using Xunit;
@@ -144,6 +151,48 @@ namespace Pepe.Tests
             Assert.Equal(299, error.Code);
             Assert.Equal(TECustomErrorType.ALLIANCE_IS_FULL, error.customError.Type);
             Assert.Equal("full", error.customError.Info);
+        }
+
+        /// <summary>
+        /// The shared reader/writer keeps what the inventory and the game items read: maps keyed
+        /// by enums, lists of structs, sets, nested structs, enums and small integers.
+        /// </summary>
+        [Fact]
+        public void ThriftCodecKeepsCollectionsEnumsAndNestedStructs()
+        {
+            var sent = new ParsedServiceResponse<TCharacter>
+            {
+                ServiceResponse = new TCharacter
+                {
+                    Id = "char-1",
+                    Rarity = TEItemRarityQualifier.RARE,
+                    RequiredPlayerLevel = 12,
+                    IsUncollectable = true,
+                    AssetsMap = new Dictionary<TEAssetType, string> { { TEAssetType.Icon, "icon.png" } },
+                    RelatedRegionList = new List<string> { "north", "south" }
+                },
+                ModifiedPlayerModels = new TListPlayerModelsResponse
+                {
+                    PlayerCharacterListResponse = new TListPlayerCharacterResponse
+                    {
+                        PlayerCharacterList = new List<TPlayerCharacter> { new TPlayerCharacter { Id = "pc-1", Level = 3 } }
+                    }
+                },
+                RemovedItemsIds = new THashSet<string> { "gone-1" },
+                EventLeaderboardsDeltas = new Dictionary<string, List<int>> { { "event-1", new List<int> { 5, 7 } } }
+            };
+
+            var received = ThriftCodec.Deserialize<ParsedServiceResponse<TCharacter>>(ThriftCodec.Serialize(sent));
+
+            Assert.Equal("char-1", received.ServiceResponse.Id);
+            Assert.Equal(TEItemRarityQualifier.RARE, received.ServiceResponse.Rarity);
+            Assert.Equal((short)12, received.ServiceResponse.RequiredPlayerLevel);
+            Assert.True(received.ServiceResponse.IsUncollectable);
+            Assert.Equal("icon.png", received.ServiceResponse.AssetsMap[TEAssetType.Icon]);
+            Assert.Equal(new List<string> { "north", "south" }, received.ServiceResponse.RelatedRegionList);
+            Assert.Equal(3, received.ModifiedPlayerModels.PlayerCharacterListResponse.PlayerCharacterList[0].Level);
+            Assert.Contains("gone-1", received.RemovedItemsIds);
+            Assert.Equal(new List<int> { 5, 7 }, received.EventLeaderboardsDeltas["event-1"]);
         }
     }
 }

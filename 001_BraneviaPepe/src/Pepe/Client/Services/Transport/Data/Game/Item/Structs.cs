@@ -4,6 +4,14 @@ using Pepe.Client.Services.Common;
 
 namespace Pepe.Client.Services.Transport.Data.Game.Item
 {
+    public enum TEItemRarityQualifier
+    {
+        COMMON = 1,
+        RARE = 2,
+        UNCOMMON = 3,
+        VERY_RARE = 4,
+    }
+
     public class TQuantifiedGameItemReference : ThriftStruct
     {
         [ThriftField(1)] public int ItemAmount { get; set; }

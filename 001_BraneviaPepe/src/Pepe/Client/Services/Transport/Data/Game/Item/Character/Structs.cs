@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 using Pepe.Client.Services.Common;
 using Pepe.Client.Services.Transport.Data.Game.Config.Asset;
-using Pepe.Client.Services.Transport.Data.Game.Item.Consumable.Resource.Currency;
+using Pepe.Client.Services.Transport.Data.Game.Item;
 
 namespace Pepe.Client.Services.Transport.Data.Game.Item.Character
 {

@@ -21,12 +21,4 @@ namespace Pepe.Client.Services.Transport.Data.Game.Item.Consumable.Resource.Curr
         SOFT_CURRENCY = 2,
         TROPHY = 3,
     }
-
-    public enum TEItemRarityQualifier
-    {
-        COMMON = 1,
-        RARE = 2,
-        UNCOMMON = 3,
-        VERY_RARE = 4,
-    }
 }
