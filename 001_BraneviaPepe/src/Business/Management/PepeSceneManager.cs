@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Branevia.Pepe.Business.Manager;
+using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.Manager.NotificationBadge;
 using Branevia.Pepe.Business.Gameplay.NewPrank;
 using Branevia.Pepe.Business.Gameplay.Prank.Data;
@@ -483,7 +484,7 @@ namespace Branevia.Pepe.Business.Management
         {
             // A FORCE_UPDATE error code wins over the message's behaviour and changes the UI
             // without stopping downloads.
-            if(msg.Code == (int)ErrorCode.FORCE_UPDATE)
+            if(msg.Code == (int)Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors.EServerErrorType.ErrorClientMustForceUpdate)
               UIManager.Instance.ChangeState("FORCE_UPDATE");
             else
             switch (msg.Behaviour)

@@ -34,7 +34,7 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Recovery.Requirements
 		/// </summary>
 		private bool OnLevelUp()
 		{
-			string[] states = UIManager.Instance.CurrentStates;
+			var states = UIManager.Instance.CurrentStates;
 
 			foreach (string state in states)
 			{

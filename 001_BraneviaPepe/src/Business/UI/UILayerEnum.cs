@@ -1,0 +1,11 @@
+namespace Branevia.Pepe.Business.UI
+{
+    /// <summary>
+    /// Named UI layers, for the callers that enable or disable a layer by its role.
+    /// </summary>
+    public enum UILayerEnum
+    {
+        Popups       = UILayerConstants.LAYER_ONE,
+        Confirmation = UILayerConstants.LAYER_THREE,
+    }
+}
