@@ -1,7 +1,7 @@
 namespace Branevia.Pepe.Core.PepePlatform.Account.Services {
 	using System;
-	using Errors;
-	using Errors.ServiceErrors;
+	using Branevia.Pepe.Core.PepePlatform.Errors;
+	using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 	using UnityEngine;
 	/// <summary>
 	/// A social provider for testing, driven by a MockFBServiceSetup asset. The connected state

@@ -57,7 +57,7 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Markers
 
         private void OnTutorialFinished(TutorialFinishedMessage msg)
         {
-            if (msg.StepType == TutorialManagerV2.EntityType.GoToBuilding)
+            if (msg.StepType == Branevia.Pepe.Core.PepePlatform.Services.GameItem.ETutorialStepType.Basics)
             {
                 _slot.ForceLockState(false);
             }
