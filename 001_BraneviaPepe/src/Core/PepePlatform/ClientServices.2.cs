@@ -1,9 +1,6 @@
-using Branevia.Platform;
-using Branevia.Pepe.Common.Services;
 using Branevia.Pepe.Core.PepePlatform.Errors.ErrorHandlers;
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 using Branevia.Pepe.Core.PepePlatform.Events;
-using Branevia.Pepe.Core.PepePlatform.StateManagement;
 using UnityEngine;
 
 namespace Branevia.Pepe.Core.PepePlatform

@@ -2,12 +2,9 @@ using System;
 using System.Linq;
 using Branevia.Pepe.Common.AssetFacade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
-using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Enumerations;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
-using Branevia.Pepe.Core.PepePlatform.Store;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI;
-using Branevia.Pepe.Common.Utils.Data;
 using JetBrains.Annotations;
 using Branevia.Pepe.Common.Localization;
 using UnityEngine;
@@ -70,18 +67,18 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
         /// Background stays null when the product has no background asset or the mapped asset is
         /// not a Material.
         /// </summary>
-        public ProductVisualization BuildVisualization(StoreViewProduct product)
+        public ProductVisualization BuildVisualization(StoreProduct product)
         {
             Material backgroundMat = null;
             string backgroundIdentifier;
-            if (product.ProductReference.AssetsMap.TryGetValue(EAssetType.Background, out backgroundIdentifier))
+            if (product.AssetsMap.TryGetValue(EAssetType.Background, out backgroundIdentifier))
             {
                 backgroundMat = _assetFacade.GetMappedAssetById(backgroundIdentifier) as Material;
             }
 
-            string descriptionLocalized = string.IsNullOrEmpty(product.ProductReference.Description)
+            string descriptionLocalized = string.IsNullOrEmpty(product.Description)
                 ? string.Empty
-                : _localizationService.Localize(product.ProductReference.Description);
+                : _localizationService.Localize(product.Description);
             // Turns literal backslash-n sequences in localized text into real line breaks.
             descriptionLocalized = descriptionLocalized.Replace("\\n", "\n");
 

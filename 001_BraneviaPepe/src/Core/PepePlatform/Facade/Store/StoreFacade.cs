@@ -619,6 +619,14 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
     {
       return _storeService.GetCost(product);
     }
+
+    /// <summary>
+    /// The mobile store's localized price of the product's price tier.
+    /// </summary>
+    public string GetProductPrice(GITransactionProduct product)
+    {
+      return _mobileStoreService.GetPrice(_storeService.GetPriceTier(product.PriceReference));
+    }
     /// <summary>
     /// A product with no payments, or whose first payment amount is zero or less, counts as free.
     /// Only the first payment is examined.
