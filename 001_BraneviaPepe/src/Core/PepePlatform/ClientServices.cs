@@ -324,7 +324,7 @@ namespace Branevia.Pepe.Core.PepePlatform
         {
             // The queue mode changes only after the first battle and only when Leanplum is active.
             // Otherwise the Queued mode set during start-up stays in place.
-            if (tutorialFinishedMessage.StepType == TutorialStepTypes.FIRST_BATTLE && CymetecPlatform.Instance.IsLeanplumActive)
+            if (tutorialFinishedMessage.StepType == ETutorialStepType.Basics && CymetecPlatform.Instance.IsLeanplumActive)
             {
                 // This cast throws if the variable is missing or is not a bool.
                 bool isEnableRequestQueue = (bool)LeanplumService.Instance.GetVariable("ENABLE_REQUEST_QUEUE");
