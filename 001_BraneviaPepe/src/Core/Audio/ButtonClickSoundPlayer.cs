@@ -1,6 +1,4 @@
 using Frictionless;
-using Branevia.Pepe.Business.Game.Battle.View;
-using Branevia.Pepe.Business.Level;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,8 +1,5 @@
 using System;
 using Branevia.Pepe.Business.Gameplay.Inventory;
-using Branevia.Pepe.Business.Gameplay.InventoryMgmt;
-using Branevia.Pepe.Business.Gameplay.Spells;
-using Branevia.Pepe.Business.Mission;
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 using UnityEngine;
 using ResponseError = Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors.ResponseError;

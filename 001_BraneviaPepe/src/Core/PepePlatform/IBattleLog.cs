@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Branevia.Pepe.Core.PepePlatform.Common;
-using Branevia.Pepe.Core.PepePlatform.Services.Battle;
 using Branevia.Pepe.Core.PepePlatform.Services.BattleLog;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI.BattleLog.Model;

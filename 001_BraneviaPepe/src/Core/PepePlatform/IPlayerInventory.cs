@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Branevia.Pepe.Business.CharacterSelection;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 using Branevia.Pepe.Business.UI.Store;

@@ -1,7 +1,6 @@
 using System;
 using Branevia;
 using Branevia.Native;
-using Branevia.Pepe.Core.PepePlatform.Utils;
 using UnityEngine;
 
 namespace Branevia.Pepe.Core.Mobile.Social {

@@ -1,5 +1,4 @@
 using System;
-using Branevia.Pepe.Core.PepePlatform.Utils;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using UnityEngine;

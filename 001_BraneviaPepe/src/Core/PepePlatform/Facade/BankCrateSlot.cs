@@ -1,13 +1,7 @@
 using Branevia.Messaging;
-using Branevia.Pepe.Core.Managers.Cache;
-using Branevia.Pepe.Core.Managers.Services;
-using Branevia.Pepe.Core.Managers.Services.Actions;
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 using Branevia.Pepe.Core.PepePlatform.Events;
-using Branevia.Pepe.Core.PepePlatform.Items;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
-using Branevia.Pepe.Core.PepePlatform.Services.PlayerBank.Model;
-using Branevia.Pepe.Core.PepePlatform.Services.Regions;
 using Branevia.Pepe.Core.Storage;
 using Frictionless;
 using Pepe.Client.Services.Service.CrateLogic;

@@ -8,7 +8,6 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
     using Business.Gameplay.Gacha.Setup;
     using Business.Gameplay.Inventory;
     using Business.Gameplay.Inventory.Enumerations;
-    using Business.Gameplay.Level;
     using Business.Gameplay.StoreLink;
     using Business.Gameplay.TutorialV2;
     using Business.UI.UIMessages;
@@ -16,10 +15,6 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
     using Events;
     using Facade.Gacha;
     using Messaging;
-    using Services.Gacha.Params;
-    using Services.User;
-    using Services.Wallet;
-    using Services.Wallet.Events;
     using Services.GameItem;
     using Services.GameItem.Model;
     using Services.GameItem.Model.PrioritizedModelReference;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps;
-using Branevia.Pepe.Business.UI.HUD;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents;
@@ -11,7 +10,6 @@ using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents.Merc
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents.Merchandisings.Base;
 using Branevia.Pepe.Core.PepePlatform.Services.GlobalTime;
 using Branevia.Pepe.Core.PepePlatform.Services.LiveOps;
-using Branevia.Pepe.Core.PepePlatform.Services.RemoteConfigs;
 using Branevia.Pepe.Core.PepePlatform.Services.Store;
 using Branevia.Util;
 using Frictionless;

@@ -6,7 +6,6 @@ using Branevia.Pepe.Business.Management;
 using Branevia.Pepe.Common.Log;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.Notification;
-using Branevia.Pepe.Core.PepePlatform.Services.Notification.Model;
 using Frictionless;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Branevia.Pepe.Business.Gameplay.Inventory;
-using Branevia.Pepe.Business.Util.Events;
 
 namespace Branevia.Pepe.Core.PepePlatform.Facade
 {

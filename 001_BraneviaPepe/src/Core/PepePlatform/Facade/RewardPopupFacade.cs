@@ -7,7 +7,6 @@ using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
-using Branevia.Pepe.Core.TriggerableController;
 using Branevia.UI.Base;
 using Frictionless;
 using Branevia.DataStructures;

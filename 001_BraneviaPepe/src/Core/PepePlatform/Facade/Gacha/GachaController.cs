@@ -6,17 +6,13 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Gacha
     using Branevia.DataStructures;
     using Business.Gameplay.Inventory;
     using Business.Gameplay.Inventory.Enumerations;
-    using Business.Gameplay.Level;
-    using Business.Gameplay.Move.Messages;
     using Business.UI.UIMessages;
     using Events;
     using Messaging;
-    using Services.Gacha.Params;
     using Services.GameItem;
     using Services.GameItem.Model;
     using Services.GameItem.Model.PrioritizedModelReference;
     using Services.GameItem.Model.Recipes;
-    using Services.Wallet;
     using UnityEngine;
     using Util;
     using Random = UnityEngine.Random;

@@ -3,7 +3,6 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Gacha
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using Business.Gameplay.Level;
     using Services.GameItem.Model.PrioritizedModelReference;
     using UnityEngine;
     using Util;

@@ -1,7 +1,5 @@
-using Branevia.Pepe.Business.Artefact.Definition;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
-using Branevia.Pepe.Core.PepePlatform.Commands.ChangeState;
 using Branevia.Pepe.Core.PepePlatform.Services.Leaderboards;
 using Branevia.Pepe.Core.PepePlatform.Services.Queue;
 using Branevia.Pepe.Core.PepePlatform.Services.Queue.Commands;

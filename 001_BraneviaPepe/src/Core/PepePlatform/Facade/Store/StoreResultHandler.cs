@@ -4,7 +4,6 @@ using System.Linq;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
-using Branevia.Pepe.Business.Services;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade.Store;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;

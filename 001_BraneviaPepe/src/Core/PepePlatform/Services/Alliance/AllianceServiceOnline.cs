@@ -5,7 +5,6 @@ using Branevia.Messaging;
 using Branevia.Pepe.Core.PepePlatform.Errors;
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 using Branevia.Pepe.Core.PepePlatform.Facade;
-using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Messages;
 using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Pepe.Client.Services;

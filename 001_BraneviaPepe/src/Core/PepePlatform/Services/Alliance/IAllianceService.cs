@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Branevia.Messaging;
-using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Messages;
 using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Pepe.Client.Services.Service.Alliance.Crate;

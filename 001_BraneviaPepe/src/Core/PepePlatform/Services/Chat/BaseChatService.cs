@@ -1,10 +1,8 @@
 using System;
 using aq.CSharpExtender;
-using Branevia.Pepe.Business.Gameplay.Character;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Core.PepePlatform.Errors;
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
-using Branevia.Pepe.Core.PepePlatform.Inject;
 using Branevia.Pepe.Core.PepePlatform.Model;
 using Pepe.Client.Integration.Proxy;
 using Pepe.Client.Integration.Service.Chat;

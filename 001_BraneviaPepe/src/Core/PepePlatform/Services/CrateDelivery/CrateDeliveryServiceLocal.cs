@@ -1,5 +1,4 @@
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
-using Branevia.Pepe.Core.PepePlatform.Services.Commerce;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.CrateDelivery
 {

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Branevia.Pepe.Client.Bootstraping;
 using Branevia.Pepe.Client.Bootstraping.Tasks;
 using Branevia.Pepe.Core.PepePlatform.Facade;
-using Branevia.Pepe.Core.PepePlatform.Services.Accessor;
-using Branevia.Pepe.Core.PepePlatform.Services.GameItem.IsometricItem;
 using Frictionless;
 
 using Pepe.Core.Lib.PepePlatform.Services.GameItem;

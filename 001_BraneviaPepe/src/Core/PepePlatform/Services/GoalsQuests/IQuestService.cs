@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.Common;
-using Branevia.Pepe.Business.Gameplay.Entity.Character;
 using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Services.GlobalTime;
 using Pepe.Client.Services;

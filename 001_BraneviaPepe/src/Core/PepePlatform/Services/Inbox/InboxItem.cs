@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Branevia.Pepe.Business.Relationship;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Branevia.Pepe.Business.Gameplay.Inventory;
-using Branevia.Pepe.Business.Gameplay.Match;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
 using Pepe.Client.Services.Service.Stuff;
 using Pepe.Client.Services.Transport.Stuff.Tutorial;

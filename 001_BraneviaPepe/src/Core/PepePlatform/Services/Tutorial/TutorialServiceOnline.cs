@@ -10,7 +10,6 @@ using Branevia.Pepe.Common.FileManagement;
 using Branevia.Pepe.Core.PepePlatform.Errors;
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 using Branevia.Pepe.Core.PepePlatform.Facade;
-using Branevia.Pepe.Core.PepePlatform.Services.Connection;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.GlobalTime;

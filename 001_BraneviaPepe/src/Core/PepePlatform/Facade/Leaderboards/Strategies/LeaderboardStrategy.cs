@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
-using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Purchasing;
 using Branevia.Pepe.Core.PepePlatform.Services.GlobalTime;
 using Branevia.Pepe.Core.PepePlatform.Services.Leaderboards;
 using Branevia.Pepe.Core.PepePlatform.Services.Store;

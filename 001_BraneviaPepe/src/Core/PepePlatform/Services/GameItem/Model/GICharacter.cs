@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Branevia.Pepe.Core.PepePlatform.GameElements.Placeable.Building.Behaviour.Levelup.Requirements;
 using global::Pepe.Client.Services.Transport.Data.Game.Config.Asset;
 using global::Pepe.Client.Services.Transport.Data.Game.Item.Character;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Branevia.Pepe.Battle;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Core.PepePlatform.Model;
-using Branevia.Pepe.Core.PepePlatform.Services.Matchmaking.V1.Models.Contract;
-using Branevia.Pepe.Core.PepePlatform.Services.Matchmaking.V1.Models.Data;
 using Pepe.Client.Services.Common.Model.Response;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.Matchmaking.V1

@@ -1,5 +1,4 @@
 using Branevia.Messaging;
-using Branevia.Pepe.Business.UI.InventoryScreen;
 using Branevia.Pepe.Core.PepePlatform.Services.Queue.Constraints;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.Queue.Commands

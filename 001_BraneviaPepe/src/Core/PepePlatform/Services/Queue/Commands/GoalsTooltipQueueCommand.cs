@@ -2,7 +2,6 @@ using System;
 using Branevia.Messaging;
 using Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests;
 using Branevia.Pepe.Core.PepePlatform.Services.Queue.Constraints;
-using Branevia.Pepe.Core.PepePlatform.Services.UI;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.Queue.Commands
 {
