@@ -74,7 +74,7 @@ namespace Branevia.Pepe.Core.PepePlatform
 
         public bool Initialized { get; private set; }
 
-        public void CriticalError(IClientSubService pCaller, ServiceErrors.BaseServiceError error)
+        public void CriticalError(IClientSubService pCaller, Errors.ServiceErrors.BaseServiceError error)
         {
             _errorNotifier.NotifyServiceError(error);
         }

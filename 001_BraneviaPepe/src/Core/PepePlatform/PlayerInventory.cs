@@ -783,7 +783,7 @@ namespace Branevia.Pepe.Core.PepePlatform
         {
             // Every request error that uses this callback is reported as a critical Inventory
             // service error.
-            NotifyCriticalError(ServiceErrors.ServiceErrorFactory.Instance.GetServiceError(EServiceErrorGroup.Inventory, msg));
+            NotifyCriticalError(Errors.ServiceErrors.ServiceErrorFactory.Instance.GetServiceError(EServiceErrorGroup.Inventory, msg));
         }
 
         /// <summary>

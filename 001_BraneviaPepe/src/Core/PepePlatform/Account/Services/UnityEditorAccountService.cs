@@ -67,7 +67,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Account.Services
             {
                 // On a miss, AlwaysSucceedAccount creates and stores a new account tied to this
                 // social id, so a repeat call with the same id finds it.
-                if(_accountServiceSetup.AuthenticationType == EAccountAuthenticationType.AlwaysSucceedAccount)
+                if(_accountServiceSetup.AuthenticationType == UnityEditorAccountServiceSetup.EAuthenticationType.AlwaysConnect)
                 {
                     LoginData newLogin = GetNewLogin();
                     newLogin.SocialData = socialData;
@@ -172,7 +172,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Account.Services
             {
                 // Under AlwaysSucceedAccount an unknown login is stored as given, so later calls
                 // with the same credentials find it.
-                if (_accountServiceSetup.AuthenticationType == EAccountAuthenticationType.AlwaysSucceedAccount)
+                if (_accountServiceSetup.AuthenticationType == UnityEditorAccountServiceSetup.EAuthenticationType.AlwaysConnect)
                 {                    
                     _registeredUsers.Add(loginData);
                     onLoginSuccess(loginData);

@@ -45,6 +45,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
             }
         }
         
+        public TutorialBattleStepData StepData { get; private set; }
+
         public string BankId { get; private set; }
         public string CrateId { get; private set; }
         

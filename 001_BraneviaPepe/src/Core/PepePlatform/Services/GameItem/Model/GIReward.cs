@@ -19,6 +19,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         {
         }
 
+        public GIBaseItem GameItem { get { return GetGameItem(); } }
+
         /// <summary>
         /// Resolves the item once and caches it, so later catalogue changes are not seen. A null
         /// ItemId returns null, and a failed lookup is retried on the next call.
