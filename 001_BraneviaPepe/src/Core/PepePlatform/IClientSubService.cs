@@ -19,6 +19,7 @@ namespace Branevia.Pepe.Core.PepePlatform
         }
 
         public EStatus Status { get; protected set; }
+        public bool Initialized { get; protected set; }
         public bool AnalyticsInitComplete { get; protected set; }
         public bool AnalyticsInitSuccess { get; protected set; }
 

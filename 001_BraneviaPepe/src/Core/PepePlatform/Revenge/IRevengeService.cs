@@ -17,6 +17,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Revenge
         {
         }
 
+        public System.Collections.Generic.List<Branevia.Pepe.Business.Gameplay.Inventory.PlayerItemRevenge> RevengeList { get; protected set; }
+
         /// <summary>
         /// The error callback is optional. Result delivery is left to the implementation.
         /// </summary>
