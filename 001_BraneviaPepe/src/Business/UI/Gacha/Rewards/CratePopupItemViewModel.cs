@@ -58,7 +58,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards
 					CrateFacade crate = ServiceFactory.Instance.Resolve<CrateFacade>();
 					// Requests the next delivery only while in the lobby and only when no new
 					// crate is already waiting.
-					if (crate.NewCrate == null && _match.Status == MatchStatusE.LOBBY)
+					if (crate.NewCrate == null && _match.Status == Core.PepePlatform.Model.EMatchmakingStatus.Idle)
 					{
 						crate.GetFromDeliverySystem();
 					}

@@ -235,7 +235,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
                     _crateModel = Instantiate(_assetFacade.GetCratePrefab(_crate));
                 }
             }
-            else if (_match.Status != EMatchmakingStatus.None)
+            else if (_match.Status != EMatchmakingStatus.Idle)
             {
                 string crateId = _match.IsAttackingSafe ? _match.SafeReplacementCrateId : _match.SelectedRaidTarget.Crate.Id;
                 
