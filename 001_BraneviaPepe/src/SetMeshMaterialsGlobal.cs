@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 [RequireComponent(typeof(CanvasRenderer))]
 [ExecuteInEditMode]
-public class SetMeshMaterials : UIBehaviour
+public class SetMeshMaterialsGlobal : UIBehaviour
 {
 	public Mesh m_mesh;
 	public Material m_material;
