@@ -3,7 +3,7 @@ using Branevia.Pepe.Business.Gameplay.Inventory;
 /// <summary>
 /// Carries the crate item returned by a crate purchase.
 /// </summary>
-public class CratePurchaseResult
+public class CratePurchaseResultGlobal
 {
   public PlayerItemCrate Crate;
 }
