@@ -218,7 +218,7 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
             yield return null;
             // Possible items are de-duplicated by name; guaranteed items are kept as they are, so
             // one name can appear in both.
-            drops.AddRange(_mission.CharacterPlayerAction.GameItem.RewardReference.PossibleItems.DistinctBy(i => i.GetGameItem().Name));
+            drops.AddRange(EnumerableExtensionMethods.DistinctBy(_mission.CharacterPlayerAction.GameItem.RewardReference.PossibleItems, i => i.GetGameItem().Name));
             yield return null;
             drops.Sort(_characterMissionRewardComparer);
 
@@ -262,7 +262,7 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
         {
             // The start is only attempted when the player has enough action points; otherwise the
             // not-enough-points UI state opens.
-            if (_mission.CharacterPlayerAction.GameItem.ActionAllocationPointsCost <= _inventoryFacade.PlayerExperience.PointsAvailable)
+            if (_mission.CharacterPlayerAction.GameItem.ActionAllocationPointsCost <= Frictionless.ServiceFactory.Instance.Resolve<Gameplay.CharacterTasks.CharacterTaskSystem>().AvailableSlotsCount)
             {
                 // The Go button is disabled at end of frame, not at once.
                 EventProxy.InvokeLater( new WaitForEndOfFrame(), () => GoButtonEnabled.Value = false);

@@ -5,7 +5,6 @@ using Branevia.Pepe.Common.MVVM;
 using Frictionless;
 using JetBrains.Annotations;
 using UnityEngine;
-using ILogger = Branevia.Pepe.Common.Logger.ILogger;
 
 namespace Branevia.Pepe.Business.UI.Store
 {
