@@ -59,11 +59,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards
 					CrateFacade crate = ServiceFactory.Instance.Resolve<CrateFacade>();
 					// Requests the next delivery only while in the lobby and only when no new
 					// crate is already waiting.
-<<<<<<< HEAD
-					if (crate.NewCrate == null && _match.Status == Core.PepePlatform.Model.EMatchmakingStatus.Idle)
-=======
 					if (crate.NewCrate == null && _match.Status == EMatchmakingStatus.Idle)
->>>>>>> ui
 					{
 						crate.GetFromDeliverySystem();
 					}
