@@ -23,6 +23,7 @@ namespace UnityEngine
     /// Application.temporaryCachePath (DataFolder/cache) and the PlayerPrefs file (DataFolder/PlayerPrefs.json) live under it.
     /// Default: &lt;current directory&gt;/run.</item>
     /// </list>
+    /// <item><see cref="TrustedCertificates"/>: certificates the device trusts besides the system's roots (a server of this machine).</item>
     /// Scenes: <see cref="SceneManager.RegisterScene"/> says which objects a scene name creates.
     /// </summary>
     public static class EngineLoop
@@ -62,6 +63,10 @@ namespace UnityEngine
                 PlayerPrefs.ResetCache();
             }
         }
+
+        /// <summary>Certificates that HTTPS requests trust as roots besides the system's (kept through Reset).</summary>
+        public static readonly System.Security.Cryptography.X509Certificates.X509Certificate2Collection TrustedCertificates =
+            new System.Security.Cryptography.X509Certificates.X509Certificate2Collection();
 
         /// <summary>Runs one frame (see the class comment).</summary>
         public static void Step()

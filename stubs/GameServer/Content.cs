@@ -1,0 +1,129 @@
+// Stand-in for the game's server: the static content and game items it serves, read from its data folder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using ICSharpCode.SharpZipLib.GZip;
+using ICSharpCode.SharpZipLib.Tar;
+using Newtonsoft.Json;
+using Pepe.Client.Services.Transport.Data.Game.Item.Title;
+using Pepe.Client.Services.Transport.Model;
+using Pepe.Client.Services.Transport.PlayerModel;
+
+namespace GameServer
+{
+    /// <summary>
+    /// The data folder (stubs/GameServer/data): <c>game-items.json</c> (the game items, a TListModelsResponse),
+    /// <c>game-titles.json</c> (the player titles, a TListGameTitleResponse),
+    /// <c>new-player.json</c> (the models of a newly registered player, a TListPlayerModelsResponse), and
+    /// <c>content.json</c>, which names for each static content type (TEGameContentType) the CDN folder the game
+    /// fetches it from and the folder of its files (relative to the data folder, so that the battle's own files under
+    /// 001_BraneviaPepe/StreamingAssets are served where they are). Each archive is the folder's files as a .tgz, its
+    /// version a hash of them; the game downloads it from cdn/&lt;CDN folder&gt;/&lt;version&gt;/&lt;file name&gt;.
+    /// </summary>
+    public sealed class Content
+    {
+        public const string CdnFolder = "cdn";
+
+        public sealed class ContentType
+        {
+            public string Cdn;
+            public string Folder;
+        }
+
+        private readonly string _folder;
+        private readonly Dictionary<string, ContentType> _types;
+        private readonly Dictionary<string, byte[]> _archives = new Dictionary<string, byte[]>(StringComparer.Ordinal);
+        private readonly Dictionary<string, string> _versions = new Dictionary<string, string>(StringComparer.Ordinal);
+
+        public Content(string folder)
+        {
+            _folder = folder;
+            _types = Read<Dictionary<string, ContentType>>("content.json");
+            GameItems = Read<TListModelsResponse>("game-items.json");
+            GameItems.DataModelVersion = Hash(File.ReadAllBytes(Path.Combine(_folder, "game-items.json")));
+            Titles = Read<TListGameTitleResponse>("game-titles.json");
+        }
+
+        public TListModelsResponse GameItems { get; private set; }
+
+        /// <summary>The titles a player can hold (<c>game-titles.json</c>).</summary>
+        public TListGameTitleResponse Titles { get; private set; }
+
+        /// <summary>The models of a new player, read afresh for each one.</summary>
+        public TListPlayerModelsResponse NewPlayer()
+        {
+            return Read<TListPlayerModelsResponse>("new-player.json");
+        }
+
+        /// <summary>The content types (TEGameContentType names) that the data folder holds.</summary>
+        public IEnumerable<string> Types
+        {
+            get { return _types.Keys; }
+        }
+
+        /// <summary>The version of the content type's archive.</summary>
+        public string Version(string type)
+        {
+            Build(type);
+            return _versions[type];
+        }
+
+        /// <summary>The archive that the CDN path (&lt;CDN folder&gt;/&lt;version&gt;/&lt;file&gt;) names, or null.</summary>
+        public byte[] Archive(string cdnPath)
+        {
+            string[] parts = cdnPath.Split('/');
+            string type = _types.Where(t => parts.Length == 3 && t.Value.Cdn == parts[0]).Select(t => t.Key).FirstOrDefault();
+            if (type == null || Version(type) != parts[1]) return null;
+            return _archives[type];
+        }
+
+        private void Build(string type)
+        {
+            if (_archives.ContainsKey(type)) return;
+            string root = Path.GetFullPath(Path.Combine(_folder, _types[type].Folder));
+            string[] files = Directory.GetFiles(root, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+            var bytes = new MemoryStream();
+            using (var gzip = new GZipOutputStream(bytes) { IsStreamOwner = false })
+            using (var tar = new TarOutputStream(gzip, Encoding.UTF8))
+            {
+                foreach (string file in files)
+                {
+                    byte[] data = File.ReadAllBytes(file);
+                    TarEntry entry = TarEntry.CreateTarEntry(Path.GetRelativePath(root, file).Replace('\\', '/'));
+                    entry.Size = data.Length;
+                    tar.PutNextEntry(entry);
+                    tar.Write(data, 0, data.Length);
+                    tar.CloseEntry();
+                }
+            }
+
+            var hashed = new MemoryStream();
+            foreach (string file in files)
+            {
+                byte[] name = Encoding.UTF8.GetBytes(Path.GetRelativePath(root, file));
+                hashed.Write(name, 0, name.Length);
+                byte[] data = File.ReadAllBytes(file);
+                hashed.Write(data, 0, data.Length);
+            }
+
+            _archives[type] = bytes.ToArray();
+            _versions[type] = Hash(hashed.ToArray());
+        }
+
+        private T Read<T>(string file)
+        {
+            return JsonConvert.DeserializeObject<T>(File.ReadAllText(Path.Combine(_folder, file)));
+        }
+
+        private static string Hash(byte[] data)
+        {
+            using (SHA1 sha = SHA1.Create())
+            {
+                return BitConverter.ToString(sha.ComputeHash(data)).Replace("-", "").Substring(0, 12).ToLowerInvariant();
+            }
+        }
+    }
+}

@@ -1,0 +1,95 @@
+// Stand-in for the game's server: its accounts (kept in a JSON file), the sessions they log in to, and the clock.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Pepe.Client.Services.Transport.Account.Authentication.V1.Login;
+using Pepe.Client.Services.Transport.PlayerModel;
+
+namespace GameServer
+{
+    /// <summary>A registered player: the credentials the game keeps, the device it registered from, and the player's models.</summary>
+    public sealed class Account
+    {
+        public string Owner;
+        public string Login;
+        public string Password;
+        public string DeviceId;
+        public string Name;
+        public string ActiveTitle;
+        public TListPlayerModelsResponse Models;
+    }
+
+    public sealed class State
+    {
+        private readonly string _file;
+        private readonly Content _content;
+        private readonly Dictionary<string, Account> _sessions = new Dictionary<string, Account>(StringComparer.Ordinal);
+        private readonly Random _random = new Random();
+
+        public State(string file, Content content)
+        {
+            _file = file;
+            _content = content;
+            if (_file != null && File.Exists(_file))
+            {
+                Accounts = JsonConvert.DeserializeObject<List<Account>>(File.ReadAllText(_file));
+            }
+        }
+
+        public List<Account> Accounts { get; private set; } = new List<Account>();
+
+        /// <summary>Milliseconds since 1970 (UTC): the server time of every answer.</summary>
+        public long Now()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        }
+
+        /// <summary>A new account with fresh credentials, its player made from the data folder's new player.</summary>
+        public Account Register(string deviceId)
+        {
+            var account = new Account
+            {
+                Owner = Guid.NewGuid().ToString("N"),
+                Login = "device_" + Guid.NewGuid().ToString("N").Substring(0, 12),
+                Password = Guid.NewGuid().ToString("N"),
+                DeviceId = deviceId,
+                Name = "Player" + _random.Next(10000, 100000),
+                Models = _content.NewPlayer()
+            };
+            Accounts.Add(account);
+            return account;
+        }
+
+        /// <summary>The account that the credentials name, or null when none has them.</summary>
+        public Account Find(TCredentials credentials)
+        {
+            return credentials == null
+                ? null
+                : Accounts.FirstOrDefault(a => a.Owner == credentials.Owner && a.Login == credentials.Login && a.Password == credentials.Password);
+        }
+
+        /// <summary>A new access token for the account; the older ones stay valid.</summary>
+        public string OpenSession(Account account)
+        {
+            string token = Guid.NewGuid().ToString("N");
+            _sessions[token] = account;
+            return token;
+        }
+
+        public Account BySession(string token)
+        {
+            Account account;
+            return token != null && _sessions.TryGetValue(token, out account) ? account : null;
+        }
+
+        public void Save()
+        {
+            if (_file == null) return;
+            string folder = Path.GetDirectoryName(Path.GetFullPath(_file));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(_file, JsonConvert.SerializeObject(Accounts, Formatting.Indented));
+        }
+    }
+}
