@@ -6,7 +6,6 @@ using Branevia.DataStructures;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Entities;
 using Branevia.Pepe.Business.Gameplay.Inventory;
-using Branevia.Pepe.Business.Gameplay.Inventory.Entities;
 using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps;
 using Branevia.Pepe.Business.UI;
@@ -15,25 +14,14 @@ using Branevia.Pepe.Common.Util.Collections;
 using Branevia.Pepe.Core.PepePlatform.Errors;
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 using Branevia.Pepe.Core.PepePlatform.Events;
-using Branevia.Pepe.Core.PepePlatform.Exceptions;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
-using Branevia.Pepe.Core.PepePlatform.Manager.Analytics;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
 using Branevia.Pepe.Core.PepePlatform.Services.Alliance;
-using Branevia.Pepe.Core.PepePlatform.Services.Arena;
-using Branevia.Pepe.Core.PepePlatform.Services.Auction;
-using Branevia.Pepe.Core.PepePlatform.Services.Bank;
-using Branevia.Pepe.Core.PepePlatform.Services.Counter;
-using Branevia.Pepe.Core.PepePlatform.Services.Crate;
-using Branevia.Pepe.Core.PepePlatform.Services.Friends;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
-using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.GICollections;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents;
 using Branevia.Pepe.Core.PepePlatform.Services.Leaderboards;
-using Branevia.Pepe.Core.PepePlatform.Services.Mission;
-using Branevia.Pepe.Core.PepePlatform.Services.Raid;
 using Branevia.Pepe.Core.PepePlatform.Services.Tutorial;
 using Branevia.Util;
 using Pepe.Client.Services;
@@ -882,7 +870,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Inventory
             // is always placed first.
             var itemDrops = new List<GIItemDropEntity>(obj.ServiceResponse.ItemDrops.Count + 1)
             {
-                new GIItemDropEntity(ActionPointsId, 1)
+                new GIItemDropEntity(ActionPointsId, 1, false)
             };
             for (int i = 0; i < obj.ServiceResponse.ItemDrops.Count; i++)
             {

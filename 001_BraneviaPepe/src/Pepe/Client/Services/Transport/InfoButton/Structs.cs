@@ -1,7 +1,6 @@
 // The game server's Thrift structs and enums of this namespace; binary Thrift through Common.ThriftCodec.
 using System.Collections.Generic;
 using Pepe.Client.Services.Common;
-using Pepe.Client.Services.Transport.InfoButton.Hash;
 
 namespace Pepe.Client.Services.Transport.InfoButton
 {
@@ -13,6 +12,15 @@ namespace Pepe.Client.Services.Transport.InfoButton
     public class TListRewardInfoResponse : ThriftStruct
     {
         [ThriftField(1)] public List<TRewardInfo> InfoList { get; set; }
+    }
+
+    public class TRewardInfo : ThriftStruct
+    {
+        [ThriftField(1)] public string RewardId { get; set; }
+        [ThriftField(2)] public List<TRewardItem> Guaranteed { get; set; }
+        [ThriftField(3)] public List<TRewardItem> Jackpot { get; set; }
+        [ThriftField(4)] public List<TRewardItem> Possible { get; set; }
+        [ThriftField(5)] public List<List<TRewardItem>> OneGuaranteed { get; set; }
     }
 
     public class TRewardItem : ThriftStruct
