@@ -2,7 +2,6 @@
 namespace Pepe.Client.Integration.Proxy { }
 namespace Pepe.Client.Integration.Service.Chat { }
 namespace Pepe.Client.Services.Common.Model.Request { }
-namespace Pepe.Client.Services.Common.Thrift.SharedGameData { }
 namespace Pepe.Client.Services.Common.Thrift.SharedPepeData { }
 namespace Pepe.Client.Services.PlayerBattleRecord { }
 namespace Pepe.Client.Services.Service { }
