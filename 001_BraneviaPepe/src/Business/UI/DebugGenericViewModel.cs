@@ -6,17 +6,12 @@ namespace Branevia.Pepe.Business.UI
     using global::Assets.source.Business.UI;
     using Branevia.Messaging;
     using Branevia.Pepe.Assets.source.Business.UI;
-    using Branevia.Pepe.Business.Gameplay.Campaigns.Sandbox;
     using Branevia.Pepe.Business.Gameplay.Inventory;
     using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
     using Branevia.Pepe.Business.Gameplay.NewPrank;
     using Branevia.Pepe.Business.Management;
     using Branevia.Pepe.Business.Manager.Data;
-    using Branevia.Pepe.Business.UI.Alerts;
-    using Branevia.Pepe.Business.UI.Popup;
     using Branevia.Pepe.Common.MVVM;
-    using Branevia.Pepe.Common.Popup;
-    using Branevia.Pepe.Common.Popup.Message;
     using Branevia.Pepe.Core.PepePlatform;
     using Branevia.Pepe.Core.PepePlatform.Errors;
     using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
@@ -348,7 +343,7 @@ namespace Branevia.Pepe.Business.UI
         public void OnForceUpdate()
         {
             var serviceErrorNotifier = ServiceFactory.Instance.Resolve<ServiceErrorNotifier>();
-            var error = new ServerError(EServiceErrorGroup.Account, TECustomErrorType.INVALID_PLAYER_CLIENT);
+            var error = new ServerError(EServiceErrorGroup.Account, TECustomErrorType.INVALID_PLAYER_CLIENT, null);
             serviceErrorNotifier.NotifyServiceError(error);
         }
 
@@ -365,7 +360,7 @@ namespace Branevia.Pepe.Business.UI
 
             ServiceFactory.Instance.Resolve<ClientServices>().CriticalError(
                 null,
-                new ServerError(EServiceErrorGroup.Unknown, (TECustomErrorType)values.GetValue(randomIndex)));
+                new ServerError(EServiceErrorGroup.Unknown, (TECustomErrorType)values.GetValue(randomIndex), null));
         }
 
         public void OnResetGame()

@@ -1,15 +1,12 @@
 namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
     using Branevia.DataStructures;
     using Branevia.Messaging;
-    using Branevia.MiniJSON;
     using Branevia.Pepe.Business.Gameplay.Inventory;
     using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
     using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
     using Branevia.Pepe.Business.Gameplay.StoreLink;
     using Branevia.Pepe.Business.Management;
     using Branevia.Pepe.Business.Sound;
-    using Branevia.Pepe.Business.Tutorial;
-    using Branevia.Pepe.Business.UI.Dragon;
     using Branevia.Pepe.Business.UI.EndMatch;
     using Branevia.Pepe.Business.UI.Shop;
     using Branevia.Pepe.Common.AssetFacade;
@@ -18,7 +15,6 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
     using Branevia.Pepe.Common.Util;
     using Branevia.Pepe.Core.PepePlatform.Facade;
     using Branevia.Pepe.Core.PepePlatform.Model;
-    using Branevia.Pepe.Core.PepePlatform.Services.Date.Common;
     using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
     using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
     using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Recipes;
@@ -235,7 +231,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
                     _crateModel = Instantiate(_assetFacade.GetCratePrefab(_crate));
                 }
             }
-            else if (_match.Status != EMatchmakingStatus.None)
+            else if (_match.Status != EMatchmakingStatus.Idle)
             {
                 string crateId = _match.IsAttackingSafe ? _match.SafeReplacementCrateId : _match.SelectedRaidTarget.Crate.Id;
                 
@@ -280,7 +276,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
             } else if (_gachaFacade.LatestDrop != null && _gachaFacade.LatestDrop.ItemType == GameItemType.Crate) {
                 DebugLog.Message("from get latest gacha drop ", ELogCategory.Gacha);
                 PlayerItem crateItem = _inventory.GetItemsByType (EPlayerItemType.Crate)
-                    .FirstOrDefault (i => _gachaFacade.LatestDrop.ModifiedPlayerItemIds.Contains (i.PlayerItemId));
+                    .FirstOrDefault (i => i.ItemId == _gachaFacade.LatestDrop.ItemId);
                 if (crateItem != null) {
                     _currentCrate = _crateFacade.RegisterNewCrate (crateItem as PlayerItemCrate);
                 }
@@ -300,10 +296,10 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
                     TextTopTimer.Value = TimeFormat.FormatTime(timeSeconds);
                     
                     _recipeInstantOpenCrate = _gameItem.GetGameItemsByType<GIRecipeInstantOpenCrate>()
-                        .FirstOrDefault(i => i.ApplicableTo.Contains(_crate.Id));
+                        .FirstOrDefault(i => i.ApplicableToHash.Contains(_crate.HashId));
                     if (_recipeInstantOpenCrate != null)
                     {
-                        GIRecipeIngredient gemIngredient = _recipeInstantOpenCrate.Ingredients.FirstOrDefault(i => i.ItemId == _inventory.Currency.GemId);
+                        RecipeIngredient gemIngredient = _recipeInstantOpenCrate.Ingredients.FirstOrDefault(i => i.ItemId == _inventory.Currency.GemId);
                         if (gemIngredient != null)
                         {
                             // The recipe amount may be fractional; rounding up means the displayed
@@ -333,7 +329,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
                     TextGems.Value = gemCostToOpen.ToString();
 
                     _recipeInstantOpenCrate = _gameItem.GetGameItemsByType<GIRecipeInstantOpenCrate>()
-                        .FirstOrDefault(i => i.ApplicableTo.Contains(_crate.Id));
+                        .FirstOrDefault(i => i.ApplicableToHash.Contains(_crate.HashId));
 
                     // Opening is enabled even when no instant-open recipe is found for this crate.
                     OpenInteract.Value = true;
@@ -370,7 +366,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
             UIManager.Instance.OnAfterViewStateChange += OnAfterViewStateChange;
         }
 
-        private void OnAfterViewStateChange(string old, string current, int layer, UIContext context)
+        private void OnAfterViewStateChange(string old, string current, int layer, object context)
         {
             // Leaving an error or maintenance screen hides this popup so it is not left showing
             // behind the next state.
@@ -623,7 +619,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
                         break;
                     case UiStateHelper.CrateShop:
                         UIManager.Instance.DisableLayer (1);
-                        var context = EStoreIdentifier.Crates;
+                        var context = Gameplay.Inventory.EStoreIdentifier.Crates;
                         _shopFacade.SelectStore (context);
 
                         UIManager.Instance.ChangeState ("SHOP_GENERIC", true,
