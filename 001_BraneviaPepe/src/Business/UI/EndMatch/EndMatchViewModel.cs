@@ -168,7 +168,7 @@ namespace Branevia.Pepe.Business.UI.EndMatch
             {
                 // With a selected raid target the server rewards are shown as they are, with no
                 // injection.
-                BasicRaidTarget raidTarget = ServiceFactory.Instance.Resolve<MatchMakingFacade>().SelectedRaidTarget;
+                var raidTarget = ServiceFactory.Instance.Resolve<MatchMakingFacade>().SelectedRaidTarget;
                 if (raidTarget != null)
                 {
                     Rewards.Value = endMatchService.Rewards;
