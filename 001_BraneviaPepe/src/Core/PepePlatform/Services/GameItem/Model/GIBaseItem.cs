@@ -47,6 +47,41 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
 			AssetsMap = item.AssetsMap;
 		}
 
+		[SerializeField] private List<EAssetType> _serializedAssetTypes = new List<EAssetType>();
+		[SerializeField] private List<string> _serializedAssetIds = new List<string>();
+
+		/// <summary>
+		/// Copies the asset map into two parallel lists, which a serializer keeps where it drops a
+		/// dictionary.
+		/// </summary>
+		public void Serialize()
+		{
+			_serializedAssetTypes.Clear();
+			_serializedAssetIds.Clear();
+			if (AssetsMap == null)
+			{
+				return;
+			}
+
+			foreach (KeyValuePair<EAssetType, string> asset in AssetsMap)
+			{
+				_serializedAssetTypes.Add(asset.Key);
+				_serializedAssetIds.Add(asset.Value);
+			}
+		}
+
+		/// <summary>
+		/// Rebuilds the asset map from the lists Serialize wrote.
+		/// </summary>
+		public void Deserialize()
+		{
+			AssetsMap = new Dictionary<EAssetType, string>();
+			for (int i = 0; i < _serializedAssetTypes.Count && i < _serializedAssetIds.Count; i++)
+			{
+				AssetsMap[_serializedAssetTypes[i]] = _serializedAssetIds[i];
+			}
+		}
+
 		public override string ToString()
 		{
 			return string.Format("[GIBaseItem: RequiredPlayerLevel={0}]\n{1}", RequiredPlayerLevel, base.ToString());
