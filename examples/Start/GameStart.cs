@@ -1,0 +1,68 @@
+using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
+using Branevia.Messaging;
+using Branevia.Pepe.Business.Management;
+using Branevia.Pepe.Business.Manager.Data;
+using Branevia.Pepe.Common.Util.EnvironmentSelector;
+using Branevia.UI.Base;
+using Frictionless;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Start
+{
+    /// <summary>
+    /// Starts the game as the engine does on a device: the scenes are registered, the first one is loaded, and the
+    /// frame loop runs. The game server the game talks to is a setting: the service configuration's environment is
+    /// pointed at the given endpoint (as the game's environment selection does with a URL), and the device trusts
+    /// the server's certificate.
+    /// </summary>
+    public static class GameStart
+    {
+        private static bool _homeScenesLoaded;
+
+        /// <summary>Points the game at the server's endpoint; the certificate is the one the server presents.</summary>
+        public static void UseServer(string endpoint, X509Certificate2 certificate)
+        {
+            if (certificate != null) EngineLoop.TrustedCertificates.Add(certificate);
+            var environment = new EnvironmentSelectorService().GetEnvironmentByUrl(endpoint);
+            typeof(PepeServiceConfiguration)
+                .GetMethod("SetNewConfiguration", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { environment });
+        }
+
+        /// <summary>Registers the scenes and loads the first one (the age selection where the age gate applies).</summary>
+        public static void Launch(bool ageGate)
+        {
+            _homeScenesLoaded = false;
+            MessageRouter.AddListener<SceneFinishedLoadMessage>(OnSceneFinishedLoad);
+            Scenes.Register(ageGate);
+            SceneManager.LoadScene(0);
+        }
+
+        /// <summary>The home state: the city builder's scenes are loaded and the UI shows HOME.</summary>
+        public static bool AtHome
+        {
+            get
+            {
+                return _homeScenesLoaded && UIManager.Instance != null && UIManager.Instance.CurrentStates.Contains("HOME");
+            }
+        }
+
+        /// <summary>The game state, once the game has made its state manager.</summary>
+        public static string CurrentState
+        {
+            get
+            {
+                return ServiceFactory.Instance.HasInstance<PepeStateManager>()
+                    ? ServiceFactory.Instance.Resolve<PepeStateManager>().CurrentState.ToString()
+                    : "none";
+            }
+        }
+
+        private static void OnSceneFinishedLoad(SceneFinishedLoadMessage message)
+        {
+            _homeScenesLoaded = message.NewState == GameState.CityBuilder;
+        }
+    }
+}
