@@ -15,6 +15,11 @@ namespace Branevia.Pepe.Common.Localization
             return GetLocalizationKey(item, keyType, assetFacade, item, assetType);
         }
 
+        public static string GetLocalizationKey(ILocalizableItem item, IAssetMapHolder source, string keyType, Assets.AssetFacade assetFacade, EAssetType assetType)
+        {
+            return GetLocalizationKey(item, keyType, assetFacade, source, assetType);
+        }
+
         public static string GetLocalizationKey(ILocalizableItem item, string keyType, Assets.AssetFacade assetFacade, IAssetMapHolder source, EAssetType assetType)
         {
             if (source != null && source.AssetsMap != null && source.AssetsMap.ContainsKey(assetType))

@@ -1,4 +1,3 @@
-using Branevia.Pepe.Files;
 using UnityEngine;
 using UnityEngine.Audio;
 

@@ -118,7 +118,7 @@ namespace Branevia.Pepe.Core.PepePlatform
             RegisterService<IGlobalTime>(new GlobalTimeOnline(this));
             RegisterService<BaseGameItemService>(new GameItemServiceOnline(this));
 
-            var inventory = new PlayerInventory(this);
+            var inventory = new Services.Inventory.PlayerInventory(this);
             RegisterService<IPlayerInventory>(inventory);
             // Ready is compared with "<", so any status ordered after Ready also ends the wait.
             while (inventory.Status < EStatus.Ready)
@@ -143,7 +143,7 @@ namespace Branevia.Pepe.Core.PepePlatform
             RegisterService<BaseCrateDeliveryService>(new CrateDeliveryServiceOnline(this));
             RegisterService<CharacterTaskService>(new CharacterTaskService(this));
             RegisterService<BaseMatchmakingService>(new MatchmakingServiceOnline(this));
-            RegisterService<IRevengeService>(new RevengeServiceOnline(this));
+            RegisterService<IRevengeService>(new Services.Revenge.RevengeServiceOnline(this));
             RegisterService<IPeriodicReward>(new PeriodicRewardOnline(this));
             RegisterService<BaseRewardInfoService>(new RewardInfoServiceOnline(this));
             RegisterService<IQuestService>(new QuestServiceOnline(this));

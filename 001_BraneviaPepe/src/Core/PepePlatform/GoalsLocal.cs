@@ -89,6 +89,10 @@ namespace Branevia.Pepe.Core.PepePlatform
             Initialized = true;
         }
 
+        public override void AfterInitialize()
+        {
+        }
+
         public override IEnumerable<PlayerGoal> GetGoals()
         {
             return _goals;

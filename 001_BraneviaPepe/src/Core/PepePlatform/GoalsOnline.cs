@@ -53,6 +53,10 @@ namespace Branevia.Pepe.Core.PepePlatform
             Initialized = true;
         }
 
+        public override void AfterInitialize()
+        {
+        }
+
         private void HandleInventoryItemsMessage(InventoryItemsMessage msg)
         {
             List<PlayerGoal> goals = msg

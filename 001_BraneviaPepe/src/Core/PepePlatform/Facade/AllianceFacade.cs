@@ -97,8 +97,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
         public void ForceRefreshAlliance()
         {
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
-            var ids = inventory.GetItemsByType(EPlayerItemType.Alliance).Select(a => a.ItemId).Distinct().ToList();
-            ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>().RefreshInventoryByItemId(ids, items => ProcessPlayerAlliance());
+            var ids = inventory.GetItemsByType(EPlayerItemType.Alliance).Select(a => a.PlayerItemId).Distinct().ToList();
+            ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>().RefreshItemByUniqueId(ids, items => ProcessPlayerAlliance());
         }
 
         /// <summary>

@@ -10,6 +10,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
         Unprotected,
         Revenge,
         UnderAttack,
-        None
+        None,
+        AvailableHadCrateStolen,
+        Ready,
+        UnderAttackCanRetaliate,
+        UnderAttackCanRevenge
     }
 }

@@ -117,7 +117,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
         
         private void OnTutorialFinished(TutorialFinishedMessage obj)
         {
-            if (obj.StepType != Business.Gameplay.TutorialV2.Enumerations.ETutorialStepType.Gacha)
+            if (obj.StepType != ETutorialStepType.Gacha)
                 return;
 
             // After the gacha tutorial step, the current tag is selected again if it still

@@ -12,13 +12,12 @@ using Branevia.Pepe.Business.Gameplay.TownRaid;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
 using Branevia.Pepe.Business.Management;
 using Branevia.Pepe.Core.PepePlatform.Model;
+using Branevia.Pepe.Core.PepePlatform.Revenge;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Services.Matchmaking.V1;
 using Frictionless;
 using Pepe.Client.Services;
 using Pepe.Client.Services.Common.Model.Response;
-using Pepe.Client.Services.Service.Battle.StolenCrateHistory;
-using Pepe.Client.Services.Transport.Battle.StolenCrateHistory;
 
 namespace Branevia.Pepe.Core.PepePlatform.Facade
 {
@@ -327,12 +326,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
         public void GetBankStolenCrateEntry(BankSlotStatus bankSlotStatus, string playerId, string bankId,
             Action<BankStolenCrateEntryResult> callback, Action<ErrorResponse> errorCallback)
         {
-            var request = new GetBankStolenCrateHistory(
-                new TGetBankStolenCrateHistoryRequest { PlayerId = playerId, BankId = bankId },
-                response => callback(new BankStolenCrateEntryResult(bankSlotStatus, playerId, bankId, response)),
-                errorCallback,
-                null);
-            PepePlatformFacade.Instance().MakeRequest(request);
+            ServiceFactory.Instance.Resolve<ClientServices>().Get<IRevengeService>()
+                .GetBankStolenCrateEntry(bankSlotStatus, playerId, bankId, callback, errorCallback);
         }
 
         private bool HasEnoughCharacters()

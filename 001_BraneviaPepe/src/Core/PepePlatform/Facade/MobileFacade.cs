@@ -3,7 +3,6 @@ using Branevia.Pepe.Core.Storage.PersistenceServices;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
 using Branevia.Pepe.Business.Management;
-using Branevia.Pepe.Common.Log;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.Notification;
 using Frictionless;

@@ -13,6 +13,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Mission
 			Initialized = true;
 		}
 
+		public override void AfterInitialize()
+		{
+		}
+
 		public override void StartAction(PlayerAction pPlayerAction)
 		{
 

@@ -33,6 +33,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Mission
 			Initialized = true;
 		}
 
+		public override void AfterInitialize()
+		{
+		}
+
 		/// <summary>
 		/// Any failed mission request is raised as a critical error in the Mission error group
 		/// rather than through OnError.

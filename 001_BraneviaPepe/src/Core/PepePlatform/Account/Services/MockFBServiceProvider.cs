@@ -29,6 +29,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Account.Services {
 			}
 		}
 
+		public override void AfterInitialize() {
+		}
+
 		public override int GetLastError() {
 			// This throws if no failure has happened yet, because _lastError starts out null.
 			return _lastError.ErrorCode;

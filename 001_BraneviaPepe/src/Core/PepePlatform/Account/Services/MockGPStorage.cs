@@ -5,6 +5,8 @@ using System;
 
 namespace Branevia.Pepe.Core.PepePlatform.Account.Services
 {
+    using LoginData = Branevia.Pepe.Core.PepePlatform.Services.Account.LoginData;
+
     /// <summary>
     /// Storage stub that never holds a saved login: every data call reports an error through the
     /// failure callback, and the success callbacks are never invoked.
@@ -69,6 +71,15 @@ namespace Branevia.Pepe.Core.PepePlatform.Account.Services
 
         public void SavePlayerNameSet()
         {
+        }
+
+        public void SetSocialOwner(string owner)
+        {
+        }
+
+        public string GetSocialOwner()
+        {
+            return null;
         }
         #endregion
     }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 
 
-using _resources = Branevia.Pepe.Business.ResourceMgmt;
 using Branevia.Pepe.Core.PepePlatform.Errors;
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 
@@ -32,6 +31,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Account.Services
         public override void Initialize()
         {
 
+        }
+
+        public override void AfterInitialize()
+        {
         }
 
         /// <summary>

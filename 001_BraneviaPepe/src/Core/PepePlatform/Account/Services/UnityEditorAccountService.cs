@@ -34,6 +34,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Account.Services
                 _registeredUsers.AddRange(_accountServiceSetup.RegisteredUserLogins);
             }
         }
+
+        public override void AfterInitialize()
+        {
+        }
         
         /// <summary>
         /// Credentials come from a per-instance counter: the first call yields

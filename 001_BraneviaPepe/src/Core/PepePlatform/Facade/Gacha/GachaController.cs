@@ -4,6 +4,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Gacha
     using System.Collections.Generic;
     using System.Linq;
     using Branevia.DataStructures;
+    using Branevia.Pepe.Battle.Common;
     using Business.Gameplay.Inventory;
     using Business.Gameplay.Inventory.Enumerations;
     using Business.UI.UIMessages;

@@ -8,7 +8,6 @@ using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
 using Branevia.Pepe.Common.Assets;
-using Branevia.Pepe.Common.Gameplay;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;

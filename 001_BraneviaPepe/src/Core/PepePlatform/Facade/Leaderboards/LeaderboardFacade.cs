@@ -115,6 +115,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Leaderboards
             return _strategy.GetLeagueByIndex(index);
         }
 
+        public int GetIndexByLeague(string leagueId)
+        {
+            return _strategy.GetIndexByLeague(leagueId);
+        }
+
         public void GetRewards(string leagueId, Action<LeaderboardRewardsInfo> callback)
         {
             _strategy.GetRewards(leagueId, callback);

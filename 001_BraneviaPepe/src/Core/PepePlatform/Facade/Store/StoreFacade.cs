@@ -19,7 +19,6 @@ using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.UI;
-using Car.Core.Extensions;
 using Branevia.Pepe.Business.UI.CharacterStats.Model;
 using Branevia.Util;
 using System;
@@ -853,7 +852,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
           Debug.LogError("Can't buy product. Couldn't identify its type.");
         }
       }
-      shopFacade.TrackShopEvent("click_buy", gaTransactionId: string.Empty, gaProductId: product.Id, costAmount: GetCost(product));
+      shopFacade.TrackShopEvent("click_buy", transactionId: string.Empty, productId: product.Id, productPrice: GetCost(product));
 
       // The blocker state is entered after the purchase has started. The purchase callbacks close
       // it through OnProductPurchased.
@@ -880,7 +879,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
       }
       else
       {
-        shopFacade.TrackShopEvent("transaction_fail", gaTransactionId: transactionId);
+        shopFacade.TrackShopEvent("transaction_fail", transactionId: transactionId);
       }
       // The store context is refreshed after every transaction, whether it succeeded or failed.
       shopFacade.UpdateStoreContext();
@@ -1023,12 +1022,12 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
       if (result.Success)
       {
         Business.UI.LeanplumInterstitial.Trigger(Business.UI.LeanplumInterstitial.LeanplumInterstitialTrigger.ConversionProductPurchaseSuccess);
-        shopFacade.TrackShopEvent("conversion_success", gaTransactionId: transactionId);
+        shopFacade.TrackShopEvent("conversion_success", transactionId: transactionId);
         shopFacade.UpdateStoreContext();
       }
       else
       {
-        shopFacade.TrackShopEvent("conversion_fail", gaTransactionId: transactionId);
+        shopFacade.TrackShopEvent("conversion_fail", transactionId: transactionId);
         CheckAvailablePurchasesFail(result);
       }
       // On success the store context is refreshed twice, and on a limit-reached failure it is also
@@ -1046,7 +1045,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
 
     private static void CheckAvailablePurchasesFail(PurchaseConversionProductResult result)
     {
-      if (result.CustomError == (int)FormattedErrorCodes.PepeLocalProductLimitReached)
+      if (result.CustomError == global::Pepe.Client.Services.Transport.error.TECustomErrorType.PepeLocalProductLimitReached)
         ServiceFactory.Instance.Resolve<ShopFacade>().UpdateStoreContext();
     }
 

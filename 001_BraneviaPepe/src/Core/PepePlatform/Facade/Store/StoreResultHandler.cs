@@ -72,7 +72,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
         }
         
         /// <summary>
-        /// Warnings use the Ok behaviour and Warning severity; everything else is shown as an
+        /// Warnings use the Message behaviour and Warning severity; everything else is shown as an
         /// unavailable-product error.
         /// </summary>
         private void NotifyMessage(string message, bool isWarning = false, object resultData = null)
@@ -81,7 +81,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
 
             var notification = new ErrorNotificationMessage
             {
-                Behaviour = isWarning ? EErrorBehaviour.Ok : EErrorBehaviour.StoreProductUnavailable,
+                Behaviour = isWarning ? EErrorBehaviour.Message : EErrorBehaviour.StoreProductUnavailable,
                 Code = -1,
                 Message = message,
                 Severity = isWarning ? EErrorSeverity.Warning : EErrorSeverity.Error,
@@ -136,7 +136,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
                 {
                     message = $"Generic server error: {result.GenericCode}";
                 }
-                else if (result.Code != EPurchaseProductResultCode.Ok)
+                else if (result.Code != EPurchaseProductResultCode.Success)
                 {
                     message = EPurchaseProductResultCodeUtils.GetErrorMessageKey(result.Code);
                 }
@@ -151,7 +151,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
             {
                 // hasMessage implies a null or failed result, so this always picks
                 // StoreProductUnavailable in practice.
-                EErrorBehaviour behavior = result != null && result.Success ? EErrorBehaviour.Ok : EErrorBehaviour.StoreProductUnavailable;
+                EErrorBehaviour behavior = result != null && result.Success ? EErrorBehaviour.Message : EErrorBehaviour.StoreProductUnavailable;
                 NotifyMessage(behavior, message);
             }
 
@@ -204,7 +204,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
             {
                 message = $"Generic server error: {result.GenericCode}";
             }
-            else if (result.Code != EPurchaseProductResultCode.Ok)
+            else if (result.Code != EPurchaseProductResultCode.Success)
             {
                 message = EPurchaseProductResultCodeUtils.GetErrorMessageKey(result.Code);
             }
@@ -217,7 +217,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
             if (hasMessage)
             {
                 bool isSuccess = result != null && result.Success;
-                EErrorBehaviour behavior = isSuccess ? EErrorBehaviour.Ok : EErrorBehaviour.StoreProductUnavailable;
+                EErrorBehaviour behavior = isSuccess ? EErrorBehaviour.Message : EErrorBehaviour.StoreProductUnavailable;
                 // resultData is forwarded so a crate purchase still opens its crate when the error
                 // dialog is closed.
                 NotifyMessage(behavior, message, resultData);

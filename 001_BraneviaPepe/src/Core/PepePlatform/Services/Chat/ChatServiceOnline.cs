@@ -413,12 +413,12 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Chat {
         }
 
         private void OnParsedResponse(ParsedServiceResponse parsedResponse) {
-            _parent.Get<Services.Inventory.IPlayerInventory>().CacheUpdate(parsedResponse, true);
+            _parent.Get<IPlayerInventory>().CacheUpdate(parsedResponse, true);
             EventLeaderboardDeltaDispatcher.Instance.Dispatch(parsedResponse.EventLeaderboardsDeltas);
         }
 
         private static ChatMessageType GetPlayerMessageChatType(string playerId) {
-            return IsLocalMessage(playerId) ? ChatMessageType.LocalChatMessage : ChatMessageType.NetworkChatMessage;
+            return IsLocalMessage(playerId) ? ChatMessageType.LocalPlayerMessage : ChatMessageType.OtherPlayerMessage;
         }
 
         private static bool IsLocalMessage(string localPlayerId) {

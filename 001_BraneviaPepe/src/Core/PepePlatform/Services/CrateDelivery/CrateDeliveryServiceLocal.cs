@@ -27,6 +27,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.CrateDelivery
         {
             Initialized = true;
         }
+
+        public override void AfterInitialize()
+        {
+        }
         #endregion
     }
 }

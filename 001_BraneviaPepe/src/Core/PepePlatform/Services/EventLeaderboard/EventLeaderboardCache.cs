@@ -238,7 +238,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.EventLeaderboard
                 EventLeaderboardInfo info = kvp.Value;
                 // Only non-competitive events that are started or upcoming and whose badge is off
                 // are saved, with a trailing '|' after each id.
-                if (!info.BadgeActive && !info.IsCompetitive && (info.State == EEventLeaderboardState.Started || info.State == EEventLeaderboardState.Upcoming))
+                if (!info.BadgeActive && !info.IsCompetitive && (info.State == EEventLeaderboardState.Started || info.State == EEventLeaderboardState.Preview))
                 {
                     sb.Append(info.InstanceId).Append("|");
                 }

@@ -21,7 +21,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Gacha
             Initialized = true;
         }
 
-        public override bool OpenGacha(string gachaId, string regionId, string recipeId, string tokenId)
+        public override void AfterInitialize()
+        {
+        }
+
+        public override bool OpenGacha(string gachaId, string recipeId)
         {
             // Weights are summed and each wedge's share is its weight over the total; the floor of
             // 1 keeps an empty or all-zero list from dividing by zero.
@@ -40,7 +44,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Gacha
 
 
             // When the wedge list is empty the loop never runs and the drop index reported is 0.
-            if (GachaDropListeners != null) GachaDropListeners(new GachaDropMessage {Index = outputIdx});
+            if (GachaDropListeners != null) GachaDropListeners(new GachaDropMessage(true) {Index = outputIdx});
 
             return true;
         }

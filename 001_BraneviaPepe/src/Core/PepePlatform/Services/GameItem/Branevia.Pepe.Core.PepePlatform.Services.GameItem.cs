@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Branevia.Pepe.Client.Bootstraping;
-using Branevia.Pepe.Client.Bootstraping.Tasks;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Frictionless;
 

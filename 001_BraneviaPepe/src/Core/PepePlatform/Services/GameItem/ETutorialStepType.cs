@@ -7,6 +7,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
 	{
 		Basics,
 		Intro,
-		Contextual
+		Contextual,
+		Gacha
 	}
 }

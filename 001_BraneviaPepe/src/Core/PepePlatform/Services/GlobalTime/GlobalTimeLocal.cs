@@ -22,6 +22,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GlobalTime
         
         }
 
+        public override void AfterInitialize()
+        {
+        }
+
         public override long ServerTime()
         {
             // Ticks are 100 ns, so dividing by 10000 gives milliseconds since the Unix epoch, e.g.

@@ -16,7 +16,6 @@ using Pepe.Client.Services;
 using Pepe.Client.Services.Service.Leaderboards;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
 using Branevia.Pepe.Common.MVVM.Bindings;
-using Branevia.Pepe.Common.MVVM.Model;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.Leaderboards
 {

@@ -21,9 +21,13 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.PeriodicReward
 			Initialized = true;
 		}
 
+		public override void AfterInitialize()
+		{
+		}
+
 		/// <summary>
 		/// Each read returns a new empty list.
 		/// </summary>
-		public override IEnumerable<PlayerScheduledPeriodicReward> PeriodicRewards => new List<PlayerScheduledPeriodicReward>();
+		public IEnumerable<PlayerScheduledPeriodicReward> PeriodicRewards => new List<PlayerScheduledPeriodicReward>();
 	}
 }

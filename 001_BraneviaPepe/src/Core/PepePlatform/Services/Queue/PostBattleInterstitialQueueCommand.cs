@@ -27,14 +27,14 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Queue
             if (_battleType == BattleType.Campaign)
             {
                 trigger = _victory
-                    ? LeanplumInterstitial.LeanplumInterstitialTrigger.Prank_After_Victory
-                    : LeanplumInterstitial.LeanplumInterstitialTrigger.Prank_After_Defeat;
+                    ? LeanplumInterstitial.LeanplumInterstitialTrigger.PveBattleWon
+                    : LeanplumInterstitial.LeanplumInterstitialTrigger.PveBattleLost;
             }
             else
             {
                 trigger = _victory
-                    ? LeanplumInterstitial.LeanplumInterstitialTrigger.Raid_After_Victory
-                    : LeanplumInterstitial.LeanplumInterstitialTrigger.Raid_After_Defeat;
+                    ? LeanplumInterstitial.LeanplumInterstitialTrigger.PvpBattleWon
+                    : LeanplumInterstitial.LeanplumInterstitialTrigger.PvpBattleLost;
             }
 
             LeanplumInterstitial.Trigger(trigger, null);

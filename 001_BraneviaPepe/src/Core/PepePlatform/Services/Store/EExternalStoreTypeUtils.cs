@@ -7,9 +7,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Store
 	/// Maps the transport store kind to the client enum; any kind not listed throws rather than
 	/// returning a default.
 	/// </summary>
-	public class EExternalStoreTypeUtils
+	public static class EExternalStoreTypeUtils
 	{
-		public static EExternalStoreType From(TEExternalStoreType type)
+		public static EExternalStoreType From(this TEExternalStoreType type)
 		{
 			switch (type)
 			{

@@ -9,7 +9,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Store
 		/// Converts a server purchase result to the client code; an unlisted server value throws,
 		/// and none of the cases produce Unknown.
 		/// </summary>
-		public static EPurchaseProductResultCode From(TEPurchaseProductResultCode code)
+		public static EPurchaseProductResultCode From(this TEPurchaseProductResultCode code)
 		{
 			switch (code)
 			{

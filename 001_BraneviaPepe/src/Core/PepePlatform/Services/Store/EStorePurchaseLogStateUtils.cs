@@ -9,7 +9,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Store
 		/// Converts the server purchase log state; an unlisted state throws instead of being
 		/// guessed.
 		/// </summary>
-		public static EStorePurchaseLogState From(TEStorePurchaseLogState state)
+		public static EStorePurchaseLogState From(this TEStorePurchaseLogState state)
 		{
 			switch (state)
 			{

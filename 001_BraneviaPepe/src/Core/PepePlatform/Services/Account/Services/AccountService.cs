@@ -7,7 +7,6 @@ using Branevia.Pepe.Core.PepePlatform.Services.Account.Social;
 using Branevia.Pepe.Core.PepePlatform.Services.UserDevice;
 using Branevia.Pepe.Core.PepePlatform.Services.UserDevice.Services;
 using Branevia.Pepe.Core.Storage;
-using Branevia.Pepe.Entity.Integer;
 using Branevia.Util;
 using Frictionless;
 using Pepe.Client.Services;

@@ -42,7 +42,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Account.Social
         public void Init()
         {
             // Runs once; later calls while initialising or after are ignored.
-            if (_connectionState != ESocialConnectionState.NotInitialized)
+            if (_connectionState != ESocialConnectionState.None)
             {
                 return;
             }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Pepe.Client.Services.Transport.Data.Prioritization;
-using static Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.PrioritizedModelReference;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.BattleModes
 {

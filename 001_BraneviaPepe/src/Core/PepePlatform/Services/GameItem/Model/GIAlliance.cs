@@ -9,6 +9,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
 
 		public List<string> FlagPalettes { get; private set; }
 
+		public GIAlliance()
+			: base(string.Empty, string.Empty, -1, null)
+		{
+		}
+
 		public GIAlliance(global::Pepe.Client.Services.Transport.Data.Game.Item.Alliance.TAlliance obj)
 			: base(obj.Id, obj.Name, obj.RequiredPlayerLevel, obj.AssetsMap)
 		{

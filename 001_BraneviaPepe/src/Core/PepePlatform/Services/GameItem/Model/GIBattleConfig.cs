@@ -5,6 +5,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
 	/// </summary>
 	public class GIBattleConfig : GIConfig
 	{
+		public GIBattleConfig()
+			: base(string.Empty, string.Empty)
+		{
+		}
+
 		public GIBattleConfig(global::Pepe.Client.Services.Transport.Data.Game.Config.Battle.Competitive.TCompetitivePlayConfig obj)
 			: base(obj.Id, obj.Name)
 		{

@@ -11,15 +11,16 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
     public class GIBattleTutorialStep : GITutorialStep
     {
         public GIBattleTutorialStep(TBattleTutorialStep tutorialStepData)
+            : base(tutorialStepData.Id, tutorialStepData.Name, tutorialStepData.RequiredPlayerLevel, null,
+                new TutorialStepCtorData
+                {
+                    Key = tutorialStepData.Key,
+                    Label = tutorialStepData.Label,
+                    RewardReference = tutorialStepData.RewardReference,
+                    Dependencies = tutorialStepData.Dependencies,
+                    Description = tutorialStepData.Description
+                })
         {
-            Id = tutorialStepData.Id;
-            Key = tutorialStepData.Key;
-            Label = tutorialStepData.Label;
-            RewardReference = tutorialStepData.RewardReference;
-            Dependencies = tutorialStepData.Dependencies;
-            Description = tutorialStepData.Description;
-            Name = tutorialStepData.Name;
-            RequiredPlayerLevel = tutorialStepData.RequiredPlayerLevel;
 
             // Missing metadata yields a default step data object, so StepData is never null after
             // construction.

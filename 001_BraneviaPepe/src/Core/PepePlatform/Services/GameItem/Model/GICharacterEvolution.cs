@@ -18,9 +18,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         private readonly Dictionary<int, int> _comebackValues;
 
         public GICharacterEvolution(TCharacterEvolution characterEvolution)
+            : base(characterEvolution.Id, string.Empty, -1, null)
         {
-            Id = characterEvolution.Id;
-
             _attackValues = new Dictionary<int, int>();
             _defenseValues = new Dictionary<int, int>();
             _comebackValues = new Dictionary<int, int>();

@@ -11,11 +11,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
     public class GICharacterGroup : GIBaseItem
     {
         public GICharacterGroup(TCharacterGroup obj)
+            : base(obj.Id, obj.Name, obj.RequiredPlayerLevel, null)
         {
-            Name = obj.Name;
-            Id = obj.Id;
             MaximumInstances = obj.MaximumInstances;
-            RequiredPlayerLevel = obj.RequiredPlayerLevel;
             // Keeps the transport list itself, so later changes to that list show through
             // MemberIds.
             MemberIds = obj.MemberIds;
@@ -25,6 +23,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         {
             get { return GameItemType.CharacterGroup; }
         }
+
+        public int MaximumInstances { get; private set; }
 
         public IEnumerable<string> MemberIds { get; private set; }
     }

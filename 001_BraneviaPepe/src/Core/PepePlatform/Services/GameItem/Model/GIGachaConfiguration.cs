@@ -93,8 +93,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         /// Builds the groups keyed by tag; a missing group list leaves the configuration empty.
         /// </summary>
         public GIGachaConfiguration(TGachaPrioritization gachaPrioritizationData)
+            : base(gachaPrioritizationData.Id, gachaPrioritizationData.Name)
         {
-            Id = gachaPrioritizationData.Id;
             _gachaConfigurationGroups = new Dictionary<string, GachaConfigurationGroup>();
 
             // Search for the gachas appearing on the rotation
@@ -133,6 +133,24 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         public GachaConfigurationGroup GetGachaConfigurationGroupForTag(string tag)
         {
             return !_gachaConfigurationGroups.ContainsKey(tag) ? null : _gachaConfigurationGroups[tag];
+        }
+
+        /// <summary>
+        /// The groups are refilled in place from the newer item.
+        /// </summary>
+        public override void Copy(GIModel newItem)
+        {
+            var item = newItem as GIGachaConfiguration;
+            if (item == null)
+            {
+                return;
+            }
+
+            _gachaConfigurationGroups.Clear();
+            foreach (var group in item._gachaConfigurationGroups)
+            {
+                _gachaConfigurationGroups.Add(group.Key, group.Value);
+            }
         }
 
         public GachaConfigurationGroup GetDefaultGachaConfigurationGroup()

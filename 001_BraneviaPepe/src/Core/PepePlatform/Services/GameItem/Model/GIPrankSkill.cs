@@ -10,11 +10,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         /// Copies the shared item fields and maps the transport power type.
         /// </summary>
         public GIPrankSkill(TPrankSkill item)
+            : base(item.Id, item.Name, item.RequiredPlayerLevel)
         {
-            Id = item.Id;
-            Name = item.Name;
             MaximumInstances = item.MaximumInstances;
-            RequiredPlayerLevel = item.RequiredPlayerLevel;
             PowerType = GetPowerType(item.PowerType);
         }
 

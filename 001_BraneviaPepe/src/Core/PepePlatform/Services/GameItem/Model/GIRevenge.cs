@@ -10,16 +10,16 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         /// Copies only the shared item fields; revenge carries no data of its own here.
         /// </summary>
         public GIRevenge(TRevenge obj)
+            : base(obj.Id, obj.Name, obj.RequiredPlayerLevel, null)
         {
-            Name = obj.Name;
-            Id = obj.Id;
             MaximumInstances = obj.MaximumInstances;
-            RequiredPlayerLevel = obj.RequiredPlayerLevel;
         }
 
         public override GameItemType Type
         {
-            get { return GameItemType.Revenge; }
+            get { return GameItemType.DEPRECATED_Revenge; }
         }
+
+        public int MaximumInstances { get; private set; }
     }
 }

@@ -10,16 +10,16 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         /// Copies only the shared item fields from the transport skin.
         /// </summary>
         public GISkin(TSkin obj)
+            : base(obj.Id, obj.Name, obj.RequiredPlayerLevel, null)
         {
-            Name = obj.Name;
-            Id = obj.Id;
             MaximumInstances = obj.MaximumInstances;
-            RequiredPlayerLevel = obj.RequiredPlayerLevel;
         }
 
         public override GameItemType Type
         {
             get { return GameItemType.Skin; }
         }
+
+        public int MaximumInstances { get; private set; }
     }
 }

@@ -11,11 +11,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
     public class GIVanity : GIBaseItem
     {
         public GIVanity(TVanity obj)
+            : base(obj.Id, obj.Name, obj.RequiredPlayerLevel, null)
         {
-            Name = obj.Name;
-            Id = obj.Id;
             MaximumInstances = obj.MaximumInstances;
-            RequiredPlayerLevel = obj.RequiredPlayerLevel;
             RelatedRegionList = obj.RelatedRegionList;
         }
 
@@ -23,6 +21,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         {
             get { return GameItemType.Vanity; }
         }
+
+        public int MaximumInstances { get; private set; }
 
         /// <summary>
         /// The server's list is assigned directly, not copied.

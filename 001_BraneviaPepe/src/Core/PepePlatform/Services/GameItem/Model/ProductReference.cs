@@ -10,7 +10,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
     /// Store display reference built from a server prioritized model reference, with the transport
     /// enums mapped to client enums.
     /// </summary>
-    public class ProductReference
+    public class ProductReference : AssetMapHolder.IAssetMapHolder
     {
         public ProductReference(TPrioritizedModelReference modelReference)
         {
@@ -28,6 +28,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         public string ModelReferenceId { get; set; }
 
         public string Tag { get; set; }
+
+        /// <summary>
+        /// The tag names the reference's assets, as the store looks them up.
+        /// </summary>
+        public string ItemName { get { return Tag; } }
 
         public EPrioritizedElementDescriptionType DescriptionType { get; set; }
 

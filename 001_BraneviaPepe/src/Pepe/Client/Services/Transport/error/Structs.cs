@@ -68,5 +68,6 @@ namespace Pepe.Client.Services.Transport.error
         ALLIANCE_PLAYER_NOT_AllOWED_TO_UPDATE = 55,
         ALLIANCE_PLAYER_NOT_AllOWED_TO_UPDATE_POLICY = 56,
         PepeBusinessLogicError = 57,
+        PepeLocalProductLimitReached = 58,
     }
 }

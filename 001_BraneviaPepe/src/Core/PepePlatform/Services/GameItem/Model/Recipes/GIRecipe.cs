@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Branevia.Pepe.Common.Util.Collections;
+using Branevia.DataStructures.Utilities;
 using Thrift.Collections;
 using UnityEngine;
 
