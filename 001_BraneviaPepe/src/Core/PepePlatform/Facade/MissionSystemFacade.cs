@@ -98,7 +98,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
             
             // Only actions both unlocked in the inventory and listing this character as a worker
             // are offered.
-            var availableActions = _inventory.GetAvailableActions();
+            var availableActions = _inventory.GetGameItemOverrides().Keys.ToList();
             var actionList = _gameItem.GetGameItemsByType(GameItemType.Action).Cast<GIAction>().Where(
                 i => availableActions.Exists
 
@@ -135,7 +135,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
                     var giRecipeClaimAction = gameItem as GIRecipeClaimAction;
                     // The first recipe whose ApplicableTo lists this action's game item id wins;
                     // recipe order decides ties.
-                    if (giRecipeClaimAction.ApplicableTo.Contains(pPlayerAction.GameItem.Id))
+                    if (giRecipeClaimAction.ApplicableToHash.Contains(pPlayerAction.GameItem.HashId))
                     {
                         recipe = giRecipeClaimAction;
                         break;
@@ -169,7 +169,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
                 if (gameItem is GIRecipeInstantClaimAction)
                 {
                     var giRecipeInstantClaimAction = gameItem as GIRecipeInstantClaimAction;
-                    if (giRecipeInstantClaimAction.ApplicableTo.Contains(actionId))
+                    if (giRecipeInstantClaimAction.ApplicableToHash.Contains(actionId.GetHashCode()))
                     {
                         recipe = giRecipeInstantClaimAction;
                         break;

@@ -85,7 +85,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Mission
 				response.ItemDrops.Select(s => new GIItemDropEntity(s)).ToList();
 			// Reloads the character's missions so the claimed action is refreshed in the
 			// inventory.
-			_parent.Get<IPlayerInventory>().RequestCharacterMissions(playerAction.CharacterId);
+			_parent.Get<IPlayerInventory>().RequestCharacterTasks(playerAction.CharacterId);
 
 			OnClaimPlayerActionReward?.Invoke(new MissionClaimRewardEvent
 				{

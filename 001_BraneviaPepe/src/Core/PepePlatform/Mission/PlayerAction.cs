@@ -28,7 +28,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Mission
 		private GlobalTimeFacade _globalTimeFacadeInstance;
 		private EMissionActionStatus _status;
 
-		private GIRecipeIngredient _gemRecipeIngredient;
+		private RecipeIngredient _gemRecipeIngredient;
 
 		private GIRecipeInstantClaimAction _speedUpRecipe;
 
@@ -104,7 +104,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Mission
 				// Duration is in milliseconds; converting through the epoch gives seconds, e.g.
 				// 90000 ms gives 90.
 				var unixDate = FromUnixTime(GameItem.Duration);
-				return unixDate.TotalSecondsSinceUnixEpoch();
+				return DateTimeUtils.TotalSecondsSinceUnixEpoch(unixDate);
 			}
 		}
 
@@ -126,7 +126,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Mission
 
 		public int RewardGem => 0;
 
-		public GIRecipeIngredient GemRecipeIngredient
+		public RecipeIngredient GemRecipeIngredient
 		{
 			get
 			{

@@ -196,7 +196,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store {
 				};
 			// The purchase is only completed in IAP when the server reports success. On failure it
 			// stays pending and is replayed later.
-			_storeService.ConfirmPendingPurchaseTransactionProduct(purchasedProduct, confirmInfo, this.OnFinishPendingPurchase);
+			_storeService.ConfirmPendingPurchaseTransactionProduct(confirmInfo, success => this.OnFinishPendingPurchase(purchasedProduct, success));
 		}
 
 		private void OnFinishPendingPurchase(Product product, bool success) {
@@ -331,7 +331,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store {
 				ProductSku = skuLabel,
 				UsdAmount = usdAmount
 			};
-			_storeService.ConfirmPendingPurchaseTransactionProduct(failedProduct, confirmInfo, this.OnFinishPendingPurchase);
+			_storeService.ConfirmPendingPurchaseTransactionProduct(confirmInfo, success => this.OnFinishPendingPurchase(failedProduct, success));
 		}
 
 		public void OnInitialized(IStoreController controller, IExtensionProvider extensions) {

@@ -118,5 +118,6 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
         SoloStarCrateUnlocker = 81,
         PlayerTitle = 82,
         LeaderboardPoint = 83,
+        Store = 84,
     }
 }

@@ -28,6 +28,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         /// Store built from transport data; product groups are null when the server sends none.
         /// </summary>
         public GIStoreEntity(TStore store)
+            : base(store.Id, store.Name)
         {
             Id = store.Id;
             Name = store.Name;
@@ -52,6 +53,24 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         }
 
         public List<GIItemReferenceGroup> ProductReferenceGroups { get; private set; }
+
+        /// <summary>
+        /// Takes the newer store's settings and product groups.
+        /// </summary>
+        public override void Copy(GIModel newItem)
+        {
+            var item = newItem as GIStoreEntity;
+            if (item == null)
+            {
+                return;
+            }
+
+            Priority = item.Priority;
+            AssetsMap = item.AssetsMap;
+            StoreIdentifier = item.StoreIdentifier;
+            Version = item.Version;
+            ProductReferenceGroups = item.ProductReferenceGroups;
+        }
 
         /// <summary>
         /// Null input gives null, not an empty list, so callers must check ProductReferenceGroups.
