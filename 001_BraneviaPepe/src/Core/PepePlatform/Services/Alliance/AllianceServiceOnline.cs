@@ -175,7 +175,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Alliance
         {
             // Error code 299 carries a custom error; a kick of a member that the server no longer
             // finds counts as done, so the caller proceeds as if the kick succeeded.
-            if (error.Code == 299 && error.customError.Type == ENinjaErrorType.INJ_E_ALLIANCE_PLAYER_WAS_NOT_FOUND)
+            if (error.Code == 299 && error.customError.Type == global::Pepe.Client.Services.Transport.error.TECustomErrorType.ALLIANCE_PLAYER_NOT_FOUND)
             {
                 // The inventory cache is not updated on this path because no parsed response
                 // exists.
