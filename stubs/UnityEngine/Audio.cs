@@ -48,3 +48,39 @@ namespace UnityEngine.Audio
     {
     }
 }
+
+namespace UnityEngine.Audio
+{
+    /// <summary>Keeps its exposed parameters and snapshots; nothing is mixed.</summary>
+    public class AudioMixer : Object
+    {
+        readonly System.Collections.Generic.Dictionary<string, float> parameters = new System.Collections.Generic.Dictionary<string, float>();
+        readonly System.Collections.Generic.Dictionary<string, AudioMixerSnapshot> snapshots = new System.Collections.Generic.Dictionary<string, AudioMixerSnapshot>();
+
+        public bool SetFloat(string name, float value)
+        {
+            parameters[name] = value;
+            return true;
+        }
+
+        public AudioMixerSnapshot FindSnapshot(string name)
+        {
+            AudioMixerSnapshot snapshot;
+            if (!snapshots.TryGetValue(name, out snapshot))
+            {
+                snapshots[name] = snapshot = new AudioMixerSnapshot { name = name, audioMixer = this };
+            }
+            return snapshot;
+        }
+    }
+
+    public class AudioMixerSnapshot : Object
+    {
+        public AudioMixer audioMixer { get; internal set; }
+
+        /// <summary>Nothing is mixed, so there is nothing to move towards.</summary>
+        public void TransitionTo(float timeToReach)
+        {
+        }
+    }
+}

@@ -170,3 +170,31 @@ namespace UnityEngine.AI
         }
     }
 }
+
+namespace UnityEngine.AI
+{
+    public struct NavMeshHit
+    {
+        public Vector3 position { get; set; }
+        public float distance { get; set; }
+        public bool hit { get; set; }
+    }
+
+    /// <summary>With no navigation mesh, every point is walkable and a path is the straight line.</summary>
+    public static class NavMesh
+    {
+        public const int AllAreas = -1;
+
+        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+        {
+            hit = new NavMeshHit { position = sourcePosition, distance = 0f, hit = true };
+            return true;
+        }
+
+        public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
+        {
+            path.corners = new[] { sourcePosition, targetPosition };
+            return true;
+        }
+    }
+}

@@ -233,6 +233,14 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Nothing is drawn, so there is nothing to batch.</summary>
+    public static class StaticBatchingUtility
+    {
+        public static void Combine(GameObject staticBatchRoot)
+        {
+        }
+    }
+
     public class Renderer : Component
     {
         Material[] materialList = new Material[0];
