@@ -70,6 +70,20 @@ namespace Frictionless
         }
 
         /// <summary>
+        /// With onlyExisting, the registered or kept instance of T, or null when there is none
+        /// (nothing is made); else as Resolve&lt;T&gt;().
+        /// </summary>
+        public T Resolve<T>(bool onlyExisting) where T : class
+        {
+            if (!onlyExisting)
+            {
+                return Resolve<T>();
+            }
+            object instance;
+            return _singletons.TryGetValue(typeof(T), out instance) ? (T)instance : null;
+        }
+
+        /// <summary>
         /// Forgets every instance but those that live across scenes (IMultiSceneSingleton);
         /// the components it made itself are destroyed with them.
         /// </summary>
