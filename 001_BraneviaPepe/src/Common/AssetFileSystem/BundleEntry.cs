@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using Pepe.Client.Services.Transport.Bundle.V1.TestContent;
 
 namespace Branevia.Pepe.Common.AssetFileSystem
 {
@@ -59,6 +60,14 @@ namespace Branevia.Pepe.Common.AssetFileSystem
             // Truncates sizes above int.MaxValue bytes.
             Size = (int)size;
             IntegrityCheck = integrityCheck;
+        }
+
+        /// <summary>
+        /// An entry of the server's bundle list; its integrity check is the CRC32 in decimal.
+        /// </summary>
+        public BundleEntry(TBundleData data)
+            : this(data.LocalPath, data.Flags, data.Size, uint.Parse(data.IntegrityCheck))
+        {
         }
 
         private static T GetEnumFlag<T>(IEnumerable<string> list, T defaultValue)

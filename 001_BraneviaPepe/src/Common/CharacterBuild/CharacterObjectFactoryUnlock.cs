@@ -1,5 +1,4 @@
 using System;
-using Branevia.Pepe.Business.UI.Helpers;
 using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.AssetBundleSystem;
 using Branevia.Pepe.Common.Character;

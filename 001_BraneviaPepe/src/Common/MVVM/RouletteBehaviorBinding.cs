@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.Gacha.Enumerations;
-using Branevia.Pepe.Business.UI.GachaMenu;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using UnityEngine;

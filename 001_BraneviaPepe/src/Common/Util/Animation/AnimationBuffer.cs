@@ -14,7 +14,7 @@ namespace Branevia.Pepe.Common.Util.Animation
     {
         private readonly List<AnimationClip> _clips = new List<AnimationClip>();
         private int _nextIndex;
-        private Coroutine _sequence;
+        private UnityEngine.Coroutine _sequence;
 
         public event Action<IAnimationBuffer> OnSequenceEnded;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Branevia.DataStructures.Utilities;
 
 namespace Branevia.Pepe.Common.Util.Collections
 {
@@ -8,6 +9,14 @@ namespace Branevia.Pepe.Common.Util.Collections
         public static bool IsNullOrEmpty<T>(this IEnumerable<T> source)
         {
             return source == null || !source.Any();
+        }
+
+        /// <summary>
+        /// Grows the list with fill values until it holds at least count items.
+        /// </summary>
+        public static void EnsureCapacity<T>(this List<T> list, int count, T fill)
+        {
+            ListUtilities.EnsureCapacity(list, count, fill);
         }
 
         /// <summary>

@@ -43,6 +43,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
 
         public enum ESpinStatus
         {
+            Accepted,
             Spinning,
             SpinFail,
             Ready

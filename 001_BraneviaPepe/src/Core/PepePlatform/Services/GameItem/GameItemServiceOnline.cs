@@ -983,7 +983,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
         {
             LocalizationService localizationService = ServiceFactory.Instance.Resolve<LocalizationService>();
             // An empty or missing title list caches nothing and reports no error.
-            if(!CollectionExtensions.IsNullOrEmpty(response.GameTitleList))
+            if(!Branevia.Pepe.Common.Util.Collections.CollectionExtensions.IsNullOrEmpty(response.GameTitleList))
             {
                 List<GIModel> items = new List<GIModel>();
                 for(int i = 0; i < response.GameTitleList.Count; i++)

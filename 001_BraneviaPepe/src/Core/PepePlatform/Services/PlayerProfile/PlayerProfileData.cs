@@ -46,7 +46,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.PlayerProfile {
 			
 			SetupQuests(obj.PlayerProfile.Quests);
 
-			if (!CollectionExtensions.IsNullOrEmpty(obj.PlayerProfile.Characters)) {
+			if (!Branevia.Pepe.Common.Util.Collections.CollectionExtensions.IsNullOrEmpty(obj.PlayerProfile.Characters)) {
 				SetupCollection(obj.PlayerProfile.Characters);
 
 				if (obj.PlayerProfile.Pvp != null) {

@@ -53,7 +53,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents
         /// </summary>
         public static bool IsValidData(TStoreOffersLiveOpsEvent obj)
         {
-            return obj != null && !CollectionExtensions.IsNullOrEmpty(obj.TagStoreOfferPropertiesMap) && IsValidPropertiesMap(obj.TagStoreOfferPropertiesMap);
+            return obj != null && !Branevia.Pepe.Common.Util.Collections.CollectionExtensions.IsNullOrEmpty(obj.TagStoreOfferPropertiesMap) && IsValidPropertiesMap(obj.TagStoreOfferPropertiesMap);
         }
 
         private static bool IsValidPropertiesMap(Dictionary<string, TStoreOfferProperties> properties)
