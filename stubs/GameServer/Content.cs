@@ -20,8 +20,9 @@ namespace GameServer
     /// <c>new-player.json</c> (the models of a newly registered player, a TListPlayerModelsResponse), and
     /// <c>content.json</c>, which names for each static content type (TEGameContentType) the CDN folder the game
     /// fetches it from and the folder of its files (relative to the data folder, so that the battle's own files under
-    /// 001_BraneviaPepe/StreamingAssets are served where they are). Each archive is the folder's files as a .tgz, its
-    /// version a hash of them; the game downloads it from cdn/&lt;CDN folder&gt;/&lt;version&gt;/&lt;file name&gt;.
+    /// 001_BraneviaPepe/StreamingAssets are served where they are), or the one file of it. Each archive is the folder's
+    /// files as a .tgz (or the file gzipped), its version a hash of them; the game downloads it from
+    /// cdn/&lt;CDN folder&gt;/&lt;version&gt;/&lt;path of the file name the game gives it&gt;.
     /// </summary>
     public sealed class Content
     {
@@ -31,6 +32,7 @@ namespace GameServer
         {
             public string Cdn;
             public string Folder;
+            public string File;
         }
 
         private readonly string _folder;
@@ -75,7 +77,7 @@ namespace GameServer
         public byte[] Archive(string cdnPath)
         {
             string[] parts = cdnPath.Split('/');
-            string type = _types.Where(t => parts.Length == 3 && t.Value.Cdn == parts[0]).Select(t => t.Key).FirstOrDefault();
+            string type = _types.Where(t => parts.Length >= 3 && t.Value.Cdn == parts[0]).Select(t => t.Key).FirstOrDefault();
             if (type == null || Version(type) != parts[1]) return null;
             return _archives[type];
         }
@@ -83,6 +85,20 @@ namespace GameServer
         private void Build(string type)
         {
             if (_archives.ContainsKey(type)) return;
+            if (_types[type].File != null)
+            {
+                byte[] file = System.IO.File.ReadAllBytes(Path.Combine(_folder, _types[type].File));
+                var gzipped = new MemoryStream();
+                using (var gzip = new GZipOutputStream(gzipped) { IsStreamOwner = false })
+                {
+                    gzip.Write(file, 0, file.Length);
+                }
+
+                _archives[type] = gzipped.ToArray();
+                _versions[type] = Hash(file);
+                return;
+            }
+
             string root = Path.GetFullPath(Path.Combine(_folder, _types[type].Folder));
             string[] files = Directory.GetFiles(root, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal).ToArray();
             var bytes = new MemoryStream();
