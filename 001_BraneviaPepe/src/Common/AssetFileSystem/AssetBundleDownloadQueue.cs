@@ -1,7 +1,6 @@
 using System;
 using Branevia.Pepe.Common.FileManagement.GameContent.Bundles;
 using Branevia.Pepe.Core.PepePlatform.Facade;
-using Branevia.Pepe.Online;
 using Branevia.Util;
 using Frictionless;
 using UnityEngine;

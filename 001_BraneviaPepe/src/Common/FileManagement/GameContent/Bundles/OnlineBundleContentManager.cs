@@ -27,7 +27,7 @@ namespace Branevia.Pepe.Common.FileManagement.GameContent.Bundles
         /// </summary>
         public string BundleBaseUrl { get { return ((BundleContentIO)_contentIO).BundleBaseUrl; } }
 
-        public OnlineBundleContentManager(string streamingAssetsPath, string persistentDataPath, IContentVersionFileIO versionFileIO)
+        public OnlineBundleContentManager(string streamingAssetsPath, string persistentDataPath, IContentVersionFileIO versionFileIO = null)
             : base(GameContentVersion.TEGameContentType.BUNDLES, streamingAssetsPath, persistentDataPath, 
                   new BundleContentIO(streamingAssetsPath, persistentDataPath), versionFileIO)
         {
