@@ -3,6 +3,9 @@ using System;
 using System.Collections.Generic;
 using Pepe.Client.Services.Service.Account.Authentication;
 using Pepe.Client.Services.Service.Account.Player;
+using Pepe.Client.Services.Service.Battle.Campaign.V2;
+using Pepe.Client.Services.Service.Prank;
+using Pepe.Client.Services.Service.Quest;
 using Pepe.Client.Services.Service.content;
 using Pepe.Client.Services.Service.Item.Authenticated;
 using Pepe.Client.Services.Service.PlayerItem;
@@ -15,7 +18,13 @@ using Pepe.Client.Services.Transport.Account.Social.V1;
 using Pepe.Client.Services.Transport.error;
 using Pepe.Client.Services.Transport.GameContentVersion;
 using Pepe.Client.Services.Transport.Model;
+using Pepe.Client.Services.Transport.Battle.Campaign.V2;
+using Pepe.Client.Services.Transport.Battle.StolenCrateHistory;
+using Pepe.Client.Services.Transport.Data.Game.Config.Liveops.Event;
+using Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.PlayerModel;
+using Pepe.Client.Services.Transport.Quests;
+using Pepe.Client.Services.Transport.quests;
 
 namespace GameServer
 {
@@ -70,6 +79,49 @@ namespace GameServer
             // The player's models.
             server.Handle<ListPlayerModels>(call => call.Player.Models);
             server.Handle<ListSharedModels>(call => new TListSharedModelsResponse());
+
+            // The player's campaigns: each campaign of the game items, with the stars the player has earned in it.
+            server.Handle<ListCoreCampaigns>(call =>
+            {
+                var campaigns = new List<TCampaignInfo>();
+                var list = content.GameItems.CampaignV2ListResponse;
+                foreach (TCampaignV2 campaign in list != null && list.CampaignV2List != null ? list.CampaignV2List : new List<TCampaignV2>())
+                {
+                    campaigns.Add(new TCampaignInfo
+                    {
+                        CampaignId = campaign.Id,
+                        ChaptersInfo = new List<TChapterInfo>(),
+                        Enabled = new TUnlockStatus { Enabled = campaign.IsAvailable, LockReasonList = new List<TELockReason>() }
+                    });
+                }
+
+                return new TListCampaignInfoResponse { CampaignInfo = campaigns };
+            });
+
+            // Quests: the player's own; the daily ones reset at the next UTC midnight.
+            server.Handle<GetDailyQuests>(call => new TGetDailyQuestsResponse
+            {
+                DailyQuests = call.Player.DailyQuests,
+                Timestamp = state.Now(),
+                NextResetTime = new DateTimeOffset(DateTime.UtcNow.Date.AddDays(1)).ToUnixTimeMilliseconds()
+            });
+            server.Handle<GetQuests>(call => new TGetQuestsResponse { SideQuests = call.Player.SideQuests, Timestamp = state.Now() });
+            server.Handle<GetEventQuests>(call => new TGetEventQuestsResponse
+            {
+                EventQuestInfos = call.Player.EventQuests,
+                EventQuests = new List<TQuestLiveOpsEvent>(),
+                HeaderEventQuestInfos = new List<TQuestInfo>(),
+                Timestamp = state.Now()
+            });
+
+            // The crates stolen from the player whose id the request names.
+            server.Handle<GetStolenCrateHistory>(call =>
+            {
+                string playerId = call.Get<TGetStolenCrateHistoryRequest>().PlayerId;
+                Account player = state.Accounts.Find(a => a.Owner == playerId);
+                if (player == null) throw new ServiceError(404, "no player " + playerId);
+                return new TGetStolenCrateHistoryResponse { StolenCrates = player.StolenCrates };
+            });
         }
 
         private static Account Known(State state, TCredentials credentials)

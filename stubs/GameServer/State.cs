@@ -6,6 +6,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Pepe.Client.Services.Transport.Account.Authentication.V1.Login;
 using Pepe.Client.Services.Transport.PlayerModel;
+using Pepe.Client.Services.Transport.quests;
 
 namespace GameServer
 {
@@ -19,6 +20,12 @@ namespace GameServer
         public string Name;
         public string ActiveTitle;
         public TListPlayerModelsResponse Models;
+        /// <summary>The player's daily, side and event quests (none until the server gives some).</summary>
+        public List<TQuestInfo> DailyQuests = new List<TQuestInfo>();
+        public List<TQuestInfo> SideQuests = new List<TQuestInfo>();
+        public List<TQuestInfo> EventQuests = new List<TQuestInfo>();
+        /// <summary>The crates stolen from the player's bank, by crate id.</summary>
+        public Dictionary<string, string> StolenCrates = new Dictionary<string, string>();
     }
 
     public sealed class State
