@@ -688,6 +688,8 @@ namespace UnityEngine.UI
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 
         [SerializeField] protected string m_Text = "";
+        /// <summary>The touch keyboard open for this field; there is no touch screen here, so it stays null.</summary>
+        protected TouchScreenKeyboard m_Keyboard;
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         bool focused;

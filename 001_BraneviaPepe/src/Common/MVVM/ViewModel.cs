@@ -67,7 +67,7 @@ namespace Branevia.Pepe.Common.MVVM
         private readonly List<InjectedObjectData> _injectedObjects = new List<InjectedObjectData>();
         private readonly List<Binding> _bindings = new List<Binding>();
 
-        public event Action OnHideEvent;
+        public Action OnHideEvent;
 
         /// <summary>
         /// Every PropertyBinding field left null by its declaration gets an instance, so bindings and
