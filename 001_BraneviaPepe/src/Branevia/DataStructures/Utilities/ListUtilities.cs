@@ -28,7 +28,7 @@ namespace Branevia.DataStructures.Utilities
         /// <summary>
         /// Grows the list with fill values until it holds at least count items.
         /// </summary>
-        public static void EnsureCapacity<T>(this List<T> list, int count, T fill)
+        public static void EnsureCapacity<T>(List<T> list, int count, T fill)
         {
             while (list.Count < count)
             {

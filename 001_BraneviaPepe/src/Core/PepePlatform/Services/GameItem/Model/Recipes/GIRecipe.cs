@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Branevia.Pepe.Common.Util.Collections;
-using Branevia.DataStructures.Utilities;
 using Thrift.Collections;
 using UnityEngine;
 
