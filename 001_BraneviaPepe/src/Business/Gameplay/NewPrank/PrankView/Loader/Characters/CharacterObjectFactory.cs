@@ -1,36 +1,21 @@
 using System;
 using Branevia.DataStructures;
-using Branevia.Pepe.Business.Gameplay.Implode.PrankView.Loader.Prop;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Loader.Data;
 using Frictionless;
 
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Actors;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Components;
-using Branevia.Pepe.Business.Gameplay.Prank.Battle;
 using Branevia.Pepe.Business.Gameplay.Prank.Data;
-using Branevia.Pepe.Business.Gameplay.Prank.Data.Affix.Enums;
-using Branevia.Pepe.Business.Gameplay.Prank.Data.Affix.Interfaces;
-using Branevia.Pepe.Business.Gameplay.Prank.Data.Affix.Schedulers;
-using Branevia.Pepe.Business.Gameplay.Prank.Data.Affix.Work;
-using Branevia.Pepe.Business.Gameplay.Prank.Model;
 using Branevia.Pepe.Business.Gameplay.Prank.Setup;
 using Branevia.Pepe.Common.AssetBundleSystem;
-using Branevia.Pepe.Common.AssetBundleSystem.Character;
 using Branevia.Pepe.Common.CharacterBuild;
 using Branevia.Pepe.Common.Character;
-using Branevia.Pepe.Common.Character.Interface;
-using Branevia.Pepe.Common.Character.Visual;
-using Branevia.Pepe.Common.CharacterBuild.Procedures;
 using Branevia.Pepe.Common;
-using Branevia.Pepe.Common.Extension;
 using Branevia.Pepe.Common.Util.Animation;
-using Branevia.Pepe.Common.World;
 using Branevia.Pepe.Core.Audio;
-using Branevia.Pepe.Core.Extensions;
-using Branevia.Pepe.Core.Framework;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
-using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Domain;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Util;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -73,7 +58,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Loader.Characters
 
             var gameItemFacade = ServiceFactory.Instance.Resolve<GameItemFacade>();
 
-            GameItem gameItem = gameItemFacade.GetGameItemById(id, GameItemType.Character);
+            GIBaseItem gameItem = gameItemFacade.GetGameItemById(id, GameItemType.Character);
 
             var eyeHandle = _assetFacade.AttachEyeAnimation(gameItem.Name, charGO);
             // Linking the eye asset to the handle means it is released along with the character.
