@@ -33,6 +33,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Mission
 			Initialized = true;
 		}
 
+		public override void AfterInitialize()
+		{
+		}
+
 		/// <summary>
 		/// Any failed mission request is raised as a critical error in the Mission error group
 		/// rather than through OnError.
@@ -81,7 +85,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Mission
 				response.ItemDrops.Select(s => new GIItemDropEntity(s)).ToList();
 			// Reloads the character's missions so the claimed action is refreshed in the
 			// inventory.
-			_parent.Get<IPlayerInventory>().RequestCharacterMissions(playerAction.CharacterId);
+			_parent.Get<IPlayerInventory>().RequestCharacterTasks(playerAction.CharacterId);
 
 			OnClaimPlayerActionReward?.Invoke(new MissionClaimRewardEvent
 				{
