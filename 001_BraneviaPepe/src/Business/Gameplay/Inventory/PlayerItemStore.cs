@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
 using Branevia.Pepe.Business.UI.Store;
+using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.AssetMapHolder;
 using Pepe.Client.Services.Transport.Data.Player.Item.Store;
 using UnityEngine;
 
@@ -13,7 +15,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
     /// A store as the server offers it to the player: its products, in groups by tag, and its banner.
     /// </summary>
     [Serializable]
-    public class PlayerItemStore : PlayerItem
+    public class PlayerItemStore : PlayerItem, ILocalizableItem, IAssetMapHolder
     {
         public string Name;
         public int Priority;
@@ -64,6 +66,18 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
                     ProductReferenceGroups.Add(new GIItemReferenceGroup(group.Tag, references));
                 }
             }
+        }
+
+        public string ItemName { get { return Name; } }
+
+        Dictionary<EAssetType, string> IAssetMapHolder.AssetsMap { get { return AssetsMap; } }
+
+        /// <summary>
+        /// A store's texts are keyed by its name, whatever the key type (the store list shows Name localized).
+        /// </summary>
+        public string GetLocalizationKey(string keyType)
+        {
+            return Name;
         }
 
         public override void Copy(PlayerModel src)

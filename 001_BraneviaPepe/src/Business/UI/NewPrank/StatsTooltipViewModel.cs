@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
+using Branevia.Pepe.Business.Gameplay.NewPrank.Data;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
 using Frictionless;

@@ -201,6 +201,16 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
             }
         }
 
+        public List<BankCrateSlot> GetBankSlots()
+        {
+            return GetAllBanks().SelectMany(bank => bank.CrateSlots()).ToList();
+        }
+
+        public List<BankDataInfo> GetBanksBySlotStatus(BankSlotStatus status)
+        {
+            return GetAllBanks().Where(bank => bank.CrateSlots().Any(slot => slot.Status == status)).ToList();
+        }
+
         /// <summary>
         /// Returns false and keeps the previous selection when the bank is not owned.
         /// </summary>
@@ -511,6 +521,26 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// The bank's crate slot: the crate that GetCrate finds (none when it is free), with the bank's status.
+        /// </summary>
+        public List<BankCrateSlot> CrateSlots()
+        {
+            PlayerItemCrate crate = GetCrate();
+            return new List<BankCrateSlot>
+            {
+                new BankCrateSlot
+                {
+                    BankName = Name,
+                    BankItemId = Id,
+                    BankPlayerItemId = PlayerItemId,
+                    BankRegionId = RegionId,
+                    Crate = crate != null ? new CrateDataInfo(crate) : null,
+                    Status = Status
+                }
+            };
         }
 
         /// <summary>

@@ -10,6 +10,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
         Unprotected,
         Revenge,
         UnderAttack,
-        None
+        None,
+        CanClaim,
+        Ready,
+        AvailableHadCrateStolen,
+        UnderAttackCanRetaliate,
+        UnderAttackCanRevenge
     }
 }

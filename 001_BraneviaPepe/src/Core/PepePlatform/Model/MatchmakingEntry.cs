@@ -37,6 +37,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Model
             Level = entry.Level;
             TargetRegionId = entry.TargetRegion;
             Crate = ServiceFactory.Instance.Resolve<GameItemFacade>().GetGameItemById(entry.CrateIdentifier, GameItemType.Crate) as GICrate;
+            _crateReadyAtMillis = entry.ReadyAtMillis;
             Trophies = entry.Trophies;
             MaxTrophiesRewarded = entry.MaxTrophiesAwarded;
             if (Crate != null)
@@ -77,6 +78,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Model
             MaxTrophiesRewarded = 0;
             // The target player's id goes into MatchMakingId; PlayerId stays null here.
             MatchMakingId = info.PlayerId;
+            _crateReadyAtMillis = playerItemCrate.ReadyAtMillis;
             var timeToOpenMillis = playerItemCrate.ReadyAtMillis - currentTime;
             TimeToOpen = Mathf.CeilToInt(timeToOpenMillis / 1000f);
             CrateOpenCost = Mathf.CeilToInt((float)timeToOpenMillis / Crate.TimeToOpenMillis) * GetCrateCostToOpen(Crate.Id);
@@ -151,6 +153,24 @@ namespace Branevia.Pepe.Core.PepePlatform.Model
             private set;
         }
         public object OriginalObject { get; private set; }
+
+        /// <summary>
+        /// Server time in milliseconds at which the crate opens; 0 or less while its timer has not started.
+        /// </summary>
+        private readonly long _crateReadyAtMillis;
+
+        public int CrateTotalTimeToOpenInSeconds()
+        {
+            return Crate != null ? Mathf.CeilToInt(Crate.TimeToOpenMillis / 1000f) : 0;
+        }
+
+        /// <summary>
+        /// Seconds left at currentTime (server milliseconds); a crate whose timer has not started takes its whole open time.
+        /// </summary>
+        public virtual int CrateRemainingTimeToOpenInSeconds(long currentTime)
+        {
+            return _crateReadyAtMillis > 0 ? Mathf.CeilToInt((_crateReadyAtMillis - currentTime) / 1000f) : CrateTotalTimeToOpenInSeconds();
+        }
 
         private static int GetCrateCostToOpen(string crateId)
         {

@@ -491,7 +491,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards
             // A bank counts as a revenge bank when its first crate slot is in Revenge status.
             var revenges = _bankFacade.GetAllBanks()
                 .Where(i => i.CrateSlots().First().Status == BankSlotStatus.Revenge)
-                .Select(i => i.PlayerId);
+                .Select(i => i.PlayerItemId);
 
             var charaterCount = _inventory.GetItemsByType(EPlayerItemType.Character).Count;
             var defenderCount = _inventory.GetItemsByType(EPlayerItemType.Building).OfType<PlayerItemBuildingBank>()

@@ -537,7 +537,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
         private void OnCrateOnHeader () {
             var banks = _bankFacade.GetAllBanks ()
             .Where (i => i.CrateSlots ().First ().Status == BankSlotStatus.Revenge)
-            .Select (i => i.PlayerId);
+            .Select (i => i.PlayerItemId);
 
             int totalCharacters = _inventory.GetItemsByType (EPlayerItemType.Character).Count;
             int totalDefendersQueued = _inventory.GetItemsByType(EPlayerItemType.Building)
