@@ -1,7 +1,8 @@
 namespace Branevia.Pepe.Common.MVVM
 {
     /// <summary>
-    /// Raised once in a frame after bundle graphics flagged to send it have set their loaded asset.
+    /// Raised once at the end of a frame in which a bundle graphic binding that asks for it has set
+    /// its loaded asset.
     /// </summary>
     public class BundleAssetSetMessage
     {
