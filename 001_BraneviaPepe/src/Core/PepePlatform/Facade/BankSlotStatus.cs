@@ -11,8 +11,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
         Revenge,
         UnderAttack,
         None,
-        AvailableHadCrateStolen,
+        CanClaim,
         Ready,
+        AvailableHadCrateStolen,
         UnderAttackCanRetaliate,
         UnderAttackCanRevenge
     }
