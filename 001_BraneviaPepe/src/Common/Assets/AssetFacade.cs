@@ -427,6 +427,12 @@ namespace Branevia.Pepe.Common.Assets {
             return string.Empty;
         }
 
+        public GameObject GetCratePrefab(GICrate crate) {
+            // Loaded at once, not async, so the caller can instantiate it right away; no Model asset gives null.
+            var unityPath = GetMappedAssetUnityPath(crate.Name, crate.AssetsMap, EAssetType.Model);
+            return string.IsNullOrEmpty(unityPath) ? null : AssetBundleLoadFacade.AssetLoader.LoadAsset(unityPath, null).Asset as GameObject;
+        }
+
         public string GetBuildingIconPath(string buildingName) {
             return $"{"Assets/UI/Icons/Buildings/"}{buildingName}.png";
         }

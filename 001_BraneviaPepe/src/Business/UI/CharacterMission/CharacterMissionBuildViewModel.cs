@@ -8,7 +8,7 @@ using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.Gameplay.StoreLink;
 using Branevia.Pepe.Business.UI.Materials;
-using Branevia.Pepe.Common.AssetFacade;
+using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Facade;

@@ -8,7 +8,7 @@ using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
 using Branevia.Pepe.Business.UI.CharactersMission;
 using Branevia.Pepe.Business.UI.UIMessages;
-using Branevia.Pepe.Common.AssetFacade;
+using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Events;

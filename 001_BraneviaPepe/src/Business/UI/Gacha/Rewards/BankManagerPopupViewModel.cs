@@ -19,7 +19,7 @@ using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Common.Util;
 using UnityEngine.UI;
-using Branevia.Pepe.Common.AssetFacade;
+using Branevia.Pepe.Common.Assets;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 

@@ -9,7 +9,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
     using Branevia.Pepe.Business.Sound;
     using Branevia.Pepe.Business.UI.EndMatch;
     using Branevia.Pepe.Business.UI.Shop;
-    using Branevia.Pepe.Common.AssetFacade;
+    using Branevia.Pepe.Common.Assets;
     using Branevia.Pepe.Common.Localization;
     using Branevia.Pepe.Common.MVVM;
     using Branevia.Pepe.Common.Util;
