@@ -459,11 +459,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
 
                 if (bankCrateInfo.State == ECrateState.Assigned)
                 {
-                    // A ready crate is shown as Ready only to its owner; for others the slot
-                    // counts as free.
+                    // A ready crate shows its owner a Busy slot whose time to open has run out
+                    // (the screens offer to collect it); for others the slot counts as free.
                     if (bankCrateInfo.ReadyAtMillis <= ServiceFactory.Instance.Resolve<GlobalTimeFacade>().ServerTime())
                     {
-                        state = isOwner ? BankSlotStatus.Ready : BankSlotStatus.Available;
+                        state = isOwner ? BankSlotStatus.Busy : BankSlotStatus.Available;
                     }
                     else
                     {
@@ -478,7 +478,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
                                 state = BankSlotStatus.UnderAttack;
                                 break;
                             case ECrateContestState.RevengeAvailable:
-                                state = isOwner ? BankSlotStatus.UnderAttackCanRetaliate : BankSlotStatus.UnderAttackCanRevenge;
+                                state = isOwner ? BankSlotStatus.Revenge : BankSlotStatus.Contested;
                                 break;
                         }
                     }
