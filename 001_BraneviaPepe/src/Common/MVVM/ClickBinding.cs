@@ -1,3 +1,4 @@
+using System;
 using UnityEngine.UI;
 
 namespace Branevia.Pepe.Common.MVVM
@@ -7,6 +8,11 @@ namespace Branevia.Pepe.Common.MVVM
     /// </summary>
     public class ClickBinding : CommandBinding
     {
+        /// <summary>
+        /// Raised on each click while this component is enabled, after the command.
+        /// </summary>
+        public event Action OnClick;
+
         protected override void Awake()
         {
             base.Awake();
@@ -14,15 +20,16 @@ namespace Branevia.Pepe.Common.MVVM
             Button button = GetComponent<Button>();
             if (button != null)
             {
-                button.onClick.AddListener(OnClick);
+                button.onClick.AddListener(HandleClick);
             }
         }
 
-        private void OnClick()
+        private void HandleClick()
         {
             if (enabled)
             {
                 Invoke();
+                OnClick?.Invoke();
             }
         }
     }
