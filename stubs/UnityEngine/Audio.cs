@@ -55,12 +55,24 @@ namespace UnityEngine.Audio
     public class AudioMixer : Object
     {
         readonly System.Collections.Generic.Dictionary<string, float> parameters = new System.Collections.Generic.Dictionary<string, float>();
+        readonly System.Collections.Generic.Dictionary<string, AudioMixerGroup> groups = new System.Collections.Generic.Dictionary<string, AudioMixerGroup>();
         readonly System.Collections.Generic.Dictionary<string, AudioMixerSnapshot> snapshots = new System.Collections.Generic.Dictionary<string, AudioMixerSnapshot>();
 
         public bool SetFloat(string name, float value)
         {
             parameters[name] = value;
             return true;
+        }
+
+        /// <summary>The mixer asset is a blank placeholder, so the group asked for is made on first use.</summary>
+        public AudioMixerGroup[] FindMatchingGroups(string subPath)
+        {
+            AudioMixerGroup group;
+            if (!groups.TryGetValue(subPath, out group))
+            {
+                groups[subPath] = group = new AudioMixerGroup { name = subPath };
+            }
+            return new[] { group };
         }
 
         public AudioMixerSnapshot FindSnapshot(string name)
