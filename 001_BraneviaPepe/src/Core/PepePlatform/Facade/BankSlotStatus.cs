@@ -12,9 +12,6 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
         UnderAttack,
         None,
         CanClaim,
-        Ready,
-        AvailableHadCrateStolen,
-        UnderAttackCanRetaliate,
-        UnderAttackCanRevenge
+        AvailableHadCrateStolen
     }
 }
