@@ -70,6 +70,11 @@ namespace UnityEngine
         public byte[] EncodeToPNG() => encoded ?? new byte[0];
     }
 
+    public static class ImageConversion
+    {
+        public static bool LoadImage(this Texture2D tex, byte[] data) => tex.LoadImage(data);
+    }
+
     public enum RenderTextureFormat
     {
         ARGB32 = 0,

@@ -30,19 +30,6 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
 
         public bool BlockAndroidBackButton { get; set; }
 
-        // The player of a social account found for this device, which the player may recover, and the request to sign in to it.
-        public bool PlayerHasAccountToRecover { get; private set; }
-        public int PlayerLevel { get; private set; }
-        public string PlayerName { get; private set; }
-        public bool SocialLogin { get; set; }
-
-        public void SetRecoverAccountData(string playerName, int playerLevel)
-        {
-            PlayerName = playerName;
-            PlayerLevel = playerLevel;
-            PlayerHasAccountToRecover = true;
-        }
-
 
         public bool EnableSound
         {
