@@ -1,6 +1,7 @@
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using Branevia.Messaging;
+using Branevia.Pepe.Business.Loading;
 using Branevia.Pepe.Business.Management;
 using Branevia.Pepe.Business.Manager.Data;
 using Branevia.Pepe.Common.Util.EnvironmentSelector;
@@ -31,11 +32,16 @@ namespace Start
                 .Invoke(null, new object[] { environment });
         }
 
-        /// <summary>Registers the scenes and loads the first one (the age selection where the age gate applies).</summary>
+        /// <summary>
+        /// Registers the scenes and loads the first one (the age selection where the age gate applies). What the
+        /// loading screen shows of the game's progress (each loading step as it starts, each game state once its
+        /// scenes are in) is printed, as there is no screen.
+        /// </summary>
         public static void Launch(bool ageGate)
         {
             _homeScenesLoaded = false;
             MessageRouter.AddListener<SceneFinishedLoadMessage>(OnSceneFinishedLoad);
+            MessageRouter.AddListener<LoadingStepStartedMessage>(OnLoadingStepStarted);
             Scenes.Register(ageGate);
             SceneManager.LoadScene(0);
         }
@@ -62,7 +68,14 @@ namespace Start
 
         private static void OnSceneFinishedLoad(SceneFinishedLoadMessage message)
         {
+            Debug.Log("[Start] game state " + message.NewState + ": its scenes are loaded");
             _homeScenesLoaded = message.NewState == GameState.CityBuilder;
+        }
+
+        private static void OnLoadingStepStarted(LoadingStepStartedMessage message)
+        {
+            if (message.Step is SerialStepComposite || message.Step is ParallelStepComposite) return;
+            Debug.Log("[Start] loading step " + message.Step.GetType().Name);
         }
     }
 }

@@ -57,7 +57,15 @@ namespace Frictionless
             }
             else
             {
-                instance = Activator.CreateInstance(type, true);
+                try
+                {
+                    instance = Activator.CreateInstance(type, true);
+                }
+                catch (System.Reflection.TargetInvocationException e) when (e.InnerException != null)
+                {
+                    // The constructor's own exception, not the reflection wrapper around it.
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
             }
             // A constructor may already have registered itself under T.
             object registered;

@@ -131,7 +131,44 @@ namespace GameServer
 
         private T Read<T>(string file)
         {
-            return JsonConvert.DeserializeObject<T>(File.ReadAllText(Path.Combine(_folder, file)));
+            T value = JsonConvert.DeserializeObject<T>(File.ReadAllText(Path.Combine(_folder, file)));
+            Complete(value);
+            return value;
+        }
+
+        /// <summary>
+        /// Gives every list, set and map field of the struct (and of the structs in it) that the data leaves out an
+        /// empty one, as the server sends them: the data files name only what is not empty.
+        /// </summary>
+        public static void Complete(object value)
+        {
+            if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum) return;
+            if (value is System.Collections.IDictionary map)
+            {
+                foreach (object item in map.Values) Complete(item);
+                return;
+            }
+
+            if (value is System.Collections.IEnumerable items)
+            {
+                foreach (object item in items) Complete(item);
+                return;
+            }
+
+            foreach (var property in value.GetType().GetProperties())
+            {
+                if (property.GetCustomAttributes(typeof(Pepe.Client.Services.Common.ThriftFieldAttribute), true).Length == 0) continue;
+                Type type = property.PropertyType;
+                object field = property.GetValue(value);
+                if (field == null && type != typeof(string) && !type.IsInterface && !type.IsAbstract &&
+                    typeof(System.Collections.IEnumerable).IsAssignableFrom(type))
+                {
+                    field = Activator.CreateInstance(type);
+                    property.SetValue(value, field);
+                }
+
+                Complete(field);
+            }
         }
 
         private static string Hash(byte[] data)

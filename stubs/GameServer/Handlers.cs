@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using Pepe.Client.Services.Service.Account.Authentication;
 using Pepe.Client.Services.Service.Account.Player;
 using Pepe.Client.Services.Service.Battle.Campaign.V2;
+using Pepe.Client.Services.Service.Battlelog;
+using Pepe.Client.Services.Service.Reward.Periodic;
 using Pepe.Client.Services.Service.Prank;
 using Pepe.Client.Services.Service.Quest;
 using Pepe.Client.Services.Service.content;
@@ -22,6 +24,10 @@ using Pepe.Client.Services.Transport.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Battle.StolenCrateHistory;
 using Pepe.Client.Services.Transport.Data.Game.Config.Liveops.Event;
 using Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2;
+using Pepe.Client.Services.Transport.Data.Game.Item.Reward.Periodic;
+using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Token;
+using Pepe.Client.Services.Transport.Data.Player.Item.Reward.Periodic;
+using Pepe.Client.Services.Transport.Data.Player.Persisted.Battle;
 using Pepe.Client.Services.Transport.PlayerModel;
 using Pepe.Client.Services.Transport.Quests;
 using Pepe.Client.Services.Transport.quests;
@@ -114,6 +120,50 @@ namespace GameServer
                 Timestamp = state.Now()
             });
 
+            // The battles fought against the player's defense.
+            server.Handle<ListDefenseLogs>(call => new TPlayerDefenseLogList { CompetitivePlayDefenseLogEntryList = call.Player.DefenseLogs });
+
+            // A periodic reward: the first claim gives its first amount, each later one its amount for every period
+            // gone by since the last, up to its cap of the rewarded item.
+            server.Handle<ExecuteScheduledPeriodicReward>(call =>
+            {
+                string typeId = call.Get<TExecuteScheduledPeriodicRewardRequest>().PeriodicRewardTypeId;
+                var types = content.GameItems.PeriodicRewardTypeListResponse;
+                TPeriodicRewardType type = types == null ? null : types.PeriodicRewardTypeList.Find(t => t.Id == typeId);
+                if (type == null) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "no periodic reward " + typeId);
+                TPeriodicReward reward = type.PeriodicReward;
+                Account player = call.Player;
+                player.Models.ScheduledPeriodicRewardListResponse = player.Models.ScheduledPeriodicRewardListResponse ?? new TListScheduledPeriodicRewardResponse();
+                List<TScheduledPeriodicReward> schedules = player.Models.ScheduledPeriodicRewardListResponse.ScheduledPeriodicRewardList;
+                TScheduledPeriodicReward schedule = schedules.Find(r => r.ItemId == typeId);
+                TPlayerToken token = Token(player, reward.ItemId);
+                long now = state.Now();
+                if (schedule == null)
+                {
+                    schedule = new TScheduledPeriodicReward { Id = "psr_" + typeId, ItemId = typeId, LastUpdate = now };
+                    schedules.Add(schedule);
+                    token.Quantity = Math.Max(token.Quantity, Math.Min(reward.FirstAmount, reward.Cap));
+                }
+                else if (reward.Period > 0)
+                {
+                    long periods = (now - schedule.LastUpdate) / reward.Period;
+                    if (periods > 0)
+                    {
+                        token.Quantity = (int)Math.Max(token.Quantity, Math.Min(reward.Cap, token.Quantity + periods * reward.Amount));
+                        schedule.LastUpdate += periods * reward.Period;
+                    }
+                }
+
+                schedule.Quantity = token.Quantity;
+                schedule.CustomPeriodicReward = reward;
+                call.Modified = new TListPlayerModelsResponse
+                {
+                    ScheduledPeriodicRewardListResponse = new TListScheduledPeriodicRewardResponse { ScheduledPeriodicRewardList = new List<TScheduledPeriodicReward> { schedule } },
+                    PlayerTokenListResponse = new TListPlayerTokenResponse { PlayerTokenList = new List<TPlayerToken> { token } }
+                };
+                return schedule;
+            });
+
             // The crates stolen from the player whose id the request names.
             server.Handle<GetStolenCrateHistory>(call =>
             {
@@ -122,6 +172,21 @@ namespace GameServer
                 if (player == null) throw new ServiceError(404, "no player " + playerId);
                 return new TGetStolenCrateHistoryResponse { StolenCrates = player.StolenCrates };
             });
+        }
+
+        /// <summary>The player's token of the item, made (with none of it) when the player has none yet.</summary>
+        private static TPlayerToken Token(Account player, string itemId)
+        {
+            player.Models.PlayerTokenListResponse = player.Models.PlayerTokenListResponse ?? new TListPlayerTokenResponse { PlayerTokenList = new List<TPlayerToken>() };
+            List<TPlayerToken> tokens = player.Models.PlayerTokenListResponse.PlayerTokenList;
+            TPlayerToken token = tokens.Find(t => t.ItemId == itemId);
+            if (token == null)
+            {
+                token = new TPlayerToken { Id = "pt_" + itemId, ItemId = itemId };
+                tokens.Add(token);
+            }
+
+            return token;
         }
 
         private static Account Known(State state, TCredentials credentials)
@@ -141,7 +206,7 @@ namespace GameServer
         {
             var progression = account.Models.PlayerAccountProgressionListResponse;
             return progression != null && progression.PlayerAccountProgressionList != null && progression.PlayerAccountProgressionList.Count > 0
-                ? 1
+                ? progression.PlayerAccountProgressionList[0].Level
                 : 1;
         }
     }

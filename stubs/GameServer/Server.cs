@@ -19,6 +19,7 @@ using Pepe.Client.Services.Common;
 using Pepe.Client.Services.Common.Executor;
 using Pepe.Client.Services.Common.Model.Response;
 using Pepe.Client.Services.Transport.error;
+using Pepe.Client.Services.Transport.Model;
 using Pepe.Client.Services.Transport.PlayerModel;
 using Thrift.Protocol;
 
@@ -174,9 +175,13 @@ namespace GameServer
                     call.Player = State.BySession(token);
                     if (call.Player == null && !_public.Contains(path)) throw new ServiceError(401, "no valid access token");
                     TBase result = handler(call);
+                    Content.Complete(result);
                     var envelope = (ParsedServiceResponse)Activator.CreateInstance(typeof(ParsedServiceResponse<>).MakeGenericType(entry.Answer));
                     envelope.GetType().GetProperty("ServiceResponse").SetValue(envelope, result);
-                    envelope.ModifiedPlayerModels = call.Modified;
+                    // The envelope always carries the models the call changed, empty when it changed none.
+                    envelope.ModifiedPlayerModels = call.Modified ?? new TListPlayerModelsResponse();
+                    envelope.ModifiedSharedModels = new TListSharedModelsResponse();
+                    Content.Complete(envelope);
                     State.Save();
                     Log("POST " + path + " -> 200");
                     status = 200;

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Pepe.Client.Services.Transport.Account.Authentication.V1.Login;
+using Pepe.Client.Services.Transport.Data.Player.Item.BattleLog;
 using Pepe.Client.Services.Transport.PlayerModel;
 using Pepe.Client.Services.Transport.quests;
 
@@ -26,6 +27,8 @@ namespace GameServer
         public List<TQuestInfo> EventQuests = new List<TQuestInfo>();
         /// <summary>The crates stolen from the player's bank, by crate id.</summary>
         public Dictionary<string, string> StolenCrates = new Dictionary<string, string>();
+        /// <summary>The battles fought against the player's defense.</summary>
+        public List<TPlayerCompetitivePlayDefenseLogEntry> DefenseLogs = new List<TPlayerCompetitivePlayDefenseLogEntry>();
     }
 
     public sealed class State
