@@ -4,11 +4,13 @@ using UnityEngine.UI;
 namespace Branevia.Pepe.Common.MVVM
 {
     /// <summary>
-    /// Invokes its command when the button beside it is clicked, while this component is enabled, and
-    /// tells the click to its listeners (OnClick).
+    /// Invokes its command when the button beside it is clicked, while this component is enabled.
     /// </summary>
     public class ClickBinding : CommandBinding
     {
+        /// <summary>
+        /// Raised on each click while this component is enabled, after the command.
+        /// </summary>
         public event Action OnClick;
 
         protected override void Awake()
@@ -18,19 +20,16 @@ namespace Branevia.Pepe.Common.MVVM
             Button button = GetComponent<Button>();
             if (button != null)
             {
-                button.onClick.AddListener(Click);
+                button.onClick.AddListener(HandleClick);
             }
         }
 
-        private void Click()
+        private void HandleClick()
         {
             if (enabled)
             {
                 Invoke();
-                if (OnClick != null)
-                {
-                    OnClick();
-                }
+                OnClick?.Invoke();
             }
         }
     }
