@@ -4,7 +4,7 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.Loading;
 using Branevia.Pepe.Business.Management;
 using Branevia.Pepe.Business.Manager.Data;
-using Branevia.Pepe.Common.Util.EnvironmentSelector;
+using Branevia.Pepe.Common.Util.EnvironmentSelector.Data;
 using Branevia.UI.Base;
 using Frictionless;
 using UnityEngine;
@@ -22,11 +22,15 @@ namespace Start
     {
         private static bool _homeScenesLoaded;
 
-        /// <summary>Points the game at the server's endpoint; the certificate is the one the server presents.</summary>
+        /// <summary>
+        /// Points the game at the server's endpoint, as the environment "local" (the game keeps its login per
+        /// environment, so it finds it again whatever port the server has); the certificate is the one the server
+        /// presents.
+        /// </summary>
         public static void UseServer(string endpoint, X509Certificate2 certificate)
         {
             if (certificate != null) EngineLoop.TrustedCertificates.Add(certificate);
-            var environment = new EnvironmentSelectorService().GetEnvironmentByUrl(endpoint);
+            var environment = new EnvironmentInfo { EnvironmentName = "local", EnvironmentPrefix = "local", EnvironmentApiEndpoint = endpoint };
             typeof(PepeServiceConfiguration)
                 .GetMethod("SetNewConfiguration", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { environment });

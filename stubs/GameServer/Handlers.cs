@@ -9,10 +9,12 @@ using Pepe.Client.Services.Service.Reward.Periodic;
 using Pepe.Client.Services.Service.Prank;
 using Pepe.Client.Services.Service.Quest;
 using Pepe.Client.Services.Service.content;
+using Pepe.Client.Services.Service.Notification;
 using Pepe.Client.Services.Service.Item.Authenticated;
 using Pepe.Client.Services.Service.PlayerItem;
 using Pepe.Client.Services.Service.Title;
 using Pepe.Client.Services.Transport.Account.Authentication.V1.Login;
+using Pepe.Client.Services.Transport.Account.Authentication.V1.Notification;
 using Pepe.Client.Services.Transport.Account.Authentication.V1.Registration;
 using Pepe.Client.Services.Transport.Account.Authentication.V2.Login;
 using Pepe.Client.Services.Transport.Account.Player.V1;
@@ -62,6 +64,14 @@ namespace GameServer
             server.Handle<GetPlayer>(call => new TGetPlayerResponse
             {
                 Player = new TPlayer { PlayerName = call.Player.Name, ActiveTitle = call.Player.ActiveTitle, PlayerRating = Level(call.Player) }
+            });
+
+            server.Handle<NotificationUpdate>(call =>
+            {
+                var request = call.Get<TNotificationUpdateRequest>();
+                call.Player.NotificationsEnabled = request.Enabled;
+                call.Player.PushNotificationToken = request.PushNotificationToken;
+                return null;
             });
 
             // Static data: the game items, the titles, and where each static content archive is.

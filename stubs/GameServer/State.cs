@@ -20,6 +20,9 @@ namespace GameServer
         public string DeviceId;
         public string Name;
         public string ActiveTitle;
+        /// <summary>Whether the player takes push notifications, and the device's token for them.</summary>
+        public bool NotificationsEnabled;
+        public string PushNotificationToken;
         public TListPlayerModelsResponse Models;
         /// <summary>The player's daily, side and event quests (none until the server gives some).</summary>
         public List<TQuestInfo> DailyQuests = new List<TQuestInfo>();
