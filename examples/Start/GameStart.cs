@@ -1,9 +1,10 @@
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using Branevia.Messaging;
+using Branevia.Pepe.Business.Loading;
 using Branevia.Pepe.Business.Management;
 using Branevia.Pepe.Business.Manager.Data;
-using Branevia.Pepe.Common.Util.EnvironmentSelector;
+using Branevia.Pepe.Common.Util.EnvironmentSelector.Data;
 using Branevia.UI.Base;
 using Frictionless;
 using UnityEngine;
@@ -21,21 +22,30 @@ namespace Start
     {
         private static bool _homeScenesLoaded;
 
-        /// <summary>Points the game at the server's endpoint; the certificate is the one the server presents.</summary>
+        /// <summary>
+        /// Points the game at the server's endpoint, as the environment "local" (the game keeps its login per
+        /// environment, so it finds it again whatever port the server has); the certificate is the one the server
+        /// presents.
+        /// </summary>
         public static void UseServer(string endpoint, X509Certificate2 certificate)
         {
             if (certificate != null) EngineLoop.TrustedCertificates.Add(certificate);
-            var environment = new EnvironmentSelectorService().GetEnvironmentByUrl(endpoint);
+            var environment = new EnvironmentInfo { EnvironmentName = "local", EnvironmentPrefix = "local", EnvironmentApiEndpoint = endpoint };
             typeof(PepeServiceConfiguration)
                 .GetMethod("SetNewConfiguration", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { environment });
         }
 
-        /// <summary>Registers the scenes and loads the first one (the age selection where the age gate applies).</summary>
+        /// <summary>
+        /// Registers the scenes and loads the first one (the age selection where the age gate applies). What the
+        /// loading screen shows of the game's progress (each loading step as it starts, each game state once its
+        /// scenes are in) is printed, as there is no screen.
+        /// </summary>
         public static void Launch(bool ageGate)
         {
             _homeScenesLoaded = false;
             MessageRouter.AddListener<SceneFinishedLoadMessage>(OnSceneFinishedLoad);
+            MessageRouter.AddListener<LoadingStepStartedMessage>(OnLoadingStepStarted);
             Scenes.Register(ageGate);
             SceneManager.LoadScene(0);
         }
@@ -62,7 +72,14 @@ namespace Start
 
         private static void OnSceneFinishedLoad(SceneFinishedLoadMessage message)
         {
+            Debug.Log("[Start] game state " + message.NewState + ": its scenes are loaded");
             _homeScenesLoaded = message.NewState == GameState.CityBuilder;
+        }
+
+        private static void OnLoadingStepStarted(LoadingStepStartedMessage message)
+        {
+            if (message.Step is SerialStepComposite || message.Step is ParallelStepComposite) return;
+            Debug.Log("[Start] loading step " + message.Step.GetType().Name);
         }
     }
 }

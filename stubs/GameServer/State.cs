@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Pepe.Client.Services.Transport.Account.Authentication.V1.Login;
+using Pepe.Client.Services.Transport.Data.Player.Item.BattleLog;
 using Pepe.Client.Services.Transport.PlayerModel;
 using Pepe.Client.Services.Transport.quests;
 
@@ -19,6 +20,9 @@ namespace GameServer
         public string DeviceId;
         public string Name;
         public string ActiveTitle;
+        /// <summary>Whether the player takes push notifications, and the device's token for them.</summary>
+        public bool NotificationsEnabled;
+        public string PushNotificationToken;
         public TListPlayerModelsResponse Models;
         /// <summary>The player's daily, side and event quests (none until the server gives some).</summary>
         public List<TQuestInfo> DailyQuests = new List<TQuestInfo>();
@@ -26,6 +30,8 @@ namespace GameServer
         public List<TQuestInfo> EventQuests = new List<TQuestInfo>();
         /// <summary>The crates stolen from the player's bank, by crate id.</summary>
         public Dictionary<string, string> StolenCrates = new Dictionary<string, string>();
+        /// <summary>The battles fought against the player's defense.</summary>
+        public List<TPlayerCompetitivePlayDefenseLogEntry> DefenseLogs = new List<TPlayerCompetitivePlayDefenseLogEntry>();
     }
 
     public sealed class State
