@@ -152,6 +152,8 @@ namespace Branevia.Pepe.Core.PepePlatform
             RegisterService<BaseHomeScreenService>(new HomeScreenServiceOnline(this));
             RegisterService<ISoloStarCrateService>(new SoloStarCrateServiceOnline(this));
             RegisterService<BasePlayerProfileService>(new PlayerProfileServiceOnline(this));
+            RegisterService<Account.Services.IOnlineAccountService>(new Services.Account.Services.OnlineAccountService(this));
+            RegisterService<Account.Services.IFBServiceProvider>(new Account.Services.OnlineFBServiceProvider(this));
 
             // This waits for each service in dictionary order. A service that never reaches Ready
             // stalls start-up forever, and Initialized is then never set.

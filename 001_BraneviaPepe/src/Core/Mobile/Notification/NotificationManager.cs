@@ -94,8 +94,11 @@ namespace Branevia.Pepe.Core.Mobile.Notification
             BraneviaNative.CancelNotification((int)category);
         }
         //----------------------------------------------------------------------
+        // The device's push notification token, as the native plugin hands it over.
+        public string DeviceToken { get; private set; }
         public override void OnDeviceTokenRequestComplete(string token)
         {
+            DeviceToken = token;
         }
         //----------------------------------------------------------------------
         public override void OnNativeError(string error)

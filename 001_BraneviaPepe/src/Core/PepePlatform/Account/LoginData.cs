@@ -20,5 +20,16 @@ namespace Branevia.Pepe.Core.PepePlatform.Account
                    lData.Password == Password &&
                    lData.SocialData.SocialId == SocialData.SocialId;
         }
+
+        // The account storage (IAccountDataProvider) holds Services.Account.LoginData, which keeps only whether a social account is bound.
+        public static implicit operator PepePlatform.Services.Account.LoginData(LoginData l)
+        {
+            return new PepePlatform.Services.Account.LoginData { Owner = l.Owner, Login = l.Login, Password = l.Password, SocialLoginBound = !string.IsNullOrEmpty(l.SocialData.SocialId) };
+        }
+
+        public static implicit operator LoginData(PepePlatform.Services.Account.LoginData l)
+        {
+            return new LoginData { Owner = l.Owner, Login = l.Login, Password = l.Password };
+        }
     }
 }

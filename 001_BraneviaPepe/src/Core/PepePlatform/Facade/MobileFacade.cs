@@ -1,4 +1,5 @@
 using Branevia.Pepe.Core.Mobile.Notification;
+using Branevia.Pepe.Core.Mobile.Social;
 using Branevia.Pepe.Core.Storage.PersistenceServices;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
@@ -42,6 +43,21 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
             PlayerLevel = playerLevel;
             PlayerHasAccountToRecover = true;
         }
+
+        // The platform sign-ins (Google Play, Game Center) that the online account service logs in and binds with.
+        private readonly GooglePlaySocial _googlePlaySocial = new GooglePlaySocial();
+        private readonly GameCenterSocial _gameCenterSocial = new GameCenterSocial();
+
+        public ESocialConnectionState ConnectionState => _googlePlaySocial.ConnectionState;
+        public string GetGoogleUserId() => _googlePlaySocial.UserId;
+        public string GetGoogleAccessToken() => _googlePlaySocial.AccessToken;
+        public void GenerateNewAccessToken(System.Action<bool> callback) => _googlePlaySocial.GenerateNewAccessToken(callback);
+        public string GetAppleUserId() => _gameCenterSocial.GetUserId();
+        public string GetAppleSalt() => _gameCenterSocial.GetSalt();
+        public string GetAppleSignature() => _gameCenterSocial.GetSignature();
+        public long GetAppleTimestamp() => _gameCenterSocial.GetTimestamp();
+        public string GetApplePublicKeyUrl() => _gameCenterSocial.GetPublicKeyUrl();
+        public string GetDeviceToken() => _notificationManager.DeviceToken;
 
 
         public bool EnableSound

@@ -30,7 +30,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Account.Services
 
         public override void Initialize()
         {
-
+            Status = EStatus.Ready;
         }
 
         public override void AfterInitialize()

@@ -168,7 +168,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Account.Workers
 
                         // Either result continues to TryInternalLogin; a read failure only sets
                         // _failedInternal so the cloud login is tried next.
-                        AccountServiceFactory.Instance.GetInternalProvider().GetLogin(delegate(LoginData loginData)
+                        AccountServiceFactory.Instance.GetInternalProvider().GetLogin(delegate(PepePlatform.Services.Account.LoginData loginData)
                         {
                             _failedInternal = false;
                             _internalLoginData = loginData;
@@ -299,7 +299,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Account.Workers
                     }
                 case EInitializationInternalState.GetCloudLogin:
                     {
-                        AccountServiceFactory.Instance.GetCloudProvider().GetLogin(delegate(LoginData loginData)
+                        AccountServiceFactory.Instance.GetCloudProvider().GetLogin(delegate(PepePlatform.Services.Account.LoginData loginData)
                         {
                             _cloudLoginData = loginData;
                             InitializeNextStep(EInitializationInternalState.TrySaveInternalFromCloud);

@@ -22,13 +22,14 @@ using UnityEngine;
 using ESocialConnectionState = Branevia.Pepe.Core.Mobile.Social.ESocialConnectionState;
 using MobileFacade = Branevia.Pepe.Core.PepePlatform.Facade.MobileFacade;
 using SocialData = Branevia.Pepe.Core.PepePlatform.Account.SocialData;
-using LoginData = Branevia.Pepe.Core.PepePlatform.Account.LoginData;
 using DeviceType = Branevia.Pepe.Core.PepePlatform.Services.UserDevice.DeviceType;
 using DebugLog = Branevia.Util.DebugLog;
 using ELogCategory = Branevia.Util.ELogCategory;
 
 namespace Branevia.Pepe.Core.PepePlatform.Services.Account.Services
 {
+    using LoginData = Branevia.Pepe.Core.PepePlatform.Account.LoginData;
+
     public class OnlineAccountService : Branevia.Pepe.Core.PepePlatform.Account.Services.IOnlineAccountService
     {
         private BaseServiceError _lastError;
@@ -45,6 +46,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Account.Services
         public override void Initialize()
         {
             _mobile = ServiceFactory.Instance.Resolve<MobileFacade>();
+            Status = EStatus.Ready;
+        }
+
+        public override void AfterInitialize()
+        {
         }
 
         private void SendErrorCallback(ErrorResponse error, Action<BaseServiceError> errorCallback)
@@ -204,8 +210,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Account.Services
 
         private void OnUnbindSuccess(LoginData loginData, Action<LoginData> onUnbindSuccess)
         {
-            // The social fields are cleared in place on the caller's LoginData object, not on a
-            // copy. Every holder of that instance sees the unbound state.
+            // LoginData is a value: the social fields are cleared on this copy, which the callback
+            // receives; the caller's own copy keeps them.
             loginData.SocialData.SocialId = string.Empty;
             loginData.SocialData.AccessToken = string.Empty;
             onUnbindSuccess(loginData);
