@@ -1,3 +1,5 @@
+// BinaryFormatter is obsolete on .NET (SYSLIB0011) and throws there since .NET 9; nothing in the build encrypts with this cipher.
+#pragma warning disable SYSLIB0011
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Cryptography;
