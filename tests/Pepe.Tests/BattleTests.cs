@@ -6,6 +6,7 @@ using Branevia.Pepe.Battle.DataImport.Json;
 using Branevia.Pepe.Battle.Flow;
 using Branevia.Pepe.Battle.Flow.Events;
 using Branevia.Pepe.Battle.Model;
+using Branevia.Pepe.Business.Gameplay.NewPrank.DataImport;
 using Xunit;
 
 namespace Pepe.Tests
@@ -13,23 +14,13 @@ namespace Pepe.Tests
     public class BattleTests
     {
         /// <summary>
-        /// Reads JSON with the engine's JsonUtility, as the program's UnityJsonParserWrapper does
-        /// (that class joins the build with PrankDataProviderFactory.cs, which waits for the static
-        /// content managers).
-        /// </summary>
-        private class JsonUtilityParser : IJsonParser
-        {
-            public T FromJson<T>(string json) => UnityEngine.JsonUtility.FromJson<T>(json);
-        }
-
-        /// <summary>
         /// The battle data the program ships, read the way PrankDataProviderFactory reads it.
         /// </summary>
         private static JsonPrankDataProvider LoadBattleData()
         {
             string folder = Path.Combine(FindRepositoryRoot(), "001_BraneviaPepe", "StreamingAssets");
             return new JsonPrankDataProvider(Path.Combine(folder, "PrankStatsData", "Content", "temp_combat_attributes_v2.json"),
-                Path.Combine(folder, "PrankSkillsData", "Content") + Path.DirectorySeparatorChar, new JsonUtilityParser());
+                Path.Combine(folder, "PrankSkillsData", "Content") + Path.DirectorySeparatorChar, UnityJsonParserWrapper.Instance);
         }
 
         private static string FindRepositoryRoot()
