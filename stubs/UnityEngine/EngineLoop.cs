@@ -64,7 +64,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Certificates that HTTPS requests trust as roots besides the system's (kept through Reset).</summary>
+        /// <summary>Certificates that HTTPS requests trust as roots besides the system's (Reset empties it).</summary>
         public static readonly System.Security.Cryptography.X509Certificates.X509Certificate2Collection TrustedCertificates =
             new System.Security.Cryptography.X509Certificates.X509Certificate2Collection();
 
@@ -130,6 +130,7 @@ namespace UnityEngine
             PlayerPrefs.ResetCache();
             Resources.ResetAll();
             Purchasing.UnityPurchasing.TestPurchasesArePaid = false;
+            TrustedCertificates.Clear();
         }
 
         /// <summary>Runs <paramref name="action"/> on the frame loop at the start of the next frame (safe from any thread).</summary>
