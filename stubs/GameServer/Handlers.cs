@@ -94,7 +94,7 @@ namespace GameServer
 
             // The player's models.
             server.Handle<ListPlayerModels>(call => call.Player.Models);
-            server.Handle<ListSharedModels>(call => new TListSharedModelsResponse());
+            server.Handle<ListSharedModels>(call => call.Player.SharedModels);
 
             // The player's campaigns: each campaign of the game items, with the stars the player has earned in it.
             server.Handle<ListCoreCampaigns>(call =>

@@ -6,6 +6,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Pepe.Client.Services.Transport.Account.Authentication.V1.Login;
 using Pepe.Client.Services.Transport.Data.Player.Item.BattleLog;
+using Pepe.Client.Services.Transport.Model;
 using Pepe.Client.Services.Transport.PlayerModel;
 using Pepe.Client.Services.Transport.quests;
 
@@ -24,6 +25,8 @@ namespace GameServer
         public bool NotificationsEnabled;
         public string PushNotificationToken;
         public TListPlayerModelsResponse Models;
+        /// <summary>The shared models (crates shared with the player's alliance) that the player sees.</summary>
+        public TListSharedModelsResponse SharedModels = new TListSharedModelsResponse();
         /// <summary>The player's daily, side and event quests (none until the server gives some).</summary>
         public List<TQuestInfo> DailyQuests = new List<TQuestInfo>();
         public List<TQuestInfo> SideQuests = new List<TQuestInfo>();
