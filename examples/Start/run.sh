@@ -4,8 +4,8 @@
 # Arguments go to the start (e.g. --age-gate, --seconds 60). The server's log goes to run/gameserver.log.
 set -euo pipefail
 cd "$(dirname "$0")/../.."
-dotnet build stubs/GameServer/GameServer.csproj -nologo -v q -clp:ErrorsOnly
-dotnet build examples/Start/Start.csproj -nologo -v q -clp:ErrorsOnly
+dotnet build stubs/GameServer/GameServer.csproj -nologo -v q "-clp:ErrorsOnly;NoSummary"
+dotnet build examples/Start/Start.csproj -nologo -v q "-clp:ErrorsOnly;NoSummary"
 mkdir -p run
 rm -f run/gameserver.pem run/gameserver.log
 dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll 0 --cert run/gameserver.pem > run/gameserver.log 2>&1 &
