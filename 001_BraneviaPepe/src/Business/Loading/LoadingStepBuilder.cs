@@ -122,6 +122,7 @@ namespace Branevia.Pepe.Business.Loading
                     _mobileFacade,
                     ServiceFactory.Instance
                 ),
+                new InitializeNotificationBadgeManager(_messageRouter, _gameItemFacade, _inventoryFacade, ServiceFactory.Instance),
                 new InitializeAdvertisementManager(_messageRouter, _advertisementManager),
                 new PreloadScenes(_messageRouter, _pepeSceneManager,  _tutorialFacade, _homeScreenAssetPreloader, _pepeStateManager ))
                 ;
@@ -130,6 +131,7 @@ namespace Branevia.Pepe.Business.Loading
             // preloaded only after the account and bundles are ready.
             var parallelVerifications = new SerialStepComposite(_messageRouter,
                 new CheckInternetConnection(_messageRouter, _connectionStatus),
+                new CheckPlayerAge(_messageRouter, ServiceFactory.Instance.Resolve<AgeSelectionFacade>()),
                 new InitializeStaticContent(_messageRouter, _pepeStaticContentManager),
                 new UpdateStaticContent(_messageRouter, _pepeStaticContentManager),
                 new InitializeLocalization(_messageRouter),
