@@ -25,10 +25,15 @@ namespace UnityEngine
         public UnityException(string message, Exception innerException) : base(message, innerException) { }
     }
 
-    /// <summary>Writes to the console: Log and LogWarning to standard output, LogError and LogException to standard error.</summary>
+    /// <summary>
+    /// Writes to the console: Log and LogWarning to standard output, LogError and LogException to standard error, the
+    /// process's own streams, so that a game that redirects Console into the log doesn't get each line back.
+    /// </summary>
     public static class Debug
     {
         static readonly object consoleLock = new object();
+        static readonly System.IO.TextWriter standardOutput = new System.IO.StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true };
+        static readonly System.IO.TextWriter standardError = new System.IO.StreamWriter(Console.OpenStandardError()) { AutoFlush = true };
 
         public static bool isDebugBuild => true;
 
@@ -39,14 +44,14 @@ namespace UnityEngine
                 switch (type)
                 {
                     case LogType.Log:
-                        Console.Out.WriteLine(message);
+                        standardOutput.WriteLine(message);
                         break;
                     case LogType.Warning:
-                        Console.Out.WriteLine("Warning: " + message);
+                        standardOutput.WriteLine("Warning: " + message);
                         break;
                     default:
-                        Console.Error.WriteLine(type + ": " + message);
-                        if (type == LogType.Exception && !string.IsNullOrEmpty(stackTrace)) Console.Error.WriteLine(stackTrace);
+                        standardError.WriteLine(type + ": " + message);
+                        if (type == LogType.Exception && !string.IsNullOrEmpty(stackTrace)) standardError.WriteLine(stackTrace);
                         break;
                 }
             }
