@@ -244,10 +244,9 @@ namespace UnityEngine.SocialPlatforms
 
 namespace UnityEngine.U2D
 {
-    /// <summary>An atlas with no file: every sprite in it is a blank placeholder.</summary>
+    /// <summary>An atlas with no file.</summary>
     public class SpriteAtlas : Object
     {
-        public Sprite GetSprite(string name) => (Sprite)Resources.Placeholder(typeof(Sprite), name);
     }
 }
 
@@ -273,13 +272,9 @@ namespace UnityEngine.Profiling
 
 namespace UnityEngine.Assertions
 {
-    /// <summary>As in a development build: a failed assertion is logged (LogAssertion), not thrown.</summary>
+    /// <summary>The game imports this namespace and calls none of its members.</summary>
     public static class Assert
     {
-        public static void IsTrue(bool condition, string message)
-        {
-            if (!condition) Debug.LogAssertion("Value was False\n" + message);
-        }
     }
 }
 

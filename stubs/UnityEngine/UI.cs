@@ -719,13 +719,6 @@ namespace UnityEngine.UI
 
         public void ActivateInputField() => focused = IsActive() && IsInteractable();
 
-        public void DeactivateInputField()
-        {
-            if (!focused) return;
-            focused = false;
-            m_OnEndEdit.Invoke(m_Text);
-        }
-
     }
 
     public class Dropdown : Selectable, IPointerClickHandler
