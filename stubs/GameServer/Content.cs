@@ -8,6 +8,7 @@ using System.Text;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Tar;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Pepe.Client.Services.Transport.Data.Game.Item.Title;
 using Pepe.Client.Services.Transport.Model;
 using Pepe.Client.Services.Transport.PlayerModel;
@@ -15,9 +16,11 @@ using Pepe.Client.Services.Transport.PlayerModel;
 namespace GameServer
 {
     /// <summary>
-    /// The data folder (stubs/GameServer/data): <c>game-items.json</c> (the game items, a TListModelsResponse),
+    /// The data folder (stubs/GameServer/data): <c>game-items.json</c> (the game items, a TListModelsResponse, with
+    /// the files of <c>game-items/</c>, one per area, merged in),
     /// <c>game-titles.json</c> (the player titles, a TListGameTitleResponse),
-    /// <c>new-player.json</c> (the models of a newly registered player, a TListPlayerModelsResponse), and
+    /// <c>new-player.json</c> (the models of a newly registered player, a TListPlayerModelsResponse, with the files of
+    /// <c>new-player/</c> merged in), and
     /// <c>content.json</c>, which names for each static content type (TEGameContentType) the CDN folder the game
     /// fetches it from and the folder of its files (relative to the data folder, so that the battle's own files under
     /// 001_BraneviaPepe/StreamingAssets are served where they are), or the one file of it. Each archive is the folder's
@@ -44,8 +47,8 @@ namespace GameServer
         {
             _folder = folder;
             _types = Read<Dictionary<string, ContentType>>("content.json");
-            GameItems = Read<TListModelsResponse>("game-items.json");
-            GameItems.DataModelVersion = Hash(File.ReadAllBytes(Path.Combine(_folder, "game-items.json")));
+            GameItems = ReadMerged<TListModelsResponse>("game-items");
+            GameItems.DataModelVersion = Hash(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(GameItems)));
             Titles = Read<TListGameTitleResponse>("game-titles.json");
         }
 
@@ -57,7 +60,7 @@ namespace GameServer
         /// <summary>The models of a new player, read afresh for each one.</summary>
         public TListPlayerModelsResponse NewPlayer()
         {
-            return Read<TListPlayerModelsResponse>("new-player.json");
+            return ReadMerged<TListPlayerModelsResponse>("new-player");
         }
 
         /// <summary>The content types (TEGameContentType names) that the data folder holds.</summary>
@@ -127,6 +130,27 @@ namespace GameServer
 
             _archives[type] = bytes.ToArray();
             _versions[type] = Hash(hashed.ToArray());
+        }
+
+        /// <summary>
+        /// &lt;name&gt;.json merged with each file of the folder &lt;name&gt;/ (one per area of the game, in the order
+        /// of their names): their lists are joined, their other fields set.
+        /// </summary>
+        private T ReadMerged<T>(string name)
+        {
+            JObject merged = JObject.Parse(File.ReadAllText(Path.Combine(_folder, name + ".json")));
+            string parts = Path.Combine(_folder, name);
+            if (Directory.Exists(parts))
+            {
+                foreach (string part in Directory.GetFiles(parts, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+                {
+                    merged.Merge(JObject.Parse(File.ReadAllText(part)), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Concat });
+                }
+            }
+
+            T value = merged.ToObject<T>();
+            Complete(value);
+            return value;
         }
 
         private T Read<T>(string file)

@@ -32,6 +32,7 @@ using Pepe.Client.Services.Transport.Data.Player.Item.Reward.Periodic;
 using Pepe.Client.Services.Transport.Data.Player.Persisted.Battle;
 using Pepe.Client.Services.Transport.PlayerModel;
 using Pepe.Client.Services.Transport.Quests;
+using Pepe.Client.Services.Transport.Simple;
 using Pepe.Client.Services.Transport.quests;
 
 namespace GameServer
@@ -95,6 +96,27 @@ namespace GameServer
             // The player's models.
             server.Handle<ListPlayerModels>(call => call.Player.Models);
             server.Handle<ListSharedModels>(call => call.Player.SharedModels);
+            server.Handle<ListPlayerModelsByIds>(call =>
+            {
+                var models = new TListPlayerModelsResponse();
+                foreach (string id in call.Get<TListPlayerModelsByIdsRequest>().PlayerModelIds ?? new List<string>())
+                {
+                    object item = Models.PlayerItem(call.Player, id);
+                    if (item != null) Models.List(models, item.GetType(), true).Add(item);
+                }
+
+                return models;
+            });
+            server.Handle<UpdatePlayerModelClientData>(call =>
+            {
+                var request = call.Get<TUpdatePlayerItemClientDataRequest>();
+                object item = Models.PlayerItem(call.Player, request.PlayerItemId);
+                if (item == null) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "no player item " + request.PlayerItemId);
+                Models.Set(item, "ClientData", request.ClientData);
+                call.Changed(item);
+                return new TBoolean { Value = true };
+            });
+            Recipes.Register(server);
 
             // The player's campaigns: each campaign of the game items, with the stars the player has earned in it.
             server.Handle<ListCoreCampaigns>(call =>
@@ -143,8 +165,7 @@ namespace GameServer
                 if (type == null) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "no periodic reward " + typeId);
                 TPeriodicReward reward = type.PeriodicReward;
                 Account player = call.Player;
-                player.Models.ScheduledPeriodicRewardListResponse = player.Models.ScheduledPeriodicRewardListResponse ?? new TListScheduledPeriodicRewardResponse();
-                List<TScheduledPeriodicReward> schedules = player.Models.ScheduledPeriodicRewardListResponse.ScheduledPeriodicRewardList;
+                var schedules = (List<TScheduledPeriodicReward>)Models.List(player.Models, typeof(TScheduledPeriodicReward), true);
                 TScheduledPeriodicReward schedule = schedules.Find(r => r.ItemId == typeId);
                 TPlayerToken token = Token(player, reward.ItemId);
                 long now = state.Now();

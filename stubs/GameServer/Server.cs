@@ -21,6 +21,7 @@ using Pepe.Client.Services.Common.Model.Response;
 using Pepe.Client.Services.Transport.error;
 using Pepe.Client.Services.Transport.Model;
 using Pepe.Client.Services.Transport.PlayerModel;
+using Thrift.Collections;
 using Thrift.Protocol;
 
 namespace GameServer
@@ -50,12 +51,30 @@ namespace GameServer
         public TBase Body;
         public string AccessToken;
         public Account Player;
+        public Server Server;
         /// <summary>The player models that the call changed, sent back beside the answer.</summary>
         public TListPlayerModelsResponse Modified;
+        /// <summary>The player items that the call removed, by id.</summary>
+        public List<string> Removed = new List<string>();
 
         public T Get<T>() where T : class, new()
         {
             return Body as T ?? new T();
+        }
+
+        /// <summary>Sends the player item back among the changed models (once, however often it changes).</summary>
+        public void Changed(object playerItem)
+        {
+            Modified = Modified ?? new TListPlayerModelsResponse();
+            System.Collections.IList list = Models.List(Modified, playerItem.GetType(), true);
+            if (!list.Contains(playerItem)) list.Add(playerItem);
+        }
+
+        /// <summary>Removes the player item from the player's models, and tells the client so.</summary>
+        public void Remove(object playerItem)
+        {
+            Models.List(Player.Models, playerItem.GetType(), true).Remove(playerItem);
+            Removed.Add(Models.Id(playerItem));
         }
     }
 
@@ -168,7 +187,7 @@ namespace GameServer
 
             lock (_lock)
             {
-                var call = new Call { Path = path, AccessToken = token };
+                var call = new Call { Path = path, AccessToken = token, Server = this };
                 try
                 {
                     if (entry.Body != null) call.Body = (TBase)ThriftCodec.Deserialize(entry.Body, body);
@@ -181,6 +200,7 @@ namespace GameServer
                     // The envelope always carries the models the call changed, empty when it changed none.
                     envelope.ModifiedPlayerModels = call.Modified ?? new TListPlayerModelsResponse();
                     envelope.ModifiedSharedModels = new TListSharedModelsResponse();
+                    envelope.RemovedItemsIds = new THashSet<string>(call.Removed);
                     Content.Complete(envelope);
                     State.Save();
                     Log("POST " + path + " -> 200");
@@ -193,6 +213,12 @@ namespace GameServer
                     status = error.Status;
                     if (error.Status != ErrorResponse.CustomErrorCode) return null;
                     return ThriftCodec.Serialize(new ErrorResponse { customError = new TCustomError { Type = error.Type, Info = error.Message } });
+                }
+                catch (Exception error)
+                {
+                    Log("POST " + path + " -> 500 " + error);
+                    status = 500;
+                    return null;
                 }
             }
         }
