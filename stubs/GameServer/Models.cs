@@ -22,6 +22,9 @@ namespace GameServer
     {
         private static readonly Random Random = new Random();
 
+        /// <summary>How a game item of a kind that no player list holds is given (its amount added where the area keeps it), by its struct.</summary>
+        public static readonly Dictionary<Type, Func<Call, object, int, object>> Givers = new Dictionary<Type, Func<Call, object, int, object>>();
+
         /// <summary>Every game item of the data, of every kind.</summary>
         public static IEnumerable<object> GameItems(Content content)
         {
@@ -90,6 +93,9 @@ namespace GameServer
         /// </summary>
         public static object Give(Call call, string itemId, int amount)
         {
+            object gameItem = GameItem(call.Server.Content, itemId);
+            Func<Call, object, int, object> giver;
+            if (gameItem != null && Givers.TryGetValue(gameItem.GetType(), out giver)) return giver(call, gameItem, amount);
             Type kind = PlayerKind(call.Server.Content, itemId);
             if (kind == null) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "no game item " + itemId);
             bool each = kind.GetProperty("CoordX") != null || kind.GetProperty("CrateState") != null;

@@ -142,6 +142,7 @@ namespace Branevia.Pepe.Core.PepePlatform
             RegisterService<IDailyGoalsService>(new DailyGoalsServiceOnline(this));
             RegisterService<BaseCrateDeliveryService>(new CrateDeliveryServiceOnline(this));
             RegisterService<CharacterTaskService>(new CharacterTaskService(this));
+            RegisterService<Mission.IMissionService>(new Mission.OnlineMissionService(this));
             RegisterService<BaseMatchmakingService>(new MatchmakingServiceOnline(this));
             RegisterService<IRevengeService>(new Services.Revenge.RevengeServiceOnline(this));
             RegisterService<IPeriodicReward>(new PeriodicRewardOnline(this));

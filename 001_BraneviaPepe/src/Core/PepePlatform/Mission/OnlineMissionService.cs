@@ -31,10 +31,12 @@ namespace Branevia.Pepe.Core.PepePlatform.Mission
 		public override void Initialize()
 		{
 			Initialized = true;
+			Status = EStatus.Ready;
 		}
 
 		public override void AfterInitialize()
 		{
+			AnalyticsInitComplete = AnalyticsInitSuccess = true;
 		}
 
 		/// <summary>
