@@ -43,7 +43,8 @@ namespace UnityEngine
     /// Resources.Load(path) reads <c>001_BraneviaPepe/Resources/&lt;path&gt;.json</c> (the folder is found by walking up from the
     /// current directory and from the program's directory): a ScriptableObject type gets a new instance filled by JsonUtility,
     /// a TextAsset the file's text (also from .txt, .bytes, .xml, .csv). Art (Sprite, Texture, GameObject, AnimationClip,
-    /// Material, AudioClip...) has no file: it is a blank placeholder object. The same path and type give the same object.
+    /// Material, AudioClip...) has no file: it is a blank placeholder object, which a ScriptableObject's file names by its
+    /// path where the asset refers to it. The same path and type give the same object.
     /// Load(path) without a type: a .json file whose top-level "m_Script" names a ScriptableObject type, or whose file name
     /// (without spaces) is such a type's name, is that type; any other file is a TextAsset.
     /// </summary>
@@ -120,9 +121,24 @@ namespace UnityEngine
         static Object FromJsonFile(string file, Type type, string name)
         {
             string json = File.ReadAllText(file);
-            ScriptableObject so = ScriptableObject.CreateInstance(type, o => JsonUtility.FromJsonOverwrite(json, o));
+            ScriptableObject so = ScriptableObject.CreateInstance(type, o =>
+            {
+                JsonUtility.FromJsonOverwrite(json, o);
+                ArtReferences(json, o);
+            });
             so.name = name;
             return so;
+        }
+
+        /// <summary>An asset's reference to art is the art's path in its file (a string where the field holds art).</summary>
+        static void ArtReferences(string json, object asset)
+        {
+            foreach (JProperty property in JObject.Parse(json).Properties())
+            {
+                FieldInfo field = asset.GetType().GetField(property.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field != null && property.Value.Type == JTokenType.String && Array.Exists(ArtTypes, art => art.IsAssignableFrom(field.FieldType)))
+                    field.SetValue(asset, Load((string)property.Value, field.FieldType));
+            }
         }
 
         static Type ScriptTypeOf(string file, string name)

@@ -127,7 +127,8 @@ namespace Branevia.Pepe.Common.MVVM
         }
 
         /// <summary>
-        /// Called once, when the UI state machine has found all of its views.
+        /// Called once, when the UI has started: the UI's root view model (UIViewModel) calls it on every view model
+        /// below it, hidden ones too.
         /// </summary>
         public virtual void OnUiInitialized()
         {

@@ -36,7 +36,7 @@ namespace Branevia.UI.Base
         private readonly Dictionary<int, object> _layerContexts = new Dictionary<int, object>();
         private readonly List<ViewConfiguration> _views = new List<ViewConfiguration>();
         private readonly HashSet<ViewConfiguration> _shownViews = new HashSet<ViewConfiguration>();
-        private bool _initialized;
+        private bool _viewsAwake;
 
         /// <summary>
         /// Every known state and its layer.
@@ -91,18 +91,18 @@ namespace Branevia.UI.Base
 
         protected virtual void Start()
         {
-            RegisterNewViews();
-            if (!_initialized)
+            // Every object of the scene is awake before any starts, the views too (their view models listen from
+            // Awake while hidden): from here on, a view that no current state shows is hidden.
+            _viewsAwake = true;
+            foreach (ViewConfiguration view in _views)
             {
-                _initialized = true;
-                for (int i = 0; i < _views.Count; i++)
+                if (view != null && !_shownViews.Contains(view))
                 {
-                    foreach (ViewModel viewModel in _views[i].GetComponentsInChildren<ViewModel>(true))
-                    {
-                        viewModel.OnUiInitialized();
-                    }
+                    view.gameObject.SetActive(false);
                 }
             }
+
+            RegisterNewViews();
         }
 
         protected virtual void OnDestroy()
@@ -284,7 +284,7 @@ namespace Branevia.UI.Base
 
         /// <summary>
         /// Takes in the states and views found below this object that are not known yet; a new
-        /// view stays hidden until a state shows it.
+        /// view stays hidden until a state shows it (the scene's own views once they are awake, at Start).
         /// </summary>
         private void RegisterNewViews()
         {
@@ -312,7 +312,7 @@ namespace Branevia.UI.Base
                     _shownViews.Add(view);
                     view.gameObject.SetActive(true);
                 }
-                else
+                else if (_viewsAwake)
                 {
                     view.gameObject.SetActive(false);
                 }
