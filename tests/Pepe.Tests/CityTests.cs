@@ -1,21 +1,28 @@
+using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Entities;
 using Branevia.Pepe.Business.Gameplay.Inventory;
+using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
+using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.BuildingUpgrade;
+using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.CityPrizes;
 using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.UI.Base;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Player.Config.Account.Progression;
 using Pepe.Client.Services.Transport.Data.Player.Item.Mission.Action;
 using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.House;
+using UnityEngine;
 using Xunit;
 
 namespace Pepe.Tests
 {
     /// <summary>
-    /// The city builder: houses bought, moved and upgraded (through the facade calls that CityEdit and the building
-    /// upgrade screen make: the placement's preview needs the buildings' art), the player's level up, and a
-    /// character's task in its house.
+    /// The city builder: houses bought and moved (through the facade calls that CityEdit's confirm makes: the
+    /// placement's preview needs the buildings' art) and upgraded from the upgrade screen, the player's level up, and a
+    /// character's task in its house (through the task system that the task view's buttons call).
     /// </summary>
     [Collection("Engine")]
     public class CityTests : IClassFixture<GameFixture>
@@ -65,21 +72,33 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void UpgradeBuildingAsTheUpgradeScreenCallsIt_RaisesTheHouse_AndItsXpPastTheLevelsNeedLevelsThePlayerUp()
+        public void TheUpgradeScreensUpgradeOfTheSelectedHouse_RaisesIt_AndItsXpPastTheLevelsNeedLevelsThePlayerUp()
         {
             var house = (PlayerItemBuildingHouse)_inventory.GetItem("house_brawler");
             int serverCoins = Coins();
+            ServiceFactory.Instance.Resolve<CityFacade>().SelectCityItemByGameItemId("house_brawler");
+            UIManager.Instance.ChangeState("BUILDING_SELECTED", false, true);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_SELECTED")));
+            View<BuildingSelectedViewModel>().OpenUpgradeScreen();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_UPGRADE")));
+            var upgrade = View<BuildingUpgradeViewModel>();
+            Assert.True(upgrade.CanUpgrade.Value);
 
-            Assert.True(_inventory.UpgradeBuilding(house.PlayerItemId));
+            upgrade.UpgradeBuilding();
+            Assert.False(upgrade.CanUpgrade.Value);
             Assert.False(_inventory.UpgradeBuilding(house.PlayerItemId));
 
-            Assert.True(_game.RunUntil(() => _game.Messages.OfType<LevelUpMessage>().Any()), "no LevelUpMessage");
-            Assert.Equal(2, house.Level);
+            Assert.True(_game.RunUntil(() => house.Level == 2));
             Assert.Equal(2, Houses().Single(h => h.Id == house.PlayerItemId).Level);
             Assert.Equal(serverCoins - 200, Coins());
+            UIManager.Instance.ChangeState("HOME");
+            Assert.True(_game.RunUntil(() => _game.Messages.OfType<LevelUpMessage>().Any()), "no LevelUpMessage");
             TPlayerAccountProgression progression = _game.Player.Models.PlayerAccountProgressionListResponse.PlayerAccountProgressionList.Single();
             Assert.Equal((2, 50), (progression.Level, progression.CurrentLevelExperience));
             Assert.Equal(2, _game.Messages.OfType<LevelUpMessage>().Single().Experience.Level);
+            Assert.Contains("LEVEL_UP_POPUP", UIManager.Instance.CurrentStates);
+            Assert.Equal("2", View<LevelUpPopupViewModel>().Level.Value);
+            Assert.True(View<LevelUpPopupViewModel>().ContinueTrigger.Value);
             Assert.Equal(2, _inventory.PlayerExperience.Level);
             Assert.False(_inventory.PlayerLevelUp(_inventory.GetItem("account_progression")));
         }
@@ -112,19 +131,24 @@ namespace Pepe.Tests
             Assert.Contains(_game.Messages.OfType<CharacterRewardDropMessage>(), m => m.CharacterId == "hero_brawler");
         }
 
+        private static T View<T>() where T : Component
+        {
+            return UIManager.Instance.GetComponentInChildren<T>(true);
+        }
+
         private int Coins()
         {
             return _game.Player.Models.PlayerCurrencyListResponse.PlayerCurrencyList.Single(c => c.ItemId == "coins").Quantity;
         }
 
-        private System.Collections.Generic.List<TPlayerHouse> Houses()
+        private List<TPlayerHouse> Houses()
         {
             return _game.Player.Models.PlayerHouseListResponse.PlayerHouseList;
         }
 
-        private System.Collections.Generic.List<TPlayerAction> Actions()
+        private List<TPlayerAction> Actions()
         {
-            return _game.Player.Models.PlayerActionListResponse?.PlayerActionList ?? new System.Collections.Generic.List<TPlayerAction>();
+            return _game.Player.Models.PlayerActionListResponse?.PlayerActionList ?? new List<TPlayerAction>();
         }
     }
 }
