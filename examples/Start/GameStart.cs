@@ -24,8 +24,8 @@ namespace Start
 
         /// <summary>
         /// Points the game at the server's endpoint, as the environment "local" (the game keeps its login per
-        /// environment, so it finds it again whatever port the server has); the certificate is the one the server
-        /// presents.
+        /// environment, so it finds it again whatever port the server has), and the maker's analytics at the same
+        /// server; the certificate is the one the server presents.
         /// </summary>
         public static void UseServer(string endpoint, X509Certificate2 certificate)
         {
@@ -34,6 +34,11 @@ namespace Start
             typeof(PepeServiceConfiguration)
                 .GetMethod("SetNewConfiguration", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { environment });
+            // The maker's analytics is served by the game server stand-in too. Its key forms the host of the analytics
+            // URLs ("https://" + key + path), so the key is the server's host and port, and the paths the stand-in's.
+            JsonUtility.FromJsonOverwrite("{\"_titanKey\":\"" + new System.Uri(endpoint).Authority +
+                "\",\"_analyticsRegistrarUri\":\"/analytics/register\",\"_analyticsEventsUri\":\"/analytics/events\"}",
+                Cymetec.CymetecPlatformConfig.LoadFromResources());
         }
 
         /// <summary>

@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using Branevia.Pepe.Common.AssetFileSystem;
+using Branevia.Pepe.Common.FileManagement.GameContent.Bundles;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Tar;
 using Newtonsoft.Json;
@@ -25,7 +27,10 @@ namespace GameServer
     /// fetches it from and the folder of its files (relative to the data folder, so that the battle's own files under
     /// 001_BraneviaPepe/StreamingAssets are served where they are), or the one file of it. Each archive is the folder's
     /// files as a .tgz (or the file gzipped), its version a hash of them; the game downloads it from
-    /// cdn/&lt;CDN folder&gt;/&lt;version&gt;/&lt;path of the file name the game gives it&gt;.
+    /// cdn/&lt;CDN folder&gt;/&lt;version&gt;/&lt;path of the file name the game gives it&gt;. A type whose one file is
+    /// the bundle list (a BundleEntryListContainer) names in <c>Files</c> the folder of the bundles: the list is served
+    /// with each entry's size and integrity check (the file's CRC32, as the client checks it) taken from its file, and
+    /// each listed bundle at cdn/&lt;CDN folder&gt;/&lt;version&gt;/&lt;platform&gt;/&lt;its LocalPath&gt;.
     /// </summary>
     public sealed class Content
     {
@@ -36,12 +41,14 @@ namespace GameServer
             public string Cdn;
             public string Folder;
             public string File;
+            public string Files;
         }
 
         private readonly string _folder;
         private readonly Dictionary<string, ContentType> _types;
         private readonly Dictionary<string, byte[]> _archives = new Dictionary<string, byte[]>(StringComparer.Ordinal);
         private readonly Dictionary<string, string> _versions = new Dictionary<string, string>(StringComparer.Ordinal);
+        private readonly Dictionary<string, HashSet<string>> _listed = new Dictionary<string, HashSet<string>>(StringComparer.Ordinal);
 
         public Content(string folder)
         {
@@ -76,12 +83,17 @@ namespace GameServer
             return _versions[type];
         }
 
-        /// <summary>The archive that the CDN path (&lt;CDN folder&gt;/&lt;version&gt;/&lt;file&gt;) names, or null.</summary>
+        /// <summary>
+        /// The archive that the CDN path (&lt;CDN folder&gt;/&lt;version&gt;/&lt;file&gt;) names, or the listed bundle
+        /// (&lt;CDN folder&gt;/&lt;version&gt;/&lt;platform&gt;/&lt;LocalPath&gt;), or null.
+        /// </summary>
         public byte[] Archive(string cdnPath)
         {
             string[] parts = cdnPath.Split('/');
             string type = _types.Where(t => parts.Length >= 3 && t.Value.Cdn == parts[0]).Select(t => t.Key).FirstOrDefault();
             if (type == null || Version(type) != parts[1]) return null;
+            string bundle = string.Join("/", parts.Skip(3));
+            if (_listed.ContainsKey(type) && _listed[type].Contains(bundle)) return File.ReadAllBytes(Path.Combine(_folder, _types[type].Files, bundle));
             return _archives[type];
         }
 
@@ -90,7 +102,7 @@ namespace GameServer
             if (_archives.ContainsKey(type)) return;
             if (_types[type].File != null)
             {
-                byte[] file = System.IO.File.ReadAllBytes(Path.Combine(_folder, _types[type].File));
+                byte[] file = _types[type].Files != null ? BundleList(type) : System.IO.File.ReadAllBytes(Path.Combine(_folder, _types[type].File));
                 var gzipped = new MemoryStream();
                 using (var gzip = new GZipOutputStream(gzipped) { IsStreamOwner = false })
                 {
@@ -130,6 +142,21 @@ namespace GameServer
 
             _archives[type] = bytes.ToArray();
             _versions[type] = Hash(hashed.ToArray());
+        }
+
+        /// <summary>The type's bundle list, each entry's size and integrity check those of its file.</summary>
+        private byte[] BundleList(string type)
+        {
+            var list = Read<BundleEntryListContainer>(_types[type].File);
+            foreach (BundleEntry entry in list.BundleEntryList)
+            {
+                byte[] bundle = File.ReadAllBytes(Path.Combine(_folder, _types[type].Files, entry.LocalPath));
+                entry.Size = bundle.Length;
+                entry.IntegrityCheck = AssetFileUtil.GetHashFromFile(bundle);
+            }
+
+            _listed[type] = new HashSet<string>(list.BundleEntryList.Select(e => e.LocalPath), StringComparer.Ordinal);
+            return Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(list));
         }
 
         /// <summary>

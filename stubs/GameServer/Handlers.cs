@@ -204,6 +204,7 @@ namespace GameServer
                 return new TGetStolenCrateHistoryResponse { StolenCrates = player.StolenCrates };
             });
             City.Register(server);
+            Analytics.Register(server);
         }
 
         /// <summary>The player's token of the item, made (with none of it) when the player has none yet.</summary>

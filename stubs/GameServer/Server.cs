@@ -91,6 +91,7 @@ namespace GameServer
         private readonly ServiceCatalog _catalog = new ServiceCatalog();
         private readonly Dictionary<string, Func<Call, TBase>> _handlers = new Dictionary<string, Func<Call, TBase>>(StringComparer.Ordinal);
         private readonly HashSet<string> _public = new HashSet<string>(StringComparer.Ordinal);
+        private readonly Dictionary<string, Func<byte[], byte[]>> _posts = new Dictionary<string, Func<byte[], byte[]>>(StringComparer.Ordinal);
         private readonly object _lock = new object();
         private readonly TextWriter _log;
         private WebApplication _app;
@@ -125,6 +126,15 @@ namespace GameServer
             string path = _catalog.ByClass(typeof(TRequest)).Path;
             _handlers[path] = handler;
             if (isPublic) _public.Add(path);
+        }
+
+        /// <summary>
+        /// Answers a POST to the path that is no service request of the library (the maker's analytics, <see cref="Analytics"/>):
+        /// the handler makes the answer's bytes from the body's; a <see cref="ServiceError"/> it throws answers its status.
+        /// </summary>
+        public void HandlePost(string path, Func<byte[], byte[]> handler)
+        {
+            _posts[path] = handler;
         }
 
         /// <summary>Listens on 127.0.0.1 at the port (0: a free one; <see cref="Port"/> tells which).</summary>
@@ -176,6 +186,27 @@ namespace GameServer
 
         private byte[] Answer(string path, byte[] body, string token, out int status)
         {
+            Func<byte[], byte[]> post;
+            if (_posts.TryGetValue(path, out post))
+            {
+                lock (_lock)
+                {
+                    try
+                    {
+                        byte[] answer = post(body);
+                        Log("POST " + path + " -> 200");
+                        status = 200;
+                        return answer;
+                    }
+                    catch (ServiceError error)
+                    {
+                        Log("POST " + path + " -> " + error.Status + " " + error.Message);
+                        status = error.Status;
+                        return null;
+                    }
+                }
+            }
+
             ServiceCatalog.Entry entry = _catalog.ByPath(path);
             Func<Call, TBase> handler;
             if (entry == null || !_handlers.TryGetValue(path, out handler))

@@ -35,6 +35,8 @@ namespace GameServer
         public Dictionary<string, string> StolenCrates = new Dictionary<string, string>();
         /// <summary>The battles fought against the player's defense.</summary>
         public List<TPlayerCompetitivePlayDefenseLogEntry> DefenseLogs = new List<TPlayerCompetitivePlayDefenseLogEntry>();
+        /// <summary>Analytics: the maker's analytics token of the player's device (RegisterTitanDeviceToken).</summary>
+        public string TitanDeviceToken;
     }
 
     public sealed class State
@@ -55,6 +57,10 @@ namespace GameServer
         }
 
         public List<Account> Accounts { get; private set; } = new List<Account>();
+
+        /// <summary>Analytics (the maker's analytics stand-in), kept while the server runs: each install's device token, and the event batches taken.</summary>
+        public readonly Dictionary<string, string> AnalyticsDevices = new Dictionary<string, string>();
+        public readonly List<Cymetec.EventBatch> AnalyticsBatches = new List<Cymetec.EventBatch>();
 
         /// <summary>Milliseconds since 1970 (UTC): the server time of every answer.</summary>
         public long Now()

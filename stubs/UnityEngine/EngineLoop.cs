@@ -115,7 +115,10 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears registered scenes, timers, coroutines, Time and the PlayerPrefs cache.</summary>
         public static void Reset()
         {
-            foreach (GameObject root in RootObjects()) DestroyNow(root);
+            // Until none is left: an object made while others are destroyed (a singleton that an OnDestroy or a log
+            // listener makes anew) goes too, or it would outlive the reset unseen.
+            for (var roots = new List<GameObject>(RootObjects()); roots.Count > 0; roots = new List<GameObject>(RootObjects()))
+                foreach (GameObject root in roots) DestroyNow(root);
             objects.Clear();
             behaviours.Clear();
             pendingStart.Clear();

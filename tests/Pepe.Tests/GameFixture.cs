@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Branevia.Messaging;
+using Branevia.Pepe.Common.FileManagement;
 using GameServer;
+using Pepe.Client.Services;
 using Start;
 using UnityEngine;
 using Xunit;
@@ -20,18 +23,36 @@ namespace Pepe.Tests
 
         public GameFixture()
         {
-            EngineLoop.Reset();
-            MessageRouter.Reset();
             EngineLoop.DataFolder = Path.Combine(_folder, "run");
             Server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
             Server.Start(0);
-            GameStart.UseServer(Server.Endpoint, Server.Certificate);
+            Restart(Server);
+        }
+
+        public Server Server { get; private set; }
+
+        /// <summary>The folder of this fixture's files: the game's data folder (run/) and the server's state (gameserver.json).</summary>
+        public string Folder
+        {
+            get { return _folder; }
+        }
+
+        /// <summary>
+        /// Starts the game from its first scene against the server, to its home state, as a new process would: the
+        /// engine, the messages, the client library's request queue and the static content manager hold nothing of
+        /// an earlier game in this process.
+        /// </summary>
+        public void Restart(Server server)
+        {
+            EngineLoop.Reset();
+            MessageRouter.Reset();
+            ((PepeServiceFacade)PepePlatformFacade.Instance()).Reset();
+            typeof(PepeStaticContentManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            GameStart.UseServer(server.Endpoint, server.Certificate);
             MessageRouter.AddGlobalListener(Messages.Add);
             GameStart.Launch(false);
             if (!EngineLoop.RunUntil(() => GameStart.AtHome, 120)) throw new TimeoutException("home state not reached; game state " + GameStart.CurrentState);
         }
-
-        public Server Server { get; private set; }
 
         /// <summary>The messages the game raised, oldest first.</summary>
         public List<object> Messages { get; } = new List<object>();

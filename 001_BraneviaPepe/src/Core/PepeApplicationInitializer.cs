@@ -60,7 +60,7 @@ namespace Branevia.Pepe.Core
             // The storage is registered before DeviceService and AnalyticsService are resolved.
             ServiceFactory.Instance.RegisterSingleton(clientDataStorage);
             var unused3 = ServiceFactory.Instance.Resolve<DeviceService>();
-            ServiceFactory.Instance.Resolve<AnalyticsService>();
+            ServiceFactory.Instance.Resolve<PepePlatform.Services.Analytics.AnalyticsService>();
 
             var mobileFacade = new MobileFacade(stage);
             ServiceFactory.Instance.RegisterSingleton(mobileFacade);

@@ -12,6 +12,12 @@ namespace Branevia.Native
         private static readonly Dictionary<int, BraneviaNotificationConfig> _scheduled = new Dictionary<int, BraneviaNotificationConfig>();
         private static readonly List<IBraneviaNativeListener> _listeners = new List<IBraneviaNativeListener>();
 
+        /// <summary>The notifications scheduled and not cancelled, as the device holds them.</summary>
+        public static IEnumerable<BraneviaNotificationConfig> Scheduled
+        {
+            get { return _scheduled.Values; }
+        }
+
         public static void AddListener(IBraneviaNativeListener listener)
         {
             if (!_listeners.Contains(listener))

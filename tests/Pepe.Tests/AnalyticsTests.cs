@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using Branevia.Native;
+using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
+using Branevia.UI.Base;
+using Frictionless;
+using Xunit;
+
+namespace Pepe.Tests
+{
+    /// <summary>
+    /// The maker's analytics (the device registered, events batched and posted to its stand-in, the device's token on the
+    /// game's own server), and the local notifications that the device keeps.
+    /// </summary>
+    [Collection("Engine")]
+    public class AnalyticsTests : IClassFixture<GameFixture>
+    {
+        private readonly GameFixture _game;
+
+        public AnalyticsTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        [Fact]
+        public void TheTopBarsAppOpenEvent_ReachesTheAnalyticsStandInInTheRegisteredDevicesBatch_WhenTheAppPauses()
+        {
+            var analytics = Cymetec.AnalyticsService.Instance;
+            Assert.True(_game.RunUntil(() => _game.Player.TitanDeviceToken != null), "no RegisterTitanDeviceToken");
+            Assert.Equal(analytics.DeviceToken, _game.Player.TitanDeviceToken);
+            Assert.Contains(analytics.DeviceToken, _game.Server.State.AnalyticsDevices.Values);
+
+            analytics.HandleApplicationPaused(true);
+
+            Assert.True(_game.RunUntil(() => Events().Any(e => e.Name == "app_open")), "no app_open batch");
+            Assert.Equal(_game.Player.Name, Events().First(e => e.Name == "app_open").Parameters["player_name"]);
+            Assert.Contains(Events(), e => e.Name == "sys.app_open");
+            Assert.All(_game.Server.State.AnalyticsBatches, b => Assert.Equal(analytics.DeviceToken, b.DeviceToken));
+        }
+
+        [Fact]
+        public void AtHomeTheLapsedNotificationIsKeptByTheDeviceWithItsDay_AndTheSettingsToggleCancelsIt()
+        {
+            BraneviaNotificationConfig lapsed = Lapsed();
+            Assert.NotNull(lapsed);
+            Assert.Equal(24 * 60 * 60 * 1000L, lapsed.Timer);
+            Assert.Equal("Your city misses you: come back and play!", lapsed.Message);
+            Assert.DoesNotContain(BraneviaNative.Scheduled, n => n.Id == (int)ELocalNotificationCategory.CharacterTaskIdle);
+
+            UIManager.Instance.ChangeState("GAME_SETTINGS");
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("GAME_SETTINGS")));
+            var settings = UIManager.Instance.GetComponentInChildren<GameSettingsViewModel>(true);
+            settings.HandleNotificationButtonPressed();
+
+            Assert.Null(Lapsed());
+            ServiceFactory.Instance.Resolve<MobileFacade>().ScheduleNotification(ELocalNotificationCategory.Lapsed, 60);
+            Assert.Null(Lapsed());
+            Assert.True(_game.RunUntil(() => !_game.Player.NotificationsEnabled));
+            settings.HandleNotificationButtonPressed();
+            Assert.True(_game.RunUntil(() => _game.Player.NotificationsEnabled));
+        }
+
+        private IEnumerable<Cymetec.Event> Events()
+        {
+            return _game.Server.State.AnalyticsBatches.SelectMany(b => b.Events);
+        }
+
+        private static BraneviaNotificationConfig Lapsed()
+        {
+            return BraneviaNative.Scheduled.FirstOrDefault(n => n.Id == (int)ELocalNotificationCategory.Lapsed);
+        }
+    }
+}
