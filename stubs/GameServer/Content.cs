@@ -76,9 +76,13 @@ namespace GameServer
             return _versions[type];
         }
 
-        /// <summary>The archive that the CDN path (&lt;CDN folder&gt;/&lt;version&gt;/&lt;file&gt;) names, or null.</summary>
+        /// <summary>
+        /// The archive that the CDN path (&lt;CDN folder&gt;/&lt;version&gt;/&lt;file&gt;) names, or null; a file that is no
+        /// archive (.gz, .tgz), such as a bundle that the bundle list names, is not served.
+        /// </summary>
         public byte[] Archive(string cdnPath)
         {
+            if (!cdnPath.EndsWith("gz", StringComparison.Ordinal)) return null;
             string[] parts = cdnPath.Split('/');
             string type = _types.Where(t => parts.Length >= 3 && t.Value.Cdn == parts[0]).Select(t => t.Key).FirstOrDefault();
             if (type == null || Version(type) != parts[1]) return null;

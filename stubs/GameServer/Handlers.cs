@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Pepe.Client.Services.Service.Account.Authentication;
 using Pepe.Client.Services.Service.Account.Player;
-using Pepe.Client.Services.Service.Battle.Campaign.V2;
 using Pepe.Client.Services.Service.Battlelog;
 using Pepe.Client.Services.Service.Reward.Periodic;
 using Pepe.Client.Services.Service.Prank;
@@ -22,10 +21,8 @@ using Pepe.Client.Services.Transport.Account.Social.V1;
 using Pepe.Client.Services.Transport.error;
 using Pepe.Client.Services.Transport.GameContentVersion;
 using Pepe.Client.Services.Transport.Model;
-using Pepe.Client.Services.Transport.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Battle.StolenCrateHistory;
 using Pepe.Client.Services.Transport.Data.Game.Config.Liveops.Event;
-using Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward.Periodic;
 using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Token;
 using Pepe.Client.Services.Transport.Data.Player.Item.Reward.Periodic;
@@ -118,24 +115,6 @@ namespace GameServer
             });
             Recipes.Register(server);
 
-            // The player's campaigns: each campaign of the game items, with the stars the player has earned in it.
-            server.Handle<ListCoreCampaigns>(call =>
-            {
-                var campaigns = new List<TCampaignInfo>();
-                var list = content.GameItems.CampaignV2ListResponse;
-                foreach (TCampaignV2 campaign in list != null && list.CampaignV2List != null ? list.CampaignV2List : new List<TCampaignV2>())
-                {
-                    campaigns.Add(new TCampaignInfo
-                    {
-                        CampaignId = campaign.Id,
-                        ChaptersInfo = new List<TChapterInfo>(),
-                        Enabled = new TUnlockStatus { Enabled = campaign.IsAvailable, LockReasonList = new List<TELockReason>() }
-                    });
-                }
-
-                return new TListCampaignInfoResponse { CampaignInfo = campaigns };
-            });
-
             // Quests: the player's own; the daily ones reset at the next UTC midnight.
             server.Handle<GetDailyQuests>(call => new TGetDailyQuestsResponse
             {
@@ -203,6 +182,7 @@ namespace GameServer
                 if (player == null) throw new ServiceError(404, "no player " + playerId);
                 return new TGetStolenCrateHistoryResponse { StolenCrates = player.StolenCrates };
             });
+            Campaign.Register(server);
         }
 
         /// <summary>The player's token of the item, made (with none of it) when the player has none yet.</summary>
@@ -233,7 +213,7 @@ namespace GameServer
         }
 
         /// <summary>The player's account level: that of its account progression model, 1 before it has one.</summary>
-        private static int Level(Account account)
+        public static int Level(Account account)
         {
             var progression = account.Models.PlayerAccountProgressionListResponse;
             return progression != null && progression.PlayerAccountProgressionList != null && progression.PlayerAccountProgressionList.Count > 0

@@ -35,6 +35,17 @@ namespace GameServer
         public Dictionary<string, string> StolenCrates = new Dictionary<string, string>();
         /// <summary>The battles fought against the player's defense.</summary>
         public List<TPlayerCompetitivePlayDefenseLogEntry> DefenseLogs = new List<TPlayerCompetitivePlayDefenseLogEntry>();
+        /// <summary>The campaigns (Campaign.cs): the player's progress on each stage played, by stage id, and the stage being fought.</summary>
+        public Dictionary<string, StageProgress> Stages = new Dictionary<string, StageProgress>();
+        public string StartedStage;
+    }
+
+    /// <summary>A stage's most stars won, and its wins in the campaign's period that they were counted in.</summary>
+    public sealed class StageProgress
+    {
+        public int Stars;
+        public int Wins;
+        public long Period;
     }
 
     public sealed class State

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: animation (Animator, clips, curves, state machine behaviours). Parameters and states are kept; nothing is played.
+// Stand-in for the Unity engine: animation (Animator, clips, curves, state machine behaviours). Parameters and states are kept; nothing is
+// drawn. An animator plays its controller's first clip (its default state) from when it is active, and raises the clip's events when it ends.
 using System;
 using System.Collections.Generic;
 
@@ -89,11 +90,22 @@ namespace UnityEngine
         public int intParameter { get; set; }
     }
 
+    public enum WrapMode
+    {
+        Default = 0,
+        Once = 1,
+        Loop = 2,
+        PingPong = 4,
+        ClampForever = 8
+    }
+
     public sealed class AnimationClip : Object
     {
         readonly List<AnimationEvent> animationEvents = new List<AnimationEvent>();
 
         public float length { get; set; }
+        /// <summary>Loop: the clip starts again each time it ends (and raises its events each time).</summary>
+        public WrapMode wrapMode { get; set; }
         public float frameRate { get; set; } = 60f;
         public bool legacy { get; set; }
         public AnimationEvent[] events
@@ -194,12 +206,47 @@ namespace UnityEngine
         public float weight => 1f;
     }
 
-    /// <summary>Keeps its parameters, controller and the state that Play set; no state machine runs.</summary>
+    /// <summary>
+    /// Keeps its parameters, controller and the state that Play set; no state machine runs. From when it is active and
+    /// enabled it plays its controller's first clip (the default state's): when the clip ends, the clip's events are
+    /// sent to the animator's object, as the engine calls an animation event's function.
+    /// </summary>
     public class Animator : Behaviour
     {
+        static readonly List<Animator> animators = new List<Animator>();
         readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
         int state;
         float stateStart;
+        float clipTime = -1f;
+
+        public Animator() => animators.Add(this);
+
+        /// <summary>Advances the clip of every animator by a frame (the frame loop calls it after Update).</summary>
+        internal static void AdvanceAll(float deltaTime)
+        {
+            animators.RemoveAll(a => a.destroyed);
+            foreach (Animator animator in animators.ToArray()) animator.Advance(deltaTime);
+        }
+
+        void Advance(float deltaTime)
+        {
+            AnimationClip clip = runtimeAnimatorController != null && runtimeAnimatorController.animationClips.Length > 0 ? runtimeAnimatorController.animationClips[0] : null;
+            if (clip == null || !isActiveAndEnabled)
+            {
+                clipTime = -1f;
+                return;
+            }
+
+            // Starts this frame; a clip that doesn't loop stays at its end once there.
+            if (clipTime < 0f) clipTime = 0f;
+            else if (clipTime <= clip.length)
+            {
+                clipTime += deltaTime * speed;
+                if (clipTime < clip.length) return;
+                foreach (AnimationEvent e in clip.events) gameObject.SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
+                clipTime = clip.wrapMode == WrapMode.Loop ? clipTime - clip.length : float.PositiveInfinity;
+            }
+        }
 
         public static int StringToHash(string name)
         {

@@ -13,7 +13,7 @@ namespace UnityEngine
     /// <summary>
     /// The stand-in's own entry points, which the start (examples/Start) and the tests call; the engine itself has no such class.
     /// <list type="bullet">
-    /// <item><see cref="Step"/> runs one frame: scene loads asked for, Start, FixedUpdate, Update, Invoke timers, coroutines,
+    /// <item><see cref="Step"/> runs one frame: scene loads asked for, Start, FixedUpdate, Update, animators, Invoke timers, coroutines,
     /// LateUpdate, end-of-frame coroutines, then the objects that Destroy was called on are destroyed. Frames are paced at ~60 fps
     /// and <see cref="Time"/> advances by the real time between them.</item>
     /// <item><see cref="RunUntil"/> runs paced frames until <c>done()</c> or until <c>maxSeconds</c> of real time have passed; returns <c>done()</c>.</item>
@@ -82,6 +82,7 @@ namespace UnityEngine
                 RunStarts();
                 RunFixedUpdates();
                 CallOnAll("Update");
+                Animator.AdvanceAll(Time.deltaTime);
                 RunInvokes();
                 RunCoroutines(false);
                 RunStarts();

@@ -42,7 +42,7 @@ namespace UnityEngine
     /// <summary>
     /// Resources.Load(path) reads <c>001_BraneviaPepe/Resources/&lt;path&gt;.json</c> (the folder is found by walking up from the
     /// current directory and from the program's directory): a ScriptableObject type gets a new instance filled by JsonUtility,
-    /// a TextAsset the file's text (also from .txt, .bytes, .xml, .csv). Art (Sprite, Texture, GameObject, AnimationClip,
+    /// a TextAsset the file's text (also from .txt, .bytes, .xml, .csv), a GameObject (a prefab) a blank object with the components that its .json lists. Art (Sprite, Texture, GameObject, AnimationClip,
     /// Material, AudioClip...) has no file: it is a blank placeholder object. The same path and type give the same object.
     /// Load(path) without a type: a .json file whose top-level "m_Script" names a ScriptableObject type, or whose file name
     /// (without spaces) is such a type's name, is that type; any other file is a TextAsset.
@@ -110,6 +110,7 @@ namespace UnityEngine
                     Type script = file.EndsWith(".json") ? ScriptTypeOf(file, name) : null;
                     if (script != null) return FromJsonFile(file, script, name);
                 }
+                if (type == typeof(GameObject)) return Prefab(file, name);
                 if (isText || type == typeof(Object)) return new TextAsset(File.ReadAllBytes(file)) { name = name };
             }
             foreach (Type art in ArtTypes)
@@ -123,6 +124,20 @@ namespace UnityEngine
             ScriptableObject so = ScriptableObject.CreateInstance(type, o => JsonUtility.FromJsonOverwrite(json, o));
             so.name = name;
             return so;
+        }
+
+        /// <summary>A prefab that the code looks into: a blank object with just the components that its file names
+        /// ("m_Components": full type names).</summary>
+        static Object Prefab(string file, string name)
+        {
+            GameObject prefab = GameObject.CreateAsset(name);
+            foreach (JToken component in (JArray)JObject.Parse(File.ReadAllText(file))["m_Components"] ?? new JArray())
+            {
+                Type type = null;
+                foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies()) type = type ?? asm.GetType((string)component);
+                prefab.AddComponent(type ?? throw new TypeLoadException("no component type " + component + " for the prefab " + file));
+            }
+            return prefab;
         }
 
         static Type ScriptTypeOf(string file, string name)

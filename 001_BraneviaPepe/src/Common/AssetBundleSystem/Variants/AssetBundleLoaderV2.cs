@@ -2,6 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Branevia.Pepe.Common.FileManagement;
+using Branevia.Pepe.Common.FileManagement.GameContent.Bundles;
 using Branevia.Util;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -70,9 +73,16 @@ namespace Branevia.Pepe.Common.AssetBundleSystem.Variants
 
         public bool IsInitialized { get; private set; }
 
+        /// <summary>
+        /// The bundles that the bundle list names, as the tree of bundle names is made of them.
+        /// </summary>
         public string[] Bundles
         {
-            get { return new string[0]; }
+            get
+            {
+                var content = PepeStaticContentManager.Instance.GetManager<OnlineBundleContentManager>().GetContent();
+                return content != null ? content.BundleEntryList.Select(i => i.LocalPath).ToArray() : new string[0];
+            }
         }
 
         public AssetBundleTreeNode BundleTree
