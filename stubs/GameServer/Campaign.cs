@@ -4,11 +4,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pepe.Client.Services.Service.Battle.Campaign.V2;
+using Pepe.Client.Services.Service.InfoButton.Hash;
 using Pepe.Client.Services.Transport.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2.Stage;
+using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
 using Pepe.Client.Services.Transport.Data.Prioritization;
+using Pepe.Client.Services.Transport.Data.Utils;
 using Pepe.Client.Services.Transport.error;
+using Pepe.Client.Services.Transport.InfoButton;
+using Pepe.Client.Services.Transport.InfoButton.Hash;
+using Thrift.Collections;
 
 namespace GameServer
 {
@@ -58,7 +64,7 @@ namespace GameServer
                 var request = call.Get<TFinishStageRequest>();
                 if (call.Player.StartedStage != request.StageId) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "stage " + request.StageId + " was not started");
                 call.Player.StartedStage = null;
-                var drops = new List<Pepe.Client.Services.Transport.Data.Utils.TItemDrop>();
+                var drops = new List<TItemDrop>();
                 if (request.Won) drops = Win(call, request.CampaignId, request.StageId, Math.Max(1, Math.Min(3, request.StarCount)));
                 return new TFinishStageResponse { ItemDrops = drops };
             });
@@ -82,6 +88,20 @@ namespace GameServer
                 Progress(call, request.CampaignId, stage.Id).Wins = 0;
                 return null;
             });
+            // What the act screen shows of its stages' rewards: a stage's reward hash names its reward here.
+            server.Handle<ListHashInfo>(call => new TListHashInfoResponse
+            {
+                HashInfoMap = (call.Get<TListHashInfoRequest>().HashIdentifiers ?? new THashSet<string>()).ToDictionary(id => id, id =>
+                {
+                    TReward reward = Find<TReward>(call, id);
+                    return new TRewardInfo { RewardId = reward.Id, Guaranteed = RewardItems(reward.GuaranteedItems), Possible = RewardItems(reward.PossibleItems) };
+                })
+            });
+        }
+
+        private static List<TRewardItem> RewardItems(List<TRewardDrop> drops)
+        {
+            return (drops ?? new List<TRewardDrop>()).Select(d => new TRewardItem { GameItemId = d.ItemId, Min = d.MinAmount, Max = d.MaxAmount, Special = d.IsSpecial }).ToList();
         }
 
         /// <summary>The stage, which must be unlocked and have a win left in its period.</summary>
@@ -97,7 +117,7 @@ namespace GameServer
         }
 
         /// <summary>Counts a win of the stage with the stars and gives its reward: the initial one the first time.</summary>
-        private static List<Pepe.Client.Services.Transport.Data.Utils.TItemDrop> Win(Call call, string campaignId, string stageId, int stars)
+        private static List<TItemDrop> Win(Call call, string campaignId, string stageId, int stars)
         {
             TStage stage = Find<TStage>(call, stageId);
             StageProgress progress = Progress(call, campaignId, stageId);

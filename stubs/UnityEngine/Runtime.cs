@@ -295,7 +295,8 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static string GetString(string key) => Get(key, "");
-        public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
+        /// <summary>A null default comes back as an empty string, as the engine's native strings do.</summary>
+        public static string GetString(string key, string defaultValue) => Get(key, defaultValue ?? "");
         public static void SetInt(string key, int value) => Set(key, value);
         public static int GetInt(string key) => Get(key, 0);
         public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);
