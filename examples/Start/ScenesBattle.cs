@@ -1,6 +1,10 @@
 using System;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.NewPrank.Maestro;
+using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
+using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Components;
+using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Helpers;
+using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Spawners;
 using Branevia.Pepe.Business.Loading;
 using Branevia.Pepe.Business.UI.Bank;
 using Branevia.Pepe.Business.UI.GameModes;
@@ -9,10 +13,6 @@ using Branevia.Pepe.Business.UI.GameModes.Campaign.Stage;
 using Branevia.Pepe.Business.UI.NewPrank;
 using Branevia.Pepe.Business.UI.Prank;
 using Branevia.Pepe.Common.MVVM;
-using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
-using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Components;
-using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Helpers;
-using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Spawners;
 using Branevia.Pepe.Common.Util.Animation;
 using Branevia.Pepe.Core.Audio;
 using UnityEngine;
@@ -23,7 +23,7 @@ namespace Start
     /// <summary>
     /// The battle's scenes: new_scene_prank_live, which every battle loads (SceneConfiguration's Pranking state:
     /// campaign stages, raids and revenges alike), and the background that a region's battles load (RegionSetup's
-    /// PrankSceneName), which holds only art.
+    /// PrankSceneName), which holds only art; and what scene_ui holds for the way to a battle and for the battle.
     /// </summary>
     public static partial class Scenes
     {
@@ -109,7 +109,7 @@ namespace Start
             return prefab;
         }
 
-        /// <summary>The slots of a team on the set-attackers screen, as many as a team holds at most.</summary>
+        /// <summary>The slots of a team on the set-attackers screen, as many as a team holds at most (the battle configuration's).</summary>
         private static T[] Slots<T>(SceneContent scene, GameObject view, string name) where T : Component
         {
             var slots = new T[3];
@@ -125,12 +125,12 @@ namespace Start
         /// <summary>A team's line: its characters stand between its first and last point.</summary>
         private static LineObjectSpawner Spawner(SceneContent scene, GameObject maestro, string name, float side)
         {
-            GameObject line = scene.Child(maestro, name, typeof(LineObjectSpawner));
-            var spawner = line.GetComponent<LineObjectSpawner>();
-            scene.Set(spawner, "_first", scene.Child(line, "First").transform);
-            scene.Set(spawner, "_last", scene.Child(line, "Last").transform);
-            spawner.transform.Find("First").localPosition = new Vector3(side * 2f, 0f, -1f);
-            spawner.transform.Find("Last").localPosition = new Vector3(side * 2f, 0f, 1f);
+            var spawner = scene.Child(maestro, name, typeof(LineObjectSpawner)).GetComponent<LineObjectSpawner>();
+            Transform first = scene.Child(spawner.gameObject, "First").transform, last = scene.Child(spawner.gameObject, "Last").transform;
+            first.localPosition = new Vector3(side * 2f, 0f, -1f);
+            last.localPosition = new Vector3(side * 2f, 0f, 1f);
+            scene.Set(spawner, "_first", first);
+            scene.Set(spawner, "_last", last);
             return spawner;
         }
     }

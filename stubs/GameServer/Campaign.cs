@@ -63,9 +63,9 @@ namespace GameServer
             {
                 var request = call.Get<TFinishStageRequest>();
                 if (call.Player.StartedStage != request.StageId) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "stage " + request.StageId + " was not started");
-                call.Player.StartedStage = null;
                 var drops = new List<TItemDrop>();
                 if (request.Won) drops = Win(call, request.CampaignId, request.StageId, Math.Max(1, Math.Min(3, request.StarCount)));
+                call.Player.StartedStage = null;
                 return new TFinishStageResponse { ItemDrops = drops };
             });
             server.Handle<AutoWin>(call =>

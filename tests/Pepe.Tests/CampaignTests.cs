@@ -1,7 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Branevia.Messaging;
 using Branevia.Pepe.Battle.Model;
 using Branevia.Pepe.Business.Gameplay.NewPrank.Maestro;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.InputHandler;
@@ -51,30 +51,60 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => Resolve<MatchMakingFacade>().Attackers.Count == 1), "the brawler is not an attacker");
 
             // The battle button; then each of the player's turns: a defender's button and an available skill's.
+            int battleStart = _game.Messages.Count;
             Visible<ViewModel>().Single(v => v.GetType().Name == "SetAttackerPrankViewModel").SendMessage("GotoPrank");
             FieldInfo characterId = typeof(PrankCharacterButtonItemViewModel).GetField("_characterId", BindingFlags.Instance | BindingFlags.NonPublic);
-            int turns = 0;
-            EndMatchMessage end = null;
-            MessageRouter.AddListener<WaitingSkillSelection>(m => turns++);
-            MessageRouter.AddListener<EndMatchMessage>(m => end = m);
-            for (int answered = 0; end == null;)
+            Func<int> turns = () => _game.Messages.Skip(battleStart).OfType<WaitingSkillSelection>().Count();
+            Func<EndMatchMessage> end = () => _game.Messages.Skip(battleStart).OfType<EndMatchMessage>().SingleOrDefault();
+            for (int answered = 0; end() == null; answered = turns())
             {
-                Assert.True(_game.RunUntil(() => end != null || turns > answered && Visible<PrankActionsItemViewModel>().Any(s => s.IsAvailable.Value), 30), "no turn");
-                if (end != null) break;
-                answered = turns;
+                Assert.True(_game.RunUntil(() => end() != null || turns() > answered && Visible<PrankActionsItemViewModel>().Any(s => s.IsAvailable.Value), 30), "no turn");
+                if (end() != null) break;
                 PrankCharacter defender = _game.Messages.OfType<PrankMaestroInitializationFinishedMessage>().Last().PrankModel.Team2.First(c => !c.IsKnockedOut);
                 Visible<PrankCharacterButtonItemViewModel>().Single(b => (string)characterId.GetValue(b) == defender.UniqueId).SelectCharacter();
-                Visible<PrankActionsItemViewModel>().First(s => s.IsAvailable.Value).OnClick();
+                Visible<PrankActionsItemViewModel>().Last(s => s.IsAvailable.Value).OnClick();
             }
 
-            Assert.Equal(end.EndedBattleInstance.GetWinnerTeam() == EPrankTeam.Team1, end.WonBattle);
+            EndMatchMessage result = end();
+            Assert.Equal(result.EndedBattleInstance.GetWinnerTeam() == EPrankTeam.Team1, result.WonBattle);
             Assert.True(_game.RunUntil(() => player.StartedStage == null && UIManager.Instance.CurrentStates.Contains("END_MATCH")), "no FinishStage");
             Assert.Equal(energy - 1, Models.Quantity(player, "campaign_energy"));
             TStage stage = Models.GameItem<TStage>(_game.Server.Content, "stage_city_1");
-            int reward = end.WonBattle ? Coins(stars > 0 ? stage.SubsequentRewardReference : stage.InitialRewardReference) : 0;
-            Assert.Equal(end.WonBattle ? System.Math.Max(stars, end.Stars) : stars, Progress("stage_city_1").Stars);
+            int reward = result.WonBattle ? Coins(stars > 0 ? stage.SubsequentRewardReference : stage.InitialRewardReference) : 0;
+            Assert.Equal(result.WonBattle ? Math.Max(stars, result.Stars) : stars, Progress("stage_city_1").Stars);
             Assert.Equal(coins + reward, Models.Quantity(player, "coins"));
             Assert.True(_game.RunUntil(() => Resolve<InventoryFacade>().Currency.Gold == coins + reward), "the client's coins");
+        }
+
+        [Fact]
+        public void GameModesListTheCampaignAStageWithEnergyGoesToSetAttackersAutoWinPaysAndOneWithoutEnergyOpensBuyEnergy()
+        {
+            // Stage 1 was won with three stars before; the client asks for the campaign again, as at a period's reset.
+            Account player = _game.Player;
+            player.Stages["stage_city_1"] = new StageProgress { Stars = 3 };
+            var battleModes = Resolve<BattleModeFacade>();
+            Resolve<ClientServices>().Get<BaseBattleModeService>().RequestUpdatedCampaignInfo("campaign_city");
+            Assert.True(_game.RunUntil(() => battleModes.Stages["stage_city_1"].MaximumStarCount == 3), "no campaign update");
+            int energy = Models.Quantity(player, "campaign_energy"), coins = Models.Quantity(player, "coins");
+
+            ShowStage("Stage 1").SelectStage();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SET_ATTACKERS")), "no SET_ATTACKERS");
+            Assert.Equal("stage_city_1", battleModes.CurrentStage.StageId);
+
+            ShowStage("Stage 1").AutoWin();
+            int reward = Coins(Models.GameItem<TStage>(_game.Server.Content, "stage_city_1").SubsequentRewardReference);
+            Assert.True(_game.RunUntil(() => Resolve<InventoryFacade>().Currency.Gold == coins + reward), "no auto win reward");
+            Assert.Equal(coins + reward, Models.Quantity(player, "coins"));
+            Assert.Equal(energy - 1, Models.Quantity(player, "campaign_energy"));
+            Assert.Equal(energy - 1, Resolve<InventoryFacade>().Token.CampaignEnergy);
+
+            // Stage 2 costs more energy than is left: the energy shop, and no stage started.
+            ShowStage("Stage 2").SelectStage();
+            _game.RunUntil(() => false, 0.5f);
+            Assert.Contains("BUY_ENERGY_POPUP", UIManager.Instance.CurrentStates);
+            Assert.Null(battleModes.CurrentStage);
+            Assert.Null(player.StartedStage);
+            Assert.Equal(energy - 1, Models.Quantity(player, "campaign_energy"));
         }
 
         private static T Resolve<T>() where T : class
@@ -104,6 +134,7 @@ namespace Pepe.Tests
             UIManager.Instance.ChangeState("GAME_MODES", false, CampaignsProvider.ECampaignGroupFlags.Fixed);
             CampaignCardViewModel campaign = null;
             Assert.True(_game.RunUntil(() => (campaign = Visible<CampaignCardViewModel>().FirstOrDefault()) != null), "no campaign card");
+            Assert.Equal("campaign_city", Visible<GameModesViewModel>().Single().Campaigns.Value.Single().CampaignId);
             campaign.OnClick();
             CampaignStageViewModel stage = null;
             Assert.True(_game.RunUntil(() => (stage = Visible<CampaignStageViewModel>().FirstOrDefault(s => s.GameItemName.Value == name)) != null), "no stage card " + name);

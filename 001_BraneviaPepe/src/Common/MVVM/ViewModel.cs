@@ -15,7 +15,10 @@ namespace Branevia.Pepe.Common.MVVM
     {
         /// <summary>
         /// One bindable value. Setting a different value notifies the bound components; setting the
-        /// same value again does not, and ForceBindingNotification sends the current one anyway.
+        /// same value (a number, a string, ...) again does not, and ForceBindingNotification sends the
+        /// current one anyway. An object set again is sent again: the view models fill a list in place
+        /// and set it again (PrankActionsViewModel), or set a list that a hidden view's list binding
+        /// has emptied (CampaignActViewModel's stages).
         /// </summary>
         public class PropertyBinding<T> : IPropertyBinding
         {
@@ -35,7 +38,7 @@ namespace Branevia.Pepe.Common.MVVM
                 get { return _value; }
                 set
                 {
-                    if (EqualityComparer<T>.Default.Equals(_value, value))
+                    if ((typeof(T).IsValueType || typeof(T) == typeof(string)) && EqualityComparer<T>.Default.Equals(_value, value))
                     {
                         return;
                     }
