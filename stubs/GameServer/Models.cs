@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
+using Pepe.Client.Services.Transport.Data.Player.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Utils;
 using Pepe.Client.Services.Transport.error;
 using Pepe.Client.Services.Transport.Model;
@@ -85,13 +86,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Gives the amount of the game item to the call's player: a house or a crate is a new player item per unit;
-        /// any other kind is one player item per game item, whose quantity grows. Returns the last item changed.
+        /// Gives the amount of the game item to the call's player: a house is a new player item per unit, a crate a
+        /// new shared crate of the player's per unit; any other kind is one player item per game item, whose quantity
+        /// grows. Returns the last item changed.
         /// </summary>
         public static object Give(Call call, string itemId, int amount)
         {
             Type kind = PlayerKind(call.Server.Content, itemId);
             if (kind == null) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "no game item " + itemId);
+            if (kind == typeof(TPlayerCrate)) return Bank.GiveCrates(call, itemId, amount);
             bool each = kind.GetProperty("CoordX") != null || kind.GetProperty("CrateState") != null;
             object item = each ? null : PlayerItems(call.Player.Models).FirstOrDefault(i => i.GetType() == kind && Get<string>(i, "ItemId") == itemId);
             for (int unit = 0; unit < (each ? amount : 1); unit++)
@@ -156,10 +159,13 @@ namespace GameServer
             return null;
         }
 
-        /// <summary>The list of the models that holds items of the kind; made (empty) when asked to and missing.</summary>
-        public static IList List(TListPlayerModelsResponse models, Type kind, bool make)
+        /// <summary>
+        /// The list of the models (a player's, or the shared ones) that holds items of the kind; made (empty) when
+        /// asked to and missing.
+        /// </summary>
+        public static IList List(object models, Type kind, bool make)
         {
-            foreach (PropertyInfo response in typeof(TListPlayerModelsResponse).GetProperties())
+            foreach (PropertyInfo response in models.GetType().GetProperties())
             {
                 PropertyInfo listProperty = ListProperty(response.PropertyType);
                 if (listProperty == null || listProperty.PropertyType.GetGenericArguments()[0] != kind) continue;
@@ -175,7 +181,13 @@ namespace GameServer
                 return (IList)listProperty.GetValue(value);
             }
 
-            throw new ArgumentException("no list of " + kind.Name + " in the player's models");
+            throw new ArgumentException("no list of " + kind.Name + " in " + models.GetType().Name);
+        }
+
+        /// <summary>Whether items of the kind are shared models (crates that another player may contest), kept apart from the player's own.</summary>
+        public static bool IsShared(Type kind)
+        {
+            return typeof(TListSharedModelsResponse).GetProperties().Any(p => ListProperty(p.PropertyType) != null && ListType(p.PropertyType).GetGenericArguments()[0] == kind);
         }
 
         public static string Id(object item)

@@ -54,6 +54,8 @@ namespace GameServer
         public Server Server;
         /// <summary>The player models that the call changed, sent back beside the answer.</summary>
         public TListPlayerModelsResponse Modified;
+        /// <summary>The shared models (crates) that the call changed, sent back beside the answer.</summary>
+        public TListSharedModelsResponse ModifiedShared;
         /// <summary>The player items that the call removed, by id.</summary>
         public List<string> Removed = new List<string>();
 
@@ -65,15 +67,16 @@ namespace GameServer
         /// <summary>Sends the player item back among the changed models (once, however often it changes).</summary>
         public void Changed(object playerItem)
         {
-            Modified = Modified ?? new TListPlayerModelsResponse();
-            System.Collections.IList list = Models.List(Modified, playerItem.GetType(), true);
+            System.Collections.IList list = Models.IsShared(playerItem.GetType())
+                ? Models.List(ModifiedShared = ModifiedShared ?? new TListSharedModelsResponse(), playerItem.GetType(), true)
+                : Models.List(Modified = Modified ?? new TListPlayerModelsResponse(), playerItem.GetType(), true);
             if (!list.Contains(playerItem)) list.Add(playerItem);
         }
 
-        /// <summary>Removes the player item from the player's models, and tells the client so.</summary>
+        /// <summary>Removes the player item from the player's models (or shared models), and tells the client so.</summary>
         public void Remove(object playerItem)
         {
-            Models.List(Player.Models, playerItem.GetType(), true).Remove(playerItem);
+            Models.List(Models.IsShared(playerItem.GetType()) ? (object)Player.SharedModels : Player.Models, playerItem.GetType(), true).Remove(playerItem);
             Removed.Add(Models.Id(playerItem));
         }
     }
@@ -197,9 +200,9 @@ namespace GameServer
                     Content.Complete(result);
                     var envelope = (ParsedServiceResponse)Activator.CreateInstance(typeof(ParsedServiceResponse<>).MakeGenericType(entry.Answer));
                     envelope.GetType().GetProperty("ServiceResponse").SetValue(envelope, result);
-                    // The envelope always carries the models the call changed, empty when it changed none.
+                    // The envelope always carries the models (and shared models) the call changed, empty when it changed none.
                     envelope.ModifiedPlayerModels = call.Modified ?? new TListPlayerModelsResponse();
-                    envelope.ModifiedSharedModels = new TListSharedModelsResponse();
+                    envelope.ModifiedSharedModels = call.ModifiedShared ?? new TListSharedModelsResponse();
                     envelope.RemovedItemsIds = new THashSet<string>(call.Removed);
                     Content.Complete(envelope);
                     State.Save();

@@ -9,6 +9,7 @@ using Pepe.Client.Services.Transport.Data.Player.Item.BattleLog;
 using Pepe.Client.Services.Transport.Model;
 using Pepe.Client.Services.Transport.PlayerModel;
 using Pepe.Client.Services.Transport.quests;
+using Pepe.Client.Services.Transport.SoloCrate;
 
 namespace GameServer
 {
@@ -35,6 +36,8 @@ namespace GameServer
         public Dictionary<string, string> StolenCrates = new Dictionary<string, string>();
         /// <summary>The battles fought against the player's defense.</summary>
         public List<TPlayerCompetitivePlayDefenseLogEntry> DefenseLogs = new List<TPlayerCompetitivePlayDefenseLogEntry>();
+        /// <summary>The bank: the solo star crate's round (stars earned in it, tiers claimed, its end); none before the first ask.</summary>
+        public TPlayerSoloCrateStatus SoloCrate;
     }
 
     public sealed class State

@@ -62,7 +62,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
 
         /// <summary>
         /// Milliseconds left until the crate can be opened: the whole opening time while its timer
-        /// has not started, 0 once it is ready.
+        /// has not started, 0 once it is ready; never more than the whole opening time (the
+        /// server's clock as the client reads it may lag the time the timer started).
         /// </summary>
         private long RemainingMillis
         {
@@ -73,7 +74,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
                     return OriginalTimeToOpenMillis;
                 }
 
-                return Math.Max(0, PlayerItemCrate.GetTimeToOpen());
+                return Math.Min(OriginalTimeToOpenMillis, Math.Max(0, PlayerItemCrate.GetTimeToOpen()));
             }
         }
 

@@ -11,6 +11,9 @@ namespace Pepe.Client.Services.Transport.Data.Player.Item.Crate
     public enum TECrateState
     {
         DISCARDED = 1,
+        UNASSIGNED = 2,
+        ASSIGNED = 3,
+        OPENED = 4,
     }
 
     public class TPlayerCrate : ThriftStruct
