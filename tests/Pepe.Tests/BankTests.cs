@@ -29,6 +29,10 @@ namespace Pepe.Tests
         public void Explore()
         {
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
+            var slot = UnityEngine.Object.FindObjectOfType<Branevia.Pepe.Business.Gameplay.HomeScreen.Bank.HomeScreenBankSlot>();
+            _out.WriteLine("slot " + (slot != null) + " unlocked " + slot?.IsUnlocked() + " loader " + (slot?.GetComponent<Branevia.Pepe.Business.Gameplay.HomeScreen.HomeScreenItemLoader>() != null) + " children " + slot?.transform.childCount + " hub " + slot?.transform.parent.childCount);
+            slot.NotifyClick();
+            _out.WriteLine("states " + string.Join(",", Branevia.UI.Base.UIManager.Instance.CurrentStates));
             Assert.True(inventory.IsPlayerFeatureAvailable(PlayerFeatureType.Bank));
             Assert.True(_game.RunUntil(() => inventory.GetItemsByType(EPlayerItemType.Crate).Count == 2, 30), "no crates delivered");
             var crates = ServiceFactory.Instance.Resolve<CrateFacade>();
