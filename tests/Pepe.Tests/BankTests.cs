@@ -52,6 +52,10 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<RewardDropMessage>().Any(), 10), "no drop");
             var drop = _game.Messages.OfType<RewardDropMessage>().First();
             _out.WriteLine("drops " + string.Join(",", drop.Drops.Select(d => d.ItemId + ":" + d.Amount)) + " gems " + inventory.GetItemQuantity(inventory.Currency.GemId) + " status " + bank.Status);
+            var left = inventory.GetItemsByType(EPlayerItemType.Crate).OfType<PlayerItemCrate>().Single();
+            crates.DiscardCrate(left.PlayerItemId);
+            Assert.True(_game.RunUntil(() => inventory.GetItemsByType(EPlayerItemType.Crate).Count == 0, 10), "not discarded");
+            _out.WriteLine("server crates " + _game.Player.SharedModels.SharedCrateListResponse.SharedCrateList.Count + " slots " + string.Join(",", _game.Player.Models.PlayerDeliverySlotListResponse.PlayerDeliverySlotList.Select(x => x.StoredCrate + "@" + x.NextDeliveryTime)));
             var solo = ServiceFactory.Instance.Resolve<SoloStarCrateFacade>();
             _game.Player.SoloCrate = null;
             solo.GetSoloStarCrateInfo();
