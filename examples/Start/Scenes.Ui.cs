@@ -112,7 +112,7 @@ namespace Start
             Row(Popups, typeof(StoreRewardsPopupViewModel), "STORE_REWARDS_POPUP"),
             Row(Popups, typeof(GenericMessagePopupViewModel), "GENERIC_MESSAGE_POPUP"),
             Row(Popups, typeof(LargeInfoPopupViewModel), "GENERIC_INFO_POPUP_STORE", "GENERIC_INFO_POPUP_CRATE", "GENERIC_INFO_POPUP_BANK_CRATE",
-                "GENERIC_INFO_POPUP_MATCHMAKING_CRATE", "GENERIC_INFO_POPUP_GACHA_WHEEL", "GENERIC_INFO_POPUP_ALLIANCE_CRATE"),
+                "GENERIC_INFO_POPUP_MATCHMAKING_CRATE", "GENERIC_INFO_POPUP_GACHA_WHEEL", "GENERIC_INFO_POPUP_ALLIANCE_CRATE", "GENERIC_INFO_POPUP_SOLO_STAR_CRATE"),
             Row(Popups, typeof(FindResourcesPopupViewModel), "FIND_RESOURCES_POPUP"),
             Row(Popups, typeof(FindMultipleResourcesPopupViewModel), "FIND_MULTIPLE_RESOURCES_POPUP"),
             Row(Popups, typeof(InfoRewardsPopupViewModel), "INFO_REWARDS_POPUP"),

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Branevia.Pepe.Business.Gameplay.HomeScreen;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Alliance;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Bank;
@@ -11,8 +10,8 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.MarvinInvasion;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Prototype;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Shop;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
+using Branevia.Pepe.Business.UI.Bank;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace Start
 {
@@ -32,6 +31,23 @@ namespace Start
             Tuple.Create(EHomeScreenItemType.EventCampaign, typeof(HomeScreenEventCampaignSlot))
         };
 
+        /// <summary>The defender slots of SET_DEFENDERS, as many as a team's most defenders (the plainest battle configuration's).</summary>
+        private const int DefenderSlots = 3;
+
+        /// <summary>The bank's screens in scene_ui: the defender slots that SET_DEFENDERS fills.</summary>
+        private static void BankUi(SceneContent scene, GameObject ui)
+        {
+            var defenders = ui.GetComponentInChildren<SetDefendersBankViewModel>(true);
+            var entries = new DefenderButtonViewModel[DefenderSlots];
+            for (int i = 0; i < entries.Length; i++)
+            {
+                entries[i] = scene.Child(defenders.gameObject, "Defender" + i, typeof(RectTransform), typeof(DefenderButtonViewModel)).GetComponent<DefenderButtonViewModel>();
+                scene.Serialized(entries[i], 1);
+            }
+
+            scene.Set(defenders, "_defenderEntries", entries);
+        }
+
         /// <summary>
         /// The home screen's hub: a slot for each of its items, standing where the item's model goes once the
         /// preloader has it (its HomeScreenItemLoader, with the ghost shown until then and the collider that a tap
@@ -47,15 +63,7 @@ namespace Start
                 scene.Set(loader, "_itemType", item.Item1);
                 scene.Set(loader, "_collider", slot.GetComponent<BoxCollider>());
                 scene.Set(loader, "_ghost", scene.Child(slot, "Ghost"));
-                Component component = slot.GetComponent(item.Item2);
-                for (Type type = item.Item2; type != typeof(MonoBehaviour); type = type.BaseType)
-                {
-                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        // The slot's label, timer and progress texts: events the scene wires to them.
-                        if (typeof(UnityEventBase).IsAssignableFrom(field.FieldType)) field.SetValue(component, Activator.CreateInstance(field.FieldType));
-                    }
-                }
+                scene.Serialized(slot.GetComponent(item.Item2), 0);
             }
 
             GameObject input = scene.Root("HubInput", typeof(HomeScreenInputManager));
@@ -65,6 +73,7 @@ namespace Start
             scene.Set(inputManager, "_minPosTransform", scene.Child(input, "MinPos").transform);
             scene.Set(inputManager, "_maxPosTransform", scene.Child(input, "MaxPos").transform);
             scene.Set(inputManager, "_delayAndDistanceCurve", AnimationCurve.Linear(0, 0, 1, 1));
+            scene.Serialized(inputManager, 0);
         }
     }
 }

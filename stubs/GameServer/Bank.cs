@@ -1,18 +1,23 @@
 // Stand-in for the game's server: the bank and its crates (the account's shared crates, their delivery, assigning
-// one to a bank with its defenders, opening it when ready or for gems, discarding it) and the solo star crate.
+// one to a bank with its defenders, opening it when ready or for gems, discarding it, what its reward holds) and
+// the solo star crate.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pepe.Client.Services.Service.Crate;
+using Pepe.Client.Services.Service.InfoButton;
 using Pepe.Client.Services.Service.Recipe.Crate;
 using Pepe.Client.Services.Service.SoloCrate;
 using Pepe.Client.Services.Transport.Data.Game.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Game.Item.Recipe.Recipes.Crate;
+using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
 using Pepe.Client.Services.Transport.Data.Player.Item.Character;
 using Pepe.Client.Services.Transport.Data.Player.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Player.Item.Delivery;
 using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.Bank;
 using Pepe.Client.Services.Transport.Data.Shared.Item.Crate;
+using Pepe.Client.Services.Transport.InfoButton;
+using Pepe.Client.Services.Transport.InfoButton.Hash;
 using Pepe.Client.Services.Transport.Recipe;
 using Pepe.Client.Services.Transport.Recipe.Crate;
 using Pepe.Client.Services.Transport.SoloCrate;
@@ -87,11 +92,25 @@ namespace GameServer
                 return Open<TInstantOpenCrateRecipe>(call, request.RecipeId, request.PlayerCrateId ?? request.SharedCrateId, false);
             });
 
+            // What a reward holds (a crate's, a solo crate tier's), for their info popups.
+            server.Handle<GetRewardInfo>(call =>
+            {
+                string rewardId = call.Get<TGetRewardInfoRequest>().RewardIdentifier;
+                TReward reward = Models.GameItem<TReward>(call.Server.Content, rewardId);
+                if (reward == null) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "no reward " + rewardId);
+                return new TGetRewardInfoResponse { Info = new TRewardInfo { RewardId = rewardId, Guaranteed = Items(reward.GuaranteedItems), Possible = Items(reward.PossibleItems) } };
+            });
+
             server.Handle<GetSoloCrateInfo>(call => new TGetSoloCrateStatusResponse
             {
                 AvailableTiers = _soloCrate.Tiers,
                 PlayerSoloCrateStatus = SoloCrateStatus(call.Server.State, call.Player)
             });
+        }
+
+        private static List<TRewardItem> Items(List<TRewardDrop> drops)
+        {
+            return (drops ?? new List<TRewardDrop>()).Select(d => new TRewardItem { GameItemId = d.ItemId, Min = d.MinAmount, Max = d.MaxAmount, Special = d.IsSpecial, Weight = 1 }).ToList();
         }
 
         /// <summary>The account's shared crates.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Branevia.Messaging;
+using Branevia.Util;
 using GameServer;
 using Start;
 using UnityEngine;
@@ -22,6 +23,8 @@ namespace Pepe.Tests
         {
             EngineLoop.Reset();
             MessageRouter.Reset();
+            // The per-frame listeners of an earlier game's services (its schedulers, clocks) would run on in this one.
+            EventProxy.OnUpdate.RemoveAllListeners();
             EngineLoop.DataFolder = Path.Combine(_folder, "run");
             Server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
             Server.Start(0);
