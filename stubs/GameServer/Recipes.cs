@@ -1,11 +1,10 @@
-// Stand-in for the game's server: the recipe processor, which answers every Process*Recipe request of the client.
+// Stand-in for the game's server: the recipe processor, which answers the client's Process*Recipe requests (a crate's open, Bank.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pepe.Client.Services.Service.Recipe.Alliance;
 using Pepe.Client.Services.Service.Recipe.Character;
 using Pepe.Client.Services.Service.Recipe.Consumable.Potion;
-using Pepe.Client.Services.Service.Recipe.Crate;
 using Pepe.Client.Services.Service.Recipe.Mission.Action;
 using Pepe.Client.Services.Service.Recipe.Placeable.Building;
 using Pepe.Client.Services.Service.Recipe.Player;
@@ -13,7 +12,6 @@ using Pepe.Client.Services.Transport.Data.Game.Item.Recipe;
 using Pepe.Client.Services.Transport.Data.Game.Item.Recipe.Recipes.Alliance;
 using Pepe.Client.Services.Transport.Data.Game.Item.Recipe.Recipes.Character;
 using Pepe.Client.Services.Transport.Data.Game.Item.Recipe.Recipes.Consumable.Potion;
-using Pepe.Client.Services.Transport.Data.Game.Item.Recipe.Recipes.Crate;
 using Pepe.Client.Services.Transport.Data.Game.Item.Recipe.Recipes.Mission.Action;
 using Pepe.Client.Services.Transport.Data.Game.Item.Recipe.Recipes.Placeable.Building;
 using Pepe.Client.Services.Transport.Data.Game.Item.Recipe.Recipes.Player;
@@ -23,7 +21,6 @@ using Pepe.Client.Services.Transport.Recipe;
 using Pepe.Client.Services.Transport.Recipe.Alliance;
 using Pepe.Client.Services.Transport.Recipe.Character;
 using Pepe.Client.Services.Transport.Recipe.Consumable.Potion;
-using Pepe.Client.Services.Transport.Recipe.Crate;
 using Pepe.Client.Services.Transport.Recipe.Mission.Action;
 using Pepe.Client.Services.Transport.Recipe.Placeable.Building;
 using Pepe.Client.Services.Transport.Recipe.Player;
@@ -57,16 +54,6 @@ namespace GameServer
             {
                 var request = call.Get<TUpgradeBuildingRecipeRequest>();
                 return Process<TUpgradeBuildingRecipe>(call, request.RecipeId, request.PlayerBuildingId);
-            });
-            server.Handle<ProcessOpenCrateRecipe>(call =>
-            {
-                var request = call.Get<TOpenCrateRecipeRequest>();
-                return Process<TOpenCrateRecipe>(call, request.RecipeId, request.PlayerCrateId ?? request.SharedCrateId);
-            });
-            server.Handle<ProcessInstantOpenCrateRecipe>(call =>
-            {
-                var request = call.Get<TInstantOpenCrateRecipeRequest>();
-                return Process<TInstantOpenCrateRecipe>(call, request.RecipeId, request.PlayerCrateId ?? request.SharedCrateId);
             });
             server.Handle<ProcessClaimActionRecipe>(call =>
             {
