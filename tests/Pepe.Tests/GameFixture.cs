@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Branevia.Messaging;
-using Branevia.Util;
+using Branevia.Pepe.Business.Gameplay.Common;
+using Frictionless;
 using GameServer;
 using Start;
 using UnityEngine;
@@ -23,8 +24,6 @@ namespace Pepe.Tests
         {
             EngineLoop.Reset();
             MessageRouter.Reset();
-            // The per-frame listeners of an earlier game's services (its schedulers, clocks) would run on in this one.
-            EventProxy.OnUpdate.RemoveAllListeners();
             EngineLoop.DataFolder = Path.Combine(_folder, "run");
             Server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
             Server.Start(0);
@@ -53,6 +52,12 @@ namespace Pepe.Tests
 
         public void Dispose()
         {
+            // The game's scheduler listens to the per-frame update, which outlives the game: it would run its
+            // actions (the crate delivery's refresh, ...) in the next game of the test run.
+            var scheduler = ServiceFactory.Instance.Resolve<ActionScheduler>(true);
+            if (scheduler != null) scheduler.Dispose();
+            // The requests still queued or on their way go, as on a restart of the game.
+            ((Pepe.Client.Services.PepeServiceFacade)Pepe.Client.Services.PepePlatformFacade.Instance()).Reset();
             EngineLoop.Reset();
             MessageRouter.Reset();
             EngineLoop.DataFolder = null;
