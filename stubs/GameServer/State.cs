@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Pepe.Client.Services.Transport.Account.Authentication.V1.Login;
+using Pepe.Client.Services.Transport.Data.Game.Item.Store.Log.Conversion;
+using Pepe.Client.Services.Transport.Data.Game.Item.Store.Log.Transaction;
 using Pepe.Client.Services.Transport.Data.Player.Item.BattleLog;
 using Pepe.Client.Services.Transport.Model;
 using Pepe.Client.Services.Transport.PlayerModel;
@@ -35,6 +37,10 @@ namespace GameServer
         public Dictionary<string, string> StolenCrates = new Dictionary<string, string>();
         /// <summary>The battles fought against the player's defense.</summary>
         public List<TPlayerCompetitivePlayDefenseLogEntry> DefenseLogs = new List<TPlayerCompetitivePlayDefenseLogEntry>();
+        /// <summary>Store (Store.cs): the player's purchase logs, and the app store transactions already delivered.</summary>
+        public List<TStorePurchaseConversionLog> ConversionLogs = new List<TStorePurchaseConversionLog>();
+        public List<TStorePurchaseTransactionLog> PurchaseLogs = new List<TStorePurchaseTransactionLog>();
+        public List<string> Receipts = new List<string>();
     }
 
     public sealed class State

@@ -50,9 +50,6 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GenericInfoButton
 
         #region API
 
-        /// <summary>
-        /// The errorCallback parameter is not passed on; failures go through OnError instead.
-        /// </summary>
         public override void GetRewardInfo(string rewardId, Action<RewardInfoList> callback, Action errorCallback = null)
         {
             TGetRewardInfoRequest request = new TGetRewardInfoRequest();
@@ -60,7 +57,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GenericInfoButton
             var serviceRequest = new GetRewardInfo(request, (response) => {
                 // The result is keyed by the requested id, not by the id in the response.
                 OnGetRewardSuccess(rewardId, response.Info, callback);
-            }, OnError, _inventory.CacheUpdateCallback);
+            }, OnError(errorCallback), _inventory.CacheUpdateCallback);
 
             PepePlatformFacade.Instance().MakeRequest(serviceRequest, false);
         }
@@ -80,7 +77,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GenericInfoButton
 
             var serviceRequest = new ListRewardInfo(request, (response) => {
                 OnListRewardSuccess(response.InfoList, callback);
-            }, OnError, _inventory.CacheUpdateCallback);
+            }, OnError(errorCallback), _inventory.CacheUpdateCallback);
 
             PepePlatformFacade.Instance().MakeRequest(serviceRequest, false);
         }
@@ -102,7 +99,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GenericInfoButton
 
             var serviceRequest = new ListHashInfo(request, (response) => {
                 OnListRewardHashSuccess(response.HashInfoMap, callback);
-            }, OnError, _inventory.CacheUpdateCallback);
+            }, OnError(errorCallback), _inventory.CacheUpdateCallback);
             PepePlatformFacade.Instance().MakeRequest(serviceRequest, false);
         }
 
@@ -112,7 +109,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GenericInfoButton
             request.RewardIdentifier = rewardId;
             var serviceRequest = new GetGachaRewardInfo(request, (response) => {
                 OnGetRewardSuccess(rewardId, response.Info, callback);
-            }, OnError, _inventory.CacheUpdateCallback);
+            }, OnError(errorCallback), _inventory.CacheUpdateCallback);
 
             PepePlatformFacade.Instance().MakeRequest(serviceRequest, false);
         }
@@ -125,7 +122,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GenericInfoButton
             var serviceRequest = new GetProductRewardInfo(request, (response) => {
                 // The result is keyed by the product id, since it is the only id on the request.
                 OnGetRewardSuccess(productId, response.Info, callback);
-            }, OnError, _inventory.CacheUpdateCallback);
+            }, OnError(errorCallback), _inventory.CacheUpdateCallback);
 
             PepePlatformFacade.Instance().MakeRequest(serviceRequest, false);
         }
@@ -188,6 +185,21 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GenericInfoButton
             Debug.LogWarning($"[RewardInfo Error]: {errorMessage}");
             var errorToNotify = ServiceErrorFactory.Instance.GetServiceError(EServiceErrorGroup.RewardInfo, response);
             NotifyCriticalError(errorToNotify);
+        }
+
+        /// <summary>
+        /// A call's failure: OnError, then the caller's errorCallback, when it gave one.
+        /// </summary>
+        private Action<ErrorResponse> OnError(Action errorCallback)
+        {
+            return response =>
+            {
+                OnError(response);
+                if (errorCallback != null)
+                {
+                    errorCallback();
+                }
+            };
         }
 
         #endregion

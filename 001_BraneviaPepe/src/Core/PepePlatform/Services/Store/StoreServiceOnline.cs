@@ -187,9 +187,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Store
             global::Pepe.Client.Services.Transport.Store.Conversion.TPurchaseConversionProductResponse response,
             Action<PurchaseConversionProductResult, object> callback)
         {
-            // A non-Ok result code still arrives on the success path, so it is raised as a
+            // A non-SUCCESS result code still arrives on the success path, so it is raised as a
             // critical error here and the callback gets a result with no extra data.
-            if (response.Result.Code != TEPurchaseProductResultCode.Ok)
+            if (response.Result.Code != TEPurchaseProductResultCode.SUCCESS)
             {
                 NotifyError(EPurchaseProductResultCodeUtils.From(response.Result.Code));
 
@@ -289,7 +289,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Store
         {
             // The callback is invoked even on a bad code; the caller reads the code from the
             // result.
-            if (response.Result.Code != TEPurchaseProductResultCode.Ok)
+            if (response.Result.Code != TEPurchaseProductResultCode.SUCCESS)
             {
                 NotifyError(EPurchaseProductResultCodeUtils.From(response.Result.Code));
             }
@@ -350,7 +350,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Store
             global::Pepe.Client.Services.Transport.Store.Transaction.TFinishPurchaseTransactionProductResponse response,
             Action<PurchaseTransactionProductResult> callback)
         {
-            if (response.Result.Code != TEPurchaseProductResultCode.Ok)
+            if (response.Result.Code != TEPurchaseProductResultCode.SUCCESS)
             {
                 NotifyError(EPurchaseProductResultCodeUtils.From(response.Result.Code));
             }
@@ -403,9 +403,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Store
             Action<bool> callback)
         {
             // A receipt that was already applied counts as confirmed, so retrying a pending
-            // receipt is not reported as a failure. Other non-Ok codes give false without raising
+            // receipt is not reported as a failure. Other non-SUCCESS codes give false without raising
             // an error.
-            bool success = response.Result.Code == TEPurchaseProductResultCode.Ok ||
+            bool success = response.Result.Code == TEPurchaseProductResultCode.SUCCESS ||
                            response.Result.Code == TEPurchaseProductResultCode.ProductAlreadyPurchased;
             callback(success);
         }

@@ -20,7 +20,6 @@ namespace Pepe.Client.Services.Transport.Store
         ERROR_RETRIEVING_PRODUCT = 14,
         ERROR_RETRIEVING_STORE_PURCHASE_LOG = 15,
         ERROR_UPDATING_STORE_PURCHASE_LOG = 16,
-        Ok = 17,
         ProductAlreadyPurchased = 18,
     }
 }

@@ -1,0 +1,66 @@
+using System.Linq;
+using Branevia.Pepe.Business.UI.Gacha;
+using Branevia.Pepe.Business.UI.UIMessages;
+using Branevia.Pepe.Core.PepePlatform.Events;
+using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
+using Branevia.UI.Base;
+using Frictionless;
+using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
+using UnityEngine;
+using Xunit;
+
+namespace Pepe.Tests
+{
+    /// <summary>The prize wheel (the gacha screen's spin button: GachaFacade, GachaService, ProcessOpenGachaRecipe).</summary>
+    [Collection("Engine")]
+    public class GachaTests : IClassFixture<GameFixture>
+    {
+        private readonly GameFixture _game;
+
+        public GachaTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        [Fact]
+        public void ASpinTakesTheTicketAndGivesTheDrawnWedgesItemAndWithNoTicketLeftNothingIsSent()
+        {
+            var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
+            var gacha = ServiceFactory.Instance.Resolve<GachaFacade>();
+            UIManager.Instance.ChangeState("GACHA");
+            var button = new GameObject("SpinButton").AddComponent<GachaSpinButtonViewModel>();
+            _game.RunUntil(() => false, 0.1f);
+            Assert.Equal("city", gacha.CurrentGachaTag);
+            Assert.Equal("1", button.ResourceOwnedAmount.Value);
+
+            button.SpinGacha();
+            Assert.Equal(0, inventory.Token.Tickets);
+            Assert.True(_game.RunUntil(() => _game.Messages.OfType<GachaDropMessage>().Any()), "no GachaDropMessage");
+            GachaDropMessage drop = _game.Messages.OfType<GachaDropMessage>().Single();
+            Assert.True(drop.Success);
+            TReward wheel = GameServer.Models.GameItem<TReward>(_game.Server.Content, "reward_gacha_city");
+            Assert.Equal(wheel.PossibleItems[drop.Index].ItemId, drop.ItemId);
+            Assert.Equal(0, GameServer.Models.Quantity(_game.Player, "spin_ticket"));
+            int held = GameServer.Models.Quantity(_game.Player, drop.ItemId);
+            Assert.Equal(held, inventory.GetItemQuantity(drop.ItemId));
+            Assert.NotNull(gacha.GetLatestDropFeedbackConfig());
+            Assert.Equal("0", button.ResourceOwnedAmount.Value);
+
+            // The info popup's list of what the wheel gives: the jackpot wedge's item apart.
+            RewardInfoList info = null;
+            ServiceFactory.Instance.Resolve<InfoButtonFacade>().GetGachaRewardInfo(gacha.CurrentGacha.RewardReference.Id, i => info = i);
+            Assert.True(_game.RunUntil(() => info != null), "no reward info");
+            Assert.Equal(new[] { "piece_hero_sneak" }, info.Jackpot.Select(i => i.Drop.ItemId));
+            Assert.Equal(new[] { "coins", "gems" }, info.Possible.Select(i => i.Drop.ItemId));
+
+            // No ticket left: the store link prompt instead of a spin; nothing is sent.
+            button.SpinGacha();
+            _game.RunUntil(() => false, 0.5f);
+            Assert.Contains("INSUFFICIENT_GEMS", UIManager.Instance.CurrentStates);
+            Assert.Single(_game.Messages.OfType<GachaSpinMessage>());
+            Assert.Single(_game.Messages.OfType<GachaDropMessage>());
+            Assert.Equal(held, GameServer.Models.Quantity(_game.Player, drop.ItemId));
+        }
+    }
+}
