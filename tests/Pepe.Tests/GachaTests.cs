@@ -1,4 +1,5 @@
 using System.Linq;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.Gacha;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Core.PepePlatform.Events;
@@ -8,6 +9,7 @@ using Branevia.UI.Base;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Pepe.Tests
@@ -28,11 +30,15 @@ namespace Pepe.Tests
         {
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
             var gacha = ServiceFactory.Instance.Resolve<GachaFacade>();
-            UIManager.Instance.ChangeState("GACHA");
-            var button = new GameObject("SpinButton").AddComponent<GachaSpinButtonViewModel>();
-            _game.RunUntil(() => false, 0.1f);
+            Object.FindObjectOfType<HomeScreenGachaSlot>().NotifyClick();
+            var screen = Object.FindObjectOfType<GachaViewModel>();
+            Assert.True(_game.RunUntil(() => screen.GachaReady.Value), "the wheel never loaded");
+            // The wheel's in-animation ends (its animator's state callback; the animation is art).
+            screen.OnGachaInFinished(null, default(AnimatorStateInfo), 0);
+            var button = Object.FindObjectOfType<GachaSpinButtonViewModel>();
             Assert.Equal("city", gacha.CurrentGachaTag);
             Assert.Equal("1", button.ResourceOwnedAmount.Value);
+            Assert.True(button.IsReadyToSpin.Value);
 
             button.SpinGacha();
             Assert.Equal(0, inventory.Token.Tickets);

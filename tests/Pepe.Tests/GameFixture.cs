@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Branevia.Messaging;
+using Branevia.Pepe.Business.Gameplay.RecipeChecker;
 using GameServer;
 using Start;
 using UnityEngine;
@@ -22,6 +23,8 @@ namespace Pepe.Tests
         {
             EngineLoop.Reset();
             MessageRouter.Reset();
+            // A process starts the game once: what the game's own reset clears (PepeSceneManager.ResetGame) starts afresh.
+            RecipeChecker.Reset();
             EngineLoop.DataFolder = Path.Combine(_folder, "run");
             Server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
             Server.Start(0);

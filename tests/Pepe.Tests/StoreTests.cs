@@ -1,16 +1,16 @@
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
-using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Core.PepePlatform.Facade;
-using Branevia.Pepe.Core.PepePlatform.Facade.Store;
 using Branevia.Pepe.Core.PepePlatform.Services.Advertisement;
 using Branevia.UI.Base;
+using Branevia.UI.Base.Data;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Game.Item.Store.Log;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -73,12 +73,12 @@ namespace Pepe.Tests
         [Fact]
         public void AVideoAdsSlotWithNoFillGivesNoRewardAndSendsNoClaim()
         {
-            var slot = new GameObject("VideoAdsSlot").AddComponent<HomeScreenVideoAdsSlot>();
             int coins = GameServer.Models.Quantity(_game.Player, "coins");
+            UIManager.Instance.ChangeState("HOME");
             Assert.True(_game.RunUntil(() => AdvertisementManager.RewardedVideo.State == EAdvertisementState.LoadFailed), "the ad never failed to load");
-            slot.NotifyClick();
+            Object.FindObjectOfType<HomeScreenVideoAdsSlot>().NotifyClick();
             _game.RunUntil(() => false, 0.5f);
-            Assert.DoesNotContain("VIDEOS_ADS_POPUP", UIManager.Instance.CurrentStates);
+            Assert.Contains("GENERIC_MESSAGE_POPUP", UIManager.Instance.CurrentStates);
             Assert.Equal(coins, GameServer.Models.Quantity(_game.Player, "coins"));
             Assert.Equal(coins, _inventory.Currency.Gold);
         }
@@ -87,6 +87,7 @@ namespace Pepe.Tests
         public void AWatchedVideoAdIsClaimedAndGivesTheAdvertisingProductsReward()
         {
             int coins = GameServer.Models.Quantity(_game.Player, "coins");
+            // The popup the slot opens once an ad has loaded; the ad network reports the video watched to its end.
             UIManager.Instance.ChangeState("VIDEOS_ADS_POPUP");
             AdvertisementManager.RewardedVideo.ChangeState(EAdvertisementState.Rewarded);
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("OLD_STORE_REWARDS_POPUP")), "no OLD_STORE_REWARDS_POPUP");
@@ -94,16 +95,15 @@ namespace Pepe.Tests
             Assert.Equal(coins + 50, _inventory.Currency.Gold);
         }
 
-        /// <summary>The store's card of its one product, as the store screen shows it once the store is selected.</summary>
-        private StoreCardViewModel Card(EStoreIdentifier store)
+        /// <summary>
+        /// The store screen opened at the store, as ShopFacade.OpenStoreForElement does, and the card of its one product,
+        /// given the data the screen binds to it (the cards' list is the view's art).
+        /// </summary>
+        private static StoreCardViewModel Card(EStoreIdentifier store)
         {
-            var shop = ServiceFactory.Instance.Resolve<ShopFacade>();
-            shop.SelectStore(store);
-            UIManager.Instance.ChangeState("SHOP_GENERIC");
-            var products = new List<StoreProductViewData>();
-            ServiceFactory.Instance.Resolve<StoreFacade>().GetStoreProductList(shop.CurrentStore.PlayerItemId, products);
+            UIManager.Instance.ChangeState("SHOP_GENERIC", true, new UIContext { { "context", store.ToString() } });
             var card = new GameObject("StoreCard").AddComponent<StoreCardViewModel>();
-            card.SetData(products.Single());
+            card.SetData(Object.FindObjectOfType<StoreCardGroupViewModel>().StoreCards.Value.Single());
             return card;
         }
     }
