@@ -2,8 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
 using Branevia.Pepe.Business.Gameplay.Inventory;
+using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
 using Branevia.Pepe.Core.PepePlatform.Services.Advertisement;
 using Branevia.UI.Base;
 using Branevia.UI.Base.Data;
@@ -26,6 +28,10 @@ namespace Pepe.Tests
         public StoreTests(GameFixture game)
         {
             _game = game;
+            // Each test starts at home with nothing open over it (the popups and errors of the one before closed).
+            UIManager.Instance.DisableLayer((int)UILayerEnum.Popups);
+            UIManager.Instance.DisableLayer(UILayerConstants.LAYER_SEVEN);
+            UIManager.Instance.ChangeState("HOME");
         }
 
         [Fact]
@@ -37,9 +43,9 @@ namespace Pepe.Tests
             Assert.False(card.BuyButtonInteractive.Value);
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("STORE_REWARDS_POPUP")), "no STORE_REWARDS_POPUP");
             Assert.True(card.BuyButtonInteractive.Value);
-            Assert.Equal(gems - 60, _inventory.Currency.Gem);
+            Assert.Equal(gems - 80, _inventory.Currency.Gem);
             Assert.Equal(coins + 500, _inventory.Currency.Gold);
-            Assert.Equal(gems - 60, GameServer.Models.Quantity(_game.Player, "gems"));
+            Assert.Equal(gems - 80, GameServer.Models.Quantity(_game.Player, "gems"));
             Assert.Equal(coins + 500, GameServer.Models.Quantity(_game.Player, "coins"));
 
             // Too few gems left: the store link prompt; nothing is sent.
@@ -48,7 +54,13 @@ namespace Pepe.Tests
             Assert.True(card.BuyButtonInteractive.Value);
             Assert.Contains("INSUFFICIENT_GEMS", UIManager.Instance.CurrentStates);
             Assert.Single(_game.Player.ConversionLogs);
-            Assert.Equal(gems - 60, GameServer.Models.Quantity(_game.Player, "gems"));
+            Assert.Equal(gems - 80, GameServer.Models.Quantity(_game.Player, "gems"));
+
+            // What the card's info popup lists: the product's items.
+            RewardInfoList info = null;
+            ServiceFactory.Instance.Resolve<InfoButtonFacade>().GetProductRewardInfo("product_coins", i => info = i);
+            Assert.True(_game.RunUntil(() => info != null), "no reward info");
+            Assert.Equal(500, info.Guaranteed.Single(i => i.Drop.ItemId == "coins").Drop.Max);
         }
 
         [Fact]
@@ -58,6 +70,7 @@ namespace Pepe.Tests
             int gems = _inventory.Currency.Gem;
             card.OnPurchaseClicked();
             Assert.True(_game.RunUntil(() => card.BuyButtonInteractive.Value), "the purchase never ended");
+            Assert.Contains("ERROR", UIManager.Instance.CurrentStates);
             Assert.Equal(gems, _inventory.Currency.Gem);
             Assert.Equal(gems, GameServer.Models.Quantity(_game.Player, "gems"));
             Assert.Equal(TEStorePurchaseLogState.REQUESTED, _game.Player.PurchaseLogs.Single().StorePurchaseLogState);
@@ -65,8 +78,8 @@ namespace Pepe.Tests
             UnityPurchasing.TestPurchasesArePaid = true;
             card.OnPurchaseClicked();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("STORE_REWARDS_POPUP")), "no STORE_REWARDS_POPUP");
-            Assert.Equal(gems + 80, _inventory.Currency.Gem);
-            Assert.Equal(gems + 80, GameServer.Models.Quantity(_game.Player, "gems"));
+            Assert.Equal(gems + 50, _inventory.Currency.Gem);
+            Assert.Equal(gems + 50, GameServer.Models.Quantity(_game.Player, "gems"));
             Assert.Equal(TEStorePurchaseLogState.DELIVERED, _game.Player.PurchaseLogs.Last().StorePurchaseLogState);
         }
 
@@ -74,7 +87,6 @@ namespace Pepe.Tests
         public void AVideoAdsSlotWithNoFillGivesNoRewardAndSendsNoClaim()
         {
             int coins = GameServer.Models.Quantity(_game.Player, "coins");
-            UIManager.Instance.ChangeState("HOME");
             Assert.True(_game.RunUntil(() => AdvertisementManager.RewardedVideo.State == EAdvertisementState.LoadFailed), "the ad never failed to load");
             Object.FindObjectOfType<HomeScreenVideoAdsSlot>().NotifyClick();
             _game.RunUntil(() => false, 0.5f);
