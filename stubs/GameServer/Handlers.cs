@@ -7,7 +7,6 @@ using Pepe.Client.Services.Service.Battle.Campaign.V2;
 using Pepe.Client.Services.Service.Battlelog;
 using Pepe.Client.Services.Service.Reward.Periodic;
 using Pepe.Client.Services.Service.Prank;
-using Pepe.Client.Services.Service.Quest;
 using Pepe.Client.Services.Service.content;
 using Pepe.Client.Services.Service.Notification;
 using Pepe.Client.Services.Service.Item.Authenticated;
@@ -24,16 +23,13 @@ using Pepe.Client.Services.Transport.GameContentVersion;
 using Pepe.Client.Services.Transport.Model;
 using Pepe.Client.Services.Transport.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Battle.StolenCrateHistory;
-using Pepe.Client.Services.Transport.Data.Game.Config.Liveops.Event;
 using Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward.Periodic;
 using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Token;
 using Pepe.Client.Services.Transport.Data.Player.Item.Reward.Periodic;
 using Pepe.Client.Services.Transport.Data.Player.Persisted.Battle;
 using Pepe.Client.Services.Transport.PlayerModel;
-using Pepe.Client.Services.Transport.Quests;
 using Pepe.Client.Services.Transport.Simple;
-using Pepe.Client.Services.Transport.quests;
 
 namespace GameServer
 {
@@ -136,22 +132,6 @@ namespace GameServer
                 return new TListCampaignInfoResponse { CampaignInfo = campaigns };
             });
 
-            // Quests: the player's own; the daily ones reset at the next UTC midnight.
-            server.Handle<GetDailyQuests>(call => new TGetDailyQuestsResponse
-            {
-                DailyQuests = call.Player.DailyQuests,
-                Timestamp = state.Now(),
-                NextResetTime = new DateTimeOffset(DateTime.UtcNow.Date.AddDays(1)).ToUnixTimeMilliseconds()
-            });
-            server.Handle<GetQuests>(call => new TGetQuestsResponse { SideQuests = call.Player.SideQuests, Timestamp = state.Now() });
-            server.Handle<GetEventQuests>(call => new TGetEventQuestsResponse
-            {
-                EventQuestInfos = call.Player.EventQuests,
-                EventQuests = new List<TQuestLiveOpsEvent>(),
-                HeaderEventQuestInfos = new List<TQuestInfo>(),
-                Timestamp = state.Now()
-            });
-
             // The battles fought against the player's defense.
             server.Handle<ListDefenseLogs>(call => new TPlayerDefenseLogList { CompetitivePlayDefenseLogEntryList = call.Player.DefenseLogs });
 
@@ -203,6 +183,7 @@ namespace GameServer
                 if (player == null) throw new ServiceError(404, "no player " + playerId);
                 return new TGetStolenCrateHistoryResponse { StolenCrates = player.StolenCrates };
             });
+            Goals.Register(server); Inbox.Register(server); Leaderboards.Register(server); LiveOps.Register(server);
         }
 
         /// <summary>The player's token of the item, made (with none of it) when the player has none yet.</summary>
@@ -233,7 +214,7 @@ namespace GameServer
         }
 
         /// <summary>The player's account level: that of its account progression model, 1 before it has one.</summary>
-        private static int Level(Account account)
+        public static int Level(Account account)
         {
             var progression = account.Models.PlayerAccountProgressionListResponse;
             return progression != null && progression.PlayerAccountProgressionList != null && progression.PlayerAccountProgressionList.Count > 0

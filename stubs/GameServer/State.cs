@@ -6,6 +6,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Pepe.Client.Services.Transport.Account.Authentication.V1.Login;
 using Pepe.Client.Services.Transport.Data.Player.Item.BattleLog;
+using Pepe.Client.Services.Transport.Inbox;
 using Pepe.Client.Services.Transport.Model;
 using Pepe.Client.Services.Transport.PlayerModel;
 using Pepe.Client.Services.Transport.quests;
@@ -35,6 +36,18 @@ namespace GameServer
         public Dictionary<string, string> StolenCrates = new Dictionary<string, string>();
         /// <summary>The battles fought against the player's defense.</summary>
         public List<TPlayerCompetitivePlayDefenseLogEntry> DefenseLogs = new List<TPlayerCompetitivePlayDefenseLogEntry>();
+
+        // Goals, leaderboards and the inbox (Goals.cs, Leaderboards.cs, Inbox.cs).
+        /// <summary>The header of the daily quests and the UTC day they were given for (null: none given yet).</summary>
+        public TQuestInfo DailyQuestHeader;
+        public string DailyQuestsDay;
+        /// <summary>The player's inbox (null until the player first looks: then a new player's messages from the data).</summary>
+        public List<TInboxMessage> Inbox;
+        /// <summary>The league the player was last told of, the highest reached then, the highest ever, and the promotions claimed.</summary>
+        public int ToldLeague;
+        public int ToldMaxLeague;
+        public int MaxLeague;
+        public List<string> ClaimedPromotions = new List<string>();
     }
 
     public sealed class State

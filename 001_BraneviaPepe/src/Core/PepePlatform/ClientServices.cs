@@ -140,6 +140,7 @@ namespace Branevia.Pepe.Core.PepePlatform
             RegisterService<BaseChatMessageStorageService>(new ChatMessageStorageService(this));
             RegisterService<BaseChatService>(new ChatServiceOnline(this));
             RegisterService<IDailyGoalsService>(new DailyGoalsServiceOnline(this));
+            RegisterService<IGoals>(new GoalsOnline(this));
             RegisterService<BaseCrateDeliveryService>(new CrateDeliveryServiceOnline(this));
             RegisterService<CharacterTaskService>(new CharacterTaskService(this));
             RegisterService<BaseMatchmakingService>(new MatchmakingServiceOnline(this));

@@ -45,12 +45,14 @@ namespace Branevia.Pepe.Core.PepePlatform
 
             // Every Goal-typed inventory item is cast to PlayerGoal; an item of another class
             // makes Cast throw.
-            List<PlayerGoal> goals=_inventoryFacade.GetItemsByType(EPlayerItemType.Goal).Cast<PlayerGoal>().ToList();
+            // The inventory service is read, as the inventory facade is initialized only after the services.
+            List<PlayerGoal> goals=_parent.Get<IPlayerInventory>().GetItemsByType(EPlayerItemType.Goal).Cast<PlayerGoal>().ToList();
 
             _goals = goals.Where(item => item.GoalType == EGoalType.DailyGoal).ToList();
             _achievements = goals.Where(item => item.GoalType == EGoalType.Achievement).ToList();
             
             Initialized = true;
+            Status = EStatus.Ready;
         }
 
         public override void AfterInitialize()

@@ -28,9 +28,27 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard
         /// </summary>
         public event Action OnAfterEventClaimed;
 
+        /// <summary>
+        /// The competitive leaderboard, as the list's entry for the leagues: it has no dates, and its
+        /// instance id names its tab.
+        /// </summary>
+        private readonly EventLeaderboardInfo _competitive = new EventLeaderboardInfo("leaderboard_competitive", "leaderboard_competitive", 0, false, false, 0, 0, 0, 0, null, true);
+
+        /// <summary>
+        /// The first use asks the server for the events; the list's listeners hear when they are in.
+        /// </summary>
         private BaseEventLeaderboardService Service
         {
-            get { return _service ?? (_service = ServiceFactory.Instance.Resolve<ClientServices>().Get<BaseEventLeaderboardService>()); }
+            get
+            {
+                if (_service == null)
+                {
+                    _service = ServiceFactory.Instance.Resolve<ClientServices>().Get<BaseEventLeaderboardService>();
+                    _service.RequestLeaderboards(true);
+                }
+
+                return _service;
+            }
         }
 
         /// <summary>
@@ -41,17 +59,20 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard
         {
             list.Clear();
             var all = Service.EventLeaderboards.ToList();
-            if (includeCompetitive)
+            if (includeCompetitive && GetCompetitiveLeaderboard() != null)
             {
-                list.AddRange(all.Where(i => i.IsCompetitive));
+                list.Add(_competitive);
             }
 
             list.AddRange(all.Where(i => !i.IsCompetitive).OrderByDescending(i => i.Priority));
         }
 
+        /// <summary>
+        /// The competitive leaderboard, while the player has the leaderboards; else null.
+        /// </summary>
         public EventLeaderboardInfo GetCompetitiveLeaderboard()
         {
-            return Service.EventLeaderboards.FirstOrDefault(i => i.IsCompetitive);
+            return ServiceFactory.Instance.Resolve<InventoryFacade>().IsPlayerFeatureAvailable(PlayerFeatureType.Leaderboards) ? _competitive : null;
         }
 
         /// <summary>

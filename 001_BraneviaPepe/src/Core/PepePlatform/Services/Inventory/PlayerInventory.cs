@@ -1704,6 +1704,17 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Inventory
             }
         }
 
+        private void Goals(TListPlayerGoalResponse list, List<PlayerItem> itemsList)
+        {
+            if (list != null)
+            {
+                for (int i = 0; i < list.PlayerGoalList.Count; i++)
+                {
+                    itemsList.Add(new PlayerGoal(list.PlayerGoalList[i]));
+                }
+            }
+        }
+
         private void TutorialConfig(TListPlayerTutorialConfigResponse list, List<PlayerItem> itemsList)
         {
             if (list != null)
@@ -1788,6 +1799,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Inventory
             QuickPlayerUnlocker(msg.PlayerQuickPlayFeatureListResponse, itemsList);
             LeaderboardUnlocker(msg.PlayerLeaderboardFeatureListResponse, itemsList);
             TutorialConfig(msg.PlayerTutorialConfigListResponse, itemsList);
+            Goals(msg.PlayerGoalListResponse, itemsList);
             CoppaUnlocker(msg.PlayerCoppaFeatureListResponse, itemsList);
             PlayerTitles(msg.PlayerTitlesListResponse, itemsList);
         }
@@ -1819,6 +1831,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Inventory
             QuickPlayerUnlocker(msg.PlayerQuickPlayFeatureListResponse, itemsList);
             LeaderboardUnlocker(msg.PlayerLeaderboardFeatureListResponse, itemsList);
             TutorialConfig(msg.PlayerTutorialConfigListResponse, itemsList);
+            Goals(msg.PlayerGoalListResponse, itemsList);
 
             var gameitemResult = _parent.Get<BaseGameItemService>();
             // Each wait below gates only the converters that look up templates of that game item

@@ -27,13 +27,14 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.LiveOps
     {
         public LiveOpsEventService()
         {
+            // CanHandleEvents reads these before Initialize may run, so they are resolved here.
+            _clientServices = ServiceFactory.Instance.Resolve<ClientServices>();
+            _stateManager = ServiceFactory.Instance.Resolve<PepeStateManager>();
             EventProxy.OnUpdate.AddListener(Update);
         }
 
         private void Initialize()
         {
-            _clientServices = ServiceFactory.Instance.Resolve<ClientServices>();
-            _stateManager = ServiceFactory.Instance.Resolve<PepeStateManager>();
             _inventory = _clientServices.Get<IPlayerInventory>();
             _gameItems = _clientServices.Get<BaseGameItemService>();
             _globalTime = _clientServices.Get<IGlobalTime>();
