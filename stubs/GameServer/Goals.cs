@@ -17,8 +17,8 @@ namespace GameServer
 {
     /// <summary>
     /// The quests of <c>data/quests.json</c>: each UTC day a player gets its daily quests afresh (their header is done
-    /// when all of them are claimed); a new player also gets the side quests, where claiming one brings the next side
-    /// quest of the same priority in the data. Claiming a claimable quest or goal gives its rewards and marks it
+    /// when all of them are claimed); a new player also gets the first side quest of each priority, and claiming one
+    /// brings the next side quest of that priority in the data. Claiming a claimable quest or goal gives its rewards and marks it
     /// claimed; a claimed one again is the client's "already claimed".
     /// </summary>
     public static class Goals
@@ -83,7 +83,10 @@ namespace GameServer
             var daily = call.Server.Content.Read<TGetDailyQuestsResponse>(QuestsFile);
             player.DailyQuestHeader = daily.DailyQuestHeader;
             player.DailyQuests = daily.DailyQuests;
-            if (player.DailyQuestsDay == null) player.SideQuests = call.Server.Content.Read<TGetQuestsResponse>(QuestsFile).SideQuests;
+            if (player.DailyQuestsDay == null)
+            {
+                player.SideQuests = call.Server.Content.Read<TGetQuestsResponse>(QuestsFile).SideQuests.GroupBy(q => q.Priority).Select(g => g.First()).ToList();
+            }
             player.DailyQuestsDay = today;
             return player;
         }

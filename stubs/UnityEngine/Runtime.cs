@@ -295,7 +295,8 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static string GetString(string key) => Get(key, "");
-        public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
+        // As the engine does, a string comes back never null: a null default reads as "".
+        public static string GetString(string key, string defaultValue) => Get(key, defaultValue ?? "");
         public static void SetInt(string key, int value) => Set(key, value);
         public static int GetInt(string key) => Get(key, 0);
         public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);
