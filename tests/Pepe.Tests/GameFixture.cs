@@ -50,6 +50,8 @@ namespace Pepe.Tests
 
         public void Dispose()
         {
+            // The requests still queued or on their way go, as on a restart of the game.
+            ((Pepe.Client.Services.PepeServiceFacade)Pepe.Client.Services.PepePlatformFacade.Instance()).Reset();
             EngineLoop.Reset();
             MessageRouter.Reset();
             EngineLoop.DataFolder = null;

@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
+using Branevia.Pepe.Business.Gameplay.Inventory;
+using Branevia.Pepe.Business.UI.EventLeaderboard;
+using Branevia.Pepe.Business.UI.Goals;
+using Branevia.Pepe.Business.UI.Inbox;
+using Branevia.Pepe.Business.UI.Leaderboards;
+using Branevia.Pepe.Business.UI.Store;
+using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Core.PepePlatform;
+using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Facade.Inbox;
+using Branevia.Pepe.Core.PepePlatform.Facade.Leaderboards;
+using Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests;
+using Branevia.Pepe.Core.PepePlatform.Services.Inbox;
+using Branevia.UI.Base;
+using Frictionless;
+using GameServer;
+using Pepe.Client.Services.Transport.Data.Player.Config.Liveops.Event;
+using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Resource.Currency;
+using Pepe.Client.Services.Transport.Data.Player.Item.Goal;
+using Pepe.Client.Services.Transport.Inbox;
+using Pepe.Client.Services.Transport.quests;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Pepe.Tests
+{
+    /// <summary>A new player's daily quests, achievements, inbox, leaderboards and live-ops events, from home.</summary>
+    [Collection("Engine")]
+    public class GoalsInboxLeaderboardTests : IClassFixture<GameFixture>
+    {
+        private readonly GameFixture _game;
+
+        public GoalsInboxLeaderboardTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        private static T Show<T>(string state) where T : ViewModel
+        {
+            UIManager.Instance.ChangeState(state);
+            return Object.FindObjectOfType<T>();
+        }
+
+        private int Quantity(string itemId)
+        {
+            return ServiceFactory.Instance.Resolve<InventoryFacade>().GetItem(itemId).Quantity;
+        }
+
+        [Fact]
+        public void AClaimableDailyQuestClaimedOnItsCardIsClaimedOnTheServerItsRewardGivenAndTheBadgeGone()
+        {
+            var goals = Show<GoalsViewModel>("DAILY_GOALS");
+            Assert.True(_game.RunUntil(() => goals.GoalsList.Value != null && goals.GoalsList.Value.Any(q => q.State == EGoalQuestState.Claimable)), "no claimable daily quest");
+            Assert.NotNull(goals.GoalsNotificationBinding.Value);
+            DailyGoalOrQuestInfo quest = goals.GoalsList.Value.First(q => q.State == EGoalQuestState.Claimable);
+            int coins = Quantity("coins");
+
+            // The quest's card, as the list makes it.
+            var card = new GameObject("GoalCard").AddComponent<GoalsItemViewModel>();
+            card.transform.SetParent(goals.transform, false);
+            card.SetData(quest);
+            card.OnShow();
+            card.Claim();
+
+            Assert.True(_game.RunUntil(() => quest.State == EGoalQuestState.Claimed && goals.GoalsNotificationBinding.Value == null), "quest not claimed or badge still there");
+            Assert.True(card.LoadNextAnimParam.Value);
+            Assert.Equal(coins + 100, Quantity("coins"));
+            Assert.Equal(TEQuestState.CLAIMED, _game.Player.DailyQuests.Single(q => q.QuestIdentifer == quest.UniqueId).QuestState);
+
+            // A second claim of the quest on the server is the client's "already claimed": the quest stays claimed.
+            quest.State = EGoalQuestState.Claimable;
+            bool answered = false;
+            ServiceFactory.Instance.Resolve<DailyGoalsAndQuestsFacade>().Claim(quest, next => answered = true);
+            Assert.True(_game.RunUntil(() => answered), "no answer to the second claim");
+            Assert.Equal(EGoalQuestState.Claimed, quest.State);
+            Assert.Equal(coins + 100, Quantity("coins"));
+        }
+
+        [Fact]
+        public void AnAchievementClaimedThroughTheGoalFacadeWhichNoScreenCallsIsClaimedOnTheServerWithItsReward()
+        {
+            var facade = ServiceFactory.Instance.Resolve<GoalFacade>();
+            PlayerGoal achievement = facade.Achievements.Single();
+            int gems = Quantity("gems");
+
+            facade.ClaimGoal(achievement);
+
+            Assert.True(_game.RunUntil(() => achievement.State == EGoalState.Claimed && Quantity("gems") == gems + 5), "achievement not claimed");
+            Assert.Equal(TEGoalState.CLAIMED, _game.Player.Models.PlayerGoalListResponse.PlayerGoalList.Single().State);
+        }
+
+        [Fact]
+        public void AnInboxMessageReadThenClaimedGivesItsRewardOnceAndASecondClaimIsRefused()
+        {
+            var inbox = Show<InboxViewModel>("INBOX");
+            var content = Object.FindObjectOfType<InboxContentViewModel>();
+            Assert.True(_game.RunUntil(() => !inbox.Loading.Value), "inbox still loading");
+            var items = (List<InboxItem>)inbox.InboxItems.Value;
+            InboxItem message = items.First(i => i.ClaimableItems.Count > 0);
+            Assert.Equal(EInboxMessageStatus.Unread, message.MessageStatus);
+            Assert.Equal("2/2", inbox.InboxCountText.Value);
+            int gems = Quantity("gems");
+
+            // The message's row, as the list makes it, tapped: it is selected and read.
+            var row = new GameObject("InboxRow").AddComponent<InboxMessageHeaderViewModel>();
+            row.transform.SetParent(inbox.transform, false);
+            row.SetData(message);
+            row.OnClick();
+            Assert.True(_game.RunUntil(() => message.MessageStatus == EInboxMessageStatus.Read && inbox.InboxCountText.Value == "1/2"), "message not read");
+            Assert.Equal(TEInboxMessageStatus.READ, _game.Player.Inbox.Single(m => m.Id == message.Id).Status);
+            Assert.True(content.ShowFooterButton.Value && content.HasRewards.Value);
+
+            content.Select();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("STORE_REWARDS_POPUP")), "no rewards popup");
+            Assert.Equal(EInboxMessageStatus.Claimed, message.MessageStatus);
+            Assert.False(content.ShowFooterButton.Value);
+            Assert.False(row.ShowRewardBadge.Value);
+            Assert.Equal(gems + 50, Quantity("gems"));
+            Assert.Equal(TEInboxMessageStatus.CLAIMED, _game.Player.Inbox.Single(m => m.Id == message.Id).Status);
+            Object.FindObjectOfType<StoreRewardsPopupViewModel>().Close();
+
+            bool refused = false;
+            ServiceFactory.Instance.Resolve<InboxFacade>().Claim(message, drops => { }, () => refused = true);
+            Assert.True(_game.RunUntil(() => refused), "a second claim not refused");
+            Assert.Equal(gems + 50, Quantity("gems"));
+        }
+
+        [Fact]
+        public void TheLeaderboardOfAPlayerWithTrophiesShowsItsLeagueItsPlaceAmongTheServersPlayersThePayoutTimeAndTheEventTabs()
+        {
+            // The player has 150 trophies, a rival of the same league 300, another one of the league above 500.
+            Trophies(_game.Player, 150);
+            Trophies(_game.Server.State.Register("rival"), 300);
+            Trophies(_game.Server.State.Register("champion"), 500);
+            bool refreshed = false;
+            ServiceFactory.Instance.Resolve<InventoryFacade>().RefreshItemByUniqueId("pcu_trophies", items => refreshed = true);
+            Assert.True(_game.RunUntil(() => refreshed), "trophies not refreshed");
+            // As after a battle: the player is back home, where the game takes in the trophies, a minute later (the
+            // player's league is kept for a minute).
+            UIManager.Instance.ChangeState("HOME");
+            Time.timeScale = 60 * 60;
+            _game.RunUntil(() => false, 0.1f);
+            Time.timeScale = 1;
+
+            var leaderboard = Show<CompetitiveLeaderboardViewModel>("LEADERBOARDS");
+            var competitors = leaderboard.GetComponentInChildren<LeaderboardCompetitorsViewModel>();
+            LeaderboardItemViewModel[] places = competitors.GetComponentsInChildren<LeaderboardItemViewModel>();
+            Assert.True(_game.RunUntil(() => leaderboard.TrophyProgressionText.Value == "150/400"), "league not shown: " + leaderboard.TrophyProgressionText.Value);
+
+            Assert.Equal("league_bronze", leaderboard.LeagueTitleLocalizationKey.Value);
+            Assert.False(places[2].HasValidData.Value);
+            Assert.Equal(2, places[1].PositionBinding.Value);
+            Assert.Equal(_game.Player.Name, places[1].NameBinding.Value);
+            Assert.True(places[1].ShowHighlightedBackgroundBinding.Value);
+            Assert.Equal(1, places[0].PositionBinding.Value);
+            Assert.Equal("300", places[0].TrophiesBinding.Value);
+
+            // The payout: weekly from a Monday at midnight (UTC) in the data, the next one ahead.
+            TimeSpan payout = ServiceFactory.Instance.Resolve<LeaderboardFacade>().GetPayoutTime(out bool claimPeriod);
+            DateTime now = DateTime.UtcNow;
+            int days = (8 - (int)now.DayOfWeek) % 7;
+            DateTime monday = now.Date.AddDays(days == 0 ? 7 : days);
+            Assert.InRange((monday - now - payout).Duration().TotalSeconds, 0, 10);
+            Assert.True(leaderboard.ShowRewardTimer.Value);
+            Assert.False(string.IsNullOrEmpty(leaderboard.NextPayoutTime.Value));
+
+            var tabs = Object.FindObjectOfType<EventLeaderboardTabGroupViewModel>();
+            Assert.True(_game.RunUntil(() => tabs.EventLeaderboardTabs.Value.Count == 2), "no event tab");
+            Assert.True(tabs.EventLeaderboardTabs.Value[0].IsCompetitive);
+            Assert.Equal("event_weekly_brawl", tabs.EventLeaderboardTabs.Value[1].EventId);
+        }
+
+        [Fact]
+        public void TheLiveOpsEventsOfTheDataAreThePlayersAtHomeAsTheServerEvaluatedThem()
+        {
+            var facade = ServiceFactory.Instance.Resolve<LiveOpsEventFacade>();
+            Assert.True(_game.RunUntil(() => facade.GetPlayerEvents().Count > 0), "no live-ops event");
+
+            Assert.Equal("event_launch_week", facade.GetPlayerEvents().Single().ItemId);
+            Assert.Equal(ELiveOpsEventState.Started, facade.GetPlayerEvents().Single().GetCurrentState());
+            TPlayerLiveOpsEvent held = _game.Player.Models.PlayerLiveOpsEventListResponse.PlayerLiveOpsEventList.Single();
+            Assert.Equal(held.StartDate + 7 * 24 * 3600 * 1000L, held.EndDate);
+        }
+
+        private static void Trophies(Account account, int quantity)
+        {
+            account.Models.PlayerCurrencyListResponse.PlayerCurrencyList.Add(new TPlayerCurrency { Id = "pcu_trophies", ItemId = "trophies", Quantity = quantity });
+        }
+    }
+}
