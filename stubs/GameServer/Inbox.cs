@@ -38,19 +38,12 @@ namespace GameServer
             });
         }
 
-        /// <summary>Puts a message in the player's inbox, received now.</summary>
-        public static void Send(Call call, TInboxMessage message)
-        {
-            message.ReceiveDate = call.Server.State.Now();
-            Messages(call).Add(message);
-        }
-
         private static List<TInboxMessage> Messages(Call call)
         {
             if (call.Player.Inbox == null)
             {
-                call.Player.Inbox = new List<TInboxMessage>();
-                foreach (TInboxMessage message in call.Server.Content.Read<List<TInboxMessage>>("inbox.json")) Send(call, message);
+                call.Player.Inbox = call.Server.Content.Read<List<TInboxMessage>>("inbox.json");
+                call.Player.Inbox.ForEach(m => m.ReceiveDate = call.Server.State.Now());
             }
 
             return call.Player.Inbox;
