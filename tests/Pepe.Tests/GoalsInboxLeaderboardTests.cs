@@ -72,12 +72,13 @@ namespace Pepe.Tests
             Assert.Equal(coins + 100, Quantity("coins"));
             Assert.Equal(TEQuestState.CLAIMED, _game.Player.DailyQuests.Single(q => q.QuestIdentifer == quest.UniqueId).QuestState);
 
-            // A second claim of the quest on the server is the client's "already claimed": the quest stays claimed.
-            quest.State = EGoalQuestState.Claimable;
+            // The quest claimed again, as a card left behind would still show it claimable: the server's "already
+            // claimed" marks it claimed and gives nothing.
+            var stale = new DailyGoalOrQuestInfo(quest, true) { State = EGoalQuestState.Claimable };
             bool answered = false;
-            ServiceFactory.Instance.Resolve<DailyGoalsAndQuestsFacade>().Claim(quest, next => answered = true);
+            ServiceFactory.Instance.Resolve<DailyGoalsAndQuestsFacade>().Claim(stale, next => answered = true);
             Assert.True(_game.RunUntil(() => answered), "no answer to the second claim");
-            Assert.Equal(EGoalQuestState.Claimed, quest.State);
+            Assert.Equal(EGoalQuestState.Claimed, stale.State);
             Assert.Equal(coins + 100, Quantity("coins"));
         }
 
@@ -153,6 +154,7 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => leaderboard.TrophyProgressionText.Value == "150/400"), "league not shown: " + leaderboard.TrophyProgressionText.Value);
 
             Assert.Equal("league_bronze", leaderboard.LeagueTitleLocalizationKey.Value);
+            Assert.True(_game.RunUntil(() => leaderboard.ShowRewardsBinding.Value), "the league's rewards not in");
             Assert.False(places[2].HasValidData.Value);
             Assert.Equal(2, places[1].PositionBinding.Value);
             Assert.Equal(_game.Player.Name, places[1].NameBinding.Value);
