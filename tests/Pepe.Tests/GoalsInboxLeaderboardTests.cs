@@ -149,8 +149,9 @@ namespace Pepe.Tests
             Time.timeScale = 1;
 
             var leaderboard = Show<CompetitiveLeaderboardViewModel>("LEADERBOARDS");
-            var competitors = leaderboard.GetComponentInChildren<LeaderboardCompetitorsViewModel>();
-            LeaderboardItemViewModel[] places = competitors.GetComponentsInChildren<LeaderboardItemViewModel>();
+            // The ranking's podium: the places of the leaderboard's competitors.
+            Transform competitors = leaderboard.GetComponentInChildren<LeaderboardCompetitorsViewModel>().transform;
+            LeaderboardItemViewModel[] places = new[] { "_first", "_second", "_third" }.Select(p => competitors.Find(p).GetComponent<LeaderboardItemViewModel>()).ToArray();
             Assert.True(_game.RunUntil(() => leaderboard.TrophyProgressionText.Value == "150/400"), "league not shown: " + leaderboard.TrophyProgressionText.Value);
 
             Assert.Equal("league_bronze", leaderboard.LeagueTitleLocalizationKey.Value);
