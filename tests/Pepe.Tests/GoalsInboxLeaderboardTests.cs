@@ -7,6 +7,7 @@ using Branevia.Pepe.Business.UI.EventLeaderboard;
 using Branevia.Pepe.Business.UI.Goals;
 using Branevia.Pepe.Business.UI.Inbox;
 using Branevia.Pepe.Business.UI.Leaderboards;
+using Branevia.Pepe.Business.UI.Leaderboards.Promotions;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform;
@@ -132,18 +133,13 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void TheLeaderboardOfAPlayerWithTrophiesShowsItsLeagueItsPlaceAmongTheServersPlayersThePayoutTimeAndTheEventTabs()
+        public void TheLeaderboardOfAPlayerWithTrophiesShowsItsLeaguePlaceAmongTheServersPlayersPayoutTimeAndEventTabsAndAPromotionIsClaimedOnce()
         {
-            // The player has 150 trophies, a rival of the same league 300, another one of the league above 500.
-            Trophies(_game.Player, 150);
+            // The player has 150 trophies, a rival of the same league 300, another one of the league above 500; the
+            // player looks a minute later (the game keeps the player's league for a minute).
             Trophies(_game.Server.State.Register("rival"), 300);
             Trophies(_game.Server.State.Register("champion"), 500);
-            bool refreshed = false;
-            ServiceFactory.Instance.Resolve<InventoryFacade>().RefreshItemByUniqueId("pcu_trophies", items => refreshed = true);
-            Assert.True(_game.RunUntil(() => refreshed), "trophies not refreshed");
-            // As after a battle: the player is back home, where the game takes in the trophies, a minute later (the
-            // player's league is kept for a minute).
-            UIManager.Instance.ChangeState("HOME");
+            BackHomeWithTrophies(150);
             Time.timeScale = 60 * 60;
             _game.RunUntil(() => false, 0.1f);
             Time.timeScale = 1;
@@ -155,6 +151,7 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => leaderboard.TrophyProgressionText.Value == "150/400"), "league not shown: " + leaderboard.TrophyProgressionText.Value);
 
             Assert.Equal("league_bronze", leaderboard.LeagueTitleLocalizationKey.Value);
+            Assert.True(_game.RunUntil(() => leaderboard.LeagueName.Value == "league_bronze"), "the league's badge not loaded");
             Assert.True(_game.RunUntil(() => leaderboard.ShowRewardsBinding.Value), "the league's rewards not in");
             Assert.False(places[2].HasValidData.Value);
             Assert.Equal(2, places[1].PositionBinding.Value);
@@ -176,6 +173,20 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => tabs.EventLeaderboardTabs.Value.Count == 2), "no event tab");
             Assert.True(tabs.EventLeaderboardTabs.Value[0].IsCompetitive);
             Assert.Equal("event_weekly_brawl", tabs.EventLeaderboardTabs.Value[1].EventId);
+
+            // With the trophies of the next league, back home: the promotion's popup, whose reward is claimed once.
+            int gems = Quantity("gems");
+            BackHomeWithTrophies(500);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS_PROMOTION")), "no promotion popup");
+            Object.FindObjectOfType<LeaguePromotionViewModel>().OnConfirmPressed();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS")), "the popup did not lead to the leaderboards");
+            Assert.Equal(gems + 10, Quantity("gems"));
+            Assert.Equal(new[] { "league_silver" }, _game.Player.ClaimedPromotions);
+            bool claimed = false;
+            ServiceFactory.Instance.Resolve<LeaderboardFacade>().ClaimPromotionReward("league_silver", "reward_league_promotion", () => claimed = true);
+            _game.RunUntil(() => claimed, 2);
+            Assert.False(claimed);
+            Assert.Equal(gems + 10, Quantity("gems"));
         }
 
         [Fact]
@@ -190,9 +201,22 @@ namespace Pepe.Tests
             Assert.Equal(held.StartDate + 7 * 24 * 3600 * 1000L, held.EndDate);
         }
 
+        /// <summary>Sets the account's trophies on the server.</summary>
         private static void Trophies(Account account, int quantity)
         {
-            account.Models.PlayerCurrencyListResponse.PlayerCurrencyList.Add(new TPlayerCurrency { Id = "pcu_trophies", ItemId = "trophies", Quantity = quantity });
+            List<TPlayerCurrency> currencies = account.Models.PlayerCurrencyListResponse.PlayerCurrencyList;
+            currencies.RemoveAll(c => c.ItemId == "trophies");
+            currencies.Add(new TPlayerCurrency { Id = "pcu_trophies", ItemId = "trophies", Quantity = quantity });
+        }
+
+        /// <summary>The player's trophies refreshed from the server, then the player back home, as after a battle.</summary>
+        private void BackHomeWithTrophies(int quantity)
+        {
+            Trophies(_game.Player, quantity);
+            bool refreshed = false;
+            ServiceFactory.Instance.Resolve<InventoryFacade>().RefreshItemByUniqueId("pcu_trophies", items => refreshed = true);
+            Assert.True(_game.RunUntil(() => refreshed), "trophies not refreshed");
+            UIManager.Instance.ChangeState("HOME");
         }
     }
 }
