@@ -19,6 +19,7 @@ using Branevia.Pepe.Core.PepePlatform.Services.Inbox;
 using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
+using Pepe.Client.Services.Transport.Data.Game.Config.Liveops.Event;
 using Pepe.Client.Services.Transport.Data.Player.Config.Liveops.Event;
 using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Resource.Currency;
 using Pepe.Client.Services.Transport.Data.Player.Item.Goal;
@@ -87,13 +88,13 @@ namespace Pepe.Tests
         public void AnAchievementClaimedThroughTheGoalFacadeWhichNoScreenCallsIsClaimedOnTheServerWithItsReward()
         {
             var facade = ServiceFactory.Instance.Resolve<GoalFacade>();
-            PlayerGoal achievement = facade.Achievements.Single();
+            PlayerGoal achievement = facade.Achievements.Single(a => a.PlayerItemId == "pg_first_hero");
             int gems = Quantity("gems");
 
             facade.ClaimGoal(achievement);
 
             Assert.True(_game.RunUntil(() => achievement.State == EGoalState.Claimed && Quantity("gems") == gems + 5), "achievement not claimed");
-            Assert.Equal(TEGoalState.CLAIMED, _game.Player.Models.PlayerGoalListResponse.PlayerGoalList.Single().State);
+            Assert.Equal(TEGoalState.CLAIMED, _game.Player.Models.PlayerGoalListResponse.PlayerGoalList.Single(g => g.Id == achievement.PlayerItemId).State);
         }
 
         [Fact]
@@ -193,11 +194,11 @@ namespace Pepe.Tests
         public void TheLiveOpsEventsOfTheDataAreThePlayersAtHomeAsTheServerEvaluatedThem()
         {
             var facade = ServiceFactory.Instance.Resolve<LiveOpsEventFacade>();
-            Assert.True(_game.RunUntil(() => facade.GetPlayerEvents().Count > 0), "no live-ops event");
+            Assert.True(_game.RunUntil(() => facade.GetPlayerEvents().Any(e => e.ItemId == "event_launch_week")), "no live-ops event");
 
-            Assert.Equal("event_launch_week", facade.GetPlayerEvents().Single().ItemId);
-            Assert.Equal(ELiveOpsEventState.Started, facade.GetPlayerEvents().Single().GetCurrentState());
-            TPlayerLiveOpsEvent held = _game.Player.Models.PlayerLiveOpsEventListResponse.PlayerLiveOpsEventList.Single();
+            Assert.Equal(ELiveOpsEventState.Started, facade.GetPlayerEvents().Single(e => e.ItemId == "event_launch_week").GetCurrentState());
+            TPlayerLiveOpsEvent held = _game.Player.Models.PlayerLiveOpsEventListResponse.PlayerLiveOpsEventList.Single(e => e.LiveopsEventId == "event_launch_week");
+            Assert.Equal(TELiveOpsEventState.STARTED, held.State);
             Assert.Equal(held.StartDate + 7 * 24 * 3600 * 1000L, held.EndDate);
         }
 
