@@ -183,6 +183,7 @@ namespace GameServer
                 if (player == null) throw new ServiceError(404, "no player " + playerId);
                 return new TGetStolenCrateHistoryResponse { StolenCrates = player.StolenCrates };
             });
+            City.Register(server);
             Goals.Register(server); Inbox.Register(server); Leaderboards.Register(server); LiveOps.Register(server);
         }
 
