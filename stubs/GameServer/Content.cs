@@ -153,7 +153,7 @@ namespace GameServer
             return value;
         }
 
-        /// <summary>The data folder's file, read into a T.</summary>
+        /// <summary>A file of the data folder read as T, its missing lists and maps made empty.</summary>
         public T Read<T>(string file)
         {
             T value = JsonConvert.DeserializeObject<T>(File.ReadAllText(Path.Combine(_folder, file)));

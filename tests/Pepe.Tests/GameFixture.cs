@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.Common;
+using Branevia.Pepe.Business.Gameplay.RecipeChecker;
 using Frictionless;
 using GameServer;
 using Start;
@@ -24,6 +25,8 @@ namespace Pepe.Tests
         {
             EngineLoop.Reset();
             MessageRouter.Reset();
+            // A process starts the game once: what the game's own reset clears (PepeSceneManager.ResetGame) starts afresh.
+            RecipeChecker.Reset();
             EngineLoop.DataFolder = Path.Combine(_folder, "run");
             Server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
             Server.Start(0);

@@ -1,0 +1,21 @@
+using Branevia.Pepe.Business.UI.Gacha;
+using UnityEngine;
+
+namespace Start
+{
+    /// <summary>The scene content of the prize wheel (its home screen slot is the hub's, ScenesBank.cs).</summary>
+    public static partial class Scenes
+    {
+        /// <summary>The gacha screen's spin button prefabs: blank art with the spin button's view model.</summary>
+        private static void GachaSpinButtons(SceneContent scene, GameObject ui)
+        {
+            var gacha = ui.GetComponentInChildren<GachaViewModel>(true);
+            foreach (string field in new[] { "_regionalSpinButtonPrefab", "_premiumSpinButtonPrefab" })
+            {
+                var prefab = Resources.Load<GameObject>("blank/GachaSpinButton" + field);
+                if (prefab.GetComponent<GachaSpinButtonViewModel>() == null) prefab.AddComponent<GachaSpinButtonViewModel>();
+                scene.Set(gacha, field, prefab);
+            }
+        }
+    }
+}
