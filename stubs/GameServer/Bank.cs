@@ -51,6 +51,8 @@ namespace GameServer
         public static void Register(Server server)
         {
             _soloCrate = server.Content.Read<SoloCrateConfig>("solo-crate.json");
+            // A crate given (a reward's, a delivery's) is a new shared crate of the player's.
+            Models.Givers[typeof(TCrate)] = (call, crate, amount) => GiveCrates(call, ((TCrate)crate).Id, amount);
 
             // The crates the account holds or contests (its own, and those shared with it).
             server.Handle<ListSharedCrates>(call => new TListSharedCrateResponse { SharedCrateList = Crates(call.Player) });

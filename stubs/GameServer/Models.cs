@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
-using Pepe.Client.Services.Transport.Data.Player.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Utils;
 using Pepe.Client.Services.Transport.error;
 using Pepe.Client.Services.Transport.Model;
@@ -89,9 +88,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Gives the amount of the game item to the call's player: a house is a new player item per unit, a crate a
-        /// new shared crate of the player's per unit; any other kind is one player item per game item, whose quantity
-        /// grows. Returns the last item changed.
+        /// Gives the amount of the game item to the call's player: a house or a crate is a new player item per unit;
+        /// any other kind is one player item per game item, whose quantity grows. Returns the last item changed.
         /// </summary>
         public static object Give(Call call, string itemId, int amount)
         {
@@ -100,7 +98,6 @@ namespace GameServer
             if (gameItem != null && Givers.TryGetValue(gameItem.GetType(), out giver)) return giver(call, gameItem, amount);
             Type kind = PlayerKind(call.Server.Content, itemId);
             if (kind == null) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "no game item " + itemId);
-            if (kind == typeof(TPlayerCrate)) return Bank.GiveCrates(call, itemId, amount);
             bool each = kind.GetProperty("CoordX") != null || kind.GetProperty("CrateState") != null;
             object item = each ? null : PlayerItems(call.Player.Models).FirstOrDefault(i => i.GetType() == kind && Get<string>(i, "ItemId") == itemId);
             for (int unit = 0; unit < (each ? amount : 1); unit++)
