@@ -10,7 +10,6 @@ using Pepe.Client.Services.Service.Recipe.Crate;
 using Pepe.Client.Services.Service.SoloCrate;
 using Pepe.Client.Services.Transport.Data.Game.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Game.Item.Recipe.Recipes.Crate;
-using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
 using Pepe.Client.Services.Transport.Data.Player.Item.Character;
 using Pepe.Client.Services.Transport.Data.Player.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Player.Item.Delivery;
@@ -95,12 +94,9 @@ namespace GameServer
             });
 
             // What a reward holds (a crate's, a solo crate tier's), for their info popups.
-            server.Handle<GetRewardInfo>(call =>
+            server.Handle<GetRewardInfo>(call => new TGetRewardInfoResponse
             {
-                string rewardId = call.Get<TGetRewardInfoRequest>().RewardIdentifier;
-                TReward reward = Models.GameItem<TReward>(call.Server.Content, rewardId);
-                if (reward == null) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "no reward " + rewardId);
-                return new TGetRewardInfoResponse { Info = new TRewardInfo { RewardId = rewardId, Guaranteed = Items(reward.GuaranteedItems), Possible = Items(reward.PossibleItems) } };
+                Info = Gacha.RewardInfo(call.Server.Content, call.Get<TGetRewardInfoRequest>().RewardIdentifier, wedge => false, new List<TRewardItem>())
             });
 
             server.Handle<GetSoloCrateInfo>(call => new TGetSoloCrateStatusResponse
@@ -108,11 +104,6 @@ namespace GameServer
                 AvailableTiers = _soloCrate.Tiers,
                 PlayerSoloCrateStatus = SoloCrateStatus(call.Server.State, call.Player)
             });
-        }
-
-        private static List<TRewardItem> Items(List<TRewardDrop> drops)
-        {
-            return (drops ?? new List<TRewardDrop>()).Select(d => new TRewardItem { GameItemId = d.ItemId, Min = d.MinAmount, Max = d.MaxAmount, Special = d.IsSpecial, Weight = 1 }).ToList();
         }
 
         /// <summary>The account's shared crates.</summary>
