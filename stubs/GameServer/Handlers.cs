@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the answer to each service request that the game sends, made from the server's state.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Pepe.Client.Services.Service.Account.Authentication;
 using Pepe.Client.Services.Service.Account.Player;
 using Pepe.Client.Services.Service.Battle.Campaign.V2;
@@ -94,11 +95,12 @@ namespace GameServer
             server.Handle<ListSharedModels>(call => call.Player.SharedModels);
             server.Handle<ListPlayerModelsByIds>(call =>
             {
+                // The client names a model by its own id or by its game item's id (a currency, the live-ops events).
+                var ids = new HashSet<string>(call.Get<TListPlayerModelsByIdsRequest>().PlayerModelIds ?? new List<string>());
                 var models = new TListPlayerModelsResponse();
-                foreach (string id in call.Get<TListPlayerModelsByIdsRequest>().PlayerModelIds ?? new List<string>())
+                foreach (object item in Models.PlayerItems(call.Player.Models).ToList())
                 {
-                    object item = Models.PlayerItem(call.Player, id);
-                    if (item != null) Models.List(models, item.GetType(), true).Add(item);
+                    if (ids.Contains(Models.Id(item)) || ids.Contains(Models.Get<string>(item, "ItemId"))) Models.List(models, item.GetType(), true).Add(item);
                 }
 
                 return models;
