@@ -8,7 +8,6 @@ using Pepe.Client.Services.Service.InfoButton.Hash;
 using Pepe.Client.Services.Transport.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2.Stage;
-using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
 using Pepe.Client.Services.Transport.Data.Prioritization;
 using Pepe.Client.Services.Transport.Data.Utils;
 using Pepe.Client.Services.Transport.error;
@@ -91,17 +90,9 @@ namespace GameServer
             // What the act screen shows of its stages' rewards: a stage's reward hash names its reward here.
             server.Handle<ListHashInfo>(call => new TListHashInfoResponse
             {
-                HashInfoMap = (call.Get<TListHashInfoRequest>().HashIdentifiers ?? new THashSet<string>()).ToDictionary(id => id, id =>
-                {
-                    TReward reward = Find<TReward>(call, id);
-                    return new TRewardInfo { RewardId = reward.Id, Guaranteed = RewardItems(reward.GuaranteedItems), Possible = RewardItems(reward.PossibleItems) };
-                })
+                HashInfoMap = (call.Get<TListHashInfoRequest>().HashIdentifiers ?? new THashSet<string>())
+                    .ToDictionary(id => id, id => Gacha.RewardInfo(call.Server.Content, id, i => false, new List<TRewardItem>()))
             });
-        }
-
-        private static List<TRewardItem> RewardItems(List<TRewardDrop> drops)
-        {
-            return (drops ?? new List<TRewardDrop>()).Select(d => new TRewardItem { GameItemId = d.ItemId, Min = d.MinAmount, Max = d.MaxAmount, Special = d.IsSpecial }).ToList();
         }
 
         /// <summary>The stage, which must be unlocked and have a win left in its period.</summary>

@@ -295,7 +295,7 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static string GetString(string key) => Get(key, "");
-        /// <summary>A null default comes back as an empty string, as the engine's native strings do.</summary>
+        // As the engine does, a string comes back never null: a null default reads as "".
         public static string GetString(string key, string defaultValue) => Get(key, defaultValue ?? "");
         public static void SetInt(string key, int value) => Set(key, value);
         public static int GetInt(string key) => Get(key, 0);

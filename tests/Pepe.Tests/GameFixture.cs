@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Branevia.Messaging;
+using Branevia.Pepe.Business.Gameplay.Common;
+using Branevia.Pepe.Business.Gameplay.RecipeChecker;
+using Frictionless;
 using GameServer;
 using Start;
 using UnityEngine;
@@ -22,6 +25,8 @@ namespace Pepe.Tests
         {
             EngineLoop.Reset();
             MessageRouter.Reset();
+            // A process starts the game once: what the game's own reset clears (PepeSceneManager.ResetGame) starts afresh.
+            RecipeChecker.Reset();
             EngineLoop.DataFolder = Path.Combine(_folder, "run");
             Server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
             Server.Start(0);
@@ -50,6 +55,12 @@ namespace Pepe.Tests
 
         public void Dispose()
         {
+            // The game's scheduler listens to the per-frame update, which outlives the game: it would run its
+            // actions (the crate delivery's refresh, ...) in the next game of the test run.
+            var scheduler = ServiceFactory.Instance.Resolve<ActionScheduler>(true);
+            if (scheduler != null) scheduler.Dispose();
+            // The requests still queued or on their way go, as on a restart of the game.
+            ((Pepe.Client.Services.PepeServiceFacade)Pepe.Client.Services.PepePlatformFacade.Instance()).Reset();
             EngineLoop.Reset();
             MessageRouter.Reset();
             EngineLoop.DataFolder = null;
