@@ -43,7 +43,7 @@ namespace UnityEngine
     /// Resources.Load(path) reads <c>001_BraneviaPepe/Resources/&lt;path&gt;.json</c> (the folder is found by walking up from the
     /// current directory and from the program's directory): a ScriptableObject type gets a new instance filled by JsonUtility,
     /// a TextAsset the file's text (also from .txt, .bytes, .xml, .csv), a GameObject (a prefab that the code looks into) a
-    /// blank object with the components that its .json lists. Art (Sprite, Texture, GameObject, AnimationClip,
+    /// blank object with the components and blank children that its .json lists. Art (Sprite, Texture, GameObject, AnimationClip,
     /// Material, AudioClip...) has no file: it is a blank placeholder object, which a ScriptableObject's file names by its
     /// path where the asset refers to it. The same path and type give the same object.
     /// Load(path) without a type: a .json file whose top-level "m_Script" names a ScriptableObject type, or whose file name
