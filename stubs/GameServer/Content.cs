@@ -84,8 +84,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The archive that the CDN path (&lt;CDN folder&gt;/&lt;version&gt;/&lt;file&gt;) names, or the listed bundle
-        /// (&lt;CDN folder&gt;/&lt;version&gt;/&lt;platform&gt;/&lt;LocalPath&gt;), or null.
+        /// The listed bundle that the CDN path (&lt;CDN folder&gt;/&lt;version&gt;/&lt;platform&gt;/&lt;LocalPath&gt;) names, or
+        /// the archive that it names (&lt;CDN folder&gt;/&lt;version&gt;/&lt;file&gt;.gz or .tgz), or null.
         /// </summary>
         public byte[] Archive(string cdnPath)
         {
@@ -94,7 +94,7 @@ namespace GameServer
             if (type == null || Version(type) != parts[1]) return null;
             string bundle = string.Join("/", parts.Skip(3));
             if (_listed.ContainsKey(type) && _listed[type].Contains(bundle)) return File.ReadAllBytes(Path.Combine(_folder, _types[type].Files, bundle));
-            return _archives[type];
+            return cdnPath.EndsWith("gz", StringComparison.Ordinal) ? _archives[type] : null;
         }
 
         private void Build(string type)
@@ -180,7 +180,8 @@ namespace GameServer
             return value;
         }
 
-        private T Read<T>(string file)
+        /// <summary>A file of the data folder read as T, its missing lists and maps made empty.</summary>
+        public T Read<T>(string file)
         {
             T value = JsonConvert.DeserializeObject<T>(File.ReadAllText(Path.Combine(_folder, file)));
             Complete(value);

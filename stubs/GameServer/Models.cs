@@ -162,10 +162,13 @@ namespace GameServer
             return null;
         }
 
-        /// <summary>The list of the models that holds items of the kind; made (empty) when asked to and missing.</summary>
-        public static IList List(TListPlayerModelsResponse models, Type kind, bool make)
+        /// <summary>
+        /// The list of the models (a player's, or the shared ones) that holds items of the kind; made (empty) when
+        /// asked to and missing.
+        /// </summary>
+        public static IList List(object models, Type kind, bool make)
         {
-            foreach (PropertyInfo response in typeof(TListPlayerModelsResponse).GetProperties())
+            foreach (PropertyInfo response in models.GetType().GetProperties())
             {
                 PropertyInfo listProperty = ListProperty(response.PropertyType);
                 if (listProperty == null || listProperty.PropertyType.GetGenericArguments()[0] != kind) continue;
@@ -181,7 +184,13 @@ namespace GameServer
                 return (IList)listProperty.GetValue(value);
             }
 
-            throw new ArgumentException("no list of " + kind.Name + " in the player's models");
+            throw new ArgumentException("no list of " + kind.Name + " in " + models.GetType().Name);
+        }
+
+        /// <summary>Whether items of the kind are shared models (crates that another player may contest), kept apart from the player's own.</summary>
+        public static bool IsShared(Type kind)
+        {
+            return typeof(TListSharedModelsResponse).GetProperties().Any(p => ListProperty(p.PropertyType) != null && ListType(p.PropertyType).GetGenericArguments()[0] == kind);
         }
 
         public static string Id(object item)

@@ -15,7 +15,7 @@ namespace Pepe.Tests
     [Collection("Engine")]
     public class ContentTests : IClassFixture<GameFixture>, IDisposable
     {
-        private const string Palettes = "ui/textures/alliance/flag_palettes";
+        private const string Newer = "characters/heroes/Brawler/prefabs/Brawler_2";
         private readonly GameFixture _game;
         private Server _newer;
 
@@ -28,17 +28,17 @@ namespace Pepe.Tests
         public void ASecondStartWithANewerBundleList_DownloadsTheNewBundleAndChecksIt_AndABundleNotInTheListIsNotFound()
         {
             AssetBundleManager bundles = AssetBundleManager.Instance;
-            Assert.True(_game.RunUntil(() => bundles.Contains("ui/textures/alliance/flag_source")));
-            Assert.False(bundles.Contains(Palettes));
+            Assert.True(_game.RunUntil(() => bundles.Contains("scenes/prank/prank_city")));
+            Assert.False(bundles.Contains(Newer));
             _newer = new Server(NewerData(Path.Combine(_game.Folder, "newer-data")), Path.Combine(_game.Folder, "gameserver.json"), TextWriter.Null);
             _newer.Start(0);
 
             _game.Restart(_newer);
 
-            Assert.True(_game.RunUntil(() => bundles.Contains(Palettes)), "the newer bundle is not downloaded");
-            uint served = AssetFileUtil.GetHashFromFile(File.ReadAllBytes(Path.Combine(_game.Folder, "newer-data", "bundles", Palettes)));
-            Assert.True(bundles.FileSystem.ContainsEntry(Palettes, served));
-            Assert.Throws<FileNotFoundException>(() => bundles.RequestBundle("ui/textures/alliance/no_such_bundle"));
+            Assert.True(_game.RunUntil(() => bundles.Contains(Newer)), "the newer bundle is not downloaded");
+            uint served = AssetFileUtil.GetHashFromFile(File.ReadAllBytes(Path.Combine(_game.Folder, "newer-data", "bundles", Newer)));
+            Assert.True(bundles.FileSystem.ContainsEntry(Newer, served));
+            Assert.Throws<FileNotFoundException>(() => bundles.RequestBundle("characters/heroes/Nobody/prefabs/Nobody_1"));
         }
 
         [Fact]
@@ -83,9 +83,9 @@ namespace Pepe.Tests
 
             File.WriteAllText(Path.Combine(copy, "content.json"), types.ToString());
             JObject list = JObject.Parse(File.ReadAllText(Path.Combine(copy, "bundles.json")));
-            ((JArray)list["BundleEntryList"]).Add(new JObject { ["LocalPath"] = Palettes, ["Status"] = "MandatoryContent" });
+            ((JArray)list["BundleEntryList"]).Add(new JObject { ["LocalPath"] = Newer, ["Status"] = "MandatoryContent" });
             File.WriteAllText(Path.Combine(copy, "bundles.json"), list.ToString());
-            File.WriteAllText(Path.Combine(copy, "bundles", Palettes), "A newer blank bundle.\n");
+            File.WriteAllText(Path.Combine(copy, "bundles", Newer), "A newer blank bundle.\n");
             return copy;
         }
     }

@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Branevia.Messaging;
+using Branevia.Pepe.Business.Gameplay.Common;
+using Branevia.Pepe.Business.Gameplay.RecipeChecker;
 using Branevia.Pepe.Common.FileManagement;
+using Frictionless;
 using GameServer;
 using Pepe.Client.Services;
 using Start;
@@ -44,14 +47,27 @@ namespace Pepe.Tests
         /// </summary>
         public void Restart(Server server)
         {
-            EngineLoop.Reset();
-            MessageRouter.Reset();
-            ((PepeServiceFacade)PepePlatformFacade.Instance()).Reset();
+            Stop();
+            // A process starts the game once: what the game's own reset clears (PepeSceneManager.ResetGame) starts afresh.
+            RecipeChecker.Reset();
             typeof(PepeStaticContentManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             GameStart.UseServer(server.Endpoint, server.Certificate);
             MessageRouter.AddGlobalListener(Messages.Add);
             GameStart.Launch(false);
             if (!EngineLoop.RunUntil(() => GameStart.AtHome, 120)) throw new TimeoutException("home state not reached; game state " + GameStart.CurrentState);
+        }
+
+        /// <summary>Stops the game of the test run, if any.</summary>
+        private static void Stop()
+        {
+            // The game's scheduler listens to the per-frame update, which outlives the game: it would run its
+            // actions (the crate delivery's refresh, ...) in the next game of the test run.
+            var scheduler = ServiceFactory.Instance.Resolve<ActionScheduler>(true);
+            if (scheduler != null) scheduler.Dispose();
+            // The requests still queued or on their way go, as on a restart of the game.
+            ((PepeServiceFacade)PepePlatformFacade.Instance()).Reset();
+            EngineLoop.Reset();
+            MessageRouter.Reset();
         }
 
         /// <summary>The messages the game raised, oldest first.</summary>
@@ -71,8 +87,7 @@ namespace Pepe.Tests
 
         public void Dispose()
         {
-            EngineLoop.Reset();
-            MessageRouter.Reset();
+            Stop();
             EngineLoop.DataFolder = null;
             Server.Dispose();
             if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
