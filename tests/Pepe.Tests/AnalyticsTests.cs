@@ -1,18 +1,23 @@
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Native;
+using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
+using Branevia.Pepe.Business.Manager.NotificationBadge;
 using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
+using Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests;
 using Branevia.UI.Base;
 using Frictionless;
+using Pepe.Client.Services.Transport.quests;
 using Xunit;
 
 namespace Pepe.Tests
 {
     /// <summary>
     /// The maker's analytics (the device registered, events batched and posted to its stand-in, the device's token on the
-    /// game's own server), and the local notifications that the device keeps.
+    /// game's own server), the local notifications that the device keeps, and the home screen's quest badge.
     /// </summary>
     [Collection("Engine")]
     public class AnalyticsTests : IClassFixture<GameFixture>
@@ -60,6 +65,22 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => !_game.Player.NotificationsEnabled));
             settings.HandleNotificationButtonPressed();
             Assert.True(_game.RunUntil(() => _game.Player.NotificationsEnabled));
+        }
+
+        [Fact]
+        public void TheHomeButtonsQuestBadgeShowsWhileAGoalIsClaimable_AndGoesWhenTheyAreClaimedAsTheirCardsClaim()
+        {
+            var home = UIManager.Instance.GetComponentInChildren<HomeWorldButtonsViewModel>(true);
+            var quests = ServiceFactory.Instance.Resolve<DailyGoalsAndQuestsFacade>();
+            Assert.True(_game.RunUntil(() => quests.AllDailyGoalsCached.Any(q => q.State == EGoalQuestState.Claimable) && home.QuestsNotificationBinding.Value != null), "no badge");
+            Assert.Equal(1, NotificationBadgeManager.Instance.GetNotificationValue<DailyGoalsNotificationBadgeNode>());
+            List<DailyGoalOrQuestInfo> claimable = quests.AllDailyGoalsCached.Concat(quests.QuestsCached).Where(q => q.State == EGoalQuestState.Claimable).ToList();
+
+            claimable.ForEach(q => quests.Claim(q, next => { }));
+
+            Assert.True(_game.RunUntil(() => home.QuestsNotificationBinding.Value == null), "the badge stays");
+            Assert.Equal(0, NotificationBadgeManager.Instance.GetNotificationValue<DailyGoalsAndQuestsNotificationBadgeNode>());
+            Assert.Equal(TEQuestState.CLAIMED, _game.Player.DailyQuests.Single(q => q.QuestIdentifer == claimable[0].UniqueId).QuestState);
         }
 
         private IEnumerable<Cymetec.Event> Events()
