@@ -153,7 +153,8 @@ namespace GameServer
             return value;
         }
 
-        private T Read<T>(string file)
+        /// <summary>A file of the data folder, with the lists it leaves out empty.</summary>
+        public T Read<T>(string file)
         {
             T value = JsonConvert.DeserializeObject<T>(File.ReadAllText(Path.Combine(_folder, file)));
             Complete(value);

@@ -53,6 +53,7 @@ namespace GameServer
                 {
                     AccessToken = new TAccessToken { Key = state.OpenSession(account) },
                     Credentials = Credentials(account),
+                    Bound = account.SocialId != null,
                     SocialProfile = new TSocialProfile { PlayerName = account.Name, PlayerLevel = Level(account) }
                 };
             }, true);
@@ -203,6 +204,8 @@ namespace GameServer
                 if (player == null) throw new ServiceError(404, "no player " + playerId);
                 return new TGetStolenCrateHistoryResponse { StolenCrates = player.StolenCrates };
             });
+            Profile.Register(server);
+            Social.Register(server);
         }
 
         /// <summary>The player's token of the item, made (with none of it) when the player has none yet.</summary>
@@ -227,13 +230,13 @@ namespace GameServer
             return account;
         }
 
-        private static TCredentials Credentials(Account account)
+        public static TCredentials Credentials(Account account)
         {
             return new TCredentials { Owner = account.Owner, Login = account.Login, Password = account.Password };
         }
 
         /// <summary>The player's account level: that of its account progression model, 1 before it has one.</summary>
-        private static int Level(Account account)
+        public static int Level(Account account)
         {
             var progression = account.Models.PlayerAccountProgressionListResponse;
             return progression != null && progression.PlayerAccountProgressionList != null && progression.PlayerAccountProgressionList.Count > 0

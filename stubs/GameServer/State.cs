@@ -35,6 +35,11 @@ namespace GameServer
         public Dictionary<string, string> StolenCrates = new Dictionary<string, string>();
         /// <summary>The battles fought against the player's defense.</summary>
         public List<TPlayerCompetitivePlayDefenseLogEntry> DefenseLogs = new List<TPlayerCompetitivePlayDefenseLogEntry>();
+        /// <summary>Profile: the name changes bought in the current reset period, and when its first one was (0: none).</summary>
+        public int NameChanges;
+        public long FirstNameChange;
+        /// <summary>Social: the id of the social profile (Google Play, Game Center, Facebook) bound to the account, null when none.</summary>
+        public string SocialId;
     }
 
     public sealed class State

@@ -131,6 +131,7 @@ namespace UnityEngine
             Resources.ResetAll();
             Purchasing.UnityPurchasing.TestPurchasesArePaid = false;
             TrustedCertificates.Clear();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
 
         /// <summary>Runs <paramref name="action"/> on the frame loop at the start of the next frame (safe from any thread).</summary>

@@ -75,6 +75,7 @@ namespace UnityEngine.Networking
                 if (!File.Exists(path)) return new Result { networkError = true, error = "Cannot connect to destination host" };
                 return new Result { code = 200, data = File.ReadAllBytes(path) };
             }
+            if (Application.internetReachability == NetworkReachability.NotReachable) throw new HttpRequestException("no network");
             using (var timeout = CancellationTokenSource.CreateLinkedTokenSource(cancel))
             using (var message = new HttpRequestMessage(new HttpMethod(method), uri))
             {

@@ -17,7 +17,8 @@ namespace Pepe.Client.Services.Transport.Name
     public enum TEChangeNameResult
     {
         CHANGE_NAME_SUCCESS = 1,
-        NameChanged = 2,
+        // The service reads success under this name, the screens under the one above: one value.
+        NameChanged = CHANGE_NAME_SUCCESS,
         Unknown = 3,
     }
 

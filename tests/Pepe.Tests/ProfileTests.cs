@@ -1,0 +1,51 @@
+using System.Linq;
+using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.PlayerProfile;
+using Branevia.Pepe.Core.PepePlatform.Services.Account;
+using Branevia.UI.Base;
+using Xunit;
+
+namespace Pepe.Tests
+{
+    /// <summary>The player's profile from the home screen's header: its name changed, its title chosen.</summary>
+    [Collection("Engine")]
+    public class ProfileTests : IClassFixture<GameFixture>
+    {
+        private readonly GameFixture _game;
+
+        public ProfileTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        private static T View<T>() where T : UnityEngine.Component
+        {
+            return UIManager.Instance.GetComponentInChildren<T>(true);
+        }
+
+        [Fact]
+        public void TheOwnProfileShowsTheAccountAndItsNameChangesForFreeOnceButNotToABlankOne()
+        {
+            View<UIViewModel>().OnPlayerNamePressed();
+            var profile = View<PlayerProfileViewModel>();
+            Assert.True(_game.RunUntil(() => profile.ActivatorElements.Value == 1), "profile not loaded: " + profile.ActivatorElements.Value);
+            Assert.Equal(_game.Player.Name, profile.Name.Value);
+            Assert.Equal(1, profile.Level.Value);
+
+            profile.OnChangeNamePressed();
+            var edit = View<EditPlayerNameViewModel>();
+            Assert.True(_game.RunUntil(() => !edit.Loading.Value), "name config not loaded");
+            Assert.True(edit.IsFree.Value);
+            edit.PlayerNameChanged("");
+            Assert.False(edit.ConfirmEnabled.Value);
+            edit.PlayerNameChanged("Bugs");
+            Assert.True(edit.ConfirmEnabled.Value);
+            edit.OnConfirmButtonPressed();
+
+            Assert.True(_game.RunUntil(() => profile.Name.Value == "Bugs" && profile.ActivatorElements.Value == 1), "profile not reloaded: " + profile.Name.Value);
+            Assert.Equal("Bugs", AccountSystem.Instance.Name);
+            Assert.Equal("Bugs", _game.Player.Name);
+            Assert.Equal(1, _game.Player.NameChanges);
+        }
+    }
+}

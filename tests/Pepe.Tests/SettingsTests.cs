@@ -1,0 +1,100 @@
+using System.IO;
+using System.Linq;
+using Branevia.Pepe.Business.Manager.DeepLink;
+using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.PlayerProfile;
+using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.UI.Base;
+using Frictionless;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using Pepe.Client.Services.Service.Name;
+using Pepe.Client.Services.Transport.error;
+using UnityEngine;
+using Xunit;
+
+namespace Pepe.Tests
+{
+    /// <summary>The game settings from the home screen's header, the errors that the server answers, and the game's own links.</summary>
+    [Collection("Engine")]
+    public class SettingsTests : IClassFixture<GameFixture>
+    {
+        private readonly GameFixture _game;
+
+        public SettingsTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        private static T View<T>() where T : Component
+        {
+            return UIManager.Instance.GetComponentInChildren<T>(true);
+        }
+
+        private GameSettingsViewModel OpenSettings()
+        {
+            View<UIViewModel>().OnGameSettingsPressed();
+            Assert.Contains("GAME_SETTINGS", UIManager.Instance.CurrentStates);
+            return View<GameSettingsViewModel>();
+        }
+
+        [Fact]
+        public void TheSoundButtonMutesTheGameAndTurnsItBackOnAndTheSettingIsSaved()
+        {
+            GameSettingsViewModel settings = OpenSettings();
+            Assert.True(settings.IsSoundEnabled.Value);
+
+            settings.HandleSoundButtonPressed();
+            Assert.Equal(0f, AudioListener.volume);
+            Assert.False(ServiceFactory.Instance.Resolve<MobileFacade>().EnableSound);
+            Assert.Equal(0, (int)JObject.Parse(File.ReadAllText(Path.Combine(EngineLoop.DataFolder, "PlayerPrefs.json")))["local_EnableSound"]);
+
+            settings.HandleSoundButtonPressed();
+            Assert.Equal(1f, AudioListener.volume);
+            Assert.Equal(1, (int)JObject.Parse(File.ReadAllText(Path.Combine(EngineLoop.DataFolder, "PlayerPrefs.json")))["local_EnableSound"]);
+            settings.OnCloseButtonPressed();
+        }
+
+        [Fact]
+        public void ConnectingWithNoSignedInAccountSendsNothingAndGivesTheButtonBack()
+        {
+            GameSettingsViewModel settings = OpenSettings();
+            Assert.False(settings.IsAccountBound.Value);
+
+            settings.HandleConnectButtonPressed();
+            Assert.False(settings.SocialLoginButtonEnabledBinding.Value);
+            Assert.True(_game.RunUntil(() => settings.SocialLoginButtonEnabledBinding.Value, 15), "the connect button stays disabled");
+            Assert.False(settings.IsAccountBound.Value);
+            Assert.Null(_game.Player.SocialId);
+            settings.OnCloseButtonPressed();
+        }
+
+        [Fact]
+        public void AStoreLinkAtHomeOpensTheStore()
+        {
+            DeepLinkManager.Instance.OpenInternalLink("looneytunes://store/gems");
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SHOP_GENERIC"), 5), string.Join(",", UIManager.Instance.CurrentStates));
+            UIManager.Instance.ChangeState("HOME");
+        }
+    }
+
+    /// <summary>A server answer that the client is obsolete: the force update popup, which stops the game for good (a game of its own).</summary>
+    [Collection("Engine")]
+    public class ForceUpdateTests : IClassFixture<GameFixture>
+    {
+        private readonly GameFixture _game;
+
+        public ForceUpdateTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        [Fact]
+        public void AServerAnswerOfAnObsoleteClientShowsForceUpdate()
+        {
+            _game.Server.Handle<GameNameConfig>(call => throw new ServiceError(TECustomErrorType.CLIENT_OBSOLETE_VERSION, "update the game"));
+            UIManager.Instance.ChangeState("EDIT_PLAYER_NAME");
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("FORCE_UPDATE"), 5), string.Join(",", UIManager.Instance.CurrentStates));
+        }
+    }
+}
