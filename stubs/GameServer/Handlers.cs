@@ -204,6 +204,7 @@ namespace GameServer
                 if (player == null) throw new ServiceError(404, "no player " + playerId);
                 return new TGetStolenCrateHistoryResponse { StolenCrates = player.StolenCrates };
             });
+            City.Register(server);
             Profile.Register(server);
             Social.Register(server);
         }
