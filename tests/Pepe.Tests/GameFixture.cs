@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Branevia.Messaging;
+using Branevia.Pepe.Core.PepePlatform.Services.Account;
+using Frictionless;
 using GameServer;
+using Pepe.Client.Services;
 using Start;
 using UnityEngine;
 using Xunit;
@@ -52,6 +55,11 @@ namespace Pepe.Tests
         {
             EngineLoop.Reset();
             MessageRouter.Reset();
+            // What outlives the scenes in the game's statics (the login, the requests under way, the services), cleared
+            // as the game's own reset (PepeSceneManager.ResetGame) clears it, for the next game of the process.
+            AccountSystem.Instance.Reset();
+            ((PepeServiceFacade)PepePlatformFacade.Instance()).Reset();
+            ServiceFactory.Instance.Reset();
             EngineLoop.DataFolder = null;
             Server.Dispose();
             if (Directory.Exists(_folder)) Directory.Delete(_folder, true);

@@ -1,4 +1,5 @@
 using System.Linq;
+using Branevia.Messaging;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.PlayerProfile;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
@@ -46,6 +47,33 @@ namespace Pepe.Tests
             Assert.Equal("Bugs", AccountSystem.Instance.Name);
             Assert.Equal("Bugs", _game.Player.Name);
             Assert.Equal(1, _game.Player.NameChanges);
+
+            // The name chosen in the first naming popup (ChooseYourNamePopupViewModel.Confirm): one the server refuses stays unset.
+            bool? accepted = null;
+            AccountSystem.Instance.ChangePlayerName("B", ok => accepted = ok);
+            Assert.True(_game.RunUntil(() => accepted.HasValue));
+            Assert.False(accepted.Value);
+            Assert.Equal("Bugs", AccountSystem.Instance.Name);
+            Assert.Equal("Bugs", _game.Player.Name);
+        }
+
+        [Fact]
+        public void ATitleThePlayerHoldsBecomesTheActiveOneShownOnTheProfile()
+        {
+            View<UIViewModel>().OnPlayerNamePressed();
+            var profile = View<PlayerProfileViewModel>();
+            Assert.True(_game.RunUntil(() => profile.ActivatorElements.Value == 1), "profile not loaded");
+            Assert.True(profile.CanEditTitle.Value);
+
+            profile.OnEditTitlePressed();
+            var titles = View<PlayerTitlesViewModel>();
+            Assert.Equal(new[] { "title_rookie" }, titles.Items.Value.Select(t => t.Id));
+            MessageRouter.RaiseMessage(new ChangePlayerTitleMessage("title_rookie"));
+            titles.OnConfirmButtonPressed();
+
+            Assert.True(_game.RunUntil(() => profile.Title.Value == "player_title_rookie" && profile.ActivatorElements.Value == 1), "title not shown: " + profile.Title.Value);
+            Assert.Equal("title_rookie", AccountSystem.Instance.TitleId);
+            Assert.Equal("title_rookie", _game.Player.ActiveTitle);
         }
     }
 }

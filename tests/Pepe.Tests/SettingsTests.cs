@@ -1,8 +1,9 @@
+using System;
 using System.IO;
-using System.Linq;
+using Branevia.Messaging;
 using Branevia.Pepe.Business.Manager.DeepLink;
 using Branevia.Pepe.Business.UI;
-using Branevia.Pepe.Business.UI.PlayerProfile;
+using Branevia.Pepe.Common.AssetFileSystem;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.UI.Base;
 using Frictionless;
@@ -10,6 +11,7 @@ using GameServer;
 using Newtonsoft.Json.Linq;
 using Pepe.Client.Services.Service.Name;
 using Pepe.Client.Services.Transport.error;
+using Start;
 using UnityEngine;
 using Xunit;
 
@@ -80,7 +82,7 @@ namespace Pepe.Tests
 
     /// <summary>A server answer that the client is obsolete: the force update popup, which stops the game for good (a game of its own).</summary>
     [Collection("Engine")]
-    public class ForceUpdateTests : IClassFixture<GameFixture>
+    public class ForceUpdateTests : IClassFixture<GameFixture>, IDisposable
     {
         private readonly GameFixture _game;
 
@@ -95,6 +97,54 @@ namespace Pepe.Tests
             _game.Server.Handle<GameNameConfig>(call => throw new ServiceError(TECustomErrorType.CLIENT_OBSOLETE_VERSION, "update the game"));
             UIManager.Instance.ChangeState("EDIT_PLAYER_NAME");
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("FORCE_UPDATE"), 5), string.Join(",", UIManager.Instance.CurrentStates));
+        }
+
+        /// <summary>The popup stopped the downloads for good: the next game of this process needs them back.</summary>
+        public void Dispose()
+        {
+            AssetBundleManager.Instance.Reset();
+            _game.RunUntil(() => AssetBundleManager.Instance.IsInitialized, 5);
+        }
+    }
+
+    /// <summary>The loading on a device without network: the code's own check holds it at the no internet popup.</summary>
+    [Collection("Engine")]
+    public class NoInternetTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "pepe-offline-" + Guid.NewGuid().ToString("N"));
+        private readonly Server _server;
+
+        public NoInternetTests()
+        {
+            EngineLoop.Reset();
+            MessageRouter.Reset();
+            EngineLoop.DataFolder = Path.Combine(_folder, "run");
+            _server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
+            _server.Start(0);
+            GameStart.UseServer(_server.Endpoint, _server.Certificate);
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+            MessageRouter.Reset();
+            ServiceFactory.Instance.Reset();
+            EngineLoop.DataFolder = null;
+            _server.Dispose();
+            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void TheLoadingWithoutNetworkShowsNoInternetAgainAfterEachDismissAndGoesNoFurther()
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            GameStart.Launch(false);
+            Assert.True(EngineLoop.RunUntil(() => UIManager.Instance != null && UIManager.Instance.CurrentStates.Contains("NO_INTERNET_POPUP"), 10));
+
+            UIManager.Instance.GetComponentInChildren<NoInternetPopupViewModel>(true).Confirm();
+            Assert.DoesNotContain("NO_INTERNET_POPUP", UIManager.Instance.CurrentStates);
+            Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.CurrentStates.Contains("NO_INTERNET_POPUP"), 2));
+            Assert.Empty(_server.State.Accounts);
         }
     }
 }

@@ -19,6 +19,11 @@ namespace Branevia.UI.Base
     {
         public const string NoState = "NONE";
 
+        /// <summary>
+        /// The last manager awoken. It stays set once that manager is destroyed (a destroyed object still compares
+        /// equal to null), as the views and managers of the game unsubscribe from it in their own OnDestroy while the
+        /// scenes unload, in whatever order; the next manager's Awake replaces it.
+        /// </summary>
         public static UIManager Instance { get; private set; }
 
         /// <summary>
@@ -103,14 +108,6 @@ namespace Branevia.UI.Base
             }
 
             RegisterNewViews();
-        }
-
-        protected virtual void OnDestroy()
-        {
-            if (Instance == this)
-            {
-                Instance = null;
-            }
         }
 
         public void ChangeState(string state)

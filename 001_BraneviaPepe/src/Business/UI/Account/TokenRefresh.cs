@@ -13,7 +13,7 @@ namespace Branevia.Pepe.Business.UI.Account
 	/// </summary>
 	public class TokenRefresh : MonoBehaviour 
 	{	  
-		private bool _keepRefreshing = true;
+		private bool _keepRefreshing;
 		public int refrashRateTime = 60;
 		private Coroutine _refreshRoutine;
 
