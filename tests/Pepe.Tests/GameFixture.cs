@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Branevia.Messaging;
+using Branevia.Pepe.Business.Gameplay.Common;
+using Branevia.Pepe.Business.Gameplay.RecipeChecker;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
 using Frictionless;
 using GameServer;
-using Pepe.Client.Services;
 using Start;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,8 @@ namespace Pepe.Tests
         {
             EngineLoop.Reset();
             MessageRouter.Reset();
+            // A process starts the game once: what the game's own reset clears (PepeSceneManager.ResetGame) starts afresh.
+            RecipeChecker.Reset();
             EngineLoop.DataFolder = Path.Combine(_folder, "run");
             Server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
             Server.Start(0);
@@ -53,12 +56,17 @@ namespace Pepe.Tests
 
         public void Dispose()
         {
+            // The game's scheduler listens to the per-frame update, which outlives the game: it would run its
+            // actions (the crate delivery's refresh, ...) in the next game of the test run.
+            var scheduler = ServiceFactory.Instance.Resolve<ActionScheduler>(true);
+            if (scheduler != null) scheduler.Dispose();
+            // The requests still queued or on their way go, as on a restart of the game.
+            ((Pepe.Client.Services.PepeServiceFacade)Pepe.Client.Services.PepePlatformFacade.Instance()).Reset();
             EngineLoop.Reset();
             MessageRouter.Reset();
-            // What outlives the scenes in the game's statics (the login, the requests under way, the services), cleared
-            // as the game's own reset (PepeSceneManager.ResetGame) clears it, for the next game of the process.
+            // The login and the services, which outlive the scenes too, cleared as the game's own reset
+            // (PepeSceneManager.ResetGame) clears them.
             AccountSystem.Instance.Reset();
-            ((PepeServiceFacade)PepePlatformFacade.Instance()).Reset();
             ServiceFactory.Instance.Reset();
             EngineLoop.DataFolder = null;
             Server.Dispose();

@@ -1,0 +1,79 @@
+using System;
+using Branevia.Pepe.Business.Gameplay.HomeScreen;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.Alliance;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.Bank;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.Battle;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.Data;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.EventCampaign;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.Gacha;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.MarvinInvasion;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.Prototype;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.Shop;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
+using Branevia.Pepe.Business.UI.Bank;
+using UnityEngine;
+
+namespace Start
+{
+    public static partial class Scenes
+    {
+        /// <summary>The hub's slots: the item of the home screen each one stands for, and its slot.</summary>
+        private static readonly Tuple<EHomeScreenItemType, Type>[] HubSlots =
+        {
+            Tuple.Create(EHomeScreenItemType.Alliance, typeof(HomeScreenAllianceSlot)),
+            Tuple.Create(EHomeScreenItemType.Battle, typeof(HomeScreenBattleSlot)),
+            Tuple.Create(EHomeScreenItemType.Bank, typeof(HomeScreenBankSlot)),
+            Tuple.Create(EHomeScreenItemType.EventCarousel, typeof(HomeScreenEventCarouselSlot)),
+            Tuple.Create(EHomeScreenItemType.MarvinInvasion, typeof(HomeScreenMarvinInvasionSlot)),
+            Tuple.Create(EHomeScreenItemType.Store, typeof(HomeScreenShopSlot)),
+            Tuple.Create(EHomeScreenItemType.Wheel, typeof(HomeScreenGachaSlot)),
+            Tuple.Create(EHomeScreenItemType.VideoAds, typeof(HomeScreenVideoAdsSlot)),
+            Tuple.Create(EHomeScreenItemType.EventCampaign, typeof(HomeScreenEventCampaignSlot))
+        };
+
+        /// <summary>The defender slots of SET_DEFENDERS, as many as a team's most defenders (the plainest battle configuration's).</summary>
+        private const int DefenderSlots = 3;
+
+        /// <summary>The bank's screens in scene_ui: the defender slots that SET_DEFENDERS fills.</summary>
+        private static void BankUi(SceneContent scene, GameObject ui)
+        {
+            var defenders = ui.GetComponentInChildren<SetDefendersBankViewModel>(true);
+            var entries = new DefenderButtonViewModel[DefenderSlots];
+            for (int i = 0; i < entries.Length; i++)
+            {
+                entries[i] = scene.Child(defenders.gameObject, "Defender" + i, typeof(RectTransform), typeof(DefenderButtonViewModel)).GetComponent<DefenderButtonViewModel>();
+                scene.Serialized(entries[i], 1);
+            }
+
+            scene.Set(defenders, "_defenderEntries", entries);
+        }
+
+        /// <summary>
+        /// The home screen's hub: a slot for each of its items, standing where the item's model goes once the
+        /// preloader has it (its HomeScreenItemLoader, with the ghost shown until then and the collider that a tap
+        /// hits), and the input that pans the hub's camera between its ends and taps the slots.
+        /// </summary>
+        private static void HomeScreenHub(SceneContent scene, GameObject camera)
+        {
+            GameObject hub = scene.Root("Hub");
+            foreach (Tuple<EHomeScreenItemType, Type> item in HubSlots)
+            {
+                GameObject slot = scene.Child(hub, item.Item1 + "Slot", typeof(BoxCollider), item.Item2, typeof(HomeScreenItemLoader));
+                var loader = slot.GetComponent<HomeScreenItemLoader>();
+                scene.Set(loader, "_itemType", item.Item1);
+                scene.Set(loader, "_collider", slot.GetComponent<BoxCollider>());
+                scene.Set(loader, "_ghost", scene.Child(slot, "Ghost"));
+                scene.Serialized(slot.GetComponent(item.Item2), 0);
+            }
+
+            GameObject input = scene.Root("HubInput", typeof(HomeScreenInputManager));
+            var inputManager = input.GetComponent<HomeScreenInputManager>();
+            scene.Set(inputManager, "_homeScreenCamera", camera.GetComponent<Camera>());
+            scene.Set(inputManager, "_cameraParent", scene.Child(input, "CameraParent").transform);
+            scene.Set(inputManager, "_minPosTransform", scene.Child(input, "MinPos").transform);
+            scene.Set(inputManager, "_maxPosTransform", scene.Child(input, "MaxPos").transform);
+            scene.Set(inputManager, "_delayAndDistanceCurve", AnimationCurve.Linear(0, 0, 1, 1));
+            scene.Serialized(inputManager, 0);
+        }
+    }
+}

@@ -1,0 +1,137 @@
+using System;
+using System.Linq;
+using Branevia.Pepe.Business.Gameplay.NewPrank.Maestro;
+using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
+using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Components;
+using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Helpers;
+using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Spawners;
+using Branevia.Pepe.Business.Loading;
+using Branevia.Pepe.Business.UI.Bank;
+using Branevia.Pepe.Business.UI.GameModes;
+using Branevia.Pepe.Business.UI.GameModes.Campaign;
+using Branevia.Pepe.Business.UI.GameModes.Campaign.Stage;
+using Branevia.Pepe.Business.UI.NewPrank;
+using Branevia.Pepe.Business.UI.Prank;
+using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Common.Util.Animation;
+using Branevia.Pepe.Core.Audio;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Start
+{
+    /// <summary>
+    /// The battle's scenes: new_scene_prank_live, which every battle loads (SceneConfiguration's Pranking state:
+    /// campaign stages, raids and revenges alike), and the background that a region's battles load (RegionSetup's
+    /// PrankSceneName), which holds only art; and what scene_ui holds for the way to a battle and for the battle.
+    /// </summary>
+    public static partial class Scenes
+    {
+        private static void RegisterBattle()
+        {
+            SceneManager.RegisterScene("new_scene_prank_live", () => Build(scene =>
+            {
+                // The playback's scene object: the helpers' parent, where the characters of each team stand, and the
+                // default parent of what the battle shows.
+                GameObject maestro = scene.Root("Maestro", typeof(MaestroSceneObject), typeof(PepeSoundDispatcher), typeof(EventDispatcherComponent),
+                    typeof(AnimationComponent), typeof(AnimationBuffer), typeof(MaestroCameraComponent));
+                var maestroObject = maestro.GetComponent<MaestroSceneObject>();
+                GameObject helpers = scene.Child(maestro, "Helpers");
+                scene.Set(maestroObject, "_helpersParent", helpers);
+                foreach (EHelper helper in new[] { EHelper.Attacker, EHelper.Defender, EHelper.DefenderFront, EHelper.Hidden, EHelper.Atk_Area_Stage, EHelper.Def_Area_Stage })
+                {
+                    scene.Child(helpers, helper.ToString(), typeof(BaseSceneObject), typeof(HelperComponent)).GetComponent<HelperComponent>().Type = helper;
+                }
+
+                scene.Set(maestroObject, "_attackerHelperSpawner", Spawner(scene, maestro, "Attackers", -1));
+                scene.Set(maestroObject, "_defenderHelperSpawner", Spawner(scene, maestro, "Defenders", 1));
+                scene.Set(maestroObject, "_defaultParentTransform", scene.Child(maestro, "Default").transform);
+                scene.Root("Initialization", typeof(PrankMaestroInitialization)).GetComponent<PrankMaestroInitialization>().MaestroObject = maestroObject;
+            }));
+            SceneManager.RegisterScene("prank_city", () => Build(scene => { }));
+        }
+
+        /// <summary>
+        /// What scene_ui shows on the way to a battle and in it: the lists of the game modes, the campaign's acts and
+        /// stages, and the set-attackers screen's characters and slots (each list an item below it that the list
+        /// copies per element), the battle's skill buttons and character buttons (PRANK), and the loading screen. The
+        /// loading screen (LOADING_01) plays its animation while it shows: each time its clip ends, the clip's event
+        /// tells LoadingMessageDispatcher that the loading animation ended, which a battle that is ready waits for.
+        /// </summary>
+        private static void BattleViews(SceneContent scene, GameObject ui)
+        {
+            ListOf(scene, ViewOf<GameModesViewModel>(ui), "Campaigns", typeof(CampaignCardViewModel));
+            ListOf(scene, ViewOf<CampaignCollectionViewModel>(ui), "Acts", typeof(ActButtonViewModel));
+            ListOf(scene, ViewOf<CampaignActViewModel>(ui), "Stages", typeof(CampaignStageViewModel));
+            // The act's view listens for the act that an act button selects as it shows: it is shown before them.
+            ViewOf<CampaignActViewModel>(ui).transform.SetSiblingIndex(ViewOf<CampaignCollectionViewModel>(ui).transform.GetSiblingIndex());
+
+            // The set-attackers screen's view model is internal to the game: found by its name.
+            Component attackers = ui.GetComponentsInChildren<ViewModel>(true).First(v => v.GetType().Name == "SetAttackerPrankViewModel");
+            GameObject setAttackers = attackers.gameObject;
+            scene.Set(attackers, "_attackerEntries", Slots<AttackerButtonViewModel>(scene, setAttackers, "Attacker"));
+            scene.Set(attackers, "_defenderEntries", Slots<DefenderButtonViewModel>(scene, setAttackers, "Defender"));
+            GameObject characters = scene.Child(setAttackers, "Characters", typeof(RectTransform));
+            scene.Serialized(characters.AddComponent<SetDefenderCharactersViewModel>(), 0);
+            ListOf(scene, characters, "CharactersList", typeof(SetCharacterItemViewModel));
+
+            ListOf(scene, scene.View(ui, "PrankActions", new[] { "PRANK" }, typeof(PrankActionsViewModel)), "PrankSkills", typeof(PrankActionsItemViewModel));
+            GameObject characterButtons = scene.View(ui, "PrankCharacterButtons", new[] { "PRANK" }, typeof(PrankCharacterButtonViewModel));
+            scene.Set(characterButtons.GetComponent<PrankCharacterButtonViewModel>(), "_prankCharacterButtonItemPrefab", Prefab<PrankCharacterButtonItemViewModel>(scene, characterButtons));
+
+            GameObject loading = scene.View(ui, "Loading", new[] { "LOADING_01" }, typeof(Animator), typeof(LoadingMessageDispatcher));
+            var clip = new AnimationClip { name = "loading", length = 0.25f, wrapMode = WrapMode.Loop };
+            clip.AddEvent(new AnimationEvent { functionName = "OnLoadingAnimationEnded", time = clip.length });
+            loading.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { clip } };
+        }
+
+        private static GameObject ViewOf<T>(GameObject ui) where T : Component
+        {
+            return ui.GetComponentInChildren<T>(true).gameObject;
+        }
+
+        /// <summary>The list that the view model's property fills; its item holds the item's view model.</summary>
+        private static void ListOf(SceneContent scene, GameObject view, string property, Type item)
+        {
+            var list = scene.Child(view, property, typeof(RectTransform), typeof(CollectionBinding)).GetComponent<CollectionBinding>();
+            scene.Set(list, "_bindingPropertyName", property);
+            list.ItemPrefab = scene.Child(list.gameObject, "Item", typeof(RectTransform));
+            scene.Serialized(list.ItemPrefab.AddComponent(item), 0);
+        }
+
+        /// <summary>A prefab of a UI item that the view model makes copies of: kept below the view, out of the scene's play.</summary>
+        private static T Prefab<T>(SceneContent scene, GameObject view) where T : Component
+        {
+            GameObject prefabs = scene.Child(view, "Prefabs");
+            prefabs.SetActive(false);
+            var prefab = scene.Child(prefabs, typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
+            scene.Serialized(prefab, 0);
+            return prefab;
+        }
+
+        /// <summary>The slots of a team on the set-attackers screen, as many as a team holds at most (the battle configuration's).</summary>
+        private static T[] Slots<T>(SceneContent scene, GameObject view, string name) where T : Component
+        {
+            var slots = new T[3];
+            for (int i = 0; i < slots.Length; i++)
+            {
+                slots[i] = scene.Child(view, name + i, typeof(RectTransform)).AddComponent<T>();
+                scene.Serialized(slots[i], 0);
+            }
+
+            return slots;
+        }
+
+        /// <summary>A team's line: its characters stand between its first and last point.</summary>
+        private static LineObjectSpawner Spawner(SceneContent scene, GameObject maestro, string name, float side)
+        {
+            var spawner = scene.Child(maestro, name, typeof(LineObjectSpawner)).GetComponent<LineObjectSpawner>();
+            Transform first = scene.Child(spawner.gameObject, "First").transform, last = scene.Child(spawner.gameObject, "Last").transform;
+            first.localPosition = new Vector3(side * 2f, 0f, -1f);
+            last.localPosition = new Vector3(side * 2f, 0f, 1f);
+            scene.Set(spawner, "_first", first);
+            scene.Set(spawner, "_last", last);
+            return spawner;
+        }
+    }
+}
