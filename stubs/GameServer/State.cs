@@ -68,6 +68,12 @@ namespace GameServer
 
         /// <summary>Analytics: the maker's analytics token of the player's device (RegisterTitanDeviceToken).</summary>
         public string TitanDeviceToken;
+        // Profile and social (Profile.cs, Social.cs).
+        /// <summary>The name changes bought in the current reset period, and when its first one was (0: none).</summary>
+        public int NameChanges;
+        public long FirstNameChange;
+        /// <summary>The id of the social profile (Google Play, Game Center, Facebook) bound to the account, null when none.</summary>
+        public string SocialId;
     }
 
     /// <summary>A stage's most stars won, and its wins in the campaign's period that they were counted in.</summary>

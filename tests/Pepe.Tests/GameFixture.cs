@@ -6,6 +6,7 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.Common;
 using Branevia.Pepe.Business.Gameplay.RecipeChecker;
 using Branevia.Pepe.Common.FileManagement;
+using Branevia.Pepe.Core.PepePlatform.Services.Account;
 using Frictionless;
 using GameServer;
 using Pepe.Client.Services;
@@ -68,6 +69,10 @@ namespace Pepe.Tests
             ((PepeServiceFacade)PepePlatformFacade.Instance()).Reset();
             EngineLoop.Reset();
             MessageRouter.Reset();
+            // The login and the services, which outlive the scenes too, cleared as the game's own reset
+            // (PepeSceneManager.ResetGame) clears them.
+            AccountSystem.Instance.Reset();
+            ServiceFactory.Instance.Reset();
         }
 
         /// <summary>The messages the game raised, oldest first.</summary>
