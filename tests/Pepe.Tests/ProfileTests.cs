@@ -39,13 +39,13 @@ namespace Pepe.Tests
             Assert.True(edit.IsFree.Value);
             edit.PlayerNameChanged("");
             Assert.False(edit.ConfirmEnabled.Value);
-            edit.PlayerNameChanged("Bugs");
+            edit.PlayerNameChanged("Rookie");
             Assert.True(edit.ConfirmEnabled.Value);
             edit.OnConfirmButtonPressed();
 
-            Assert.True(_game.RunUntil(() => profile.Name.Value == "Bugs" && profile.ActivatorElements.Value == 1), "profile not reloaded: " + profile.Name.Value);
-            Assert.Equal("Bugs", AccountSystem.Instance.Name);
-            Assert.Equal("Bugs", _game.Player.Name);
+            Assert.True(_game.RunUntil(() => profile.Name.Value == "Rookie" && profile.ActivatorElements.Value == 1), "profile not reloaded: " + profile.Name.Value);
+            Assert.Equal("Rookie", AccountSystem.Instance.Name);
+            Assert.Equal("Rookie", _game.Player.Name);
             Assert.Equal(1, _game.Player.NameChanges);
 
             // The name chosen in the first naming popup (ChooseYourNamePopupViewModel.Confirm): one the server refuses stays unset.
@@ -53,8 +53,8 @@ namespace Pepe.Tests
             AccountSystem.Instance.ChangePlayerName("B", ok => accepted = ok);
             Assert.True(_game.RunUntil(() => accepted.HasValue));
             Assert.False(accepted.Value);
-            Assert.Equal("Bugs", AccountSystem.Instance.Name);
-            Assert.Equal("Bugs", _game.Player.Name);
+            Assert.Equal("Rookie", AccountSystem.Instance.Name);
+            Assert.Equal("Rookie", _game.Player.Name);
         }
 
         [Fact]
