@@ -8,6 +8,7 @@ using System.Reflection;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
 using Pepe.Client.Services.Transport.Data.Utils;
 using Pepe.Client.Services.Transport.error;
+using Pepe.Client.Services.Transport.Data.Player.Item.Character;
 using Pepe.Client.Services.Transport.Model;
 using Pepe.Client.Services.Transport.PlayerModel;
 
@@ -137,6 +138,8 @@ namespace GameServer
             object item = Activator.CreateInstance(kind);
             Set(item, "Id", kind.Name.Substring(1).ToLowerInvariant() + "_" + Guid.NewGuid().ToString("N").Substring(0, 12));
             Set(item, "ItemId", itemId);
+            // A character starts at the first level, quality and evolution.
+            if (item is TPlayerCharacter character) character.Level = character.Quality = character.Evolution = 1;
             List(player.Models, kind, true).Add(item);
             return item;
         }

@@ -9,6 +9,7 @@ using Pepe.Client.Services.Service.Recipe.Crate;
 using Pepe.Client.Services.Service.Recipe.Mission.Action;
 using Pepe.Client.Services.Service.Recipe.Placeable.Building;
 using Pepe.Client.Services.Service.Recipe.Player;
+using Pepe.Client.Services.Transport.Data.Game.Item.Consumable.Resource.QualifiedResource.CharacterPiece;
 using Pepe.Client.Services.Transport.Data.Game.Item.Recipe;
 using Pepe.Client.Services.Transport.Data.Game.Item.Recipe.Recipes.Alliance;
 using Pepe.Client.Services.Transport.Data.Game.Item.Recipe.Recipes.Character;
@@ -132,6 +133,9 @@ namespace GameServer
             }
 
             List<TRecipeIngredient> ingredients = Models.Get<List<TRecipeIngredient>>(recipe, "Ingredients") ?? new List<TRecipeIngredient>();
+            // An ingredient that names no item is the pieces of the character the recipe is processed on.
+            string pieces = Models.GameItems(call.Server.Content).OfType<TCharacterPiece>().Where(p => p.CharacterId == itemId).Select(Models.Id).FirstOrDefault();
+            ingredients = ingredients.Select(i => new TRecipeIngredient { ItemId = i.ItemId ?? pieces, Amount = i.Amount }).ToList();
             foreach (TRecipeIngredient ingredient in ingredients)
             {
                 if (Models.Quantity(call.Player, ingredient.ItemId) < ingredient.Amount)
