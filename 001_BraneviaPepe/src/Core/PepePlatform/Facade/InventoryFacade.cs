@@ -692,8 +692,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
 
 		private void PlayNewCharacterUnlockedAnimation(string characterId)
 		{
-			UIManager.Instance.ChangeState("PRIZE_CHARACTER");
 			ServiceFactory.Instance.Resolve<PrizeCharUnlockOrchestrator>().Initialize(characterId, "COLLECTION_STATS");
+			UIManager.Instance.ChangeState("PRIZE_CHARACTER");
 		}
 		#endregion
 
