@@ -7,7 +7,6 @@ using Branevia.Pepe.Business.Manager.Data;
 using Branevia.Pepe.Common.Util.EnvironmentSelector.Data;
 using Branevia.UI.Base;
 using Frictionless;
-using Pepe.Client.Services;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -45,8 +44,6 @@ namespace Start
         public static void Launch(bool ageGate)
         {
             _homeScenesLoaded = false;
-            // A new process holds no requests yet: any that an earlier run in this one left in flight are dropped.
-            ((PepeServiceFacade)PepePlatformFacade.Instance()).Reset();
             MessageRouter.AddListener<SceneFinishedLoadMessage>(OnSceneFinishedLoad);
             MessageRouter.AddListener<LoadingStepStartedMessage>(OnLoadingStepStarted);
             Scenes.Register(ageGate);

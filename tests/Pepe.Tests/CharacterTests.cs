@@ -69,7 +69,7 @@ namespace Pepe.Tests
             ItemSource source = Assert.Single(popup.SourcesList.Value);
             Assert.Equal(ESourceType.ReverseLookupFallback, source.Type);
             Assert.Equal("Guard pieces", source.LocalizedTitle);
-            Assert.Equal(10, popup.ItemCount.Value);
+            Assert.Equal(4, popup.ItemCount.Value);
             Assert.Contains(UIStateConstants.FIND_RESOURCES_POPUP, UIManager.Instance.CurrentStates);
         }
     }

@@ -6,6 +6,7 @@ using Branevia.Pepe.Business.Gameplay.Common;
 using Branevia.Pepe.Business.Gameplay.RecipeChecker;
 using Frictionless;
 using GameServer;
+using Pepe.Client.Services;
 using Start;
 using UnityEngine;
 using Xunit;
@@ -21,18 +22,30 @@ namespace Pepe.Tests
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "pepe-game-" + Guid.NewGuid().ToString("N"));
 
-        public GameFixture()
+        public GameFixture() : this(null)
+        {
+        }
+
+        /// <summary>The game started for a new player that <paramref name="registered"/> changes on the server before the game reads its models.</summary>
+        protected GameFixture(Action<Account> registered)
         {
             EngineLoop.Reset();
             MessageRouter.Reset();
             // A process starts the game once: what the game's own reset clears (PepeSceneManager.ResetGame) starts afresh.
             RecipeChecker.Reset();
+            ((PepeServiceFacade)PepePlatformFacade.Instance()).Reset();
             EngineLoop.DataFolder = Path.Combine(_folder, "run");
             Server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
             Server.Start(0);
             GameStart.UseServer(Server.Endpoint, Server.Certificate);
             MessageRouter.AddGlobalListener(Messages.Add);
             GameStart.Launch(false);
+            if (registered != null)
+            {
+                if (!EngineLoop.RunUntil(() => Server.State.Accounts.Count > 0, 60)) throw new TimeoutException("no player registered");
+                registered(Player);
+            }
+
             if (!EngineLoop.RunUntil(() => GameStart.AtHome, 120)) throw new TimeoutException("home state not reached; game state " + GameStart.CurrentState);
         }
 

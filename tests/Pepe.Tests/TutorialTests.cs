@@ -1,35 +1,23 @@
-using System;
 using System.Linq;
-using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Player.Item.Tutorial;
-using Start;
-using UnityEngine;
 using Xunit;
 
 namespace Pepe.Tests
 {
-    /// <summary>
-    /// The game of a new player whose welcome step is not done: the player that the start registered, its step
-    /// undone on the server, started again (it logs the same player in).
-    /// </summary>
+    /// <summary>The game of a new player whose welcome step is not done.</summary>
     public class WelcomeNotDoneFixture : GameFixture
     {
-        public WelcomeNotDoneFixture()
+        public WelcomeNotDoneFixture() : base(player =>
         {
-            TPlayerTutorialStep step = Player.Models.PlayerTutorialStepListResponse.PlayerTutorialStepList.Single(s => s.ItemId == "tutorial_welcome");
+            TPlayerTutorialStep step = player.Models.PlayerTutorialStepListResponse.PlayerTutorialStepList.Single();
             step.Started = step.Completed = false;
-            EngineLoop.Reset();
-            MessageRouter.Reset();
-            Messages.Clear();
-            GameStart.UseServer(Server.Endpoint, Server.Certificate);
-            MessageRouter.AddGlobalListener(Messages.Add);
-            GameStart.Launch(false);
-            if (!RunUntil(() => GameStart.AtHome, 120)) throw new TimeoutException("home state not reached; game state " + GameStart.CurrentState);
+        })
+        {
         }
     }
 
