@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Pepe.Client.Services.Service.Account.Authentication;
 using Pepe.Client.Services.Service.Account.Player;
-using Pepe.Client.Services.Service.Battle.Campaign.V2;
 using Pepe.Client.Services.Service.Battlelog;
 using Pepe.Client.Services.Service.Reward.Periodic;
 using Pepe.Client.Services.Service.Prank;
@@ -22,9 +21,7 @@ using Pepe.Client.Services.Transport.Account.Social.V1;
 using Pepe.Client.Services.Transport.error;
 using Pepe.Client.Services.Transport.GameContentVersion;
 using Pepe.Client.Services.Transport.Model;
-using Pepe.Client.Services.Transport.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Battle.StolenCrateHistory;
-using Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward.Periodic;
 using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Token;
 using Pepe.Client.Services.Transport.Data.Player.Item.Reward.Periodic;
@@ -116,24 +113,6 @@ namespace GameServer
             });
             Recipes.Register(server);
 
-            // The player's campaigns: each campaign of the game items, with the stars the player has earned in it.
-            server.Handle<ListCoreCampaigns>(call =>
-            {
-                var campaigns = new List<TCampaignInfo>();
-                var list = content.GameItems.CampaignV2ListResponse;
-                foreach (TCampaignV2 campaign in list != null && list.CampaignV2List != null ? list.CampaignV2List : new List<TCampaignV2>())
-                {
-                    campaigns.Add(new TCampaignInfo
-                    {
-                        CampaignId = campaign.Id,
-                        ChaptersInfo = new List<TChapterInfo>(),
-                        Enabled = new TUnlockStatus { Enabled = campaign.IsAvailable, LockReasonList = new List<TELockReason>() }
-                    });
-                }
-
-                return new TListCampaignInfoResponse { CampaignInfo = campaigns };
-            });
-
             // The battles fought against the player's defense.
             server.Handle<ListDefenseLogs>(call => new TPlayerDefenseLogList { CompetitivePlayDefenseLogEntryList = call.Player.DefenseLogs });
 
@@ -191,6 +170,7 @@ namespace GameServer
             Bank.Register(server);
             Characters.Register(server);
             Tutorial.Register(server);
+            Campaign.Register(server);
         }
 
         /// <summary>The player's token of the item, made (with none of it) when the player has none yet.</summary>

@@ -60,6 +60,19 @@ namespace GameServer
 
         /// <summary>The bank: the solo star crate's round (stars earned in it, tiers claimed, its end); none before the first ask.</summary>
         public TPlayerSoloCrateStatus SoloCrate;
+
+        // The campaigns (Campaign.cs).
+        /// <summary>The player's progress on each stage played, by stage id, and the stage being fought.</summary>
+        public Dictionary<string, StageProgress> Stages = new Dictionary<string, StageProgress>();
+        public string StartedStage;
+    }
+
+    /// <summary>A stage's most stars won, and its wins in the campaign's period that they were counted in.</summary>
+    public sealed class StageProgress
+    {
+        public int Stars;
+        public int Wins;
+        public long Period;
     }
 
     public sealed class State
