@@ -171,6 +171,7 @@ namespace GameServer
             Characters.Register(server);
             Tutorial.Register(server);
             Campaign.Register(server);
+            Analytics.Register(server);
         }
 
         /// <summary>The player's token of the item, made (with none of it) when the player has none yet.</summary>

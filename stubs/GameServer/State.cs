@@ -65,6 +65,9 @@ namespace GameServer
         /// <summary>The player's progress on each stage played, by stage id, and the stage being fought.</summary>
         public Dictionary<string, StageProgress> Stages = new Dictionary<string, StageProgress>();
         public string StartedStage;
+
+        /// <summary>Analytics: the maker's analytics token of the player's device (RegisterTitanDeviceToken).</summary>
+        public string TitanDeviceToken;
     }
 
     /// <summary>A stage's most stars won, and its wins in the campaign's period that they were counted in.</summary>
@@ -93,6 +96,10 @@ namespace GameServer
         }
 
         public List<Account> Accounts { get; private set; } = new List<Account>();
+
+        /// <summary>Analytics (the maker's analytics stand-in), kept while the server runs: each install's device token, and the event batches taken.</summary>
+        public readonly Dictionary<string, string> AnalyticsDevices = new Dictionary<string, string>();
+        public readonly List<Cymetec.EventBatch> AnalyticsBatches = new List<Cymetec.EventBatch>();
 
         /// <summary>Milliseconds since 1970 (UTC): the server time of every answer.</summary>
         public long Now()
