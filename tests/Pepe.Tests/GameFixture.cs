@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.Common;
+using Branevia.Pepe.Business.Gameplay.NewPrank.DataImport;
 using Branevia.Pepe.Business.Gameplay.RecipeChecker;
 using Branevia.Pepe.Common.FileManagement;
 using Frictionless;
@@ -47,9 +48,9 @@ namespace Pepe.Tests
 
         /// <summary>
         /// Starts the game from its first scene against the server, to its home state, as a new process would: the
-        /// engine, the messages, the client library's request queue and the static content manager hold nothing of
-        /// an earlier game in this process. A player that the server registers on the way is changed by
-        /// <paramref name="registered"/>, where given, before the game reads its models.
+        /// engine, the messages, the client library's request queue, the static content manager and the battle data read
+        /// from its folder hold nothing of an earlier game in this process. A player that the server registers on the
+        /// way is changed by <paramref name="registered"/>, where given, before the game reads its models.
         /// </summary>
         public void Restart(Server server, Action<Account> registered = null)
         {
@@ -57,6 +58,7 @@ namespace Pepe.Tests
             // A process starts the game once: what the game's own reset clears (PepeSceneManager.ResetGame) starts afresh.
             RecipeChecker.Reset();
             typeof(PepeStaticContentManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(PrankDataProviderFactory).GetField("_dataProvider", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             GameStart.UseServer(server.Endpoint, server.Certificate);
             MessageRouter.AddGlobalListener(Messages.Add);
             GameStart.Launch(false);
