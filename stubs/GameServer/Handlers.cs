@@ -169,6 +169,8 @@ namespace GameServer
             Goals.Register(server); Inbox.Register(server); Leaderboards.Register(server); LiveOps.Register(server);
             Gacha.Register(server); Store.Register(server);
             Bank.Register(server);
+            Characters.Register(server);
+            Tutorial.Register(server);
             Campaign.Register(server);
             Analytics.Register(server);
             Profile.Register(server);
