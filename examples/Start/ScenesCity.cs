@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.CityBuilding;
 using UnityEngine;
 
@@ -6,23 +7,49 @@ namespace Start
     /// <summary>What scene_city holds for building in the city: the editing of its buildings, their input, their sounds.</summary>
     public static partial class Scenes
     {
+        /// <summary>The half width in cells of the city region's grid: a square around its bank that holds the houses' places.</summary>
+        private const int CityRegionSize = 72;
+
         /// <summary>
-        /// CityEdit beside the city's CityManager (it requires it), with the prefab of its placement grid indicator;
-        /// the city's touch input (taps, drags); the city's sounds, each an AudioSource named as the code asks for it
-        /// (the placement's and the construction's), with the music and the ambience.
+        /// CityEdit beside the city's CityManager (it requires it), with its placement grid indicator (the four arrows
+        /// that it places around a building's footprint); the city's region below it, which CityManager finds there
+        /// until the region's own scene reports in (the grid's orientation is there when CityEdit starts); the camera
+        /// behind and above the pan pivot, looking down at the city; the city's touch input (taps, drags); the city's
+        /// sounds, each an AudioSource named as the code asks for it (the placement's and the construction's), with
+        /// the music and the ambience.
         /// </summary>
-        private static void CityEditing(SceneContent scene, GameObject city)
+        private static void CityEditing(SceneContent scene, GameObject city, TouchCamera camera)
         {
             var edit = city.AddComponent<CityEdit>();
-            GameObject indicator = Resources.Load<GameObject>("blank/City/Indicator");
-            scene.Serialized(indicator.GetComponent<MatrixIndicator>() ?? indicator.AddComponent<MatrixIndicator>(), 0);
+            GameObject indicator = scene.Child(city, "Indicator", typeof(MatrixIndicator));
+            var arrows = new GameObject[4];
+            for (int i = 0; i < arrows.Length; i++) arrows[i] = scene.Child(indicator, "Arrow" + i);
+            scene.Set(indicator.GetComponent<MatrixIndicator>(), "_arrows", arrows);
             edit.Indicator = indicator;
+            Region(scene, city);
+            camera.ZoomZCurve = AnimationCurve.Linear(0, -20, 1, -60);
             scene.Root("CityInput", typeof(CityInput));
             GameObject sounds = scene.Root("CitySounds", typeof(SoundManager));
             scene.Child(sounds, "sfx_placement", typeof(AudioSource));
             scene.Child(sounds, "sfx_constructdefault", typeof(AudioSource));
             scene.Set(sounds.GetComponent<SoundManager>(), "_bgmSource", scene.Child(sounds, "Music", typeof(AudioSource)).GetComponent<AudioSource>());
             scene.Set(sounds.GetComponent<SoundManager>(), "_ambienceSoundsTransform", scene.Child(sounds, "Ambience").transform);
+        }
+
+        /// <summary>The city's region (region_city): its manager, the grid of its building cells, and the ground that a touch's ray hits.</summary>
+        private static void Region(SceneContent scene, GameObject parent)
+        {
+            GameObject region = scene.Child(parent, "Region", typeof(MeshFilter), typeof(MeshRenderer), typeof(RegionManager));
+            scene.Set(region.GetComponent<RegionManager>(), "_regionId", "region_city");
+            var cells = new List<MatrixCoord>();
+            for (int x = -CityRegionSize; x < CityRegionSize; x++)
+                for (int z = -CityRegionSize; z < CityRegionSize; z++)
+                    cells.Add(new MatrixCoord(x, z, CellState.Open));
+            scene.Set(region.GetComponent<MatrixBase>(), "_matrix", cells.ToArray());
+            GameObject ground = scene.Child(region, "Ground", typeof(BoxCollider));
+            ground.layer = LayerMask.NameToLayer("Ground");
+            ground.GetComponent<BoxCollider>().size = new Vector3(2 * CityRegionSize, 1, 2 * CityRegionSize);
+            ground.GetComponent<BoxCollider>().center = new Vector3(0, -0.5f, 0);
         }
     }
 }

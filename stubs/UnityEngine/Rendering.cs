@@ -355,11 +355,21 @@ namespace UnityEngine
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
         static readonly string[] Builtin = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        static readonly List<string> UserLayers = new List<string>();
 
+        /// <summary>A built-in layer, or one of the project's (user layers from 8 on): there are no project settings
+        /// here, so each other name that the code asks for is a user layer of its own, the same one every time.</summary>
         public static int NameToLayer(string layerName)
         {
+            if (string.IsNullOrEmpty(layerName)) return -1;
             int i = Array.IndexOf(Builtin, layerName);
-            return string.IsNullOrEmpty(layerName) ? -1 : i;
+            if (i >= 0) return i;
+            lock (UserLayers)
+            {
+                if (!UserLayers.Contains(layerName) && UserLayers.Count < 24) UserLayers.Add(layerName);
+                i = UserLayers.IndexOf(layerName);
+            }
+            return i < 0 ? -1 : 8 + i;
         }
     }
 

@@ -133,16 +133,19 @@ namespace UnityEngine
         }
 
         /// <summary>A prefab that the code looks into: a blank object with just the components and the blank children that
-        /// its file names ("m_Components": full type names, "m_Children": names).</summary>
+        /// its file names ("m_Components": full type names, or objects of the type's name as "m_Script" and the values of
+        /// its serialized fields; "m_Children": names).</summary>
         static Object Prefab(string file, string name)
         {
             JObject json = JObject.Parse(File.ReadAllText(file));
             GameObject prefab = GameObject.CreateAsset(name);
             foreach (JToken component in (JArray)json["m_Components"] ?? new JArray())
             {
+                string typeName = (string)(component is JObject values ? values["m_Script"] : component);
                 Type type = null;
-                foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies()) type = type ?? asm.GetType((string)component);
-                prefab.AddComponent(type ?? throw new TypeLoadException("no component type " + component + " for the prefab " + file));
+                foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies()) type = type ?? asm.GetType(typeName);
+                Component added = prefab.AddComponent(type ?? throw new TypeLoadException("no component type " + typeName + " for the prefab " + file));
+                if (component is JObject) JsonUtility.FromJsonOverwrite(component.ToString(), added);
             }
             foreach (JToken child in (JArray)json["m_Children"] ?? new JArray()) GameObject.CreateAsset((string)child).transform.SetParent(prefab.transform, false);
             return prefab;

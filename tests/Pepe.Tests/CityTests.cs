@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
+using Branevia.Pepe.Business.Gameplay.CityBuilding;
+using Branevia.Pepe.Business.Gameplay.CityBuilding.Events;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Entities;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
@@ -8,6 +11,7 @@ using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.CityPrizes;
+using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.UI.Base;
 using Frictionless;
@@ -20,9 +24,9 @@ using Xunit;
 namespace Pepe.Tests
 {
     /// <summary>
-    /// The city builder: houses bought and moved (through the facade calls that CityEdit's confirm makes: the
-    /// placement's preview needs the buildings' art) and upgraded from the upgrade screen, the player's level up, and a
-    /// character's task in its house (through the task system that the task view's buttons call).
+    /// The city builder: houses bought from the shop and placed in the city, moved by dragging them (CityEdit, with what
+    /// the city's input reports), upgraded from the house tapped in the city, the player's level up, and a character's
+    /// task in its house (through the task system that the task view's buttons call).
     /// </summary>
     [Collection("Engine")]
     public class CityTests : IClassFixture<GameFixture>
@@ -36,48 +40,69 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void AcquireBuildingAsThePlacementsConfirmCallsIt_BuysTheHouseWhereItStandsForItsCoins_AndNotWithoutThem()
+        public void TheShopsBuildPlacedAndConfirmedInTheCity_BuysTheHouseWhereItStandsForItsCoins_AndNotWithoutThem()
         {
             int coins = _inventory.GetItemQuantity("coins"), serverCoins = Coins();
+            UIManager.Instance.ChangeState("CITY_BUILDER");
+            UIManager.Instance.ChangeState("SHOP_BUILDINGS");
+            var shop = ServiceFactory.Instance.Resolve<ShopFacade>();
+            shop.SelectShopBuildingsRegion("region_city");
 
-            Assert.False(_inventory.AcquireBuilding("house_sneak", 60, 0, 20));
-            Assert.True(_inventory.AcquireBuilding("house_guard", 31, 0, 24));
+            ShopBuildingItemViewModel sneak = Card(shop, "house_sneak");
+            Assert.False(sneak.HasEnoughGold.Value);
+            sneak.Buy();
+            Assert.DoesNotContain("PLACEMENT_CONFIRMATION", UIManager.Instance.CurrentStates);
+            Card(shop, "house_guard").Buy();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PLACEMENT_CONFIRMATION")), "no placement");
+            Assert.True(View<PlacementConfirmationViewModel>().HasValidPosition.Value);
+            View<PlacementConfirmationViewModel>().PlacementConfirmOk();
 
             Assert.Equal(coins - 300, _inventory.GetItemQuantity("coins"));
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<NewBuildingMessage>().Any(m => m.NewItem.ItemId == "house_guard")));
             var house = (PlayerItemBuildingHouse)_inventory.GetItem("house_guard");
-            Assert.Equal(new Coord(31, 24), house.Coord);
-            Assert.Equal(1, house.Level);
+            Assert.Equal(new Coord(40, 20), house.Coord);
+            Assert.Equal(house.Coord, City.Find("house_guard").Collision.Cell);
             TPlayerHouse served = Houses().Single(h => h.ItemId == "house_guard");
             Assert.Equal(house.PlayerItemId, served.Id);
-            Assert.Equal((31, 24), (served.CoordX, served.CoordZ));
+            Assert.Equal((40, 20), (served.CoordX, served.CoordZ));
             Assert.Equal(serverCoins - 300, Coins());
             Assert.Equal(serverCoins - 300, _inventory.GetItemQuantity("coins"));
             Assert.DoesNotContain(Houses(), h => h.ItemId == "house_sneak");
         }
 
         [Fact]
-        public void UpdatePlayerHousePositionAsCityEditsConfirmCallsIt_KeepsTheHousesNewPosition()
+        public void AHouseDraggedInTheCityAndConfirmed_KeepsItsNewPosition()
         {
             var house = (PlayerItemBuildingHouse)_inventory.GetItem("house_brawler");
-            bool moved = false;
+            UIManager.Instance.ChangeState("CITY_BUILDER");
+            Assert.True(_game.RunUntil(() => City.Find("house_brawler") != null), "the house is not placed");
+            Coord from = City.Find("house_brawler").Collision.Cell;
 
-            Assert.False(_inventory.UpdatePlayerHousePosition("house_nobody", 5, 0, 5));
-            Assert.True(_inventory.UpdatePlayerHousePosition(house.PlayerItemId, 12, 0, 34, () => moved = true));
+            // Held on the house until it is taken up, then dragged by (-10, +10) cells and let go, as CityInput reports it.
+            _game.RunUntil(() => false, 0.5f);
+            MessageRouter.RaiseMessage(new EventStartDragging { ScreenCoord = OnScreen(from.X + 3.5f, from.Z + 3.5f) });
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PLACEMENT_CONFIRMATION")), "not taken up");
+            MessageRouter.RaiseMessage(new EventBeginTouch { ScreenCoord = OnScreen(from.X + 3.5f, from.Z + 3.5f) });
+            MessageRouter.RaiseMessage(new EventDragging { ScreenCoord = OnScreen(from.X - 6f, from.Z + 14f) });
+            MessageRouter.RaiseMessage(new EventEndDragging());
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PLACEMENT_CONFIRMATION")));
+            View<PlacementConfirmationViewModel>().PlacementConfirmOk();
 
-            Assert.True(_game.RunUntil(() => moved));
-            Assert.Equal(new Coord(12, 34), house.Coord);
+            var to = new Coord(from.X - 10, from.Z + 10);
+            Assert.Equal(to, City.Find("house_brawler").Collision.Cell);
+            Assert.True(_game.RunUntil(() => house.Coord == to), "not moved");
             TPlayerHouse served = Houses().Single(h => h.Id == house.PlayerItemId);
-            Assert.Equal((12, 34), (served.CoordX, served.CoordZ));
+            Assert.Equal((to.X, to.Z), (served.CoordX, served.CoordZ));
         }
 
         [Fact]
-        public void TheUpgradeScreensUpgradeOfTheSelectedHouse_RaisesIt_AndItsXpPastTheLevelsNeedLevelsThePlayerUp()
+        public void TheUpgradeScreensUpgradeOfTheHouseTappedInTheCity_RaisesIt_AndItsXpPastTheLevelsNeedLevelsThePlayerUp()
         {
             var house = (PlayerItemBuildingHouse)_inventory.GetItem("house_brawler");
             int serverCoins = Coins();
-            ServiceFactory.Instance.Resolve<CityFacade>().SelectCityItemByGameItemId("house_brawler");
-            UIManager.Instance.ChangeState("BUILDING_SELECTED", false, true);
+            UIManager.Instance.ChangeState("CITY_BUILDER");
+            Assert.True(_game.RunUntil(() => City.Find("house_brawler") != null), "the house is not placed");
+            MessageRouter.RaiseMessage(new EventTapping { ItemId = "house_brawler" });
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_SELECTED")));
             View<BuildingSelectedViewModel>().OpenUpgradeScreen();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_UPGRADE")));
@@ -91,7 +116,7 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => house.Level == 2));
             Assert.Equal(2, Houses().Single(h => h.Id == house.PlayerItemId).Level);
             Assert.Equal(serverCoins - 200, Coins());
-            UIManager.Instance.ChangeState("HOME");
+            UIManager.Instance.ChangeState("CITY_BUILDER");
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<LevelUpMessage>().Any()), "no LevelUpMessage");
             TPlayerAccountProgression progression = _game.Player.Models.PlayerAccountProgressionListResponse.PlayerAccountProgressionList.Single();
             Assert.Equal((2, 50), (progression.Level, progression.CurrentLevelExperience));
@@ -129,6 +154,24 @@ namespace Pepe.Tests
             Assert.Equal(coins + 50, Coins());
             Assert.Equal(coins + 50, _inventory.GetItemQuantity("coins"));
             Assert.Contains(_game.Messages.OfType<CharacterRewardDropMessage>(), m => m.CharacterId == "hero_brawler");
+        }
+
+        private static CityManager City => Object.FindObjectOfType<CityManager>();
+
+        /// <summary>Where a point of the ground is on the screen, through the city's camera.</summary>
+        private static Vector2 OnScreen(float x, float z)
+        {
+            Vector3 point = TouchCamera.TouchCameraInst.TargetCamera.WorldToScreenPoint(new Vector3(x, 0, z));
+            return new Vector2(point.x, point.y);
+        }
+
+        /// <summary>A building's card in the shop's list, given the data that the list binds to it.</summary>
+        private static ShopBuildingItemViewModel Card(ShopFacade shop, string house)
+        {
+            var card = new GameObject(house).AddComponent<ShopBuildingItemViewModel>();
+            card.SetData(shop.Buildings.Single(b => b.GameItem.Id == house));
+            card.OnShow();
+            return card;
         }
 
         private static T View<T>() where T : Component
