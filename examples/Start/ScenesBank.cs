@@ -11,6 +11,7 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.Prototype;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Shop;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
 using Branevia.Pepe.Business.UI.Bank;
+using Branevia.Pepe.Business.UI.Gacha.Rewards;
 using UnityEngine;
 
 namespace Start
@@ -34,9 +35,13 @@ namespace Start
         /// <summary>The defender slots of SET_DEFENDERS, as many as a team's most defenders (the plainest battle configuration's).</summary>
         private const int DefenderSlots = 3;
 
-        /// <summary>The bank's screens in scene_ui: the defender slots that SET_DEFENDERS fills.</summary>
+        /// <summary>
+        /// The bank's screens in scene_ui: the defender slots that SET_DEFENDERS fills from its list of characters, the
+        /// bank manager's bank cards.
+        /// </summary>
         private static void BankUi(SceneContent scene, GameObject ui)
         {
+            ListOf(scene, ViewOf<BankManagerPopupViewModel>(ui), "BanksList", typeof(Branevia.Pepe.Business.UI.Gacha.Rewards.CratePopupItemViewModel));
             var defenders = ui.GetComponentInChildren<SetDefendersBankViewModel>(true);
             var entries = new DefenderButtonViewModel[DefenderSlots];
             for (int i = 0; i < entries.Length; i++)
@@ -46,6 +51,7 @@ namespace Start
             }
 
             scene.Set(defenders, "_defenderEntries", entries);
+            CharacterList(scene, defenders.gameObject);
         }
 
         /// <summary>

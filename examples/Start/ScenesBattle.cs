@@ -71,9 +71,7 @@ namespace Start
             GameObject setAttackers = attackers.gameObject;
             scene.Set(attackers, "_attackerEntries", Slots<AttackerButtonViewModel>(scene, setAttackers, "Attacker"));
             scene.Set(attackers, "_defenderEntries", Slots<DefenderButtonViewModel>(scene, setAttackers, "Defender"));
-            GameObject characters = scene.Child(setAttackers, "Characters", typeof(RectTransform));
-            scene.Serialized(characters.AddComponent<SetDefenderCharactersViewModel>(), 0);
-            ListOf(scene, characters, "CharactersList", typeof(SetCharacterItemViewModel));
+            CharacterList(scene, setAttackers);
 
             ListOf(scene, scene.View(ui, "PrankActions", new[] { "PRANK" }, typeof(PrankActionsViewModel)), "PrankSkills", typeof(PrankActionsItemViewModel));
             GameObject characterButtons = scene.View(ui, "PrankCharacterButtons", new[] { "PRANK" }, typeof(PrankCharacterButtonViewModel));
@@ -88,6 +86,14 @@ namespace Start
         private static GameObject ViewOf<T>(GameObject ui) where T : Component
         {
             return ui.GetComponentInChildren<T>(true).gameObject;
+        }
+
+        /// <summary>The list of the player's characters that a team's screen picks from (the attackers', the defenders').</summary>
+        private static void CharacterList(SceneContent scene, GameObject screen)
+        {
+            GameObject characters = scene.Child(screen, "Characters", typeof(RectTransform));
+            scene.Serialized(characters.AddComponent<SetDefenderCharactersViewModel>(), 0);
+            ListOf(scene, characters, "CharactersList", typeof(SetCharacterItemViewModel));
         }
 
         /// <summary>The list that the view model's property fills; its item holds the item's view model.</summary>

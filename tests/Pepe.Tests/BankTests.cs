@@ -21,6 +21,8 @@ using Pepe.Client.Services.Transport.Data.Player.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.Bank;
 using Pepe.Client.Services.Transport.Data.Shared.Item.Crate;
 using Xunit;
+using BankCardViewModel = Branevia.Pepe.Business.UI.Gacha.Rewards.CratePopupItemViewModel;
+using CratePopupViewModel = Branevia.Pepe.Business.UI.Bank.CratePopupViewModel;
 
 namespace Pepe.Tests
 {
@@ -44,17 +46,24 @@ namespace Pepe.Tests
         private List<TSharedCrate> ServerCrates => _game.Player.SharedModels.SharedCrateListResponse.SharedCrateList;
 
         [Fact]
-        public void ADeliveredCrateGoesToTheBankWithItsDefender_SetDefendersWithTheCharacterListsFacadeCall()
+        public void ADeliveredCrateSentToTheBankFromTheBankManagerGoesThereWithTheDefenderPickedFromTheCharacters()
         {
-            // A bank card's assign takes the delivered crate (CratePopupItemViewModel.AssignCrate) and SET_DEFENDERS
-            // shows for it; a character picked twice defends once.
+            // The bank manager shows the delivered crate; its bank card sends it to the bank and SET_DEFENDERS shows for
+            // it; a character picked twice from its list defends once.
             CrateDataInfo crate = DeliveredCrate();
-            UIManager.Instance.ChangeState("SET_DEFENDERS", false, crate);
+            Assert.True(BankManager().CrateSlotAvailable.Value);
+            Visible<BankCardViewModel>().Single().AssignCrate();
+            Assert.True(_game.RunUntil(() => UIManagerUtils.IsAtUIState("SET_DEFENDERS")), "no SET_DEFENDERS");
             var screen = View<SetDefendersBankViewModel>();
+            Assert.Equal(crate.GameItem.TierLocKey, screen.CrateTier.Value);
             CharacterDataInfo defender = ServiceFactory.Instance.Resolve<CharacterFacade>().GetCharacterByGameItemId("hero_brawler");
             int picked = _game.Messages.OfType<NewDefenderMessage>().Count();
-            ServiceFactory.Instance.Resolve<BankFacade>().SetDefender(defender);
-            ServiceFactory.Instance.Resolve<BankFacade>().SetDefender(defender);
+            SetCharacterItemViewModel brawler = null;
+            Assert.True(_game.RunUntil(() => (brawler = Visible<SetCharacterItemViewModel>().FirstOrDefault(c => c.GameItem.Value == defender.GameItem)) != null), "no brawler");
+            brawler.OnSelect();
+            _game.RunUntil(() => false, 0.1f);
+            brawler.OnSelect();
+            _game.RunUntil(() => false, 0.1f);
             Assert.Equal(picked + 1, _game.Messages.OfType<NewDefenderMessage>().Count());
             Assert.True(screen.HasDefense.Value);
 
@@ -84,7 +93,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void TheBanksCrateOpensInstantlyForGemsTheNextOneNotWithoutThemAndIsDiscarded_BankInfoThenTheBankManagersFacadeCalls()
+        public void TheBanksCrateOpensInstantlyForGemsTheNextOneNotWithoutThemAndIsDiscarded_BankInfoTheBankManagerAndTheCratePopup()
         {
             if (Bank.GetCrate() == null) Assign(DeliveredCrate());
             string opened = Bank.GetCrate().PlayerItemId;
@@ -103,22 +112,24 @@ namespace Pepe.Tests
             Assert.Equal(40, Models.Quantity(_game.Player, "gems"));
             UIManager.Instance.DisableLayer(Popups);
 
-            // The next delivered crate costs 60 gems too: the code refuses it with 40 and sends nothing; it is discarded.
+            // The next delivered crate costs 60 gems too: the bank manager's instant open refuses it with 40 and sends
+            // nothing; the crate popup discards it.
             CrateDataInfo next = DeliveredCrate();
-            Assert.False(next.OpenCrate(true));
+            BankManagerPopupViewModel manager = BankManager();
+            Assert.Equal(60, manager.TextGems.Value);
+            manager.OpenInstantCrate();
             _game.RunUntil(() => false, 1);
             Assert.DoesNotContain(_game.Messages.OfType<RewardDropMessage>(), m => m.RewardId == next.PlayerItemId);
             Assert.Equal(40, Models.Quantity(_game.Player, "gems"));
-            Crates.DiscardCrate(next.PlayerItemId);
+            UIManager.Instance.ChangeState("CRATES_POPUP");
+            Assert.Equal(60, View<CratePopupViewModel>().TextGems.Value);
+            _game.RunUntil(() => false, 0.25f);
+            View<CratePopupViewModel>().DiscardCrate();
             Assert.True(_game.RunUntil(() => Inventory.GetItemsByType(EPlayerItemType.Crate).Count == 0), "not discarded");
             Assert.DoesNotContain(ServerCrates, c => c.Id == next.PlayerItemId);
 
-            // With no crate left, the home screen's bank slot opens the bank manager on the bank and the next delivery's countdown.
-            var slot = UnityEngine.Object.FindObjectOfType<HomeScreenBankSlot>();
-            Assert.True(slot.IsUnlocked());
-            slot.NotifyClick();
-            var manager = View<BankManagerPopupViewModel>();
-            Assert.True(UIManagerUtils.IsAtUIState("BANK_MANAGER_POPUP"));
+            // With no crate left, the bank manager shows the bank and the next delivery's countdown.
+            manager = BankManager();
             Assert.False(manager.CrateSlotAvailable.Value);
             Assert.Equal(Bank, manager.BanksList.Value.Single().BankData);
             Assert.True(_game.RunUntil(() => manager.TextTopTimer.Value == "3h 59m"), "no countdown: " + manager.TextTopTimer.Value);
@@ -173,9 +184,25 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => crate.PlayerItemCrate.State == ECrateState.Assigned && Bank.GetCrate() != null), "not assigned");
         }
 
+        /// <summary>The bank manager, as the home screen's bank slot opens it.</summary>
+        private static BankManagerPopupViewModel BankManager()
+        {
+            var slot = UnityEngine.Object.FindObjectOfType<HomeScreenBankSlot>();
+            Assert.True(slot.IsUnlocked());
+            slot.NotifyClick();
+            Assert.True(UIManagerUtils.IsAtUIState("BANK_MANAGER_POPUP"));
+            return View<BankManagerPopupViewModel>();
+        }
+
+        private static IEnumerable<T> Visible<T>() where T : UnityEngine.Component
+        {
+            return UIManager.Instance.GetComponentsInChildren<T>(false);
+        }
+
+        /// <summary>The screen's view model of that very type (the bank cards are bank views too).</summary>
         private static T View<T>() where T : UnityEngine.Component
         {
-            return UIManager.Instance.GetComponentInChildren<T>(true);
+            return UIManager.Instance.GetComponentsInChildren<T>(true).First(v => v.GetType() == typeof(T));
         }
     }
 }

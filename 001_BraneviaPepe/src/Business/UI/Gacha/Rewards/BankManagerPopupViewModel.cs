@@ -449,7 +449,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards
             yield return new WaitForSeconds(_transitionDelay);
 
             UIManager.Instance.DisableLayer(1);
-            UIManager.Instance.ChangeState("SET_DEFENDERS");
+            UIManager.Instance.ChangeState("SET_DEFENDERS", false, _currentCrate);
         }
 
         public void OpenInstantCrate()
