@@ -47,6 +47,7 @@ namespace GameServer
                 {
                     AccessToken = new TAccessToken { Key = state.OpenSession(account) },
                     Credentials = Credentials(account),
+                    Bound = account.SocialId != null,
                     SocialProfile = new TSocialProfile { PlayerName = account.Name, PlayerLevel = Level(account) }
                 };
             }, true);
@@ -169,6 +170,9 @@ namespace GameServer
             Gacha.Register(server); Store.Register(server);
             Bank.Register(server);
             Campaign.Register(server);
+            Analytics.Register(server);
+            Profile.Register(server);
+            Social.Register(server);
         }
 
         /// <summary>The player's token of the item, made (with none of it) when the player has none yet.</summary>
@@ -193,7 +197,7 @@ namespace GameServer
             return account;
         }
 
-        private static TCredentials Credentials(Account account)
+        public static TCredentials Credentials(Account account)
         {
             return new TCredentials { Owner = account.Owner, Login = account.Login, Password = account.Password };
         }

@@ -1,0 +1,79 @@
+using System.Linq;
+using Branevia.Messaging;
+using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.PlayerProfile;
+using Branevia.Pepe.Core.PepePlatform.Services.Account;
+using Branevia.UI.Base;
+using Xunit;
+
+namespace Pepe.Tests
+{
+    /// <summary>The player's profile from the home screen's header: its name changed, its title chosen.</summary>
+    [Collection("Engine")]
+    public class ProfileTests : IClassFixture<GameFixture>
+    {
+        private readonly GameFixture _game;
+
+        public ProfileTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        private static T View<T>() where T : UnityEngine.Component
+        {
+            return UIManager.Instance.GetComponentInChildren<T>(true);
+        }
+
+        [Fact]
+        public void TheOwnProfileShowsTheAccountAndItsNameChangesForFreeOnceButNotToABlankOne()
+        {
+            View<UIViewModel>().OnPlayerNamePressed();
+            var profile = View<PlayerProfileViewModel>();
+            Assert.True(_game.RunUntil(() => profile.ActivatorElements.Value == 1), "profile not loaded: " + profile.ActivatorElements.Value);
+            Assert.Equal(_game.Player.Name, profile.Name.Value);
+            Assert.Equal(1, profile.Level.Value);
+
+            profile.OnChangeNamePressed();
+            var edit = View<EditPlayerNameViewModel>();
+            Assert.True(_game.RunUntil(() => !edit.Loading.Value), "name config not loaded");
+            Assert.True(edit.IsFree.Value);
+            edit.PlayerNameChanged("");
+            Assert.False(edit.ConfirmEnabled.Value);
+            edit.PlayerNameChanged("Rookie");
+            Assert.True(edit.ConfirmEnabled.Value);
+            edit.OnConfirmButtonPressed();
+
+            Assert.True(_game.RunUntil(() => profile.Name.Value == "Rookie" && profile.ActivatorElements.Value == 1), "profile not reloaded: " + profile.Name.Value);
+            Assert.Equal("Rookie", AccountSystem.Instance.Name);
+            Assert.Equal("Rookie", _game.Player.Name);
+            Assert.Equal(1, _game.Player.NameChanges);
+
+            // The name chosen in the first naming popup (ChooseYourNamePopupViewModel.Confirm): one the server refuses stays unset.
+            bool? accepted = null;
+            AccountSystem.Instance.ChangePlayerName("B", ok => accepted = ok);
+            Assert.True(_game.RunUntil(() => accepted.HasValue));
+            Assert.False(accepted.Value);
+            Assert.Equal("Rookie", AccountSystem.Instance.Name);
+            Assert.Equal("Rookie", _game.Player.Name);
+        }
+
+        [Fact]
+        public void ATitleThePlayerHoldsBecomesTheActiveOneShownOnTheProfile()
+        {
+            View<UIViewModel>().OnPlayerNamePressed();
+            var profile = View<PlayerProfileViewModel>();
+            Assert.True(_game.RunUntil(() => profile.ActivatorElements.Value == 1), "profile not loaded");
+            Assert.True(profile.CanEditTitle.Value);
+
+            profile.OnEditTitlePressed();
+            var titles = View<PlayerTitlesViewModel>();
+            Assert.Equal(new[] { "title_rookie" }, titles.Items.Value.Select(t => t.Id));
+            MessageRouter.RaiseMessage(new ChangePlayerTitleMessage("title_rookie"));
+            titles.OnConfirmButtonPressed();
+
+            Assert.True(_game.RunUntil(() => profile.Title.Value == "player_title_rookie" && profile.ActivatorElements.Value == 1), "title not shown: " + profile.Title.Value);
+            Assert.Equal("title_rookie", AccountSystem.Instance.TitleId);
+            Assert.Equal("title_rookie", _game.Player.ActiveTitle);
+        }
+    }
+}
