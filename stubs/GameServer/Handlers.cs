@@ -203,6 +203,7 @@ namespace GameServer
                 if (player == null) throw new ServiceError(404, "no player " + playerId);
                 return new TGetStolenCrateHistoryResponse { StolenCrates = player.StolenCrates };
             });
+            Alliance.Register(server);
         }
 
         /// <summary>The player's token of the item, made (with none of it) when the player has none yet.</summary>
@@ -233,7 +234,7 @@ namespace GameServer
         }
 
         /// <summary>The player's account level: that of its account progression model, 1 before it has one.</summary>
-        private static int Level(Account account)
+        public static int Level(Account account)
         {
             var progression = account.Models.PlayerAccountProgressionListResponse;
             return progression != null && progression.PlayerAccountProgressionList != null && progression.PlayerAccountProgressionList.Count > 0

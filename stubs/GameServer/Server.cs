@@ -134,6 +134,7 @@ namespace GameServer
             builder.Logging.ClearProviders();
             builder.WebHost.ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port, listen => listen.UseHttps(Certificate)));
             _app = builder.Build();
+            _app.UseWebSockets();
             _app.Run(Answer);
             _app.StartAsync().GetAwaiter().GetResult();
             string address = _app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
@@ -154,6 +155,12 @@ namespace GameServer
         private async Task Answer(HttpContext context)
         {
             string path = context.Request.Path.Value.TrimStart('/');
+            if (context.WebSockets.IsWebSocketRequest && path.StartsWith("pusher/app/", StringComparison.Ordinal))
+            {
+                await Chat.Serve(this, context);
+                return;
+            }
+
             context.Response.Headers["X-Server-Time"] = State.Now().ToString();
             if (HttpMethods.IsGet(context.Request.Method) && path.StartsWith(Content.CdnFolder + "/", StringComparison.Ordinal))
             {
