@@ -3,9 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Security;
 using System.Net.WebSockets;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -73,7 +71,7 @@ namespace PusherClient
             PusherDispatcher.Ensure();
             ChangeState(ConnectionState.Connecting);
             var socket = new ClientWebSocket();
-            socket.Options.RemoteCertificateValidationCallback = Trusted;
+            socket.Options.RemoteCertificateValidationCallback = (sender, certificate, chain, errors) => EngineLoop.Trusts(certificate, errors);
             _socket = socket;
             var address = new UriBuilder(new Uri(Settings.AuthUri)) { Scheme = Settings.Encrypted ? "wss" : "ws", Path = "/pusher/app/" + Settings.AppKey, Query = "" };
             Task.Run(async () =>
@@ -236,20 +234,6 @@ namespace PusherClient
             }
             while (!result.EndOfMessage);
             return JObject.Parse(Encoding.UTF8.GetString(bytes.ToArray()));
-        }
-
-        /// <summary>The device trusts the system's roots and the certificates it was given (<see cref="EngineLoop.TrustedCertificates"/>).</summary>
-        private static bool Trusted(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
-        {
-            if (errors == SslPolicyErrors.None) return true;
-            if (errors != SslPolicyErrors.RemoteCertificateChainErrors || EngineLoop.TrustedCertificates.Count == 0) return false;
-            using (var custom = new X509Chain())
-            {
-                custom.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
-                custom.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
-                custom.ChainPolicy.CustomTrustStore.AddRange(EngineLoop.TrustedCertificates);
-                return custom.Build(new X509Certificate2(certificate));
-            }
         }
     }
 

@@ -68,6 +68,20 @@ namespace UnityEngine
         public static readonly System.Security.Cryptography.X509Certificates.X509Certificate2Collection TrustedCertificates =
             new System.Security.Cryptography.X509Certificates.X509Certificate2Collection();
 
+        /// <summary>Whether the device trusts a server's certificate: one the system trusts, or one that chains to <see cref="TrustedCertificates"/>.</summary>
+        public static bool Trusts(System.Security.Cryptography.X509Certificates.X509Certificate certificate, System.Net.Security.SslPolicyErrors errors)
+        {
+            if (errors == System.Net.Security.SslPolicyErrors.None) return true;
+            if (errors != System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors || TrustedCertificates.Count == 0) return false;
+            using (var custom = new System.Security.Cryptography.X509Certificates.X509Chain())
+            {
+                custom.ChainPolicy.TrustMode = System.Security.Cryptography.X509Certificates.X509ChainTrustMode.CustomRootTrust;
+                custom.ChainPolicy.RevocationMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.NoCheck;
+                custom.ChainPolicy.CustomTrustStore.AddRange(TrustedCertificates);
+                return custom.Build(new System.Security.Cryptography.X509Certificates.X509Certificate2(certificate));
+            }
+        }
+
         /// <summary>Runs one frame (see the class comment).</summary>
         public static void Step()
         {

@@ -27,19 +27,8 @@ namespace UnityEngine.Networking
         static readonly HttpClient Client = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = Trusted })
             { Timeout = Timeout.InfiniteTimeSpan };
 
-        /// <summary>A certificate the system trusts, or one that chains to <see cref="EngineLoop.TrustedCertificates"/>.</summary>
-        static bool Trusted(HttpRequestMessage message, X509Certificate2 certificate, X509Chain chain, SslPolicyErrors errors)
-        {
-            if (errors == SslPolicyErrors.None) return true;
-            if (errors != SslPolicyErrors.RemoteCertificateChainErrors || EngineLoop.TrustedCertificates.Count == 0) return false;
-            using (var custom = new X509Chain())
-            {
-                custom.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
-                custom.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
-                custom.ChainPolicy.CustomTrustStore.AddRange(EngineLoop.TrustedCertificates);
-                return custom.Build(certificate);
-            }
-        }
+        static bool Trusted(HttpRequestMessage message, X509Certificate2 certificate, X509Chain chain, SslPolicyErrors errors) =>
+            EngineLoop.Trusts(certificate, errors);
 
         internal static void Send(string method, string url, byte[] body, string contentType, Dictionary<string, string> headers, int timeoutSeconds,
             CancellationToken cancel, Action<Result> done)

@@ -66,11 +66,6 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
 
         public bool IsPlayerInAlliance()
         {
-            if (PlayerItemAlliance == null)
-            {
-                ProcessPlayerAlliance();
-            }
-
             return PlayerItemAlliance != null && !string.IsNullOrEmpty(PlayerItemAlliance.AllianceId) &&
                    PlayerItemAlliance.State != EStateInAlliance.Kicked && PlayerItemAlliance.State != EStateInAlliance.Left;
         }

@@ -1,0 +1,208 @@
+using System.Collections.Generic;
+using System.Linq;
+using Branevia.Pepe.Business.Gameplay.Inventory;
+using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps;
+using Branevia.Pepe.Business.UI.Alliance;
+using Branevia.Pepe.Business.UI.Alliance.Joined;
+using Branevia.Pepe.Business.UI.Chat;
+using Branevia.Pepe.Core.PepePlatform;
+using Branevia.Pepe.Core.PepePlatform.Events;
+using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
+using Branevia.Pepe.Core.PepePlatform.Model;
+using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
+using Branevia.UI.Base;
+using Frictionless;
+using GameServer;
+using Pepe.Client.Services.Transport.Data.Player.Config.Liveops.Event;
+using Pepe.Client.Services.Transport.Data.Player.Item.Alliance;
+using Pepe.Client.Services.Transport.Data.Game.Config.Liveops.Event;
+using PusherClient;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+namespace Pepe.Tests
+{
+    /// <summary>
+    /// The alliance's jobs, in their order (ByName): the player creates one, a second player (registered on the server,
+    /// its requests made there) finds it and joins, they chat, the alliance's crate and its members' contributions,
+    /// then the leader kicks the second player.
+    /// </summary>
+    [Collection("Engine")]
+    [TestCaseOrderer("Pepe.Tests.ByName", "Pepe.Tests")]
+    public class AllianceTests : IClassFixture<GameFixture>
+    {
+        private readonly GameFixture _game;
+        private static Account _second;
+
+        public AllianceTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        private static AllianceFacade Facade
+        {
+            get { return ServiceFactory.Instance.Resolve<AllianceFacade>(); }
+        }
+
+        private TPlayerAlliance Alliance => GameServer.Alliance.Of(_game.Player);
+
+        [Fact]
+        public void A_CreatesAnAllianceForItsCostAndAShortNameLeavesTheButtonOff()
+        {
+            var create = Show<AllianceCreateViewModel>("ALLIANCE_CREATE");
+            create.AllianceName.Value = "ab";
+            EngineLoop.Step();
+            Assert.False(create.CreateButtonEnabled.Value);
+            create.AllianceName.Value = " Pranksters ";
+            EngineLoop.Step();
+            Assert.True(create.CreateButtonEnabled.Value);
+
+            create.CreateAlliance();
+            Assert.True(_game.RunUntil(Facade.IsPlayerInAlliance), "not in an alliance");
+            Assert.Contains(_game.Messages, m => m is AllianceUpdatedMessage);
+            Assert.Contains("ALLIANCE_CREATED", UIManager.Instance.CurrentStates);
+            Assert.Equal("Pranksters", Facade.PlayerItemAlliance.Name);
+            Assert.Equal(500, ServiceFactory.Instance.Resolve<InventoryFacade>().Currency.Gold);
+            Assert.Equal(500, Models.Quantity(_game.Player, "coins"));
+            Assert.Equal(TERoleInAlliance.TIRIA_LEADER, Alliance.Players.Single().Role);
+        }
+
+        [Fact]
+        public void B_ASecondPlayerFindsItBySearchAndJoinsAndASearchOfNoAllianceShowsTheEmptyState()
+        {
+            _second = _game.Server.State.Register("second-device");
+            var found = GameServer.Alliance.Search(_game.Server, _second, "prank").SearchedAllianceList.Single();
+            GameServer.Alliance.Join(_game.Server, _second, found.Id);
+            Assert.Equal(2, Alliance.Players.Count);
+
+            var search = Show<AllianceSearchViewModel>("ALLIANCE_SEARCH");
+            search.Query.Value = " nothing like it ";
+            search.SearchAlliancesClick();
+            Assert.True(_game.RunUntil(() => !search.IsLoadingAlliancesList.Value), "search still loading");
+            Assert.True(search.NoAlliancesFound.Value);
+            search.Query.Value = "PRANK";
+            search.SearchAlliancesClick();
+            Assert.True(_game.RunUntil(() => !search.IsLoadingAlliancesList.Value), "search still loading");
+            Assert.False(search.NoAlliancesFound.Value);
+            Assert.Equal(2, search.SearchAllianceList.Value.Single(a => a.Name == "Pranksters").NumberOfPlayers);
+
+            var recommended = Show<AllianceRecommendedViewModel>("ALLIANCE_RECOMMENDED");
+            Assert.True(_game.RunUntil(() => !recommended.IsLoadingAlliancesList.Value), "recommended still loading");
+            Assert.True(recommended.NoAlliancesFound.Value, "the player's own alliance is recommended");
+        }
+
+        [Fact]
+        public void C_AMessageSavedByOneMemberIsRetrievedByTheOtherAndOneSentReachesTheOther()
+        {
+            string channel = "private-alliance-" + Alliance.AllianceId;
+            Chat.Save(_game.Server, _second, channel, "hello from the second");
+            var other = new Pusher(new PusherSettings("pepe", true, _game.Server.Endpoint + "/pusher/auth"));
+            var received = new List<object>();
+            other.Connect();
+            other.Subscribe(channel).Bind("client-send-message", received.Add);
+
+            var chat = Show<AllianceChatViewModel>("ALLIANCE_JOINED_ACTIVITIES");
+            Assert.True(_game.RunUntil(() => !chat.LoadingChat.Value && other.Channels[channel].IsSubscribed), "chat still loading");
+            var messages = (IList<ChatMessageData>)chat.ChatMessages.Value;
+            Assert.Equal(_second.Owner, messages.Single().PlayerId);
+
+            chat.OnSendChatMessageClick();
+            chat.MessageFieldChanged("hi there");
+            chat.OnSendChatMessageClick();
+            Assert.True(_game.RunUntil(() => received.Count > 0), "the other member got nothing");
+            Assert.Equal("hi there", ((Dictionary<string, object>)received.Single())["message"]);
+            Assert.True(_game.RunUntil(() => Chat.Messages(_game.Server, _second, channel).Count == 2), "not saved");
+            Assert.Equal(_game.Player.Owner, Chat.Messages(_game.Server, _second, channel)[1].PlayerIdentifier);
+            other.Disconnect();
+        }
+
+        [Fact]
+        public void D_TheAllianceCrateIsClaimedWithItsDropsOnceTheScoreIsReached_ThroughTheFacade()
+        {
+            long hour = _game.Server.State.Now() + 3600000;
+            var crateEvent = new TPlayerAllianceCrateLiveOpsEvent { Id = "pace_1", LiveopsEventId = "alliance_crate_event", State = TELiveOpsEventState.STARTED, ClaimDate = hour, EndDate = hour };
+            Models.List(_game.Player.Models, crateEvent.GetType(), true).Add(crateEvent);
+            PlayerItemAllianceEvent client = Refresh<PlayerItemAllianceEvent>(crateEvent.Id);
+            List<TPlayerScore> scores = Score("alliance_crate_event", 6, 2);
+
+            int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count();
+            Facade.ClaimReward(client);
+            Assert.True(_game.RunUntil(() => _game.Messages.OfType<AllianceUpdatedMessage>().Count() > updates), "no answer");
+            Assert.NotEqual(TEAllianceCrateClaimState.Claimed, crateEvent.ClaimState);
+
+            scores[1].Score = 4;
+            var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
+            int coins = inventory.Currency.Gold;
+            Facade.ClaimReward(client);
+            Assert.True(_game.RunUntil(() => inventory.Currency.Gold == coins + 100), "no drops");
+            Assert.Equal(TEAllianceCrateClaimState.Claimed, crateEvent.ClaimState);
+        }
+
+        [Fact]
+        public void E_TheMembersContributionsComeBestFirst_ThroughTheFacade()
+        {
+            Score("leaderboard_instance", 3, 8);
+            List<BaseEventLeaderboardCompetitor> competitors = null;
+            ServiceFactory.Instance.Resolve<EventLeaderboardFacade>().GetAllianceIndividualContribution(
+                new GetAllianceIndividualContributionParams(Alliance.AllianceId, "leaderboard_instance", 2, true), (list, player) => competitors = list, null);
+            Assert.True(_game.RunUntil(() => competitors != null), "no contributions");
+            Assert.Equal(new[] { _second.Owner, _game.Player.Owner }, competitors.Cast<EventLeaderboardCompetitorPlayer>().Select(c => c.PlayerId));
+            Assert.Equal(new[] { 8, 3 }, competitors.Select(c => c.Score));
+        }
+
+        [Fact]
+        public void F_TheLeaderKicksTheSecondPlayerAndAKickOfOneGoneAlreadyCountsAsDone()
+        {
+            Facade.ForceRefreshAlliance();
+            Assert.True(_game.RunUntil(() => Facade.PlayerItemAlliance.Players.Count == 2), "the second player is not seen");
+            var member = Facade.PlayerItemAlliance.Players.Single(p => p.Id == _second.Owner);
+            var kick = Show<AllianceKickOutViewModel>("ALLIANCE_KICKOUT", member);
+            int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count();
+            kick.KickOutYes();
+            Assert.True(_game.RunUntil(() => Facade.PlayerItemAlliance.Players.Count == 1), "still two members");
+            Assert.Equal(TEStateInAlliance.TIA_KICKED, GameServer.Alliance.Of(_second).State);
+
+            kick.KickOutYes();
+            Assert.True(_game.RunUntil(() => _game.Messages.OfType<AllianceUpdatedMessage>().Count() > updates + 1), "the second kick did not end");
+            Assert.DoesNotContain(_game.Messages, m => m is AllianceErrorNotificationMessage);
+        }
+
+        /// <summary>The scores of the game's player and the second player in the alliance's event.</summary>
+        private List<TPlayerScore> Score(string eventId, int player, int second)
+        {
+            var scores = new List<TPlayerScore> { new TPlayerScore { Id = _game.Player.Owner, Score = player }, new TPlayerScore { Id = _second.Owner, Score = second } };
+            Alliance.Events.Add(new TAllianceEvent { LiveOpsEventIdentifier = eventId, PlayersScore = scores });
+            return scores;
+        }
+
+        /// <summary>The client's copy of a model the server has made, asked for by its id.</summary>
+        private T Refresh<T>(string playerItemId) where T : PlayerItem
+        {
+            var inventory = ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>();
+            List<PlayerItem> items = null;
+            inventory.RefreshItemByUniqueId(new List<string> { playerItemId }, list => items = list);
+            Assert.True(_game.RunUntil(() => items != null), "no model " + playerItemId);
+            return items.OfType<T>().Single();
+        }
+
+        /// <summary>The screen's view model, once the UI has changed to its state.</summary>
+        private static T Show<T>(string state, object context = null) where T : Component
+        {
+            UIManager.Instance.ChangeState(state, false, context);
+            EngineLoop.Step();
+            return Object.FindObjectOfType<T>();
+        }
+    }
+
+    /// <summary>Runs a class's tests in the order of their names.</summary>
+    public class ByName : ITestCaseOrderer
+    {
+        public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase
+        {
+            return testCases.OrderBy(t => t.TestMethod.Method.Name, System.StringComparer.Ordinal);
+        }
+    }
+}
