@@ -116,6 +116,13 @@ namespace Pepe.Tests
             Assert.Equal("hi there", ((Dictionary<string, object>)received.Single())["message"]);
             Assert.True(_game.RunUntil(() => Chat.Messages(_game.Server, _second, channel).Count == 2), "not saved");
             Assert.Equal(_game.Player.Owner, Chat.Messages(_game.Server, _second, channel)[1].PlayerIdentifier);
+
+            other.Channels[channel].Trigger("client-send-message", PusherClient.MiniJSON.Json.Serialize(new Dictionary<string, object>
+            {
+                { "playerId", _second.Owner }, { "playerName", _second.Name }, { "message", "welcome" }, { "timestamp", _game.Server.State.Now() }
+            }));
+            Assert.True(_game.RunUntil(() => chat.ChatMessages.Value is ChatMessageData), "the player got nothing");
+            Assert.Equal(_second.Owner, ((ChatMessageData)chat.ChatMessages.Value).PlayerId);
             other.Disconnect();
         }
 

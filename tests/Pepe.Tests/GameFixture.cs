@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Messaging;
 using GameServer;
 using Start;
@@ -22,6 +24,12 @@ namespace Pepe.Tests
         {
             EngineLoop.Reset();
             MessageRouter.Reset();
+            // The chat facade keeps the chat services of the process's first game for the process's life: each fixture's game is a new one.
+            foreach (string cache in new[] { "_cachedChatService", "_cachedChatStorageService" })
+            {
+                typeof(ChatFacade).GetField(cache, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+
             EngineLoop.DataFolder = Path.Combine(_folder, "run");
             Server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
             Server.Start(0);
