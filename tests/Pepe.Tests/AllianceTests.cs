@@ -53,6 +53,7 @@ namespace Pepe.Tests
         public void A_CreatesAnAllianceForItsCostAndAShortNameLeavesTheButtonOff()
         {
             var create = Show<AllianceCreateViewModel>("ALLIANCE_CREATE");
+            Assert.Equal(500, create.RecipeIngredientQuantity.Value);
             create.AllianceName.Value = "ab";
             EngineLoop.Step();
             Assert.False(create.CreateButtonEnabled.Value);
