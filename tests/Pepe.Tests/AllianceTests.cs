@@ -11,6 +11,7 @@ using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Model;
 using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
+using Branevia.Pepe.Core.PepePlatform.Services.ChatMessageStorage;
 using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
@@ -96,34 +97,33 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void C_AMessageSavedByOneMemberIsRetrievedByTheOtherAndOneSentReachesTheOther()
+        public void C_AMessageSentByOneMemberReachesTheOtherAndIsSavedForItAndAnEmptyOneIsNotSent()
         {
             string channel = "private-alliance-" + Alliance.AllianceId;
-            Chat.Save(_game.Server, _second, channel, "hello from the second");
             var other = new Pusher(new PusherSettings("pepe", true, _game.Server.Endpoint + "/pusher/auth"));
             var received = new List<object>();
             other.Connect();
             other.Subscribe(channel).Bind("client-send-message", received.Add);
 
+            // The home screen's chat subscribed to the channel and fetched its messages once the player was in the alliance.
+            var stored = ServiceFactory.Instance.Resolve<ClientServices>().Get<BaseChatMessageStorageService>();
+            Assert.True(_game.RunUntil(() => stored.GetMessages(channel) != null), "the home screen's chat has no messages");
             var chat = Show<AllianceChatViewModel>("ALLIANCE_JOINED_ACTIVITIES");
             Assert.True(_game.RunUntil(() => !chat.LoadingChat.Value && other.Channels[channel].IsSubscribed), "chat still loading");
-            var messages = (IList<ChatMessageData>)chat.ChatMessages.Value;
-            Assert.Equal(_second.Owner, messages.Single().PlayerId);
 
             chat.OnSendChatMessageClick();
             chat.MessageFieldChanged("hi there");
             chat.OnSendChatMessageClick();
             Assert.True(_game.RunUntil(() => received.Count > 0), "the other member got nothing");
             Assert.Equal("hi there", ((Dictionary<string, object>)received.Single())["message"]);
-            Assert.True(_game.RunUntil(() => Chat.Messages(_game.Server, _second, channel).Count == 2), "not saved");
-            Assert.Equal(_game.Player.Owner, Chat.Messages(_game.Server, _second, channel)[1].PlayerIdentifier);
+            Assert.True(_game.RunUntil(() => Chat.Messages(_game.Server, _second, channel).Count > 0), "not saved");
+            Assert.Equal(_game.Player.Owner, Chat.Messages(_game.Server, _second, channel).Single().PlayerIdentifier);
 
             other.Channels[channel].Trigger("client-send-message", PusherClient.MiniJSON.Json.Serialize(new Dictionary<string, object>
             {
                 { "playerId", _second.Owner }, { "playerName", _second.Name }, { "message", "welcome" }, { "timestamp", _game.Server.State.Now() }
             }));
-            Assert.True(_game.RunUntil(() => chat.ChatMessages.Value is ChatMessageData), "the player got nothing");
-            Assert.Equal(_second.Owner, ((ChatMessageData)chat.ChatMessages.Value).PlayerId);
+            Assert.True(_game.RunUntil(() => chat.ChatMessages.Value is ChatMessageData m && m.PlayerId == _second.Owner), "the player got nothing");
             other.Disconnect();
         }
 

@@ -24,9 +24,11 @@ namespace Branevia.Pepe.Business.UI.Chat
             }
         }
 
-        private void Start()
+        protected override void Awake()
         {
-            // Start sets loading to true, so the first OnShow also schedules a full reload.
+            base.Awake();
+            // Set on waking (a view wakes with its scene, hidden; it starts only once shown, after its first OnShow),
+            // so the first OnShow also schedules a full reload.
             LoadingChat.Value = true;
         }
 
