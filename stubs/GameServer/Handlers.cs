@@ -1,13 +1,12 @@
 // Stand-in for the game's server: the answer to each service request that the game sends, made from the server's state.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Pepe.Client.Services.Service.Account.Authentication;
 using Pepe.Client.Services.Service.Account.Player;
-using Pepe.Client.Services.Service.Battle.Campaign.V2;
 using Pepe.Client.Services.Service.Battlelog;
 using Pepe.Client.Services.Service.Reward.Periodic;
 using Pepe.Client.Services.Service.Prank;
-using Pepe.Client.Services.Service.Quest;
 using Pepe.Client.Services.Service.content;
 using Pepe.Client.Services.Service.Notification;
 using Pepe.Client.Services.Service.Item.Authenticated;
@@ -22,18 +21,13 @@ using Pepe.Client.Services.Transport.Account.Social.V1;
 using Pepe.Client.Services.Transport.error;
 using Pepe.Client.Services.Transport.GameContentVersion;
 using Pepe.Client.Services.Transport.Model;
-using Pepe.Client.Services.Transport.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Battle.StolenCrateHistory;
-using Pepe.Client.Services.Transport.Data.Game.Config.Liveops.Event;
-using Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward.Periodic;
 using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Token;
 using Pepe.Client.Services.Transport.Data.Player.Item.Reward.Periodic;
 using Pepe.Client.Services.Transport.Data.Player.Persisted.Battle;
 using Pepe.Client.Services.Transport.PlayerModel;
-using Pepe.Client.Services.Transport.Quests;
 using Pepe.Client.Services.Transport.Simple;
-using Pepe.Client.Services.Transport.quests;
 
 namespace GameServer
 {
@@ -53,6 +47,7 @@ namespace GameServer
                 {
                     AccessToken = new TAccessToken { Key = state.OpenSession(account) },
                     Credentials = Credentials(account),
+                    Bound = account.SocialId != null,
                     SocialProfile = new TSocialProfile { PlayerName = account.Name, PlayerLevel = Level(account) }
                 };
             }, true);
@@ -98,11 +93,12 @@ namespace GameServer
             server.Handle<ListSharedModels>(call => call.Player.SharedModels);
             server.Handle<ListPlayerModelsByIds>(call =>
             {
+                // The client names a model by its own id or by its game item's id (a currency, the live-ops events).
+                var ids = new HashSet<string>(call.Get<TListPlayerModelsByIdsRequest>().PlayerModelIds ?? new List<string>());
                 var models = new TListPlayerModelsResponse();
-                foreach (string id in call.Get<TListPlayerModelsByIdsRequest>().PlayerModelIds ?? new List<string>())
+                foreach (object item in Models.PlayerItems(call.Player.Models).ToList())
                 {
-                    object item = Models.PlayerItem(call.Player, id);
-                    if (item != null) Models.List(models, item.GetType(), true).Add(item);
+                    if (ids.Contains(Models.Id(item)) || ids.Contains(Models.Get<string>(item, "ItemId"))) Models.List(models, item.GetType(), true).Add(item);
                 }
 
                 return models;
@@ -117,40 +113,6 @@ namespace GameServer
                 return new TBoolean { Value = true };
             });
             Recipes.Register(server);
-
-            // The player's campaigns: each campaign of the game items, with the stars the player has earned in it.
-            server.Handle<ListCoreCampaigns>(call =>
-            {
-                var campaigns = new List<TCampaignInfo>();
-                var list = content.GameItems.CampaignV2ListResponse;
-                foreach (TCampaignV2 campaign in list != null && list.CampaignV2List != null ? list.CampaignV2List : new List<TCampaignV2>())
-                {
-                    campaigns.Add(new TCampaignInfo
-                    {
-                        CampaignId = campaign.Id,
-                        ChaptersInfo = new List<TChapterInfo>(),
-                        Enabled = new TUnlockStatus { Enabled = campaign.IsAvailable, LockReasonList = new List<TELockReason>() }
-                    });
-                }
-
-                return new TListCampaignInfoResponse { CampaignInfo = campaigns };
-            });
-
-            // Quests: the player's own; the daily ones reset at the next UTC midnight.
-            server.Handle<GetDailyQuests>(call => new TGetDailyQuestsResponse
-            {
-                DailyQuests = call.Player.DailyQuests,
-                Timestamp = state.Now(),
-                NextResetTime = new DateTimeOffset(DateTime.UtcNow.Date.AddDays(1)).ToUnixTimeMilliseconds()
-            });
-            server.Handle<GetQuests>(call => new TGetQuestsResponse { SideQuests = call.Player.SideQuests, Timestamp = state.Now() });
-            server.Handle<GetEventQuests>(call => new TGetEventQuestsResponse
-            {
-                EventQuestInfos = call.Player.EventQuests,
-                EventQuests = new List<TQuestLiveOpsEvent>(),
-                HeaderEventQuestInfos = new List<TQuestInfo>(),
-                Timestamp = state.Now()
-            });
 
             // The battles fought against the player's defense.
             server.Handle<ListDefenseLogs>(call => new TPlayerDefenseLogList { CompetitivePlayDefenseLogEntryList = call.Player.DefenseLogs });
@@ -203,6 +165,14 @@ namespace GameServer
                 if (player == null) throw new ServiceError(404, "no player " + playerId);
                 return new TGetStolenCrateHistoryResponse { StolenCrates = player.StolenCrates };
             });
+            City.Register(server);
+            Goals.Register(server); Inbox.Register(server); Leaderboards.Register(server); LiveOps.Register(server);
+            Gacha.Register(server); Store.Register(server);
+            Bank.Register(server);
+            Campaign.Register(server);
+            Analytics.Register(server);
+            Profile.Register(server);
+            Social.Register(server);
             Alliance.Register(server);
         }
 
@@ -228,7 +198,7 @@ namespace GameServer
             return account;
         }
 
-        private static TCredentials Credentials(Account account)
+        public static TCredentials Credentials(Account account)
         {
             return new TCredentials { Owner = account.Owner, Login = account.Login, Password = account.Password };
         }

@@ -22,6 +22,9 @@ namespace GameServer
     {
         private static readonly Random Random = new Random();
 
+        /// <summary>How a game item of a kind that no player list holds is given (its amount added where the area keeps it), by its struct.</summary>
+        public static readonly Dictionary<Type, Func<Call, object, int, object>> Givers = new Dictionary<Type, Func<Call, object, int, object>>();
+
         /// <summary>Every game item of the data, of every kind.</summary>
         public static IEnumerable<object> GameItems(Content content)
         {
@@ -90,6 +93,9 @@ namespace GameServer
         /// </summary>
         public static object Give(Call call, string itemId, int amount)
         {
+            object gameItem = GameItem(call.Server.Content, itemId);
+            Func<Call, object, int, object> giver;
+            if (gameItem != null && Givers.TryGetValue(gameItem.GetType(), out giver)) return giver(call, gameItem, amount);
             Type kind = PlayerKind(call.Server.Content, itemId);
             if (kind == null) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "no game item " + itemId);
             bool each = kind.GetProperty("CoordX") != null || kind.GetProperty("CrateState") != null;
@@ -156,10 +162,13 @@ namespace GameServer
             return null;
         }
 
-        /// <summary>The list of the models that holds items of the kind; made (empty) when asked to and missing.</summary>
-        public static IList List(TListPlayerModelsResponse models, Type kind, bool make)
+        /// <summary>
+        /// The list of the models (a player's, or the shared ones) that holds items of the kind; made (empty) when
+        /// asked to and missing.
+        /// </summary>
+        public static IList List(object models, Type kind, bool make)
         {
-            foreach (PropertyInfo response in typeof(TListPlayerModelsResponse).GetProperties())
+            foreach (PropertyInfo response in models.GetType().GetProperties())
             {
                 PropertyInfo listProperty = ListProperty(response.PropertyType);
                 if (listProperty == null || listProperty.PropertyType.GetGenericArguments()[0] != kind) continue;
@@ -175,7 +184,13 @@ namespace GameServer
                 return (IList)listProperty.GetValue(value);
             }
 
-            throw new ArgumentException("no list of " + kind.Name + " in the player's models");
+            throw new ArgumentException("no list of " + kind.Name + " in " + models.GetType().Name);
+        }
+
+        /// <summary>Whether items of the kind are shared models (crates that another player may contest), kept apart from the player's own.</summary>
+        public static bool IsShared(Type kind)
+        {
+            return typeof(TListSharedModelsResponse).GetProperties().Any(p => ListProperty(p.PropertyType) != null && ListType(p.PropertyType).GetGenericArguments()[0] == kind);
         }
 
         public static string Id(object item)

@@ -54,6 +54,8 @@ namespace GameServer
         public Server Server;
         /// <summary>The player models that the call changed, sent back beside the answer.</summary>
         public TListPlayerModelsResponse Modified;
+        /// <summary>The shared models (crates) that the call changed, sent back beside the answer.</summary>
+        public TListSharedModelsResponse ModifiedShared;
         /// <summary>The player items that the call removed, by id.</summary>
         public List<string> Removed = new List<string>();
 
@@ -65,15 +67,16 @@ namespace GameServer
         /// <summary>Sends the player item back among the changed models (once, however often it changes).</summary>
         public void Changed(object playerItem)
         {
-            Modified = Modified ?? new TListPlayerModelsResponse();
-            System.Collections.IList list = Models.List(Modified, playerItem.GetType(), true);
+            System.Collections.IList list = Models.IsShared(playerItem.GetType())
+                ? Models.List(ModifiedShared = ModifiedShared ?? new TListSharedModelsResponse(), playerItem.GetType(), true)
+                : Models.List(Modified = Modified ?? new TListPlayerModelsResponse(), playerItem.GetType(), true);
             if (!list.Contains(playerItem)) list.Add(playerItem);
         }
 
-        /// <summary>Removes the player item from the player's models, and tells the client so.</summary>
+        /// <summary>Removes the player item from the player's models (or shared models), and tells the client so.</summary>
         public void Remove(object playerItem)
         {
-            Models.List(Player.Models, playerItem.GetType(), true).Remove(playerItem);
+            Models.List(Models.IsShared(playerItem.GetType()) ? (object)Player.SharedModels : Player.Models, playerItem.GetType(), true).Remove(playerItem);
             Removed.Add(Models.Id(playerItem));
         }
     }
@@ -91,6 +94,7 @@ namespace GameServer
         private readonly ServiceCatalog _catalog = new ServiceCatalog();
         private readonly Dictionary<string, Func<Call, TBase>> _handlers = new Dictionary<string, Func<Call, TBase>>(StringComparer.Ordinal);
         private readonly HashSet<string> _public = new HashSet<string>(StringComparer.Ordinal);
+        private readonly Dictionary<string, Func<byte[], byte[]>> _posts = new Dictionary<string, Func<byte[], byte[]>>(StringComparer.Ordinal);
         private readonly object _lock = new object();
         private readonly TextWriter _log;
         private WebApplication _app;
@@ -125,6 +129,15 @@ namespace GameServer
             string path = _catalog.ByClass(typeof(TRequest)).Path;
             _handlers[path] = handler;
             if (isPublic) _public.Add(path);
+        }
+
+        /// <summary>
+        /// Answers a POST to the path that is no service request of the library (the maker's analytics, <see cref="Analytics"/>):
+        /// the handler makes the answer's bytes from the body's; a <see cref="ServiceError"/> it throws answers its status.
+        /// </summary>
+        public void HandlePost(string path, Func<byte[], byte[]> handler)
+        {
+            _posts[path] = handler;
         }
 
         /// <summary>Listens on 127.0.0.1 at the port (0: a free one; <see cref="Port"/> tells which).</summary>
@@ -183,6 +196,27 @@ namespace GameServer
 
         private byte[] Answer(string path, byte[] body, string token, out int status)
         {
+            Func<byte[], byte[]> post;
+            if (_posts.TryGetValue(path, out post))
+            {
+                lock (_lock)
+                {
+                    try
+                    {
+                        byte[] answer = post(body);
+                        Log("POST " + path + " -> 200");
+                        status = 200;
+                        return answer;
+                    }
+                    catch (ServiceError error)
+                    {
+                        Log("POST " + path + " -> " + error.Status + " " + error.Message);
+                        status = error.Status;
+                        return null;
+                    }
+                }
+            }
+
             ServiceCatalog.Entry entry = _catalog.ByPath(path);
             Func<Call, TBase> handler;
             if (entry == null || !_handlers.TryGetValue(path, out handler))
@@ -204,9 +238,9 @@ namespace GameServer
                     Content.Complete(result);
                     var envelope = (ParsedServiceResponse)Activator.CreateInstance(typeof(ParsedServiceResponse<>).MakeGenericType(entry.Answer));
                     envelope.GetType().GetProperty("ServiceResponse").SetValue(envelope, result);
-                    // The envelope always carries the models the call changed, empty when it changed none.
+                    // The envelope always carries the models (and shared models) the call changed, empty when it changed none.
                     envelope.ModifiedPlayerModels = call.Modified ?? new TListPlayerModelsResponse();
-                    envelope.ModifiedSharedModels = new TListSharedModelsResponse();
+                    envelope.ModifiedSharedModels = call.ModifiedShared ?? new TListSharedModelsResponse();
                     envelope.RemovedItemsIds = new THashSet<string>(call.Removed);
                     Content.Complete(envelope);
                     State.Save();

@@ -13,7 +13,7 @@ namespace UnityEngine
     /// <summary>
     /// The stand-in's own entry points, which the start (examples/Start) and the tests call; the engine itself has no such class.
     /// <list type="bullet">
-    /// <item><see cref="Step"/> runs one frame: scene loads asked for, Start, FixedUpdate, Update, Invoke timers, coroutines,
+    /// <item><see cref="Step"/> runs one frame: scene loads asked for, Start, FixedUpdate, Update, animators, Invoke timers, coroutines,
     /// LateUpdate, end-of-frame coroutines, then the objects that Destroy was called on are destroyed. Frames are paced at ~60 fps
     /// and <see cref="Time"/> advances by the real time between them.</item>
     /// <item><see cref="RunUntil"/> runs paced frames until <c>done()</c> or until <c>maxSeconds</c> of real time have passed; returns <c>done()</c>.</item>
@@ -96,6 +96,7 @@ namespace UnityEngine
                 RunStarts();
                 RunFixedUpdates();
                 CallOnAll("Update");
+                Animator.AdvanceAll(Time.deltaTime);
                 RunInvokes();
                 RunCoroutines(false);
                 RunStarts();
@@ -129,7 +130,10 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears registered scenes, timers, coroutines, Time and the PlayerPrefs cache.</summary>
         public static void Reset()
         {
-            foreach (GameObject root in RootObjects()) DestroyNow(root);
+            // Until none is left: an object made while others are destroyed (a singleton that an OnDestroy or a log
+            // listener makes anew) goes too, or it would outlive the reset unseen.
+            for (var roots = new List<GameObject>(RootObjects()); roots.Count > 0; roots = new List<GameObject>(RootObjects()))
+                foreach (GameObject root in roots) DestroyNow(root);
             objects.Clear();
             behaviours.Clear();
             pendingStart.Clear();
@@ -145,6 +149,7 @@ namespace UnityEngine
             Resources.ResetAll();
             Purchasing.UnityPurchasing.TestPurchasesArePaid = false;
             TrustedCertificates.Clear();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
 
         /// <summary>Runs <paramref name="action"/> on the frame loop at the start of the next frame (safe from any thread).</summary>

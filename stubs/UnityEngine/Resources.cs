@@ -42,7 +42,8 @@ namespace UnityEngine
     /// <summary>
     /// Resources.Load(path) reads <c>001_BraneviaPepe/Resources/&lt;path&gt;.json</c> (the folder is found by walking up from the
     /// current directory and from the program's directory): a ScriptableObject type gets a new instance filled by JsonUtility,
-    /// a TextAsset the file's text (also from .txt, .bytes, .xml, .csv). Art (Sprite, Texture, GameObject, AnimationClip,
+    /// a TextAsset the file's text (also from .txt, .bytes, .xml, .csv), a GameObject (a prefab that the code looks into) a
+    /// blank object with the components and blank children that its .json lists. Art (Sprite, Texture, GameObject, AnimationClip,
     /// Material, AudioClip...) has no file: it is a blank placeholder object, which a ScriptableObject's file names by its
     /// path where the asset refers to it. The same path and type give the same object.
     /// Load(path) without a type: a .json file whose top-level "m_Script" names a ScriptableObject type, or whose file name
@@ -111,6 +112,7 @@ namespace UnityEngine
                     Type script = file.EndsWith(".json") ? ScriptTypeOf(file, name) : null;
                     if (script != null) return FromJsonFile(file, script, name);
                 }
+                if (type == typeof(GameObject)) return Prefab(file, name);
                 if (isText || type == typeof(Object)) return new TextAsset(File.ReadAllBytes(file)) { name = name };
             }
             foreach (Type art in ArtTypes)
@@ -128,6 +130,22 @@ namespace UnityEngine
             });
             so.name = name;
             return so;
+        }
+
+        /// <summary>A prefab that the code looks into: a blank object with just the components and the blank children that
+        /// its file names ("m_Components": full type names, "m_Children": names).</summary>
+        static Object Prefab(string file, string name)
+        {
+            JObject json = JObject.Parse(File.ReadAllText(file));
+            GameObject prefab = GameObject.CreateAsset(name);
+            foreach (JToken component in (JArray)json["m_Components"] ?? new JArray())
+            {
+                Type type = null;
+                foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies()) type = type ?? asm.GetType((string)component);
+                prefab.AddComponent(type ?? throw new TypeLoadException("no component type " + component + " for the prefab " + file));
+            }
+            foreach (JToken child in (JArray)json["m_Children"] ?? new JArray()) GameObject.CreateAsset((string)child).transform.SetParent(prefab.transform, false);
+            return prefab;
         }
 
         /// <summary>An asset's reference to art is the art's path in its file (a string where the field holds art).</summary>

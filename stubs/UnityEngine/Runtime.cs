@@ -203,7 +203,8 @@ namespace UnityEngine
 
         public static SystemLanguage systemLanguage => SystemLanguage.English;
 
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>The device's network: reachable until a test takes it away (EngineLoop.Reset gives it back); without it no HTTP request connects.</summary>
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         static string Folder(string name)
         {
@@ -295,7 +296,8 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static string GetString(string key) => Get(key, "");
-        public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
+        // As the engine does, a string comes back never null: a null default reads as "".
+        public static string GetString(string key, string defaultValue) => Get(key, defaultValue ?? "");
         public static void SetInt(string key, int value) => Set(key, value);
         public static int GetInt(string key) => Get(key, 0);
         public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);

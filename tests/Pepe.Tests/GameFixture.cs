@@ -2,9 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Messaging;
+using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
+using Branevia.Pepe.Business.Gameplay.Common;
+using Branevia.Pepe.Business.Gameplay.RecipeChecker;
+using Branevia.Pepe.Common.FileManagement;
+using Branevia.Pepe.Core.PepePlatform.Services.Account;
+using Frictionless;
 using GameServer;
+using Pepe.Client.Services;
 using Start;
 using UnityEngine;
 using Xunit;
@@ -22,24 +28,59 @@ namespace Pepe.Tests
 
         public GameFixture()
         {
-            EngineLoop.Reset();
-            MessageRouter.Reset();
-            // The chat facade keeps the chat services of the process's first game for the process's life: each fixture's game is a new one.
-            foreach (string cache in new[] { "_cachedChatService", "_cachedChatStorageService" })
-            {
-                typeof(ChatFacade).GetField(cache, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            }
-
             EngineLoop.DataFolder = Path.Combine(_folder, "run");
             Server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
             Server.Start(0);
-            GameStart.UseServer(Server.Endpoint, Server.Certificate);
+            Restart(Server);
+        }
+
+        public Server Server { get; private set; }
+
+        /// <summary>The folder of this fixture's files: the game's data folder (run/) and the server's state (gameserver.json).</summary>
+        public string Folder
+        {
+            get { return _folder; }
+        }
+
+        /// <summary>
+        /// Starts the game from its first scene against the server, to its home state, as a new process would: the
+        /// engine, the messages, the client library's request queue and the static content manager hold nothing of
+        /// an earlier game in this process.
+        /// </summary>
+        public void Restart(Server server)
+        {
+            Stop();
+            // A process starts the game once: what the game's own reset clears (PepeSceneManager.ResetGame) starts afresh, and
+            // the chat services that the chat facade keeps for the process's life.
+            RecipeChecker.Reset();
+            typeof(PepeStaticContentManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            foreach (string chat in new[] { "_cachedChatService", "_cachedChatStorageService" })
+            {
+                typeof(ChatFacade).GetField(chat, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+
+            GameStart.UseServer(server.Endpoint, server.Certificate);
             MessageRouter.AddGlobalListener(Messages.Add);
             GameStart.Launch(false);
             if (!EngineLoop.RunUntil(() => GameStart.AtHome, 120)) throw new TimeoutException("home state not reached; game state " + GameStart.CurrentState);
         }
 
-        public Server Server { get; private set; }
+        /// <summary>Stops the game of the test run, if any.</summary>
+        private static void Stop()
+        {
+            // The game's scheduler listens to the per-frame update, which outlives the game: it would run its
+            // actions (the crate delivery's refresh, ...) in the next game of the test run.
+            var scheduler = ServiceFactory.Instance.Resolve<ActionScheduler>(true);
+            if (scheduler != null) scheduler.Dispose();
+            // The requests still queued or on their way go, as on a restart of the game.
+            ((PepeServiceFacade)PepePlatformFacade.Instance()).Reset();
+            EngineLoop.Reset();
+            MessageRouter.Reset();
+            // The login and the services, which outlive the scenes too, cleared as the game's own reset
+            // (PepeSceneManager.ResetGame) clears them.
+            AccountSystem.Instance.Reset();
+            ServiceFactory.Instance.Reset();
+        }
 
         /// <summary>The messages the game raised, oldest first.</summary>
         public List<object> Messages { get; } = new List<object>();
@@ -58,8 +99,7 @@ namespace Pepe.Tests
 
         public void Dispose()
         {
-            EngineLoop.Reset();
-            MessageRouter.Reset();
+            Stop();
             EngineLoop.DataFolder = null;
             Server.Dispose();
             if (Directory.Exists(_folder)) Directory.Delete(_folder, true);

@@ -140,8 +140,10 @@ namespace Branevia.Pepe.Core.PepePlatform
             RegisterService<BaseChatMessageStorageService>(new ChatMessageStorageService(this));
             RegisterService<BaseChatService>(new ChatServiceOnline(this));
             RegisterService<IDailyGoalsService>(new DailyGoalsServiceOnline(this));
+            RegisterService<IGoals>(new GoalsOnline(this));
             RegisterService<BaseCrateDeliveryService>(new CrateDeliveryServiceOnline(this));
             RegisterService<CharacterTaskService>(new CharacterTaskService(this));
+            RegisterService<Mission.IMissionService>(new Mission.OnlineMissionService(this));
             RegisterService<BaseMatchmakingService>(new MatchmakingServiceOnline(this));
             RegisterService<IRevengeService>(new Services.Revenge.RevengeServiceOnline(this));
             RegisterService<IPeriodicReward>(new PeriodicRewardOnline(this));

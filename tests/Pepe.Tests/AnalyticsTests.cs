@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Linq;
+using Branevia.Native;
+using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
+using Branevia.Pepe.Business.Manager.NotificationBadge;
+using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.HomeScreen;
+using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
+using Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests;
+using Branevia.UI.Base;
+using Frictionless;
+using Pepe.Client.Services.Transport.quests;
+using Xunit;
+
+namespace Pepe.Tests
+{
+    /// <summary>
+    /// The maker's analytics (the device registered, events batched and posted to its stand-in, the device's token on the
+    /// game's own server), the local notifications that the device keeps, and the home screen's quest badge.
+    /// </summary>
+    [Collection("Engine")]
+    public class AnalyticsTests : IClassFixture<GameFixture>
+    {
+        private readonly GameFixture _game;
+
+        public AnalyticsTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        [Fact]
+        public void TheTopBarsAppOpenEvent_ReachesTheAnalyticsStandInInTheRegisteredDevicesBatch_WhenTheAppPauses()
+        {
+            var analytics = Cymetec.AnalyticsService.Instance;
+            Assert.True(_game.RunUntil(() => _game.Player.TitanDeviceToken != null), "no RegisterTitanDeviceToken");
+            Assert.Equal(analytics.DeviceToken, _game.Player.TitanDeviceToken);
+            Assert.Contains(analytics.DeviceToken, _game.Server.State.AnalyticsDevices.Values);
+
+            analytics.HandleApplicationPaused(true);
+
+            Assert.True(_game.RunUntil(() => Events().Any(e => e.Name == "app_open")), "no app_open batch");
+            Assert.Equal(_game.Player.Name, Events().First(e => e.Name == "app_open").Parameters["player_name"]);
+            Assert.Contains(Events(), e => e.Name == "sys.app_open");
+            Assert.All(_game.Server.State.AnalyticsBatches, b => Assert.Equal(analytics.DeviceToken, b.DeviceToken));
+        }
+
+        [Fact]
+        public void AtHomeTheLapsedNotificationIsKeptByTheDeviceWithItsDay_AndTheSettingsToggleCancelsIt()
+        {
+            BraneviaNotificationConfig lapsed = Lapsed();
+            Assert.NotNull(lapsed);
+            Assert.Equal(24 * 60 * 60 * 1000L, lapsed.Timer);
+            Assert.Equal("Your city misses you: come back and play!", lapsed.Message);
+            Assert.DoesNotContain(BraneviaNative.Scheduled, n => n.Id == (int)ELocalNotificationCategory.CharacterTaskIdle);
+
+            UIManager.Instance.ChangeState("GAME_SETTINGS");
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("GAME_SETTINGS")));
+            var settings = UIManager.Instance.GetComponentInChildren<GameSettingsViewModel>(true);
+            settings.HandleNotificationButtonPressed();
+
+            Assert.Null(Lapsed());
+            ServiceFactory.Instance.Resolve<MobileFacade>().ScheduleNotification(ELocalNotificationCategory.Lapsed, 60);
+            Assert.Null(Lapsed());
+            Assert.True(_game.RunUntil(() => !_game.Player.NotificationsEnabled));
+            settings.HandleNotificationButtonPressed();
+            Assert.True(_game.RunUntil(() => _game.Player.NotificationsEnabled));
+        }
+
+        [Fact]
+        public void TheHomeButtonsQuestBadgeShowsWhileAGoalIsClaimable_AndGoesWhenTheyAreClaimedAsTheirCardsClaim()
+        {
+            var home = UIManager.Instance.GetComponentInChildren<HomeWorldButtonsViewModel>(true);
+            var quests = ServiceFactory.Instance.Resolve<DailyGoalsAndQuestsFacade>();
+            Assert.True(_game.RunUntil(() => quests.AllDailyGoalsCached.Any(q => q.State == EGoalQuestState.Claimable) && home.QuestsNotificationBinding.Value != null), "no badge");
+            Assert.Equal(1, NotificationBadgeManager.Instance.GetNotificationValue<DailyGoalsNotificationBadgeNode>());
+            List<DailyGoalOrQuestInfo> claimable = quests.AllDailyGoalsCached.Concat(quests.QuestsCached).Where(q => q.State == EGoalQuestState.Claimable).ToList();
+
+            claimable.ForEach(q => quests.Claim(q, next => { }));
+
+            Assert.True(_game.RunUntil(() => home.QuestsNotificationBinding.Value == null), "the badge stays");
+            Assert.Equal(0, NotificationBadgeManager.Instance.GetNotificationValue<DailyGoalsAndQuestsNotificationBadgeNode>());
+            Assert.Equal(TEQuestState.CLAIMED, _game.Player.DailyQuests.Single(q => q.QuestIdentifer == claimable[0].UniqueId).QuestState);
+        }
+
+        private IEnumerable<Cymetec.Event> Events()
+        {
+            return _game.Server.State.AnalyticsBatches.SelectMany(b => b.Events);
+        }
+
+        private static BraneviaNotificationConfig Lapsed()
+        {
+            return BraneviaNative.Scheduled.FirstOrDefault(n => n.Id == (int)ELocalNotificationCategory.Lapsed);
+        }
+    }
+}

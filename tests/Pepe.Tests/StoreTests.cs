@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.Linq;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
+using Branevia.Pepe.Business.Gameplay.Inventory;
+using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.Store.V2;
+using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
+using Branevia.Pepe.Core.PepePlatform.Services.Advertisement;
+using Branevia.UI.Base;
+using Branevia.UI.Base.Data;
+using Frictionless;
+using Pepe.Client.Services.Transport.Data.Game.Item.Store.Log;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Pepe.Tests
+{
+    /// <summary>The store's cards (StoreCardViewModel: StoreFacade, StoreServiceOnline, the billing stand-in) and the home screen's video ads slot.</summary>
+    [Collection("Engine")]
+    public class StoreTests : IClassFixture<GameFixture>
+    {
+        private readonly GameFixture _game;
+        private readonly InventoryFacade _inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
+
+        public StoreTests(GameFixture game)
+        {
+            _game = game;
+            // Each test starts at home with nothing open over it (the popups and errors of the one before closed).
+            UIManager.Instance.DisableLayer((int)UILayerEnum.Popups);
+            UIManager.Instance.DisableLayer(UILayerConstants.LAYER_SEVEN);
+            UIManager.Instance.ChangeState("HOME");
+        }
+
+        [Fact]
+        public void AGemPurchasePaysItsPriceAndGivesItsItemsAndWithTooFewGemsIsRefusedWithNothingSent()
+        {
+            StoreCardViewModel card = Card(EStoreIdentifier.Gold);
+            int gems = _inventory.Currency.Gem, coins = _inventory.Currency.Gold;
+            card.OnPurchaseClicked();
+            Assert.False(card.BuyButtonInteractive.Value);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("STORE_REWARDS_POPUP")), "no STORE_REWARDS_POPUP");
+            Assert.True(card.BuyButtonInteractive.Value);
+            Assert.Equal(gems - 80, _inventory.Currency.Gem);
+            Assert.Equal(coins + 500, _inventory.Currency.Gold);
+            Assert.Equal(gems - 80, GameServer.Models.Quantity(_game.Player, "gems"));
+            Assert.Equal(coins + 500, GameServer.Models.Quantity(_game.Player, "coins"));
+
+            // Too few gems left: the store link prompt; nothing is sent.
+            card.OnPurchaseClicked();
+            _game.RunUntil(() => false, 0.5f);
+            Assert.True(card.BuyButtonInteractive.Value);
+            Assert.Contains("INSUFFICIENT_GEMS", UIManager.Instance.CurrentStates);
+            Assert.Single(_game.Player.ConversionLogs);
+            Assert.Equal(gems - 80, GameServer.Models.Quantity(_game.Player, "gems"));
+
+            // What the card's info popup lists: the product's items.
+            RewardInfoList info = null;
+            ServiceFactory.Instance.Resolve<InfoButtonFacade>().GetProductRewardInfo("product_coins", i => info = i);
+            Assert.True(_game.RunUntil(() => info != null), "no reward info");
+            Assert.Equal(500, info.Guaranteed.Single(i => i.Drop.ItemId == "coins").Drop.Max);
+        }
+
+        [Fact]
+        public void ARealMoneyPurchaseGivesNothingUnpaidAndGivesItsItemsOnceTheTestPaysTheAppStore()
+        {
+            StoreCardViewModel card = Card(EStoreIdentifier.Gems);
+            int gems = _inventory.Currency.Gem;
+            card.OnPurchaseClicked();
+            Assert.True(_game.RunUntil(() => card.BuyButtonInteractive.Value), "the purchase never ended");
+            Assert.Contains("ERROR", UIManager.Instance.CurrentStates);
+            Assert.Equal(gems, _inventory.Currency.Gem);
+            Assert.Equal(gems, GameServer.Models.Quantity(_game.Player, "gems"));
+            Assert.Equal(TEStorePurchaseLogState.REQUESTED, _game.Player.PurchaseLogs.Single().StorePurchaseLogState);
+
+            UnityPurchasing.TestPurchasesArePaid = true;
+            card.OnPurchaseClicked();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("STORE_REWARDS_POPUP")), "no STORE_REWARDS_POPUP");
+            Assert.Equal(gems + 50, _inventory.Currency.Gem);
+            Assert.Equal(gems + 50, GameServer.Models.Quantity(_game.Player, "gems"));
+            Assert.Equal(TEStorePurchaseLogState.DELIVERED, _game.Player.PurchaseLogs.Last().StorePurchaseLogState);
+        }
+
+        [Fact]
+        public void AVideoAdsSlotWithNoFillGivesNoRewardAndSendsNoClaim()
+        {
+            int coins = GameServer.Models.Quantity(_game.Player, "coins");
+            Assert.True(_game.RunUntil(() => AdvertisementManager.RewardedVideo.State == EAdvertisementState.LoadFailed), "the ad never failed to load");
+            Object.FindObjectOfType<HomeScreenVideoAdsSlot>().NotifyClick();
+            _game.RunUntil(() => false, 0.5f);
+            Assert.Contains("GENERIC_MESSAGE_POPUP", UIManager.Instance.CurrentStates);
+            Assert.Equal(coins, GameServer.Models.Quantity(_game.Player, "coins"));
+            Assert.Equal(coins, _inventory.Currency.Gold);
+        }
+
+        [Fact]
+        public void AWatchedVideoAdIsClaimedAndGivesTheAdvertisingProductsReward()
+        {
+            int coins = GameServer.Models.Quantity(_game.Player, "coins");
+            // The popup the slot opens once an ad has loaded; the ad network reports the video watched to its end.
+            UIManager.Instance.ChangeState("VIDEOS_ADS_POPUP");
+            AdvertisementManager.RewardedVideo.ChangeState(EAdvertisementState.Rewarded);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("OLD_STORE_REWARDS_POPUP")), "no OLD_STORE_REWARDS_POPUP");
+            Assert.Equal(coins + 50, GameServer.Models.Quantity(_game.Player, "coins"));
+            Assert.Equal(coins + 50, _inventory.Currency.Gold);
+        }
+
+        /// <summary>
+        /// The store screen opened at the store, as ShopFacade.OpenStoreForElement does, and the card of its one product,
+        /// given the data the screen binds to it (the cards' list is the view's art).
+        /// </summary>
+        private static StoreCardViewModel Card(EStoreIdentifier store)
+        {
+            UIManager.Instance.ChangeState("SHOP_GENERIC", true, new UIContext { { "context", store.ToString() } });
+            var card = new GameObject("StoreCard").AddComponent<StoreCardViewModel>();
+            card.SetData(Object.FindObjectOfType<StoreCardGroupViewModel>().StoreCards.Value.Single());
+            return card;
+        }
+    }
+}
