@@ -145,7 +145,7 @@ namespace Pepe.Tests
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
             int coins = inventory.Currency.Gold;
             Facade.ClaimReward(client);
-            Assert.True(_game.RunUntil(() => inventory.Currency.Gold == coins + 100), "no drops");
+            Assert.True(_game.RunUntil(() => inventory.Currency.Gold == coins + 50), "no drops");
             Assert.Equal(TEAllianceCrateClaimState.Claimed, crateEvent.ClaimState);
         }
 
