@@ -5,6 +5,7 @@ using System.Reflection;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Common;
+using Branevia.Pepe.Business.Gameplay.NewPrank.DataImport;
 using Branevia.Pepe.Business.Gameplay.RecipeChecker;
 using Branevia.Pepe.Common.FileManagement;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
@@ -26,12 +27,17 @@ namespace Pepe.Tests
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "pepe-game-" + Guid.NewGuid().ToString("N"));
 
-        public GameFixture()
+        public GameFixture() : this(null)
+        {
+        }
+
+        /// <summary>The game started for a new player that <paramref name="registered"/> changes on the server before the game reads its models.</summary>
+        protected GameFixture(Action<Account> registered)
         {
             EngineLoop.DataFolder = Path.Combine(_folder, "run");
             Server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
             Server.Start(0);
-            Restart(Server);
+            Restart(Server, registered);
         }
 
         public Server Server { get; private set; }
@@ -44,16 +50,18 @@ namespace Pepe.Tests
 
         /// <summary>
         /// Starts the game from its first scene against the server, to its home state, as a new process would: the
-        /// engine, the messages, the client library's request queue and the static content manager hold nothing of
-        /// an earlier game in this process.
+        /// engine, the messages, the client library's request queue, the static content manager and the battle data read
+        /// from its folder hold nothing of an earlier game in this process. A player that the server registers on the
+        /// way is changed by <paramref name="registered"/>, where given, before the game reads its models.
         /// </summary>
-        public void Restart(Server server)
+        public void Restart(Server server, Action<Account> registered = null)
         {
             Stop();
             // A process starts the game once: what the game's own reset clears (PepeSceneManager.ResetGame) starts afresh, and
             // the chat services that the chat facade keeps for the process's life.
             RecipeChecker.Reset();
             typeof(PepeStaticContentManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(PrankDataProviderFactory).GetField("_dataProvider", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             foreach (string chat in new[] { "_cachedChatService", "_cachedChatStorageService" })
             {
                 typeof(ChatFacade).GetField(chat, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -62,6 +70,12 @@ namespace Pepe.Tests
             GameStart.UseServer(server.Endpoint, server.Certificate);
             MessageRouter.AddGlobalListener(Messages.Add);
             GameStart.Launch(false);
+            if (registered != null)
+            {
+                if (!EngineLoop.RunUntil(() => server.State.Accounts.Count > 0, 60)) throw new TimeoutException("no player registered");
+                registered(server.State.Accounts[0]);
+            }
+
             if (!EngineLoop.RunUntil(() => GameStart.AtHome, 120)) throw new TimeoutException("home state not reached; game state " + GameStart.CurrentState);
         }
 
