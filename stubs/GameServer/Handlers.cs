@@ -175,6 +175,7 @@ namespace GameServer
             Analytics.Register(server);
             Profile.Register(server);
             Social.Register(server);
+            Alliance.Register(server);
         }
 
         /// <summary>The player's token of the item, made (with none of it) when the player has none yet.</summary>

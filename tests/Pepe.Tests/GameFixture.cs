@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Branevia.Messaging;
+using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Common;
 using Branevia.Pepe.Business.Gameplay.NewPrank.DataImport;
 using Branevia.Pepe.Business.Gameplay.RecipeChecker;
@@ -56,10 +57,16 @@ namespace Pepe.Tests
         public void Restart(Server server, Action<Account> registered = null)
         {
             Stop();
-            // A process starts the game once: what the game's own reset clears (PepeSceneManager.ResetGame) starts afresh.
+            // A process starts the game once: what the game's own reset clears (PepeSceneManager.ResetGame) starts afresh, and
+            // the chat services that the chat facade keeps for the process's life.
             RecipeChecker.Reset();
             typeof(PepeStaticContentManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(PrankDataProviderFactory).GetField("_dataProvider", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            foreach (string chat in new[] { "_cachedChatService", "_cachedChatStorageService" })
+            {
+                typeof(ChatFacade).GetField(chat, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+
             GameStart.UseServer(server.Endpoint, server.Certificate);
             MessageRouter.AddGlobalListener(Messages.Add);
             GameStart.Launch(false);
