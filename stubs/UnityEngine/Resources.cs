@@ -187,7 +187,7 @@ namespace UnityEngine
             Object o;
             if (type == typeof(GameObject) || type == typeof(Object)) o = GameObject.CreateAsset(name);
             else if (type == typeof(Sprite)) o = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
-            else if (type == typeof(Texture)) o = new Texture2D(1, 1);
+            else if (type.IsAssignableFrom(typeof(Texture2D))) o = new Texture2D(1, 1);
             else if (type.IsAbstract) return null;
             else o = (Object)Activator.CreateInstance(type, true);
             o.name = name;

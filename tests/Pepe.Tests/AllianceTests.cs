@@ -61,6 +61,7 @@ namespace Pepe.Tests
             create.AllianceName.Value = " Pranksters ";
             EngineLoop.Step();
             Assert.True(create.CreateButtonEnabled.Value);
+            Assert.True(_game.RunUntil(() => !create.IsLoadingAllianceFlagsOrPalettes.Value), "flags still loading");
 
             create.CreateAlliance();
             Assert.True(_game.RunUntil(Facade.IsPlayerInAlliance), "not in an alliance");
@@ -70,6 +71,7 @@ namespace Pepe.Tests
             Assert.Equal(500, ServiceFactory.Instance.Resolve<InventoryFacade>().Currency.Gold);
             Assert.Equal(500, Models.Quantity(_game.Player, "coins"));
             Assert.Equal(TERoleInAlliance.TIRIA_LEADER, Alliance.Players.Single().Role);
+            Assert.Equal(("flag_source_star", "flag_palette_red"), (Alliance.FlagSourceId, Alliance.FlagPaletteId));
         }
 
         [Fact]

@@ -278,8 +278,9 @@ namespace Branevia.Pepe.Business.UI.Alliance
 							return;
 						}
 
-						FlagSources.Value = flags.OrderBy(p => p.FlagSourceTexture2D.name).ThenBy(p => p.FlagSourceAssetId).ToList();
-						FlagSources.Value[0].IsDefaultFlag = true; // Set the default flag
+						List<AllianceFlagSource> flagSources = flags.OrderBy(p => p.FlagSourceTexture2D.name).ThenBy(p => p.FlagSourceAssetId).ToList();
+						flagSources[0].IsDefaultFlag = true; // Set the default flag
+						FlagSources.Value = flagSources;
 						AlliancesFlagSourcesLoaded = true;
 
 						// Palettes start loading only after every flag source has arrived, so a
