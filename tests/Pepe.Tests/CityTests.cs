@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Messaging;
+using Branevia.Native;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.CityBuilding;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Events;
@@ -13,6 +14,7 @@ using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.CityPrizes;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.UI.Base;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Player.Config.Account.Progression;
@@ -145,6 +147,7 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => task.CurrentState == CharacterTask.EState.Started));
             Assert.Equal(slots - 1, tasks.AvailableSlotsCount);
             Assert.Equal("hero_brawler", Actions().Single().PlayerCharacterId);
+            Assert.Contains(BraneviaNative.Scheduled, n => n.Id == (int)ELocalNotificationCategory.CharacterTaskComplete && n.Message == "The Brawler has finished a task!");
             Assert.True(_game.RunUntil(() => task.CurrentState == CharacterTask.EState.Claimable));
             int coins = Coins();
             tasks.ClaimCharacterTask(task);
