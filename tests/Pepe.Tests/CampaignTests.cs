@@ -52,6 +52,9 @@ namespace Pepe.Tests
 
             // The battle button; then each of the player's turns: a defender's button and an available skill's.
             int battleStart = _game.Messages.Count;
+            var unregistered = new List<string>();
+            UnityEngine.Application.LogCallback skillLog = (text, stack, type) => { if (text.Contains("not registered")) unregistered.Add(text); };
+            UnityEngine.Application.logMessageReceived += skillLog;
             Visible<ViewModel>().Single(v => v.GetType().Name == "SetAttackerPrankViewModel").SendMessage("GotoPrank");
             FieldInfo characterId = typeof(PrankCharacterButtonItemViewModel).GetField("_characterId", BindingFlags.Instance | BindingFlags.NonPublic);
             Func<int> turns = () => _game.Messages.Skip(battleStart).OfType<WaitingSkillSelection>().Count();
@@ -65,6 +68,8 @@ namespace Pepe.Tests
                 Visible<PrankActionsItemViewModel>().Last(s => s.IsAvailable.Value).OnClick();
             }
 
+            UnityEngine.Application.logMessageReceived -= skillLog;
+            Assert.Empty(unregistered);
             EndMatchMessage result = end();
             Assert.Equal(result.EndedBattleInstance.GetWinnerTeam() == EPrankTeam.Team1, result.WonBattle);
             Assert.True(_game.RunUntil(() => player.StartedStage == null && UIManager.Instance.CurrentStates.Contains("END_MATCH")), "no FinishStage");
