@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: animation (Animator, clips, curves, state machine behaviours). Parameters and states are kept; nothing is
-// drawn. An animator plays its controller's first clip (its default state) from when it is active, and raises the clip's events when it ends.
+// drawn. An animator plays its controller's first clip (its default state) from when it is active, and the clip of the state that a trigger or
+// Play starts (the clip named as the state), and raises the clip's events when it ends.
 using System;
 using System.Collections.Generic;
 
@@ -208,8 +209,9 @@ namespace UnityEngine
 
     /// <summary>
     /// Keeps its parameters, controller and the state that Play set; no state machine runs. From when it is active and
-    /// enabled it plays its controller's first clip (the default state's): when the clip ends, the clip's events are
-    /// sent to the animator's object, as the engine calls an animation event's function.
+    /// enabled it plays its controller's first clip (the default state's); a trigger or Play that names a state whose clip
+    /// the controller holds (a clip named as the state) plays that clip from its start. When the clip ends, the clip's
+    /// events are sent to the animator's object, as the engine calls an animation event's function.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -218,6 +220,7 @@ namespace UnityEngine
         int state;
         float stateStart;
         float clipTime = -1f;
+        AnimationClip stateClip;
 
         public Animator() => animators.Add(this);
 
@@ -230,7 +233,7 @@ namespace UnityEngine
 
         void Advance(float deltaTime)
         {
-            AnimationClip clip = runtimeAnimatorController != null && runtimeAnimatorController.animationClips.Length > 0 ? runtimeAnimatorController.animationClips[0] : null;
+            AnimationClip clip = stateClip ?? (runtimeAnimatorController != null && runtimeAnimatorController.animationClips.Length > 0 ? runtimeAnimatorController.animationClips[0] : null);
             if (clip == null || !isActiveAndEnabled)
             {
                 clipTime = -1f;
@@ -269,8 +272,22 @@ namespace UnityEngine
 
         T Get<T>(int id) => parameters.TryGetValue(id, out object v) && v is T t ? t : default;
 
-        public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
-        public void SetTrigger(int id) => parameters[id] = true;
+        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+        public void SetTrigger(int id)
+        {
+            parameters[id] = true;
+            Enter(id);
+        }
+
+        /// <summary>The state of the hash plays its clip from its start, where the controller holds a clip of its name.</summary>
+        void Enter(int stateNameHash)
+        {
+            AnimationClip clip = runtimeAnimatorController == null ? null : Array.Find(runtimeAnimatorController.animationClips, c => c != null && StringToHash(c.name) == stateNameHash);
+            if (clip == null) return;
+            stateClip = clip;
+            clipTime = -1f;
+        }
+
         public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => parameters[id] = value;
         public bool GetBool(string name) => Get<bool>(StringToHash(name));
@@ -291,6 +308,7 @@ namespace UnityEngine
         {
             state = stateNameHash;
             stateStart = Time.time;
+            Enter(stateNameHash);
         }
 
         public void Rebind() => parameters.Clear();
