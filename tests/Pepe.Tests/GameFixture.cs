@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
@@ -9,11 +10,14 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.DataImport;
 using Branevia.Pepe.Business.Gameplay.RecipeChecker;
 using Branevia.Pepe.Common.FileManagement;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
+using Branevia.Util;
 using Frictionless;
 using GameServer;
 using Pepe.Client.Services;
+using Pepe.Client.Services.Common.Executor;
 using Start;
 using UnityEngine;
+using UnityEngine.Events;
 using Xunit;
 
 namespace Pepe.Tests
@@ -72,20 +76,31 @@ namespace Pepe.Tests
             GameStart.Launch(false);
             if (registered != null)
             {
-                if (!EngineLoop.RunUntil(() => server.State.Accounts.Count > 0, 60)) throw new TimeoutException("no player registered");
+                if (!EngineLoop.RunUntil(() => server.State.Accounts.Count > 0, 60)) throw new TimeoutException("no player registered; " + Waiting());
                 registered(server.State.Accounts[0]);
             }
 
-            if (!EngineLoop.RunUntil(() => GameStart.AtHome, 120)) throw new TimeoutException("home state not reached; game state " + GameStart.CurrentState);
+            if (!EngineLoop.RunUntil(() => GameStart.AtHome, 120)) throw new TimeoutException("home state not reached; " + Waiting());
+        }
+
+        /// <summary>What the game waits on: its state, its login's, and the client library's request queue (held while suspended, as after a 401).</summary>
+        private static string Waiting()
+        {
+            var facade = (PepeServiceFacade)PepePlatformFacade.Instance();
+            Func<string, object> field = name => typeof(PepeServiceFacade).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(facade);
+            Func<string, string> paths = name => string.Join(", ", ((IEnumerable<Request>)field(name)).Select(request => request.ServicePath));
+            return "game state " + GameStart.CurrentState + ", account " + AccountSystem.Instance.State + ", request queue "
+                + ((bool)field("_suspended") ? "held" : "running") + ", sent: [" + paths("_inFlightQueued") + "], queued: [" + paths("_queue") + "]";
         }
 
         /// <summary>Stops the game of the test run, if any.</summary>
         private static void Stop()
         {
-            // The game's scheduler listens to the per-frame update, which outlives the game: it would run its
-            // actions (the crate delivery's refresh, ...) in the next game of the test run.
-            var scheduler = ServiceFactory.Instance.Resolve<ActionScheduler>(true);
-            if (scheduler != null) scheduler.Dispose();
+            // Every scheduler of an earlier game listens to the per-frame update, which outlives the game, not only the
+            // one the services hold now (a start, the game's own reset and a test's forget theirs): it would run its
+            // actions (the crate delivery's refresh, ...) in the next game, before that one has logged in.
+            var listeners = (List<Delegate>)typeof(UnityEventBase).GetField("listeners", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(EventProxy.OnUpdate);
+            foreach (ActionScheduler scheduler in listeners.Select(listener => listener.Target).OfType<ActionScheduler>().ToList()) scheduler.Dispose();
             // The requests still queued or on their way go, as on a restart of the game.
             ((PepeServiceFacade)PepePlatformFacade.Instance()).Reset();
             EngineLoop.Reset();
