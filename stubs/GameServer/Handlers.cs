@@ -114,8 +114,11 @@ namespace GameServer
             });
             Recipes.Register(server);
 
-            // The battles fought against the player's defense.
-            server.Handle<ListDefenseLogs>(call => new TPlayerDefenseLogList { CompetitivePlayDefenseLogEntryList = call.Player.DefenseLogs });
+            // The battles fought against the player's defense, but those whose reward was claimed (Pvp.cs).
+            server.Handle<ListDefenseLogs>(call => new TPlayerDefenseLogList
+            {
+                CompetitivePlayDefenseLogEntryList = call.Player.DefenseLogs.Where(l => !call.Player.ClaimedDefenseLogs.Contains(l.Id)).ToList()
+            });
 
             // A periodic reward: the first claim gives its first amount, each later one its amount for every period
             // gone by since the last, up to its cap of the rewarded item.
@@ -176,6 +179,7 @@ namespace GameServer
             Profile.Register(server);
             Social.Register(server);
             Alliance.Register(server);
+            Pvp.Register(server);
         }
 
         /// <summary>The player's token of the item, made (with none of it) when the player has none yet.</summary>

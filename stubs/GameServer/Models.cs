@@ -115,15 +115,23 @@ namespace GameServer
             return item;
         }
 
-        /// <summary>
-        /// Draws the reward (all of its guaranteed items, and one of its possible items, each amount between its
-        /// minimum and maximum), gives it to the call's player and returns its drops; none for a null reference.
-        /// </summary>
+        /// <summary>Draws the reward (<see cref="Draw"/>), gives it to the call's player and returns its drops.</summary>
         public static List<TItemDrop> GiveReward(Call call, string rewardId)
+        {
+            List<TItemDrop> drops = Draw(call.Server.Content, rewardId);
+            foreach (TItemDrop drop in drops) Give(call, drop.ItemId, drop.Amount);
+            return drops;
+        }
+
+        /// <summary>
+        /// The drops of the reward: all of its guaranteed items, and one of its possible items, each amount between
+        /// its minimum and maximum; none for a null reference.
+        /// </summary>
+        public static List<TItemDrop> Draw(Content content, string rewardId)
         {
             var drops = new List<TItemDrop>();
             if (string.IsNullOrEmpty(rewardId)) return drops;
-            TReward reward = GameItem<TReward>(call.Server.Content, rewardId);
+            TReward reward = GameItem<TReward>(content, rewardId);
             if (reward == null) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "no reward " + rewardId);
             var dropped = new List<TRewardDrop>(reward.GuaranteedItems ?? new List<TRewardDrop>());
             if (reward.PossibleItems != null && reward.PossibleItems.Count > 0) dropped.Add(reward.PossibleItems[Random.Next(reward.PossibleItems.Count)]);
@@ -131,7 +139,6 @@ namespace GameServer
             {
                 int amount = Random.Next(drop.MinAmount, Math.Max(drop.MinAmount, drop.MaxAmount) + 1);
                 if (amount <= 0) continue;
-                Give(call, drop.ItemId, amount);
                 drops.Add(new TItemDrop { ItemId = drop.ItemId, Amount = amount, IsSpecial = drop.IsSpecial });
             }
 

@@ -35,10 +35,18 @@ namespace GameServer
         public List<TQuestInfo> DailyQuests = new List<TQuestInfo>();
         public List<TQuestInfo> SideQuests = new List<TQuestInfo>();
         public List<TQuestInfo> EventQuests = new List<TQuestInfo>();
-        /// <summary>The crates stolen from the player's bank, by crate id.</summary>
+        /// <summary>The crates stolen from the player's banks: the thief's id, by the bank's player item id.</summary>
         public Dictionary<string, string> StolenCrates = new Dictionary<string, string>();
-        /// <summary>The battles fought against the player's defense.</summary>
+        /// <summary>The battles fought against the player's defense, and the ids of those whose reward was claimed.</summary>
         public List<TPlayerCompetitivePlayDefenseLogEntry> DefenseLogs = new List<TPlayerCompetitivePlayDefenseLogEntry>();
+        public List<string> ClaimedDefenseLogs = new List<string>();
+
+        // PvP (Pvp.cs).
+        /// <summary>The matchmaking refreshes used since the player's last battle.</summary>
+        public int MatchmakingRefreshes;
+        /// <summary>The raid being fought: its target's id, and the id of the crate at stake (null: none).</summary>
+        public string RaidTarget;
+        public string RaidCrate;
 
         // Goals, leaderboards and the inbox (Goals.cs, Leaderboards.cs, Inbox.cs).
         /// <summary>The header of the daily quests and the UTC day they were given for (null: none given yet).</summary>

@@ -76,8 +76,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Model
             TargetRegionId = info.Region;
             Trophies = 0;
             MaxTrophiesRewarded = 0;
-            // The target player's id goes into MatchMakingId; PlayerId stays null here.
-            MatchMakingId = info.PlayerId;
+            PlayerId = info.PlayerId;
             _crateReadyAtMillis = playerItemCrate.ReadyAtMillis;
             var timeToOpenMillis = playerItemCrate.ReadyAtMillis - currentTime;
             TimeToOpen = Mathf.CeilToInt(timeToOpenMillis / 1000f);

@@ -43,7 +43,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Matchmaking.V1
         }
 
         /// <summary>
-        /// Builds the end-of-raid request from the battle's recorded inputs. Without an
+        /// Builds the end-of-raid request from the battle's recorded inputs (none without a battle). Without an
         /// errorCallback, errors go to OnResponseError, which calls successCallback with null.
         /// </summary>
         public override void EndPlayerRaid(string playerRaidId, Branevia.Pepe.Battle.BattleInstance endedBattleInstance, bool victory, int starCount, List<string> attackersPlayerItemIds, Action<EndRaidResult> successCallback, Action<ErrorResponse> errorCallback = null, Dictionary<string, int> attackersPowerMap = null, Dictionary<string, int> defendersPowerMap = null)
@@ -55,7 +55,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Matchmaking.V1
             // reset and no service error is raised for that call.
             Action<ErrorResponse> action2 = errorCallback ?? ((error) => this.OnResponseError<EndRaidResult>(error, successCallback, true));
             List<TBattleInput> battleInputs = new List<TBattleInput>();
-            for (int i = 0; i < endedBattleInstance.BattleInputs.Count; i++)
+            for (int i = 0; endedBattleInstance != null && i < endedBattleInstance.BattleInputs.Count; i++)
             {
                 Branevia.Pepe.Battle.BattleInput input = endedBattleInstance.BattleInputs[i];
                 // Teams other than Team1 and Team2 are sent as NONE, not rejected.

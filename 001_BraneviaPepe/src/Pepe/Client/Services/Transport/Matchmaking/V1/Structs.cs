@@ -22,7 +22,7 @@ namespace Pepe.Client.Services.Transport.Matchmaking.V1
         [ThriftField(6)] public string MatchmakingId { get; set; }
         [ThriftField(7)] public int MaxTrophiesAwarded { get; set; }
         [ThriftField(8)] public string Name { get; set; }
-        [ThriftField(9)] public int ReadyAtMillis { get; set; }
+        [ThriftField(9)] public long ReadyAtMillis { get; set; }
         [ThriftField(10)] public string TargetId { get; set; }
         [ThriftField(11)] public string TargetRegion { get; set; }
         [ThriftField(12)] public int Trophies { get; set; }
