@@ -8,6 +8,7 @@ using Branevia.Pepe.Business.UI.Advertisements;
 using Branevia.Pepe.Business.UI.Alliance;
 using Branevia.Pepe.Business.UI.Alliance.Joined;
 using Branevia.Pepe.Business.UI.Bank;
+using Branevia.Pepe.Business.UI.BattleLog;
 using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Business.UI.CharacterEvolution;
 using Branevia.Pepe.Business.UI.CharacterLevelUp;
@@ -86,6 +87,7 @@ namespace Start
             Row(Screens, typeof(ShopBuildingsViewModel), "SHOP_BUILDINGS"),
             Row(Screens, typeof(BankManagerPopupViewModel), "BANK_MANAGER_POPUP"),
             Row(Screens, typeof(BattleViewModel), "PRIZE_BATTLE"),
+            Row(Screens, typeof(BattleLogViewModel), "BATTLE_LOG"),
             Row(Screens, typeof(GameModesViewModel), "GAME_MODES"),
             Row(Screens, typeof(CampaignViewModel), "CHAPTERS"),
             Row(Screens, typeof(CampaignCollectionViewModel), "CAMPAIGN", "DAILY_CHALLENGES"),

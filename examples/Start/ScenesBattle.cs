@@ -7,6 +7,7 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Help
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Spawners;
 using Branevia.Pepe.Business.Loading;
 using Branevia.Pepe.Business.UI.Bank;
+using Branevia.Pepe.Business.UI.BattleLog;
 using Branevia.Pepe.Business.UI.GameModes;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Business.UI.GameModes.Campaign.Stage;
@@ -63,6 +64,9 @@ namespace Start
             ListOf(scene, ViewOf<GameModesViewModel>(ui), "Campaigns", typeof(CampaignCardViewModel));
             ListOf(scene, ViewOf<CampaignCollectionViewModel>(ui), "Acts", typeof(ActButtonViewModel));
             ListOf(scene, ViewOf<CampaignActViewModel>(ui), "Stages", typeof(CampaignStageViewModel));
+            // The battle log's entries, each a row of the log's height.
+            ListOf(scene, ViewOf<BattleLogViewModel>(ui), "DefenseLogList", typeof(BattleLogItemViewModel));
+            ViewOf<BattleLogViewModel>(ui).GetComponentInChildren<BattleLogItemViewModel>(true).gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
             // The act's view listens for the act that an act button selects as it shows: it is shown before them.
             ViewOf<CampaignActViewModel>(ui).transform.SetSiblingIndex(ViewOf<CampaignCollectionViewModel>(ui).transform.GetSiblingIndex());
 

@@ -163,7 +163,7 @@ namespace GameServer
         /// Puts the player's unassigned crate in the player's bank, which holds no other, guarded by the player's
         /// characters that the request names: the crate's timer starts, and it leaves its delivery slot.
         /// </summary>
-        private static void Assign(Call call, TAssignSharedCrateToPlayerBankRequest request)
+        public static void Assign(Call call, TAssignSharedCrateToPlayerBankRequest request)
         {
             TSharedCrate crate = OwnCrate(call.Player, request.SharedCrateId);
             if (crate.CrateState != TECrateState.UNASSIGNED) throw new ServiceError(TECustomErrorType.CRATE_NOT_AVAILABLE, "crate " + crate.Id + " is in a bank already");

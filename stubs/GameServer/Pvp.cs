@@ -83,11 +83,12 @@ namespace GameServer
                 var request = call.Get<TGetBankStolenCrateHistoryRequest>();
                 Account player = call.Server.State.Accounts.Find(a => a.Owner == request.PlayerId);
                 if (player == null) throw new ServiceError(404, "no player " + request.PlayerId);
-                TSharedCrate crate = Bank.Crates(player).Find(c => c.ContestantId != null && (c.OwnerInfo.PlayerBankId == request.BankId || c.ContestantInfo.PlayerBankId == request.BankId));
+                TSharedCrate crate = Bank.Crates(player).Find(c => c.ContestantId != null &&
+                    (c.OwnerId == player.Owner && c.OwnerInfo.PlayerBankId == request.BankId || c.ContestantId == player.Owner && c.ContestantInfo.PlayerBankId == request.BankId));
                 string thiefId;
                 if (crate != null) thiefId = crate.ContestantId;
                 else if (!player.StolenCrates.TryGetValue(request.BankId ?? "", out thiefId)) return new TGetBankStolenCrateHistoryResponse();
-                Account thief = Opponent(call, thiefId), owner = crate != null ? Opponent(call, crate.OwnerId) : player;
+                Account thief = call.Server.State.Accounts.Find(a => a.Owner == thiefId), owner = crate != null ? call.Server.State.Accounts.Find(a => a.Owner == crate.OwnerId) : player;
                 return new TGetBankStolenCrateHistoryResponse
                 {
                     ThiefInfo = new TThiefInfo

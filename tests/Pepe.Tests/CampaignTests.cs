@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Branevia.Pepe.Battle.Model;
-using Branevia.Pepe.Business.Gameplay.NewPrank.Maestro;
-using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.InputHandler;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
 using Branevia.Pepe.Business.UI.Bank;
 using Branevia.Pepe.Business.UI.GameModes;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Business.UI.GameModes.Campaign.Stage;
-using Branevia.Pepe.Business.UI.NewPrank;
-using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.BattleMode;
@@ -50,27 +45,7 @@ namespace Pepe.Tests
             Visible<SetCharacterItemViewModel>().Single(c => c.GameItemName.Value == "Brawler").OnSelect();
             Assert.True(_game.RunUntil(() => Resolve<MatchMakingFacade>().Attackers.Count == 1), "the brawler is not an attacker");
 
-            // The battle button; then each of the player's turns: a defender's button and an available skill's.
-            int battleStart = _game.Messages.Count;
-            var unregistered = new List<string>();
-            UnityEngine.Application.LogCallback skillLog = (text, stack, type) => { if (text.Contains("not registered")) unregistered.Add(text); };
-            UnityEngine.Application.logMessageReceived += skillLog;
-            Visible<ViewModel>().Single(v => v.GetType().Name == "SetAttackerPrankViewModel").SendMessage("GotoPrank");
-            FieldInfo characterId = typeof(PrankCharacterButtonItemViewModel).GetField("_characterId", BindingFlags.Instance | BindingFlags.NonPublic);
-            Func<int> turns = () => _game.Messages.Skip(battleStart).OfType<WaitingSkillSelection>().Count();
-            Func<EndMatchMessage> end = () => _game.Messages.Skip(battleStart).OfType<EndMatchMessage>().SingleOrDefault();
-            for (int answered = 0; end() == null; answered = turns())
-            {
-                Assert.True(_game.RunUntil(() => end() != null || turns() > answered && Visible<PrankActionsItemViewModel>().Any(s => s.IsAvailable.Value), 30), "no turn");
-                if (end() != null) break;
-                PrankCharacter defender = _game.Messages.OfType<PrankMaestroInitializationFinishedMessage>().Last().PrankModel.Team2.First(c => !c.IsKnockedOut);
-                Visible<PrankCharacterButtonItemViewModel>().Single(b => (string)characterId.GetValue(b) == defender.UniqueId).SelectCharacter();
-                Visible<PrankActionsItemViewModel>().Last(s => s.IsAvailable.Value).OnClick();
-            }
-
-            UnityEngine.Application.logMessageReceived -= skillLog;
-            Assert.Empty(unregistered);
-            EndMatchMessage result = end();
+            EndMatchMessage result = _game.PlayBattle();
             Assert.Equal(result.EndedBattleInstance.GetWinnerTeam() == EPrankTeam.Team1, result.WonBattle);
             Assert.True(_game.RunUntil(() => player.StartedStage == null && UIManager.Instance.CurrentStates.Contains("END_MATCH")), "no FinishStage");
             Assert.Equal(energy - 1, Models.Quantity(player, "campaign_energy"));

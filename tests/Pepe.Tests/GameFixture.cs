@@ -1,14 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using Branevia.Pepe.Battle.Model;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Common;
 using Branevia.Pepe.Business.Gameplay.NewPrank.DataImport;
 using Branevia.Pepe.Business.Gameplay.RecipeChecker;
+using Branevia.Pepe.Business.Gameplay.NewPrank.Maestro;
+using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.InputHandler;
+using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
+using Branevia.Pepe.Business.UI.NewPrank;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.FileManagement;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
+using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
 using Pepe.Client.Services;
@@ -109,6 +117,41 @@ namespace Pepe.Tests
         public bool RunUntil(Func<bool> done, float seconds = 10)
         {
             return EngineLoop.RunUntil(done, seconds);
+        }
+
+        /// <summary>
+        /// Plays the battle that the set-attackers screen's battle button starts, as the player would: each of the
+        /// player's turns a defender's button and an available skill's, to the battle's end, with no skill of the
+        /// battle unregistered. Returns the battle's end.
+        /// </summary>
+        public EndMatchMessage PlayBattle()
+        {
+            int battleStart = Messages.Count;
+            var unregistered = new List<string>();
+            Application.LogCallback skillLog = (text, stack, type) => { if (text.Contains("not registered")) unregistered.Add(text); };
+            Application.logMessageReceived += skillLog;
+            Visible<ViewModel>().Single(v => v.GetType().Name == "SetAttackerPrankViewModel").SendMessage("GotoPrank");
+            FieldInfo characterId = typeof(PrankCharacterButtonItemViewModel).GetField("_characterId", BindingFlags.Instance | BindingFlags.NonPublic);
+            Func<int> turns = () => Messages.Skip(battleStart).OfType<WaitingSkillSelection>().Count();
+            Func<EndMatchMessage> end = () => Messages.Skip(battleStart).OfType<EndMatchMessage>().SingleOrDefault();
+            for (int answered = 0; end() == null; answered = turns())
+            {
+                Assert.True(RunUntil(() => end() != null || turns() > answered && Visible<PrankActionsItemViewModel>().Any(s => s.IsAvailable.Value), 30), "no turn");
+                if (end() != null) break;
+                PrankCharacter defender = Messages.OfType<PrankMaestroInitializationFinishedMessage>().Last().PrankModel.Team2.First(c => !c.IsKnockedOut);
+                Visible<PrankCharacterButtonItemViewModel>().Single(b => (string)characterId.GetValue(b) == defender.UniqueId).SelectCharacter();
+                Visible<PrankActionsItemViewModel>().Last(s => s.IsAvailable.Value).OnClick();
+            }
+
+            Application.logMessageReceived -= skillLog;
+            Assert.Empty(unregistered);
+            return end();
+        }
+
+        /// <summary>The active view models of the kind in the UI.</summary>
+        private static IEnumerable<T> Visible<T>()
+        {
+            return UIManager.Instance.GetComponentsInChildren<T>();
         }
 
         public void Dispose()

@@ -1,0 +1,216 @@
+using System.Collections.Generic;
+using System.Linq;
+using Branevia.Pepe.Business.Gameplay.Inventory;
+using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
+using Branevia.Pepe.Business.UI.Bank;
+using Branevia.Pepe.Business.UI.BattleLog;
+using Branevia.Pepe.Business.UI.EndMatch;
+using Branevia.Pepe.Business.UI.Gacha.Rewards;
+using Branevia.Pepe.Business.UI.InfoPopup;
+using Branevia.Pepe.Core.PepePlatform;
+using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
+using Branevia.Pepe.Core.PepePlatform.Model;
+using Branevia.UI.Base;
+using Frictionless;
+using GameServer;
+using Pepe.Client.Services.Transport.Data.Player.Item.BattleLog;
+using Pepe.Client.Services.Transport.Data.Player.Item.Crate;
+using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.Bank;
+using Pepe.Client.Services.Transport.Data.Shared.Item.Crate;
+using Pepe.Client.Services.Transport.Data.Utils;
+using Xunit;
+using BankViewModel = Branevia.Pepe.Business.UI.Bank.BankViewModel;
+
+namespace Pepe.Tests
+{
+    /// <summary>
+    /// PvP against a second player registered on the server: the battle screen's search and refresh, a raid from the
+    /// opponent's crate info to its end, a revenge on the thief of the player's crate, and the battle log's claim.
+    /// </summary>
+    [Collection("Engine")]
+    public class PvpTests : IClassFixture<GameFixture>
+    {
+        private readonly GameFixture _game;
+
+        public PvpTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        private static MatchMakingFacade MatchMaking => ServiceFactory.Instance.Resolve<MatchMakingFacade>();
+
+        /// <summary>The second player, registered on the server as a new player (with its brawler) the first time.</summary>
+        private Account Other => _game.Server.State.Accounts.Skip(1).FirstOrDefault() ?? _game.Server.State.Register("pvp-opponent");
+
+        [Fact]
+        public void TheBattleScreenListsTheOtherPlayerWithItsCrateAndARefreshCountsDown()
+        {
+            Account other = Other;
+            TSharedCrate crate = CrateInBank(other);
+            BattleViewModel battle = ShowBattle();
+            MatchmakingEntry entry = battle.BankList.Value.Single();
+            Assert.Equal(other.Owner, entry.PlayerId);
+            Assert.Equal(other.Name, entry.Name);
+            Assert.Equal(crate.ItemId, entry.Crate.Id);
+            Assert.Equal("hero_brawler", entry.DefendersList.Single().GameItemId);
+            Assert.False(battle.NoOpponentFound.Value);
+            int left = 3 - _game.Player.MatchmakingRefreshes;
+            Assert.Equal(left, battle.RemainingCompetitivePlayRefreshes.Value);
+
+            battle.SearchOpponent();
+            Assert.True(_game.RunUntil(() => battle.BankList.Value != null && battle.BankList.Value.Count == 1), "no refresh");
+            Assert.Equal(left - 1, battle.RemainingCompetitivePlayRefreshes.Value);
+            Assert.Equal(4 - left, _game.Player.MatchmakingRefreshes);
+
+            // With no refresh left before a battle, the server refuses one: no opponents shown.
+            _game.Player.MatchmakingRefreshes = 3;
+            battle.SearchOpponent();
+            Assert.True(_game.RunUntil(() => battle.NoOpponentFound.Value), "a refresh past the most");
+            Assert.Equal(3, _game.Player.MatchmakingRefreshes);
+            UIManager.Instance.ChangeState("HOME");
+        }
+
+        [Fact]
+        public void ARaidFromTheOpponentsCrateInfoIsFoughtToItsEndWhichPaysTheWinnerAndLogsTheDefense()
+        {
+            Account player = _game.Player, other = Other;
+            TSharedCrate crate = CrateInBank(other);
+            MatchmakingEntry entry = ShowBattle().BankList.Value.Single();
+            ServiceFactory.Instance.Resolve<InfoButtonFacade>().ShowInfoPopup(entry);
+            View<LargeInfoPopupViewModel>().OnPrimaryAction();
+            SetAttackers();
+            int trophies = Models.Quantity(player, "trophies"), coins = Models.Quantity(player, "coins"), energy = Models.Quantity(player, "battle_energy");
+            int logs = other.DefenseLogs.Count, start = _game.Messages.Count;
+
+            EndMatchMessage result = _game.PlayBattle();
+            Assert.Equal(energy - 1, Models.Quantity(player, "battle_energy"));
+            Assert.True(_game.RunUntil(() => _game.Messages.Skip(start).OfType<TownRaidStatusMessage>().Any(m => m.Status == EPlayerRaidState.Ended)), "no EndRaid");
+            TownRaidStatusMessage ended = _game.Messages.Skip(start).OfType<TownRaidStatusMessage>().Last();
+            Assert.True(ended.Success);
+            Assert.Null(player.RaidTarget);
+            TPlayerCompetitivePlayDefenseLogEntry log = other.DefenseLogs.Skip(logs).Single();
+            Assert.Equal(player.Owner, log.AttackerPlayerId);
+            Assert.Equal("hero_brawler", log.AttackerCharacters.Single().CharacterItemId);
+            if (result.WonBattle)
+            {
+                Assert.Equal(20, ended.TrophiesEarned);
+                Assert.Equal(trophies + 20, Models.Quantity(player, "trophies"));
+                Assert.Equal(coins + 30, Models.Quantity(player, "coins"));
+                Assert.Equal(player.Owner, crate.ContestantId);
+                Assert.Equal(TECrateContestState.REVENGE_AVAILABLE, crate.ContestState);
+                Assert.Contains(crate, player.SharedModels.SharedCrateListResponse.SharedCrateList);
+            }
+            else
+            {
+                Assert.Equal(20, log.EarnedTrophies);
+                Assert.Null(crate.ContestantId);
+            }
+
+            ServiceFactory.Instance.Resolve<EndMatchFacade>().LeaveBattle(null);
+            Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
+        }
+
+        [Fact]
+        public void TheBattleLogsDefenseRewardIsClaimedOnceEvenWithASecondTapInARow()
+        {
+            Account player = _game.Player;
+            var log = new TPlayerCompetitivePlayDefenseLogEntry
+            {
+                Id = "dl_test", AttackerPlayerId = Other.Owner, AttackerName = Other.Name, AttackerLevel = 1, BankId = Bank(player).Id, NumberOfStars = 2,
+                DefenderReward = new List<TItemDrop> { new TItemDrop { ItemId = "gems", Amount = 5 } },
+                AttackerCharacters = new List<TPlayerCharacterSnapshot>(), DefenderCharacters = new List<TPlayerCharacterSnapshot>()
+            };
+            player.DefenseLogs.Add(log);
+            int gems = Models.Quantity(player, "gems"), claims = _game.Messages.OfType<BattleLogClaimedMessage>().Count();
+            UIManager.Instance.ChangeState("BATTLE_LOG");
+            BattleLogItemViewModel item = null;
+            Assert.True(_game.RunUntil(() => (item = UIManager.Instance.GetComponentsInChildren<BattleLogItemViewModel>(false).FirstOrDefault()) != null), "no log entry");
+            Assert.Equal(Other.Name, item.AttackerName.Value);
+            Assert.Equal(5, item.RewardAmount.Value);
+
+            item.ClaimDefenderReward();
+            item.ClaimDefenderReward();
+            Assert.True(_game.RunUntil(() => View<BattleLogViewModel>().NoRewardMessage.Value), "the claimed entry still listed");
+            _game.RunUntil(() => false, 0.5f);
+            Assert.Equal(claims + 1, _game.Messages.OfType<BattleLogClaimedMessage>().Count());
+            Assert.Equal(gems + 5, Models.Quantity(player, "gems"));
+            Assert.Contains("dl_test", player.ClaimedDefenseLogs);
+            Assert.DoesNotContain("ERROR", UIManager.Instance.CurrentStates);
+            UIManager.Instance.ChangeState("HOME");
+        }
+
+        [Fact]
+        public void ARevengeFromTheBankOfTheStolenCrateFightsItsThief()
+        {
+            // The other player won a raid on the player's crate.
+            Account player = _game.Player, other = Other;
+            TSharedCrate crate = CrateInBank(player);
+            GameServer.Pvp.Steal(new Call { Player = other, Server = _game.Server }, player, crate, Bank(other).Defenders);
+            BankDataInfo bank = ServiceFactory.Instance.Resolve<BankFacade>().GetSelectedBank();
+            ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>().UpdateCrates(null);
+            Assert.True(_game.RunUntil(() => bank.Status == BankSlotStatus.Revenge), "no revenge: " + bank.Status);
+
+            UIManager.Instance.ChangeState("BANK_INFO", bank);
+            var info = View<BankViewModel>();
+            Assert.True(_game.RunUntil(() => info.RevengeOpponentName.Value == other.Name), "no thief");
+            info.Revenge();
+            SetAttackers();
+            Assert.Equal(other.Owner, MatchMaking.SelectedRaidTarget.PlayerId);
+            int logs = other.DefenseLogs.Count;
+            EndMatchMessage result = _game.PlayBattle();
+            Assert.True(_game.RunUntil(() => other.DefenseLogs.Count == logs + 1), "no EndRaid");
+            Assert.Equal(player.Owner, other.DefenseLogs.Last().AttackerPlayerId);
+            Assert.Equal(result.WonBattle ? null : other.Owner, crate.ContestantId);
+
+            ServiceFactory.Instance.Resolve<EndMatchFacade>().LeaveBattle(null);
+            Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
+        }
+
+        /// <summary>The player's crate in its bank (a new one assigned with its brawler defending when it holds none), as the server's bank does it.</summary>
+        private TSharedCrate CrateInBank(Account player)
+        {
+            TPlayerBank bank = Bank(player);
+            TSharedCrate held = GameServer.Bank.Crates(player).FirstOrDefault(c => c.OwnerId == player.Owner && c.CrateState == TECrateState.ASSIGNED && c.ContestantId == null);
+            if (held != null) return held;
+            var call = new Call { Player = player, Server = _game.Server };
+            bank.PlayerCrateSlots = new List<string>();
+            var crate = (TSharedCrate)GameServer.Bank.GiveCrates(call, "crate_wood", 1);
+            GameServer.Bank.Assign(call, new TAssignSharedCrateToPlayerBankRequest { SharedCrateId = crate.Id, PlayerBankId = bank.Id, PlayerCharacterIdSet = new List<string> { "pc_hero_brawler" } });
+            return crate;
+        }
+
+        private static TPlayerBank Bank(Account player)
+        {
+            return player.Models.PlayerBankListResponse.PlayerBankList.Single();
+        }
+
+        /// <summary>The battle screen, once its search is in.</summary>
+        private BattleViewModel ShowBattle()
+        {
+            UIManager.Instance.ChangeState("PRIZE_BATTLE");
+            var battle = View<BattleViewModel>();
+            Assert.True(_game.RunUntil(() => battle.BankList.Value != null && battle.BankList.Value.Count > 0), "no opponents");
+            return battle;
+        }
+
+        /// <summary>At SET_ATTACKERS, the brawler picked to attack when it is not already.</summary>
+        private void SetAttackers()
+        {
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SET_ATTACKERS")), "no SET_ATTACKERS");
+            _game.RunUntil(() => false, 0.25f);
+            if (MatchMaking.Attackers.Count == 0)
+            {
+                UIManager.Instance.GetComponentsInChildren<SetCharacterItemViewModel>().Single(c => c.GameItemName.Value == "Brawler").OnSelect();
+            }
+
+            Assert.True(_game.RunUntil(() => MatchMaking.Attackers.Count == 1), "the brawler is not an attacker");
+        }
+
+        /// <summary>The screen's view model of that very type.</summary>
+        private static T View<T>() where T : UnityEngine.Component
+        {
+            return UIManager.Instance.GetComponentsInChildren<T>(true).First(v => v.GetType() == typeof(T));
+        }
+    }
+}
