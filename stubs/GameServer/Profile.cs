@@ -78,7 +78,7 @@ namespace GameServer
                 foreach (TQuantifiedGameItemReference cost in price) Models.Take(call, cost.ItemIdentifier, cost.ItemAmount);
                 player.Name = name;
                 if (player.NameChanges++ == 0) player.FirstNameChange = state.Now();
-                return new TBuyNameChangeResponse { ChangeNameResult = TEChangeNameResult.NameChanged, CurrentNameChanges = player.NameChanges };
+                return new TBuyNameChangeResponse { ChangeNameResult = TEChangeNameResult.CHANGE_NAME_SUCCESS, CurrentNameChanges = player.NameChanges };
             });
         }
 

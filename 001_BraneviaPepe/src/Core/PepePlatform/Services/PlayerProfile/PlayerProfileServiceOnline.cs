@@ -170,9 +170,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.PlayerProfile
         private void OnBuyChangeNameResponse(ParsedServiceResponse<TBuyNameChangeResponse> response,
             BuyChangePlayerNameDelegate callback, string requestedName)
         {
-            // The server can return a normal response whose result is not NameChanged; that case
+            // The server can return a normal response whose result is not CHANGE_NAME_SUCCESS; that case
             // is reported as a business-logic critical error and the callback is not invoked.
-            if (response.ServiceResponse.ChangeNameResult != TEChangeNameResult.NameChanged)
+            if (response.ServiceResponse.ChangeNameResult != TEChangeNameResult.CHANGE_NAME_SUCCESS)
             {
                 var serviceError = ServiceErrorFactory.Instance.GetServiceError(EServiceErrorGroup.PlayerProfile,
                     TECustomErrorType.PepeBusinessLogicError,

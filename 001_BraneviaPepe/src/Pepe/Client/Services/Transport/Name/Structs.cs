@@ -17,8 +17,6 @@ namespace Pepe.Client.Services.Transport.Name
     public enum TEChangeNameResult
     {
         CHANGE_NAME_SUCCESS = 1,
-        // The service reads success under this name, the screens under the one above: one value.
-        NameChanged = CHANGE_NAME_SUCCESS,
         Unknown = 3,
     }
 
