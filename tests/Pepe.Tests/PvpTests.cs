@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.Battle;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
 using Branevia.Pepe.Business.UI.Bank;
@@ -86,6 +87,7 @@ namespace Pepe.Tests
             EndMatchMessage result = _game.PlayBattle();
             Assert.Equal(energy - 1, Models.Quantity(player, "battle_energy"));
             Assert.True(_game.RunUntil(() => _game.Messages.Skip(start).OfType<TownRaidStatusMessage>().Any(m => m.Status == EPlayerRaidState.Ended)), "no EndRaid");
+            Assert.Equal(EPlayerRaidState.Started, _game.Messages.Skip(start).OfType<TownRaidStatusMessage>().First().Status);
             TownRaidStatusMessage ended = _game.Messages.Skip(start).OfType<TownRaidStatusMessage>().Last();
             Assert.True(ended.Success);
             Assert.Null(player.RaidTarget);
@@ -134,7 +136,10 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => View<BattleLogViewModel>().NoRewardMessage.Value), "the claimed entry still listed");
             _game.RunUntil(() => false, 0.5f);
             Assert.Equal(claims + 1, _game.Messages.OfType<BattleLogClaimedMessage>().Count());
+            Assert.Equal(5, _game.Messages.OfType<RewardDropMessage>().Last().Drops.Single().Amount);
             Assert.Equal(gems + 5, Models.Quantity(player, "gems"));
+            var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
+            Assert.Equal(gems + 5, inventory.GetItemQuantity(inventory.Currency.GemId));
             Assert.Contains("dl_test", player.ClaimedDefenseLogs);
             Assert.DoesNotContain("ERROR", UIManager.Instance.CurrentStates);
             UIManager.Instance.ChangeState("HOME");
@@ -185,10 +190,13 @@ namespace Pepe.Tests
             return player.Models.PlayerBankListResponse.PlayerBankList.Single();
         }
 
-        /// <summary>The battle screen, once its search is in.</summary>
+        /// <summary>The battle screen, as the home screen's battle slot opens it (competitive play unlocked), once its search is in.</summary>
         private BattleViewModel ShowBattle()
         {
-            UIManager.Instance.ChangeState("PRIZE_BATTLE");
+            var slot = UnityEngine.Object.FindObjectOfType<HomeScreenBattleSlot>();
+            Assert.True(slot.IsUnlocked());
+            slot.NotifyClick();
+            Assert.Contains("PRIZE_BATTLE", UIManager.Instance.CurrentStates);
             var battle = View<BattleViewModel>();
             Assert.True(_game.RunUntil(() => battle.BankList.Value != null && battle.BankList.Value.Count > 0), "no opponents");
             return battle;
