@@ -4,6 +4,7 @@ using System.Linq;
 using Branevia.Pepe.Battle.Model;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
 using Branevia.Pepe.Business.UI.Bank;
+using Branevia.Pepe.Business.UI.EndMatch;
 using Branevia.Pepe.Business.UI.GameModes;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Business.UI.GameModes.Campaign.Stage;
@@ -35,7 +36,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void AStageBattleIsPlayedThroughTheBattlesInputToItsEndAndFinishStagePaysTheWinnersReward()
+        public void AStageBattleIsPlayedThroughTheBattlesInputToItsEndFinishStagePaysTheWinnersRewardAndTheNextBattleBringsBackItsTeam()
         {
             Account player = _game.Player;
             int stars = Progress("stage_city_1").Stars;
@@ -54,6 +55,13 @@ namespace Pepe.Tests
             Assert.Equal(result.WonBattle ? Math.Max(stars, result.Stars) : stars, Progress("stage_city_1").Stars);
             Assert.Equal(coins + reward, Models.Quantity(player, "coins"));
             Assert.True(_game.RunUntil(() => Resolve<InventoryFacade>().Currency.Gold == coins + reward), "the client's coins");
+
+            // Back home, the stage's set-attackers screen brings back the team of the last battle.
+            ServiceFactory.Instance.Resolve<EndMatchFacade>().LeaveBattle(null);
+            Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
+            ShowStage("Stage 1").SelectStage();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SET_ATTACKERS")), "no SET_ATTACKERS");
+            Assert.Equal("hero_brawler", Resolve<MatchMakingFacade>().Attackers.Single().GameItemId);
         }
 
         [Fact]

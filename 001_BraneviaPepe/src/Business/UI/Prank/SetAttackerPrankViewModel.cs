@@ -456,7 +456,7 @@ namespace Branevia.Pepe.Business.UI.Prank
                     }
                 }
 
-                var character = _characterFacade.GetCharacterByPlayerItemId(playerItemId);
+                var character = _characterFacade.GetCharacterByGameItemId(playerItemId);
                 if (character == null)
                 {
                     Debug.LogErrorFormat("[SetAttackerPrankViewModel.RecoverLastAttackers()] CharacterDataInfo not found! | charId/playerItemId = {0}", playerItemId);
