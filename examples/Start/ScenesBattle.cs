@@ -76,6 +76,14 @@ namespace Start
             scene.Set(attackers, "_attackerEntries", Slots<AttackerButtonViewModel>(scene, setAttackers, "Attacker"));
             scene.Set(attackers, "_defenderEntries", Slots<DefenderButtonViewModel>(scene, setAttackers, "Defender"));
             CharacterList(scene, setAttackers);
+            // The screen's entry: once its clip has played, the state's script calls AnimatorInFinished, which fills the
+            // defenders' slots and the attackers' with the team kept from the last battle.
+            var entry = new AnimationClip { name = "in", length = 0.1f };
+            var entered = ScriptableObject.CreateInstance<StateNotifierBinding>();
+            typeof(StateNotifierBinding).GetField("_onStateExitMethodBinding", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(entered, "AnimatorInFinished");
+            var entryController = new RuntimeAnimatorController { animationClips = new[] { entry } };
+            entryController.stateBehaviours[entry.name] = new StateMachineBehaviour[] { entered };
+            setAttackers.AddComponent<Animator>().runtimeAnimatorController = entryController;
 
             ListOf(scene, scene.View(ui, "PrankActions", new[] { "PRANK" }, typeof(PrankActionsViewModel)), "PrankSkills", typeof(PrankActionsItemViewModel));
             GameObject characterButtons = scene.View(ui, "PrankCharacterButtons", new[] { "PRANK" }, typeof(PrankCharacterButtonViewModel));

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: animation (Animator, clips, curves, state machine behaviours). Parameters and states are kept; nothing is
 // drawn. An animator plays its controller's first clip (its default state) from when it is active, and the clip of the state that a trigger or
-// Play starts (the clip named as the state), and raises the clip's events when it ends.
+// Play starts (the clip named as the state), and raises the clip's events when it ends; the state's
+// scripts are told as it starts and ends.
 using System;
 using System.Collections.Generic;
 
@@ -139,6 +140,9 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+
+        /// <summary>The scripts on each state (named as its clip), which an animator calls as the state's clip starts and ends.</summary>
+        public Dictionary<string, StateMachineBehaviour[]> stateBehaviours { get; } = new Dictionary<string, StateMachineBehaviour[]>();
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
@@ -211,7 +215,8 @@ namespace UnityEngine
     /// Keeps its parameters, controller and the state that Play set; no state machine runs. From when it is active and
     /// enabled it plays its controller's first clip (the default state's); a trigger or Play that names a state whose clip
     /// the controller holds (a clip named as the state) plays that clip from its start. When the clip ends, the clip's
-    /// events are sent to the animator's object, as the engine calls an animation event's function.
+    /// events are sent to the animator's object, as the engine calls an animation event's function; the state's scripts
+    /// (the controller's stateBehaviours of the clip's name) are told as the clip starts and as it ends, if it doesn't loop.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -241,13 +246,30 @@ namespace UnityEngine
             }
 
             // Starts this frame; a clip that doesn't loop stays at its end once there.
-            if (clipTime < 0f) clipTime = 0f;
+            if (clipTime < 0f)
+            {
+                clipTime = 0f;
+                Notify(clip, true);
+            }
             else if (clipTime <= clip.length)
             {
                 clipTime += deltaTime * speed;
                 if (clipTime < clip.length) return;
                 foreach (AnimationEvent e in clip.events) gameObject.SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
                 clipTime = clip.wrapMode == WrapMode.Loop ? clipTime - clip.length : float.PositiveInfinity;
+                if (clip.wrapMode != WrapMode.Loop) Notify(clip, false);
+            }
+        }
+
+        /// <summary>The state's scripts told that it starts (enter) or that its clip, which doesn't loop, has ended (exit).</summary>
+        void Notify(AnimationClip clip, bool enter)
+        {
+            if (runtimeAnimatorController == null || !runtimeAnimatorController.stateBehaviours.TryGetValue(clip.name, out StateMachineBehaviour[] behaviours)) return;
+            var info = new AnimatorStateInfo { m_Name = StringToHash(clip.name), m_NormalizedTime = enter ? 0f : 1f, m_Length = clip.length };
+            foreach (StateMachineBehaviour behaviour in behaviours)
+            {
+                if (enter) behaviour.OnStateEnter(this, info, 0);
+                else behaviour.OnStateExit(this, info, 0);
             }
         }
 
@@ -326,7 +348,7 @@ namespace UnityEngine
         public void GetCurrentAnimatorClipInfo(int layerIndex, List<AnimatorClipInfo> clips) => clips.Clear();
     }
 
-    /// <summary>A script on an animator state; with no state machine running, its callbacks are never called.</summary>
+    /// <summary>A script on an animator state (its controller's stateBehaviours): told as the state's clip starts and ends.</summary>
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }

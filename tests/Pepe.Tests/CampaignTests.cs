@@ -8,6 +8,7 @@ using Branevia.Pepe.Business.UI.EndMatch;
 using Branevia.Pepe.Business.UI.GameModes;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Business.UI.GameModes.Campaign.Stage;
+using Branevia.Pepe.Business.UI.Prank;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.BattleMode;
@@ -62,6 +63,7 @@ namespace Pepe.Tests
             ShowStage("Stage 1").SelectStage();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SET_ATTACKERS")), "no SET_ATTACKERS");
             Assert.Equal("hero_brawler", Resolve<MatchMakingFacade>().Attackers.Single().GameItemId);
+            Assert.True(_game.RunUntil(() => Visible<AttackerButtonViewModel>().Any(a => a.CharacterId == "hero_brawler")), "the team is not in its slot");
         }
 
         [Fact]
