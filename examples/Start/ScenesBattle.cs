@@ -78,12 +78,7 @@ namespace Start
             CharacterList(scene, setAttackers);
             // The screen's entry: once its clip has played, the state's script calls AnimatorInFinished, which fills the
             // defenders' slots and the attackers' with the team kept from the last battle.
-            var entry = new AnimationClip { name = "in", length = 0.1f };
-            var entered = ScriptableObject.CreateInstance<StateNotifierBinding>();
-            typeof(StateNotifierBinding).GetField("_onStateExitMethodBinding", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(entered, "AnimatorInFinished");
-            var entryController = new RuntimeAnimatorController { animationClips = new[] { entry } };
-            entryController.stateBehaviours[entry.name] = new StateMachineBehaviour[] { entered };
-            setAttackers.AddComponent<Animator>().runtimeAnimatorController = entryController;
+            scene.AnimatorState(setAttackers, "in", onExit: "AnimatorInFinished");
 
             ListOf(scene, scene.View(ui, "PrankActions", new[] { "PRANK" }, typeof(PrankActionsViewModel)), "PrankSkills", typeof(PrankActionsItemViewModel));
             GameObject characterButtons = scene.View(ui, "PrankCharacterButtons", new[] { "PRANK" }, typeof(PrankCharacterButtonViewModel));

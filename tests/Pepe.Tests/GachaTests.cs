@@ -8,7 +8,6 @@ using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
 using Branevia.UI.Base;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
-using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
 
@@ -33,12 +32,11 @@ namespace Pepe.Tests
             Object.FindObjectOfType<HomeScreenGachaSlot>().NotifyClick();
             var screen = Object.FindObjectOfType<GachaViewModel>();
             Assert.True(_game.RunUntil(() => screen.GachaReady.Value), "the wheel never loaded");
-            // The wheel's in-animation ends (its animator's state callback; the animation is art).
-            screen.OnGachaInFinished(null, default(AnimatorStateInfo), 0);
+            // The wheel's in-animation ends: its state's script lets it spin.
             var button = Object.FindObjectOfType<GachaSpinButtonViewModel>();
+            Assert.True(_game.RunUntil(() => button.IsReadyToSpin.Value), "the wheel never came in");
             Assert.Equal("city", gacha.CurrentGachaTag);
             Assert.Equal("1", button.ResourceOwnedAmount.Value);
-            Assert.True(button.IsReadyToSpin.Value);
 
             button.SpinGacha();
             Assert.Equal(0, inventory.Token.Tickets);
