@@ -37,11 +37,31 @@ namespace Start
 
         /// <summary>
         /// The bank's screens in scene_ui: the defender slots that SET_DEFENDERS fills from its list of characters, the
-        /// bank manager's bank cards.
+        /// bank cards of the bank manager and of the crate popup, their animators' states that the code waits for.
         /// </summary>
         private static void BankUi(SceneContent scene, GameObject ui)
         {
-            ListOf(scene, ViewOf<BankManagerPopupViewModel>(ui), "BanksList", typeof(Branevia.Pepe.Business.UI.Gacha.Rewards.CratePopupItemViewModel));
+            GameObject manager = ViewOf<BankManagerPopupViewModel>(ui);
+            ListOf(scene, manager, "BanksList", typeof(Branevia.Pepe.Business.UI.Gacha.Rewards.CratePopupItemViewModel));
+            // The crate that a bank card opens goes to the centre; once there (the end of the animator's state that
+            // the open triggers), its rewards drop, then the popup collects them.
+            scene.AnimatorState(manager, "crate_to_idle");
+            scene.AnimatorState(manager, "open_crate", onExit: "AnimatorReadyToPop");
+            scene.AnimatorState(manager, "collect");
+            // The crate popup: its bank cards and the same open. A bank card's call sends the crate off with the state
+            // End of its model's animator (the plainest data's crate, bank.json's asset_crate_wood_model), whose end
+            // hands it on to the bank's defenders (OnCrateMoveCompleted).
+            GameObject popup = ViewOf<Branevia.Pepe.Business.UI.Bank.CratePopupViewModel>(ui);
+            ListOf(scene, popup, "BanksList", typeof(Branevia.Pepe.Business.UI.Gacha.Rewards.CratePopupItemViewModel));
+            scene.AnimatorState(popup, "in");
+            scene.AnimatorState(popup, "open_crate", onExit: "AnimatorReadyToPop");
+            scene.AnimatorState(popup, "collect");
+            var crate = Resources.Load<GameObject>("prefabs/crates/crate_wood");
+            if (crate.GetComponent<Animator>().runtimeAnimatorController == null)
+            {
+                scene.AnimatorState(crate, "Idle");
+                scene.AnimatorState(crate, "End", onExit: "OnCrateMoveCompleted");
+            }
             var defenders = ui.GetComponentInChildren<SetDefendersBankViewModel>(true);
             var entries = new DefenderButtonViewModel[DefenderSlots];
             for (int i = 0; i < entries.Length; i++)

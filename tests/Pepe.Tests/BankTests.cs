@@ -78,18 +78,21 @@ namespace Pepe.Tests
             Assert.Equal(new[] { defender.PlayerItem.PlayerItemId }, ServerBank.Defenders);
             Assert.DoesNotContain(_game.Player.Models.PlayerDeliverySlotListResponse.PlayerDeliverySlotList, s => s.StoredCrate == crate.PlayerItemId);
 
-            // It opens only once its hour is over: an hour later on the server, the crate list shows it ready, and BANK_INFO opens it.
+            // It opens only once its hour is over: an hour later on the server, the crate list shows it ready, and the
+            // bank manager's bank card opens it; once the crate is at the centre, its rewards drop and the popup collects.
             Assert.False(crate.OpenCrate(false));
             held.ReadyAtMillis = _game.Server.State.Now();
             ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>().UpdateCrates(null);
             Assert.True(_game.RunUntil(() => crate.TimeToOpenInSeconds == 0), "not ready");
-            UIManager.Instance.ChangeState("BANK_INFO", Bank);
-            Assert.True(View<BankViewModel>().OpemButtonAvailable.Value);
-            View<BankViewModel>().OpenCrateCommand();
+            BankManagerPopupViewModel manager = BankManager();
+            BankCardViewModel card = Visible<BankCardViewModel>().Single();
+            Assert.True(card.OpemButtonAvailable.Value);
+            card.OpenCrateCommand();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<RewardDropMessage>().Any(m => m.RewardId == crate.PlayerItemId)), "not opened");
             Assert.DoesNotContain(ServerCrates, c => c.Id == crate.PlayerItemId);
             Assert.Equal(BankSlotStatus.Available, Bank.Status);
-            UIManager.Instance.DisableLayer(Popups);
+            Assert.True(_game.RunUntil(() => manager.GetComponent<UnityEngine.Animator>().GetBool("collect")), "the rewards never dropped");
+            UIManager.Instance.ChangeState("HOME");
         }
 
         [Fact]
@@ -133,6 +136,22 @@ namespace Pepe.Tests
             Assert.False(manager.CrateSlotAvailable.Value);
             Assert.Equal(Bank, manager.BanksList.Value.Single().BankData);
             Assert.True(_game.RunUntil(() => manager.TextTopTimer.Value == "3h 59m"), "no countdown: " + manager.TextTopTimer.Value);
+            UIManager.Instance.ChangeState("HOME");
+        }
+
+        [Fact]
+        public void ADeliveredCrateSentToTheBankFromTheCratePopupGoesOnToSetItsDefenders()
+        {
+            // The crate popup shows the delivered crate; its bank card sends the crate off, and once it has gone,
+            // SET_DEFENDERS shows for it.
+            CrateDataInfo crate = DeliveredCrate();
+            UIManager.Instance.ChangeState("CRATES_POPUP");
+            var popup = View<CratePopupViewModel>();
+            Assert.True(_game.RunUntil(() => !popup.ShowLoadingFeedback.Value), "the crate never came");
+            BankCardViewModel card = popup.GetComponentsInChildren<BankCardViewModel>().Single();
+            card.AssignCrate();
+            Assert.True(_game.RunUntil(() => UIManagerUtils.IsAtUIState("SET_DEFENDERS")), "no SET_DEFENDERS");
+            Assert.Equal(crate.GameItem.TierLocKey, View<SetDefendersBankViewModel>().CrateTier.Value);
             UIManager.Instance.ChangeState("HOME");
         }
 
