@@ -1,11 +1,20 @@
 using Branevia.Pepe.Business.UI.Gacha;
+using Branevia.Pepe.Business.UI.Shop;
 using UnityEngine;
 
 namespace Start
 {
-    /// <summary>The scene content of the prize wheel (its home screen slot is the hub's, ScenesBank.cs).</summary>
+    /// <summary>The scene content of the buildings shop and of the prize wheel (its home screen slot is the hub's, ScenesBank.cs).</summary>
     public static partial class Scenes
     {
+        /// <summary>The buildings shop's list, which the screen fills as its entry's clip ends (AnimatorChangeDataDone).</summary>
+        private static void ShopBuildingsUi(SceneContent scene, GameObject ui)
+        {
+            GameObject shop = ViewOf<ShopBuildingsViewModel>(ui);
+            ListOf(scene, shop, "Buildings", typeof(ShopBuildingItemViewModel));
+            scene.AnimatorState(shop, "in", onExit: "AnimatorChangeDataDone");
+        }
+
         /// <summary>The gacha screen's spin button prefabs: blank art with the spin button's view model; its wheel's animator.</summary>
         private static void GachaSpinButtons(SceneContent scene, GameObject ui)
         {

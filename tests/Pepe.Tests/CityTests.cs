@@ -46,15 +46,15 @@ namespace Pepe.Tests
         {
             int coins = _inventory.GetItemQuantity("coins"), serverCoins = Coins();
             UIManager.Instance.ChangeState("CITY_BUILDER");
+            ServiceFactory.Instance.Resolve<ShopFacade>().SelectShopBuildingsRegion("region_city");
             UIManager.Instance.ChangeState("SHOP_BUILDINGS");
-            var shop = ServiceFactory.Instance.Resolve<ShopFacade>();
-            shop.SelectShopBuildingsRegion("region_city");
 
-            ShopBuildingItemViewModel sneak = Card(shop, "house_sneak");
+            ShopBuildingItemViewModel sneak = null;
+            Assert.True(_game.RunUntil(() => (sneak = Card("Sneak house")) != null), "the shop never listed its buildings");
             Assert.False(sneak.HasEnoughGold.Value);
             sneak.Buy();
             Assert.DoesNotContain("PLACEMENT_CONFIRMATION", UIManager.Instance.CurrentStates);
-            Card(shop, "house_guard").Buy();
+            Card("Guard house").Buy();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PLACEMENT_CONFIRMATION")), "no placement");
             Assert.True(View<PlacementConfirmationViewModel>().HasValidPosition.Value);
             View<PlacementConfirmationViewModel>().PlacementConfirmOk();
@@ -168,13 +168,10 @@ namespace Pepe.Tests
             return new Vector2(point.x, point.y);
         }
 
-        /// <summary>A building's card in the shop's list, given the data that the list binds to it.</summary>
-        private static ShopBuildingItemViewModel Card(ShopFacade shop, string house)
+        /// <summary>A building's card in the shop's list, by the building's name.</summary>
+        private static ShopBuildingItemViewModel Card(string building)
         {
-            var card = new GameObject(house).AddComponent<ShopBuildingItemViewModel>();
-            card.SetData(shop.Buildings.Single(b => b.GameItem.Id == house));
-            card.OnShow();
-            return card;
+            return UIManager.Instance.GetComponentsInChildren<ShopBuildingItemViewModel>(false).SingleOrDefault(c => c.GameItemName.Value == building);
         }
 
         private static T View<T>() where T : Component
