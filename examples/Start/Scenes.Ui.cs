@@ -203,6 +203,9 @@ namespace Start
                 scene.View(ui, view.Key.Name, view.SelectMany(row => row.States).ToArray(), components);
             }
 
+            // The claimable character's popup: its entry sets it up with the character that the queue announced (OnEnterView).
+            scene.AnimatorState(ViewOf<CharacterManualClaimViewModel>(ui), "in", onEnter: "OnEnterView");
+
             var errors = ui.GetComponentInChildren<ErrorNotificationViewModel>(true);
             scene.Set(errors, "_errorConfigurations", ErrorConfigurations.ToList());
 
