@@ -80,6 +80,7 @@ namespace Start
             Row(Screens, typeof(CharacterEvolutionViewModel), "CHARACTER_EVOLUTION"),
             Row(Screens, typeof(PrizeCharacterViewModel), "PRIZE_CHARACTER"),
             Row(Screens, typeof(PrizeCharacterOkViewModel), "PRIZE_CHARACTER"),
+            Row(Screens, typeof(PrizeCharacterFooterViewModel), "PRIZE_CHARACTER"),
             Row(Screens, typeof(GoalsViewModel), "DAILY_GOALS", "ACHIEVEMENTS", "EVENT_QUESTS"),
             Row(Screens, typeof(InboxViewModel), "INBOX"),
             Row(Screens, typeof(CompetitiveLeaderboardViewModel), "LEADERBOARDS"),
@@ -205,6 +206,8 @@ namespace Start
 
             // The claimable character's popup: its entry sets it up with the character that the queue announced (OnEnterView).
             scene.AnimatorState(ViewOf<CharacterManualClaimViewModel>(ui), "in", onEnter: "OnEnterView");
+            // The unlocked character's screen: once its footer has come in, the pieces' bar fills and the character shows unlocked (FooterInDone).
+            scene.AnimatorState(ViewOf<PrizeCharacterFooterViewModel>(ui), "in", onExit: "FooterInDone");
 
             var errors = ui.GetComponentInChildren<ErrorNotificationViewModel>(true);
             scene.Set(errors, "_errorConfigurations", ErrorConfigurations.ToList());
