@@ -4,6 +4,7 @@ using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.CharacterStats;
 using Branevia.Pepe.Business.UI.CharacterStats.Messages;
+using Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces;
 using Branevia.Pepe.Business.UI.ResourcesPopup;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.ResourceSearch;
@@ -14,6 +15,51 @@ using Xunit;
 
 namespace Pepe.Tests
 {
+    /// <summary>The game of a new player who holds the guard's pieces that its unlock takes.</summary>
+    public class GuardPiecesFixture : GameFixture
+    {
+        public GuardPiecesFixture() : base(player => player.Models.PlayerCharacterPieceListResponse.PlayerCharacterPieceList.Single(p => p.ItemId == "piece_hero_guard").Quantity = 10)
+        {
+        }
+    }
+
+    /// <summary>A locked character unlocked from its stats screen, and the unlocked character's screen.</summary>
+    [Collection("Engine")]
+    public class CharacterUnlockTests : IClassFixture<GuardPiecesFixture>
+    {
+        private readonly GuardPiecesFixture _game;
+
+        public CharacterUnlockTests(GuardPiecesFixture game)
+        {
+            _game = game;
+        }
+
+        [Fact]
+        public void UpgradeQualityOnTheStatsFooterOfALockedCharacterWithItsPiecesUnlocksItAndThePrizeFooterFillsThePiecesBarAndShowsItUnlocked()
+        {
+            var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
+            CharacterStatsFooterViewModel footer = CharacterTests.ShowStats(_game, "hero_guard");
+            Assert.False(footer.IsUnlocked.Value);
+            Assert.True(footer.HasEnoughCharacterPieces.Value);
+
+            footer.UpgradeQuality();
+            Assert.Contains("PRIZE_CHARACTER", UIManager.Instance.CurrentStates);
+            var prize = UnityEngine.Object.FindObjectOfType<PrizeCharacterFooterViewModel>();
+            Assert.True(_game.RunUntil(() => prize.Unlocked.Value && inventory.GetItem("hero_guard") != null), "the character is not shown unlocked");
+            Assert.Equal("10/10", prize.TicketProgress.Value);
+            Assert.Equal(1f, prize.Progress.Value);
+            Assert.Equal(1, prize.Level.Value);
+            Assert.Contains(_game.Player.Models.PlayerCharacterListResponse.PlayerCharacterList, c => c.ItemId == "hero_guard");
+            Assert.Equal(0, Models.Quantity(_game.Player, "piece_hero_guard"));
+            Assert.Equal(0, inventory.GetItemQuantity("piece_hero_guard"));
+
+            var ok = UnityEngine.Object.FindObjectOfType<PrizeCharacterOkViewModel>();
+            Assert.True(ok.OkButtonEnabled.Value);
+            ok.BtnOk();
+            Assert.True(_game.RunUntil(() => footer.IsUnlocked.Value), "the stats footer does not show the character unlocked");
+        }
+    }
+
     /// <summary>A character's stats screen (CharacterStatsFooterViewModel) and the popup that finds its pieces.</summary>
     [Collection("Engine")]
     public class CharacterTests : IClassFixture<GameFixture>
@@ -26,12 +72,12 @@ namespace Pepe.Tests
         }
 
         /// <summary>The stats screen of the character, as a tap on its collection cell opens it.</summary>
-        private CharacterStatsFooterViewModel ShowStats(string characterId)
+        internal static CharacterStatsFooterViewModel ShowStats(GameFixture game, string characterId)
         {
             ServiceFactory.Instance.Resolve<CollectionFacade>().SelectCharacter(characterId);
             UIManager.Instance.ChangeState("COLLECTION_STATS");
             var footer = UnityEngine.Object.FindObjectOfType<CharacterStatsFooterViewModel>();
-            Assert.True(_game.RunUntil(() => footer.ShowFooterButtons.Value), "the stats footer is not shown");
+            Assert.True(game.RunUntil(() => footer.ShowFooterButtons.Value), "the stats footer is not shown");
             return footer;
         }
 
@@ -39,7 +85,7 @@ namespace Pepe.Tests
         public void UpgradeQualityOnTheStatsFooterPaysPiecesAndCoinsForTheNextQualityAndAtTheTopQualitySendsNothing()
         {
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
-            CharacterStatsFooterViewModel footer = ShowStats("hero_brawler");
+            CharacterStatsFooterViewModel footer = ShowStats(_game, "hero_brawler");
             Assert.Equal(1, footer.Quality.Value);
             Assert.True(footer.CanUpgradeQuality.Value);
             Assert.Equal(100, footer.QualityUpGoldCost.Value);
@@ -60,7 +106,7 @@ namespace Pepe.Tests
         [Fact]
         public void FindPiecesOnTheStatsFooterOfALockedCharacterOpensThePopupListingTheProductThatGivesThem()
         {
-            CharacterStatsFooterViewModel footer = ShowStats("hero_guard");
+            CharacterStatsFooterViewModel footer = ShowStats(_game, "hero_guard");
             Assert.False(footer.IsUnlocked.Value);
 
             footer.FindPieces();
