@@ -41,8 +41,10 @@ using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Business.UI.TopBar;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using UnityEngine;
+using UnityEngine.UI;
 using CratePopupViewModel = Branevia.Pepe.Business.UI.Bank.CratePopupViewModel;
 
 namespace Start
@@ -208,6 +210,21 @@ namespace Start
             scene.AnimatorState(ViewOf<CharacterManualClaimViewModel>(ui), "in", onEnter: "OnEnterView");
             // The unlocked character's screen: once its footer has come in, the pieces' bar fills and the character shows unlocked (FooterInDone).
             scene.AnimatorState(ViewOf<PrizeCharacterFooterViewModel>(ui), "in", onExit: "FooterInDone");
+            // The characters' task screen: the character's tasks in its scroll view, and the states that its bound bools
+            // enter: the action points' feedback, whose end leaves a collect or a speed-up for the city and shows a start
+            // (EndedActionPointsAnimation), and the thin view, whose start scrolls to the task tapped (PopupThinEnter).
+            GameObject missions = ViewOf<CharacterMissionViewModel>(ui);
+            ListOf(scene, scene.Child(missions, "Scroll", typeof(RectTransform), typeof(ScrollRect)), "MissionCollection", typeof(CharacterMissionItemViewModel));
+            scene.AnimatorState(missions, "in");
+            scene.AnimatorState(missions, "ActionFeedback", onExit: "EndedActionPointsAnimation");
+            scene.AnimatorState(missions, "ThinView", onEnter: "PopupThinEnter");
+            foreach (string property in new[] { "ActionFeedback", "ThinView" })
+            {
+                var parameter = missions.AddComponent<AnimatorParameterBinding>();
+                scene.Set(parameter, "_bindingPropertyName", property);
+                scene.Set(parameter, "_parameterName", property);
+                scene.Set(parameter, "_parameterType", AnimatorParameterBinding.EParameterType.Boolean);
+            }
 
             var errors = ui.GetComponentInChildren<ErrorNotificationViewModel>(true);
             scene.Set(errors, "_errorConfigurations", ErrorConfigurations.ToList());

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: animation (Animator, clips, curves, state machine behaviours). Parameters and states are kept; nothing is
-// drawn. An animator plays its controller's first clip (its default state) from when it is active, and the clip of the state that a trigger or
-// Play starts (the clip named as the state), and raises the clip's events when it ends; the state's
+// drawn. An animator plays its controller's first clip (its default state) from when it is active, and the clip of the state that a trigger,
+// a bool turned true or Play starts (the clip named as the state), and raises the clip's events when it ends; the state's
 // scripts are told as it starts and ends.
 using System;
 using System.Collections.Generic;
@@ -213,7 +213,7 @@ namespace UnityEngine
 
     /// <summary>
     /// Keeps its parameters, controller and the state that Play set; no state machine runs. From when it is active and
-    /// enabled it plays its controller's first clip (the default state's); a trigger or Play that names a state whose clip
+    /// enabled it plays its controller's first clip (the default state's); a trigger, a bool turned true or Play that names a state whose clip
     /// the controller holds (a clip named as the state) plays that clip from its start. When the clip ends, the clip's
     /// events are sent to the animator's object, as the engine calls an animation event's function; the state's scripts
     /// (the controller's stateBehaviours of the clip's name) are told as the clip starts and as it ends, if it doesn't loop.
@@ -310,8 +310,14 @@ namespace UnityEngine
             clipTime = -1f;
         }
 
-        public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
-        public void SetBool(int id, bool value) => parameters[id] = value;
+        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
+        /// <summary>A bool that turns true enters the state of its name, as the controller's transition on it does.</summary>
+        public void SetBool(int id, bool value)
+        {
+            bool was = Get<bool>(id);
+            parameters[id] = value;
+            if (value && !was) Enter(id);
+        }
         public bool GetBool(string name) => Get<bool>(StringToHash(name));
         public bool GetBool(int id) => Get<bool>(id);
         public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
