@@ -151,8 +151,13 @@ namespace GameServer
             object item = Activator.CreateInstance(kind);
             Set(item, "Id", kind.Name.Substring(1).ToLowerInvariant() + "_" + Guid.NewGuid().ToString("N").Substring(0, 12));
             Set(item, "ItemId", itemId);
-            // A character starts at the first level, quality and evolution.
-            if (item is TPlayerCharacter character) character.Level = character.Quality = character.Evolution = 1;
+            // A character, which the player has one of, is known by its game item id (the task screens and the task system
+            // name it so in an action's PlayerCharacterId); it starts at the first level, quality and evolution.
+            if (item is TPlayerCharacter character)
+            {
+                character.Id = itemId;
+                character.Level = character.Quality = character.Evolution = 1;
+            }
             List(player.Models, kind, true).Add(item);
             return item;
         }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Messaging;
-using Branevia.Native;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.CityBuilding;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Events;
@@ -10,11 +9,11 @@ using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.BuildingUpgrade;
+using Branevia.Pepe.Business.UI.CharacterMission;
 using Branevia.Pepe.Business.UI.CityBuilding;
-using Branevia.Pepe.Business.UI.CityPrizes;
 using Branevia.Pepe.Business.UI.Shop;
+using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Core.PepePlatform.Facade;
-using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.UI.Base;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Player.Config.Account.Progression;
@@ -28,7 +27,7 @@ namespace Pepe.Tests
     /// <summary>
     /// The city builder: houses bought from the shop and placed in the city, moved by dragging them (CityEdit, with what
     /// the city's input reports), upgraded from the house tapped in the city, the player's level up, and a character's
-    /// task in its house (through the task system that the task view's buttons call).
+    /// task in its house, started and collected from its task screen.
     /// </summary>
     [Collection("Engine")]
     public class CityTests : IClassFixture<GameFixture>
@@ -131,32 +130,38 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void CharacterTaskSystemAsTheTaskViewCallsIt_StartsABrawlersTaskInItsHouse_AndClaimsItsRewardOnceDone()
+        public void TheTaskScreensStartAndCollectOfTheBrawlersTask_WorksItInItsHouse_ClaimsItsRewardOnceDone_AndGoesBackToTheCity()
         {
             var tasks = ServiceFactory.Instance.Resolve<CharacterTaskSystem>();
-            tasks.GetCharacterTasks("hero_brawler");
-            Assert.True(_game.RunUntil(() => tasks.GetCharacterTasks("hero_brawler").Count > 0));
-            CharacterTask task = tasks.GetCharacterTasks("hero_brawler").Single();
-            Assert.Equal(CharacterTask.EState.Startable, task.CurrentState);
             int slots = tasks.AvailableSlotsCount;
+            UIManager.Instance.ChangeState("CITY_BUILDER");
+            // The brawler's tasks, drawn as his marker in the city asks for them (CityEventStatusItemCharacter).
+            Assert.True(_game.RunUntil(() => tasks.GetCharacterTasks("hero_brawler").Count > 0));
+            // The brawler tapped in the city, as its CityCharacterControl selects it and opens its tasks.
+            ServiceFactory.Instance.Resolve<CityFacade>().SelectCityItemByGameItemId("hero_brawler");
+            UIManager.Instance.ChangeState("CHARACTER_MISSIONS", "hero_brawler");
+            var screen = View<CharacterMissionViewModel>();
+            CharacterMissionItemViewModel patrol = null;
+            Assert.True(_game.RunUntil(() => (patrol = UIManager.Instance.GetComponentsInChildren<CharacterMissionItemViewModel>(false).SingleOrDefault()) != null), "no task listed");
+            Assert.False(screen.ThinView.Value);
 
-            tasks.ClaimCharacterTask(task);
-            Assert.Equal(CharacterTask.EState.Startable, task.CurrentState);
-            tasks.StartCharacterTask(task);
-
-            Assert.True(_game.RunUntil(() => task.CurrentState == CharacterTask.EState.Started));
-            Assert.Equal(slots - 1, tasks.AvailableSlotsCount);
-            Assert.Equal("hero_brawler", Actions().Single().PlayerCharacterId);
-            Assert.Contains(BraneviaNative.Scheduled, n => n.Id == (int)ELocalNotificationCategory.CharacterTaskComplete && n.Message == "The Brawler has finished a task!");
-            Assert.True(_game.RunUntil(() => task.CurrentState == CharacterTask.EState.Claimable));
-            int coins = Coins();
-            tasks.ClaimCharacterTask(task);
-            Assert.True(_game.RunUntil(() => task.CurrentState == CharacterTask.EState.Startable));
-            Assert.Equal(slots, tasks.AvailableSlotsCount);
+            patrol.CollectReward();
             Assert.Empty(Actions());
-            Assert.Equal(coins + 50, Coins());
-            Assert.Equal(coins + 50, _inventory.GetItemQuantity("coins"));
-            Assert.Contains(_game.Messages.OfType<CharacterRewardDropMessage>(), m => m.CharacterId == "hero_brawler");
+            patrol.StartMission();
+            Assert.True(screen.ThinView.Value);
+            Assert.True(_game.RunUntil(() => patrol.CanSpeedUp.Value), "the start not shown");
+            Assert.Equal("hero_brawler", Actions().Single().PlayerCharacterId);
+            Assert.Equal(slots - 1, tasks.AvailableSlotsCount);
+            Assert.Contains("CHARACTER_MISSIONS", UIManager.Instance.CurrentStates);
+            Assert.True(_game.RunUntil(() => patrol.CanCollect.Value), "the task never done");
+            int coins = Coins();
+            patrol.CollectReward();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CITY_BUILDER")), "not back to the city");
+            Assert.False(screen.ActionFeedback.Value);
+            Assert.True(_game.RunUntil(() => Coins() == coins + 50 && _inventory.GetItemQuantity("coins") == coins + 50), "no reward");
+            Assert.Empty(Actions());
+            Assert.Contains(_game.Messages.OfType<CharacterCollectPrizeMessage>(), m => m.CharacterItem.ItemId == "hero_brawler");
+            Assert.True(_game.RunUntil(() => tasks.AvailableSlotsCount == slots));
         }
 
         private static CityManager City => Object.FindObjectOfType<CityManager>();

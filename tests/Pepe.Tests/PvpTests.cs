@@ -181,7 +181,7 @@ namespace Pepe.Tests
             var call = new Call { Player = player, Server = _game.Server };
             bank.PlayerCrateSlots = new List<string>();
             var crate = (TSharedCrate)GameServer.Bank.GiveCrates(call, "crate_wood", 1);
-            GameServer.Bank.Assign(call, new TAssignSharedCrateToPlayerBankRequest { SharedCrateId = crate.Id, PlayerBankId = bank.Id, PlayerCharacterIdSet = new List<string> { "pc_hero_brawler" } });
+            GameServer.Bank.Assign(call, new TAssignSharedCrateToPlayerBankRequest { SharedCrateId = crate.Id, PlayerBankId = bank.Id, PlayerCharacterIdSet = new List<string> { "hero_brawler" } });
             return crate;
         }
 
