@@ -369,7 +369,7 @@ namespace Branevia.Pepe.Business.Gameplay.CharacterTasks
         private const string _notificationKeySuffix = "_name";
         private void ScheduleMobileNotification(CharacterTask characterTask, long serverTime)
         {
-            CharacterDataInfo character = _characterFacade.GetCharacterByGameItemId(characterTask.CharacterId);
+            CharacterDataInfo character = _characterFacade.GetCharacterByPlayerItemId(characterTask.CharacterId);
             // The remaining seconds are cast to int, and the text uses the localized key made from
             // the character's name plus "_name".
             _mobileFacade.ScheduleNotification(ELocalNotificationCategory.CharacterTaskComplete,

@@ -693,8 +693,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Inventory
                     ItemDrops = new List<PlayerItem>()
                 });
             }
-            // Task listing is keyed by the character's game item id, as the task system keys it.
-            RequestCharacterTasks(newCharacter.ItemId);
+            // Task listing is keyed by the new PlayerItemId, which is only known once the response
+            // is cached.
+            RequestCharacterTasks(newCharacter.PlayerItemId);
         }
 
         public override void RequestUpgradeBuilding(string playerItemId, string recipeId, Action inventoryFacadeResponse)
