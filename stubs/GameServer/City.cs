@@ -46,6 +46,8 @@ namespace GameServer
                 if (house == null) return;
                 house.CoordX = request.X;
                 house.CoordZ = request.Z;
+                // Placed where the client names, as a new player's house is (a house without client data is one not placed yet).
+                house.ClientData = "placed";
             });
             server.Handle<UpdatePlayerHousePosition>(call =>
             {
