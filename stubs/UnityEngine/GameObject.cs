@@ -130,11 +130,12 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) return default;
+            // As in the engine, the object that the call is made on is searched even when inactive; its children only when active.
             T own = GetComponent<T>();
             if (own != null) return own;
             foreach (Transform child in transformRef.children)
             {
+                if (!includeInactive && !child.gameObject.activeInHierarchy) continue;
                 T found = child.gameObject.GetComponentInChildren<T>(includeInactive);
                 if (found != null) return found;
             }
@@ -145,11 +146,12 @@ namespace UnityEngine
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) return null;
+            // As in the engine, the object that the call is made on is searched even when inactive; its children only when active.
             Component own = GetComponent(type);
             if (own != null) return own;
             foreach (Transform child in transformRef.children)
             {
+                if (!includeInactive && !child.gameObject.activeInHierarchy) continue;
                 Component found = child.gameObject.GetComponentInChildren(type, includeInactive);
                 if (found != null) return found;
             }
