@@ -92,6 +92,7 @@ namespace Pepe.Tests
             Assert.DoesNotContain(ServerCrates, c => c.Id == crate.PlayerItemId);
             Assert.Equal(BankSlotStatus.Available, Bank.Status);
             Assert.True(_game.RunUntil(() => manager.GetComponent<UnityEngine.Animator>().GetBool("collect")), "the rewards never dropped");
+            Assert.Equal(50, manager.GetComponentsInChildren<CrateRewardItemViewModel>(true).Single(c => c.GameItem.Value?.Id == "coins").ItemAmount.Value);
             UIManager.Instance.ChangeState("HOME");
         }
 
