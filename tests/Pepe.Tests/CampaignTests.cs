@@ -78,6 +78,8 @@ namespace Pepe.Tests
             int energy = Models.Quantity(player, "campaign_energy"), coins = Models.Quantity(player, "coins");
 
             ShowStage("Stage 1").SelectStage();
+            // The game modes screen tells the level that competitive play unlocks at, from the experience curve's rewards.
+            Assert.Equal(1, Resolve<GameItemFacade>().GetFeatureUnlockLevel(Branevia.Pepe.Core.PepePlatform.Services.GameItem.GameItemType.CompetitivePlayUnlocker));
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SET_ATTACKERS")), "no SET_ATTACKERS");
             Assert.Equal("stage_city_1", battleModes.CurrentStage.StageId);
 
