@@ -49,14 +49,6 @@ namespace Start
             scene.AnimatorState(manager, "crate_to_idle");
             scene.AnimatorState(manager, "open_crate", onExit: "AnimatorReadyToPop");
             scene.AnimatorState(manager, "collect");
-            // Its rewards drop as cards (the reward prefabs, blank art with the card's scripts) on the points of its
-            // reward grid: one a reward of the plainest data's crate.
-            scene.Set(manager.GetComponent<BankManagerPopupViewModel>(), "_rewardGrid", new[] { (RectTransform)scene.Child(manager, "RewardPoint", typeof(RectTransform)).transform });
-            foreach (string field in new[] { "_itemPrefab", "_rareItemPrefab" })
-            {
-                var card = Resources.Load<GameObject>("blank/" + manager.name + "/" + field);
-                if (card.GetComponent<CrateRewardItemViewModel>() == null) card.AddComponent<CrateRewardItemViewModel>().gameObject.AddComponent<UIRewardCard>().gameObject.AddComponent<UIRewardFollowReference>();
-            }
             // The crate popup: its bank cards and the same open. A bank card's call sends the crate off with the state
             // End of its model's animator (the plainest data's crate, bank.json's asset_crate_wood_model), whose end
             // hands it on to the bank's defenders (OnCrateMoveCompleted).
@@ -65,6 +57,17 @@ namespace Start
             scene.AnimatorState(popup, "in");
             scene.AnimatorState(popup, "open_crate", onExit: "AnimatorReadyToPop");
             scene.AnimatorState(popup, "collect");
+            // The rewards of a crate that either opens drop as cards (the reward prefabs, blank art with the card's scripts)
+            // on the points of its reward grid: one a reward of the plainest data's crate.
+            foreach (Component view in new Component[] { manager.GetComponent<BankManagerPopupViewModel>(), popup.GetComponent<CratePopupBaseViewModel>() })
+            {
+                scene.Set(view, "_rewardGrid", new[] { (RectTransform)scene.Child(view.gameObject, "RewardPoint", typeof(RectTransform)).transform });
+                foreach (string field in new[] { "_itemPrefab", "_rareItemPrefab" })
+                {
+                    var card = Resources.Load<GameObject>("blank/" + view.name + "/" + field);
+                    if (card.GetComponent<CrateRewardItemViewModel>() == null) card.AddComponent<CrateRewardItemViewModel>().gameObject.AddComponent<UIRewardCard>().gameObject.AddComponent<UIRewardFollowReference>();
+                }
+            }
             var crate = Resources.Load<GameObject>("prefabs/crates/crate_wood");
             if (crate.GetComponent<Animator>().runtimeAnimatorController == null)
             {
