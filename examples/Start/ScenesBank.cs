@@ -10,6 +10,7 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.MarvinInvasion;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Prototype;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Shop;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
+using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Bank;
 using Branevia.Pepe.Business.UI.Gacha.Rewards;
 using UnityEngine;
@@ -56,6 +57,17 @@ namespace Start
             scene.AnimatorState(popup, "in");
             scene.AnimatorState(popup, "open_crate", onExit: "AnimatorReadyToPop");
             scene.AnimatorState(popup, "collect");
+            // The rewards of a crate that either opens drop as cards (the reward prefabs, blank art with the card's scripts)
+            // on the points of its reward grid: one a reward of the plainest data's crate.
+            foreach (Component view in new Component[] { manager.GetComponent<BankManagerPopupViewModel>(), popup.GetComponent<CratePopupBaseViewModel>() })
+            {
+                scene.Set(view, "_rewardGrid", new[] { (RectTransform)scene.Child(view.gameObject, "RewardPoint", typeof(RectTransform)).transform });
+                foreach (string field in new[] { "_itemPrefab", "_rareItemPrefab" })
+                {
+                    var card = Resources.Load<GameObject>("blank/" + view.name + "/" + field);
+                    if (card.GetComponent<CrateRewardItemViewModel>() == null) card.AddComponent<CrateRewardItemViewModel>().gameObject.AddComponent<UIRewardCard>().gameObject.AddComponent<UIRewardFollowReference>();
+                }
+            }
             var crate = Resources.Load<GameObject>("prefabs/crates/crate_wood");
             if (crate.GetComponent<Animator>().runtimeAnimatorController == null)
             {
