@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.CityBuilding;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.Transition;
 using UnityEngine;
 
 namespace Start
@@ -27,13 +28,37 @@ namespace Start
             scene.Set(indicator.GetComponent<MatrixIndicator>(), "_arrows", arrows);
             edit.Indicator = indicator;
             Region(scene, city);
+            // The zoom arm at its full length (the curve's at zoom 1), where the camera's reset puts it back.
             camera.ZoomZCurve = AnimationCurve.Linear(0, -20, 1, -60);
+            camera.ZoomObject.localPosition = new Vector3(0, 0, camera.ZoomZCurve.Evaluate(1));
             scene.Root("CityInput", typeof(CityInput));
             GameObject sounds = scene.Root("CitySounds", typeof(SoundManager));
             scene.Child(sounds, "sfx_placement", typeof(AudioSource));
             scene.Child(sounds, "sfx_constructdefault", typeof(AudioSource));
             scene.Set(sounds.GetComponent<SoundManager>(), "_bgmSource", scene.Child(sounds, "Music", typeof(AudioSource)).GetComponent<AudioSource>());
             scene.Set(sounds.GetComponent<SoundManager>(), "_ambienceSoundsTransform", scene.Child(sounds, "Ambience").transform);
+        }
+
+        /// <summary>
+        /// The camera's flight between home and the city (scene_home_screen): the animator's state of each way, which
+        /// its controller's trigger starts, and whose clip's events end the flight in the way's UI state and hand the
+        /// input and the cameras over (EnableCityUI and HomeToCityFinished, EnableHomeUI and CityToHomeFinished).
+        /// </summary>
+        private static void HomeCityTransition(SceneContent scene)
+        {
+            GameObject transition = scene.Root("HomeScreenTransition", typeof(Animator), typeof(HomeScreenTransitionController));
+            scene.Serialized(transition.GetComponent<HomeScreenTransitionController>(), 0);
+            transition.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController
+            {
+                animationClips = new[] { new AnimationClip { name = "Idle" }, Flight("GoToCity", "EnableCityUI", "HomeToCityFinished"), Flight("GoToHome", "EnableHomeUI", "CityToHomeFinished") }
+            };
+        }
+
+        private static AnimationClip Flight(string state, params string[] events)
+        {
+            var clip = new AnimationClip { name = state, length = 0.5f };
+            foreach (string function in events) clip.AddEvent(new AnimationEvent { functionName = function, time = clip.length });
+            return clip;
         }
 
         /// <summary>The city's region (region_city): its manager, the grid of its building cells, and the ground that a touch's ray hits.</summary>

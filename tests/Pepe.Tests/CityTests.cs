@@ -11,6 +11,7 @@ using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Business.UI.CharacterMission;
 using Branevia.Pepe.Business.UI.CityBuilding;
+using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Core.PepePlatform.Facade;
@@ -25,9 +26,9 @@ using Xunit;
 namespace Pepe.Tests
 {
     /// <summary>
-    /// The city builder: houses bought from the shop and placed in the city, moved by dragging them (CityEdit, with what
-    /// the city's input reports), upgraded from the house tapped in the city, the player's level up, and a character's
-    /// task in its house, started and collected from its task screen.
+    /// The city builder, reached from home by its city button: houses bought from the shop and placed in the city, moved
+    /// by dragging them (CityEdit, with what the city's input reports), upgraded from the house tapped in the city, the
+    /// player's level up, and a character's task in its house, started and collected from its task screen.
     /// </summary>
     [Collection("Engine")]
     public class CityTests : IClassFixture<GameFixture>
@@ -44,7 +45,7 @@ namespace Pepe.Tests
         public void TheShopsBuildPlacedAndConfirmedInTheCity_BuysTheHouseWhereItStandsForItsCoins_AndNotWithoutThem()
         {
             int coins = _inventory.GetItemQuantity("coins"), serverCoins = Coins();
-            UIManager.Instance.ChangeState("CITY_BUILDER");
+            ToTheCity();
             ServiceFactory.Instance.Resolve<ShopFacade>().SelectShopBuildingsRegion("region_city");
             UIManager.Instance.ChangeState("SHOP_BUILDINGS");
 
@@ -75,7 +76,7 @@ namespace Pepe.Tests
         public void AHouseDraggedInTheCityAndConfirmed_KeepsItsNewPosition()
         {
             var house = (PlayerItemBuildingHouse)_inventory.GetItem("house_brawler");
-            UIManager.Instance.ChangeState("CITY_BUILDER");
+            ToTheCity();
             Assert.True(_game.RunUntil(() => City.Find("house_brawler") != null), "the house is not placed");
             Coord from = City.Find("house_brawler").Collision.Cell;
 
@@ -101,7 +102,7 @@ namespace Pepe.Tests
         {
             var house = (PlayerItemBuildingHouse)_inventory.GetItem("house_brawler");
             int serverCoins = Coins();
-            UIManager.Instance.ChangeState("CITY_BUILDER");
+            ToTheCity();
             Assert.True(_game.RunUntil(() => City.Find("house_brawler") != null), "the house is not placed");
             MessageRouter.RaiseMessage(new EventTapping { ItemId = "house_brawler" });
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_SELECTED")));
@@ -134,7 +135,7 @@ namespace Pepe.Tests
         {
             var tasks = ServiceFactory.Instance.Resolve<CharacterTaskSystem>();
             int slots = tasks.AvailableSlotsCount;
-            UIManager.Instance.ChangeState("CITY_BUILDER");
+            ToTheCity();
             // The brawler's tasks, drawn as his marker in the city asks for them (CityEventStatusItemCharacter).
             Assert.True(_game.RunUntil(() => tasks.GetCharacterTasks("hero_brawler").Count > 0));
             // The brawler tapped in the city, as its CityCharacterControl selects it and opens its tasks.
@@ -165,6 +166,25 @@ namespace Pepe.Tests
         }
 
         private static CityManager City => Object.FindObjectOfType<CityManager>();
+
+        /// <summary>
+        /// Into the city by home's city button, through the camera's flight (HOME_CITY_TRANSITION); where a test left the
+        /// player in the city, back home first by the same button.
+        /// </summary>
+        private void ToTheCity()
+        {
+            var button = View<HomeWorldButtonsViewModel>();
+            foreach (string state in new[] { "HOME", "CITY_BUILDER" })
+            {
+                if (UIManager.Instance.CurrentStates.Contains(state)) continue;
+                Assert.True(_game.RunUntil(() => button.CityBuilderReady.Value && !button.DisableHomeCityButton.Value), "the city button disabled");
+                // Tapped a moment after the screen shows, as a player does (its cameras are handed over the frame after).
+                _game.RunUntil(() => false, 0.25f);
+                button.SwitchHomeCity();
+                Assert.Contains("HOME_CITY_TRANSITION", UIManager.Instance.CurrentStates);
+                Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains(state)), "not at " + state);
+            }
+        }
 
         /// <summary>Where a point of the ground is on the screen, through the city's camera.</summary>
         private static Vector2 OnScreen(float x, float z)
