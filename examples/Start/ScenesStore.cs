@@ -1,3 +1,5 @@
+using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.Shop;
 using UnityEngine;
@@ -7,12 +9,23 @@ namespace Start
     /// <summary>The scene content of the buildings shop and of the prize wheel (its home screen slot is the hub's, ScenesBank.cs).</summary>
     public static partial class Scenes
     {
-        /// <summary>The buildings shop's list, which the screen fills as its entry's clip ends (AnimatorChangeDataDone).</summary>
+        /// <summary>
+        /// The buildings shop's list, which the screen fills as its entry's clip ends (AnimatorChangeDataDone); the city's
+        /// shop button, which opens it, and its close button, back to the city.
+        /// </summary>
         private static void ShopBuildingsUi(SceneContent scene, GameObject ui)
         {
             GameObject shop = ViewOf<ShopBuildingsViewModel>(ui);
             ListOf(scene, shop, "Buildings", typeof(ShopBuildingItemViewModel));
             scene.AnimatorState(shop, "in", onExit: "AnimatorChangeDataDone");
+            StateButton(scene, ViewOf<CityBuilderButtonsViewModel>(ui), "ShopButton", "SHOP_BUILDINGS");
+            StateButton(scene, shop, "CloseButton", "CITY_BUILDER");
+        }
+
+        /// <summary>A button of a view whose tap changes the UI to the state (the game's PepeChangeStateComponent).</summary>
+        private static void StateButton(SceneContent scene, GameObject view, string name, string state)
+        {
+            scene.Set(scene.Child(view, name, typeof(RectTransform), typeof(PepeChangeStateComponent)).GetComponent<PepeChangeStateComponent>(), "_state", state);
         }
 
         /// <summary>The gacha screen's spin button prefabs: blank art with the spin button's view model; its wheel's animator.</summary>

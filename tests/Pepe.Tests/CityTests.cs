@@ -14,6 +14,7 @@ using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.UIMessages;
+using Branevia.Pepe.Common.MVVM.Bindings.Util;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.UI.Base;
 using Frictionless;
@@ -21,14 +22,16 @@ using Pepe.Client.Services.Transport.Data.Player.Config.Account.Progression;
 using Pepe.Client.Services.Transport.Data.Player.Item.Mission.Action;
 using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.House;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Pepe.Tests
 {
     /// <summary>
-    /// The city builder, reached from home by its city button: houses bought from the shop and placed in the city, moved
-    /// by dragging them (CityEdit, with what the city's input reports), upgraded from the house tapped in the city, the
-    /// player's level up, and a character's task in its house, started and collected from its task screen.
+    /// The city builder, reached from home by its city button: houses bought from the shop that the city's shop button
+    /// opens and placed in the city, moved by dragging them (CityEdit, with what the city's input reports), upgraded from
+    /// the house tapped in the city, the player's level up, and a character's task in its house, started and collected
+    /// from its task screen.
     /// </summary>
     [Collection("Engine")]
     public class CityTests : IClassFixture<GameFixture>
@@ -47,13 +50,18 @@ namespace Pepe.Tests
             int coins = _inventory.GetItemQuantity("coins"), serverCoins = Coins();
             ToTheCity();
             ServiceFactory.Instance.Resolve<ShopFacade>().SelectShopBuildingsRegion("region_city");
-            UIManager.Instance.ChangeState("SHOP_BUILDINGS");
+            Tap("ShopButton");
 
             ShopBuildingItemViewModel sneak = null;
             Assert.True(_game.RunUntil(() => (sneak = Card("Sneak house")) != null), "the shop never listed its buildings");
             Assert.False(sneak.HasEnoughGold.Value);
             sneak.Buy();
             Assert.DoesNotContain("PLACEMENT_CONFIRMATION", UIManager.Instance.CurrentStates);
+            // Closed, back to the city, and opened again by the city's shop button.
+            Tap("CloseButton");
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CITY_BUILDER")), "the shop not closed");
+            Tap("ShopButton");
+            Assert.True(_game.RunUntil(() => Card("Guard house") != null), "the shop not opened again");
             Card("Guard house").Buy();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PLACEMENT_CONFIRMATION")), "no placement");
             Assert.True(View<PlacementConfirmationViewModel>().HasValidPosition.Value);
@@ -184,6 +192,13 @@ namespace Pepe.Tests
                 Assert.Contains("HOME_CITY_TRANSITION", UIManager.Instance.CurrentStates);
                 Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains(state)), "not at " + state);
             }
+        }
+
+        /// <summary>A tap on a button of the screens shown (a state's button), once the spam blocker lets a next tap through.</summary>
+        private void Tap(string button)
+        {
+            _game.RunUntil(() => !SpamBlocker.IsBlocking);
+            UIManager.Instance.GetComponentsInChildren<PepeChangeStateComponent>(false).Single(b => b.name == button).OnPointerClick(new PointerEventData(EventSystem.current));
         }
 
         /// <summary>Where a point of the ground is on the screen, through the city's camera.</summary>
