@@ -134,10 +134,11 @@ namespace UnityEngine
 
         /// <summary>A prefab that the code looks into: a blank object with just the components and the blank children that
         /// its file names ("m_Components": full type names, or objects of the type's name as "m_Script" and the values of
-        /// its serialized fields; "m_Children": names).</summary>
-        static Object Prefab(string file, string name)
+        /// its serialized fields; "m_Children": names, or objects of the child's name as "m_Name" and its own components and children).</summary>
+        static Object Prefab(string file, string name) => Prefab(JObject.Parse(File.ReadAllText(file)), name, file);
+
+        static GameObject Prefab(JObject json, string name, string file)
         {
-            JObject json = JObject.Parse(File.ReadAllText(file));
             GameObject prefab = GameObject.CreateAsset(name);
             foreach (JToken component in (JArray)json["m_Components"] ?? new JArray())
             {
@@ -147,7 +148,8 @@ namespace UnityEngine
                 Component added = prefab.AddComponent(type ?? throw new TypeLoadException("no component type " + typeName + " for the prefab " + file));
                 if (component is JObject) JsonUtility.FromJsonOverwrite(component.ToString(), added);
             }
-            foreach (JToken child in (JArray)json["m_Children"] ?? new JArray()) GameObject.CreateAsset((string)child).transform.SetParent(prefab.transform, false);
+            foreach (JToken child in (JArray)json["m_Children"] ?? new JArray())
+                (child is JObject own ? Prefab(own, (string)own["m_Name"], file) : GameObject.CreateAsset((string)child)).transform.SetParent(prefab.transform, false);
             return prefab;
         }
 
