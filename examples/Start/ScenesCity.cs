@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.CityBuilding;
+using Branevia.Pepe.Business.Gameplay.CityBuilding.Characters;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Transition;
 using UnityEngine;
 
@@ -14,8 +15,9 @@ namespace Start
         /// <summary>
         /// CityEdit beside the city's CityManager (it requires it), with its placement grid indicator (the four arrows
         /// that it places around a building's footprint); the city's region below it, which CityManager finds there
-        /// until the region's own scene reports in (the grid's orientation is there when CityEdit starts); the camera
-        /// behind and above the pan pivot, looking down at the city; the city's touch input (taps, drags); the city's
+        /// until the region's own scene reports in (the grid's orientation is there when CityEdit starts); the player's
+        /// characters, which CityCharactersManager spawns once the region reports in; the camera behind and above the
+        /// pan pivot, looking down at the city; the city's touch input (taps, drags); the city's
         /// sounds, each an AudioSource named as the code asks for it (the placement's and the construction's), with
         /// the music and the ambience.
         /// </summary>
@@ -28,6 +30,10 @@ namespace Start
             scene.Set(indicator.GetComponent<MatrixIndicator>(), "_arrows", arrows);
             edit.Indicator = indicator;
             Region(scene, city);
+            // The player's characters, which the city spawns in its region once that reports in, below their root.
+            var characters = city.AddComponent<CityCharactersManager>();
+            scene.Set(characters, "_spawnedCharacterRoot", scene.Child(city, "Characters").transform);
+            scene.Set(characters, "_tutorialSpawnPoints", new TutorialSpawnPoint[0]);
             // The zoom arm at its full length (the curve's at zoom 1), where the camera's reset puts it back.
             camera.ZoomZCurve = AnimationCurve.Linear(0, -20, 1, -60);
             camera.ZoomObject.localPosition = new Vector3(0, 0, camera.ZoomZCurve.Evaluate(1));
@@ -61,7 +67,10 @@ namespace Start
             return clip;
         }
 
-        /// <summary>The city's region (region_city): its manager, the grid of its building cells, and the ground that a touch's ray hits.</summary>
+        /// <summary>
+        /// The city's region (region_city): its manager, the grid of its building cells, the ground that a touch's ray
+        /// hits, and the points where its characters spawn (the default one and one in the open beside the bank).
+        /// </summary>
         private static void Region(SceneContent scene, GameObject parent)
         {
             GameObject region = scene.Child(parent, "Region", typeof(MeshFilter), typeof(MeshRenderer), typeof(RegionManager));
@@ -75,6 +84,10 @@ namespace Start
             ground.layer = LayerMask.NameToLayer("Ground");
             ground.GetComponent<BoxCollider>().size = new Vector3(2 * CityRegionSize, 1, 2 * CityRegionSize);
             ground.GetComponent<BoxCollider>().center = new Vector3(0, -0.5f, 0);
+            GameObject spawnPoints = scene.Child(region, "SpawnPoints");
+            scene.Child(spawnPoints, "default");
+            scene.Child(spawnPoints, "Spawn").transform.position = new Vector3(-10, 0, -10);
+            region.GetComponent<RegionManager>().SpawnPointRoot = spawnPoints.transform;
         }
     }
 }

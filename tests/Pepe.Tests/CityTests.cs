@@ -3,6 +3,7 @@ using System.Linq;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.CityBuilding;
+using Branevia.Pepe.Business.Gameplay.CityBuilding.Characters;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Events;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Entities;
 using Branevia.Pepe.Business.Gameplay.Inventory;
@@ -31,7 +32,7 @@ namespace Pepe.Tests
     /// The city builder, reached from home by its city button: houses bought from the shop that the city's shop button
     /// opens and placed in the city, moved by dragging them (CityEdit, with what the city's input reports), upgraded from
     /// the house tapped in the city, the player's level up, and a character's task in its house, started and collected
-    /// from its task screen.
+    /// from the task screen that a tap on the character opens.
     /// </summary>
     [Collection("Engine")]
     public class CityTests : IClassFixture<GameFixture>
@@ -146,9 +147,12 @@ namespace Pepe.Tests
             ToTheCity();
             // The brawler's tasks, drawn as his marker in the city asks for them (CityEventStatusItemCharacter).
             Assert.True(_game.RunUntil(() => tasks.GetCharacterTasks("hero_brawler").Count > 0));
-            // The brawler tapped in the city, as its CityCharacterControl selects it and opens its tasks.
-            ServiceFactory.Instance.Resolve<CityFacade>().SelectCityItemByGameItemId("hero_brawler");
-            UIManager.Instance.ChangeState("CHARACTER_MISSIONS", "hero_brawler");
+            // The brawler tapped where he stands in the city: his CityCharacterControl selects him and opens his tasks.
+            CityCharacterControl brawler = null;
+            Assert.True(_game.RunUntil(() => (brawler = Character("hero_brawler")) != null), "the brawler not in the city");
+            TapOnScreen(brawler.GetComponent<BoxCollider>().bounds.center);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CHARACTER_MISSIONS")), "his tasks not opened");
+            Assert.Equal("hero_brawler", ServiceFactory.Instance.Resolve<CityFacade>().GetSelectedItem().GameItem.Id);
             var screen = View<CharacterMissionViewModel>();
             CharacterMissionItemViewModel patrol = null;
             Assert.True(_game.RunUntil(() => (patrol = UIManager.Instance.GetComponentsInChildren<CharacterMissionItemViewModel>(false).SingleOrDefault()) != null), "no task listed");
@@ -199,6 +203,20 @@ namespace Pepe.Tests
         {
             _game.RunUntil(() => !SpamBlocker.IsBlocking);
             UIManager.Instance.GetComponentsInChildren<PepeChangeStateComponent>(false).Single(b => b.name == button).OnPointerClick(new PointerEventData(EventSystem.current));
+        }
+
+        /// <summary>A tap on the city where a point of it is on the screen, as the city's input reports it.</summary>
+        private void TapOnScreen(Vector3 point)
+        {
+            _game.RunUntil(() => !SpamBlocker.IsBlocking);
+            Vector3 screen = TouchCamera.TouchCameraInst.TargetCamera.WorldToScreenPoint(point);
+            MessageRouter.RaiseMessage(new EventTapping { ScreenCoord = new Vector2(screen.x, screen.y) });
+        }
+
+        /// <summary>The player's character that the city spawned, by its game item id.</summary>
+        private static CityCharacterControl Character(string id)
+        {
+            return City.GetComponentsInChildren<CityCharacterControl>().SingleOrDefault(c => c.CharacterPlayerItem?.ItemId == id);
         }
 
         /// <summary>Where a point of the ground is on the screen, through the city's camera.</summary>
