@@ -3,7 +3,11 @@ using Branevia.Messaging;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.PlayerProfile;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
+using Branevia.Pepe.Business.UI.Notifications;
+using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 using Branevia.UI.Base;
+using GameServer;
+using Pepe.Client.Services.Service.Title;
 using Xunit;
 
 namespace Pepe.Tests
@@ -58,15 +62,26 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void ATitleThePlayerHoldsBecomesTheActiveOneShownOnTheProfile()
+        public void ATitleThePlayerHoldsBecomesTheActiveOneShownOnTheProfileAndAChangeTheServerFailsShowsError()
         {
             View<UIViewModel>().OnPlayerNamePressed();
             var profile = View<PlayerProfileViewModel>();
             Assert.True(_game.RunUntil(() => profile.ActivatorElements.Value == 1), "profile not loaded");
             Assert.True(profile.CanEditTitle.Value);
 
+            // A change that the server answers with a plain HTTP 500: the ERROR popup, an unexpected client error, no title.
+            _game.Server.Handle<ChangeActivePlayerTitle>(call => throw new ServiceError(500, "failed on purpose"));
             profile.OnEditTitlePressed();
             var titles = View<PlayerTitlesViewModel>();
+            MessageRouter.RaiseMessage(new ChangePlayerTitleMessage("title_rookie"));
+            titles.OnConfirmButtonPressed();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR: " + string.Join(",", UIManager.Instance.CurrentStates));
+            Assert.Equal((int)EClientErrorType.UnexpectedError, View<ErrorNotificationViewModel>().ErrorCode.Value);
+            Assert.Null(_game.Player.ActiveTitle);
+            GameServer.Profile.Register(_game.Server);
+            UIManager.Instance.DisableLayer(UILayerConstants.LAYER_SEVEN);
+
+            profile.OnEditTitlePressed();
             Assert.Equal(new[] { "title_rookie" }, titles.Items.Value.Select(t => t.Id));
             MessageRouter.RaiseMessage(new ChangePlayerTitleMessage("title_rookie"));
             titles.OnConfirmButtonPressed();
