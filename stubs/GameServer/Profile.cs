@@ -56,8 +56,9 @@ namespace GameServer
             server.Handle<ChangePlayerName>(call =>
             {
                 string name = call.Get<TPlayerNameChangeRequest>().PlayerName;
-                if (Valid(name)) call.Player.Name = name;
-                return new TPlayerNameChangeResponse { Success = Valid(name) };
+                if (!Valid(name)) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "name refused: " + name);
+                call.Player.Name = name;
+                return new TPlayerNameChangeResponse { Success = true };
             });
             server.Handle<GameNameConfig>(call => names);
             server.Handle<GetPlayerNameStatus>(call =>

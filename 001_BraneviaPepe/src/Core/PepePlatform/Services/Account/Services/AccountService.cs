@@ -239,7 +239,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Account.Services
                 },
                 p =>
                 {
-                    callback(p.Success);
+                    callback(true);
                 },
                 p =>
                 {
