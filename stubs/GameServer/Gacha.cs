@@ -42,7 +42,9 @@ namespace GameServer
                 Models.Give(call, drop.ItemId, amount);
                 var drops = new List<TItemDrop> { new TItemDrop { ItemId = drop.ItemId, Amount = amount, IsSpecial = drop.IsSpecial } };
                 drops.AddRange(processed.ItemDrops);
-                return new TOpenGachaRecipeResponse { ItemDrops = drops, WedgeIndex = wedge };
+                // The player items (and shared crates) that the spin changed, by id, where the client looks for the crate it dropped.
+                List<string> changed = new object[] { call.Modified, call.ModifiedShared }.Where(m => m != null).SelectMany(Models.PlayerItems).Select(Models.Id).ToList();
+                return new TOpenGachaRecipeResponse { ItemDrops = drops, WedgeIndex = wedge, ModifiedPlayerItemIds = changed };
             });
 
             // What a wheel's reward can give: the items of its jackpot wedges apart from the others.

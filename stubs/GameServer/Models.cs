@@ -44,8 +44,8 @@ namespace GameServer
             return GameItems(content).OfType<T>().FirstOrDefault(i => Id(i) == id);
         }
 
-        /// <summary>Every player item of the models, of every kind.</summary>
-        public static IEnumerable<object> PlayerItems(TListPlayerModelsResponse models)
+        /// <summary>Every player item of the models (or shared models), of every kind.</summary>
+        public static IEnumerable<object> PlayerItems(object models)
         {
             return Items(models);
         }

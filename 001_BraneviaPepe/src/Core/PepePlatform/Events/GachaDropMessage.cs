@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 
 // ReSharper disable once CheckNamespace
@@ -36,6 +37,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Events
         public int Amount;
 
         public bool IsSpecialDrop;
+
+        /// <summary>The player items that the drop's answer changed, by player item id.</summary>
+        public List<string> ModifiedPlayerItemIds;
 
         public uint UniqueDropMessageId { get; private set; }
     }

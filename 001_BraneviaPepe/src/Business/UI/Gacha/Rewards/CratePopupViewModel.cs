@@ -276,7 +276,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
             } else if (_gachaFacade.LatestDrop != null && _gachaFacade.LatestDrop.ItemType == GameItemType.Crate) {
                 DebugLog.Message("from get latest gacha drop ", ELogCategory.Gacha);
                 PlayerItem crateItem = _inventory.GetItemsByType (EPlayerItemType.Crate)
-                    .FirstOrDefault (i => i.ItemId == _gachaFacade.LatestDrop.ItemId);
+                    .FirstOrDefault (i => _gachaFacade.LatestDrop.ModifiedPlayerItemIds.Contains (i.PlayerItemId));
                 if (crateItem != null) {
                     _currentCrate = _crateFacade.RegisterNewCrate (crateItem as PlayerItemCrate);
                 }

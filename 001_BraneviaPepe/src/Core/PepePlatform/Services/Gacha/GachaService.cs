@@ -94,7 +94,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Gacha
                         Index = openGachaRecipeResponse.ServiceResponse.WedgeIndex,
                         ItemId = drop.ItemId,
                         Amount = drop.Amount,
-                        IsSpecialDrop = drop.IsSpecial
+                        IsSpecialDrop = drop.IsSpecial,
+                        ModifiedPlayerItemIds = openGachaRecipeResponse.ServiceResponse.ModifiedPlayerItemIds
                     });
                 }
             }

@@ -15,5 +15,7 @@ namespace Pepe.Client.Services.Transport.Recipe.Gacha
     {
         [ThriftField(1)] public List<TItemDrop> ItemDrops { get; set; }
         [ThriftField(2)] public int WedgeIndex { get; set; }
+        /// <summary>The ids of the player items (and shared crates) that the spin changed.</summary>
+        [ThriftField(3)] public List<string> ModifiedPlayerItemIds { get; set; }
     }
 }
