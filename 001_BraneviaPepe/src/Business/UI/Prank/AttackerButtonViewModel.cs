@@ -4,17 +4,18 @@ using Branevia.Pepe.Business.UI.Bank;
 namespace Branevia.Pepe.Business.UI.Prank
 {
     /// <summary>
-    /// Slot button for one attacker of the set-attackers screen; null data empties the slot.
+    /// Slot button for one attacker of the set-attackers screen; data that is no character (null, or a UI state's data) empties the slot.
     /// </summary>
     public class AttackerButtonViewModel : CharacterButtonViewModel
     {
         public override void SetData(object data)
         {
-            if (!SetCharacterButtonData(data))
+            var charRaidAttribs = data as BaseTownRaidCharAttribs;
+            if (!SetCharacterButtonData(charRaidAttribs))
             {
                 return;
             }
-            InitializeBindingsWithCharRaidAttribs(data as BaseTownRaidCharAttribs);
+            InitializeBindingsWithCharRaidAttribs(charRaidAttribs);
         }
     }
 }
