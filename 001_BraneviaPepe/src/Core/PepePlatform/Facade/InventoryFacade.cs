@@ -1015,5 +1015,14 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
 		{
 			return _inventory.GetGameItemOverrides();
 		}
+
+		/// <summary>
+		/// The ids of the actions available to the player: those drawn for its characters, which the inventory holds as
+		/// the actions' game item overrides.
+		/// </summary>
+		public List<string> GetAvailableActions()
+		{
+			return _inventory.GetGameItemOverrides().Where(o => o.Value is GIAction).Select(o => o.Key).ToList();
+		}
 	}
 }

@@ -98,7 +98,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
             
             // Only actions both unlocked in the inventory and listing this character as a worker
             // are offered.
-            var availableActions = _inventory.GetGameItemOverrides().Keys.ToList();
+            var availableActions = _inventory.GetAvailableActions();
             var actionList = _gameItem.GetGameItemsByType(GameItemType.Action).Cast<GIAction>().Where(
                 i => availableActions.Exists
 
