@@ -1,4 +1,5 @@
 using System.Linq;
+using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
@@ -11,47 +12,50 @@ using Branevia.Pepe.Core.PepePlatform.Services.ResourceSearch;
 using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
+using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Resource.QualifiedResource.CharacterPiece;
 using Xunit;
 
 namespace Pepe.Tests
 {
-    /// <summary>The game of a new player who holds the guard's pieces that its unlock takes.</summary>
-    public class GuardPiecesFixture : GameFixture
+    /// <summary>The game of a new player who holds the sneak's pieces that its unlock takes.</summary>
+    public class SneakPiecesFixture : GameFixture
     {
-        public GuardPiecesFixture() : base(player => player.Models.PlayerCharacterPieceListResponse.PlayerCharacterPieceList.Single(p => p.ItemId == "piece_hero_guard").Quantity = 10)
+        public SneakPiecesFixture() : base(player => Models.Set(Models.Add(player, typeof(TPlayerCharacterPiece), "piece_hero_sneak"), "Quantity", 10))
         {
         }
     }
 
     /// <summary>A locked character unlocked from its stats screen, and the unlocked character's screen.</summary>
     [Collection("Engine")]
-    public class CharacterUnlockTests : IClassFixture<GuardPiecesFixture>
+    public class CharacterUnlockTests : IClassFixture<SneakPiecesFixture>
     {
-        private readonly GuardPiecesFixture _game;
+        private readonly SneakPiecesFixture _game;
 
-        public CharacterUnlockTests(GuardPiecesFixture game)
+        public CharacterUnlockTests(SneakPiecesFixture game)
         {
             _game = game;
         }
 
         [Fact]
-        public void UpgradeQualityOnTheStatsFooterOfALockedCharacterWithItsPiecesUnlocksItAndThePrizeFooterFillsThePiecesBarAndShowsItUnlocked()
+        public void UpgradeQualityOnTheStatsFooterOfALockedCharacterWithItsPiecesUnlocksItAndThePrizeFooterFillsThePiecesBarAndShowsItUnlocked_ItsTasksDrawn()
         {
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
-            CharacterStatsFooterViewModel footer = CharacterTests.ShowStats(_game, "hero_guard");
+            CharacterStatsFooterViewModel footer = CharacterTests.ShowStats(_game, "hero_sneak");
             Assert.False(footer.IsUnlocked.Value);
             Assert.True(footer.HasEnoughCharacterPieces.Value);
 
             footer.UpgradeQuality();
             Assert.Contains("PRIZE_CHARACTER", UIManager.Instance.CurrentStates);
             var prize = UnityEngine.Object.FindObjectOfType<PrizeCharacterFooterViewModel>();
-            Assert.True(_game.RunUntil(() => prize.Unlocked.Value && inventory.GetItem("hero_guard") != null), "the character is not shown unlocked");
+            Assert.True(_game.RunUntil(() => prize.Unlocked.Value && inventory.GetItem("hero_sneak") != null), "the character is not shown unlocked");
             Assert.Equal("10/10", prize.TicketProgress.Value);
             Assert.Equal(1f, prize.Progress.Value);
             Assert.Equal(1, prize.Level.Value);
-            Assert.Contains(_game.Player.Models.PlayerCharacterListResponse.PlayerCharacterList, c => c.ItemId == "hero_guard");
-            Assert.Equal(0, Models.Quantity(_game.Player, "piece_hero_guard"));
-            Assert.Equal(0, inventory.GetItemQuantity("piece_hero_guard"));
+            Assert.Contains(_game.Player.Models.PlayerCharacterListResponse.PlayerCharacterList, c => c.ItemId == "hero_sneak");
+            Assert.Equal(0, Models.Quantity(_game.Player, "piece_hero_sneak"));
+            Assert.Equal(0, inventory.GetItemQuantity("piece_hero_sneak"));
+            // The new character's tasks, which the game asks the server for as it comes (its drawn actions).
+            Assert.True(_game.RunUntil(() => ServiceFactory.Instance.Resolve<CharacterTaskSystem>().GetCharacterTasks("hero_sneak").Count > 0), "no task drawn");
 
             var ok = UnityEngine.Object.FindObjectOfType<PrizeCharacterOkViewModel>();
             Assert.True(ok.OkButtonEnabled.Value);
