@@ -13,10 +13,13 @@ using Branevia.Pepe.Business.UI.CharacterMission;
 using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.UIMessages;
+using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.UI.Base;
 using Frictionless;
+using GameServer;
 using Pepe.Client.Services.Transport.Data.Player.Config.Account.Progression;
+using Pepe.Client.Services.Transport.Data.Player.Item.Character;
 using Pepe.Client.Services.Transport.Data.Player.Item.Mission.Action;
 using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.House;
 using UnityEngine;
@@ -24,6 +27,50 @@ using Xunit;
 
 namespace Pepe.Tests
 {
+    /// <summary>The game of a new player whose guard is unlocked in its house beside the brawler's; the sneak is locked.</summary>
+    public class GuardAtHomeFixture : GameFixture
+    {
+        public GuardAtHomeFixture() : base(player =>
+        {
+            Models.Set(Models.Add(player, typeof(TPlayerCharacter), "hero_guard"), "Quantity", 1);
+            var house = (TPlayerHouse)Models.Add(player, typeof(TPlayerHouse), "house_guard");
+            house.Quantity = house.Level = 1;
+            house.CoordX = 40;
+            house.CoordZ = 20;
+            house.ClientData = "placed";
+        })
+        {
+        }
+    }
+
+    /// <summary>The tasks of two characters in their houses, in the task slots at once, while a character is locked.</summary>
+    [Collection("Engine")]
+    public class CityTaskSlotsTests : IClassFixture<GuardAtHomeFixture>
+    {
+        private readonly GuardAtHomeFixture _game;
+
+        public CityTaskSlotsTests(GuardAtHomeFixture game)
+        {
+            _game = game;
+        }
+
+        [Fact]
+        public void TheTaskScreensStartOfTheGuardsTask_WhileTheBrawlersIsDoneInItsSlot_ShowsItStarted()
+        {
+            CharacterMissionItemViewModel patrol = CityTests.ShowTask(_game, "hero_brawler");
+            patrol.StartMission();
+            Assert.True(_game.RunUntil(() => patrol.CanCollect.Value), "the brawler's task never done");
+            var slots = ServiceFactory.Instance.Resolve<CharacterTaskSystem>().TaskSlots;
+            Assert.True(_game.RunUntil(() => slots.Any(slot => slot.CurrentState == CharacterTaskSlot.EStates.Complete)), "its slot not complete");
+
+            CharacterMissionItemViewModel watch = CityTests.ShowTask(_game, "hero_guard");
+            int started = _game.Messages.Count;
+            watch.StartMission();
+            Assert.True(_game.RunUntil(() => _game.Messages.Skip(started).OfType<MissionStartActionEvent>().Any() && watch.CanSpeedUp.Value), "the start not shown");
+            Assert.Contains(_game.Player.Models.PlayerActionListResponse.PlayerActionList, a => a.PlayerCharacterId == "hero_guard");
+        }
+    }
+
     /// <summary>
     /// The city builder: houses bought from the shop and placed in the city, moved by dragging them (CityEdit, with what
     /// the city's input reports), upgraded from the house tapped in the city, the player's level up, and a character's
@@ -134,15 +181,8 @@ namespace Pepe.Tests
         {
             var tasks = ServiceFactory.Instance.Resolve<CharacterTaskSystem>();
             int slots = tasks.AvailableSlotsCount;
-            UIManager.Instance.ChangeState("CITY_BUILDER");
-            // The brawler's tasks, drawn as his marker in the city asks for them (CityEventStatusItemCharacter).
-            Assert.True(_game.RunUntil(() => tasks.GetCharacterTasks("hero_brawler").Count > 0));
-            // The brawler tapped in the city, as its CityCharacterControl selects it and opens its tasks.
-            ServiceFactory.Instance.Resolve<CityFacade>().SelectCityItemByGameItemId("hero_brawler");
-            UIManager.Instance.ChangeState("CHARACTER_MISSIONS", "hero_brawler");
+            CharacterMissionItemViewModel patrol = ShowTask(_game, "hero_brawler");
             var screen = View<CharacterMissionViewModel>();
-            CharacterMissionItemViewModel patrol = null;
-            Assert.True(_game.RunUntil(() => (patrol = UIManager.Instance.GetComponentsInChildren<CharacterMissionItemViewModel>(false).SingleOrDefault()) != null), "no task listed");
             Assert.False(screen.ThinView.Value);
 
             patrol.CollectReward();
@@ -162,6 +202,21 @@ namespace Pepe.Tests
             Assert.Empty(Actions());
             Assert.Contains(_game.Messages.OfType<CharacterCollectPrizeMessage>(), m => m.CharacterItem.ItemId == "hero_brawler");
             Assert.True(_game.RunUntil(() => tasks.AvailableSlotsCount == slots));
+        }
+
+        /// <summary>The one task of the character listed on its task screen, as a tap on the character in the city opens it.</summary>
+        internal static CharacterMissionItemViewModel ShowTask(GameFixture game, string character)
+        {
+            var tasks = ServiceFactory.Instance.Resolve<CharacterTaskSystem>();
+            UIManager.Instance.ChangeState("CITY_BUILDER");
+            // The character's tasks, drawn as its marker in the city asks for them (CityEventStatusItemCharacter).
+            Assert.True(game.RunUntil(() => tasks.GetCharacterTasks(character).Count > 0));
+            // The character tapped in the city, as its CityCharacterControl selects it and opens its tasks.
+            ServiceFactory.Instance.Resolve<CityFacade>().SelectCityItemByGameItemId(character);
+            UIManager.Instance.ChangeState("CHARACTER_MISSIONS", character);
+            CharacterMissionItemViewModel task = null;
+            Assert.True(game.RunUntil(() => (task = UIManager.Instance.GetComponentsInChildren<CharacterMissionItemViewModel>(false).SingleOrDefault()) != null), "no task listed");
+            return task;
         }
 
         private static CityManager City => Object.FindObjectOfType<CityManager>();

@@ -5,7 +5,8 @@ namespace Branevia.Pepe.Business.Manager.NotificationBadge
 
     /// <summary>
     /// Badge for a character whose task is complete and waiting to be claimed: 1 when one of the
-    /// task slots holds this character's task in the Complete state, otherwise 0.
+    /// task slots holds this character's task in the Complete state, otherwise 0 (always 0 for a character that can have
+    /// no task: locked, or without its house).
     /// </summary>
     public class ReadyToClaimTaskNotificationBadgeNode : TaskNotificationBadgeNode
     {
@@ -16,6 +17,10 @@ namespace Branevia.Pepe.Business.Manager.NotificationBadge
         protected override void UpdateNotificationValue()
         {
             _notificationValue = 0;
+            if (!CanHaveTask())
+            {
+                return;
+            }
 
             foreach (CharacterTaskSlot characterTaskSlot in _characterTaskSystem.TaskSlots)
             {
