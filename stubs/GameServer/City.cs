@@ -26,7 +26,8 @@ namespace GameServer
     /// recipe's starting level to its target level. Account experience given adds to the player's account
     /// progression, and the level-up recipe spends the level's need of it for the next level. A character works the
     /// actions that name it among their workers: a started action is the player's (one at a time per action, its id
-    /// the action's) until it is claimed, once its time is over, or claimed at once for the instant recipe's cost.
+    /// the action's) until it is claimed, once its time is over, or claimed at once for the instant recipe's cost, scaled to
+    /// the share of its time left.
     /// </summary>
     public static class City
     {
@@ -123,6 +124,15 @@ namespace GameServer
             });
             Recipes.Effect<TClaimActionRecipe>((call, recipe, playerAction) => Claim(call, playerAction, true));
             Recipes.Effect<TInstantClaimActionRecipe>((call, recipe, playerAction) => Claim(call, playerAction, false));
+            // A task finished now costs the share of its time that is left, rounded up, as the task screen prices it
+            // (PlayerAction.SpeedUpGem): 10 gems with 1.8 of 2 seconds left take 9.
+            Recipes.Cost<TInstantClaimActionRecipe>((call, playerAction, amount) =>
+            {
+                var action = playerAction as TPlayerAction;
+                long duration = action == null ? 0 : action.CompleteMillis - action.StartMillis;
+                if (duration <= 0) return action == null ? amount : 0;
+                return (int)Math.Ceiling(amount * (double)Math.Max(action.CompleteMillis - call.Server.State.Now(), 0) / duration);
+            });
         }
 
         /// <summary>Ends the player's action (its reward is the claim recipe's); a normal claim only once its time is over.</summary>

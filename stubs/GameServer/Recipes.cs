@@ -37,11 +37,18 @@ namespace GameServer
     public static class Recipes
     {
         private static readonly Dictionary<Type, Delegate> Effects = new Dictionary<Type, Delegate>();
+        private static readonly Dictionary<Type, Func<Call, object, int, int>> Costs = new Dictionary<Type, Func<Call, object, int, int>>();
 
         /// <summary>What the recipe kind does to the item it is processed on (a player item, or null when the request names a game item).</summary>
         public static void Effect<TRecipe>(Action<Call, TRecipe, object> effect) where TRecipe : class
         {
             Effects[typeof(TRecipe)] = effect;
+        }
+
+        /// <summary>What the recipe kind takes of an ingredient's amount for the item it is processed on, where not the whole amount.</summary>
+        public static void Cost<TRecipe>(Func<Call, object, int, int> cost) where TRecipe : class
+        {
+            Costs[typeof(TRecipe)] = cost;
         }
 
         public static void Register(Server server)
@@ -103,9 +110,9 @@ namespace GameServer
 
         /// <summary>
         /// Processes the recipe on the target (a player item id or a game item id; null for none): the recipe must
-        /// exist and apply to the target's game item; every ingredient must be there before any is taken (too few is
-        /// the client's "ingredient missing"); then the kind's effect, then the reward. Answers the drops and the ids
-        /// of the changed player items, which go back with the answer.
+        /// exist and apply to the target's game item; every ingredient (its amount as the kind's cost makes it) must be
+        /// there before any is taken (too few is the client's "ingredient missing"); then the kind's effect, then the
+        /// reward. Answers the drops and the ids of the changed player items, which go back with the answer.
         /// </summary>
         public static TProcessRecipeResponse Process<TRecipe>(Call call, string recipeId, string target) where TRecipe : class
         {
@@ -122,7 +129,9 @@ namespace GameServer
             List<TRecipeIngredient> ingredients = Models.Get<List<TRecipeIngredient>>(recipe, "Ingredients") ?? new List<TRecipeIngredient>();
             // An ingredient that names no item is the pieces of the character the recipe is processed on.
             string pieces = Models.GameItems(call.Server.Content).OfType<TCharacterPiece>().Where(p => p.CharacterId == itemId).Select(Models.Id).FirstOrDefault();
-            ingredients = ingredients.Select(i => new TRecipeIngredient { ItemId = i.ItemId ?? pieces, Amount = i.Amount }).ToList();
+            Func<Call, object, int, int> cost;
+            Costs.TryGetValue(typeof(TRecipe), out cost);
+            ingredients = ingredients.Select(i => new TRecipeIngredient { ItemId = i.ItemId ?? pieces, Amount = cost == null ? i.Amount : cost(call, playerItem, i.Amount) }).ToList();
             foreach (TRecipeIngredient ingredient in ingredients)
             {
                 if (Models.Quantity(call.Player, ingredient.ItemId) < ingredient.Amount)

@@ -204,6 +204,21 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => tasks.AvailableSlotsCount == slots));
         }
 
+        [Fact]
+        public void TheTaskScreensSpeedUpOfTheBrawlersStartedTask_ClaimsItAtOnceForTheGemsItShows_ItsShareOfTheTimeLeft()
+        {
+            CharacterMissionItemViewModel patrol = ShowTask(_game, "hero_brawler");
+            patrol.StartMission();
+            Assert.True(_game.RunUntil(() => patrol.CanSpeedUp.Value && patrol.SpeedUpGems.Value < 10), "the start not shown");
+            int gems = Models.Quantity(_game.Player, "gems"), coins = Coins(), price = patrol.SpeedUpGems.Value;
+
+            patrol.SpeedUpMission();
+            Assert.True(_game.RunUntil(() => Actions().Count == 0 && Coins() == coins + 50), "not claimed");
+            // The server's price is the screen's rule at the server's time, a moment later: one gem less at most.
+            Assert.InRange(gems - Models.Quantity(_game.Player, "gems"), price - 1, price);
+            Assert.True(_game.RunUntil(() => _inventory.Currency.Gem == Models.Quantity(_game.Player, "gems")));
+        }
+
         /// <summary>The one task of the character listed on its task screen, as a tap on the character in the city opens it.</summary>
         internal static CharacterMissionItemViewModel ShowTask(GameFixture game, string character)
         {
