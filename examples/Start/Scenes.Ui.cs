@@ -210,6 +210,8 @@ namespace Start
             scene.AnimatorState(ViewOf<CharacterManualClaimViewModel>(ui), "in", onEnter: "OnEnterView");
             // The unlocked character's screen: once its footer has come in, the pieces' bar fills and the character shows unlocked (FooterInDone).
             scene.AnimatorState(ViewOf<PrizeCharacterFooterViewModel>(ui), "in", onExit: "FooterInDone");
+            // The character stats screen's potions, each allocated to the level up by a tap on its row (AllocateOne).
+            ListOf(scene, ViewOf<CharacterStatsAttributesViewModel>(ui), "AvailableXpPotions", typeof(CharacterStatsXpPotionViewModel));
             // The characters' task screen: the character's tasks in its scroll view, and the states that its bound bools
             // enter: the action points' feedback, whose end leaves a collect or a speed-up for the city and shows a start
             // (EndedActionPointsAnimation), and the thin view, whose start scrolls to the task tapped (PopupThinEnter).

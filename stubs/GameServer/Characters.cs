@@ -31,7 +31,21 @@ namespace GameServer
 
             // The recipes name the character by its game item id; the recipe processor has taken their ingredients.
             Recipes.Effect<TUpgradeCharacterQualityRecipe>((call, recipe, target) => Character(call, target).Quality = recipe.TargetQuality);
-            Recipes.Effect<TUpgradeCharacterLevelRecipe>((call, recipe, target) => Character(call, target).Level++);
+            // The level up that the client asks for once a character's experience reaches its level's need: the levels
+            // that the experience covers, each spending its need, up to the level cap.
+            Recipes.Effect<TUpgradeCharacterLevelRecipe>((call, recipe, target) =>
+            {
+                TPlayerCharacter character = Character(call, target);
+                var curve = Models.GameItem<TRewardedLevelCurve>(content, Models.GameItem<TCharacter>(content, character.ItemId).ExperienceReference);
+                int level = character.Level;
+                while (character.Level < LevelCap(call) && character.CurrentLevelExperience >= curve.RewardedLevelCurveEntries[(short)character.Level].Value)
+                {
+                    character.CurrentLevelExperience -= curve.RewardedLevelCurveEntries[(short)character.Level].Value;
+                    character.Level++;
+                }
+
+                if (character.Level == level) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, character.ItemId + "'s level " + level + " is not complete");
+            });
             Recipes.Effect<TUnlockCharacterRecipe>((call, recipe, target) =>
             {
                 var character = (TPlayerCharacter)Models.Give(call, Models.Get<string>(call.Body, "CharacterId"), 1);
@@ -58,18 +72,16 @@ namespace GameServer
                 character.Evolution++;
             });
 
-            // Potions: each potion drunk its number of times gives its experience points, which raise the character's
-            // level along its experience curve up to the level cap; each point costs soft currency at the recipe's
-            // multiplier of the level it lands in.
+            // Potions: each potion drunk its number of times gives its experience points (the level recipe then raises the
+            // level); each point costs soft currency at the recipe's multiplier of the level it lands in along the
+            // character's experience curve, up to the level cap.
             Recipes.Effect<TConsumePotionRecipe>((call, recipe, target) =>
             {
                 TPlayerCharacter character = Character(call, target);
                 Dictionary<string, short> potions = call.Get<TConsumePotionRecipeRequest>().PotionIdsAndCycles ?? new Dictionary<string, short>();
                 int experience = potions.Sum(p => Models.GameItem<TPotion>(content, p.Key).ExperiencePoints * p.Value);
                 var curve = Models.GameItem<TRewardedLevelCurve>(content, Models.GameItem<TCharacter>(content, character.ItemId).ExperienceReference);
-                var progression = call.Player.Models.PlayerAccountProgressionListResponse;
-                int cap = Math.Max(Models.GameItems(content).OfType<TCharacterConfig>().First().LevelCap,
-                                   progression != null && progression.PlayerAccountProgressionList.Count > 0 ? progression.PlayerAccountProgressionList[0].Level : 1);
+                int cap = LevelCap(call);
                 int cost = 0;
                 int left = experience;
                 for (int level = character.Level, had = character.CurrentLevelExperience; level < cap && left >= 0; level++, had = 0)
@@ -84,11 +96,6 @@ namespace GameServer
                 Pay(call, costs);
                 character.TotalExperience += experience;
                 character.CurrentLevelExperience += experience;
-                while (character.Level < cap && character.CurrentLevelExperience >= curve.RewardedLevelCurveEntries[(short)character.Level].Value)
-                {
-                    character.CurrentLevelExperience -= curve.RewardedLevelCurveEntries[(short)character.Level].Value;
-                    character.Level++;
-                }
             });
 
             // Where the requested items can be had: each stage, wheel and product of the game items whose rewards (or
@@ -127,6 +134,14 @@ namespace GameServer
             if (character == null) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "no character " + itemId);
             call.Changed(character);
             return character;
+        }
+
+        /// <summary>The highest level of a character: the characters' level cap, or the player's level where higher.</summary>
+        private static int LevelCap(Call call)
+        {
+            var progression = call.Player.Models.PlayerAccountProgressionListResponse;
+            return Math.Max(Models.GameItems(call.Server.Content).OfType<TCharacterConfig>().First().LevelCap,
+                            progression != null && progression.PlayerAccountProgressionList.Count > 0 ? progression.PlayerAccountProgressionList[0].Level : 1);
         }
 
         /// <summary>Takes every amount of its item from the call's player, once the player is seen to hold all of them.</summary>

@@ -12,6 +12,7 @@ using Branevia.Pepe.Core.PepePlatform.Services.ResourceSearch;
 using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
+using Pepe.Client.Services.Transport.Data.Player.Item.Character;
 using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Resource.QualifiedResource.CharacterPiece;
 using Xunit;
 
@@ -64,7 +65,7 @@ namespace Pepe.Tests
         }
     }
 
-    /// <summary>A character's stats screen (CharacterStatsFooterViewModel) and the popup that finds its pieces.</summary>
+    /// <summary>A character's stats screen (CharacterStatsFooterViewModel): its quality, its level up with potions, and the popup that finds its pieces.</summary>
     [Collection("Engine")]
     public class CharacterTests : IClassFixture<GameFixture>
     {
@@ -90,6 +91,7 @@ namespace Pepe.Tests
         {
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
             CharacterStatsFooterViewModel footer = ShowStats(_game, "hero_brawler");
+            int coins = Models.Quantity(_game.Player, "coins");
             Assert.Equal(1, footer.Quality.Value);
             Assert.True(footer.CanUpgradeQuality.Value);
             Assert.Equal(100, footer.QualityUpGoldCost.Value);
@@ -98,13 +100,33 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => ((PlayerItemCharacter)inventory.GetItem("hero_brawler")).Quality == 2 && !footer.CanUpgradeQuality.Value), "no quality 2");
             Assert.Equal(2, _game.Player.Models.PlayerCharacterListResponse.PlayerCharacterList.Single(c => c.ItemId == "hero_brawler").Quality);
             Assert.Equal(0, Models.Quantity(_game.Player, "piece_hero_brawler"));
-            Assert.Equal(900, Models.Quantity(_game.Player, "coins"));
-            Assert.Equal(900, inventory.Currency.Gold);
+            Assert.Equal(coins - 100, Models.Quantity(_game.Player, "coins"));
+            Assert.Equal(coins - 100, inventory.Currency.Gold);
 
             footer.UpgradeQuality();
             _game.RunUntil(() => false, 1);
             Assert.Single(_game.Messages.OfType<CharacterRankUpMessage>());
-            Assert.Equal(900, Models.Quantity(_game.Player, "coins"));
+            Assert.Equal(coins - 100, Models.Quantity(_game.Player, "coins"));
+        }
+
+        [Fact]
+        public void LevelUpOnTheStatsFooterWithPotionsAllocatedFromTheirRows_GivesTheirExperience_ThenTheLevelRecipeRaisesTheLevelItReaches()
+        {
+            CharacterStatsFooterViewModel footer = ShowStats(_game, "hero_brawler");
+            CharacterStatsXpPotionViewModel potion = null;
+            Assert.True(_game.RunUntil(() => (potion = UnityEngine.Object.FindObjectOfType<CharacterStatsXpPotionViewModel>()) != null), "no potion listed");
+            int coins = Models.Quantity(_game.Player, "coins"), potions = Models.Quantity(_game.Player, "potion_small");
+            // Three potions of 20: the 50 of level 1 and 10 into level 2, each point for 2 coins.
+            for (int i = 0; i < 3; i++) potion.AllocateOne();
+            Assert.True(footer.WillLevelUp.Value);
+            Assert.Equal(120, footer.LevelUpGoldCost.Value);
+
+            footer.ExecuteLevelUp();
+            Assert.True(_game.RunUntil(() => _game.Messages.OfType<CharacterLevelUpMessage>().Any()), "no level up shown");
+            Assert.True(_game.RunUntil(() => footer.Level.Value == 2 && Models.Quantity(_game.Player, "coins") == coins - 120 - 50), "the level recipe not sent");
+            TPlayerCharacter brawler = _game.Player.Models.PlayerCharacterListResponse.PlayerCharacterList.Single(c => c.ItemId == "hero_brawler");
+            Assert.Equal((2, 10, 60), (brawler.Level, brawler.CurrentLevelExperience, brawler.TotalExperience));
+            Assert.Equal(potions - 3, Models.Quantity(_game.Player, "potion_small"));
         }
 
         [Fact]
