@@ -8,6 +8,7 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Spaw
 using Branevia.Pepe.Business.Loading;
 using Branevia.Pepe.Business.UI.Bank;
 using Branevia.Pepe.Business.UI.BattleLog;
+using Branevia.Pepe.Business.UI.Gacha.Rewards;
 using Branevia.Pepe.Business.UI.GameModes;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Business.UI.GameModes.Campaign.Stage;
@@ -64,6 +65,8 @@ namespace Start
             ListOf(scene, ViewOf<GameModesViewModel>(ui), "Campaigns", typeof(CampaignCardViewModel));
             ListOf(scene, ViewOf<CampaignCollectionViewModel>(ui), "Acts", typeof(ActButtonViewModel));
             ListOf(scene, ViewOf<CampaignActViewModel>(ui), "Stages", typeof(CampaignStageViewModel));
+            // The battle screen's opponents, each a card of its crate and defenders (its info and attack buttons).
+            ListOf(scene, ViewOf<BattleViewModel>(ui), "BankList", typeof(PrizeBattleItemViewModel));
             // The battle log's entries, each a row of the log's height.
             ListOf(scene, ViewOf<BattleLogViewModel>(ui), "DefenseLogList", typeof(BattleLogItemViewModel));
             ViewOf<BattleLogViewModel>(ui).GetComponentInChildren<BattleLogItemViewModel>(true).gameObject.AddComponent<UnityEngine.UI.LayoutElement>();

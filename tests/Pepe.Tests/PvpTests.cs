@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.Bank;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Battle;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
@@ -10,7 +11,6 @@ using Branevia.Pepe.Business.UI.Gacha.Rewards;
 using Branevia.Pepe.Business.UI.InfoPopup;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
-using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
 using Branevia.Pepe.Core.PepePlatform.Model;
 using Branevia.UI.Base;
 using Frictionless;
@@ -21,7 +21,6 @@ using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.Bank;
 using Pepe.Client.Services.Transport.Data.Shared.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Utils;
 using Xunit;
-using BankViewModel = Branevia.Pepe.Business.UI.Bank.BankViewModel;
 
 namespace Pepe.Tests
 {
@@ -52,9 +51,10 @@ namespace Pepe.Tests
             BattleViewModel battle = ShowBattle();
             MatchmakingEntry entry = battle.BankList.Value.Single();
             Assert.Equal(other.Owner, entry.PlayerId);
-            Assert.Equal(other.Name, entry.Name);
             Assert.Equal(crate.ItemId, entry.Crate.Id);
-            Assert.Equal("hero_brawler", entry.DefendersList.Single().GameItemId);
+            PrizeBattleItemViewModel card = Card();
+            Assert.Equal(other.Name, card.RevengeOpponentName.Value);
+            Assert.Equal("hero_brawler", card.DefenderList.Value.Single().GameItemId);
             Assert.False(battle.NoOpponentFound.Value);
             int left = 3 - _game.Player.MatchmakingRefreshes;
             Assert.Equal(left, battle.RemainingCompetitivePlayRefreshes.Value);
@@ -77,8 +77,9 @@ namespace Pepe.Tests
         {
             Account player = _game.Player, other = Other;
             TSharedCrate crate = CrateInBank(other);
-            MatchmakingEntry entry = ShowBattle().BankList.Value.Single();
-            ServiceFactory.Instance.Resolve<InfoButtonFacade>().ShowInfoPopup(entry);
+            ShowBattle();
+            Card().OnInfoButtonClick();
+            Assert.Contains("GENERIC_INFO_POPUP_MATCHMAKING_CRATE", UIManager.Instance.CurrentStates);
             View<LargeInfoPopupViewModel>().OnPrimaryAction();
             SetAttackers();
             int trophies = Models.Quantity(player, "trophies"), coins = Models.Quantity(player, "coins"), energy = Models.Quantity(player, "battle_energy");
@@ -156,10 +157,12 @@ namespace Pepe.Tests
             ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>().UpdateCrates(null);
             Assert.True(_game.RunUntil(() => bank.Status == BankSlotStatus.Revenge), "no revenge: " + bank.Status);
 
-            UIManager.Instance.ChangeState("BANK_INFO", bank);
-            var info = View<BankViewModel>();
-            Assert.True(_game.RunUntil(() => info.RevengeOpponentName.Value == other.Name), "no thief");
-            info.Revenge();
+            // The bank manager (the home screen's bank slot) shows the bank's card with its thief.
+            UnityEngine.Object.FindObjectOfType<HomeScreenBankSlot>().NotifyClick();
+            Assert.Contains("BANK_MANAGER_POPUP", UIManager.Instance.CurrentStates);
+            var card = UIManager.Instance.GetComponentsInChildren<Branevia.Pepe.Business.UI.Gacha.Rewards.CratePopupItemViewModel>().Single();
+            Assert.True(_game.RunUntil(() => card.RevengeOpponentName.Value == other.Name), "no thief");
+            card.Revenge();
             SetAttackers();
             Assert.Equal(other.Owner, MatchMaking.SelectedRaidTarget.PlayerId);
             int logs = other.DefenseLogs.Count;
@@ -200,6 +203,12 @@ namespace Pepe.Tests
             var battle = View<BattleViewModel>();
             Assert.True(_game.RunUntil(() => battle.BankList.Value != null && battle.BankList.Value.Count > 0), "no opponents");
             return battle;
+        }
+
+        /// <summary>The battle screen's one opponent: the card that its list made.</summary>
+        private static PrizeBattleItemViewModel Card()
+        {
+            return UIManager.Instance.GetComponentsInChildren<PrizeBattleItemViewModel>().Single();
         }
 
         /// <summary>At SET_ATTACKERS, the brawler picked to attack when it is not already.</summary>
