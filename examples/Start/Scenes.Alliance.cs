@@ -1,4 +1,5 @@
 using Branevia.Pepe.Business.UI.Alliance;
+using Branevia.Pepe.Business.UI.Alliance.Joined;
 using Branevia.Pepe.Business.UI.Chat;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,18 +9,29 @@ namespace Start
     public static partial class Scenes
     {
         /// <summary>The alliance's chat, beside the joined alliance's activities (where the home screen's chat button leads a member);
-        /// the create screen's lists of flags and palettes.</summary>
+        /// the create screen's lists of flags and palettes; the recommended alliances' cards, each with its join; the search's
+        /// rows and, beside them, the details of the row selected with its join; the joined alliance's activities' cards.</summary>
         private static void AllianceUi(SceneContent scene, GameObject ui)
         {
-            GameObject create = ViewOf<AllianceCreateViewModel>(ui);
-            foreach (var (list, item) in new[] { ("FlagSources", typeof(AllianceFlagViewModel)), ("FlagPalettes", typeof(AllianceFlagPaletteViewModel)) })
+            GameObject create = ViewOf<AllianceCreateViewModel>(ui), search = ViewOf<AllianceSearchViewModel>(ui);
+            foreach (var (view, list, item) in new[]
+            {
+                (create, "FlagSources", typeof(AllianceFlagViewModel)), (create, "FlagPalettes", typeof(AllianceFlagPaletteViewModel)),
+                (search, "SearchAllianceList", typeof(AllianceSearchRowViewModel))
+            })
             {
                 // One toggle on at a time in each list: its items' toggles are a group.
-                ListOf(scene, create, list, item);
-                Transform items = create.transform.Find(list);
+                ListOf(scene, view, list, item);
+                Transform items = view.transform.Find(list);
                 items.GetComponentInChildren<ManualFeedbackToggle>(true).group = items.gameObject.AddComponent<ToggleGroup>();
             }
 
+            scene.Serialized(scene.Child(search, "Details", typeof(RectTransform)).AddComponent<AllianceSearchDetailsViewModel>(), 0);
+            ListOf(scene, ViewOf<AllianceRecommendedViewModel>(ui), "RecommendedAlliancesList", typeof(AllianceSearchResultBaseViewModel));
+            GameObject activities = ViewOf<JoinedAllianceActivitiesViewModel>(ui);
+            ListOf(scene, activities, "Activities", typeof(AllianceActivityViewModel));
+            // An alliance crate's card ranks the members by their points, each row leading to the member's profile.
+            ListOf(scene, activities.GetComponentInChildren<AllianceCrateActivityViewModel>(true).gameObject, "Ranking", typeof(JoinedAllianceActivityRankingEntryViewModel));
             scene.View(ui, "AllianceChat", new[] { "ALLIANCE_JOINED_ACTIVITIES" }, typeof(AllianceChatViewModel));
         }
     }

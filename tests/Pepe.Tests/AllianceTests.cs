@@ -91,7 +91,19 @@ namespace Pepe.Tests
             search.SearchAlliancesClick();
             Assert.True(_game.RunUntil(() => !search.IsLoadingAlliancesList.Value), "search still loading");
             Assert.False(search.NoAlliancesFound.Value);
-            Assert.Equal(2, search.SearchAllianceList.Value.Single(a => a.Name == "Pranksters").NumberOfPlayers);
+
+            // Its row, selected first, fills the details beside the rows; their join, for a player in it already, is refused.
+            var row = search.GetComponentsInChildren<AllianceSearchRowViewModel>().Single();
+            Assert.Equal("Pranksters", row.AllianceName.Value);
+            row.OnSelect();
+            var details = search.GetComponentInChildren<AllianceSearchDetailsViewModel>();
+            Assert.Equal(("Pranksters", "2/20"), (details.AllianceName.Value, details.NumberOfPlayers.Value));
+            Assert.True(details.IsFreeToJoin.Value);
+            details.OnJoinPressed();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ALLIANCE_ERROR")), "no error shown");
+            Assert.Equal(Pepe.Client.Services.Transport.error.TECustomErrorType.ALLIANCE_ALREADY_A_MEMBER, _game.Messages.OfType<AllianceErrorNotificationMessage>().Last().TECustomErrorType);
+            Assert.DoesNotContain("BLOCKER_LOADING", UIManager.Instance.CurrentStates);
+            Assert.Equal(2, Alliance.Players.Count);
 
             var recommended = Show<AllianceRecommendedViewModel>("ALLIANCE_RECOMMENDED");
             Assert.True(_game.RunUntil(() => !recommended.IsLoadingAlliancesList.Value), "recommended still loading");
@@ -170,14 +182,14 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => Facade.PlayerItemAlliance.Players.Count == 2), "the second player is not seen");
             var member = Facade.PlayerItemAlliance.Players.Single(p => p.Id == _second.Owner);
             var kick = Show<AllianceKickOutViewModel>("ALLIANCE_KICKOUT", member);
-            int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count();
+            int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count(), start = _game.Messages.Count;
             kick.KickOutYes();
             Assert.True(_game.RunUntil(() => Facade.PlayerItemAlliance.Players.Count == 1), "still two members");
             Assert.Equal(TEStateInAlliance.TIA_KICKED, GameServer.Alliance.Of(_second).State);
 
             kick.KickOutYes();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<AllianceUpdatedMessage>().Count() > updates + 1), "the second kick did not end");
-            Assert.DoesNotContain(_game.Messages, m => m is AllianceErrorNotificationMessage);
+            Assert.DoesNotContain(_game.Messages.Skip(start), m => m is AllianceErrorNotificationMessage);
         }
 
         /// <summary>The scores of the game's player and the second player in the alliance's event.</summary>
