@@ -31,6 +31,10 @@ namespace Branevia.Pepe.Common.Util.UI
             Refresh();
         }
 
+        /// <summary>
+        /// Counts from the next frame on: a clock started with no time left ends there, not in the call, as its
+        /// onEnded may start it again (TopLeaderboardEventsViewModel.SetupButton).
+        /// </summary>
         public void Start()
         {
             if (!_running)
@@ -39,7 +43,7 @@ namespace Branevia.Pepe.Common.Util.UI
                 EventProxy.OnUpdate.AddListener(Tick);
             }
 
-            Tick();
+            Refresh();
         }
 
         public void Stop()
