@@ -9,11 +9,15 @@ using Branevia.Pepe.Business.UI.Inbox;
 using Branevia.Pepe.Business.UI.Leaderboards;
 using Branevia.Pepe.Business.UI.Leaderboards.Promotions;
 using Branevia.Pepe.Business.UI.Store;
+using Branevia.Pepe.Business.UI.TopBar;
+using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.Inbox;
+using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Facade.Leaderboards;
+using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests;
 using Branevia.Pepe.Core.PepePlatform.Services.Inbox;
 using Branevia.UI.Base;
@@ -145,7 +149,14 @@ namespace Pepe.Tests
             _game.RunUntil(() => false, 0.1f);
             Time.timeScale = 1;
 
-            var leaderboard = Show<CompetitiveLeaderboardViewModel>("LEADERBOARDS");
+            // At home, the top bar's trophies, the payout timer shown within the payout's last hour, and the trophies'
+            // button, which opens the leaderboards.
+            var topBar = Object.FindObjectOfType<TopCurrenciesViewModel>();
+            Assert.True(_game.RunUntil(() => topBar.Trophy.Value == 150), "the top bar's trophies: " + topBar.Trophy.Value);
+            TimeSpan payout = ServiceFactory.Instance.Resolve<LeaderboardFacade>().GetPayoutTime(out bool claimPeriod);
+            Assert.Equal(!claimPeriod && payout.TotalSeconds <= 3600, topBar.ShowLeaderboardsPayoutTimer.Value);
+            topBar.OnTrophyButtonPressed();
+            var leaderboard = Object.FindObjectOfType<CompetitiveLeaderboardViewModel>();
             // The ranking's podium: the places of the leaderboard's competitors.
             Transform competitors = leaderboard.GetComponentInChildren<LeaderboardCompetitorsViewModel>().transform;
             LeaderboardItemViewModel[] places = new[] { "_first", "_second", "_third" }.Select(p => competitors.Find(p).GetComponent<LeaderboardItemViewModel>()).ToArray();
@@ -162,7 +173,7 @@ namespace Pepe.Tests
             Assert.Equal("300", places[0].TrophiesBinding.Value);
 
             // The payout: weekly from a Monday at midnight (UTC) in the data, the next one ahead.
-            TimeSpan payout = ServiceFactory.Instance.Resolve<LeaderboardFacade>().GetPayoutTime(out bool claimPeriod);
+            payout = ServiceFactory.Instance.Resolve<LeaderboardFacade>().GetPayoutTime(out claimPeriod);
             DateTime now = DateTime.UtcNow;
             int days = (8 - (int)now.DayOfWeek) % 7;
             DateTime monday = now.Date.AddDays(days == 0 ? 7 : days);
@@ -188,6 +199,21 @@ namespace Pepe.Tests
             _game.RunUntil(() => claimed, 2);
             Assert.False(claimed);
             Assert.Equal(gems + 10, Quantity("gems"));
+        }
+
+        [Fact]
+        public void TheTopBarsEventButtonShowsTheWeeklyEventNewWithItsTimeLeftAndOpensTheLeaderboardsAtIt()
+        {
+            UIManager.Instance.ChangeState("HOME");
+            var button = Object.FindObjectOfType<TopLeaderboardEventsViewModel>();
+            Assert.True(_game.RunUntil(() => button.ButtonState.Value == TopLeaderboardEventsViewModel.EButtonStates.NewEvent), "no new event on the button");
+            EventLeaderboardInfo weekly = ServiceFactory.Instance.Resolve<EventLeaderboardFacade>().GetEventLeaderboardInfo("event_weekly_brawl");
+            Assert.True(button.Enabled.Value && button.NewEventGlow.Value && button.Notification.Value != null);
+            int left = Mathf.CeilToInt(weekly.GetRemainingTimeAndRefreshState());
+            Assert.Contains(button.EventTimer.Value, Enumerable.Range(left - 2, 4).Select(t => TimeFormat.FormatTime(t)));
+
+            button.OnClick();
+            Assert.Same(weekly, UIManager.Instance.CurrentStateContextMap["LEADERBOARDS"]);
         }
 
         [Fact]
