@@ -9,6 +9,9 @@ using Branevia.Pepe.Business.UI.GameModes;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Business.UI.GameModes.Campaign.Stage;
 using Branevia.Pepe.Business.UI.Prank;
+using Branevia.Pepe.Business.UI.TopBar;
+using Branevia.Pepe.Common.Localization;
+using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.BattleMode;
@@ -67,7 +70,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void GameModesListTheCampaignAStageWithEnergyGoesToSetAttackersAutoWinPaysAndOneWithoutEnergyOpensBuyEnergy()
+        public void GameModesListTheCampaignAStageWithEnergyGoesToSetAttackersAutoWinPaysAndOneWithoutEnergyOpensBuyEnergyAsTheTopBarsEnergyDoesWhichCountsDownOnceSpent()
         {
             // Stage 1 was won with three stars before; the client asks for the campaign again, as at a period's reset.
             Account player = _game.Player;
@@ -97,6 +100,33 @@ namespace Pepe.Tests
             Assert.Null(battleModes.CurrentStage);
             Assert.Null(player.StartedStage);
             Assert.Equal(energy - 1, Models.Quantity(player, "campaign_energy"));
+
+            // The top bar over the campaign: its energy, whose button opens the energy shop too, and once spent the
+            // countdown to its refill.
+            TopCurrenciesViewModel topBar = Visible<TopCurrenciesViewModel>().Single();
+            Assert.True(topBar.EnableCampaignEnergy.Value && !topBar.EnableTrophies.Value);
+            Assert.Equal((energy - 1) + "/10", topBar.CampaignEnergy.Value);
+            UIManager.Instance.DisableLayer((int)Branevia.Pepe.Business.UI.UILayerEnum.Popups);
+            topBar.GoToBuyCampaignEnergyPopup();
+            Assert.Contains("BUY_ENERGY_POPUP", UIManager.Instance.CurrentStates);
+            CampaignEnergy(0);
+            Assert.True(_game.RunUntil(() => !topBar.CampaignEnergy.Value.Contains("/")), "no countdown: " + topBar.CampaignEnergy.Value);
+            string countdown = topBar.CampaignEnergy.Value;
+            Assert.True(_game.RunUntil(() => topBar.CampaignEnergy.Value != countdown, 3), "the countdown stands at " + countdown);
+            long refill = player.Models.ScheduledPeriodicRewardListResponse.ScheduledPeriodicRewardList.Single(r => r.ItemId == "campaign_energy_refill").LastUpdate + 1800000;
+            int seconds = (int)((refill - _game.Server.State.Now()) / 1000);
+            Assert.Contains(topBar.CampaignEnergy.Value, Enumerable.Range(seconds - 2, 4).Select(t => TimeFormat.FormatTime(t, Resolve<LocalizationService>())));
+            CampaignEnergy(energy);
+            Assert.True(_game.RunUntil(() => topBar.CampaignEnergy.Value == energy + "/10"), "the energy back: " + topBar.CampaignEnergy.Value);
+        }
+
+        /// <summary>Sets the player's campaign energy on the server and refreshes it, as after a battle.</summary>
+        private void CampaignEnergy(int quantity)
+        {
+            _game.Player.Models.PlayerTokenListResponse.PlayerTokenList.Single(t => t.ItemId == "campaign_energy").Quantity = quantity;
+            bool refreshed = false;
+            Resolve<InventoryFacade>().RefreshItemByUniqueId("pt_campaign_energy", items => refreshed = true);
+            Assert.True(_game.RunUntil(() => refreshed), "energy not refreshed");
         }
 
         private static T Resolve<T>() where T : class

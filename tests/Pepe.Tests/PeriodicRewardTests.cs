@@ -23,13 +23,12 @@ namespace Pepe.Tests
         public void ANewPlayerGetsTheScheduledBattleEnergyAtItsCapWithTheServersTime()
         {
             var inventory = ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>();
-            Assert.True(_game.RunUntil(() => _game.Messages.OfType<PeriodicRewardMessage>().Any()), "no PeriodicRewardMessage");
+            Assert.True(_game.RunUntil(() => _game.Messages.OfType<PeriodicRewardMessage>().Any(m => m.ItemId == "battle_energy")), "no PeriodicRewardMessage");
 
-            PeriodicRewardMessage message = _game.Messages.OfType<PeriodicRewardMessage>().Single();
-            Assert.Equal("battle_energy", message.ItemId);
+            PeriodicRewardMessage message = _game.Messages.OfType<PeriodicRewardMessage>().Single(m => m.ItemId == "battle_energy");
             Assert.True(message.LimitReached);
             Assert.Equal(5, inventory.GetItemByItemId("battle_energy").Quantity);
-            TScheduledPeriodicReward schedule = _game.Player.Models.ScheduledPeriodicRewardListResponse.ScheduledPeriodicRewardList.Single();
+            TScheduledPeriodicReward schedule = _game.Player.Models.ScheduledPeriodicRewardListResponse.ScheduledPeriodicRewardList.Single(r => r.ItemId == "battle_energy_refill");
             Assert.Equal(5, _game.Player.Models.PlayerTokenListResponse.PlayerTokenList.Single(t => t.ItemId == "battle_energy").Quantity);
             var client = (PlayerScheduledPeriodicReward)inventory.GetItemByItemId("battle_energy_refill");
             Assert.Equal(schedule.LastUpdate, client.LastUpdate);
