@@ -1,12 +1,36 @@
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.Shop;
+using Branevia.Pepe.Business.UI.Store.V2;
 using UnityEngine;
 
 namespace Start
 {
-    /// <summary>The scene content of the buildings shop and of the prize wheel (its home screen slot is the hub's, ScenesBank.cs).</summary>
+    /// <summary>The scene content of the store, the buildings shop and the prize wheel (their home screen slots are the hub's, ScenesBank.cs).</summary>
     public static partial class Scenes
     {
+        /// <summary>
+        /// The store's tabs and cards, which the store fills from its stores and the selected store's products; the
+        /// cards' change of store, whose clip's event shows the new store's cards (AnimatorChangeDataDone); the
+        /// rewards of a purchase.
+        /// </summary>
+        private static void StoreUi(SceneContent scene, GameObject ui)
+        {
+            GameObject store = ViewOf<StoreGroupViewModel>(ui);
+            ListOf(scene, store.GetComponentInChildren<StoreTabGroupViewModel>(true).gameObject, "StoreTabs", typeof(StoreTabViewModel));
+            GameObject cards = store.GetComponentInChildren<StoreCardGroupViewModel>(true).gameObject;
+            ListOf(scene, cards, "StoreCards", typeof(StoreCardViewModel));
+            var change = new AnimationClip { name = "change_data", length = 0.1f };
+            change.AddEvent(new AnimationEvent { functionName = "AnimatorChangeDataDone", time = change.length });
+            cards.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "in" }, change } };
+            var trigger = cards.AddComponent<Branevia.Pepe.Common.MVVM.AnimatorParameterBinding>();
+            scene.Set(trigger, "_bindingPropertyName", "AnimatorTriggerChangeData");
+            scene.Set(trigger, "_parameterName", "change_data");
+            // What a purchase gave, shown over the store one reward after another (each reward's reveal).
+            GameObject purchased = scene.View(ui, "StorePurchasedItems", new[] { "STORE_REWARDS_POPUP" }, typeof(Animator), typeof(StorePurchasedItemGroupViewModel));
+            ListOf(scene, purchased, "OtherRewards", typeof(StorePurchasedMaterialViewModel));
+            purchased.GetComponentInChildren<StorePurchasedMaterialViewModel>(true).gameObject.AddComponent<Animator>();
+        }
+
         /// <summary>The buildings shop's list, which the screen fills as its entry's clip ends (AnimatorChangeDataDone).</summary>
         private static void ShopBuildingsUi(SceneContent scene, GameObject ui)
         {

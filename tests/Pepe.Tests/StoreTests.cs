@@ -4,11 +4,11 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Store.V2;
+using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
 using Branevia.Pepe.Core.PepePlatform.Services.Advertisement;
 using Branevia.UI.Base;
-using Branevia.UI.Base.Data;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Game.Item.Store.Log;
 using UnityEngine;
@@ -35,10 +35,12 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void AGemPurchasePaysItsPriceAndGivesItsItemsAndWithTooFewGemsIsRefusedWithNothingSent()
+        public void AGemPurchaseFromTheTopBarsGoldStorePaysItsPriceAndGivesItsItemsAndWithTooFewGemsIsRefusedWithNothingSent()
         {
-            StoreCardViewModel card = Card(EStoreIdentifier.Gold);
+            TopCurrenciesViewModel topBar = Visible<TopCurrenciesViewModel>().Single();
+            StoreCardViewModel card = Card(topBar.GoToGoldStore, "store_gold");
             int gems = _inventory.Currency.Gem, coins = _inventory.Currency.Gold;
+            Assert.Equal(new[] { gems, coins }, new[] { topBar.Gem.Value, topBar.Gold.Value });
             card.OnPurchaseClicked();
             Assert.False(card.BuyButtonInteractive.Value);
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("STORE_REWARDS_POPUP")), "no STORE_REWARDS_POPUP");
@@ -47,6 +49,12 @@ namespace Pepe.Tests
             Assert.Equal(coins + 500, _inventory.Currency.Gold);
             Assert.Equal(gems - 80, GameServer.Models.Quantity(_game.Player, "gems"));
             Assert.Equal(coins + 500, GameServer.Models.Quantity(_game.Player, "coins"));
+            // The popup's reward, as its list made it, and the top bar's amounts; its continue closes it.
+            Assert.True(_game.RunUntil(() => topBar.Gold.Value == coins + 500 && topBar.Gem.Value == gems - 80), "the top bar's amounts");
+            var reward = Visible<StorePurchasedMaterialViewModel>().Single();
+            Assert.Equal(new[] { "coins", "500" }, new[] { reward.MaterialIcon.Value.Id, reward.Amount.Value });
+            Visible<StorePurchasedItemGroupViewModel>().Single().OnContinueClick();
+            Assert.Equal(new[] { "SHOP_GENERIC" }, UIManager.Instance.CurrentStates);
 
             // Too few gems left: the store link prompt; nothing is sent.
             card.OnPurchaseClicked();
@@ -64,9 +72,14 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void ARealMoneyPurchaseGivesNothingUnpaidAndGivesItsItemsOnceTheTestPaysTheAppStore()
+        public void ARealMoneyPurchaseFromTheGemsTabGivesNothingUnpaidAndGivesItsItemsOnceTheTestPaysTheAppStore()
         {
-            StoreCardViewModel card = Card(EStoreIdentifier.Gems);
+            // The top bar's tickets open the store at the tickets' tab; the gems' tab tapped shows the gems' card.
+            Card(Visible<TopCurrenciesViewModel>().Single().GoToTicketStore, "store_tickets");
+            Visible<StoreTabViewModel>().Single(t => t.TabName.Value == "store_gems").OnStoreClicked();
+            Assert.True(_game.RunUntil(() => Visible<StoreTabViewModel>().Single(t => t.SelectedStoreToggle.Value).TabName.Value == "store_gems"), "the gems' tab not selected");
+            StoreCardViewModel card = null;
+            Assert.True(_game.RunUntil(() => (card = Visible<StoreCardViewModel>().SingleOrDefault(c => c.IsTransaction.Value)) != null), "no gems' card");
             int gems = _inventory.Currency.Gem;
             card.OnPurchaseClicked();
             Assert.True(_game.RunUntil(() => card.BuyButtonInteractive.Value), "the purchase never ended");
@@ -107,16 +120,20 @@ namespace Pepe.Tests
             Assert.Equal(coins + 50, _inventory.Currency.Gold);
         }
 
-        /// <summary>
-        /// The store screen opened at the store, as ShopFacade.OpenStoreForElement does, and the card of its one product,
-        /// given the data the screen binds to it (the cards' list is the view's art).
-        /// </summary>
-        private static StoreCardViewModel Card(EStoreIdentifier store)
+        /// <summary>The store opened by the top bar's button, at the store of its tab; the card of that store's one product, as the store's list made it.</summary>
+        private StoreCardViewModel Card(System.Action button, string store)
         {
-            UIManager.Instance.ChangeState("SHOP_GENERIC", true, new UIContext { { "context", store.ToString() } });
-            var card = new GameObject("StoreCard").AddComponent<StoreCardViewModel>();
-            card.SetData(Object.FindObjectOfType<StoreCardGroupViewModel>().StoreCards.Value.Single());
-            return card;
+            button();
+            Assert.Contains("SHOP_GENERIC", UIManager.Instance.CurrentStates);
+            Assert.True(_game.RunUntil(() => Visible<StoreTabViewModel>().Any(t => t.SelectedStoreToggle.Value)), "no tab selected");
+            Assert.Equal(store, Visible<StoreTabViewModel>().Single(t => t.SelectedStoreToggle.Value).TabName.Value);
+            return Visible<StoreCardViewModel>().Single();
+        }
+
+        /// <summary>The active view models of the kind in the UI.</summary>
+        private static IEnumerable<T> Visible<T>()
+        {
+            return UIManager.Instance.GetComponentsInChildren<T>();
         }
     }
 }

@@ -29,7 +29,10 @@ namespace Branevia.Pepe.Business.UI.Store.V2
                 // With the animation, the refresh waits for AnimatorChangeDataDone, which reads
                 // the scroll-reset choice saved here.
                 _resetScrollRect = resetScrollRect;
+                // Set to true and then straight back to false, so the binding sees a one-shot
+                // trigger each time the store changes.
                 AnimatorTriggerChangeData.Value = true;
+                AnimatorTriggerChangeData.Value = false;
             }
             else
             {
