@@ -214,8 +214,10 @@ namespace Start
             ListOf(scene, ViewOf<CharacterStatsAttributesViewModel>(ui), "AvailableXpPotions", typeof(CharacterStatsXpPotionViewModel));
             // The characters' task screen: the character's tasks in its scroll view, and the states that its bound bools
             // enter: the action points' feedback, whose end leaves a collect or a speed-up for the city and shows a start
-            // (EndedActionPointsAnimation), and the thin view, whose start scrolls to the task tapped (PopupThinEnter).
+            // (EndedActionPointsAnimation), and the thin view, whose start scrolls to the task tapped (PopupThinEnter); its
+            // close button, back to the city.
             GameObject missions = ViewOf<CharacterMissionViewModel>(ui);
+            StateButton(scene, missions, "CloseButton", "CITY_BUILDER");
             ListOf(scene, scene.Child(missions, "Scroll", typeof(RectTransform), typeof(ScrollRect)), "MissionCollection", typeof(CharacterMissionItemViewModel));
             scene.AnimatorState(missions, "in");
             scene.AnimatorState(missions, "ActionFeedback", onExit: "EndedActionPointsAnimation");
