@@ -4,6 +4,7 @@ using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.Store.V2;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Start
 {
@@ -34,14 +35,24 @@ namespace Start
         }
 
         /// <summary>
-        /// The buildings shop's list, which the screen fills as its entry's clip ends (AnimatorChangeDataDone); the city's
-        /// shop button, which opens it, and its close button, back to the city.
+        /// The buildings shop's list, which the screen fills as its entry's clip ends and as its change of data ends
+        /// (AnimatorChangeDataDone); its region tabs, one per region (region_city), each a toggle of the tabs' group whose
+        /// change starts the list's change of data; the city's shop button, which opens it, and its close button, back to
+        /// the city.
         /// </summary>
         private static void ShopBuildingsUi(SceneContent scene, GameObject ui)
         {
             GameObject shop = ViewOf<ShopBuildingsViewModel>(ui);
             ListOf(scene, shop, "Buildings", typeof(ShopBuildingItemViewModel));
             scene.AnimatorState(shop, "in", onExit: "AnimatorChangeDataDone");
+            scene.AnimatorState(shop, "change_data", onExit: "AnimatorChangeDataDone");
+            GameObject regions = scene.Child(shop, "Regions", typeof(RectTransform), typeof(ToggleGroup));
+            var region = scene.Child(regions, "region_city", typeof(RectTransform)).AddComponent<ShopBuildingsRegionItemViewModel>();
+            scene.Set(region, "_regionId", "region_city");
+            scene.Serialized(region, 0);
+            var tab = region.GetComponentInChildren<ManualFeedbackToggle>(true);
+            tab.group = regions.GetComponent<ToggleGroup>();
+            tab.onValueChanged.AddListener(on => shop.GetComponent<Animator>().SetTrigger("change_data"));
             StateButton(scene, ViewOf<CityBuilderButtonsViewModel>(ui), "ShopButton", "SHOP_BUILDINGS");
             StateButton(scene, shop, "CloseButton", "CITY_BUILDER");
         }

@@ -14,6 +14,7 @@ using Branevia.Pepe.Business.UI.CharacterMission;
 using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.Shop;
+using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Common.MVVM.Bindings.Util;
 using Branevia.Pepe.Core.PepePlatform.Events;
@@ -97,14 +98,22 @@ namespace Pepe.Tests
         {
             int coins = _inventory.GetItemQuantity("coins"), serverCoins = Coins();
             ToTheCity(_game);
-            ServiceFactory.Instance.Resolve<ShopFacade>().SelectShopBuildingsRegion("region_city");
             Tap(_game, "ShopButton");
+            // The city's region tab tapped: the shop lists that region's buildings once its list's change of data ends.
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SHOP_BUILDINGS")), "the shop not opened");
+            _game.RunUntil(() => false, 0.3f);
+            Assert.Null(Card("Guard house"));
+            View<ShopBuildingsRegionItemViewModel>().OnSelect();
 
             ShopBuildingItemViewModel sneak = null;
             Assert.True(_game.RunUntil(() => (sneak = Card("Sneak house")) != null), "the shop never listed its buildings");
             Assert.False(sneak.HasEnoughGold.Value);
             sneak.Buy();
             Assert.DoesNotContain("PLACEMENT_CONFIRMATION", UIManager.Instance.CurrentStates);
+            // The offer of the gold store that a lack of coins shows, declined by its no.
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("INSUFFICIENT_GEMS")), "no offer of the gold store");
+            View<InsufficientPopupViewModel>().NoButton();
+            Assert.True(_game.RunUntil(() => !UIManager.Instance.CurrentStates.Contains("INSUFFICIENT_GEMS")), "the offer not closed");
             // Closed, back to the city, and opened again by the city's shop button.
             Tap(_game, "CloseButton");
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CITY_BUILDER")), "the shop not closed");
