@@ -1,4 +1,5 @@
 using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.Shop;
@@ -38,7 +39,7 @@ namespace Start
         /// The buildings shop's list, which the screen fills as its entry's clip ends and as its change of data ends
         /// (AnimatorChangeDataDone); its region tabs, one per region (region_city), each a toggle of the tabs' group whose
         /// change starts the list's change of data; the city's shop button, which opens it, and its close button, back to
-        /// the city.
+        /// the city; the building upgrade screen's close.
         /// </summary>
         private static void ShopBuildingsUi(SceneContent scene, GameObject ui)
         {
@@ -55,6 +56,8 @@ namespace Start
             tab.onValueChanged.AddListener(on => shop.GetComponent<Animator>().SetTrigger("change_data"));
             StateButton(scene, ViewOf<CityBuilderButtonsViewModel>(ui), "ShopButton", "SHOP_BUILDINGS");
             StateButton(scene, shop, "CloseButton", "CITY_BUILDER");
+            // The building upgrade screen's close, back to the home world that the player came from.
+            scene.Serialized(scene.Child(ViewOf<BuildingUpgradeViewModel>(ui), "CloseButton", typeof(RectTransform)).AddComponent<ButtonBackCloseViewModel>(), 0);
         }
 
         /// <summary>A button of a view whose tap changes the UI to the state (the game's PepeChangeStateComponent).</summary>

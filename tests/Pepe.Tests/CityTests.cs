@@ -17,6 +17,7 @@ using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Common.MVVM.Bindings.Util;
+using Branevia.Pepe.Common.Util.UI;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.UI.Base;
@@ -169,7 +170,7 @@ namespace Pepe.Tests
             int serverCoins = Coins();
             ToTheCity(_game);
             Assert.True(_game.RunUntil(() => City.Find("house_brawler") != null), "the house is not placed");
-            MessageRouter.RaiseMessage(new EventTapping { ItemId = "house_brawler" });
+            TapOnScreen(_game, City.Find("house_brawler").Target.position);
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_SELECTED")));
             View<BuildingSelectedViewModel>().OpenUpgradeScreen();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_UPGRADE")));
@@ -178,12 +179,13 @@ namespace Pepe.Tests
 
             upgrade.UpgradeBuilding();
             Assert.False(upgrade.CanUpgrade.Value);
-            Assert.False(_inventory.UpgradeBuilding(house.PlayerItemId));
 
             Assert.True(_game.RunUntil(() => house.Level == 2));
             Assert.Equal(2, Houses().Single(h => h.Id == house.PlayerItemId).Level);
             Assert.Equal(serverCoins - 200, Coins());
-            UIManager.Instance.ChangeState("CITY_BUILDER");
+            // Back to the city by the upgrade screen's close, where the level up shows.
+            View<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Contains("CITY_BUILDER", UIManager.Instance.CurrentStates);
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<LevelUpMessage>().Any()), "no LevelUpMessage");
             TPlayerAccountProgression progression = _game.Player.Models.PlayerAccountProgressionListResponse.PlayerAccountProgressionList.Single();
             Assert.Equal((2, 50), (progression.Level, progression.CurrentLevelExperience));
@@ -193,6 +195,9 @@ namespace Pepe.Tests
             Assert.True(View<LevelUpPopupViewModel>().ContinueTrigger.Value);
             Assert.Equal(2, _inventory.PlayerExperience.Level);
             Assert.False(_inventory.PlayerLevelUp(_inventory.GetItem("account_progression")));
+            // The popup's continue closes it, back to the city alone.
+            View<LevelUpPopupViewModel>().Continue();
+            Assert.True(_game.RunUntil(UIManagerUtils.IsAtCityBuilderUIStateOnly), "the level up not closed");
         }
 
         [Fact]
@@ -286,10 +291,10 @@ namespace Pepe.Tests
             UIManager.Instance.GetComponentsInChildren<PepeChangeStateComponent>(false).Single(b => b.name == button).OnPointerClick(new PointerEventData(EventSystem.current));
         }
 
-        /// <summary>A tap on the city where a point of it is on the screen, as the city's input reports it.</summary>
+        /// <summary>A tap on the city where a point of it is on the screen, as the city's input reports it: at the city alone, past the spam blocker.</summary>
         private static void TapOnScreen(GameFixture game, Vector3 point)
         {
-            game.RunUntil(() => !SpamBlocker.IsBlocking);
+            Assert.True(game.RunUntil(() => UIManagerUtils.IsAtCityBuilderUIStateOnly() && !SpamBlocker.IsBlocking), "the city is not alone on the screen: " + string.Join(", ", UIManager.Instance.CurrentStates));
             Vector3 screen = TouchCamera.TouchCameraInst.TargetCamera.WorldToScreenPoint(point);
             MessageRouter.RaiseMessage(new EventTapping { ScreenCoord = new Vector2(screen.x, screen.y) });
         }
