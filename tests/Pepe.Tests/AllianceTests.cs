@@ -11,6 +11,7 @@ using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Model;
 using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
+using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Enumeration;
 using Branevia.Pepe.Core.PepePlatform.Services.ChatMessageStorage;
 using Branevia.UI.Base;
 using Frictionless;
@@ -164,7 +165,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void F_TheLeaderKicksTheSecondPlayerAndAKickOfOneGoneAlreadyCountsAsDone()
+        public void F_TheLeaderKicksTheSecondPlayerAndAKickOfOneGoneAlreadyCountsAsDoneAndAKickedPlayerSeesIt()
         {
             Facade.ForceRefreshAlliance();
             Assert.True(_game.RunUntil(() => Facade.PlayerItemAlliance.Players.Count == 2), "the second player is not seen");
@@ -178,6 +179,15 @@ namespace Pepe.Tests
             kick.KickOutYes();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<AllianceUpdatedMessage>().Count() > updates + 1), "the second kick did not end");
             Assert.DoesNotContain(_game.Messages, m => m is AllianceErrorNotificationMessage);
+
+            // The second player back as an officer kicks the player: the player's refresh reads the kick.
+            GameServer.Alliance.Join(_game.Server, _second, Alliance.AllianceId);
+            Alliance.Players.Single(p => p.Id == _second.Owner).Role = TERoleInAlliance.TIRIA_OFFICER;
+            GameServer.Alliance.Kick(_game.Server, _second, _game.Player.Owner);
+            Facade.ForceRefreshAlliance();
+            Assert.True(_game.RunUntil(() => !Facade.IsPlayerInAlliance()), "the player is still in the alliance");
+            Assert.Equal(EStateInAlliance.Kicked, Facade.PlayerItemAlliance.State);
+            Assert.Equal("ALLIANCE_RECOMMENDED", Facade.GetAllianceUIState());
         }
 
         /// <summary>The scores of the game's player and the second player in the alliance's event.</summary>

@@ -45,7 +45,7 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory
             MinimumTrophyCount = obj.MinimumTrophyCount;
             FlagSourceId = obj.FlagSourceId;
             FlagPaletteId = obj.FlagPaletteId;
-            State = ThriftNames.ToEnum<EStateInAlliance>(obj.State);
+            State = AllianceState.ConvertAllianceState(obj.State);
             Events = obj.Events != null ? obj.Events.Select(e => new SharedItemAllianceEvent(e)).ToList() : new List<SharedItemAllianceEvent>();
             Players = obj.Players != null ? obj.Players.Select(p => new AlliancePlayer(p)).ToList() : new List<AlliancePlayer>();
         }
