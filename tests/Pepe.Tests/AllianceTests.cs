@@ -18,6 +18,7 @@ using Frictionless;
 using GameServer;
 using Pepe.Client.Services.Transport.Data.Player.Config.Liveops.Event;
 using Pepe.Client.Services.Transport.Data.Player.Item.Alliance;
+using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Resource.Currency;
 using Pepe.Client.Services.Transport.Data.Game.Config.Liveops.Event;
 using PusherClient;
 using UnityEngine;
@@ -52,7 +53,7 @@ namespace Pepe.Tests
         private TPlayerAlliance Alliance => GameServer.Alliance.Of(_game.Player);
 
         [Fact]
-        public void A_CreatesAnAllianceForItsCostAndAShortNameLeavesTheButtonOff()
+        public void A_CreatesAnAllianceForItsCostAndAShortNameLeavesTheButtonOffAndTooFewCoinsShowTheError()
         {
             var create = Show<AllianceCreateViewModel>("ALLIANCE_CREATE");
             Assert.Equal(500, create.RecipeIngredientQuantity.Value);
@@ -63,6 +64,16 @@ namespace Pepe.Tests
             EngineLoop.Step();
             Assert.True(create.CreateButtonEnabled.Value);
             Assert.True(_game.RunUntil(() => !create.IsLoadingAllianceFlagsOrPalettes.Value), "flags still loading");
+
+            // With too few coins the server refuses the recipe: its error shows over the screen, and stays.
+            TPlayerCurrency coins = _game.Player.Models.PlayerCurrencyListResponse.PlayerCurrencyList.Single(c => c.ItemId == "coins");
+            coins.Quantity = 400;
+            create.CreateAlliance();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ALLIANCE_ERROR")), "no error shown");
+            _game.RunUntil(() => false, 0.5f);
+            Assert.Contains("ALLIANCE_ERROR", UIManager.Instance.CurrentStates);
+            Assert.True(create.CreateButtonEnabled.Value);
+            coins.Quantity = 1000;
 
             create.CreateAlliance();
             Assert.True(_game.RunUntil(Facade.IsPlayerInAlliance), "not in an alliance");
@@ -171,14 +182,14 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => Facade.PlayerItemAlliance.Players.Count == 2), "the second player is not seen");
             var member = Facade.PlayerItemAlliance.Players.Single(p => p.Id == _second.Owner);
             var kick = Show<AllianceKickOutViewModel>("ALLIANCE_KICKOUT", member);
-            int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count();
+            int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count(), errors = _game.Messages.OfType<AllianceErrorNotificationMessage>().Count();
             kick.KickOutYes();
             Assert.True(_game.RunUntil(() => Facade.PlayerItemAlliance.Players.Count == 1), "still two members");
             Assert.Equal(TEStateInAlliance.TIA_KICKED, GameServer.Alliance.Of(_second).State);
 
             kick.KickOutYes();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<AllianceUpdatedMessage>().Count() > updates + 1), "the second kick did not end");
-            Assert.DoesNotContain(_game.Messages, m => m is AllianceErrorNotificationMessage);
+            Assert.Equal(errors, _game.Messages.OfType<AllianceErrorNotificationMessage>().Count());
 
             // The second player back as an officer kicks the player: the player's refresh reads the kick.
             GameServer.Alliance.Join(_game.Server, _second, Alliance.AllianceId);

@@ -18,7 +18,6 @@ using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Recipes;
 using Branevia.UI.Base;
 using Frictionless;
 using UnityEngine;
-using Branevia.Pepe.Common.Util.UI;
 
 namespace Branevia.Pepe.Business.UI.Alliance
 {
@@ -199,7 +198,7 @@ namespace Branevia.Pepe.Business.UI.Alliance
 		void AllianceCreateFinished()
 		{
 			_isProcessingCreateAlliance = false;
-			UIManager.Instance.DisableLayer((int)eLayers.POPUP);
+			UIManager.Instance.DisableLayer(UILayers.ModalDim);
 		}
 
 		void CleanAllianceCreationValues()

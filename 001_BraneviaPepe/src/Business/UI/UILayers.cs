@@ -1,0 +1,14 @@
+namespace Branevia.Pepe.Business.UI
+{
+    /// <summary>
+    /// Layers that the screens close by their role.
+    /// </summary>
+    public static class UILayers
+    {
+        /// <summary>
+        /// The dim over a screen while its own request runs (the alliance's creation): a layer of
+        /// its own, so closing it leaves the popups, such as the error that the request raised.
+        /// </summary>
+        public const int ModalDim = 4;
+    }
+}
