@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the alliances (created by their recipe, recommended, searched, joined, left, kicked from), the claims of their crate events and their members' contributions.
+// Stand-in for the game's server: the alliances (created by their recipe, recommended, searched, joined, left, kicked from), their crate events given to their members, scored and claimed, and their members' contributions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,10 +28,23 @@ namespace GameServer
     /// leave or are kicked) names it as joined. Each member's model holds the alliance's settings, its members
     /// (TAlliancePlayer with their roles: the founder leads, and when the leader goes the first member left) and the
     /// scores its members made in its events (TAllianceEvent: the alliance crate events, the alliance's event
-    /// leaderboards), the same in every member's.
+    /// leaderboards), the same in every member's. An alliance crate event of the game items runs as
+    /// <c>data/alliance-events.json</c> schedules it: again every period from its start, its claim date ClaimAfter into
+    /// each round; a member gets the round's event, and each reward that its RewardScoreMap names scores its points.
     /// </summary>
     public static class Alliance
     {
+        private const string EventsFile = "alliance-events.json";
+
+        private sealed class CrateEventSchedule
+        {
+            public string Id;
+            public long Start;
+            public long Period;
+            public long ClaimAfter;
+            public Dictionary<string, int> RewardScoreMap = new Dictionary<string, int>();
+        }
+
         public static void Register(Server server)
         {
             State state = server.State;
@@ -88,10 +101,66 @@ namespace GameServer
                         Score = scores.Where(s => s.Id == a.Owner).Sum(s => s.Score)
                     })
                     .OrderByDescending(c => c.Score).Take(request.Count).ToList();
-                for (int i = 0; i < competitors.Count; i++) competitors[i].Position = i + 1;
+                // Places are sent from 0, as the client counts them (it shows the first as 1).
+                for (int i = 0; i < competitors.Count; i++) competitors[i].Position = i;
                 return new TGetAllianceIndividualContributionResponse { Competitors = competitors };
             });
             Chat.Register(server);
+        }
+
+        /// <summary>
+        /// Gives the player, while a member, the round running now of each alliance crate event (the round in its id,
+        /// the last round's taken away); the first member to get a round starts the alliance's scores in it afresh.
+        /// A reward, where given, scores the points that the event's RewardScoreMap names for it until the claim date.
+        /// </summary>
+        public static void CrateEvents(Call call, string rewardId = null)
+        {
+            TPlayerAlliance alliance = Of(call.Player);
+            if (!IsMember(alliance)) return;
+            long now = call.Server.State.Now();
+            var events = (List<TPlayerAllianceCrateLiveOpsEvent>)Models.List(call.Player.Models, typeof(TPlayerAllianceCrateLiveOpsEvent), true);
+            foreach (CrateEventSchedule schedule in call.Server.Content.Read<List<CrateEventSchedule>>(EventsFile).Where(s => s.Start <= now))
+            {
+                long round = (now - schedule.Start) / schedule.Period, start = schedule.Start + round * schedule.Period;
+                string id = "pace_" + schedule.Id + "_" + round;
+                TPlayerAllianceCrateLiveOpsEvent playerEvent = events.Find(e => e.Id == id);
+                bool afresh = playerEvent == null && !Members(call.Server.State, alliance.AllianceId).Any(m => Models.PlayerItem(m, id) != null);
+                TAllianceEvent shared = Event(call.Server, alliance.AllianceId, schedule.Id, afresh);
+                if (playerEvent == null)
+                {
+                    events.FindAll(e => e.LiveopsEventId == schedule.Id).ForEach(call.Remove);
+                    playerEvent = new TPlayerAllianceCrateLiveOpsEvent
+                    {
+                        Id = id, LiveopsEventId = schedule.Id, StartDate = start, StartedDate = now, ClaimDate = start + schedule.ClaimAfter, EndDate = start + schedule.Period
+                    };
+                    events.Add(playerEvent);
+                }
+
+                int points;
+                if (rewardId != null && now < playerEvent.ClaimDate && schedule.RewardScoreMap.TryGetValue(rewardId, out points))
+                {
+                    TPlayerScore score = shared.PlayersScore.Find(s => s.Id == call.Player.Owner);
+                    if (score == null) shared.PlayersScore.Add(score = new TPlayerScore { Id = call.Player.Owner });
+                    score.Name = call.Player.Name;
+                    score.Level = Handlers.Level(call.Player);
+                    score.Score += points;
+                }
+
+                playerEvent.State = now < playerEvent.ClaimDate ? TELiveOpsEventState.STARTED : TELiveOpsEventState.CLAIM;
+                call.Changed(playerEvent);
+                call.Changed(alliance);
+            }
+        }
+
+        /// <summary>The alliance's event of that id, the same in every member's model (made, or made afresh, with no scores).</summary>
+        private static TAllianceEvent Event(Server server, string allianceId, string eventId, bool afresh)
+        {
+            Update(server, allianceId);
+            List<TAllianceEvent> events = Of(Members(server.State, allianceId)[0]).Events;
+            if (afresh) events.RemoveAll(e => e.LiveOpsEventIdentifier == eventId);
+            TAllianceEvent found = events.Find(e => e.LiveOpsEventIdentifier == eventId);
+            if (found == null) events.Add(found = new TAllianceEvent { LiveOpsEventIdentifier = eventId, PlayersScore = new List<TPlayerScore>() });
+            return found;
         }
 
         /// <summary>The player's alliance model; null before the player's first alliance.</summary>

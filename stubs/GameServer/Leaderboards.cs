@@ -18,7 +18,8 @@ namespace GameServer
     /// the highest league its trophies reach, and a league's ranking is the server's accounts in it by trophies. Each
     /// league names the rewards of its rank ranges and of a promotion to it, which a player who has reached the
     /// league claims once. The payout schedule is a first payout and its interval. Each event leaderboard runs
-    /// again every period from its start, its claim period at its end; its standings are the server's accounts.
+    /// again every period from its start, its claim period at its end; a reward that its config's RewardScoreMap
+    /// names gives the player its points while it runs, and its standings are the server's accounts by their points.
     /// </summary>
     public static class Leaderboards
     {
@@ -56,10 +57,12 @@ namespace GameServer
             public TLeaderboardEventConfig Config;
         }
 
+        private const string DataFile = "leaderboards.json";
+
         public static void Register(Server server)
         {
             Content content = server.Content;
-            var data = content.Read<Data>("leaderboards.json");
+            var data = content.Read<Data>(DataFile);
             data.Events.ForEach(e => Content.Complete(e.Config));
 
             server.Handle<GetPayoutTime>(call => new TGetPayoutTimeResponse { PayoutSchedule = data.PayoutSchedule, PayoutFrequency = data.PayoutFrequency });
@@ -129,6 +132,38 @@ namespace GameServer
             });
         }
 
+        /// <summary>
+        /// The points that the reward is worth in each event leaderboard running now, before its claim period, go to the
+        /// call's player and to the answer's deltas, by the instance's id.
+        /// </summary>
+        public static void Scored(Call call, string rewardId)
+        {
+            long now = call.Server.State.Now();
+            foreach (EventSchedule schedule in call.Server.Content.Read<Data>(DataFile).Events.Where(e => e.Start <= now))
+            {
+                int points;
+                Dictionary<string, int> map = schedule.Config.RewardScoreMap;
+                long start = schedule.Start + (now - schedule.Start) / schedule.Period * schedule.Period;
+                if (map == null || !map.TryGetValue(rewardId, out points) || now >= start + schedule.ClaimAfter) continue;
+                string instance = InstanceOf(schedule, now);
+                call.Player.EventPoints[instance] = Points(call.Player, instance) + points;
+                if (!call.Deltas.ContainsKey(instance)) call.Deltas[instance] = new List<int>();
+                call.Deltas[instance].Add(points);
+            }
+        }
+
+        /// <summary>The id of the event's instance running now: one per period since its start.</summary>
+        private static string InstanceOf(EventSchedule schedule, long now)
+        {
+            return schedule.Config.Id + "_" + (now - schedule.Start) / schedule.Period;
+        }
+
+        private static int Points(Account account, string instance)
+        {
+            int points;
+            return account.EventPoints.TryGetValue(instance, out points) ? points : 0;
+        }
+
         /// <summary>The index of the highest league that the account's trophies reach.</summary>
         private static int LeagueOf(Data data, Account account, Content content)
         {
@@ -177,18 +212,20 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The event's instance running now (one per period since its start) and the call's player in it: its place
-        /// among the server's accounts (none has points yet: in the order they came) and the tier of that place.
+        /// The event's instance running now (one per period since its start) and the call's player in it: its points,
+        /// its place among the server's accounts by their points (those of equal points in the order they came), sent
+        /// from 0 as the client counts it, and the tier of that place.
         /// </summary>
         private static TLeaderboardEventInfo EventOf(EventSchedule schedule, long now, Call call)
         {
             long round = (now - schedule.Start) / schedule.Period;
             long start = schedule.Start + round * schedule.Period;
-            int position = call.Server.State.Accounts.IndexOf(call.Player) + 1;
+            string instance = InstanceOf(schedule, now);
+            int position = call.Server.State.Accounts.OrderByDescending(a => Points(a, instance)).ToList().IndexOf(call.Player) + 1;
             TTier tier = schedule.Config.Leagues[0].Tiers.FirstOrDefault(t => t.LowerBound <= position && position <= t.UpperBound);
             return new TLeaderboardEventInfo
             {
-                InstanceId = schedule.Config.Id + "_" + round,
+                InstanceId = instance,
                 EventId = schedule.Config.Id,
                 Priority = schedule.Config.Priority,
                 StartDate = start,
@@ -199,7 +236,7 @@ namespace GameServer
                     PlayerInformation = new TLeaderboardEventPlayerInformation
                     {
                         PlayerId = call.Player.Owner, PlayerName = call.Player.Name, PlayerLevel = Handlers.Level(call.Player), PlayerTitle = call.Player.ActiveTitle,
-                        Position = position, Tier = tier != null ? tier.TierPriority : 0
+                        Position = position - 1, Score = Points(call.Player, instance), Tier = tier != null ? tier.TierPriority : 0
                     }
                 }
             };

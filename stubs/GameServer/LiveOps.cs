@@ -13,7 +13,8 @@ namespace GameServer
     /// <summary>
     /// EvaluateLiveOpsEvents: each live-ops event of the game items (the kinds that last a Duration, or run from a
     /// StartDate to an EndDate) is the player's from its first evaluation on: it starts then, or at its StartDate,
-    /// and ends once its time is over (never, with no duration). The player's events, with their state now, go back as the changed models.
+    /// and ends once its time is over (never, with no duration). The player's events, with their state now, go back as the changed models;
+    /// so do the alliance crate events that a member gets (<see cref="Alliance.CrateEvents"/>).
     /// </summary>
     public static class LiveOps
     {
@@ -51,6 +52,7 @@ namespace GameServer
                     }
                 }
 
+                Alliance.CrateEvents(call);
                 return null;
             });
         }

@@ -115,11 +115,17 @@ namespace GameServer
             return item;
         }
 
-        /// <summary>Draws the reward (<see cref="Draw"/>), gives it to the call's player and returns its drops.</summary>
+        /// <summary>
+        /// Draws the reward (<see cref="Draw"/>), gives it to the call's player and returns its drops; the points that the
+        /// reward is worth in the events running now (event leaderboards, alliance crate events) go to the player.
+        /// </summary>
         public static List<TItemDrop> GiveReward(Call call, string rewardId)
         {
             List<TItemDrop> drops = Draw(call.Server.Content, rewardId);
             foreach (TItemDrop drop in drops) Give(call, drop.ItemId, drop.Amount);
+            if (string.IsNullOrEmpty(rewardId)) return drops;
+            Leaderboards.Scored(call, rewardId);
+            Alliance.CrateEvents(call, rewardId);
             return drops;
         }
 

@@ -58,6 +58,8 @@ namespace GameServer
         public TListSharedModelsResponse ModifiedShared;
         /// <summary>The player items that the call removed, by id.</summary>
         public List<string> Removed = new List<string>();
+        /// <summary>The points that the call gave the player in event leaderboards, by instance id.</summary>
+        public Dictionary<string, List<int>> Deltas = new Dictionary<string, List<int>>();
 
         public T Get<T>() where T : class, new()
         {
@@ -242,6 +244,7 @@ namespace GameServer
                     envelope.ModifiedPlayerModels = call.Modified ?? new TListPlayerModelsResponse();
                     envelope.ModifiedSharedModels = call.ModifiedShared ?? new TListSharedModelsResponse();
                     envelope.RemovedItemsIds = new THashSet<string>(call.Removed);
+                    envelope.EventLeaderboardsDeltas = call.Deltas;
                     Content.Complete(envelope);
                     State.Save();
                     Log("POST " + path + " -> 200");

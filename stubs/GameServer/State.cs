@@ -59,6 +59,8 @@ namespace GameServer
         public int ToldMaxLeague;
         public int MaxLeague;
         public List<string> ClaimedPromotions = new List<string>();
+        /// <summary>The points the player made in each event leaderboard's instance, by instance id.</summary>
+        public Dictionary<string, int> EventPoints = new Dictionary<string, int>();
 
         // The store (Store.cs).
         /// <summary>The player's purchase logs, and the app store transactions already delivered.</summary>

@@ -142,25 +142,30 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void D_TheAllianceCrateIsClaimedWithItsDropsOnceTheScoreIsReached_ThroughTheFacade()
+        public void D_TheAllianceCrateEventComesToTheMembersAndItsClaimIsRefusedBelowItsScoreAndGivesItsDropsOnceTheirRaidsReachIt_ThroughTheFacade()
         {
-            long hour = _game.Server.State.Now() + 3600000;
-            var crateEvent = new TPlayerAllianceCrateLiveOpsEvent { Id = "pace_1", LiveopsEventId = "alliance_crate_event", State = TELiveOpsEventState.STARTED, ClaimDate = hour, EndDate = hour };
-            Models.List(_game.Player.Models, crateEvent.GetType(), true).Add(crateEvent);
-            PlayerItemAllianceEvent client = Refresh<PlayerItemAllianceEvent>(crateEvent.Id);
-            List<TPlayerScore> scores = Score("alliance_crate_event", 6, 2);
+            // The live-ops evaluation that the alliance's creation asked for gave the player the event's round running now.
+            Assert.True(_game.RunUntil(() => AllianceFacade.GetPlayerAllianceEvents().Count > 0), "no alliance crate event");
+            string id = AllianceFacade.GetPlayerAllianceEvents().Single().PlayerItemId;
+            var crateEvent = (TPlayerAllianceCrateLiveOpsEvent)Models.PlayerItem(_game.Player, id);
 
+            // Its claim date come, with 5 of its 10 points (the second member's raid won): refused, the event stays claimable.
+            var second = new Call { Player = _second, Server = _game.Server };
+            Models.GiveReward(second, "reward_raid_win");
+            crateEvent.ClaimDate = _game.Server.State.Now();
+            PlayerItemAllianceEvent client = Refresh<PlayerItemAllianceEvent>(id);
             int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count();
             Facade.ClaimReward(client);
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<AllianceUpdatedMessage>().Count() > updates), "no answer");
             Assert.NotEqual(TEAllianceCrateClaimState.Claimed, crateEvent.ClaimState);
 
-            scores[1].Score = 4;
+            Models.GiveReward(second, "reward_raid_win");
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
-            int coins = inventory.Currency.Gold;
+            int gold = inventory.Currency.Gold;
             Facade.ClaimReward(client);
-            Assert.True(_game.RunUntil(() => inventory.Currency.Gold == coins + 50), "no drops");
+            Assert.True(_game.RunUntil(() => inventory.Currency.Gold == gold + 50), "no drops");
             Assert.Equal(TEAllianceCrateClaimState.Claimed, crateEvent.ClaimState);
+            Assert.Equal(ELiveOpsEventState.End, client.GetCurrentState());
         }
 
         [Fact]
@@ -173,6 +178,7 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => competitors != null), "no contributions");
             Assert.Equal(new[] { _second.Owner, _game.Player.Owner }, competitors.Cast<EventLeaderboardCompetitorPlayer>().Select(c => c.PlayerId));
             Assert.Equal(new[] { 8, 3 }, competitors.Select(c => c.Score));
+            Assert.Equal(new[] { 1, 2 }, competitors.Select(c => c.Position));
         }
 
         [Fact]
