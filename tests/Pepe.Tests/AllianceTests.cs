@@ -154,10 +154,12 @@ namespace Pepe.Tests
             Models.GiveReward(second, "reward_raid_win");
             crateEvent.ClaimDate = _game.Server.State.Now();
             PlayerItemAllianceEvent client = Refresh<PlayerItemAllianceEvent>(id);
+            Assert.Equal(ELiveOpsEventState.Claim, client.GetCurrentState());
             int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count();
             Facade.ClaimReward(client);
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<AllianceUpdatedMessage>().Count() > updates), "no answer");
             Assert.NotEqual(TEAllianceCrateClaimState.Claimed, crateEvent.ClaimState);
+            Assert.Equal(ELiveOpsEventState.Claim, client.GetCurrentState());
 
             Models.GiveReward(second, "reward_raid_win");
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();

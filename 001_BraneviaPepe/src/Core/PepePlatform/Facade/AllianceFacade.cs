@@ -245,13 +245,18 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
         }
 
         /// <summary>
-        /// Claims the reward of a team event; the event ends for the player at once.
+        /// Claims the reward of a team event; a claim that drops its reward ends the event for the
+        /// player at once (a refused one answers no drops, and the event stays as it was).
         /// </summary>
         public void ClaimReward(PlayerItemAllianceEvent allianceEvent)
         {
             Service.ClaimActivityReward(allianceEvent.PlayerItemId, drops =>
             {
-                allianceEvent.ForceClaimedState();
+                if (drops.Count > 0)
+                {
+                    allianceEvent.ForceClaimedState();
+                }
+
                 MessageRouter.RaiseMessage(new AllianceUpdatedMessage());
             });
         }
