@@ -18,8 +18,9 @@ namespace GameServer
     /// <summary>
     /// The quests of <c>data/quests.json</c>: each UTC day a player gets its daily quests afresh (their header is done
     /// when all of them are claimed); a new player also gets the first side quest of each priority, and claiming one
-    /// brings the next side quest of that priority in the data. Claiming a claimable quest or goal gives its rewards and marks it
-    /// claimed; a claimed one again is the client's "already claimed".
+    /// brings the next side quest of that priority in the data. The quest events of the data and their quests come to the player the
+    /// first time it asks. Claiming a claimable quest or goal gives its rewards and marks it claimed; a claimed one again is the
+    /// client's "already claimed".
     /// </summary>
     public static class Goals
     {
@@ -40,12 +41,29 @@ namespace GameServer
                 };
             });
             server.Handle<GetQuests>(call => new TGetQuestsResponse { SideQuests = Given(call).SideQuests, Timestamp = state.Now() });
-            server.Handle<GetEventQuests>(call => new TGetEventQuestsResponse
+            // The quest events of the data, each running again every Duration from its dates, and the player's quests in
+            // them: given once, the first time the player asks; those of the data's headers are the events' bonus quests.
+            server.Handle<GetEventQuests>(call =>
             {
-                EventQuestInfos = call.Player.EventQuests,
-                EventQuests = new List<TQuestLiveOpsEvent>(),
-                HeaderEventQuestInfos = new List<TQuestInfo>(),
-                Timestamp = state.Now()
+                long now = state.Now();
+                var data = call.Server.Content.Read<TGetEventQuestsResponse>(QuestsFile);
+                if (call.Player.EventQuests.Count == 0) call.Player.EventQuests = data.EventQuestInfos.Concat(data.HeaderEventQuestInfos).ToList();
+                foreach (TQuestLiveOpsEvent quests in data.EventQuests)
+                {
+                    long shift = Math.Max(0, (now - quests.StartDate) / quests.Duration) * quests.Duration;
+                    quests.StartDate += shift;
+                    quests.ClaimDate += shift;
+                    quests.EndDate += shift;
+                }
+
+                List<string> headers = data.HeaderEventQuestInfos.Select(q => q.QuestIdentifer).ToList();
+                return new TGetEventQuestsResponse
+                {
+                    EventQuests = data.EventQuests,
+                    EventQuestInfos = call.Player.EventQuests.Where(q => !headers.Contains(q.QuestIdentifer)).ToList(),
+                    HeaderEventQuestInfos = call.Player.EventQuests.Where(q => headers.Contains(q.QuestIdentifer)).ToList(),
+                    Timestamp = now
+                };
             });
 
             server.Handle<ClaimDailyQuest>(call =>
@@ -63,6 +81,7 @@ namespace GameServer
                 string id = call.Get<TClaimQuestRequest>().QuestId;
                 List<TQuestInfo> quests = Given(call).SideQuests;
                 TQuestInfo quest = quests.Find(q => q.QuestIdentifer == id);
+                if (quest == null) return ClaimEventQuest(call, id);
                 Claim(call, quest, id);
                 List<TQuestInfo> chain = call.Server.Content.Read<TGetQuestsResponse>(QuestsFile).SideQuests;
                 TQuestInfo next = chain.Skip(chain.FindIndex(q => q.QuestIdentifer == id) + 1).FirstOrDefault(q => q.Priority == quest.Priority);
@@ -89,6 +108,21 @@ namespace GameServer
             }
             player.DailyQuestsDay = today;
             return player;
+        }
+
+        /// <summary>An event quest of the player claimed; each bonus quest counts the other quests claimed, and is claimable once they reach it.</summary>
+        private static TClaimQuestResponse ClaimEventQuest(Call call, string id)
+        {
+            List<TQuestInfo> quests = call.Player.EventQuests;
+            Claim(call, quests.Find(q => q.QuestIdentifer == id), id);
+            List<string> headers = call.Server.Content.Read<TGetEventQuestsResponse>(QuestsFile).HeaderEventQuestInfos.Select(q => q.QuestIdentifer).ToList();
+            foreach (TQuestInfo header in quests.Where(q => headers.Contains(q.QuestIdentifer)))
+            {
+                header.CurrentProgress = quests.Count(q => !headers.Contains(q.QuestIdentifer) && q.QuestState == TEQuestState.CLAIMED);
+                if (header.QuestState == TEQuestState.AVAILABLE && header.CurrentProgress >= header.RequiredProgress) header.QuestState = TEQuestState.CLAIMABLE;
+            }
+
+            return new TClaimQuestResponse();
         }
 
         private static void Claim(Call call, TQuestInfo quest, string id)

@@ -72,9 +72,9 @@ namespace Pepe.Tests
         {
             var home = UIManager.Instance.GetComponentInChildren<HomeWorldButtonsViewModel>(true);
             var quests = ServiceFactory.Instance.Resolve<DailyGoalsAndQuestsFacade>();
-            Assert.True(_game.RunUntil(() => quests.AllDailyGoalsCached.Any(q => q.State == EGoalQuestState.Claimable) && home.QuestsNotificationBinding.Value != null), "no badge");
+            Assert.True(_game.RunUntil(() => quests.AllDailyGoalsCached.Any(q => q.State == EGoalQuestState.Claimable) && quests.EventQuestItemsCached.Count > 0 && home.QuestsNotificationBinding.Value != null), "no badge");
             Assert.Equal(1, NotificationBadgeManager.Instance.GetNotificationValue<DailyGoalsNotificationBadgeNode>());
-            List<DailyGoalOrQuestInfo> claimable = quests.AllDailyGoalsCached.Concat(quests.QuestsCached).Where(q => q.State == EGoalQuestState.Claimable).ToList();
+            List<DailyGoalOrQuestInfo> claimable = quests.AllDailyGoalsCached.Concat(quests.QuestsCached).Concat(quests.EventQuestItemsCached).Where(q => q.State == EGoalQuestState.Claimable).ToList();
 
             claimable.ForEach(q => quests.Claim(q, next => { }));
 
