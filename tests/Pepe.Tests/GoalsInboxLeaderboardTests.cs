@@ -175,19 +175,28 @@ namespace Pepe.Tests
             Assert.True(tabs.EventLeaderboardTabs.Value[0].IsCompetitive);
             Assert.Equal("event_weekly_brawl", tabs.EventLeaderboardTabs.Value[1].EventId);
 
-            // With the trophies of the next league, back home: the promotion's popup, whose reward is claimed once.
+            // With the trophies of two leagues up, back home: the promotions' popups one after the other, each reward claimed once.
             int gems = Quantity("gems");
-            BackHomeWithTrophies(500);
-            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS_PROMOTION")), "no promotion popup");
-            Object.FindObjectOfType<LeaguePromotionViewModel>().OnConfirmPressed();
-            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS")), "the popup did not lead to the leaderboards");
-            Assert.Equal(gems + 10, Quantity("gems"));
-            Assert.Equal(new[] { "league_silver" }, _game.Player.ClaimedPromotions);
+            BackHomeWithTrophies(1000);
+            for (int promotions = 1; promotions <= 2; promotions++)
+            {
+                Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS_PROMOTION")), "no promotion popup " + promotions);
+                Object.FindObjectOfType<LeaguePromotionViewModel>().OnConfirmPressed();
+                Assert.True(_game.RunUntil(() => _game.Player.ClaimedPromotions.Count == promotions && !UIManager.Instance.CurrentStates.Contains("LEADERBOARDS_PROMOTION")), "popup " + promotions + " stays");
+            }
+
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS")), "the popups did not lead to the leaderboards");
+            Assert.Equal(gems + 20, Quantity("gems"));
+            Assert.Equal(new[] { "league_silver", "league_gold" }, _game.Player.ClaimedPromotions);
             bool claimed = false;
             ServiceFactory.Instance.Resolve<LeaderboardFacade>().ClaimPromotionReward("league_silver", "reward_league_promotion", () => claimed = true);
             _game.RunUntil(() => claimed, 2);
             Assert.False(claimed);
-            Assert.Equal(gems + 10, Quantity("gems"));
+            Assert.Equal(gems + 20, Quantity("gems"));
+
+            // Back down to the first league: the demotion's popup.
+            BackHomeWithTrophies(100);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS_DEMOTION")), "no demotion popup");
         }
 
         [Fact]

@@ -168,7 +168,10 @@ namespace Pepe.Tests
             Assert.Equal(player.Owner, other.DefenseLogs.Last().AttackerPlayerId);
             Assert.Equal(result.WonBattle ? null : other.Owner, crate.ContestantId);
 
+            // Back home from a revenge, the queue shows the bank manager (UIGameStateControl.CheckForRevenge).
             ServiceFactory.Instance.Resolve<EndMatchFacade>().LeaveBattle(null);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BANK_MANAGER_POPUP"), 30), "no bank manager back home");
+            UIManager.Instance.ChangeState("HOME");
             Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
         }
 

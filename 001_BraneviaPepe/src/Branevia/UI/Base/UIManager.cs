@@ -90,6 +90,16 @@ namespace Branevia.UI.Base
 
         protected virtual void Awake()
         {
+            // What listens to the UI's state changes (the queue of popups, the services made while the game loads)
+            // listens to the manager that holds the UI: it moves on from the manager this one replaces.
+            if (Instance != null && Instance != this)
+            {
+                OnBeforeViewStateChange += Instance.OnBeforeViewStateChange;
+                OnAfterViewStateChange += Instance.OnAfterViewStateChange;
+                Instance.OnBeforeViewStateChange = null;
+                Instance.OnAfterViewStateChange = null;
+            }
+
             Instance = this;
             RegisterNewViews();
         }
