@@ -210,10 +210,14 @@ namespace Start
             scene.AnimatorState(ViewOf<CharacterManualClaimViewModel>(ui), "in", onEnter: "OnEnterView");
             // The unlocked character's screen: once its footer has come in, the pieces' bar fills and the character shows unlocked (FooterInDone).
             scene.AnimatorState(ViewOf<PrizeCharacterFooterViewModel>(ui), "in", onExit: "FooterInDone");
+            // The character stats screen's potions, each allocated to the level up by a tap on its row (AllocateOne).
+            ListOf(scene, ViewOf<CharacterStatsAttributesViewModel>(ui), "AvailableXpPotions", typeof(CharacterStatsXpPotionViewModel));
             // The characters' task screen: the character's tasks in its scroll view, and the states that its bound bools
             // enter: the action points' feedback, whose end leaves a collect or a speed-up for the city and shows a start
-            // (EndedActionPointsAnimation), and the thin view, whose start scrolls to the task tapped (PopupThinEnter).
+            // (EndedActionPointsAnimation), and the thin view, whose start scrolls to the task tapped (PopupThinEnter); its
+            // close button, back to the city.
             GameObject missions = ViewOf<CharacterMissionViewModel>(ui);
+            StateButton(scene, missions, "CloseButton", "CITY_BUILDER");
             ListOf(scene, scene.Child(missions, "Scroll", typeof(RectTransform), typeof(ScrollRect)), "MissionCollection", typeof(CharacterMissionItemViewModel));
             scene.AnimatorState(missions, "in");
             scene.AnimatorState(missions, "ActionFeedback", onExit: "EndedActionPointsAnimation");

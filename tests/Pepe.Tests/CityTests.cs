@@ -3,6 +3,7 @@ using System.Linq;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.CityBuilding;
+using Branevia.Pepe.Business.Gameplay.CityBuilding.Characters;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Events;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Entities;
 using Branevia.Pepe.Business.Gameplay.Inventory;
@@ -11,23 +12,74 @@ using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Business.UI.CharacterMission;
 using Branevia.Pepe.Business.UI.CityBuilding;
+using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.UIMessages;
+using Branevia.Pepe.Common.MVVM.Bindings.Util;
+using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.UI.Base;
 using Frictionless;
+using GameServer;
 using Pepe.Client.Services.Transport.Data.Player.Config.Account.Progression;
+using Pepe.Client.Services.Transport.Data.Player.Item.Character;
 using Pepe.Client.Services.Transport.Data.Player.Item.Mission.Action;
 using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.House;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Pepe.Tests
 {
+    /// <summary>The game of a new player whose guard is unlocked in its house beside the brawler's; the sneak is locked.</summary>
+    public class GuardAtHomeFixture : GameFixture
+    {
+        public GuardAtHomeFixture() : base(player =>
+        {
+            Models.Set(Models.Add(player, typeof(TPlayerCharacter), "hero_guard"), "Quantity", 1);
+            var house = (TPlayerHouse)Models.Add(player, typeof(TPlayerHouse), "house_guard");
+            house.Quantity = house.Level = 1;
+            house.CoordX = 40;
+            house.CoordZ = 20;
+            house.ClientData = "placed";
+        })
+        {
+        }
+    }
+
+    /// <summary>The tasks of two characters in their houses, in the task slots at once, while a character is locked.</summary>
+    [Collection("Engine")]
+    public class CityTaskSlotsTests : IClassFixture<GuardAtHomeFixture>
+    {
+        private readonly GuardAtHomeFixture _game;
+
+        public CityTaskSlotsTests(GuardAtHomeFixture game)
+        {
+            _game = game;
+        }
+
+        [Fact]
+        public void TheTaskScreensStartOfTheGuardsTask_WhileTheBrawlersIsDoneInItsSlot_ShowsItStarted()
+        {
+            CharacterMissionItemViewModel patrol = CityTests.ShowTask(_game, "hero_brawler");
+            patrol.StartMission();
+            Assert.True(_game.RunUntil(() => patrol.CanCollect.Value), "the brawler's task never done");
+            var slots = ServiceFactory.Instance.Resolve<CharacterTaskSystem>().TaskSlots;
+            Assert.True(_game.RunUntil(() => slots.Any(slot => slot.CurrentState == CharacterTaskSlot.EStates.Complete)), "its slot not complete");
+
+            CharacterMissionItemViewModel watch = CityTests.ShowTask(_game, "hero_guard");
+            int started = _game.Messages.Count;
+            watch.StartMission();
+            Assert.True(_game.RunUntil(() => _game.Messages.Skip(started).OfType<MissionStartActionEvent>().Any() && watch.CanSpeedUp.Value), "the start not shown");
+            Assert.Contains(_game.Player.Models.PlayerActionListResponse.PlayerActionList, a => a.PlayerCharacterId == "hero_guard");
+        }
+    }
+
     /// <summary>
-    /// The city builder: houses bought from the shop and placed in the city, moved by dragging them (CityEdit, with what
-    /// the city's input reports), upgraded from the house tapped in the city, the player's level up, and a character's
-    /// task in its house, started and collected from its task screen.
+    /// The city builder, reached from home by its city button: houses bought from the shop that the city's shop button
+    /// opens and placed in the city, moved by dragging them (CityEdit, with what the city's input reports), upgraded from
+    /// the house tapped in the city, the player's level up, and a character's task in its house, started and collected
+    /// from the task screen that a tap on the character opens.
     /// </summary>
     [Collection("Engine")]
     public class CityTests : IClassFixture<GameFixture>
@@ -44,15 +96,20 @@ namespace Pepe.Tests
         public void TheShopsBuildPlacedAndConfirmedInTheCity_BuysTheHouseWhereItStandsForItsCoins_AndNotWithoutThem()
         {
             int coins = _inventory.GetItemQuantity("coins"), serverCoins = Coins();
-            UIManager.Instance.ChangeState("CITY_BUILDER");
+            ToTheCity(_game);
             ServiceFactory.Instance.Resolve<ShopFacade>().SelectShopBuildingsRegion("region_city");
-            UIManager.Instance.ChangeState("SHOP_BUILDINGS");
+            Tap(_game, "ShopButton");
 
             ShopBuildingItemViewModel sneak = null;
             Assert.True(_game.RunUntil(() => (sneak = Card("Sneak house")) != null), "the shop never listed its buildings");
             Assert.False(sneak.HasEnoughGold.Value);
             sneak.Buy();
             Assert.DoesNotContain("PLACEMENT_CONFIRMATION", UIManager.Instance.CurrentStates);
+            // Closed, back to the city, and opened again by the city's shop button.
+            Tap(_game, "CloseButton");
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CITY_BUILDER")), "the shop not closed");
+            Tap(_game, "ShopButton");
+            Assert.True(_game.RunUntil(() => Card("Guard house") != null), "the shop not opened again");
             Card("Guard house").Buy();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PLACEMENT_CONFIRMATION")), "no placement");
             Assert.True(View<PlacementConfirmationViewModel>().HasValidPosition.Value);
@@ -75,7 +132,7 @@ namespace Pepe.Tests
         public void AHouseDraggedInTheCityAndConfirmed_KeepsItsNewPosition()
         {
             var house = (PlayerItemBuildingHouse)_inventory.GetItem("house_brawler");
-            UIManager.Instance.ChangeState("CITY_BUILDER");
+            ToTheCity(_game);
             Assert.True(_game.RunUntil(() => City.Find("house_brawler") != null), "the house is not placed");
             Coord from = City.Find("house_brawler").Collision.Cell;
 
@@ -101,7 +158,7 @@ namespace Pepe.Tests
         {
             var house = (PlayerItemBuildingHouse)_inventory.GetItem("house_brawler");
             int serverCoins = Coins();
-            UIManager.Instance.ChangeState("CITY_BUILDER");
+            ToTheCity(_game);
             Assert.True(_game.RunUntil(() => City.Find("house_brawler") != null), "the house is not placed");
             MessageRouter.RaiseMessage(new EventTapping { ItemId = "house_brawler" });
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_SELECTED")));
@@ -134,15 +191,8 @@ namespace Pepe.Tests
         {
             var tasks = ServiceFactory.Instance.Resolve<CharacterTaskSystem>();
             int slots = tasks.AvailableSlotsCount;
-            UIManager.Instance.ChangeState("CITY_BUILDER");
-            // The brawler's tasks, drawn as his marker in the city asks for them (CityEventStatusItemCharacter).
-            Assert.True(_game.RunUntil(() => tasks.GetCharacterTasks("hero_brawler").Count > 0));
-            // The brawler tapped in the city, as its CityCharacterControl selects it and opens its tasks.
-            ServiceFactory.Instance.Resolve<CityFacade>().SelectCityItemByGameItemId("hero_brawler");
-            UIManager.Instance.ChangeState("CHARACTER_MISSIONS", "hero_brawler");
+            CharacterMissionItemViewModel patrol = ShowTask(_game, "hero_brawler");
             var screen = View<CharacterMissionViewModel>();
-            CharacterMissionItemViewModel patrol = null;
-            Assert.True(_game.RunUntil(() => (patrol = UIManager.Instance.GetComponentsInChildren<CharacterMissionItemViewModel>(false).SingleOrDefault()) != null), "no task listed");
             Assert.False(screen.ThinView.Value);
 
             patrol.CollectReward();
@@ -164,7 +214,82 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => tasks.AvailableSlotsCount == slots));
         }
 
+        [Fact]
+        public void TheTaskScreensSpeedUpOfTheBrawlersStartedTask_ClaimsItAtOnceForTheGemsItShows_ItsShareOfTheTimeLeft()
+        {
+            CharacterMissionItemViewModel patrol = ShowTask(_game, "hero_brawler");
+            patrol.StartMission();
+            Assert.True(_game.RunUntil(() => patrol.CanSpeedUp.Value && patrol.SpeedUpGems.Value < 10), "the start not shown");
+            int gems = Models.Quantity(_game.Player, "gems"), coins = Coins(), price = patrol.SpeedUpGems.Value;
+
+            patrol.SpeedUpMission();
+            Assert.True(_game.RunUntil(() => Actions().Count == 0 && Coins() == coins + 50), "not claimed");
+            // The server's price is the screen's rule at the server's time, a moment later: one gem less at most.
+            Assert.InRange(gems - Models.Quantity(_game.Player, "gems"), price - 1, price);
+            Assert.True(_game.RunUntil(() => _inventory.Currency.Gem == Models.Quantity(_game.Player, "gems")));
+        }
+
+        /// <summary>The one task of the character listed on its task screen, which a tap on the character in the city opens.</summary>
+        internal static CharacterMissionItemViewModel ShowTask(GameFixture game, string character)
+        {
+            var tasks = ServiceFactory.Instance.Resolve<CharacterTaskSystem>();
+            ToTheCity(game);
+            // The character's tasks, drawn as its marker in the city asks for them (CityEventStatusItemCharacter).
+            Assert.True(game.RunUntil(() => tasks.GetCharacterTasks(character).Count > 0));
+            // The character tapped where it stands in the city: its CityCharacterControl selects it and opens its tasks.
+            CityCharacterControl tapped = null;
+            Assert.True(game.RunUntil(() => (tapped = Character(character)) != null), character + " not in the city");
+            TapOnScreen(game, tapped.GetComponent<BoxCollider>().bounds.center);
+            Assert.True(game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CHARACTER_MISSIONS")), "its tasks not opened");
+            Assert.Equal(character, ServiceFactory.Instance.Resolve<CityFacade>().GetSelectedItem().GameItem.Id);
+            CharacterMissionItemViewModel task = null;
+            Assert.True(game.RunUntil(() => (task = UIManager.Instance.GetComponentsInChildren<CharacterMissionItemViewModel>(false).SingleOrDefault()) != null), "no task listed");
+            return task;
+        }
+
         private static CityManager City => Object.FindObjectOfType<CityManager>();
+
+        /// <summary>
+        /// Into the city by home's city button, through the camera's flight (HOME_CITY_TRANSITION); where a test left the
+        /// player in the city, back home first by the same button, and from the task screen back to the city by its close.
+        /// </summary>
+        private static void ToTheCity(GameFixture game)
+        {
+            if (UIManager.Instance.CurrentStates.Contains("CHARACTER_MISSIONS")) Tap(game, "CloseButton");
+            Assert.True(game.RunUntil(() => !UIManager.Instance.CurrentStates.Contains("CHARACTER_MISSIONS")), "the task screen not closed");
+            var button = View<HomeWorldButtonsViewModel>();
+            foreach (string state in new[] { "HOME", "CITY_BUILDER" })
+            {
+                if (UIManager.Instance.CurrentStates.Contains(state)) continue;
+                Assert.True(game.RunUntil(() => button.CityBuilderReady.Value && !button.DisableHomeCityButton.Value), "the city button disabled");
+                // Tapped a moment after the screen shows, as a player does (its cameras are handed over the frame after).
+                game.RunUntil(() => false, 0.25f);
+                button.SwitchHomeCity();
+                Assert.Contains("HOME_CITY_TRANSITION", UIManager.Instance.CurrentStates);
+                Assert.True(game.RunUntil(() => UIManager.Instance.CurrentStates.Contains(state)), "not at " + state);
+            }
+        }
+
+        /// <summary>A tap on a button of the screens shown (a state's button), once the spam blocker lets a next tap through.</summary>
+        private static void Tap(GameFixture game, string button)
+        {
+            game.RunUntil(() => !SpamBlocker.IsBlocking);
+            UIManager.Instance.GetComponentsInChildren<PepeChangeStateComponent>(false).Single(b => b.name == button).OnPointerClick(new PointerEventData(EventSystem.current));
+        }
+
+        /// <summary>A tap on the city where a point of it is on the screen, as the city's input reports it.</summary>
+        private static void TapOnScreen(GameFixture game, Vector3 point)
+        {
+            game.RunUntil(() => !SpamBlocker.IsBlocking);
+            Vector3 screen = TouchCamera.TouchCameraInst.TargetCamera.WorldToScreenPoint(point);
+            MessageRouter.RaiseMessage(new EventTapping { ScreenCoord = new Vector2(screen.x, screen.y) });
+        }
+
+        /// <summary>The player's character that the city spawned, by its game item id.</summary>
+        private static CityCharacterControl Character(string id)
+        {
+            return City.GetComponentsInChildren<CityCharacterControl>().SingleOrDefault(c => c.CharacterPlayerItem?.ItemId == id);
+        }
 
         /// <summary>Where a point of the ground is on the screen, through the city's camera.</summary>
         private static Vector2 OnScreen(float x, float z)
