@@ -73,6 +73,7 @@ namespace Pepe.Tests
             _game.RunUntil(() => false, 0.5f);
             Assert.Contains("ALLIANCE_ERROR", UIManager.Instance.CurrentStates);
             Assert.True(create.CreateButtonEnabled.Value);
+            UIManager.Instance.DisableLayer((int)Branevia.Pepe.Business.UI.UILayerEnum.Popups);
             coins.Quantity = 1000;
 
             create.CreateAlliance();
