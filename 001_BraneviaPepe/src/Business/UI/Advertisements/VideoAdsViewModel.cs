@@ -114,7 +114,7 @@ namespace Branevia.Pepe.Business.UI.Advertisements
 		}
 		public void ClosePopup()
 		{
-			UIManager.Instance.DisableLayer((int)eLayers.POPUP);
+			UIManager.Instance.DisableLayer(UILayers.Popup);
 		}
 		/// <summary>
 		/// Timeout for an ad that never reaches Shown or ShowFailed: after 5 s it unlocks the UI,
@@ -168,7 +168,7 @@ namespace Branevia.Pepe.Business.UI.Advertisements
 			// popup layer closes.
 			if (AdvertisementManager.RewardedVideo.State != EAdvertisementState.Loading && AdvertisementManager.RewardedVideo.State != EAdvertisementState.Loaded)
 			{
-				UIManager.Instance.DisableLayer((int)eLayers.POPUP);
+				UIManager.Instance.DisableLayer(UILayers.Popup);
 			}
 			else
 			{
