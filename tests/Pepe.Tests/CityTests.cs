@@ -253,7 +253,11 @@ namespace Pepe.Tests
             // The character tapped where it stands in the city: its CityCharacterControl selects it and opens its tasks.
             CityCharacterControl tapped = null;
             Assert.True(game.RunUntil(() => (tapped = Character(character)) != null), character + " not in the city");
-            TapOnScreen(game, tapped.GetComponent<BoxCollider>().bounds.center);
+            // Where the player sees it: the part of it that no other character in front hides.
+            Collider body = tapped.GetComponent<BoxCollider>();
+            Vector3 seen = Vector3.zero;
+            Assert.True(game.RunUntil(() => UIManagerUtils.IsAtCityBuilderUIStateOnly() && !SpamBlocker.IsBlocking && Visible(body, out seen)), character + " hidden");
+            TapOnScreen(game, seen);
             Assert.True(game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CHARACTER_MISSIONS")), "its tasks not opened");
             Assert.Equal(character, ServiceFactory.Instance.Resolve<CityFacade>().GetSelectedItem().GameItem.Id);
             CharacterMissionItemViewModel task = null;
@@ -297,6 +301,21 @@ namespace Pepe.Tests
             Assert.True(game.RunUntil(() => UIManagerUtils.IsAtCityBuilderUIStateOnly() && !SpamBlocker.IsBlocking), "the city is not alone on the screen: " + string.Join(", ", UIManager.Instance.CurrentStates));
             Vector3 screen = TouchCamera.TouchCameraInst.TargetCamera.WorldToScreenPoint(point);
             MessageRouter.RaiseMessage(new EventTapping { ScreenCoord = new Vector2(screen.x, screen.y) });
+        }
+
+        /// <summary>A point of the collider's box that the city's camera sees first, where one is.</summary>
+        private static bool Visible(Collider body, out Vector3 point)
+        {
+            Camera camera = TouchCamera.TouchCameraInst.TargetCamera;
+            Bounds box = body.bounds;
+            for (int i = 0; i < 27; i++)
+            {
+                point = box.center + Vector3.Scale(box.extents, new Vector3(i % 3 - 1, i / 3 % 3 - 1, i / 9 - 1) * 0.9f);
+                if (Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(point)), out RaycastHit hit, 500) && hit.collider == body) return true;
+            }
+
+            point = box.center;
+            return false;
         }
 
         /// <summary>The player's character that the city spawned, by its game item id.</summary>
