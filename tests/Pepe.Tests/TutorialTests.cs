@@ -14,31 +14,20 @@ using Xunit;
 
 namespace Pepe.Tests
 {
-    /// <summary>The game of a new player whose welcome step is not done.</summary>
-    public class WelcomeNotDoneFixture : GameFixture
+    /// <summary>
+    /// The game of a new player whose tutorial is not done (its intro and welcome steps), with the game states it loaded
+    /// and the UI states it showed from the intro on.
+    /// </summary>
+    public class TutorialNotDoneFixture : GameFixture
     {
-        public WelcomeNotDoneFixture() : base(player =>
+        public TutorialNotDoneFixture() : base(player =>
         {
-            TPlayerTutorialStep step = Step(player, "tutorial_welcome");
-            step.Started = step.Completed = false;
-        })
-        {
-        }
+            foreach (string itemId in new[] { "tutorial_intro", "tutorial_welcome" })
+            {
+                TPlayerTutorialStep step = Step(player, itemId);
+                step.Started = step.Completed = false;
+            }
 
-        /// <summary>The player's tutorial step of the game item.</summary>
-        public static TPlayerTutorialStep Step(Account player, string itemId)
-        {
-            return player.Models.PlayerTutorialStepListResponse.PlayerTutorialStepList.Single(s => s.ItemId == itemId);
-        }
-    }
-
-    /// <summary>The game of a new player whose intro step is not done, with the game states it loaded and the UI states it showed from the intro on.</summary>
-    public class IntroNotDoneFixture : GameFixture
-    {
-        public IntroNotDoneFixture() : base(player =>
-        {
-            TPlayerTutorialStep step = WelcomeNotDoneFixture.Step(player, "tutorial_intro");
-            step.Started = step.Completed = false;
             MessageRouter.AddListener<SceneFinishedLoadMessage>(loaded =>
             {
                 Shown.Add(loaded.NewState.ToString());
@@ -49,26 +38,40 @@ namespace Pepe.Tests
         }
 
         public static List<string> Shown { get; } = new List<string>();
+
+        /// <summary>The player's tutorial step of the game item.</summary>
+        public static TPlayerTutorialStep Step(Account player, string itemId)
+        {
+            return player.Models.PlayerTutorialStepListResponse.PlayerTutorialStepList.Single(s => s.ItemId == itemId);
+        }
     }
 
-    /// <summary>The tutorial's steps (TutorialManagerV2, TutorialFacade, TutorialServiceOnline).</summary>
+    /// <summary>The tutorial's steps (TutorialManagerV2, TutorialFacade, TutorialServiceOnline) and the intro (scene_intro, IntroTutorialActions).</summary>
     [Collection("Engine")]
-    public class TutorialTests : IClassFixture<WelcomeNotDoneFixture>
+    public class TutorialTests : IClassFixture<TutorialNotDoneFixture>
     {
-        private readonly WelcomeNotDoneFixture _game;
+        private readonly TutorialNotDoneFixture _game;
 
-        public TutorialTests(WelcomeNotDoneFixture game)
+        public TutorialTests(TutorialNotDoneFixture game)
         {
             _game = game;
         }
 
         [Fact]
-        public void ANewPlayerWithTheWelcomeStepNotDoneReachesHomeWhereTheStepStartsAndATapOnTheOverlayCompletesItWithItsReward()
+        public void ANewPlayerWhoseTutorialIsNotDonePlaysTheIntroToHomeWhereTheWelcomeStartsAndATapOnTheOverlayCompletesItWithItsReward()
         {
             var tutorial = ServiceFactory.Instance.Resolve<TutorialFacade>();
             var inventory = ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>();
-            TPlayerTutorialStep step = WelcomeNotDoneFixture.Step(_game.Player, "tutorial_welcome");
+            var intro = new[] { "Intro", "INTRO", "HOME", "CityBuilder" };
+            Assert.Equal(intro, TutorialNotDoneFixture.Shown.Where(intro.Contains));
+            // The intro's act advanced its step, started and completed on the server (a skipped step is completed unstarted).
+            TPlayerTutorialStep introStep = TutorialNotDoneFixture.Step(_game.Player, "tutorial_intro");
+            Assert.True(introStep.Completed && introStep.BeginTime > 0, "the intro step was not played");
+            Assert.True(tutorial.OnRailsTutorialCompleted);
+
+            TPlayerTutorialStep step = TutorialNotDoneFixture.Step(_game.Player, "tutorial_welcome");
             Assert.True(_game.RunUntil(() => tutorial.HasActiveStep && tutorial.CurrentStep.Id == "tutorial_welcome" && step.Started), "the welcome step has not started");
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
 
             TutorialManagerV2.Instance.OverlayRequestAdvance();
             Assert.True(_game.RunUntil(() => step.Completed && inventory.GetItemByItemId("hero_guard") != null), "the step is not completed with its reward");
@@ -79,26 +82,6 @@ namespace Pepe.Tests
             Assert.DoesNotContain(tutorial.AvailableSteps, s => s.Id == "tutorial_welcome");
             Assert.False(tutorial.StartStep("tutorial_welcome"));
             Assert.False(tutorial.StartStep("tutorial_none"));
-        }
-    }
-
-    /// <summary>The intro (scene_intro, IntroTutorialActions): its act's clip events advance its step and end it.</summary>
-    [Collection("Engine")]
-    public class IntroTests : IClassFixture<IntroNotDoneFixture>
-    {
-        private readonly IntroNotDoneFixture _game;
-
-        public IntroTests(IntroNotDoneFixture game)
-        {
-            _game = game;
-        }
-
-        [Fact]
-        public void ANewPlayerWithTheIntroStepNotDoneGoesThroughTheIntroToHomeAndTheServerHoldsTheStepCompleted()
-        {
-            var intro = new[] { "Intro", "INTRO", "HOME", "CityBuilder" };
-            Assert.Equal(intro, IntroNotDoneFixture.Shown.Where(intro.Contains));
-            Assert.True(WelcomeNotDoneFixture.Step(_game.Player, "tutorial_intro").Completed);
         }
     }
 }
