@@ -93,6 +93,8 @@ namespace GameServer
                 progression.Level++;
                 progression.CurrentLevelExperience -= need.Value;
                 call.Changed(progression);
+                // The reward of the level completed (the client reads the curve's entry n as the reward of level n + 1).
+                return Models.GiveReward(call, need.RewardReference);
             });
 
             server.Handle<ListDrawnActions>(call =>

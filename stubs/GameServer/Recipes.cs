@@ -41,6 +41,16 @@ namespace GameServer
         /// <summary>What the recipe kind does to the item it is processed on (a player item, or null when the request names a game item).</summary>
         public static void Effect<TRecipe>(Action<Call, TRecipe, object> effect) where TRecipe : class
         {
+            Effect<TRecipe>((call, recipe, target) =>
+            {
+                effect(call, recipe, target);
+                return new List<TItemDrop>();
+            });
+        }
+
+        /// <summary>An effect that gives drops of its own (a level's reward), which go before the recipe's reward.</summary>
+        public static void Effect<TRecipe>(Func<Call, TRecipe, object, List<TItemDrop>> effect) where TRecipe : class
+        {
             Effects[typeof(TRecipe)] = effect;
         }
 
@@ -133,8 +143,10 @@ namespace GameServer
 
             foreach (TRecipeIngredient ingredient in ingredients) Models.Take(call, ingredient.ItemId, ingredient.Amount);
             Delegate effect;
-            if (Effects.TryGetValue(typeof(TRecipe), out effect)) ((Action<Call, TRecipe, object>)effect)(call, recipe, playerItem);
-            List<TItemDrop> drops = Models.GiveReward(call, Models.Get<string>(recipe, "RewardReference"));
+            List<TItemDrop> drops = Effects.TryGetValue(typeof(TRecipe), out effect)
+                ? ((Func<Call, TRecipe, object, List<TItemDrop>>)effect)(call, recipe, playerItem)
+                : new List<TItemDrop>();
+            drops.AddRange(Models.GiveReward(call, Models.Get<string>(recipe, "RewardReference")));
             return new TProcessRecipeResponse
             {
                 ItemDrops = drops,

@@ -125,6 +125,11 @@ namespace Pepe.Tests
             Assert.Contains("LEVEL_UP_POPUP", UIManager.Instance.CurrentStates);
             Assert.Equal("2", View<LevelUpPopupViewModel>().Level.Value);
             Assert.True(View<LevelUpPopupViewModel>().ContinueTrigger.Value);
+            // The level's reward, paid by the server, and the action points that the level raises, shown on the popup.
+            Assert.Equal(new[] { ("action_points", 1), ("coins", 100) }, View<LevelUpPopupViewModel>().LevelUpRewards.Value.Select(r => (r.ItemDropEntity.ItemId, r.ItemDropEntity.Amount)));
+            Assert.Equal((3, 4), (_game.Messages.OfType<LevelUpMessage>().Single().PreviousActionPoints, _game.Messages.OfType<LevelUpMessage>().Single().CurrentActionPoints));
+            Assert.Equal(serverCoins - 100, Coins());
+            Assert.True(_game.RunUntil(() => _inventory.GetItemQuantity("coins") == serverCoins - 100), "the level's coins are not the player's");
             Assert.Equal(2, _inventory.PlayerExperience.Level);
             Assert.False(_inventory.PlayerLevelUp(_inventory.GetItem("account_progression")));
         }
