@@ -2,6 +2,7 @@ using System.Linq;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.CharacterEvolution;
 using Branevia.Pepe.Business.UI.CharacterStats;
 using Branevia.Pepe.Business.UI.CharacterStats.Messages;
 using Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces;
@@ -101,6 +102,28 @@ namespace Pepe.Tests
             _game.RunUntil(() => false, 1);
             Assert.Single(_game.Messages.OfType<CharacterRankUpMessage>());
             Assert.Equal(900, Models.Quantity(_game.Player, "coins"));
+        }
+
+        [Fact]
+        public void TheTuneUpScreensNextEvolutionCardShowsWhatItUnlocksAndItsEvolvePaysTheGearsForTheNextEvolution()
+        {
+            var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
+            ShowStats(_game, "hero_brawler").TuneUp();
+            Assert.Contains("CHARACTER_EVOLUTION", UIManager.Instance.CurrentStates);
+            CharacterEvolutionItemViewModel card = UnityEngine.Object.FindObjectOfType<CharacterEvolutionViewModel>().NextEvolutionViewModel;
+            Assert.True(_game.RunUntil(() => card.HasData.Value), "the screen lists no evolution");
+            Assert.Equal((2, true, true), (card.EvolutionLevel.Value, card.IsNextEvolution.Value, card.CanEvolve.Value));
+            Assert.Equal("brawler_3", card.UnlockedSkill.Value.Id);
+            Assert.Equal((3, 3), (card.Requirements.Value.Single().RequiredAmount, card.Requirements.Value.Single().OwnedAmount));
+
+            card.Evolve();
+            Assert.True(_game.RunUntil(() => ((PlayerItemCharacter)inventory.GetItem("hero_brawler")).EvolutionLevel == 2), "no evolution 2");
+            Assert.Equal(2, _game.Player.Models.PlayerCharacterListResponse.PlayerCharacterList.Single(c => c.ItemId == "hero_brawler").Evolution);
+            Assert.Equal(0, Models.Quantity(_game.Player, "material_gear"));
+            Assert.Equal(0, inventory.GetItemQuantity("material_gear"));
+            // At the top evolution the card has nothing left to evolve.
+            card.UpdateEvolutionAndSkill();
+            Assert.True(_game.RunUntil(() => !card.gameObject.activeSelf), "the card still offers an evolution");
         }
 
         [Fact]
