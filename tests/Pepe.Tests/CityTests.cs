@@ -117,6 +117,9 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => house.Level == 2));
             Assert.Equal(2, Houses().Single(h => h.Id == house.PlayerItemId).Level);
             Assert.Equal(serverCoins - 200, Coins());
+            // The level up waits in the queue while the upgrade screen is up, until the player is back in the city.
+            _game.RunUntil(() => false, 0.5f);
+            Assert.DoesNotContain(_game.Messages, m => m is LevelUpMessage);
             UIManager.Instance.ChangeState("CITY_BUILDER");
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<LevelUpMessage>().Any()), "no LevelUpMessage");
             TPlayerAccountProgression progression = _game.Player.Models.PlayerAccountProgressionListResponse.PlayerAccountProgressionList.Single();

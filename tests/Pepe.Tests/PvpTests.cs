@@ -168,7 +168,10 @@ namespace Pepe.Tests
             Assert.Equal(player.Owner, other.DefenseLogs.Last().AttackerPlayerId);
             Assert.Equal(result.WonBattle ? null : other.Owner, crate.ContestantId);
 
+            // Back home from a revenge, the bank manager shows the bank (UIGameStateControl.CheckForRevenge).
             ServiceFactory.Instance.Resolve<EndMatchFacade>().LeaveBattle(null);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BANK_MANAGER_POPUP"), 30), "not back at the bank");
+            UIManager.Instance.ChangeState("HOME");
             Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
         }
 

@@ -90,6 +90,14 @@ namespace Branevia.UI.Base
 
         protected virtual void Awake()
         {
+            // The game knows one manager, the instance: what listens to the one that this one replaces while it is
+            // still there (the services made during the loading, as the queue of popups) listens to this one.
+            if (Instance != null && !ReferenceEquals(Instance, this))
+            {
+                OnBeforeViewStateChange += Instance.OnBeforeViewStateChange;
+                OnAfterViewStateChange += Instance.OnAfterViewStateChange;
+            }
+
             Instance = this;
             RegisterNewViews();
         }
