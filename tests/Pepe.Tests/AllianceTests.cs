@@ -11,12 +11,14 @@ using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Model;
 using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
+using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Enumeration;
 using Branevia.Pepe.Core.PepePlatform.Services.ChatMessageStorage;
 using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
 using Pepe.Client.Services.Transport.Data.Player.Config.Liveops.Event;
 using Pepe.Client.Services.Transport.Data.Player.Item.Alliance;
+using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Resource.Currency;
 using Pepe.Client.Services.Transport.Data.Game.Config.Liveops.Event;
 using PusherClient;
 using UnityEngine;
@@ -51,7 +53,7 @@ namespace Pepe.Tests
         private TPlayerAlliance Alliance => GameServer.Alliance.Of(_game.Player);
 
         [Fact]
-        public void A_CreatesAnAllianceForItsCostAndAShortNameLeavesTheButtonOff()
+        public void A_CreatesAnAllianceForItsCostAndAShortNameLeavesTheButtonOffAndTooFewCoinsShowTheError()
         {
             var create = Show<AllianceCreateViewModel>("ALLIANCE_CREATE");
             Assert.Equal(500, create.RecipeIngredientQuantity.Value);
@@ -62,6 +64,17 @@ namespace Pepe.Tests
             EngineLoop.Step();
             Assert.True(create.CreateButtonEnabled.Value);
             Assert.True(_game.RunUntil(() => !create.IsLoadingAllianceFlagsOrPalettes.Value), "flags still loading");
+
+            // With too few coins the server refuses the recipe: its error shows over the screen, and stays.
+            TPlayerCurrency coins = _game.Player.Models.PlayerCurrencyListResponse.PlayerCurrencyList.Single(c => c.ItemId == "coins");
+            coins.Quantity = 400;
+            create.CreateAlliance();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ALLIANCE_ERROR")), "no error shown");
+            _game.RunUntil(() => false, 0.5f);
+            Assert.Contains("ALLIANCE_ERROR", UIManager.Instance.CurrentStates);
+            Assert.True(create.CreateButtonEnabled.Value);
+            UIManager.Instance.DisableLayer((int)Branevia.Pepe.Business.UI.UILayerEnum.Popups);
+            coins.Quantity = 1000;
 
             create.CreateAlliance();
             Assert.True(_game.RunUntil(Facade.IsPlayerInAlliance), "not in an alliance");
@@ -91,7 +104,19 @@ namespace Pepe.Tests
             search.SearchAlliancesClick();
             Assert.True(_game.RunUntil(() => !search.IsLoadingAlliancesList.Value), "search still loading");
             Assert.False(search.NoAlliancesFound.Value);
-            Assert.Equal(2, search.SearchAllianceList.Value.Single(a => a.Name == "Pranksters").NumberOfPlayers);
+
+            // Its row, selected first, fills the details beside the rows; their join, for a player in it already, is refused.
+            var row = search.GetComponentsInChildren<AllianceSearchRowViewModel>().Single();
+            Assert.Equal("Pranksters", row.AllianceName.Value);
+            row.OnSelect();
+            var details = search.GetComponentInChildren<AllianceSearchDetailsViewModel>();
+            Assert.Equal(("Pranksters", "2/20"), (details.AllianceName.Value, details.NumberOfPlayers.Value));
+            Assert.True(details.IsFreeToJoin.Value);
+            details.OnJoinPressed();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ALLIANCE_ERROR")), "no error shown");
+            Assert.Equal(Pepe.Client.Services.Transport.error.TECustomErrorType.ALLIANCE_ALREADY_A_MEMBER, _game.Messages.OfType<AllianceErrorNotificationMessage>().Last().TECustomErrorType);
+            Assert.DoesNotContain("BLOCKER_LOADING", UIManager.Instance.CurrentStates);
+            Assert.Equal(2, Alliance.Players.Count);
 
             var recommended = Show<AllianceRecommendedViewModel>("ALLIANCE_RECOMMENDED");
             Assert.True(_game.RunUntil(() => !recommended.IsLoadingAlliancesList.Value), "recommended still loading");
@@ -130,25 +155,32 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void D_TheAllianceCrateIsClaimedWithItsDropsOnceTheScoreIsReached_ThroughTheFacade()
+        public void D_TheAllianceCrateEventComesToTheMembersAndItsClaimIsRefusedBelowItsScoreAndGivesItsDropsOnceTheirRaidsReachIt_ThroughTheFacade()
         {
-            long hour = _game.Server.State.Now() + 3600000;
-            var crateEvent = new TPlayerAllianceCrateLiveOpsEvent { Id = "pace_1", LiveopsEventId = "alliance_crate_event", State = TELiveOpsEventState.STARTED, ClaimDate = hour, EndDate = hour };
-            Models.List(_game.Player.Models, crateEvent.GetType(), true).Add(crateEvent);
-            PlayerItemAllianceEvent client = Refresh<PlayerItemAllianceEvent>(crateEvent.Id);
-            List<TPlayerScore> scores = Score("alliance_crate_event", 6, 2);
+            // The live-ops evaluation that the alliance's creation asked for gave the player the event's round running now.
+            Assert.True(_game.RunUntil(() => AllianceFacade.GetPlayerAllianceEvents().Count > 0), "no alliance crate event");
+            string id = AllianceFacade.GetPlayerAllianceEvents().Single().PlayerItemId;
+            var crateEvent = (TPlayerAllianceCrateLiveOpsEvent)Models.PlayerItem(_game.Player, id);
 
+            // Its claim date come, with 5 of its 10 points (the second member's raid won): refused, the event stays claimable.
+            var second = new Call { Player = _second, Server = _game.Server };
+            Models.GiveReward(second, "reward_raid_win");
+            crateEvent.ClaimDate = _game.Server.State.Now();
+            PlayerItemAllianceEvent client = Refresh<PlayerItemAllianceEvent>(id);
+            Assert.Equal(ELiveOpsEventState.Claim, client.GetCurrentState());
             int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count();
             Facade.ClaimReward(client);
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<AllianceUpdatedMessage>().Count() > updates), "no answer");
             Assert.NotEqual(TEAllianceCrateClaimState.Claimed, crateEvent.ClaimState);
+            Assert.Equal(ELiveOpsEventState.Claim, client.GetCurrentState());
 
-            scores[1].Score = 4;
+            Models.GiveReward(second, "reward_raid_win");
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
-            int coins = inventory.Currency.Gold;
+            int gold = inventory.Currency.Gold;
             Facade.ClaimReward(client);
-            Assert.True(_game.RunUntil(() => inventory.Currency.Gold == coins + 50), "no drops");
+            Assert.True(_game.RunUntil(() => inventory.Currency.Gold == gold + 50), "no drops");
             Assert.Equal(TEAllianceCrateClaimState.Claimed, crateEvent.ClaimState);
+            Assert.Equal(ELiveOpsEventState.End, client.GetCurrentState());
         }
 
         [Fact]
@@ -161,23 +193,33 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => competitors != null), "no contributions");
             Assert.Equal(new[] { _second.Owner, _game.Player.Owner }, competitors.Cast<EventLeaderboardCompetitorPlayer>().Select(c => c.PlayerId));
             Assert.Equal(new[] { 8, 3 }, competitors.Select(c => c.Score));
+            Assert.Equal(new[] { 1, 2 }, competitors.Select(c => c.Position));
         }
 
         [Fact]
-        public void F_TheLeaderKicksTheSecondPlayerAndAKickOfOneGoneAlreadyCountsAsDone()
+        public void F_TheLeaderKicksTheSecondPlayerAndAKickOfOneGoneAlreadyCountsAsDoneAndAKickedPlayerSeesIt()
         {
             Facade.ForceRefreshAlliance();
             Assert.True(_game.RunUntil(() => Facade.PlayerItemAlliance.Players.Count == 2), "the second player is not seen");
             var member = Facade.PlayerItemAlliance.Players.Single(p => p.Id == _second.Owner);
             var kick = Show<AllianceKickOutViewModel>("ALLIANCE_KICKOUT", member);
-            int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count();
+            int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count(), start = _game.Messages.Count;
             kick.KickOutYes();
             Assert.True(_game.RunUntil(() => Facade.PlayerItemAlliance.Players.Count == 1), "still two members");
             Assert.Equal(TEStateInAlliance.TIA_KICKED, GameServer.Alliance.Of(_second).State);
 
             kick.KickOutYes();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<AllianceUpdatedMessage>().Count() > updates + 1), "the second kick did not end");
-            Assert.DoesNotContain(_game.Messages, m => m is AllianceErrorNotificationMessage);
+            Assert.DoesNotContain(_game.Messages.Skip(start), m => m is AllianceErrorNotificationMessage);
+
+            // The second player back as an officer kicks the player: the player's refresh reads the kick.
+            GameServer.Alliance.Join(_game.Server, _second, Alliance.AllianceId);
+            Alliance.Players.Single(p => p.Id == _second.Owner).Role = TERoleInAlliance.TIRIA_OFFICER;
+            GameServer.Alliance.Kick(_game.Server, _second, _game.Player.Owner);
+            Facade.ForceRefreshAlliance();
+            Assert.True(_game.RunUntil(() => !Facade.IsPlayerInAlliance()), "the player is still in the alliance");
+            Assert.Equal(EStateInAlliance.Kicked, Facade.PlayerItemAlliance.State);
+            Assert.Equal("ALLIANCE_RECOMMENDED", Facade.GetAllianceUIState());
         }
 
         /// <summary>The scores of the game's player and the second player in the alliance's event.</summary>

@@ -9,11 +9,15 @@ using Branevia.Pepe.Business.UI.Inbox;
 using Branevia.Pepe.Business.UI.Leaderboards;
 using Branevia.Pepe.Business.UI.Leaderboards.Promotions;
 using Branevia.Pepe.Business.UI.Store;
+using Branevia.Pepe.Business.UI.TopBar;
+using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.Inbox;
+using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Facade.Leaderboards;
+using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests;
 using Branevia.Pepe.Core.PepePlatform.Services.Inbox;
 using Branevia.UI.Base;
@@ -145,7 +149,14 @@ namespace Pepe.Tests
             _game.RunUntil(() => false, 0.1f);
             Time.timeScale = 1;
 
-            var leaderboard = Show<CompetitiveLeaderboardViewModel>("LEADERBOARDS");
+            // At home, the top bar's trophies, the payout timer shown within the payout's last hour, and the trophies'
+            // button, which opens the leaderboards.
+            var topBar = Object.FindObjectOfType<TopCurrenciesViewModel>();
+            Assert.True(_game.RunUntil(() => topBar.Trophy.Value == 150), "the top bar's trophies: " + topBar.Trophy.Value);
+            TimeSpan payout = ServiceFactory.Instance.Resolve<LeaderboardFacade>().GetPayoutTime(out bool claimPeriod);
+            Assert.Equal(!claimPeriod && payout.TotalSeconds <= 3600, topBar.ShowLeaderboardsPayoutTimer.Value);
+            topBar.OnTrophyButtonPressed();
+            var leaderboard = Object.FindObjectOfType<CompetitiveLeaderboardViewModel>();
             // The ranking's podium: the places of the leaderboard's competitors.
             Transform competitors = leaderboard.GetComponentInChildren<LeaderboardCompetitorsViewModel>().transform;
             LeaderboardItemViewModel[] places = new[] { "_first", "_second", "_third" }.Select(p => competitors.Find(p).GetComponent<LeaderboardItemViewModel>()).ToArray();
@@ -162,7 +173,7 @@ namespace Pepe.Tests
             Assert.Equal("300", places[0].TrophiesBinding.Value);
 
             // The payout: weekly from a Monday at midnight (UTC) in the data, the next one ahead.
-            TimeSpan payout = ServiceFactory.Instance.Resolve<LeaderboardFacade>().GetPayoutTime(out bool claimPeriod);
+            payout = ServiceFactory.Instance.Resolve<LeaderboardFacade>().GetPayoutTime(out claimPeriod);
             DateTime now = DateTime.UtcNow;
             int days = (8 - (int)now.DayOfWeek) % 7;
             DateTime monday = now.Date.AddDays(days == 0 ? 7 : days);
@@ -175,19 +186,43 @@ namespace Pepe.Tests
             Assert.True(tabs.EventLeaderboardTabs.Value[0].IsCompetitive);
             Assert.Equal("event_weekly_brawl", tabs.EventLeaderboardTabs.Value[1].EventId);
 
-            // With the trophies of the next league, back home: the promotion's popup, whose reward is claimed once.
+            // With the trophies of two leagues up, back home: the promotions' popups one after the other, each reward claimed once.
             int gems = Quantity("gems");
-            BackHomeWithTrophies(500);
-            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS_PROMOTION")), "no promotion popup");
-            Object.FindObjectOfType<LeaguePromotionViewModel>().OnConfirmPressed();
-            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS")), "the popup did not lead to the leaderboards");
-            Assert.Equal(gems + 10, Quantity("gems"));
-            Assert.Equal(new[] { "league_silver" }, _game.Player.ClaimedPromotions);
+            BackHomeWithTrophies(1000);
+            for (int promotions = 1; promotions <= 2; promotions++)
+            {
+                Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS_PROMOTION")), "no promotion popup " + promotions);
+                Object.FindObjectOfType<LeaguePromotionViewModel>().OnConfirmPressed();
+                Assert.True(_game.RunUntil(() => _game.Player.ClaimedPromotions.Count == promotions && !UIManager.Instance.CurrentStates.Contains("LEADERBOARDS_PROMOTION")), "popup " + promotions + " stays");
+            }
+
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS")), "the popups did not lead to the leaderboards");
+            Assert.Equal(gems + 20, Quantity("gems"));
+            Assert.Equal(new[] { "league_silver", "league_gold" }, _game.Player.ClaimedPromotions);
             bool claimed = false;
             ServiceFactory.Instance.Resolve<LeaderboardFacade>().ClaimPromotionReward("league_silver", "reward_league_promotion", () => claimed = true);
             _game.RunUntil(() => claimed, 2);
             Assert.False(claimed);
-            Assert.Equal(gems + 10, Quantity("gems"));
+            Assert.Equal(gems + 20, Quantity("gems"));
+
+            // Back down to the first league: the demotion's popup.
+            BackHomeWithTrophies(100);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS_DEMOTION")), "no demotion popup");
+        }
+
+        [Fact]
+        public void TheTopBarsEventButtonShowsTheWeeklyEventNewWithItsTimeLeftAndOpensTheLeaderboardsAtIt()
+        {
+            UIManager.Instance.ChangeState("HOME");
+            var button = Object.FindObjectOfType<TopLeaderboardEventsViewModel>();
+            Assert.True(_game.RunUntil(() => button.ButtonState.Value == TopLeaderboardEventsViewModel.EButtonStates.NewEvent), "no new event on the button");
+            EventLeaderboardInfo weekly = ServiceFactory.Instance.Resolve<EventLeaderboardFacade>().GetEventLeaderboardInfo("event_weekly_brawl");
+            Assert.True(button.Enabled.Value && button.NewEventGlow.Value && button.Notification.Value != null);
+            int left = Mathf.CeilToInt(weekly.GetRemainingTimeAndRefreshState());
+            Assert.Contains(button.EventTimer.Value, Enumerable.Range(left - 2, 4).Select(t => TimeFormat.FormatTime(t)));
+
+            button.OnClick();
+            Assert.Same(weekly, UIManager.Instance.CurrentStateContextMap["LEADERBOARDS"]);
         }
 
         [Fact]

@@ -90,12 +90,14 @@ namespace Branevia.UI.Base
 
         protected virtual void Awake()
         {
-            // The game knows one manager, the instance: what listens to the one that this one replaces while it is
-            // still there (the services made during the loading, as the queue of popups) listens to this one.
-            if (Instance != null && !ReferenceEquals(Instance, this))
+            // What listens to the UI's state changes (the queue of popups, the services made while the game loads)
+            // listens to the manager that holds the UI: it moves on from the manager this one replaces.
+            if (Instance != null && Instance != this)
             {
                 OnBeforeViewStateChange += Instance.OnBeforeViewStateChange;
                 OnAfterViewStateChange += Instance.OnAfterViewStateChange;
+                Instance.OnBeforeViewStateChange = null;
+                Instance.OnAfterViewStateChange = null;
             }
 
             Instance = this;
