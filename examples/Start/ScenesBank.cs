@@ -44,6 +44,10 @@ namespace Start
         {
             GameObject manager = ViewOf<BankManagerPopupViewModel>(ui);
             ListOf(scene, manager, "BanksList", typeof(Branevia.Pepe.Business.UI.Gacha.Rewards.CratePopupItemViewModel));
+            // Its battle log button (the badge of TextNotificationBattleLog), which opens the battle log, and its close
+            // button, back to the home world it came from.
+            StateButton(scene, manager, "BattleLogButton", "BATTLE_LOG");
+            scene.Serialized(scene.Child(manager, "CloseButton", typeof(RectTransform), typeof(ButtonBackCloseViewModel)).GetComponent<ButtonBackCloseViewModel>(), 0);
             // The crate that a bank card opens goes to the centre; once there (the end of the animator's state that
             // the open triggers), its rewards drop, then the popup collects them.
             scene.AnimatorState(manager, "crate_to_idle");

@@ -35,6 +35,9 @@ namespace Pepe.Tests
         public BankTests(GameFixture game)
         {
             _game = game;
+            // Each test starts at home with nothing open over it.
+            UIManager.Instance.DisableLayer(Popups);
+            UIManager.Instance.ChangeState("HOME");
         }
 
         private const int Popups = (int)UILayerEnum.Popups;
@@ -93,20 +96,21 @@ namespace Pepe.Tests
             Assert.Equal(BankSlotStatus.Available, Bank.Status);
             Assert.True(_game.RunUntil(() => manager.GetComponent<UnityEngine.Animator>().GetBool("collect")), "the rewards never dropped");
             Assert.Equal(50, manager.GetComponentsInChildren<CrateRewardItemViewModel>(true).Single(c => c.GameItem.Value?.Id == "coins").ItemAmount.Value);
-            UIManager.Instance.ChangeState("HOME");
         }
 
         [Fact]
-        public void TheBanksCrateOpensInstantlyForGemsTheNextOneNotWithoutThemAndIsDiscarded_BankInfoTheBankManagerAndTheCratePopup()
+        public void TheBanksCrateOpensInstantlyForGemsFromItsBankCardTheNextOneNotWithoutThemAndIsDiscarded_TheBankManagerAndTheCratePopup()
         {
             if (Bank.GetCrate() == null) Assign(DeliveredCrate());
             string opened = Bank.GetCrate().PlayerItemId;
             int coins = Inventory.GetItemQuantity(Inventory.Currency.GoldId);
-            UIManager.Instance.ChangeState("BANK_INFO", Bank);
-            var bankInfo = View<BankViewModel>();
-            Assert.Equal(60, bankInfo.TextGems.Value);
+            // The bank manager's card of the bank (the bank's own popup, BANK_INFO, is the city's bank building's).
+            BankManagerPopupViewModel manager = BankManager();
+            BankCardViewModel bankCard = Visible<BankCardViewModel>().Single();
+            Assert.True(bankCard.InstantOpenButtonInteract.Value);
+            Assert.Equal(60, bankCard.TextGems.Value);
 
-            bankInfo.OpenInstantCrateCommand();
+            bankCard.OpenInstantCrateCommand();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<RewardDropMessage>().Any(m => m.RewardId == opened)), "no RewardDropMessage");
             Assert.Equal("coins", _game.Messages.OfType<RewardDropMessage>().Single(m => m.RewardId == opened).Drops.Single().ItemId);
             Assert.Equal(40, Inventory.GetItemQuantity(Inventory.Currency.GemId));
@@ -114,12 +118,14 @@ namespace Pepe.Tests
             Assert.DoesNotContain(ServerCrates, c => c.Id == opened);
             Assert.Empty(ServerBank.PlayerCrateSlots);
             Assert.Equal(40, Models.Quantity(_game.Player, "gems"));
-            UIManager.Instance.DisableLayer(Popups);
+            Assert.True(_game.RunUntil(() => manager.GetComponent<UnityEngine.Animator>().GetBool("collect")), "the rewards never dropped");
+            manager.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.True(UIManagerUtils.IsAtUIState("HOME"));
 
             // The next delivered crate costs 60 gems too: the bank manager's instant open refuses it with 40 and sends
             // nothing; the crate popup discards it.
             CrateDataInfo next = DeliveredCrate();
-            BankManagerPopupViewModel manager = BankManager();
+            manager = BankManager();
             Assert.Equal(60, manager.TextGems.Value);
             manager.OpenInstantCrate();
             _game.RunUntil(() => false, 1);
@@ -137,7 +143,6 @@ namespace Pepe.Tests
             Assert.False(manager.CrateSlotAvailable.Value);
             Assert.Equal(Bank, manager.BanksList.Value.Single().BankData);
             Assert.True(_game.RunUntil(() => manager.TextTopTimer.Value == "3h 59m"), "no countdown: " + manager.TextTopTimer.Value);
-            UIManager.Instance.ChangeState("HOME");
         }
 
         [Fact]
@@ -153,7 +158,6 @@ namespace Pepe.Tests
             card.AssignCrate();
             Assert.True(_game.RunUntil(() => UIManagerUtils.IsAtUIState("SET_DEFENDERS")), "no SET_DEFENDERS");
             Assert.Equal(crate.GameItem.TierLocKey, View<SetDefendersBankViewModel>().CrateTier.Value);
-            UIManager.Instance.ChangeState("HOME");
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.Bank;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Battle;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
+using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Bank;
 using Branevia.Pepe.Business.UI.BattleLog;
 using Branevia.Pepe.Business.UI.EndMatch;
@@ -20,6 +21,7 @@ using Pepe.Client.Services.Transport.Data.Player.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.Bank;
 using Pepe.Client.Services.Transport.Data.Shared.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Utils;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Pepe.Tests
@@ -36,6 +38,8 @@ namespace Pepe.Tests
         public PvpTests(GameFixture game)
         {
             _game = game;
+            // Each test starts at home.
+            UIManager.Instance.ChangeState("HOME");
         }
 
         private static MatchMakingFacade MatchMaking => ServiceFactory.Instance.Resolve<MatchMakingFacade>();
@@ -69,7 +73,6 @@ namespace Pepe.Tests
             battle.SearchOpponent();
             Assert.True(_game.RunUntil(() => battle.NoOpponentFound.Value), "a refresh past the most");
             Assert.Equal(3, _game.Player.MatchmakingRefreshes);
-            UIManager.Instance.ChangeState("HOME");
         }
 
         [Fact]
@@ -126,7 +129,11 @@ namespace Pepe.Tests
             };
             player.DefenseLogs.Add(log);
             int gems = Models.Quantity(player, "gems"), claims = _game.Messages.OfType<BattleLogClaimedMessage>().Count();
-            UIManager.Instance.ChangeState("BATTLE_LOG");
+            // The bank manager (the home screen's bank slot) and its battle log button.
+            UnityEngine.Object.FindObjectOfType<HomeScreenBankSlot>().NotifyClick();
+            Assert.Contains("BANK_MANAGER_POPUP", UIManager.Instance.CurrentStates);
+            UIManager.Instance.GetComponentsInChildren<PepeChangeStateComponent>().Single(b => b.name == "BattleLogButton").OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BATTLE_LOG")), "no BATTLE_LOG");
             BattleLogItemViewModel item = null;
             Assert.True(_game.RunUntil(() => (item = UIManager.Instance.GetComponentsInChildren<BattleLogItemViewModel>(false).FirstOrDefault()) != null), "no log entry");
             Assert.Equal(Other.Name, item.AttackerName.Value);
@@ -143,7 +150,6 @@ namespace Pepe.Tests
             Assert.Equal(gems + 5, inventory.GetItemQuantity(inventory.Currency.GemId));
             Assert.Contains("dl_test", player.ClaimedDefenseLogs);
             Assert.DoesNotContain("ERROR", UIManager.Instance.CurrentStates);
-            UIManager.Instance.ChangeState("HOME");
         }
 
         [Fact]
