@@ -3,6 +3,7 @@ using System.Linq;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.Advertisements;
 using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Core.PepePlatform.Facade;
@@ -112,8 +113,14 @@ namespace Pepe.Tests
         public void AWatchedVideoAdIsClaimedAndGivesTheAdvertisingProductsReward()
         {
             int coins = GameServer.Models.Quantity(_game.Player, "coins");
-            // The popup the slot opens once an ad has loaded; the ad network reports the video watched to its end.
-            UIManager.Instance.ChangeState("VIDEOS_ADS_POPUP");
+            // The ad network reports an ad loaded (the stand-in fills none): the home screen's video ads slot opens its popup.
+            Assert.True(_game.RunUntil(() => AdvertisementManager.RewardedVideo.State == EAdvertisementState.LoadFailed), "the ad never failed to load");
+            AdvertisementManager.RewardedVideo.ChangeState(EAdvertisementState.Loaded);
+            Object.FindObjectOfType<HomeScreenVideoAdsSlot>().NotifyClick();
+            Assert.Contains("VIDEOS_ADS_POPUP", UIManager.Instance.CurrentStates);
+            Assert.True(Visible<VideoAdsViewModel>().Single().Interactable.Value);
+            // The network shows the video and reports it watched to its end (there is none to show: its show is not tapped).
+            AdvertisementManager.RewardedVideo.ChangeState(EAdvertisementState.Shown);
             AdvertisementManager.RewardedVideo.ChangeState(EAdvertisementState.Rewarded);
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("OLD_STORE_REWARDS_POPUP")), "no OLD_STORE_REWARDS_POPUP");
             Assert.Equal(coins + 50, GameServer.Models.Quantity(_game.Player, "coins"));
