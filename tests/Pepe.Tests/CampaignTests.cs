@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Battle.Model;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.MarvinInvasion;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
 using Branevia.Pepe.Business.UI.Bank;
 using Branevia.Pepe.Business.UI.EndMatch;
-using Branevia.Pepe.Business.UI.GameModes;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Business.UI.GameModes.Campaign.Stage;
 using Branevia.Pepe.Business.UI.Prank;
@@ -15,7 +15,6 @@ using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.BattleMode;
-using Branevia.Pepe.source.Business.Gameplay.GameModes;
 using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
@@ -26,7 +25,7 @@ using Xunit;
 namespace Pepe.Tests
 {
     /// <summary>
-    /// The campaign from the game modes screen, and a battle as the program plays it: from a campaign stage through
+    /// The campaign from the home screen's campaigns slot, and a battle as the program plays it: from a campaign stage through
     /// the set-attackers screen and the battle's own input to its end and the stage's reward.
     /// </summary>
     [Collection("Engine")]
@@ -37,7 +36,12 @@ namespace Pepe.Tests
         public CampaignTests(GameFixture game)
         {
             _game = game;
+            // Each test starts at home with nothing open over it.
+            UIManager.Instance.DisableLayer(Popups);
+            UIManager.Instance.ChangeState("HOME");
         }
+
+        private const int Popups = (int)Branevia.Pepe.Business.UI.UILayerEnum.Popups;
 
         [Fact]
         public void AStageBattleIsPlayedThroughTheBattlesInputToItsEndFinishStagePaysTheWinnersRewardAndTheNextBattleBringsBackItsTeam()
@@ -70,7 +74,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void GameModesListTheCampaignAStageWithEnergyGoesToSetAttackersAutoWinPaysAndOneWithoutEnergyOpensBuyEnergyAsTheTopBarsEnergyDoesWhichCountsDownOnceSpent()
+        public void TheCampaignsSlotOpensTheCampaignAutoWinPaysAStageWithoutEnergyOpensBuyEnergyAsTheTopBarsEnergyDoesWhichCountsDownOnceSpentAndOneWithEnergyGoesToSetAttackers()
         {
             // Stage 1 was won with three stars before; the client asks for the campaign again, as at a period's reset.
             Account player = _game.Player;
@@ -80,12 +84,6 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => battleModes.Stages["stage_city_1"].MaximumStarCount == 3), "no campaign update");
             int energy = Models.Quantity(player, "campaign_energy"), coins = Models.Quantity(player, "coins");
 
-            ShowStage("Stage 1").SelectStage();
-            // The game modes screen tells the level that competitive play unlocks at, from the experience curve's rewards.
-            Assert.Equal(1, Resolve<GameItemFacade>().GetFeatureUnlockLevel(Branevia.Pepe.Core.PepePlatform.Services.GameItem.GameItemType.CompetitivePlayUnlocker));
-            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SET_ATTACKERS")), "no SET_ATTACKERS");
-            Assert.Equal("stage_city_1", battleModes.CurrentStage.StageId);
-
             ShowStage("Stage 1").AutoWin();
             int reward = Coins(Models.GameItem<TStage>(_game.Server.Content, "stage_city_1").SubsequentRewardReference);
             Assert.True(_game.RunUntil(() => Resolve<InventoryFacade>().Currency.Gold == coins + reward), "no auto win reward");
@@ -94,7 +92,7 @@ namespace Pepe.Tests
             Assert.Equal(energy - 1, Resolve<InventoryFacade>().Token.CampaignEnergy);
 
             // Stage 2 costs more energy than is left: the energy shop, and no stage started.
-            ShowStage("Stage 2").SelectStage();
+            Stage("Stage 2").SelectStage();
             _game.RunUntil(() => false, 0.5f);
             Assert.Contains("BUY_ENERGY_POPUP", UIManager.Instance.CurrentStates);
             Assert.Null(battleModes.CurrentStage);
@@ -106,7 +104,7 @@ namespace Pepe.Tests
             TopCurrenciesViewModel topBar = Visible<TopCurrenciesViewModel>().Single();
             Assert.True(topBar.EnableCampaignEnergy.Value && !topBar.EnableTrophies.Value);
             Assert.Equal((energy - 1) + "/10", topBar.CampaignEnergy.Value);
-            UIManager.Instance.DisableLayer((int)Branevia.Pepe.Business.UI.UILayerEnum.Popups);
+            UIManager.Instance.DisableLayer(Popups);
             topBar.GoToBuyCampaignEnergyPopup();
             Assert.Contains("BUY_ENERGY_POPUP", UIManager.Instance.CurrentStates);
             CampaignEnergy(0);
@@ -118,6 +116,14 @@ namespace Pepe.Tests
             Assert.Contains(topBar.CampaignEnergy.Value, Enumerable.Range(seconds - 2, 4).Select(t => TimeFormat.FormatTime(t, Resolve<LocalizationService>())));
             CampaignEnergy(energy);
             Assert.True(_game.RunUntil(() => topBar.CampaignEnergy.Value == energy + "/10"), "the energy back: " + topBar.CampaignEnergy.Value);
+
+            // With the energy shop closed, a stage with energy goes to SET_ATTACKERS.
+            UIManager.Instance.DisableLayer(Popups);
+            Stage("Stage 1").SelectStage();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SET_ATTACKERS")), "no SET_ATTACKERS");
+            Assert.Equal("stage_city_1", battleModes.CurrentStage.StageId);
+            // The game modes screen tells the level that competitive play unlocks at, from the experience curve's rewards.
+            Assert.Equal(1, Resolve<GameItemFacade>().GetFeatureUnlockLevel(Branevia.Pepe.Core.PepePlatform.Services.GameItem.GameItemType.CompetitivePlayUnlocker));
         }
 
         /// <summary>Sets the player's campaign energy on the server and refreshes it, as after a battle.</summary>
@@ -150,14 +156,22 @@ namespace Pepe.Tests
             return Models.GameItem<TReward>(_game.Server.Content, rewardId).GuaranteedItems.Where(d => d.ItemId == "coins").Sum(d => d.MinAmount);
         }
 
-        /// <summary>Goes to the campaign of the game modes screen and returns the card of its stage with the name.</summary>
+        /// <summary>
+        /// Goes to the campaign by the home screen's campaigns slot (HomeScreenMarvinInvasionSlot), which opens the
+        /// one fixed campaign's chapter, and returns the card of its stage with the name.
+        /// </summary>
         private CampaignStageViewModel ShowStage(string name)
         {
-            UIManager.Instance.ChangeState("GAME_MODES", false, CampaignsProvider.ECampaignGroupFlags.Fixed);
-            CampaignCardViewModel campaign = null;
-            Assert.True(_game.RunUntil(() => (campaign = Visible<CampaignCardViewModel>().FirstOrDefault()) != null), "no campaign card");
-            Assert.Equal("campaign_city", Visible<GameModesViewModel>().Single().Campaigns.Value.Single().CampaignId);
-            campaign.OnClick();
+            Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
+            UnityEngine.Object.FindObjectOfType<HomeScreenMarvinInvasionSlot>().NotifyClick();
+            Assert.Contains("CAMPAIGN", UIManager.Instance.CurrentStates);
+            Assert.Equal("chapter_city_1", Resolve<BattleModeFacade>().SelectedChapter.ChapterId);
+            return Stage(name);
+        }
+
+        /// <summary>The card of the campaign's stage with the name, as the act's list made it.</summary>
+        private CampaignStageViewModel Stage(string name)
+        {
             CampaignStageViewModel stage = null;
             Assert.True(_game.RunUntil(() => (stage = Visible<CampaignStageViewModel>().FirstOrDefault(s => s.GameItemName.Value == name)) != null), "no stage card " + name);
             return stage;
