@@ -3,6 +3,7 @@ using System.IO;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.Manager.DeepLink;
 using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.PlayerProfile;
 using Branevia.Pepe.Common.AssetFileSystem;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.UI.Base;
@@ -26,6 +27,8 @@ namespace Pepe.Tests
         public SettingsTests(GameFixture game)
         {
             _game = game;
+            // Each test starts at home.
+            UIManager.Instance.ChangeState("HOME");
         }
 
         private static T View<T>() where T : Component
@@ -76,7 +79,6 @@ namespace Pepe.Tests
         {
             DeepLinkManager.Instance.OpenInternalLink(DeepLinkConstants.BaseAppUri + "store/gems");
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SHOP_GENERIC"), 5), string.Join(",", UIManager.Instance.CurrentStates));
-            UIManager.Instance.ChangeState("HOME");
         }
     }
 
@@ -94,8 +96,13 @@ namespace Pepe.Tests
         [Fact]
         public void AServerAnswerOfAnObsoleteClientShowsForceUpdate()
         {
+            // The name change's popup, from the own profile of the home screen's header, asks for the name config.
+            UIManager.Instance.GetComponentInChildren<UIViewModel>(true).OnPlayerNamePressed();
+            var profile = UIManager.Instance.GetComponentInChildren<PlayerProfileViewModel>(true);
+            Assert.True(_game.RunUntil(() => profile.CanEditName.Value), "profile not loaded");
             _game.Server.Handle<GameNameConfig>(call => throw new ServiceError(TECustomErrorType.CLIENT_OBSOLETE_VERSION, "update the game"));
-            UIManager.Instance.ChangeState("EDIT_PLAYER_NAME");
+            profile.OnChangeNamePressed();
+            Assert.Contains("EDIT_PLAYER_NAME", UIManager.Instance.CurrentStates);
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("FORCE_UPDATE"), 5), string.Join(",", UIManager.Instance.CurrentStates));
         }
 
