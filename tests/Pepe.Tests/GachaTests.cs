@@ -1,10 +1,10 @@
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Gacha;
 using Branevia.Pepe.Business.UI.Gacha;
+using Branevia.Pepe.Business.UI.InfoPopup;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
-using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
 using Branevia.UI.Base;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
@@ -51,12 +51,14 @@ namespace Pepe.Tests
             Assert.NotNull(gacha.GetLatestDropFeedbackConfig());
             Assert.Equal("0", button.ResourceOwnedAmount.Value);
 
-            // The info popup's list of what the wheel gives: the jackpot wedge's item apart.
-            RewardInfoList info = null;
-            ServiceFactory.Instance.Resolve<InfoButtonFacade>().GetGachaRewardInfo(gacha.CurrentGacha.RewardReference.Id, i => info = i);
-            Assert.True(_game.RunUntil(() => info != null), "no reward info");
-            Assert.Equal(new[] { "piece_hero_sneak" }, info.Jackpot.Select(i => i.Drop.ItemId));
-            Assert.Equal(new[] { "coins", "gems" }, info.Possible.Select(i => i.Drop.ItemId));
+            // What the wheel's info button shows: its items, the jackpot wedge's apart.
+            screen.OnInfoButtonClick();
+            Assert.Contains("GENERIC_INFO_POPUP_GACHA_WHEEL", UIManager.Instance.CurrentStates);
+            var info = Object.FindObjectOfType<LargeInfoPopupViewModel>();
+            Assert.True(_game.RunUntil(() => info.IsRewardLoaded.Value), "no reward info");
+            Assert.Equal(new[] { "piece_hero_sneak" }, info.JackpotRewards.Value.Select(i => i.Drop.ItemId));
+            Assert.Equal(new[] { "coins", "gems" }, info.PossibleRewards.Value.Select(i => i.Drop.ItemId));
+            info.ClosePopup();
 
             // No ticket left: the store link prompt instead of a spin; nothing is sent.
             button.SpinGacha();

@@ -4,10 +4,11 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Advertisements;
+using Branevia.Pepe.Business.UI.InfoPopup;
+using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Core.PepePlatform.Facade;
-using Branevia.Pepe.Core.PepePlatform.Facade.GenericInfoButton;
 using Branevia.Pepe.Core.PepePlatform.Services.Advertisement;
 using Branevia.UI.Base;
 using Frictionless;
@@ -65,11 +66,15 @@ namespace Pepe.Tests
             Assert.Single(_game.Player.ConversionLogs);
             Assert.Equal(gems - 80, GameServer.Models.Quantity(_game.Player, "gems"));
 
-            // What the card's info popup lists: the product's items.
-            RewardInfoList info = null;
-            ServiceFactory.Instance.Resolve<InfoButtonFacade>().GetProductRewardInfo("product_coins", i => info = i);
-            Assert.True(_game.RunUntil(() => info != null), "no reward info");
-            Assert.Equal(500, info.Guaranteed.Single(i => i.Drop.ItemId == "coins").Drop.Max);
+            // The prompt declined, what the card's info button shows: the product's items.
+            Visible<InsufficientPopupViewModel>().Single().NoButton();
+            Assert.True(_game.RunUntil(() => !UIManager.Instance.CurrentStates.Contains("INSUFFICIENT_GEMS")), "the prompt stays");
+            Assert.Contains("SHOP_GENERIC", UIManager.Instance.CurrentStates);
+            card.OnInfoClicked();
+            Assert.Contains("GENERIC_INFO_POPUP_STORE", UIManager.Instance.CurrentStates);
+            var info = Visible<LargeInfoPopupViewModel>().Single();
+            Assert.True(_game.RunUntil(() => info.IsRewardLoaded.Value), "no reward info");
+            Assert.Equal(500, info.GuaranteedRewards.Value.Single(i => i.Drop.ItemId == "coins").Drop.Max);
         }
 
         [Fact]
