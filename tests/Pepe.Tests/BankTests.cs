@@ -131,6 +131,7 @@ namespace Pepe.Tests
             _game.RunUntil(() => false, 1);
             Assert.DoesNotContain(_game.Messages.OfType<RewardDropMessage>(), m => m.RewardId == next.PlayerItemId);
             Assert.Equal(40, Models.Quantity(_game.Player, "gems"));
+            // The crate popup, which the code opens for a crate won outside the delivery (at home), for the delivered one.
             UIManager.Instance.ChangeState("CRATES_POPUP");
             Assert.Equal(60, View<CratePopupViewModel>().TextGems.Value);
             _game.RunUntil(() => false, 0.25f);
@@ -148,8 +149,8 @@ namespace Pepe.Tests
         [Fact]
         public void ADeliveredCrateSentToTheBankFromTheCratePopupGoesOnToSetItsDefenders()
         {
-            // The crate popup shows the delivered crate; its bank card sends the crate off, and once it has gone,
-            // SET_DEFENDERS shows for it.
+            // The crate popup (which the code opens for a crate won outside the delivery, at home) shows the delivered
+            // crate; its bank card sends the crate off, and once it has gone, SET_DEFENDERS shows for it.
             CrateDataInfo crate = DeliveredCrate();
             UIManager.Instance.ChangeState("CRATES_POPUP");
             var popup = View<CratePopupViewModel>();
@@ -174,10 +175,11 @@ namespace Pepe.Tests
             Assert.Equal(7, info.CurrentStars);
             Assert.Equal(ESoloStarCrateFeatureState.ReadyToOpen, info.CurrentState);
 
+            // No control of the code opens the solo star crate's info popup (nothing changes to its state): shown with the info.
             UIManager.Instance.ChangeState("GENERIC_INFO_POPUP_SOLO_STAR_CRATE", info);
             Assert.True(_game.RunUntil(() => !string.IsNullOrEmpty(View<LargeInfoPopupViewModel>().Timer.Value)));
             Assert.Equal("2h 30m", View<LargeInfoPopupViewModel>().Timer.Value);
-            UIManager.Instance.DisableLayer(Popups);
+            View<LargeInfoPopupViewModel>().ClosePopup();
         }
 
         /// <summary>
