@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: animation (Animator, clips, curves, state machine behaviours). Parameters and states are kept; nothing is
 // drawn. An animator plays its controller's first clip (its default state) from when it is active, and the clip of the state that a trigger,
 // a bool turned true or Play starts (the clip named as the state), and raises the clip's events when it ends; the state's
-// scripts are told as it starts and ends.
+// scripts are told as it starts and ends. Deactivated, it is back in its default state, as the engine's animator is.
 using System;
 using System.Collections.Generic;
 
@@ -340,6 +340,13 @@ namespace UnityEngine
         }
 
         public void Rebind() => parameters.Clear();
+
+        /// <summary>Its object deactivated, the animator is back in its default state, which plays once the object is active again.</summary>
+        internal void ResetState()
+        {
+            stateClip = null;
+            clipTime = -1f;
+        }
 
         /// <summary>No state machine runs, so no state holds a behaviour.</summary>
         public T GetBehaviour<T>() where T : StateMachineBehaviour => null;

@@ -234,6 +234,7 @@ namespace UnityEngine
                         StopCoroutines(b, co => true);
                     }
                 }
+                else if (c is Animator animator && !nowActive) animator.ResetState();
             foreach (Transform child in go.transformRef.children.ToArray()) WalkActiveChange(top, child.gameObject, nowActive);
         }
 
