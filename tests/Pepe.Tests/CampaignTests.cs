@@ -64,10 +64,16 @@ namespace Pepe.Tests
             Assert.Equal(coins + reward, Models.Quantity(player, "coins"));
             Assert.True(_game.RunUntil(() => Resolve<InventoryFacade>().Currency.Gold == coins + reward), "the client's coins");
 
-            // Back home, the stage's set-attackers screen brings back the team of the last battle.
-            ServiceFactory.Instance.Resolve<EndMatchFacade>().LeaveBattle(null);
-            Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
-            ShowStage("Stage 1").SelectStage();
+            // The end match screen's buttons once its result is in; the right one leaves the battle for the campaign's act
+            // again, once home, where the stage's set-attackers screen brings back the team of the last battle.
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("END_MATCH_CAMPAIGN")), "no END_MATCH_CAMPAIGN");
+            EndMatchViewModel endMatch = Visible<EndMatchViewModel>().Single();
+            Assert.Equal(result.WonBattle, endMatch.IsVictory.Value);
+            Assert.Equal(result.Stars >= 1, endMatch.Star1.Value);
+            Visible<EndMatchRightButtonViewModel>().Single().Click();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CAMPAIGN"), 30), "not back at the campaign");
+            Assert.Equal("CityBuilder", Start.GameStart.CurrentState);
+            Stage("Stage 1").SelectStage();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SET_ATTACKERS")), "no SET_ATTACKERS");
             Assert.Equal("hero_brawler", Resolve<MatchMakingFacade>().Attackers.Single().GameItemId);
             Assert.True(_game.RunUntil(() => Visible<AttackerButtonViewModel>().Any(a => a.CharacterId == "hero_brawler")), "the team is not in its slot");

@@ -113,8 +113,14 @@ namespace Pepe.Tests
                 Assert.Null(crate.ContestantId);
             }
 
-            ServiceFactory.Instance.Resolve<EndMatchFacade>().LeaveBattle(null);
-            Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
+            // The end match screen's buttons once its trophies are shown; the right one leaves the battle for the battle
+            // screen again, once home.
+            var next = EndMatchButton<EndMatchRightButtonViewModel>();
+            Assert.Equal(ended.TrophiesEarned, View<EndMatchViewModel>().Trophies.Value);
+            next.Click();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PRIZE_BATTLE"), 30), "not back at the battle screen");
+            Assert.Equal("CityBuilder", Start.GameStart.CurrentState);
+            Assert.True(_game.RunUntil(() => !View<BattleViewModel>().IsSearching.Value), "no search");
         }
 
         [Fact]
@@ -177,11 +183,21 @@ namespace Pepe.Tests
             Assert.Equal(player.Owner, other.DefenseLogs.Last().AttackerPlayerId);
             Assert.Equal(result.WonBattle ? null : other.Owner, crate.ContestantId);
 
-            // Back home from a revenge, the queue shows the bank manager (UIGameStateControl.CheckForRevenge).
-            ServiceFactory.Instance.Resolve<EndMatchFacade>().LeaveBattle(null);
+            // Back home by the end match screen's leave button, the queue shows the bank manager after a revenge
+            // (UIGameStateControl.CheckForRevenge), which its close button leaves for home.
+            EndMatchButton<LeaveBattleButtonViewModel>().Click();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BANK_MANAGER_POPUP"), 30), "no bank manager back home");
-            UIManager.Instance.ChangeState("HOME");
+            View<BankManagerPopupViewModel>().GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
             Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
+        }
+
+        /// <summary>The end match screen's button of that very type, once the screen's animation has shown its buttons.</summary>
+        private T EndMatchButton<T>() where T : LeaveBattleButtonViewModel
+        {
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("END_MATCH_COMPETITIVE"), 30), "no END_MATCH_COMPETITIVE");
+            T button = View<T>();
+            Assert.True(button.IsButtonVisible.Value);
+            return button;
         }
 
         /// <summary>The player's crate in its bank (a new one assigned with its brawler defending when it holds none), as the server's bank does it.</summary>
