@@ -47,7 +47,7 @@ namespace Start
             // Its battle log button (the badge of TextNotificationBattleLog), which opens the battle log, and its close
             // button, back to the home world it came from.
             StateButton(scene, manager, "BattleLogButton", "BATTLE_LOG");
-            scene.Serialized(scene.Child(manager, "CloseButton", typeof(RectTransform), typeof(ButtonBackCloseViewModel)).GetComponent<ButtonBackCloseViewModel>(), 0);
+            CloseButton(scene, manager);
             // The crate that a bank card opens goes to the centre; once there (the end of the animator's state that
             // the open triggers), its rewards drop, then the popup collects them.
             scene.AnimatorState(manager, "crate_to_idle");
@@ -88,6 +88,14 @@ namespace Start
 
             scene.Set(defenders, "_defenderEntries", entries);
             CharacterList(scene, defenders.gameObject);
+            // SET_DEFENDERS' close button, which leaves the crate undefended.
+            CloseButton(scene, defenders.gameObject);
+        }
+
+        /// <summary>A screen's close button (ButtonBackCloseViewModel), back to the home world it came from.</summary>
+        private static void CloseButton(SceneContent scene, GameObject screen)
+        {
+            scene.Serialized(scene.Child(screen, "CloseButton", typeof(RectTransform), typeof(ButtonBackCloseViewModel)).GetComponent<ButtonBackCloseViewModel>(), 0);
         }
 
         /// <summary>

@@ -131,7 +131,9 @@ namespace Pepe.Tests
             _game.RunUntil(() => false, 1);
             Assert.DoesNotContain(_game.Messages.OfType<RewardDropMessage>(), m => m.RewardId == next.PlayerItemId);
             Assert.Equal(40, Models.Quantity(_game.Player, "gems"));
-            // The crate popup, which the code opens for a crate won outside the delivery (at home), for the delivered one.
+            // The crate popup for the delivered one, which leaves the delivery empty for its countdown below: the code opens
+            // the popup for a crate won outside the delivery only (UIGameStateControl.CheckForOrphanCrates), and only the
+            // popup discards.
             UIManager.Instance.ChangeState("CRATES_POPUP");
             Assert.Equal(60, View<CratePopupViewModel>().TextGems.Value);
             _game.RunUntil(() => false, 0.25f);
@@ -147,18 +149,26 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void ADeliveredCrateSentToTheBankFromTheCratePopupGoesOnToSetItsDefenders()
+        public void ACrateWonOutsideTheDeliverySentToTheBankFromTheCratePopupGoesOnToSetItsDefenders()
         {
-            // The crate popup (which the code opens for a crate won outside the delivery, at home) shows the delivered
-            // crate; its bank card sends the crate off, and once it has gone, SET_DEFENDERS shows for it.
-            CrateDataInfo crate = DeliveredCrate();
-            UIManager.Instance.ChangeState("CRATES_POPUP");
-            var popup = View<CratePopupViewModel>();
+            // The crate popup that the code opens back home (here from the bank manager) for a crate won outside the
+            // delivery: its bank card sends the crate off, and once it has gone, SET_DEFENDERS shows for it.
+            string won = WinCrate();
+            CratePopupViewModel popup = CratePopupBackHome(BankManager(), won);
             Assert.True(_game.RunUntil(() => !popup.ShowLoadingFeedback.Value), "the crate never came");
             BankCardViewModel card = popup.GetComponentsInChildren<BankCardViewModel>().Single();
             card.AssignCrate();
             Assert.True(_game.RunUntil(() => UIManagerUtils.IsAtUIState("SET_DEFENDERS")), "no SET_DEFENDERS");
-            Assert.Equal(crate.GameItem.TierLocKey, View<SetDefendersBankViewModel>().CrateTier.Value);
+            var screen = View<SetDefendersBankViewModel>();
+            Assert.Equal(Crates.GetPlayerCrateByPlayerItemId(won).GameItem.TierLocKey, screen.CrateTier.Value);
+
+            // Left undefended by the screen's close, the crate is still the player's: home shows its popup again, whose
+            // discard ends it.
+            screen.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.True(_game.RunUntil(() => UIManagerUtils.IsAtUIState("CRATES_POPUP") && !popup.ShowLoadingFeedback.Value), "no CRATES_POPUP again");
+            popup.DiscardCrate();
+            Assert.True(_game.RunUntil(() => Inventory.GetItemByPlayerItemId(won) == null), "not discarded");
+            Assert.DoesNotContain(ServerCrates, c => c.Id == won);
         }
 
         [Fact]
@@ -200,6 +210,27 @@ namespace Pepe.Tests
 
             Crates.GetFromDeliverySystem();
             return Crates.NewCrate;
+        }
+
+        /// <summary>A crate won outside the delivery (a reward's, as the server gives one), once the client's crate list holds it.</summary>
+        private string WinCrate()
+        {
+            var crate = (TSharedCrate)GameServer.Bank.GiveCrates(new Call { Player = _game.Player, Server = _game.Server }, "crate_wood", 1);
+            ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>().UpdateCrates(null);
+            Assert.True(_game.RunUntil(() => Inventory.GetItemByPlayerItemId(crate.Id) != null), "no crate won");
+            return crate.Id;
+        }
+
+        /// <summary>
+        /// Home again by the bank manager's close, where the code opens the crate popup for a crate won outside the
+        /// delivery (UIGameStateControl.CheckForOrphanCrates).
+        /// </summary>
+        private CratePopupViewModel CratePopupBackHome(BankManagerPopupViewModel manager, string crateId)
+        {
+            manager.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.True(_game.RunUntil(() => UIManagerUtils.IsAtUIState("CRATES_POPUP")), "no CRATES_POPUP");
+            Assert.Equal(crateId, Crates.NewCrate.PlayerItemId);
+            return View<CratePopupViewModel>();
         }
 
         /// <summary>The crate in the bank, defended by the player's first character (BankDataInfo.AssignCrate, as SET_DEFENDERS calls it).</summary>
