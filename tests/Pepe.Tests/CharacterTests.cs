@@ -2,9 +2,11 @@ using System.Linq;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.CharactersCollection;
 using Branevia.Pepe.Business.UI.CharacterStats;
 using Branevia.Pepe.Business.UI.CharacterStats.Messages;
 using Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces;
+using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.ResourcesPopup;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.ResourceSearch;
@@ -71,11 +73,12 @@ namespace Pepe.Tests
             _game = game;
         }
 
-        /// <summary>The stats screen of the character, as a tap on its collection cell opens it.</summary>
+        /// <summary>The stats screen of the character, from home's collection button and a tap on the character's cell.</summary>
         internal static CharacterStatsFooterViewModel ShowStats(GameFixture game, string characterId)
         {
-            ServiceFactory.Instance.Resolve<CollectionFacade>().SelectCharacter(characterId);
-            UIManager.Instance.ChangeState("COLLECTION_STATS");
+            UIManager.Instance.GetComponentInChildren<HomeWorldButtonsViewModel>(true).OnCollectionButtonPressed();
+            var collection = UnityEngine.Object.FindObjectOfType<CollectionViewModel>();
+            collection.GetComponentsInChildren<CollectionItemViewModel>().Single(cell => cell.GameItem.Value.Id == characterId).OnSelect();
             var footer = UnityEngine.Object.FindObjectOfType<CharacterStatsFooterViewModel>();
             Assert.True(game.RunUntil(() => footer.ShowFooterButtons.Value), "the stats footer is not shown");
             return footer;

@@ -1,0 +1,39 @@
+using System;
+using Branevia.Pepe.Business.UI.CharactersCollection;
+using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Common.MVVM.Bindings.Util;
+using UnityEngine;
+
+namespace Start
+{
+    /// <summary>scene_ui's content of the characters' collection (COLLECTION) beyond its screen's view model.</summary>
+    public static partial class Scenes
+    {
+        /// <summary>
+        /// The collection's scroll view of rows, which its pooled binding fills from the screen's rows of characters
+        /// (RowContainersBinding), each row a list of the characters' cells; a cell tapped leads to the stats screen.
+        /// </summary>
+        private static void CollectionUi(SceneContent scene, GameObject ui)
+        {
+            Component row = PooledListOf(scene, ViewOf<CollectionViewModel>(ui), "RowContainersBinding", typeof(CollectionPooledScrollableBinding));
+            ListOf(scene, row.gameObject, "ItemsBinding", typeof(CollectionItemViewModel));
+        }
+
+        /// <summary>
+        /// A scroll view that the view model's property fills through the game's pooled binding of the given type, whose
+        /// item (a view model below the scroll view, which the binding copies into its content) is returned.
+        /// </summary>
+        private static Component PooledListOf(SceneContent scene, GameObject view, string property, Type binding)
+        {
+            GameObject list = scene.Child(view, property, typeof(RectTransform), typeof(PepeScrollRect));
+            list.GetComponent<PepeScrollRect>().content = scene.Child(list, "Content", typeof(RectTransform)).GetComponent<RectTransform>();
+            Type item = binding.BaseType.GetGenericArguments()[0];
+            Component prefab = scene.Child(list, "Item", typeof(RectTransform)).AddComponent(item);
+            scene.Serialized(prefab, 0);
+            Component pooled = list.AddComponent(binding);
+            scene.Set(pooled, "_bindingPropertyName", property);
+            scene.Set(pooled, "ViewModelPrefab", prefab);
+            return prefab;
+        }
+    }
+}
