@@ -1,17 +1,35 @@
 using Branevia.Pepe.Business.UI.EventLeaderboard;
+using Branevia.Pepe.Business.UI.Goals;
 using Branevia.Pepe.Business.UI.Inbox;
+using Branevia.Pepe.Business.UI.Leaderboards;
 using UnityEngine;
 
 namespace Start
 {
-    /// <summary>scene_ui's content of the inbox and the leaderboards beyond their screens' view models.</summary>
+    /// <summary>scene_ui's content of the goals, the inbox and the leaderboards beyond their screens' view models.</summary>
     public static partial class Scenes
     {
-        /// <summary>The inbox's content pane beside its list (INBOX) and the leaderboards' tabs (LEADERBOARDS).</summary>
+        /// <summary>
+        /// The goals' lists of cards (daily goals, achievements, event quests), the inbox's content pane beside its
+        /// list of rows (INBOX), and the leaderboards' tabs, the rows of the players after the podium and the rewards of
+        /// the player's rank (LEADERBOARDS); each reward of a card, a message or the rank a reward's item.
+        /// </summary>
         private static void LeaderboardsAndInboxUi(SceneContent scene, GameObject ui)
         {
-            scene.View(ui, "InboxContent", new[] { "INBOX" }, typeof(InboxContentViewModel));
-            scene.View(ui, "EventLeaderboardTabs", new[] { "LEADERBOARDS" }, typeof(EventLeaderboardTabGroupViewModel));
+            GameObject goals = ViewOf<GoalsViewModel>(ui);
+            foreach (var (list, card) in new[] { ("GoalsList", typeof(GoalsItemViewModel)), ("AchievementsList", typeof(GoalsItemViewModel)), ("EventQuestsList", typeof(EventQuestsItemViewModel)) })
+            {
+                ListOf(scene, goals, list, card);
+                ListOf(scene, goals.transform.Find(list).GetChild(0).gameObject, "RewardsList", typeof(RewardViewModel));
+            }
+
+            PooledListOf(scene, ViewOf<InboxViewModel>(ui), "InboxItems", typeof(InboxScrollableBinding));
+            ListOf(scene, scene.View(ui, "InboxContent", new[] { "INBOX" }, typeof(InboxContentViewModel)), "ClaimableItems", typeof(RewardViewModel));
+
+            ListOf(scene, scene.View(ui, "EventLeaderboardTabs", new[] { "LEADERBOARDS" }, typeof(EventLeaderboardTabGroupViewModel)),
+                "EventLeaderboardTabs", typeof(EventLeaderboardTabItemViewModel));
+            ListOf(scene, ViewOf<LeaderboardCompetitorsViewModel>(ui), "RemainingPlayerList", typeof(LeaderboardItemViewModel));
+            ListOf(scene, ViewOf<CompetitiveLeaderboardViewModel>(ui).transform.Find("_rewardsItem").gameObject, "RewardsListBinding", typeof(RewardViewModel));
         }
     }
 }

@@ -3,12 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Inventory;
+using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.EventLeaderboard;
 using Branevia.Pepe.Business.UI.Goals;
+using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.Inbox;
 using Branevia.Pepe.Business.UI.Leaderboards;
 using Branevia.Pepe.Business.UI.Leaderboards.Promotions;
+using Branevia.Pepe.Business.UI.PlayerProfile;
 using Branevia.Pepe.Business.UI.Store;
+using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
@@ -48,6 +52,11 @@ namespace Pepe.Tests
             return Object.FindObjectOfType<T>();
         }
 
+        private static T View<T>() where T : Component
+        {
+            return UIManager.Instance.GetComponentInChildren<T>(true);
+        }
+
         private int Quantity(string itemId)
         {
             return ServiceFactory.Instance.Resolve<InventoryFacade>().GetItem(itemId).Quantity;
@@ -56,17 +65,19 @@ namespace Pepe.Tests
         [Fact]
         public void AClaimableDailyQuestClaimedOnItsCardIsClaimedOnTheServerItsRewardGivenAndTheBadgeGone()
         {
-            var goals = Show<GoalsViewModel>("DAILY_GOALS");
+            // Home's task button leads to the daily goals, where a quest is claimable.
+            View<HomeWorldButtonsViewModel>().OnTaskButtonPressed();
+            Assert.Contains("DAILY_GOALS", UIManager.Instance.CurrentStates);
+            var goals = View<GoalsViewModel>();
             Assert.True(_game.RunUntil(() => goals.GoalsList.Value != null && goals.GoalsList.Value.Any(q => q.State == EGoalQuestState.Claimable)), "no claimable daily quest");
             Assert.NotNull(goals.GoalsNotificationBinding.Value);
             DailyGoalOrQuestInfo quest = goals.GoalsList.Value.First(q => q.State == EGoalQuestState.Claimable);
             int coins = Quantity("coins");
 
-            // The quest's card, as the list makes it.
-            var card = new GameObject("GoalCard").AddComponent<GoalsItemViewModel>();
-            card.transform.SetParent(goals.transform, false);
-            card.SetData(quest);
-            card.OnShow();
+            // The quest's card, as the screen's list made it, claimed.
+            GoalsItemViewModel[] cards = goals.transform.Find("GoalsList").GetComponentsInChildren<GoalsItemViewModel>();
+            Assert.Equal(goals.GoalsList.Value.Count, cards.Length);
+            GoalsItemViewModel card = cards.Single(c => c.ClaimableAnimParam.Value);
             card.Claim();
 
             Assert.True(_game.RunUntil(() => quest.State == EGoalQuestState.Claimed && goals.GoalsNotificationBinding.Value == null), "quest not claimed or badge still there");
@@ -100,29 +111,34 @@ namespace Pepe.Tests
         [Fact]
         public void AnInboxMessageReadThenClaimedGivesItsRewardOnceAndASecondClaimIsRefused()
         {
-            var inbox = Show<InboxViewModel>("INBOX");
-            var content = Object.FindObjectOfType<InboxContentViewModel>();
-            Assert.True(_game.RunUntil(() => !inbox.Loading.Value), "inbox still loading");
+            // The mail button of the home screen's top bar leads to the inbox, whose top message (the one with rewards)
+            // is selected and read as it shows.
+            View<TopSettingsMailViewModel>().GoToInbox();
+            var inbox = View<InboxViewModel>();
+            var content = View<InboxContentViewModel>();
+            Assert.True(_game.RunUntil(() => !inbox.Loading.Value && inbox.InboxCountText.Value == "1/2"), "inbox not shown: " + inbox.InboxCountText.Value);
             var items = (List<InboxItem>)inbox.InboxItems.Value;
-            InboxItem message = items.First(i => i.ClaimableItems.Count > 0);
-            Assert.Equal(EInboxMessageStatus.Unread, message.MessageStatus);
-            Assert.Equal("2/2", inbox.InboxCountText.Value);
+            InboxItem message = items[0];
+            Assert.NotEmpty(message.ClaimableItems);
+            Assert.Equal(EInboxMessageStatus.Read, message.MessageStatus);
+            Assert.Equal(TEInboxMessageStatus.READ, _game.Player.Inbox.Single(m => m.Id == message.Id).Status);
+            InboxMessageHeaderViewModel[] rows = inbox.GetComponentsInChildren<InboxMessageHeaderViewModel>();
+            Assert.Equal(2, rows.Length);
+            Assert.True(rows[0].Selected.Value && rows[0].ShowRewardBadge.Value);
             int gems = Quantity("gems");
 
-            // The message's row, as the list makes it, tapped: it is selected and read.
-            var row = new GameObject("InboxRow").AddComponent<InboxMessageHeaderViewModel>();
-            row.transform.SetParent(inbox.transform, false);
-            row.SetData(message);
-            row.OnClick();
-            Assert.True(_game.RunUntil(() => message.MessageStatus == EInboxMessageStatus.Read && inbox.InboxCountText.Value == "1/2"), "message not read");
-            Assert.Equal(TEInboxMessageStatus.READ, _game.Player.Inbox.Single(m => m.Id == message.Id).Status);
+            // The other message's row tapped: it is selected and read; then the first one's again, whose rewards are claimed.
+            rows[1].OnClick();
+            Assert.True(_game.RunUntil(() => items[1].MessageStatus == EInboxMessageStatus.Read && inbox.InboxCountText.Value == "0/2"), "message not read");
+            Assert.False(rows[0].Selected.Value || content.HasRewards.Value);
+            rows[0].OnClick();
             Assert.True(content.ShowFooterButton.Value && content.HasRewards.Value);
 
             content.Select();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("STORE_REWARDS_POPUP")), "no rewards popup");
             Assert.Equal(EInboxMessageStatus.Claimed, message.MessageStatus);
             Assert.False(content.ShowFooterButton.Value);
-            Assert.False(row.ShowRewardBadge.Value);
+            Assert.False(rows[0].ShowRewardBadge.Value);
             Assert.Equal(gems + 50, Quantity("gems"));
             Assert.Equal(TEInboxMessageStatus.CLAIMED, _game.Player.Inbox.Single(m => m.Id == message.Id).Status);
             Object.FindObjectOfType<StoreRewardsPopupViewModel>().Close();
@@ -136,9 +152,12 @@ namespace Pepe.Tests
         [Fact]
         public void TheLeaderboardOfAPlayerWithTrophiesShowsItsLeaguePlaceAmongTheServersPlayersPayoutTimeAndEventTabsAndAPromotionIsClaimedOnce()
         {
-            // The player has 150 trophies, a rival of the same league 300, another one of the league above 500; the
-            // player looks a minute later (the game keeps the player's league for a minute).
+            // The player has 150 trophies, a rival of the same league 300, two others of it 100 and 50, another one of
+            // the league above 500; the player looks a minute later (the game keeps the player's league for a minute).
             Trophies(_game.Server.State.Register("rival"), 300);
+            Trophies(_game.Server.State.Register("rookie"), 100);
+            Account novice = _game.Server.State.Register("novice");
+            Trophies(novice, 50);
             Trophies(_game.Server.State.Register("champion"), 500);
             BackHomeWithTrophies(150);
             Time.timeScale = 60 * 60;
@@ -154,12 +173,22 @@ namespace Pepe.Tests
             Assert.Equal("league_bronze", leaderboard.LeagueTitleLocalizationKey.Value);
             Assert.True(_game.RunUntil(() => leaderboard.LeagueName.Value == "league_bronze"), "the league's badge not loaded");
             Assert.True(_game.RunUntil(() => leaderboard.ShowRewardsBinding.Value), "the league's rewards not in");
-            Assert.False(places[2].HasValidData.Value);
+            Assert.True(places[2].HasValidData.Value);
             Assert.Equal(2, places[1].PositionBinding.Value);
             Assert.Equal(_game.Player.Name, places[1].NameBinding.Value);
             Assert.True(places[1].ShowHighlightedBackgroundBinding.Value);
             Assert.Equal(1, places[0].PositionBinding.Value);
             Assert.Equal("300", places[0].TrophiesBinding.Value);
+            // The players after the podium, each a row of the competitors' list: the novice's, tapped, shows its profile.
+            LeaderboardItemViewModel row = Assert.Single(competitors.Find("RemainingPlayerList").GetComponentsInChildren<LeaderboardItemViewModel>());
+            Assert.Equal(4, row.PositionBinding.Value);
+            Assert.Equal(novice.Name, row.NameBinding.Value);
+            row.OnPlayerNamePressed();
+            var profile = View<PlayerProfileViewModel>();
+            Assert.True(_game.RunUntil(() => profile.Name.Value == novice.Name && profile.ActivatorElements.Value == 1), "the novice's profile not shown");
+            Assert.False(profile.CanEditName.Value);
+            // The popup's close button.
+            UIManager.Instance.DisableLayer((int)UILayerEnum.Popups);
 
             // The payout: weekly from a Monday at midnight (UTC) in the data, the next one ahead.
             TimeSpan payout = ServiceFactory.Instance.Resolve<LeaderboardFacade>().GetPayoutTime(out bool claimPeriod);
