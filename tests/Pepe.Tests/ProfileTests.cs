@@ -1,5 +1,4 @@
 using System.Linq;
-using Branevia.Messaging;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.PlayerProfile;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
@@ -68,7 +67,11 @@ namespace Pepe.Tests
             profile.OnEditTitlePressed();
             var titles = View<PlayerTitlesViewModel>();
             Assert.Equal(new[] { "title_rookie" }, titles.Items.Value.Select(t => t.Id));
-            MessageRouter.RaiseMessage(new ChangePlayerTitleMessage("title_rookie"));
+            // The title's row, as the popup's list made it, tapped: it is checked, and confirmed.
+            PlayerTitleItemViewModel row = Assert.Single(titles.GetComponentsInChildren<PlayerTitleItemViewModel>());
+            Assert.False(row.IsChecked.Value);
+            row.OnItemPressed();
+            Assert.True(row.IsChecked.Value);
             titles.OnConfirmButtonPressed();
 
             Assert.True(_game.RunUntil(() => profile.Title.Value == "player_title_rookie" && profile.ActivatorElements.Value == 1), "title not shown: " + profile.Title.Value);
