@@ -72,7 +72,8 @@ namespace Pepe.Tests
             _game.Server.Handle<ChangeActivePlayerTitle>(call => throw new ServiceError(500, "failed on purpose"));
             profile.OnEditTitlePressed();
             var titles = View<PlayerTitlesViewModel>();
-            MessageRouter.RaiseMessage(new ChangePlayerTitleMessage("title_rookie"));
+            // The title's row, as the popup's list made it, tapped, and confirmed.
+            Assert.Single(titles.GetComponentsInChildren<PlayerTitleItemViewModel>()).OnItemPressed();
             titles.OnConfirmButtonPressed();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR: " + string.Join(",", UIManager.Instance.CurrentStates));
             Assert.Equal((int)EClientErrorType.UnexpectedError, View<ErrorNotificationViewModel>().ErrorCode.Value);
@@ -82,7 +83,7 @@ namespace Pepe.Tests
 
             profile.OnEditTitlePressed();
             Assert.Equal(new[] { "title_rookie" }, titles.Items.Value.Select(t => t.Id));
-            // The title's row, as the popup's list made it, tapped: it is checked, and confirmed.
+            // The row tapped again: it is checked, and confirmed.
             PlayerTitleItemViewModel row = Assert.Single(titles.GetComponentsInChildren<PlayerTitleItemViewModel>());
             Assert.False(row.IsChecked.Value);
             row.OnItemPressed();
