@@ -123,6 +123,12 @@ namespace GameServer
             get { return "https://127.0.0.1:" + Port; }
         }
 
+        /// <summary>Changes the server's state (a test's change) between two requests, as a request's handler does, not while one runs.</summary>
+        public void Change(Action change)
+        {
+            lock (_lock) change();
+        }
+
         /// <summary>Answers the request class's path; a handler marked public needs no access token.</summary>
         public void Handle<TRequest>(Func<Call, TBase> handler, bool isPublic = false) where TRequest : Request
         {

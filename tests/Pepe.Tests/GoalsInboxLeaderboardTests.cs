@@ -151,11 +151,10 @@ namespace Pepe.Tests
         {
             // The player has 150 trophies, a rival of the same league 300, two others of it 100 and 50, another one of
             // the league above 500; the player looks a minute later (the game keeps the player's league for a minute).
-            Trophies(_game.Server.State.Register("rival"), 300);
-            Trophies(_game.Server.State.Register("rookie"), 100);
-            Account novice = _game.Server.State.Register("novice");
-            Trophies(novice, 50);
-            Trophies(_game.Server.State.Register("champion"), 500);
+            Registered("rival", 300);
+            Registered("rookie", 100);
+            Account novice = Registered("novice", 50);
+            Registered("champion", 500);
             BackHomeWithTrophies(150);
             Time.timeScale = 60 * 60;
             _game.RunUntil(() => false, 0.1f);
@@ -250,12 +249,24 @@ namespace Pepe.Tests
             Assert.Equal(held.StartDate + 7 * 24 * 3600 * 1000L, held.EndDate);
         }
 
-        /// <summary>Sets the account's trophies on the server.</summary>
-        private static void Trophies(Account account, int quantity)
+        /// <summary>Sets the account's trophies on the server, between two of the game's requests (a request's answer saves every account).</summary>
+        private void Trophies(Account account, int quantity)
         {
             List<TPlayerCurrency> currencies = account.Models.PlayerCurrencyListResponse.PlayerCurrencyList;
-            currencies.RemoveAll(c => c.ItemId == "trophies");
-            currencies.Add(new TPlayerCurrency { Id = "pcu_trophies", ItemId = "trophies", Quantity = quantity });
+            _game.Server.Change(() =>
+            {
+                currencies.RemoveAll(c => c.ItemId == "trophies");
+                currencies.Add(new TPlayerCurrency { Id = "pcu_trophies", ItemId = "trophies", Quantity = quantity });
+            });
+        }
+
+        /// <summary>Another player registered on the server with the trophies.</summary>
+        private Account Registered(string deviceId, int trophies)
+        {
+            Account account = null;
+            _game.Server.Change(() => account = _game.Server.State.Register(deviceId));
+            Trophies(account, trophies);
+            return account;
         }
 
         /// <summary>The player's trophies refreshed from the server, then the player back home, as after a battle.</summary>
