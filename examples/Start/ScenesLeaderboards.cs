@@ -1,3 +1,4 @@
+using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.EventLeaderboard;
 using Branevia.Pepe.Business.UI.Goals;
 using Branevia.Pepe.Business.UI.Inbox;
@@ -10,13 +11,19 @@ namespace Start
     public static partial class Scenes
     {
         /// <summary>
-        /// The goals' lists of cards (daily goals, achievements, event quests), the inbox's content pane beside its
+        /// The goals' tabs and lists of cards (daily goals, achievements, event quests), the inbox's content pane beside its
         /// list of rows (INBOX), and the leaderboards' tabs, the rows of the players after the podium and the rewards of
         /// the player's rank (LEADERBOARDS); each reward of a card, a message or the rank a reward's item.
         /// </summary>
         private static void LeaderboardsAndInboxUi(SceneContent scene, GameObject ui)
         {
             GameObject goals = ViewOf<GoalsViewModel>(ui);
+            // Its tabs, each a button to its state.
+            foreach (string tab in new[] { "DAILY_GOALS", "ACHIEVEMENTS", "EVENT_QUESTS" })
+            {
+                scene.Set(scene.Child(goals, tab, typeof(RectTransform), typeof(PepeChangeStateComponent)).GetComponent<PepeChangeStateComponent>(), "_state", tab);
+            }
+
             foreach (var (list, card) in new[] { ("GoalsList", typeof(GoalsItemViewModel)), ("AchievementsList", typeof(GoalsItemViewModel)), ("EventQuestsList", typeof(EventQuestsItemViewModel)) })
             {
                 ListOf(scene, goals, list, card);

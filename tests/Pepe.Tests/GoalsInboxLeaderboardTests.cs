@@ -24,6 +24,7 @@ using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests;
 using Branevia.Pepe.Core.PepePlatform.Services.Inbox;
 using Branevia.UI.Base;
+using Branevia.UI.Base.Components;
 using Frictionless;
 using GameServer;
 using Pepe.Client.Services.Transport.Data.Game.Config.Liveops.Event;
@@ -62,10 +63,11 @@ namespace Pepe.Tests
         [Fact]
         public void AClaimableDailyQuestClaimedOnItsCardIsClaimedOnTheServerItsRewardGivenAndTheBadgeGone()
         {
-            // Home's task button leads to the daily goals, where a quest is claimable.
+            // Home's task button leads to the goals (the tab of the first claimable kind), whose daily goals' tab to the daily goals.
             View<HomeWorldButtonsViewModel>().OnTaskButtonPressed();
-            Assert.Contains("DAILY_GOALS", UIManager.Instance.CurrentStates);
             var goals = View<GoalsViewModel>();
+            goals.transform.Find("DAILY_GOALS").GetComponent<ChangeStateComponent>().OnPointerClick(null);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("DAILY_GOALS")), "the daily goals' tab did not lead to them");
             Assert.True(_game.RunUntil(() => goals.GoalsList.Value != null && goals.GoalsList.Value.Any(q => q.State == EGoalQuestState.Claimable)), "no claimable daily quest");
             Assert.NotNull(goals.GoalsNotificationBinding.Value);
             DailyGoalOrQuestInfo quest = goals.GoalsList.Value.First(q => q.State == EGoalQuestState.Claimable);
