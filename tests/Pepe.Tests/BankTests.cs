@@ -35,6 +35,9 @@ namespace Pepe.Tests
         public BankTests(GameFixture game)
         {
             _game = game;
+            // Each test starts at home with nothing open over it.
+            UIManager.Instance.DisableLayer(Popups);
+            UIManager.Instance.ChangeState("HOME");
         }
 
         private const int Popups = (int)UILayerEnum.Popups;
@@ -93,20 +96,21 @@ namespace Pepe.Tests
             Assert.Equal(BankSlotStatus.Available, Bank.Status);
             Assert.True(_game.RunUntil(() => manager.GetComponent<UnityEngine.Animator>().GetBool("collect")), "the rewards never dropped");
             Assert.Equal(50, manager.GetComponentsInChildren<CrateRewardItemViewModel>(true).Single(c => c.GameItem.Value?.Id == "coins").ItemAmount.Value);
-            UIManager.Instance.ChangeState("HOME");
         }
 
         [Fact]
-        public void TheBanksCrateOpensInstantlyForGemsTheNextOneNotWithoutThemAndIsDiscarded_BankInfoTheBankManagerAndTheCratePopup()
+        public void TheBanksCrateOpensInstantlyForGemsFromItsBankCardTheNextOneNotWithoutThemAndIsDiscarded_TheBankManagerAndTheCratePopup()
         {
             if (Bank.GetCrate() == null) Assign(DeliveredCrate());
             string opened = Bank.GetCrate().PlayerItemId;
             int coins = Inventory.GetItemQuantity(Inventory.Currency.GoldId);
-            UIManager.Instance.ChangeState("BANK_INFO", Bank);
-            var bankInfo = View<BankViewModel>();
-            Assert.Equal(60, bankInfo.TextGems.Value);
+            // The bank manager's card of the bank (the bank's own popup, BANK_INFO, is the city's bank building's).
+            BankManagerPopupViewModel manager = BankManager();
+            BankCardViewModel bankCard = Visible<BankCardViewModel>().Single();
+            Assert.True(bankCard.InstantOpenButtonInteract.Value);
+            Assert.Equal(60, bankCard.TextGems.Value);
 
-            bankInfo.OpenInstantCrateCommand();
+            bankCard.OpenInstantCrateCommand();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<RewardDropMessage>().Any(m => m.RewardId == opened)), "no RewardDropMessage");
             Assert.Equal("coins", _game.Messages.OfType<RewardDropMessage>().Single(m => m.RewardId == opened).Drops.Single().ItemId);
             Assert.Equal(40, Inventory.GetItemQuantity(Inventory.Currency.GemId));
@@ -114,17 +118,20 @@ namespace Pepe.Tests
             Assert.DoesNotContain(ServerCrates, c => c.Id == opened);
             Assert.Empty(ServerBank.PlayerCrateSlots);
             Assert.Equal(40, Models.Quantity(_game.Player, "gems"));
-            UIManager.Instance.DisableLayer(Popups);
+            Assert.True(_game.RunUntil(() => manager.GetComponent<UnityEngine.Animator>().GetBool("collect")), "the rewards never dropped");
+            manager.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.True(UIManagerUtils.IsAtUIState("HOME"));
 
             // The next delivered crate costs 60 gems too: the bank manager's instant open refuses it with 40 and sends
             // nothing; the crate popup discards it.
             CrateDataInfo next = DeliveredCrate();
-            BankManagerPopupViewModel manager = BankManager();
+            manager = BankManager();
             Assert.Equal(60, manager.TextGems.Value);
             manager.OpenInstantCrate();
             _game.RunUntil(() => false, 1);
             Assert.DoesNotContain(_game.Messages.OfType<RewardDropMessage>(), m => m.RewardId == next.PlayerItemId);
             Assert.Equal(40, Models.Quantity(_game.Player, "gems"));
+            // The crate popup, which the code opens for a crate won outside the delivery (at home), for the delivered one.
             UIManager.Instance.ChangeState("CRATES_POPUP");
             Assert.Equal(60, View<CratePopupViewModel>().TextGems.Value);
             _game.RunUntil(() => false, 0.25f);
@@ -137,14 +144,13 @@ namespace Pepe.Tests
             Assert.False(manager.CrateSlotAvailable.Value);
             Assert.Equal(Bank, manager.BanksList.Value.Single().BankData);
             Assert.True(_game.RunUntil(() => manager.TextTopTimer.Value == "3h 59m"), "no countdown: " + manager.TextTopTimer.Value);
-            UIManager.Instance.ChangeState("HOME");
         }
 
         [Fact]
         public void ADeliveredCrateSentToTheBankFromTheCratePopupGoesOnToSetItsDefenders()
         {
-            // The crate popup shows the delivered crate; its bank card sends the crate off, and once it has gone,
-            // SET_DEFENDERS shows for it.
+            // The crate popup (which the code opens for a crate won outside the delivery, at home) shows the delivered
+            // crate; its bank card sends the crate off, and once it has gone, SET_DEFENDERS shows for it.
             CrateDataInfo crate = DeliveredCrate();
             UIManager.Instance.ChangeState("CRATES_POPUP");
             var popup = View<CratePopupViewModel>();
@@ -153,7 +159,6 @@ namespace Pepe.Tests
             card.AssignCrate();
             Assert.True(_game.RunUntil(() => UIManagerUtils.IsAtUIState("SET_DEFENDERS")), "no SET_DEFENDERS");
             Assert.Equal(crate.GameItem.TierLocKey, View<SetDefendersBankViewModel>().CrateTier.Value);
-            UIManager.Instance.ChangeState("HOME");
         }
 
         [Fact]
@@ -170,10 +175,11 @@ namespace Pepe.Tests
             Assert.Equal(7, info.CurrentStars);
             Assert.Equal(ESoloStarCrateFeatureState.ReadyToOpen, info.CurrentState);
 
+            // No control of the code opens the solo star crate's info popup (nothing changes to its state): shown with the info.
             UIManager.Instance.ChangeState("GENERIC_INFO_POPUP_SOLO_STAR_CRATE", info);
             Assert.True(_game.RunUntil(() => !string.IsNullOrEmpty(View<LargeInfoPopupViewModel>().Timer.Value)));
             Assert.Equal("2h 30m", View<LargeInfoPopupViewModel>().Timer.Value);
-            UIManager.Instance.DisableLayer(Popups);
+            View<LargeInfoPopupViewModel>().ClosePopup();
         }
 
         /// <summary>

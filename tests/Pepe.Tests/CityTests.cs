@@ -14,8 +14,10 @@ using Branevia.Pepe.Business.UI.CharacterMission;
 using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.Shop;
+using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Common.MVVM.Bindings.Util;
+using Branevia.Pepe.Common.Util.UI;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.UI.Base;
@@ -97,14 +99,22 @@ namespace Pepe.Tests
         {
             int coins = _inventory.GetItemQuantity("coins"), serverCoins = Coins();
             ToTheCity(_game);
-            ServiceFactory.Instance.Resolve<ShopFacade>().SelectShopBuildingsRegion("region_city");
             Tap(_game, "ShopButton");
+            // The city's region tab tapped: the shop lists that region's buildings once its list's change of data ends.
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SHOP_BUILDINGS")), "the shop not opened");
+            _game.RunUntil(() => false, 0.3f);
+            Assert.Null(Card("Guard house"));
+            View<ShopBuildingsRegionItemViewModel>().OnSelect();
 
             ShopBuildingItemViewModel sneak = null;
             Assert.True(_game.RunUntil(() => (sneak = Card("Sneak house")) != null), "the shop never listed its buildings");
             Assert.False(sneak.HasEnoughGold.Value);
             sneak.Buy();
             Assert.DoesNotContain("PLACEMENT_CONFIRMATION", UIManager.Instance.CurrentStates);
+            // The offer of the gold store that a lack of coins shows, declined by its no.
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("INSUFFICIENT_GEMS")), "no offer of the gold store");
+            View<InsufficientPopupViewModel>().NoButton();
+            Assert.True(_game.RunUntil(() => !UIManager.Instance.CurrentStates.Contains("INSUFFICIENT_GEMS")), "the offer not closed");
             // Closed, back to the city, and opened again by the city's shop button.
             Tap(_game, "CloseButton");
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CITY_BUILDER")), "the shop not closed");
@@ -160,7 +170,7 @@ namespace Pepe.Tests
             int serverCoins = Coins();
             ToTheCity(_game);
             Assert.True(_game.RunUntil(() => City.Find("house_brawler") != null), "the house is not placed");
-            MessageRouter.RaiseMessage(new EventTapping { ItemId = "house_brawler" });
+            TapOnScreen(_game, City.Find("house_brawler").Target.position);
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_SELECTED")));
             View<BuildingSelectedViewModel>().OpenUpgradeScreen();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_UPGRADE")));
@@ -169,12 +179,15 @@ namespace Pepe.Tests
 
             upgrade.UpgradeBuilding();
             Assert.False(upgrade.CanUpgrade.Value);
-            Assert.False(_inventory.UpgradeBuilding(house.PlayerItemId));
 
             Assert.True(_game.RunUntil(() => house.Level == 2));
             Assert.Equal(2, Houses().Single(h => h.Id == house.PlayerItemId).Level);
             Assert.Equal(serverCoins - 200, Coins());
-            UIManager.Instance.ChangeState("CITY_BUILDER");
+            // The level up waits in the queue while the upgrade screen is up, until the player is back in the city by its close.
+            _game.RunUntil(() => false, 0.5f);
+            Assert.DoesNotContain(_game.Messages, m => m is LevelUpMessage);
+            View<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Contains("CITY_BUILDER", UIManager.Instance.CurrentStates);
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<LevelUpMessage>().Any()), "no LevelUpMessage");
             TPlayerAccountProgression progression = _game.Player.Models.PlayerAccountProgressionListResponse.PlayerAccountProgressionList.Single();
             Assert.Equal((2, 50), (progression.Level, progression.CurrentLevelExperience));
@@ -182,8 +195,16 @@ namespace Pepe.Tests
             Assert.Contains("LEVEL_UP_POPUP", UIManager.Instance.CurrentStates);
             Assert.Equal("2", View<LevelUpPopupViewModel>().Level.Value);
             Assert.True(View<LevelUpPopupViewModel>().ContinueTrigger.Value);
+            // The level's reward, paid by the server, and the action points that the level raises, shown on the popup.
+            Assert.Equal(new[] { ("action_points", 1), ("coins", 100) }, View<LevelUpPopupViewModel>().LevelUpRewards.Value.Select(r => (r.ItemDropEntity.ItemId, r.ItemDropEntity.Amount)));
+            Assert.Equal((3, 4), (_game.Messages.OfType<LevelUpMessage>().Single().PreviousActionPoints, _game.Messages.OfType<LevelUpMessage>().Single().CurrentActionPoints));
+            Assert.Equal(serverCoins - 100, Coins());
+            Assert.True(_game.RunUntil(() => _inventory.GetItemQuantity("coins") == serverCoins - 100), "the level's coins are not the player's");
             Assert.Equal(2, _inventory.PlayerExperience.Level);
             Assert.False(_inventory.PlayerLevelUp(_inventory.GetItem("account_progression")));
+            // The popup's continue closes it, back to the city alone.
+            View<LevelUpPopupViewModel>().Continue();
+            Assert.True(_game.RunUntil(UIManagerUtils.IsAtCityBuilderUIStateOnly), "the level up not closed");
         }
 
         [Fact]
@@ -239,7 +260,11 @@ namespace Pepe.Tests
             // The character tapped where it stands in the city: its CityCharacterControl selects it and opens its tasks.
             CityCharacterControl tapped = null;
             Assert.True(game.RunUntil(() => (tapped = Character(character)) != null), character + " not in the city");
-            TapOnScreen(game, tapped.GetComponent<BoxCollider>().bounds.center);
+            // Where the player sees it: the part of it that no other character in front hides.
+            Collider body = tapped.GetComponent<BoxCollider>();
+            Vector3 seen = Vector3.zero;
+            Assert.True(game.RunUntil(() => UIManagerUtils.IsAtCityBuilderUIStateOnly() && !SpamBlocker.IsBlocking && Visible(body, out seen)), character + " hidden");
+            TapOnScreen(game, seen);
             Assert.True(game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CHARACTER_MISSIONS")), "its tasks not opened");
             Assert.Equal(character, ServiceFactory.Instance.Resolve<CityFacade>().GetSelectedItem().GameItem.Id);
             CharacterMissionItemViewModel task = null;
@@ -277,12 +302,27 @@ namespace Pepe.Tests
             UIManager.Instance.GetComponentsInChildren<PepeChangeStateComponent>(false).Single(b => b.name == button).OnPointerClick(new PointerEventData(EventSystem.current));
         }
 
-        /// <summary>A tap on the city where a point of it is on the screen, as the city's input reports it.</summary>
+        /// <summary>A tap on the city where a point of it is on the screen, as the city's input reports it: at the city alone, past the spam blocker.</summary>
         private static void TapOnScreen(GameFixture game, Vector3 point)
         {
-            game.RunUntil(() => !SpamBlocker.IsBlocking);
+            Assert.True(game.RunUntil(() => UIManagerUtils.IsAtCityBuilderUIStateOnly() && !SpamBlocker.IsBlocking), "the city is not alone on the screen: " + string.Join(", ", UIManager.Instance.CurrentStates));
             Vector3 screen = TouchCamera.TouchCameraInst.TargetCamera.WorldToScreenPoint(point);
             MessageRouter.RaiseMessage(new EventTapping { ScreenCoord = new Vector2(screen.x, screen.y) });
+        }
+
+        /// <summary>A point of the collider's box that the city's camera sees first, where one is.</summary>
+        private static bool Visible(Collider body, out Vector3 point)
+        {
+            Camera camera = TouchCamera.TouchCameraInst.TargetCamera;
+            Bounds box = body.bounds;
+            for (int i = 0; i < 27; i++)
+            {
+                point = box.center + Vector3.Scale(box.extents, new Vector3(i % 3 - 1, i / 3 % 3 - 1, i / 9 - 1) * 0.9f);
+                if (Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(point)), out RaycastHit hit, 500) && hit.collider == body) return true;
+            }
+
+            point = box.center;
+            return false;
         }
 
         /// <summary>The player's character that the city spawned, by its game item id.</summary>
