@@ -186,7 +186,7 @@ namespace Pepe.Tests
             // The level up waits in the queue while the upgrade screen is up, until the player is back in the city by its close.
             _game.RunUntil(() => false, 0.5f);
             Assert.DoesNotContain(_game.Messages, m => m is LevelUpMessage);
-            View<ButtonBackCloseViewModel>().BtnClose();
+            upgrade.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
             Assert.Contains("CITY_BUILDER", UIManager.Instance.CurrentStates);
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<LevelUpMessage>().Any()), "no LevelUpMessage");
             TPlayerAccountProgression progression = _game.Player.Models.PlayerAccountProgressionListResponse.PlayerAccountProgressionList.Single();
