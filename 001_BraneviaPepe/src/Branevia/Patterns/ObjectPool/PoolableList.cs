@@ -8,7 +8,8 @@ namespace Branevia.Patterns.ObjectPool
 {
     /// <summary>
     /// The active copies of a template under a parent, reusing the copies it has put away:
-    /// SetActiveCount shows the first n copies (making more when needed) and puts the others away.
+    /// SetActiveCount shows the first n copies (making more when needed) and puts the others away;
+    /// a copy destroyed meanwhile is dropped.
     /// </summary>
     [Serializable]
     public class PoolableList<T> : IEnumerable<T> where T : Component
@@ -31,6 +32,8 @@ namespace Branevia.Patterns.ObjectPool
 
         public void SetActiveCount(int count)
         {
+            // A copy destroyed while shown (a claimed goal's card) is no longer one of them.
+            _active.RemoveAll(item => item == null);
             while (_active.Count > count)
             {
                 T item = _active[_active.Count - 1];
