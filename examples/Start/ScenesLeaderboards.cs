@@ -1,8 +1,10 @@
+using System.Linq;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.EventLeaderboard;
 using Branevia.Pepe.Business.UI.Goals;
 using Branevia.Pepe.Business.UI.Inbox;
 using Branevia.Pepe.Business.UI.Leaderboards;
+using Branevia.Pepe.Common.MVVM;
 using UnityEngine;
 
 namespace Start
@@ -27,7 +29,9 @@ namespace Start
             foreach (var (list, card) in new[] { ("GoalsList", typeof(GoalsItemViewModel)), ("AchievementsList", typeof(GoalsItemViewModel)), ("EventQuestsList", typeof(EventQuestsItemViewModel)) })
             {
                 ListOf(scene, goals, list, card);
-                ListOf(scene, goals.transform.Find(list).GetChild(0).gameObject, "RewardsList", typeof(RewardViewModel));
+                GameObject item = goals.transform.Find(list).GetChild(0).gameObject;
+                ListOf(scene, item, "RewardsList", typeof(RewardViewModel));
+                ClaimAnimator(scene, item);
             }
 
             PooledListOf(scene, ViewOf<InboxViewModel>(ui), "InboxItems", typeof(InboxScrollableBinding));
@@ -37,6 +41,27 @@ namespace Start
                 "EventLeaderboardTabs", typeof(EventLeaderboardTabItemViewModel));
             ListOf(scene, ViewOf<LeaderboardCompetitorsViewModel>(ui), "RemainingPlayerList", typeof(LeaderboardItemViewModel));
             ListOf(scene, ViewOf<CompetitiveLeaderboardViewModel>(ui).transform.Find("_rewardsItem").gameObject, "RewardsListBinding", typeof(RewardViewModel));
+        }
+
+        /// <summary>
+        /// A card's animator: a state for each step of its claim (the default Normal, Claimable, Pressed, LoadNext), entered by
+        /// the bool of its name that the card binds (its ...AnimParam; HasCard only chooses how LoadNext shows the next card).
+        /// LoadNext's clip swaps the next quest in while the card is hidden (RefreshListOnInvisible) and ends the claim at its end
+        /// (FinishAnimation).
+        /// </summary>
+        private static void ClaimAnimator(SceneContent scene, GameObject card)
+        {
+            foreach (string state in new[] { "Normal", "Claimable", "Pressed", "LoadNext" }) scene.AnimatorState(card, state);
+            AnimationClip loadNext = card.GetComponent<Animator>().runtimeAnimatorController.animationClips.Last();
+            loadNext.AddEvent(new AnimationEvent { functionName = "RefreshListOnInvisible", time = loadNext.length / 2 });
+            loadNext.AddEvent(new AnimationEvent { functionName = "FinishAnimation", time = loadNext.length });
+            foreach (string parameter in new[] { "Normal", "Claimable", "Pressed", "LoadNext", "HasCard" })
+            {
+                var binding = card.AddComponent<AnimatorParameterBinding>();
+                scene.Set(binding, "_bindingPropertyName", parameter + "AnimParam");
+                scene.Set(binding, "_parameterName", parameter);
+                scene.Set(binding, "_parameterType", AnimatorParameterBinding.EParameterType.Boolean);
+            }
         }
     }
 }

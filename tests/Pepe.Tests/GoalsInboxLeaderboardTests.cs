@@ -77,12 +77,17 @@ namespace Pepe.Tests
             GoalsItemViewModel[] cards = goals.transform.Find("GoalsList").GetComponentsInChildren<GoalsItemViewModel>();
             Assert.Equal(goals.GoalsList.Value.Count, cards.Length);
             GoalsItemViewModel card = cards.Single(c => c.ClaimableAnimParam.Value);
+            string claimedName = card.Name.Value;
             card.Claim();
 
             Assert.True(_game.RunUntil(() => quest.State == EGoalQuestState.Claimed && goals.GoalsNotificationBinding.Value == null), "quest not claimed or badge still there");
-            Assert.True(card.LoadNextAnimParam.Value);
             Assert.Equal(coins + 100, Quantity("coins"));
             Assert.Equal(TEQuestState.CLAIMED, _game.Player.DailyQuests.Single(q => q.QuestIdentifer == quest.UniqueId).QuestState);
+            // The card's claim animation ends: the card gone, the list the goals left, each on its card.
+            Assert.True(_game.RunUntil(() => card == null && !goals.GoalsList.Value.Any(q => q.UniqueId == quest.UniqueId)), "the claimed card stayed");
+            cards = goals.transform.Find("GoalsList").GetComponentsInChildren<GoalsItemViewModel>();
+            Assert.Equal(goals.GoalsList.Value.Count, cards.Length);
+            Assert.DoesNotContain(claimedName, cards.Select(c => c.Name.Value));
 
             // The quest claimed again, as a card left behind would still show it claimable: the server's "already
             // claimed" marks it claimed and gives nothing.
