@@ -33,6 +33,7 @@ using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Resource.Curren
 using Pepe.Client.Services.Transport.Data.Player.Item.Goal;
 using Pepe.Client.Services.Transport.Inbox;
 using Pepe.Client.Services.Transport.quests;
+using Pepe.Client.Services.Service.Quest;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -78,6 +79,13 @@ namespace Pepe.Tests
             Assert.Equal(goals.GoalsList.Value.Count, cards.Length);
             GoalsItemViewModel card = cards.Single(c => c.ClaimableAnimParam.Value);
             string claimedName = card.Name.Value;
+            // A claim that the server answers with a plain HTTP 404: the ERROR popup, the quest still claimable.
+            _game.Server.Handle<ClaimDailyQuest>(call => throw new ServiceError(404, "not found on purpose"));
+            card.Claim();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR");
+            Assert.Equal(EGoalQuestState.Claimable, quest.State);
+            GameServer.Goals.Register(_game.Server);
+            UIManager.Instance.DisableLayer(UILayerConstants.LAYER_SEVEN);
             card.Claim();
 
             Assert.True(_game.RunUntil(() => quest.State == EGoalQuestState.Claimed && goals.GoalsNotificationBinding.Value == null), "quest not claimed or badge still there");

@@ -152,7 +152,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests
         {
             _claimmingCount--;
             var errorDetails = $" | [OnClaimErrorResponse()] Claim failed! dailyGoalOrQuest = {dailyGoalOrQuest}";
-            bool claimedAlreadyError = (int)errorResponse.customError.Type == (int)ExternalServiceErrors.QuestAlreadyClaimed;
+            bool claimedAlreadyError = errorResponse.Code == 299 && (int)errorResponse.customError.Type == (int)ExternalServiceErrors.QuestAlreadyClaimed;
             var errorGroup = claimedAlreadyError ? EServiceErrorGroup.PossibleDoubleClaimDailyQuestsOrQuests : EServiceErrorGroup.DailyQuestsAndQuests;
 
             EGoalQuestState newState = EGoalQuestState.Claimable;
