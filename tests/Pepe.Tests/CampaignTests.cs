@@ -18,6 +18,7 @@ using Branevia.Pepe.Core.PepePlatform.Services.BattleMode;
 using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
+using Pepe.Client.Services.Service.Battle.Campaign.V2;
 using Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2.Stage;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
 using Xunit;
@@ -90,7 +91,13 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => battleModes.Stages["stage_city_1"].MaximumStarCount == 3), "no campaign update");
             int energy = Models.Quantity(player, "campaign_energy"), coins = Models.Quantity(player, "coins");
 
+            // An auto win that the server answers with a plain HTTP 500: the loading blocker goes, nothing is paid.
+            _game.Server.Handle<AutoWin>(call => throw new ServiceError(500, "failed on purpose"));
             ShowStage("Stage 1").AutoWin();
+            Assert.True(_game.RunUntil(() => !UIManager.Instance.CurrentStates.Contains("BLOCKER_LOADING")), "the blocker stays");
+            Assert.Equal(coins, Models.Quantity(player, "coins"));
+            GameServer.Campaign.Register(_game.Server);
+            Stage("Stage 1").AutoWin();
             int reward = Coins(Models.GameItem<TStage>(_game.Server.Content, "stage_city_1").SubsequentRewardReference);
             Assert.True(_game.RunUntil(() => Resolve<InventoryFacade>().Currency.Gold == coins + reward), "no auto win reward");
             Assert.Equal(coins + reward, Models.Quantity(player, "coins"));

@@ -352,7 +352,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.BattleMode
 
         private void OnAutoWinError(ErrorResponse errorResponse, Action<List<GIItemDropEntity>> successCallback)
         {
-            Debug.LogError(errorResponse.customError.Info);
+            Debug.LogError(errorResponse.customError?.Info);
             successCallback(null);
         }
 
