@@ -16,6 +16,7 @@ using Branevia.Pepe.Core.PepePlatform.Model;
 using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
+using Pepe.Client.Services.Service.Prank;
 using Pepe.Client.Services.Transport.Data.Player.Item.BattleLog;
 using Pepe.Client.Services.Transport.Data.Player.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.Bank;
@@ -169,7 +170,15 @@ namespace Pepe.Tests
             ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>().UpdateCrates(null);
             Assert.True(_game.RunUntil(() => bank.Status == BankSlotStatus.Revenge), "no revenge: " + bank.Status);
 
-            // The bank manager (the home screen's bank slot) shows the bank's card with its thief.
+            // The bank manager (the home screen's bank slot): a lookup of the thief that the server answers with a plain
+            // HTTP 404 shows ERROR; closed, and opened again, it shows the bank's card with its thief.
+            _game.Server.Handle<GetBankStolenCrateEntry>(call => throw new ServiceError(404, "not found on purpose"));
+            UnityEngine.Object.FindObjectOfType<HomeScreenBankSlot>().NotifyClick();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR");
+            GameServer.Pvp.Register(_game.Server);
+            UIManager.Instance.DisableLayer(UILayerConstants.LAYER_SEVEN);
+            View<BankManagerPopupViewModel>().GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.True(_game.RunUntil(() => Start.GameStart.AtHome), "not home");
             UnityEngine.Object.FindObjectOfType<HomeScreenBankSlot>().NotifyClick();
             Assert.Contains("BANK_MANAGER_POPUP", UIManager.Instance.CurrentStates);
             var card = UIManager.Instance.GetComponentsInChildren<Branevia.Pepe.Business.UI.Gacha.Rewards.CratePopupItemViewModel>().Single();

@@ -172,7 +172,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Revenge
         {
             // The log tag names a different service. Search logs for that text, not for this class
             // name.
-            Debug.LogErrorFormat("[MatchmakingServiceOnline.OnGetBankStolenCrateError()] GetBankStolenCrateEntry request failed! | PlayerId = {0} | BankId = {1} | errorResponse.Code = {2} | errorResponse.Type = {3}", playerId, bankId, errorResponse.Code, errorResponse.customError.Type);
+            Debug.LogErrorFormat("[MatchmakingServiceOnline.OnGetBankStolenCrateError()] GetBankStolenCrateEntry request failed! | PlayerId = {0} | BankId = {1} | errorResponse.Code = {2} | errorResponse.Type = {3}", playerId, bankId, errorResponse.Code, errorResponse.customError?.Type);
 
             BaseServiceError serviceError = ServiceErrorFactory.Instance.GetServiceError(EServiceErrorGroup.Crate, errorResponse);
             NotifyCriticalError(serviceError);
