@@ -1,6 +1,7 @@
 using Branevia.Pepe.Business.UI.Alliance;
 using Branevia.Pepe.Business.UI.Alliance.Joined;
 using Branevia.Pepe.Business.UI.Chat;
+using Branevia.UI.Base.Components;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,7 +11,8 @@ namespace Start
     {
         /// <summary>The alliance's chat, beside the joined alliance's activities (where the home screen's chat button leads a member);
         /// the create screen's lists of flags and palettes; the recommended alliances' cards, each with its join; the search's
-        /// rows and, beside them, the details of the row selected with its join; the joined alliance's activities' cards.</summary>
+        /// rows and, beside them, the details of the row selected with its join; the joined alliance's activities' cards; the
+        /// error popup's close button, which closes the popups' layer.</summary>
         private static void AllianceUi(SceneContent scene, GameObject ui)
         {
             GameObject create = ViewOf<AllianceCreateViewModel>(ui), search = ViewOf<AllianceSearchViewModel>(ui);
@@ -32,6 +34,7 @@ namespace Start
             ListOf(scene, activities, "Activities", typeof(AllianceActivityViewModel));
             // An alliance crate's card ranks the members by their points, each row leading to the member's profile.
             ListOf(scene, activities.GetComponentInChildren<AllianceCrateActivityViewModel>(true).gameObject, "Ranking", typeof(JoinedAllianceActivityRankingEntryViewModel));
+            scene.Set(scene.Child(ViewOf<AllianceErrorPopupViewModel>(ui), "CloseButton", typeof(RectTransform), typeof(DisableLayerComponent)).GetComponent<DisableLayerComponent>(), "_layer", Popups);
             scene.View(ui, "AllianceChat", new[] { "ALLIANCE_JOINED_ACTIVITIES" }, typeof(AllianceChatViewModel));
         }
     }
