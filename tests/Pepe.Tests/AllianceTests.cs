@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using Branevia.Pepe.Business.Gameplay.HomeScreen.Alliance;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps;
 using Branevia.Pepe.Business.UI.Alliance;
 using Branevia.Pepe.Business.UI.Alliance.Joined;
 using Branevia.Pepe.Business.UI.Chat;
+using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
@@ -14,6 +16,7 @@ using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Enumeration;
 using Branevia.Pepe.Core.PepePlatform.Services.ChatMessageStorage;
 using Branevia.UI.Base;
+using Branevia.UI.Base.Components;
 using Frictionless;
 using GameServer;
 using Pepe.Client.Services.Transport.Data.Player.Config.Liveops.Event;
@@ -22,6 +25,7 @@ using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Resource.Curren
 using Pepe.Client.Services.Transport.Data.Game.Config.Liveops.Event;
 using PusherClient;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
@@ -43,6 +47,8 @@ namespace Pepe.Tests
         public AllianceTests(GameFixture game)
         {
             _game = game;
+            // Each test starts at home.
+            UIManager.Instance.ChangeState("HOME");
         }
 
         private static AllianceFacade Facade
@@ -55,7 +61,9 @@ namespace Pepe.Tests
         [Fact]
         public void A_CreatesAnAllianceForItsCostAndAShortNameLeavesTheButtonOffAndTooFewCoinsShowTheError()
         {
-            var create = Show<AllianceCreateViewModel>("ALLIANCE_CREATE");
+            // Home's alliance slot leads a player outside an alliance to the recommended ones, whose header's tab to the create screen.
+            Object.FindObjectOfType<HomeScreenAllianceSlot>().NotifyClick();
+            var create = Tap<AllianceCreateViewModel>(Object.FindObjectOfType<AllianceHeaderViewModel>().OnSelectedCreate);
             Assert.Equal(500, create.RecipeIngredientQuantity.Value);
             create.AllianceName.Value = "ab";
             EngineLoop.Step();
@@ -73,7 +81,8 @@ namespace Pepe.Tests
             _game.RunUntil(() => false, 0.5f);
             Assert.Contains("ALLIANCE_ERROR", UIManager.Instance.CurrentStates);
             Assert.True(create.CreateButtonEnabled.Value);
-            UIManager.Instance.DisableLayer((int)Branevia.Pepe.Business.UI.UILayerEnum.Popups);
+            CloseError();
+            Assert.DoesNotContain("ALLIANCE_ERROR", UIManager.Instance.CurrentStates);
             coins.Quantity = 1000;
 
             create.CreateAlliance();
@@ -95,6 +104,8 @@ namespace Pepe.Tests
             GameServer.Alliance.Join(_game.Server, _second, found.Id);
             Assert.Equal(2, Alliance.Players.Count);
 
+            // No control of the code leads a member to the search: the header with its tabs shows to a player outside an
+            // alliance, and home's alliance slot and chat button lead a member to its activities (GetAllianceUIState).
             var search = Show<AllianceSearchViewModel>("ALLIANCE_SEARCH");
             search.Query.Value = " nothing like it ";
             search.SearchAlliancesClick();
@@ -118,7 +129,8 @@ namespace Pepe.Tests
             Assert.DoesNotContain("BLOCKER_LOADING", UIManager.Instance.CurrentStates);
             Assert.Equal(2, Alliance.Players.Count);
 
-            var recommended = Show<AllianceRecommendedViewModel>("ALLIANCE_RECOMMENDED");
+            CloseError();
+            var recommended = Tap<AllianceRecommendedViewModel>(Object.FindObjectOfType<AllianceHeaderViewModel>().OnSelectedRecommended);
             Assert.True(_game.RunUntil(() => !recommended.IsLoadingAlliancesList.Value), "recommended still loading");
             Assert.True(recommended.NoAlliancesFound.Value, "the player's own alliance is recommended");
         }
@@ -135,7 +147,8 @@ namespace Pepe.Tests
             // The home screen's chat subscribed to the channel and fetched its messages once the player was in the alliance.
             var stored = ServiceFactory.Instance.Resolve<ClientServices>().Get<BaseChatMessageStorageService>();
             Assert.True(_game.RunUntil(() => stored.GetMessages(channel) != null), "the home screen's chat has no messages");
-            var chat = Show<AllianceChatViewModel>("ALLIANCE_JOINED_ACTIVITIES");
+            // Home's chat button leads a member to its alliance's activities, beside which its chat is.
+            var chat = Tap<AllianceChatViewModel>(Object.FindObjectOfType<HomeWorldButtonsViewModel>().OnChatClick);
             Assert.True(_game.RunUntil(() => !chat.LoadingChat.Value && other.Channels[channel].IsSubscribed), "chat still loading");
 
             chat.OnSendChatMessageClick();
@@ -202,12 +215,17 @@ namespace Pepe.Tests
             Facade.ForceRefreshAlliance();
             Assert.True(_game.RunUntil(() => Facade.PlayerItemAlliance.Players.Count == 2), "the second player is not seen");
             var member = Facade.PlayerItemAlliance.Players.Single(p => p.Id == _second.Owner);
-            var kick = Show<AllianceKickOutViewModel>("ALLIANCE_KICKOUT", member);
+            // No control of the code leads to the member's info (ALLIANCE_PLAYER_INFO): the members' rows that lead a leader
+            // there (JoinedAllianceDetailsMemberViewModel) belong to a members' screen (ALLIANCE_JOINED_DETAILS) that no view
+            // model of the code fills. The info's kick button leads to the kick's confirmation.
+            var kick = Tap<AllianceKickOutViewModel>(Show<AlliancePlayerInfoViewModel>("ALLIANCE_PLAYER_INFO", member).KickOut);
             int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count(), start = _game.Messages.Count;
             kick.KickOutYes();
             Assert.True(_game.RunUntil(() => Facade.PlayerItemAlliance.Players.Count == 1), "still two members");
             Assert.Equal(TEStateInAlliance.TIA_KICKED, GameServer.Alliance.Of(_second).State);
 
+            // Again from the member's info as it was shown before the kick.
+            kick = Tap<AllianceKickOutViewModel>(Show<AlliancePlayerInfoViewModel>("ALLIANCE_PLAYER_INFO", member).KickOut);
             kick.KickOutYes();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<AllianceUpdatedMessage>().Count() > updates + 1), "the second kick did not end");
             Assert.DoesNotContain(_game.Messages.Skip(start), m => m is AllianceErrorNotificationMessage);
@@ -240,12 +258,24 @@ namespace Pepe.Tests
             return items.OfType<T>().Single();
         }
 
-        /// <summary>The screen's view model, once the UI has changed to its state.</summary>
+        /// <summary>The screen's view model, once the UI has changed to its state (where no control of the code leads).</summary>
         private static T Show<T>(string state, object context = null) where T : Component
         {
-            UIManager.Instance.ChangeState(state, false, context);
+            return Tap<T>(() => UIManager.Instance.ChangeState(state, false, context));
+        }
+
+        /// <summary>The screen's view model, once a tap on a control has changed the UI to its state.</summary>
+        private static T Tap<T>(System.Action tap) where T : Component
+        {
+            tap();
             EngineLoop.Step();
             return Object.FindObjectOfType<T>();
+        }
+
+        /// <summary>Closes the alliance's error popup by its close button.</summary>
+        private static void CloseError()
+        {
+            Object.FindObjectOfType<AllianceErrorPopupViewModel>().GetComponentInChildren<DisableLayerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
         }
     }
 
