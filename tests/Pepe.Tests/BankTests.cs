@@ -32,15 +32,11 @@ namespace Pepe.Tests
     {
         private readonly GameFixture _game;
 
+        /// <summary>Each test starts at home, where the one before left it by the screens' own controls.</summary>
         public BankTests(GameFixture game)
         {
             _game = game;
-            // Each test starts at home with nothing open over it.
-            UIManager.Instance.DisableLayer(Popups);
-            UIManager.Instance.ChangeState("HOME");
         }
-
-        private const int Popups = (int)UILayerEnum.Popups;
 
         private static InventoryFacade Inventory => ServiceFactory.Instance.Resolve<InventoryFacade>();
         private static CrateFacade Crates => ServiceFactory.Instance.Resolve<CrateFacade>();
@@ -96,6 +92,7 @@ namespace Pepe.Tests
             Assert.Equal(BankSlotStatus.Available, Bank.Status);
             Assert.True(_game.RunUntil(() => manager.GetComponent<UnityEngine.Animator>().GetBool("collect")), "the rewards never dropped");
             Assert.Equal(50, manager.GetComponentsInChildren<CrateRewardItemViewModel>(true).Single(c => c.GameItem.Value?.Id == "coins").ItemAmount.Value);
+            Home(manager);
         }
 
         [Fact]
@@ -119,8 +116,7 @@ namespace Pepe.Tests
             Assert.Empty(ServerBank.PlayerCrateSlots);
             Assert.Equal(40, Models.Quantity(_game.Player, "gems"));
             Assert.True(_game.RunUntil(() => manager.GetComponent<UnityEngine.Animator>().GetBool("collect")), "the rewards never dropped");
-            manager.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
-            Assert.True(UIManagerUtils.IsAtUIState("HOME"));
+            Home(manager);
 
             // The next delivered crate costs 60 gems too: the bank manager's instant open refuses it with 40 and sends
             // nothing; the crate popup discards it.
@@ -131,9 +127,10 @@ namespace Pepe.Tests
             _game.RunUntil(() => false, 1);
             Assert.DoesNotContain(_game.Messages.OfType<RewardDropMessage>(), m => m.RewardId == next.PlayerItemId);
             Assert.Equal(40, Models.Quantity(_game.Player, "gems"));
-            // The crate popup for the delivered one, which leaves the delivery empty for its countdown below: the code opens
-            // the popup for a crate won outside the delivery only (UIGameStateControl.CheckForOrphanCrates), and only the
-            // popup discards.
+            // The crate popup for the delivered one, which leaves the delivery empty for its countdown below. Only the popup
+            // discards, and no control of the code opens it for a crate that the delivery holds: home queues it for a crate
+            // won outside the delivery (UIGameStateControl.CheckForOrphanCrates), the city's bank marker for the bank's
+            // ready crate that it opens, the others for a crate of their own (a battle's, the store's, the inbox's).
             UIManager.Instance.ChangeState("CRATES_POPUP");
             Assert.Equal(60, View<CratePopupViewModel>().TextGems.Value);
             _game.RunUntil(() => false, 0.25f);
@@ -146,6 +143,7 @@ namespace Pepe.Tests
             Assert.False(manager.CrateSlotAvailable.Value);
             Assert.Equal(Bank, manager.BanksList.Value.Single().BankData);
             Assert.True(_game.RunUntil(() => manager.TextTopTimer.Value == "3h 59m"), "no countdown: " + manager.TextTopTimer.Value);
+            Home(manager);
         }
 
         [Fact]
@@ -185,7 +183,9 @@ namespace Pepe.Tests
             Assert.Equal(7, info.CurrentStars);
             Assert.Equal(ESoloStarCrateFeatureState.ReadyToOpen, info.CurrentState);
 
-            // No control of the code opens the solo star crate's info popup (nothing changes to its state): shown with the info.
+            // No control of the code opens the solo star crate's info popup: nothing changes to its state with a
+            // SoloStarCrateInfo (InfoButtonFacade shows the other info popups, a PepeChangeStateComponent passes no
+            // context, and neither home nor the bank has a solo star crate's slot or button): shown with the info.
             UIManager.Instance.ChangeState("GENERIC_INFO_POPUP_SOLO_STAR_CRATE", info);
             Assert.True(_game.RunUntil(() => !string.IsNullOrEmpty(View<LargeInfoPopupViewModel>().Timer.Value)));
             Assert.Equal("2h 30m", View<LargeInfoPopupViewModel>().Timer.Value);
@@ -239,6 +239,13 @@ namespace Pepe.Tests
             var defender = Inventory.GetItemsByType(EPlayerItemType.Character).OfType<PlayerItemCharacter>().First();
             Bank.AssignCrate(new List<LocalTownRaidCharAttribs> { new LocalTownRaidCharAttribs(defender) });
             Assert.True(_game.RunUntil(() => crate.PlayerItemCrate.State == ECrateState.Assigned && Bank.GetCrate() != null), "not assigned");
+        }
+
+        /// <summary>Home again by the bank manager's close button.</summary>
+        private static void Home(BankManagerPopupViewModel manager)
+        {
+            manager.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.True(UIManagerUtils.IsAtUIState("HOME"));
         }
 
         /// <summary>The bank manager, as the home screen's bank slot opens it.</summary>
