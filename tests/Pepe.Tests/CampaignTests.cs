@@ -16,10 +16,12 @@ using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.BattleMode;
 using Branevia.UI.Base;
+using Branevia.UI.Base.Components;
 using Frictionless;
 using GameServer;
 using Pepe.Client.Services.Transport.Data.Game.Item.Battle.Campaign.V2.Stage;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Pepe.Tests
@@ -110,7 +112,7 @@ namespace Pepe.Tests
             TopCurrenciesViewModel topBar = Visible<TopCurrenciesViewModel>().Single();
             Assert.True(topBar.EnableCampaignEnergy.Value && !topBar.EnableTrophies.Value);
             Assert.Equal((energy - 1) + "/10", topBar.CampaignEnergy.Value);
-            UIManager.Instance.DisableLayer(Popups);
+            CloseEnergyShop();
             topBar.GoToBuyCampaignEnergyPopup();
             Assert.Contains("BUY_ENERGY_POPUP", UIManager.Instance.CurrentStates);
             CampaignEnergy(0);
@@ -124,12 +126,19 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => topBar.CampaignEnergy.Value == energy + "/10"), "the energy back: " + topBar.CampaignEnergy.Value);
 
             // With the energy shop closed, a stage with energy goes to SET_ATTACKERS.
-            UIManager.Instance.DisableLayer(Popups);
+            CloseEnergyShop();
             Stage("Stage 1").SelectStage();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SET_ATTACKERS")), "no SET_ATTACKERS");
             Assert.Equal("stage_city_1", battleModes.CurrentStage.StageId);
             // The game modes screen tells the level that competitive play unlocks at, from the experience curve's rewards.
             Assert.Equal(1, Resolve<GameItemFacade>().GetFeatureUnlockLevel(Branevia.Pepe.Core.PepePlatform.Services.GameItem.GameItemType.CompetitivePlayUnlocker));
+        }
+
+        /// <summary>The energy shop's close button tapped: the popup gone.</summary>
+        private static void CloseEnergyShop()
+        {
+            UIManager.Instance.GetComponentsInChildren<DisableLayerComponent>().Single(c => c.transform.parent.name == "BuyEnergyPopup").OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.DoesNotContain("BUY_ENERGY_POPUP", UIManager.Instance.CurrentStates);
         }
 
         /// <summary>Sets the player's campaign energy on the server and refreshes it, as after a battle.</summary>

@@ -34,6 +34,7 @@ using Pepe.Client.Services.Transport.Data.Player.Item.Goal;
 using Pepe.Client.Services.Transport.Inbox;
 using Pepe.Client.Services.Transport.quests;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -162,7 +163,9 @@ namespace Pepe.Tests
             Registered("rookie", 100);
             Account novice = Registered("novice", 50);
             Registered("champion", 500);
-            BackHomeWithTrophies(150);
+            WithTrophies(150);
+            // The test starts at home.
+            UIManager.Instance.ChangeState("HOME");
             Time.timeScale = 60 * 60;
             _game.RunUntil(() => false, 0.1f);
             Time.timeScale = 1;
@@ -198,7 +201,8 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => profile.Name.Value == novice.Name && profile.ActivatorElements.Value == 1), "the novice's profile not shown");
             Assert.False(profile.CanEditName.Value);
             // The popup's close button.
-            UIManager.Instance.DisableLayer((int)UILayerEnum.Popups);
+            profile.GetComponentInChildren<DisableLayerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.DoesNotContain("PLAYER_PROFILE", UIManager.Instance.CurrentStates);
 
             // The payout: weekly from a Monday at midnight (UTC) in the data, the next one ahead.
             payout = ServiceFactory.Instance.Resolve<LeaderboardFacade>().GetPayoutTime(out claimPeriod);
@@ -285,14 +289,21 @@ namespace Pepe.Tests
             return account;
         }
 
-        /// <summary>The player's trophies refreshed from the server, then the player back home, as after a battle.</summary>
-        private void BackHomeWithTrophies(int quantity)
+        /// <summary>The player's trophies refreshed from the server, as after a battle.</summary>
+        private void WithTrophies(int quantity)
         {
             Trophies(_game.Player, quantity);
             bool refreshed = false;
             ServiceFactory.Instance.Resolve<InventoryFacade>().RefreshItemByUniqueId("pcu_trophies", items => refreshed = true);
             Assert.True(_game.RunUntil(() => refreshed), "trophies not refreshed");
-            UIManager.Instance.ChangeState("HOME");
+        }
+
+        /// <summary>The player's trophies refreshed, then the player back home from the leaderboards by their close button.</summary>
+        private void BackHomeWithTrophies(int quantity)
+        {
+            WithTrophies(quantity);
+            View<CompetitiveLeaderboardViewModel>().GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Contains("HOME", UIManager.Instance.CurrentStates);
         }
     }
 }

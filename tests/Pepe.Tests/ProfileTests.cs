@@ -7,6 +7,7 @@ using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 using Branevia.UI.Base;
 using GameServer;
 using Pepe.Client.Services.Service.Title;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Pepe.Tests
@@ -79,7 +80,9 @@ namespace Pepe.Tests
             Assert.Equal((int)EClientErrorType.UnexpectedError, View<ErrorNotificationViewModel>().ErrorCode.Value);
             Assert.Null(_game.Player.ActiveTitle);
             GameServer.Profile.Register(_game.Server);
-            UIManager.Instance.DisableLayer(UILayerConstants.LAYER_SEVEN);
+            // The error popup's close button.
+            ExecuteEvents.Execute<IPointerClickHandler>(View<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+            Assert.DoesNotContain("ERROR", UIManager.Instance.CurrentStates);
 
             profile.OnEditTitlePressed();
             Assert.Equal(new[] { "title_rookie" }, titles.Items.Value.Select(t => t.Id));
