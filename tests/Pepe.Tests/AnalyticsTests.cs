@@ -54,7 +54,8 @@ namespace Pepe.Tests
             Assert.Equal("Your city misses you: come back and play!", lapsed.Message);
             Assert.DoesNotContain(BraneviaNative.Scheduled, n => n.Id == (int)ELocalNotificationCategory.CharacterTaskIdle);
 
-            UIManager.Instance.ChangeState("GAME_SETTINGS");
+            // The settings by the home screen header's button.
+            UIManager.Instance.GetComponentInChildren<UIViewModel>(true).OnGameSettingsPressed();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("GAME_SETTINGS")));
             var settings = UIManager.Instance.GetComponentInChildren<GameSettingsViewModel>(true);
             settings.HandleNotificationButtonPressed();
