@@ -1,7 +1,6 @@
 using Branevia.Pepe.Business.UI.Alliance;
 using Branevia.Pepe.Business.UI.Alliance.Joined;
 using Branevia.Pepe.Business.UI.Chat;
-using Branevia.UI.Base.Components;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -34,7 +33,7 @@ namespace Start
             ListOf(scene, activities, "Activities", typeof(AllianceActivityViewModel));
             // An alliance crate's card ranks the members by their points, each row leading to the member's profile.
             ListOf(scene, activities.GetComponentInChildren<AllianceCrateActivityViewModel>(true).gameObject, "Ranking", typeof(JoinedAllianceActivityRankingEntryViewModel));
-            scene.Set(scene.Child(ViewOf<AllianceErrorPopupViewModel>(ui), "CloseButton", typeof(RectTransform), typeof(DisableLayerComponent)).GetComponent<DisableLayerComponent>(), "_layer", Popups);
+            LayerCloseButton(scene, ViewOf<AllianceErrorPopupViewModel>(ui), Popups);
             scene.View(ui, "AllianceChat", new[] { "ALLIANCE_JOINED_ACTIVITIES" }, typeof(AllianceChatViewModel));
         }
     }
