@@ -10,6 +10,7 @@ using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.Inbox;
 using Branevia.Pepe.Business.UI.Leaderboards;
 using Branevia.Pepe.Business.UI.Leaderboards.Promotions;
+using Branevia.Pepe.Business.UI.Notifications;
 using Branevia.Pepe.Business.UI.PlayerProfile;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.TopBar;
@@ -86,7 +87,9 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR");
             Assert.Equal(EGoalQuestState.Claimable, quest.State);
             GameServer.Goals.Register(_game.Server);
-            UIManager.Instance.DisableLayer(UILayerConstants.LAYER_SEVEN);
+            // The error popup's close button.
+            ExecuteEvents.Execute<IPointerClickHandler>(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+            Assert.DoesNotContain("ERROR", UIManager.Instance.CurrentStates);
             card.Claim();
 
             Assert.True(_game.RunUntil(() => quest.State == EGoalQuestState.Claimed && goals.GoalsNotificationBinding.Value == null), "quest not claimed or badge still there");

@@ -10,6 +10,7 @@ using Branevia.Pepe.Business.UI.BattleLog;
 using Branevia.Pepe.Business.UI.EndMatch;
 using Branevia.Pepe.Business.UI.Gacha.Rewards;
 using Branevia.Pepe.Business.UI.InfoPopup;
+using Branevia.Pepe.Business.UI.Notifications;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Model;
@@ -176,7 +177,9 @@ namespace Pepe.Tests
             UnityEngine.Object.FindObjectOfType<HomeScreenBankSlot>().NotifyClick();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR");
             GameServer.Pvp.Register(_game.Server);
-            UIManager.Instance.DisableLayer(UILayerConstants.LAYER_SEVEN);
+            // The error popup's close button.
+            ExecuteEvents.Execute<IPointerClickHandler>(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+            Assert.DoesNotContain("ERROR", UIManager.Instance.CurrentStates);
             View<BankManagerPopupViewModel>().GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
             Assert.True(_game.RunUntil(() => Start.GameStart.AtHome), "not home");
             UnityEngine.Object.FindObjectOfType<HomeScreenBankSlot>().NotifyClick();
