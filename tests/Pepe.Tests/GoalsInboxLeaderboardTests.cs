@@ -10,6 +10,7 @@ using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.Inbox;
 using Branevia.Pepe.Business.UI.Leaderboards;
 using Branevia.Pepe.Business.UI.Leaderboards.Promotions;
+using Branevia.Pepe.Business.UI.Notifications;
 using Branevia.Pepe.Business.UI.PlayerProfile;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.TopBar;
@@ -33,6 +34,7 @@ using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Resource.Curren
 using Pepe.Client.Services.Transport.Data.Player.Item.Goal;
 using Pepe.Client.Services.Transport.Inbox;
 using Pepe.Client.Services.Transport.quests;
+using Pepe.Client.Services.Service.Quest;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -79,6 +81,15 @@ namespace Pepe.Tests
             Assert.Equal(goals.GoalsList.Value.Count, cards.Length);
             GoalsItemViewModel card = cards.Single(c => c.ClaimableAnimParam.Value);
             string claimedName = card.Name.Value;
+            // A claim that the server answers with a plain HTTP 404: the ERROR popup, the quest still claimable.
+            _game.Server.Handle<ClaimDailyQuest>(call => throw new ServiceError(404, "not found on purpose"));
+            card.Claim();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR");
+            Assert.Equal(EGoalQuestState.Claimable, quest.State);
+            GameServer.Goals.Register(_game.Server);
+            // The error popup's close button.
+            ExecuteEvents.Execute<IPointerClickHandler>(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+            Assert.DoesNotContain("ERROR", UIManager.Instance.CurrentStates);
             card.Claim();
 
             Assert.True(_game.RunUntil(() => quest.State == EGoalQuestState.Claimed && goals.GoalsNotificationBinding.Value == null), "quest not claimed or badge still there");
