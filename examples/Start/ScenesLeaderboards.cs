@@ -14,8 +14,9 @@ namespace Start
     {
         /// <summary>
         /// The goals' tabs and lists of cards (daily goals, achievements, event quests), the inbox's content pane beside its
-        /// list of rows (INBOX), and the leaderboards' tabs, the rows of the players after the podium and the rewards of
-        /// the player's rank (LEADERBOARDS); each reward of a card, a message or the rank a reward's item.
+        /// list of rows and its close back to the home world (INBOX), and the leaderboards' tabs, the rows of the players
+        /// after the podium and the rewards of the player's rank (LEADERBOARDS); each reward of a card, a message or the
+        /// rank a reward's item.
         /// </summary>
         private static void LeaderboardsAndInboxUi(SceneContent scene, GameObject ui)
         {
@@ -35,6 +36,7 @@ namespace Start
             }
 
             PooledListOf(scene, ViewOf<InboxViewModel>(ui), "InboxItems", typeof(InboxScrollableBinding));
+            CloseButton(scene, ViewOf<InboxViewModel>(ui));
             ListOf(scene, scene.View(ui, "InboxContent", new[] { "INBOX" }, typeof(InboxContentViewModel)), "ClaimableItems", typeof(RewardViewModel));
 
             ListOf(scene, scene.View(ui, "EventLeaderboardTabs", new[] { "LEADERBOARDS" }, typeof(EventLeaderboardTabGroupViewModel)),
