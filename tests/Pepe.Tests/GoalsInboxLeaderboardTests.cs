@@ -127,9 +127,12 @@ namespace Pepe.Tests
         [Fact]
         public void AnInboxMessageReadThenClaimedGivesItsRewardOnceAndASecondClaimIsRefused()
         {
-            // The mail button of the home screen's top bar leads to the inbox, whose top message (the one with rewards)
-            // is selected and read as it shows.
-            View<TopSettingsMailViewModel>().GoToInbox();
+            // The mail button of the home screen's top bar, whose badge counts the messages unread or with rewards (fetched
+            // as the game starts), leads to the inbox, whose top message (the one with rewards) is selected and read as it shows.
+            var mail = View<TopSettingsMailViewModel>();
+            Assert.True(_game.RunUntil(() => mail.InboxNotificationRewards.Value != null), "no inbox badge");
+            Assert.Equal(new[] { "2" }, mail.InboxNotificationRewards.Value);
+            mail.GoToInbox();
             var inbox = View<InboxViewModel>();
             var content = View<InboxContentViewModel>();
             Assert.True(_game.RunUntil(() => !inbox.Loading.Value && inbox.InboxCountText.Value == "1/2"), "inbox not shown: " + inbox.InboxCountText.Value);
@@ -158,6 +161,10 @@ namespace Pepe.Tests
             Assert.Equal(gems + 50, Quantity("gems"));
             Assert.Equal(TEInboxMessageStatus.CLAIMED, _game.Player.Inbox.Single(m => m.Id == message.Id).Status);
             Object.FindObjectOfType<StoreRewardsPopupViewModel>().Close();
+            // Back home by the inbox's close: no badge, as each message is read and the rewards claimed.
+            inbox.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Contains("HOME", UIManager.Instance.CurrentStates);
+            Assert.Null(mail.InboxNotificationRewards.Value ?? mail.InboxNotificationMessages.Value);
 
             bool refused = false;
             ServiceFactory.Instance.Resolve<InboxFacade>().Claim(message, drops => { }, () => refused = true);

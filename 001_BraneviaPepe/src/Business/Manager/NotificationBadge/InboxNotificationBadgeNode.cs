@@ -11,11 +11,13 @@ namespace Branevia.Pepe.Business.Manager.NotificationBadge
 {
     /// <summary>
     /// Counts the inbox messages still unread or holding rewards to claim; OnChanged is raised each
-    /// time the inbox service sends the inbox again.
+    /// time the inbox service sends the inbox again, and as a message is read or claimed.
     /// </summary>
     public class InboxNotificationBadgeNode : NotificationBadgeNode
     {
         public event Action OnChanged;
+
+        private InboxContainer _container;
 
         public InboxNotificationBadgeNode()
         {
@@ -24,10 +26,16 @@ namespace Branevia.Pepe.Business.Manager.NotificationBadge
             {
                 service.InboxUpdateEvent += OnInboxUpdated;
             }
+
+            // A message read or claimed counts again.
+            var facade = ServiceFactory.Instance.Resolve<InboxFacade>();
+            facade.OnReadMessage += message => OnInboxUpdated(_container);
+            facade.OnClaimedMessage += message => OnInboxUpdated(_container);
         }
 
         private void OnInboxUpdated(InboxContainer container)
         {
+            _container = container;
             int count = 0;
             if (container != null)
             {

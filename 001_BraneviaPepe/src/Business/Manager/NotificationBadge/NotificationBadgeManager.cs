@@ -60,6 +60,8 @@ namespace Branevia.Pepe.Business.Manager.NotificationBadge
         {
             Reset();
             Instance = new NotificationBadgeManager(characterTaskSystem, buildingFacade, gameItemFacade, characterFacade, dailyGoalsAndQuestsFacade, inventoryFacade, bankFacade);
+            // The inbox's messages, which its badge counts as they come.
+            inboxFacade.GetMessages(null);
         }
 
         public static void Reset()
