@@ -11,7 +11,7 @@ namespace Start
         /// <summary>The alliance's chat, beside the joined alliance's activities (where the home screen's chat button leads a member);
         /// the create screen's lists of flags and palettes; the recommended alliances' cards, each with its join; the search's
         /// rows and, beside them, the details of the row selected with its join; the joined alliance's activities' cards; the
-        /// error popup's close button, which closes the popups' layer.</summary>
+        /// error popup's close button, which closes the popups' layer, and its texts' keys.</summary>
         private static void AllianceUi(SceneContent scene, GameObject ui)
         {
             GameObject create = ViewOf<AllianceCreateViewModel>(ui), search = ViewOf<AllianceSearchViewModel>(ui);
@@ -34,6 +34,18 @@ namespace Start
             // An alliance crate's card ranks the members by their points, each row leading to the member's profile.
             ListOf(scene, activities.GetComponentInChildren<AllianceCrateActivityViewModel>(true).gameObject, "Ranking", typeof(JoinedAllianceActivityRankingEntryViewModel));
             LayerCloseButton(scene, ViewOf<AllianceErrorPopupViewModel>(ui), Popups);
+            var error = ui.GetComponentInChildren<AllianceErrorPopupViewModel>(true);
+            // The error popup's title and message keys of the errors that reach it (the header's screens: a create, a join).
+            foreach (var (field, key) in new[]
+            {
+                ("_errorFallback", "alliance_error"), ("_allianceNotAvailable", "alliance_not_available"),
+                ("_allianceIsFull", "alliance_is_full"), ("_playerBelowMinLevel", "alliance_player_below_min_level")
+            })
+            {
+                scene.Set(error, field + "HeaderLocKey", key + "_title");
+                scene.Set(error, field + "MsgLocKey", key + "_message");
+            }
+
             scene.View(ui, "AllianceChat", new[] { "ALLIANCE_JOINED_ACTIVITIES" }, typeof(AllianceChatViewModel));
         }
     }

@@ -7,6 +7,7 @@ using Branevia.Pepe.Business.UI.Alliance;
 using Branevia.Pepe.Business.UI.Alliance.Joined;
 using Branevia.Pepe.Business.UI.Chat;
 using Branevia.Pepe.Business.UI.HomeScreen;
+using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
@@ -78,6 +79,9 @@ namespace Pepe.Tests
             coins.Quantity = 400;
             create.CreateAlliance();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ALLIANCE_ERROR")), "no error shown");
+            var error = Object.FindObjectOfType<AllianceErrorPopupViewModel>();
+            var texts = ServiceFactory.Instance.Resolve<LocalizationService>();
+            Assert.Equal(("Alliance", "Something went wrong. Please try again."), (texts.Localize(error.HeaderTitleLocKey.Value), texts.Localize(error.ErrorMsgLocKey.Value)));
             _game.RunUntil(() => false, 0.5f);
             Assert.Contains("ALLIANCE_ERROR", UIManager.Instance.CurrentStates);
             Assert.True(create.CreateButtonEnabled.Value);
