@@ -66,7 +66,7 @@ namespace Start
             scene.Set(scene.Child(view, name, typeof(RectTransform), typeof(PepeChangeStateComponent)).GetComponent<PepeChangeStateComponent>(), "_state", state);
         }
 
-        /// <summary>The gacha screen's spin button prefabs: blank art with the spin button's view model; its wheel's animator.</summary>
+        /// <summary>The gacha screen's spin button prefabs: blank art with the spin button's view model (its wheels: Scenes.Gacha.cs).</summary>
         private static void GachaSpinButtons(SceneContent scene, GameObject ui)
         {
             var gacha = ui.GetComponentInChildren<GachaViewModel>(true);
@@ -76,12 +76,6 @@ namespace Start
                 if (prefab.GetComponent<GachaSpinButtonViewModel>() == null) prefab.AddComponent<GachaSpinButtonViewModel>();
                 scene.Set(gacha, field, prefab);
             }
-
-            // The wheel of the plainest data (game-items/gacha.json: asset_gacha_city_wheel), blank art with its animator:
-            // the state that the wheel's spawner triggers as the wheel shows, whose end lets the screen spin it
-            // (OnGachaInFinished).
-            var wheel = Resources.Load<GameObject>("UI/Gacha/gacha_city_wheel");
-            if (wheel.GetComponent<Animator>() == null) scene.AnimatorState(wheel, "gatcha_in", onExit: "OnGachaInFinished");
         }
     }
 }

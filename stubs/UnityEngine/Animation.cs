@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: animation (Animator, clips, curves, state machine behaviours). Parameters and states are kept; nothing is
 // drawn. An animator plays its controller's first clip (its default state) from when it is active, and the clip of the state that a trigger,
 // a bool turned true or Play starts (the clip named as the state), and raises the clip's events when it ends; the state's
-// scripts are told as it starts and ends. Deactivated, it is back in its default state, as the engine's animator is.
+// scripts are told as it starts and ends, and the state it leads to on exit time follows. Deactivated, it is back in its default state, as
+// the engine's animator is.
 using System;
 using System.Collections.Generic;
 
@@ -143,6 +144,9 @@ namespace UnityEngine
 
         /// <summary>The scripts on each state (named as its clip), which an animator calls as the state's clip starts and ends.</summary>
         public Dictionary<string, StateMachineBehaviour[]> stateBehaviours { get; } = new Dictionary<string, StateMachineBehaviour[]>();
+
+        /// <summary>The state that each state (named as its clip) leads to once its clip has ended: its transition on exit time.</summary>
+        public Dictionary<string, string> exitTransitions { get; } = new Dictionary<string, string>();
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
@@ -212,11 +216,12 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps its parameters, controller and the state that Play set; no state machine runs. From when it is active and
+    /// Keeps its parameters, controller and the state last entered; no state machine runs. From when it is active and
     /// enabled it plays its controller's first clip (the default state's); a trigger, a bool turned true or Play that names a state whose clip
     /// the controller holds (a clip named as the state) plays that clip from its start. When the clip ends, the clip's
     /// events are sent to the animator's object, as the engine calls an animation event's function; the state's scripts
-    /// (the controller's stateBehaviours of the clip's name) are told as the clip starts and as it ends, if it doesn't loop.
+    /// (the controller's stateBehaviours of the clip's name) are told as the clip starts and as it ends, if it doesn't loop,
+    /// and the state that the controller's exitTransitions name for it is played then.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -257,7 +262,9 @@ namespace UnityEngine
                 if (clipTime < clip.length) return;
                 foreach (AnimationEvent e in clip.events) gameObject.SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
                 clipTime = clip.wrapMode == WrapMode.Loop ? clipTime - clip.length : float.PositiveInfinity;
-                if (clip.wrapMode != WrapMode.Loop) Notify(clip, false);
+                if (clip.wrapMode == WrapMode.Loop) return;
+                Notify(clip, false);
+                if (isActiveAndEnabled && runtimeAnimatorController != null && runtimeAnimatorController.exitTransitions.TryGetValue(clip.name, out string next)) Play(next);
             }
         }
 
@@ -306,6 +313,8 @@ namespace UnityEngine
         {
             AnimationClip clip = runtimeAnimatorController == null ? null : Array.Find(runtimeAnimatorController.animationClips, c => c != null && StringToHash(c.name) == stateNameHash);
             if (clip == null) return;
+            state = stateNameHash;
+            stateStart = Time.time;
             stateClip = clip;
             clipTime = -1f;
         }

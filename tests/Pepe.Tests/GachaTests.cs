@@ -1,7 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Gacha;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.InfoPopup;
+using Branevia.Pepe.Business.UI.Store;
+using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
@@ -13,7 +17,7 @@ using Xunit;
 
 namespace Pepe.Tests
 {
-    /// <summary>The prize wheel (the gacha screen's spin button: GachaFacade, GachaService, ProcessOpenGachaRecipe).</summary>
+    /// <summary>The prize wheels (the gacha screen's spin button and side buttons: GachaFacade, GachaService, ProcessOpenGachaRecipe).</summary>
     [Collection("Engine")]
     public class GachaTests : IClassFixture<GameFixture>
     {
@@ -25,7 +29,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void ASpinTakesTheTicketAndGivesTheDrawnWedgesItemAndWithNoTicketLeftNothingIsSent()
+        public void ASpinTakesTheTicketAndGivesTheDrawnWedgesItemShownOnTheTopBarWithNoTicketLeftNothingIsSentAndThePremiumWheelsSideButtonBringsItsSpinForGems()
         {
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
             var gacha = ServiceFactory.Instance.Resolve<GachaFacade>();
@@ -50,6 +54,11 @@ namespace Pepe.Tests
             Assert.Equal(held, inventory.GetItemQuantity(drop.ItemId));
             Assert.NotNull(gacha.GetLatestDropFeedbackConfig());
             Assert.Equal("0", button.ResourceOwnedAmount.Value);
+            // The wheel stops on the drop's wedge and shows its prize, whose hit ends the top bar's wait: it shows what the
+            // player holds.
+            var topBar = Object.FindObjectOfType<TopCurrenciesViewModel>();
+            Assert.True(_game.RunUntil(() => _game.Messages.OfType<HUDInfoConfirmationMessage>().Any(m => m.Amount == drop.Amount)), "no prize shown");
+            Assert.Equal(new[] { inventory.Currency.Gem, inventory.Currency.Gold }, new[] { topBar.Gem.Value, topBar.Gold.Value });
 
             // What the wheel's info button shows: its items, the jackpot wedge's apart.
             screen.OnInfoButtonClick();
@@ -67,6 +76,30 @@ namespace Pepe.Tests
             Assert.Single(_game.Messages.OfType<GachaSpinMessage>());
             Assert.Single(_game.Messages.OfType<GachaDropMessage>());
             Assert.Equal(held, GameServer.Models.Quantity(_game.Player, drop.ItemId));
+
+            // The prompt declined, the premium wheel's side button: the city's wheel goes out and the premium one comes
+            // in, with its spin button, whose spin takes the gems and gives the drawn wedge's coins, on the top bar too.
+            Object.FindObjectOfType<InsufficientPopupViewModel>().NoButton();
+            Assert.True(_game.RunUntil(() => !UIManager.Instance.CurrentStates.Contains("INSUFFICIENT_GEMS")), "the prompt stays");
+            UIManager.Instance.GetComponentsInChildren<GachaRegionViewModel>().Single(side => side.GetGachaTag() == "gacha_premium").SelectGacha();
+            Assert.True(_game.RunUntil(() => Object.FindObjectOfType<GachaSpinButtonViewModel>().IsReadyToSpin.Value), "the premium wheel never came in");
+            Assert.Equal("gacha_premium", gacha.CurrentGachaTag);
+            Assert.Equal("gacha_premium_wheel(Clone)", UIManager.Instance.GetComponentsInChildren<GachaWheelViewModel>().Single().name);
+            var premium = Object.FindObjectOfType<GachaSpinButtonViewModel>();
+            int gems = inventory.Currency.Gem, coins = inventory.Currency.Gold;
+            Assert.Equal(new[] { "20", gems.ToString() }, new[] { premium.ResourceCostAmount.Value, premium.ResourceOwnedAmount.Value });
+            premium.SpinGacha();
+            Assert.True(_game.RunUntil(() => _game.Messages.OfType<GachaDropMessage>().Count() == 2), "no premium drop");
+            GachaDropMessage coinsDrop = _game.Messages.OfType<GachaDropMessage>().Last();
+            TReward premiumWheel = GameServer.Models.GameItem<TReward>(_game.Server.Content, "reward_gacha_premium");
+            Assert.Equal(premiumWheel.PossibleItems[coinsDrop.Index].MinAmount, coinsDrop.Amount);
+            Assert.Equal(new[] { gems - 20, coins + coinsDrop.Amount }, new[] { GameServer.Models.Quantity(_game.Player, "gems"), GameServer.Models.Quantity(_game.Player, "coins") });
+            Assert.True(_game.RunUntil(() => inventory.Currency.Gem == gems - 20 && topBar.Gem.Value == gems - 20), "the gems not taken");
+            Assert.True(_game.RunUntil(() => topBar.Gold.Value == coins + coinsDrop.Amount), "the top bar's coins");
+            Assert.Equal(coins + coinsDrop.Amount, inventory.Currency.Gold);
+            // Each amount that the top bar held back for a drop (a preview) is let go again, so it follows the inventory.
+            Func<IEnumerable<HUDInfoMessage>, string> heldBack = messages => string.Join(",", messages.Select(m => m.PreviewType).Where(t => t != UIRewardType.Unknown).OrderBy(t => t));
+            Assert.Equal(heldBack(_game.Messages.OfType<HUDInfoPreviewMessage>()), heldBack(_game.Messages.OfType<HUDInfoConfirmationMessage>()));
         }
     }
 }
