@@ -1,4 +1,4 @@
-// Stand-in for the maker's analytics server, served by the game server stand-in: a device registers and gets its token, event batches are taken and kept; and the game server's RegisterTitanDeviceToken.
+// Stand-in for the maker's analytics server, served by the game server stand-in: a device registers and gets its token, event batches are taken (their collapsed repeats read back whole) and kept; and the game server's RegisterTitanDeviceToken.
 using System;
 using System.Collections.Generic;
 using Cymetec;
@@ -37,6 +37,16 @@ namespace GameServer
             {
                 var batch = MsgPackSerializer.Deserialize<EventBatch>(body);
                 if (!state.AnalyticsDevices.ContainsValue(batch.DeviceToken)) throw new ServiceError(401, "unknown device token");
+                // A repeat of an earlier event of the batch comes collapsed (EventBatch.RemoveDuplicates): no name, the
+                // earlier one's index (DupeIndex) and only what differs from it; it is read back whole.
+                foreach (Event repeat in batch.Events.FindAll(e => e.DupeIndex >= 0))
+                {
+                    Event earlier = batch.Events[repeat.DupeIndex];
+                    var parameters = new Dictionary<string, object>(earlier.Parameters);
+                    foreach (var parameter in repeat.Parameters) parameters[parameter.Key] = parameter.Value;
+                    repeat.Name = earlier.Name;
+                    repeat.Parameters = parameters;
+                }
                 state.AnalyticsBatches.Add(batch);
                 return MsgPackSerializer.SerializeObject(new Response { Success = true });
             });

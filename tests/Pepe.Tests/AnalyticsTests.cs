@@ -30,7 +30,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void TheTopBarsAppOpenEvent_ReachesTheAnalyticsStandInInTheRegisteredDevicesBatch_WhenTheAppPauses()
+        public void TheTopBarsAppOpenEventAndTheHomeVideoAdsLoadSteps_ReachTheAnalyticsStandInInTheRegisteredDevicesBatch_WhenTheAppPauses()
         {
             var analytics = Cymetec.AnalyticsService.Instance;
             Assert.True(_game.RunUntil(() => _game.Player.TitanDeviceToken != null), "no RegisterTitanDeviceToken");
@@ -43,16 +43,27 @@ namespace Pepe.Tests
             Assert.Equal(_game.Player.Name, Events().First(e => e.Name == "app_open").Parameters["player_name"]);
             Assert.Contains(Events(), e => e.Name == "sys.app_open");
             Assert.All(_game.Server.State.AnalyticsBatches, b => Assert.Equal(analytics.DeviceToken, b.DeviceToken));
+
+            // The home screen's video ads slot loads a rewarded video, which no ad network fills: each step of the load's
+            // funnel is a "sys.ad" event, named also where the batch sends it collapsed onto the step before.
+            Assert.True(_game.RunUntil(() => { analytics.HandleApplicationPaused(true); return Events().Any(e => e.Name == "sys.ad" && e.Parameters["ad_event"].Equals("AD_LOAD_FAILED")); }), "no AD_LOAD_FAILED");
+            Cymetec.Event requested = Events().First(e => e.Name == "sys.ad" && e.Parameters["ad_event"].Equals("AD_LOAD_REQUESTED"));
+            Assert.Equal("YOUR_TEST_AD_UNIT_ID", requested.Parameters["ad_unit_id"]);
+            Assert.Equal("city_builder", requested.Parameters["placement"]);
+            Assert.Contains(Events(), e => e.Name == "sys.ad" && e.Parameters["ad_event"].Equals("AD_LOAD_FAILED") && e.Parameters["funnel_id"].Equals(requested.Parameters["funnel_id"]));
+            Assert.All(Events(), e => Assert.NotNull(e.Name));
         }
 
         [Fact]
-        public void AtHomeTheLapsedNotificationIsKeptByTheDeviceWithItsDay_AndTheSettingsToggleCancelsIt()
+        public void AtHomeTheLapsedAndIdleTaskNotificationsAreKeptByTheDeviceWithTheirTimes_AndTheSettingsToggleCancelsThem()
         {
             BraneviaNotificationConfig lapsed = Lapsed();
             Assert.NotNull(lapsed);
             Assert.Equal(24 * 60 * 60 * 1000L, lapsed.Timer);
             Assert.Equal("Your city misses you: come back and play!", lapsed.Message);
-            Assert.DoesNotContain(BraneviaNative.Scheduled, n => n.Id == (int)ELocalNotificationCategory.CharacterTaskIdle);
+            BraneviaNotificationConfig idle = BraneviaNative.Scheduled.Single(n => n.Id == (int)ELocalNotificationCategory.CharacterTaskIdle);
+            Assert.Equal(12 * 60 * 60 * 1000L, idle.Timer);
+            Assert.Equal("Your characters are idle: give them a task!", idle.Message);
 
             // The settings by the home screen header's button.
             UIManager.Instance.GetComponentInChildren<UIViewModel>(true).OnGameSettingsPressed();

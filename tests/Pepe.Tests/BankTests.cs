@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Branevia.Native;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Bank;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
@@ -13,6 +14,7 @@ using Branevia.Pepe.Business.UI.InfoPopup;
 using Branevia.Pepe.Common.Util.UI;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.SoloStarCrate.Model;
 using Branevia.UI.Base;
 using Frictionless;
@@ -66,9 +68,15 @@ namespace Pepe.Tests
             Assert.Equal(picked + 1, _game.Messages.OfType<NewDefenderMessage>().Count());
             Assert.True(screen.HasDefense.Value);
 
+            BraneviaNotificationConfig earlier = CrateOpenNotification();
             screen.BtnDefend();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<AssignCrateMessage>().Any(m => m.Assigned && m.CratePlayerItem == crate.PlayerItemCrate)), "no AssignCrateMessage");
             Assert.Equal(ECrateState.Assigned, crate.PlayerItemCrate.State);
+            // The device keeps the crate's reminder for its hour.
+            BraneviaNotificationConfig reminder = CrateOpenNotification();
+            Assert.NotSame(earlier, reminder);
+            Assert.Equal(3600 * 1000L, reminder.Timer);
+            Assert.Equal("Your Wooden crate is ready to open!", reminder.Message);
             Assert.Equal(BankSlotStatus.Busy, Bank.Status);
             Assert.True(UIManagerUtils.IsAtUIState("HOME"));
             TSharedCrate held = ServerCrates.Single(c => c.Id == crate.PlayerItemId);
@@ -210,6 +218,12 @@ namespace Pepe.Tests
 
             Crates.GetFromDeliverySystem();
             return Crates.NewCrate;
+        }
+
+        /// <summary>The crate's reminder that the device keeps, if any.</summary>
+        private static BraneviaNotificationConfig CrateOpenNotification()
+        {
+            return BraneviaNative.Scheduled.FirstOrDefault(n => n.Id == (int)ELocalNotificationCategory.CrateOpen);
         }
 
         /// <summary>A crate won outside the delivery (a reward's, as the server gives one), once the client's crate list holds it.</summary>
