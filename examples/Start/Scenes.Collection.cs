@@ -1,22 +1,38 @@
 using System;
+using System.Linq;
 using Branevia.Pepe.Business.UI.CharactersCollection;
+using Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces;
+using Branevia.Pepe.Business.UI.ResourcesPopup;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.MVVM.Bindings.Util;
 using UnityEngine;
 
 namespace Start
 {
-    /// <summary>scene_ui's content of the characters' collection (COLLECTION) beyond its screen's view model.</summary>
+    /// <summary>scene_ui's content of the characters' collection (COLLECTION) and its character's screens beyond their view models.</summary>
     public static partial class Scenes
     {
         /// <summary>
         /// The collection's scroll view of rows, which its pooled binding fills from the screen's rows of characters
         /// (RowContainersBinding), each row a list of the characters' cells; a cell tapped leads to the stats screen.
+        /// The character's view (PrizeCharacterViewModel, over the stats, evolution and unlocked character's screens): its
+        /// default state and its rank up and level up, whose clip's end tells the screens that the character's animation
+        /// has ended. The find-resources popup's cards, one a source of the item, whose Go leads to it.
         /// </summary>
         private static void CollectionUi(SceneContent scene, GameObject ui)
         {
             Component row = PooledListOf(scene, ViewOf<CollectionViewModel>(ui), "RowContainersBinding", typeof(CollectionPooledScrollableBinding));
             ListOf(scene, row.gameObject, "ItemsBinding", typeof(CollectionItemViewModel));
+            GameObject character = ViewOf<PrizeCharacterViewModel>(ui);
+            scene.AnimatorState(character, "idle");
+            foreach ((string state, string ended) in new[] { ("rank_up", "CharacterRankUpAnimationEnded"), ("level_up", "CharacterLevelUpAnimationEnded") })
+            {
+                scene.AnimatorState(character, state);
+                AnimationClip clip = character.GetComponent<Animator>().runtimeAnimatorController.animationClips.Last();
+                clip.AddEvent(new AnimationEvent { functionName = ended, time = clip.length });
+            }
+
+            ListOf(scene, ViewOf<FindResourcesPopupViewModel>(ui), "SourcesList", typeof(FindResourcesPopupItemViewModel));
         }
 
         /// <summary>

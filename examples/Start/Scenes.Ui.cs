@@ -80,7 +80,7 @@ namespace Start
             Row(Screens, typeof(CharacterStatsAttributesViewModel), "COLLECTION_STATS"),
             Row(Screens, typeof(CharacterStatsFooterViewModel), "COLLECTION_STATS"),
             Row(Screens, typeof(CharacterEvolutionViewModel), "CHARACTER_EVOLUTION"),
-            Row(Screens, typeof(PrizeCharacterViewModel), "PRIZE_CHARACTER"),
+            Row(Screens, typeof(PrizeCharacterViewModel), "PRIZE_CHARACTER", "COLLECTION_STATS", "CHARACTER_EVOLUTION"),
             Row(Screens, typeof(PrizeCharacterOkViewModel), "PRIZE_CHARACTER"),
             Row(Screens, typeof(PrizeCharacterFooterViewModel), "PRIZE_CHARACTER"),
             Row(Screens, typeof(GoalsViewModel), "DAILY_GOALS", "ACHIEVEMENTS", "EVENT_QUESTS"),

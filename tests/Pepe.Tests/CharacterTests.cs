@@ -7,6 +7,7 @@ using Branevia.Pepe.Business.UI.CharacterEvolution;
 using Branevia.Pepe.Business.UI.CharactersCollection;
 using Branevia.Pepe.Business.UI.CharacterStats;
 using Branevia.Pepe.Business.UI.CharacterStats.Messages;
+using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces;
 using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.ResourcesPopup;
@@ -102,6 +103,8 @@ namespace Pepe.Tests
 
             footer.UpgradeQuality();
             Assert.True(_game.RunUntil(() => ((PlayerItemCharacter)inventory.GetItem("hero_brawler")).Quality == 2 && !footer.CanUpgradeQuality.Value), "no quality 2");
+            // The footer shows the new quality once the character's rank up has played (CharacterRankUpAnimationEnded).
+            Assert.True(_game.RunUntil(() => footer.Quality.Value == 2), "the footer still shows quality " + footer.Quality.Value);
             Assert.Equal(2, _game.Player.Models.PlayerCharacterListResponse.PlayerCharacterList.Single(c => c.ItemId == "hero_brawler").Quality);
             Assert.Equal(0, Models.Quantity(_game.Player, "piece_hero_brawler"));
             Assert.Equal(coins - 100, Models.Quantity(_game.Player, "coins"));
@@ -156,7 +159,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void FindPiecesOnTheStatsFooterOfALockedCharacterOpensThePopupListingTheProductThatGivesThem()
+        public void FindPiecesOnTheStatsFooterOfALockedCharacterOpensThePopupListingTheProductThatGivesThem_ACardsGoLeadsToItsSource()
         {
             CharacterStatsFooterViewModel footer = ShowStats(_game, "hero_guard");
             Assert.False(footer.IsUnlocked.Value);
@@ -169,6 +172,20 @@ namespace Pepe.Tests
             Assert.Equal("Guard pieces", source.LocalizedTitle);
             Assert.Equal(4, popup.ItemCount.Value);
             Assert.Contains(UIStateConstants.FIND_RESOURCES_POPUP, UIManager.Instance.CurrentStates);
+            // The source's card, made by the popup's list: the product's Go has no link to follow and closes the popup.
+            FindResourcesPopupItemViewModel card = popup.GetComponentsInChildren<FindResourcesPopupItemViewModel>().Single();
+            Assert.Equal("Guard pieces", card.Title.Value);
+            card.OnClickGo();
+            Assert.DoesNotContain(UIStateConstants.FIND_RESOURCES_POPUP, UIManager.Instance.CurrentStates);
+
+            // The sneak's pieces drop from the city's wheel: its card's Go shows that wheel.
+            ShowStats(_game, "hero_sneak").FindPieces();
+            Assert.True(_game.RunUntil(() => (card = popup.GetComponentsInChildren<FindResourcesPopupItemViewModel>().SingleOrDefault(c => c.TypeIndex.Value == 3)) != null), "no wheel's card");
+            card.OnClickGo();
+            Assert.Equal(new[] { UIStateConstants.GACHA }, UIManager.Instance.CurrentStates);
+            Assert.Equal("city", ServiceFactory.Instance.Resolve<GachaFacade>().CurrentGachaTag);
+            var wheel = UnityEngine.Object.FindObjectOfType<GachaViewModel>();
+            Assert.True(_game.RunUntil(() => wheel.GachaReady.Value), "the wheel never loaded");
         }
     }
 }
