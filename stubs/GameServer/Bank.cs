@@ -1,6 +1,6 @@
 // Stand-in for the game's server: the bank and its crates (the account's shared crates, their delivery, assigning
 // one to a bank with its defenders, opening it when ready or for gems, discarding it, what its reward holds) and
-// the solo star crate.
+// the solo star crate, whose round counts the stars of the battles won.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -149,6 +149,14 @@ namespace GameServer
             }
 
             return round;
+        }
+
+        /// <summary>A won battle's stars (one to three) counted into the player's solo star crate round; returns them.</summary>
+        public static int CountStars(Call call, int starCount)
+        {
+            int stars = Math.Max(1, Math.Min(3, starCount));
+            SoloCrateStatus(call.Server.State, call.Player).CurrentStars += stars;
+            return stars;
         }
 
         /// <summary>The player's own crate with the id; none is the client's "crate not available".</summary>

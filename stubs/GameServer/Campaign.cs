@@ -23,7 +23,7 @@ namespace GameServer
     /// every stage before it has a star; none below its RequiredPlayerLevel. A stage is won at most
     /// AllowedCompletionsInPeriod times in the campaign's period (RefreshWindowInMillis, a day when none), unless
     /// refreshed; each start costs its BattleCost of the act's StageBattleCostItemId. Its first win gives its initial
-    /// reward, later ones its subsequent reward.
+    /// reward, later ones its subsequent reward; a win's stars count into the solo star crate's round.
     /// </summary>
     public static class Campaign
     {
@@ -63,7 +63,7 @@ namespace GameServer
                 var request = call.Get<TFinishStageRequest>();
                 if (call.Player.StartedStage != request.StageId) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "stage " + request.StageId + " was not started");
                 var drops = new List<TItemDrop>();
-                if (request.Won) drops = Win(call, request.CampaignId, request.StageId, Math.Max(1, Math.Min(3, request.StarCount)));
+                if (request.Won) drops = Win(call, request.CampaignId, request.StageId, Bank.CountStars(call, request.StarCount));
                 call.Player.StartedStage = null;
                 return new TFinishStageResponse { ItemDrops = drops };
             });

@@ -26,13 +26,13 @@ using Pepe.Client.Services.Transport.PlayerModel;
 namespace GameServer
 {
     /// <summary>
-    /// The opponents of a search are the server's other players, each with the crate in its bank (its own, not stolen)
-    /// and its bank's defenders (its characters while it has none); a refresh counts against the battle
+    /// The opponents of a search are the server's other players whose bank holds a crate (its own, not stolen), each
+    /// with it and its bank's defenders (its characters while it has none); a refresh counts against the battle
     /// configuration's MaximumRefreshesBeforeBattle, and a battle starts the count afresh. A raid costs the
-    /// configuration's battle cost. Won, it gives the winner's reward and the trophies at stake (that the loser
-    /// loses), and the crate at stake is stolen: the thief contests it from its own bank with its attackers, and the
-    /// robbed player may take revenge on the thief while it stands; a revenge won takes the crate back. Every raid
-    /// leaves a defense log with the defender, whose reward the defender claims once.
+    /// configuration's battle cost. Won, it gives the winner's reward, its stars to the solo star crate's round and
+    /// the trophies at stake (that the loser loses), and the crate at stake is stolen: the thief contests it from its
+    /// own bank with its attackers, and the robbed player may take revenge on the thief while it stands; a revenge won
+    /// takes the crate back. Every raid leaves a defense log with the defender, whose reward the defender claims once.
     /// </summary>
     public static class Pvp
     {
@@ -112,7 +112,7 @@ namespace GameServer
             });
         }
 
-        /// <summary>The server's other players that have a bank; a refresh is counted, and refused past the configuration's most.</summary>
+        /// <summary>The server's other players whose bank holds a crate to raid; a refresh is counted, and refused past the configuration's most.</summary>
         private static TMatchmakingSearchResult Search(Call call, bool refresh)
         {
             if (refresh && call.Player.MatchmakingRefreshes >= Config(call).MaximumRefreshesBeforeBattle)
@@ -126,14 +126,14 @@ namespace GameServer
             {
                 CurrentSearchRefreshes = call.Player.MatchmakingRefreshes,
                 ResultExpirationTimeout = call.Server.State.Now() + ResultMillis,
-                MatchmakingEntryList = call.Server.State.Accounts.Where(a => a != call.Player && PlayerBank(a) != null).Select(a =>
+                MatchmakingEntryList = call.Server.State.Accounts.Where(a => a != call.Player && PlayerBank(a) != null && BankCrate(a) != null).Select(a =>
                 {
                     TSharedCrate crate = BankCrate(a);
                     return new TMatchmakingEntry
                     {
                         TargetId = a.Owner, MatchmakingId = a.Owner, Name = a.Name, Level = Handlers.Level(a), ActiveTitle = a.ActiveTitle,
                         TargetRegion = Region(content, a), Trophies = Trophies(content, a), MaxTrophiesAwarded = TrophiesAtStake,
-                        CrateIdentifier = crate != null ? crate.ItemId : "", ReadyAtMillis = crate != null ? crate.ReadyAtMillis : 0,
+                        CrateIdentifier = crate.ItemId, ReadyAtMillis = crate.ReadyAtMillis,
                         DefenderList = Defenders(a, PlayerBank(a).Defenders)
                     };
                 }).ToList()
@@ -174,6 +174,7 @@ namespace GameServer
             if (request.Win)
             {
                 drops = Models.GiveReward(call, WinReward);
+                Bank.CountStars(call, request.StarCount);
                 if (crate != null && crate.OwnerId == player.Owner) Recover(call, target, crate);
                 else if (crate != null) Steal(call, target, crate, request.PlayerCharacterIds);
             }

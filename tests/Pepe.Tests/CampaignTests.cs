@@ -15,6 +15,7 @@ using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.BattleMode;
+using Branevia.Pepe.Core.PepePlatform.Services.SoloStarCrate.Model;
 using Branevia.UI.Base;
 using Branevia.UI.Base.Components;
 using Frictionless;
@@ -52,6 +53,8 @@ namespace Pepe.Tests
             Account player = _game.Player;
             int stars = Progress("stage_city_1").Stars;
             int energy = Models.Quantity(player, "campaign_energy"), coins = Models.Quantity(player, "coins");
+            // The solo star crate's round a star short of its first tier (5 stars, data/solo-crate.json).
+            GameServer.Bank.SoloCrateStatus(_game.Server.State, player).CurrentStars = 4;
             ShowStage("Stage 1").SelectStage();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SET_ATTACKERS")), "no SET_ATTACKERS");
             Visible<SetCharacterItemViewModel>().Single(c => c.GameItemName.Value == "Brawler").OnSelect();
@@ -66,6 +69,16 @@ namespace Pepe.Tests
             Assert.Equal(result.WonBattle ? Math.Max(stars, result.Stars) : stars, Progress("stage_city_1").Stars);
             Assert.Equal(coins + reward, Models.Quantity(player, "coins"));
             Assert.True(_game.RunUntil(() => Resolve<InventoryFacade>().Currency.Gold == coins + reward), "the client's coins");
+            // A won battle's stars count into the solo star crate's round, whose first tier is then ready to open.
+            var solo = Resolve<SoloStarCrateFacade>();
+            bool answered = false;
+            Action onAnswer = () => answered = true;
+            solo.OnGetSoloStarCrateInfoSucess += onAnswer;
+            solo.GetSoloStarCrateInfo();
+            Assert.True(_game.RunUntil(() => answered), "no solo star crate info");
+            solo.OnGetSoloStarCrateInfoSucess -= onAnswer;
+            Assert.Equal(4 + (result.WonBattle ? result.Stars : 0), solo.CurrentSoloStarCrateInfo.CurrentStars);
+            Assert.Equal(result.WonBattle ? ESoloStarCrateFeatureState.ReadyToOpen : ESoloStarCrateFeatureState.InProgress, solo.CurrentSoloStarCrateInfo.CurrentState);
 
             // The end match screen's buttons once its result is in; the right one leaves the battle for the campaign's act
             // again, once home, where the stage's set-attackers screen brings back the team of the last battle.

@@ -47,13 +47,18 @@ namespace Pepe.Tests
         private static MatchMakingFacade MatchMaking => ServiceFactory.Instance.Resolve<MatchMakingFacade>();
 
         /// <summary>The second player, registered on the server as a new player (with its brawler) the first time.</summary>
-        private Account Other => _game.Server.State.Accounts.Skip(1).FirstOrDefault() ?? _game.Server.State.Register("pvp-opponent");
+        private Account Other => _game.Server.State.Accounts.FirstOrDefault(a => a.DeviceId == "pvp-opponent") ?? _game.Server.State.Register("pvp-opponent");
 
         [Fact]
-        public void TheBattleScreenListsTheOtherPlayerWithItsCrateAndARefreshCountsDown()
+        public void TheBattleScreenListsTheOtherPlayerWithItsCrateButNotAPlayerWithoutOneAndARefreshCountsDown()
         {
             Account other = Other;
             TSharedCrate crate = CrateInBank(other);
+            // A new player, whose bank holds no crate, first of the server's other players: no opponent to raid.
+            List<Account> accounts = _game.Server.State.Accounts;
+            Account noCrate = _game.Server.State.Register("pvp-no-crate");
+            accounts.Remove(noCrate);
+            accounts.Insert(1, noCrate);
             BattleViewModel battle = ShowBattle();
             MatchmakingEntry entry = battle.BankList.Value.Single();
             Assert.Equal(other.Owner, entry.PlayerId);
@@ -88,7 +93,7 @@ namespace Pepe.Tests
             View<LargeInfoPopupViewModel>().OnPrimaryAction();
             SetAttackers();
             int trophies = Models.Quantity(player, "trophies"), coins = Models.Quantity(player, "coins"), energy = Models.Quantity(player, "battle_energy");
-            int logs = other.DefenseLogs.Count, start = _game.Messages.Count;
+            int logs = other.DefenseLogs.Count, start = _game.Messages.Count, soloStars = GameServer.Bank.SoloCrateStatus(_game.Server.State, player).CurrentStars;
 
             EndMatchMessage result = _game.PlayBattle();
             Assert.Equal(energy - 1, Models.Quantity(player, "battle_energy"));
@@ -100,6 +105,7 @@ namespace Pepe.Tests
             TPlayerCompetitivePlayDefenseLogEntry log = other.DefenseLogs.Skip(logs).Single();
             Assert.Equal(player.Owner, log.AttackerPlayerId);
             Assert.Equal("hero_brawler", log.AttackerCharacters.Single().CharacterItemId);
+            Assert.Equal(soloStars + (result.WonBattle ? result.Stars : 0), GameServer.Bank.SoloCrateStatus(_game.Server.State, player).CurrentStars);
             if (result.WonBattle)
             {
                 Assert.Equal(20, ended.TrophiesEarned);
