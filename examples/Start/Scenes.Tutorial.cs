@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using Branevia.Pepe.Business.Gameplay.TutorialV2;
+using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.intro.scripts;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Start
 {
@@ -19,6 +22,16 @@ namespace Start
             act.AddEvent(new AnimationEvent { functionName = "CheckNetworkConnectivityAndAdvanceStep", time = act.length });
             act.AddEvent(new AnimationEvent { functionName = "End", time = act.length });
             intro.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "idle", length = 1f, wrapMode = WrapMode.Loop }, act } };
+        }
+
+        /// <summary>
+        /// The tutorial's overlay under its root: shown while a step enables it (EnableOverlay), a tap on it asks the
+        /// tutorial to advance (TutorialOverlayView, through its interactable Selectable).
+        /// </summary>
+        private static void TutorialOverlay(SceneContent scene, GameObject tutorial)
+        {
+            GameObject overlay = scene.Child(tutorial, "Overlay", typeof(RectTransform), typeof(Selectable), typeof(TutorialOverlayView), typeof(ActiveBinding));
+            scene.Set(overlay.GetComponent<ActiveBinding>(), "_bindingPropertyName", "EnableOverlay");
         }
     }
 }

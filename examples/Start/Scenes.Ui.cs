@@ -238,6 +238,7 @@ namespace Start
             GameObject tutorial = scene.Root("Tutorial", typeof(RectTransform), typeof(TutorialManagerV2));
             scene.Serialized(tutorial.GetComponent<TutorialManagerV2>(), 0);
             tutorial.GetComponentInChildren<TutorialArrowView>(true).gameObject.AddComponent<Animator>();
+            TutorialOverlay(scene, tutorial);
         }
 
         private static UiRow Row(int layer, Type viewModel, params string[] states)

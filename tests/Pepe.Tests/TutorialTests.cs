@@ -10,6 +10,7 @@ using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
 using Pepe.Client.Services.Transport.Data.Player.Item.Tutorial;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Pepe.Tests
@@ -73,8 +74,10 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => tutorial.HasActiveStep && tutorial.CurrentStep.Id == "tutorial_welcome" && step.Started), "the welcome step has not started");
             Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
 
-            TutorialManagerV2.Instance.OverlayRequestAdvance();
+            // The player taps the overlay that the step shows over home; it hides as the step completes.
+            TutorialManagerV2.Instance.GetComponentInChildren<TutorialOverlayView>().OnPointerClick(new PointerEventData(EventSystem.current));
             Assert.True(_game.RunUntil(() => step.Completed && inventory.GetItemByItemId("hero_guard") != null), "the step is not completed with its reward");
+            Assert.Null(TutorialManagerV2.Instance.GetComponentInChildren<TutorialOverlayView>());
             RewardDropMessage reward = _game.Messages.OfType<RewardDropMessage>().Single(m => m.RewardId == step.Id);
             Assert.Equal("hero_guard", reward.Drops.Single().ItemId);
             Assert.Contains(_game.Player.Models.PlayerCharacterListResponse.PlayerCharacterList, c => c.ItemId == "hero_guard" && c.Level == 1);
