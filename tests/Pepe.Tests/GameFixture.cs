@@ -42,13 +42,21 @@ namespace Pepe.Tests
         {
         }
 
-        /// <summary>The game started for a new player that <paramref name="registered"/> changes on the server before the game reads its models.</summary>
-        protected GameFixture(Action<Account> registered)
+        /// <summary>
+        /// The game started for a new player that <paramref name="registered"/> changes on the server before the game reads
+        /// its models; a job's test plays after the tutorial, so the player's tutorial steps are done first, unless not
+        /// <paramref name="tutorialDone"/>.
+        /// </summary>
+        protected GameFixture(Action<Account> registered, bool tutorialDone = true)
         {
             EngineLoop.DataFolder = Path.Combine(_folder, "run");
             Server = new Server(GameServer.Program.FindDataFolder(), Path.Combine(_folder, "gameserver.json"), TextWriter.Null);
             Server.Start(0);
-            Restart(Server, registered);
+            Restart(Server, !tutorialDone ? registered : player =>
+            {
+                foreach (var step in player.Models.PlayerTutorialStepListResponse.PlayerTutorialStepList) step.Started = step.Completed = true;
+                registered?.Invoke(player);
+            });
         }
 
         public Server Server { get; private set; }

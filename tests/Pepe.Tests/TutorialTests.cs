@@ -16,25 +16,16 @@ using Xunit;
 namespace Pepe.Tests
 {
     /// <summary>
-    /// The game of a new player whose tutorial is not done (its intro and welcome steps), with the game states it loaded
-    /// and the UI states it showed from the intro on.
+    /// The game of a new player as the start makes it, its tutorial not done (its intro and welcome steps), with the game
+    /// states it loaded and the UI states it showed from the intro on.
     /// </summary>
     public class TutorialNotDoneFixture : GameFixture
     {
-        public TutorialNotDoneFixture() : base(player =>
+        public TutorialNotDoneFixture() : base(player => MessageRouter.AddListener<SceneFinishedLoadMessage>(loaded =>
         {
-            foreach (string itemId in new[] { "tutorial_intro", "tutorial_welcome" })
-            {
-                TPlayerTutorialStep step = Step(player, itemId);
-                step.Started = step.Completed = false;
-            }
-
-            MessageRouter.AddListener<SceneFinishedLoadMessage>(loaded =>
-            {
-                Shown.Add(loaded.NewState.ToString());
-                if (loaded.NewState == GameState.Intro) UIManager.Instance.OnAfterViewStateChange += (previous, current, layer, context) => Shown.Add(current);
-            });
-        })
+            Shown.Add(loaded.NewState.ToString());
+            if (loaded.NewState == GameState.Intro) UIManager.Instance.OnAfterViewStateChange += (previous, current, layer, context) => Shown.Add(current);
+        }), tutorialDone: false)
         {
         }
 
