@@ -109,12 +109,12 @@ namespace Start
             Row(Screens, typeof(AllianceCreatedJoinedPopupViewModel), "ALLIANCE_CREATED"),
             Row(Screens, typeof(JoinedAllianceActivitiesViewModel), "ALLIANCE_JOINED_ACTIVITIES"),
 
-            Row(Popups, null, "LOADING_01", "LOADING_INTRO", "OLD_STORE_REWARDS_POPUP", "BUY_ENERGY_POPUP", "AUTO_WIN_MESSAGE_POPUP", "LEADERBOARDS_INFO"),
+            Row(Popups, null, "LOADING_01", "LOADING_INTRO", "BUY_ENERGY_POPUP", "AUTO_WIN_MESSAGE_POPUP", "LEADERBOARDS_INFO"),
             Row(Popups, typeof(PlayerProfileViewModel), "PLAYER_PROFILE"),
             Row(Popups, typeof(EditPlayerNameViewModel), "EDIT_PLAYER_NAME"),
             Row(Popups, typeof(PlayerTitlesViewModel), "PLAYER_TITLES"),
             Row(Popups, typeof(InsufficientPopupViewModel), "INSUFFICIENT_GEMS"),
-            Row(Popups, typeof(StoreRewardsPopupViewModel), "STORE_REWARDS_POPUP"),
+            Row(Popups, typeof(StoreRewardsPopupViewModel), "STORE_REWARDS_POPUP", "OLD_STORE_REWARDS_POPUP"),
             Row(Popups, typeof(GenericMessagePopupViewModel), "GENERIC_MESSAGE_POPUP"),
             Row(Popups, typeof(LargeInfoPopupViewModel), "GENERIC_INFO_POPUP_STORE", "GENERIC_INFO_POPUP_CRATE", "GENERIC_INFO_POPUP_BANK_CRATE",
                 "GENERIC_INFO_POPUP_MATCHMAKING_CRATE", "GENERIC_INFO_POPUP_GACHA_WHEEL", "GENERIC_INFO_POPUP_ALLIANCE_CRATE", "GENERIC_INFO_POPUP_SOLO_STAR_CRATE"),
@@ -170,12 +170,12 @@ namespace Start
         /// The errors that the error popup shows (ErrorNotificationViewModel finds an error's configuration by its
         /// behaviour and drops one it has none for): each behaviour that the game raises, but those with a screen of
         /// their own (maintenance, force update, storage, banned, connection lost) and the warnings it only logs.
-        /// A configuration's message is shown where the error brings none of its own.
+        /// A configuration's message is shown for an error that is no warning (a plain HTTP error brings none of its own).
         /// </summary>
         private static readonly ErrorTypeConfiguration[] ErrorConfigurations =
         {
             Error(EErrorBehaviour.Message, ECloseOperation.Nothing),
-            Error(EErrorBehaviour.AmendableError, ECloseOperation.Nothing),
+            Error(EErrorBehaviour.AmendableError, ECloseOperation.Nothing, "default_non_critical_error_msg"),
             Error(EErrorBehaviour.RecipeIngredientMissing, ECloseOperation.Nothing),
             Error(EErrorBehaviour.StoreError, ECloseOperation.Nothing),
             Error(EErrorBehaviour.StoreProductUnavailable, ECloseOperation.Nothing),

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Branevia.Pepe.Business.Gameplay.HomeScreen;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Alliance;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Bank;
@@ -13,6 +14,7 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Bank;
 using Branevia.Pepe.Business.UI.Gacha.Rewards;
+using Branevia.Pepe.Common.Util;
 using UnityEngine;
 
 namespace Start
@@ -115,6 +117,12 @@ namespace Start
                 scene.Set(loader, "_ghost", scene.Child(slot, "Ghost"));
                 scene.Serialized(slot.GetComponent(item.Item2), 0);
             }
+
+            // The video ads slot's message where no ad is loaded: the keys of the ads popup's own message of a failed load.
+            object noVideo = new MessageBoxHelper();
+            foreach (var (field, key) in new[] { ("_dialogueTitleLocKey", "videoads_popup_title"), ("_msgLocKey", "videoads_popup_load_failed") })
+                typeof(MessageBoxHelper).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(noVideo, key);
+            scene.Set(hub.GetComponentInChildren<HomeScreenVideoAdsSlot>(true), "_messageBoxHelper", noVideo);
 
             GameObject input = scene.Root("HubInput", typeof(HomeScreenInputManager));
             var inputManager = input.GetComponent<HomeScreenInputManager>();

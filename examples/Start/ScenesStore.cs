@@ -1,8 +1,10 @@
+using System.Linq;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.Shop;
+using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.Store.V2;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,7 +17,7 @@ namespace Start
         /// <summary>
         /// The store's tabs and cards, which the store fills from its stores and the selected store's products; the
         /// cards' change of store, whose clip's event shows the new store's cards (AnimatorChangeDataDone); the
-        /// rewards of a purchase.
+        /// rewards of a purchase, and those of a reward given with its drops.
         /// </summary>
         private static void StoreUi(SceneContent scene, GameObject ui)
         {
@@ -33,6 +35,23 @@ namespace Start
             GameObject purchased = scene.View(ui, "StorePurchasedItems", new[] { "STORE_REWARDS_POPUP" }, typeof(Animator), typeof(StorePurchasedItemGroupViewModel));
             ListOf(scene, purchased, "OtherRewards", typeof(StorePurchasedMaterialViewModel));
             purchased.GetComponentInChildren<StorePurchasedMaterialViewModel>(true).gameObject.AddComponent<Animator>();
+            // The rewards popup of a reward given with its drops (a watched ad's, home's quest's; also over a purchase): each
+            // drop a card (the item prefabs, blank art with the card's scripts) on a point of its grid of five, and the
+            // scrolled element, cloned for more, in its scroll view. A card's clip, played as it shows, ends as its reward
+            // reaches the top bar (CollectHit), which then counts it in.
+            var rewards = ui.GetComponentInChildren<StoreRewardsPopupViewModel>(true);
+            GameObject scroll = scene.Child(rewards.gameObject, "Rewards", typeof(RectTransform), typeof(ScrollRect));
+            scene.Set(rewards, "_scrollableRewardsElement", scene.Child(scroll, "RewardPoint", typeof(RectTransform)).GetComponent<RectTransform>());
+            scene.Set(rewards, "_rewardGridUnder5", Enumerable.Range(0, 5).Select(i => scene.Child(scroll, "GridPoint" + i, typeof(RectTransform)).GetComponent<RectTransform>()).ToArray());
+            foreach (string field in new[] { "_itemPrefab", "_rareItemPrefab" })
+            {
+                var card = Resources.Load<GameObject>("blank/" + rewards.name + "/" + field);
+                if (card.GetComponent<CrateRewardItemViewModel>() != null) continue;
+                card.AddComponent<CrateRewardItemViewModel>().gameObject.AddComponent<UIRewardCard>().gameObject.AddComponent<UIRewardFollowReference>();
+                var hit = new AnimationClip { name = "in", length = 0.1f };
+                hit.AddEvent(new AnimationEvent { functionName = "CollectHit", time = hit.length });
+                card.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { hit } };
+            }
         }
 
         /// <summary>

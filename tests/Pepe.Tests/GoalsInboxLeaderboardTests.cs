@@ -86,6 +86,8 @@ namespace Pepe.Tests
             card.Claim();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR");
             Assert.Equal(EGoalQuestState.Claimable, quest.State);
+            var error = UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>();
+            Assert.Equal(("Error", "Something went wrong. Please try again."), (error.ErrorTitle.Value, error.ErrorMessage.Value));
             GameServer.Goals.Register(_game.Server);
             // The error popup's close button.
             ExecuteEvents.Execute<IPointerClickHandler>(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));

@@ -78,6 +78,7 @@ namespace Pepe.Tests
             titles.OnConfirmButtonPressed();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR: " + string.Join(",", UIManager.Instance.CurrentStates));
             Assert.Equal((int)EClientErrorType.UnexpectedError, View<ErrorNotificationViewModel>().ErrorCode.Value);
+            Assert.Equal(("Error", "Something went wrong. Please try again."), (View<ErrorNotificationViewModel>().ErrorTitle.Value, View<ErrorNotificationViewModel>().ErrorMessage.Value));
             Assert.Null(_game.Player.ActiveTitle);
             GameServer.Profile.Register(_game.Server);
             // The error popup's close button.

@@ -177,6 +177,8 @@ namespace Pepe.Tests
             UnityEngine.Object.FindObjectOfType<HomeScreenBankSlot>().NotifyClick();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR");
             GameServer.Pvp.Register(_game.Server);
+            var error = UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>();
+            Assert.Equal(("Error", "Something went wrong. Please try again."), (error.ErrorTitle.Value, error.ErrorMessage.Value));
             // The error popup's close button.
             ExecuteEvents.Execute<IPointerClickHandler>(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
             Assert.DoesNotContain("ERROR", UIManager.Instance.CurrentStates);

@@ -8,6 +8,7 @@ using Branevia.Pepe.Business.UI.InfoPopup;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Business.UI.TopBar;
+using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.Advertisement;
 using Branevia.UI.Base;
@@ -110,6 +111,10 @@ namespace Pepe.Tests
             Object.FindObjectOfType<HomeScreenVideoAdsSlot>().NotifyClick();
             _game.RunUntil(() => false, 0.5f);
             Assert.Contains("GENERIC_MESSAGE_POPUP", UIManager.Instance.CurrentStates);
+            // The slot's message, its title and text in the player's language.
+            var message = Visible<GenericMessagePopupViewModel>().Single();
+            var texts = ServiceFactory.Instance.Resolve<LocalizationService>();
+            Assert.Equal(("Free reward", "There is no video to watch right now. Please try again later."), (texts.Localize(message.Title.Value), texts.Localize(message.Message.Value)));
             Assert.Equal(coins, GameServer.Models.Quantity(_game.Player, "coins"));
             Assert.Equal(coins, _inventory.Currency.Gold);
         }
@@ -130,6 +135,15 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("OLD_STORE_REWARDS_POPUP")), "no OLD_STORE_REWARDS_POPUP");
             Assert.Equal(coins + 50, GameServer.Models.Quantity(_game.Player, "coins"));
             Assert.Equal(coins + 50, _inventory.Currency.Gold);
+            // The popup shows the ad's reward under the ad's title, a card made from the drops, which the top bar counts in;
+            // its close leaves it.
+            var popup = Visible<StoreRewardsPopupViewModel>().Single();
+            var reward = popup.GetComponentsInChildren<CrateRewardItemViewModel>().Single();
+            Assert.Equal(("coins", 50, "Free reward"), (reward.GameItem.Value.Id, reward.ItemAmount.Value, popup.TextTopTitle.Value));
+            TopCurrenciesViewModel topBar = Visible<TopCurrenciesViewModel>().Single();
+            Assert.True(_game.RunUntil(() => topBar.Gold.Value == coins + 50), "the top bar's coins: " + topBar.Gold.Value);
+            popup.Close();
+            Assert.DoesNotContain("OLD_STORE_REWARDS_POPUP", UIManager.Instance.CurrentStates);
         }
 
         /// <summary>The store opened by the top bar's button, at the store of its tab; the card of that store's one product, as the store's list made it.</summary>
