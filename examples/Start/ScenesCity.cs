@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.CityBuilding;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Characters;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Transition;
+using Branevia.Pepe.Business.UI.CharacterTasks;
+using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Common.MVVM.Helpers;
 using UnityEngine;
 
 namespace Start
@@ -65,6 +68,37 @@ namespace Start
             var clip = new AnimationClip { name = state, length = 0.5f };
             foreach (string function in events) clip.AddEvent(new AnimationEvent { functionName = function, time = clip.length });
             return clip;
+        }
+
+        /// <summary>
+        /// The task slots' panel over the city (scene_ui, CITY_BUILDER): the free and total action points, and its row of
+        /// slots, one for each slot of the action points curve's highest level (five); a slot tapped goes to the character
+        /// of its task, or shows the one hint bubble (the notification message view) at its root; a slot's change of task
+        /// enters the state of its bound IsChangingTask, whose clip's end refreshes the slot (OnChangedData).
+        /// </summary>
+        private static void TaskSlotsUi(SceneContent scene, GameObject ui)
+        {
+            GameObject panel = scene.View(ui, "CharacterTaskManager", new[] { "CITY_BUILDER" }, typeof(CharacterTaskManagerViewModel));
+            var message = scene.Child(panel, "NotificationMessage", typeof(RectTransform)).AddComponent<CharacterTaskNotificationMessageViewModel>();
+            scene.Serialized(message, 0);
+            scene.Set(message, "_findToonMessageLocalizationKey", "character_task_slot_empty_message");
+            scene.Set(message, "_requiredLevelMessageLocalizationKey", "character_task_slot_locked_message");
+            scene.Set(message, "_messageDurationInSeconds", 3f);
+            GameObject row = panel.GetComponentInChildren<StaticViewModelsHelper>(true).gameObject;
+            for (int i = 0; i < 5; i++)
+            {
+                GameObject slot = scene.Child(row, "Slot" + i, typeof(RectTransform), typeof(Animator));
+                scene.Set(slot.AddComponent<CharacterTaskSlotViewModel>(), "_notificationViewModel", message);
+                scene.Serialized(slot.GetComponent<CharacterTaskSlotViewModel>(), 0);
+                slot.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController
+                {
+                    animationClips = new[] { new AnimationClip { name = "Idle" }, Flight("IsChangingTask", "OnChangedData") }
+                };
+                var changing = slot.AddComponent<AnimatorParameterBinding>();
+                scene.Set(changing, "_bindingPropertyName", "IsChangingTask");
+                scene.Set(changing, "_parameterName", "IsChangingTask");
+                scene.Set(changing, "_parameterType", AnimatorParameterBinding.EParameterType.Boolean);
+            }
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Business.UI.CharacterMission;
+using Branevia.Pepe.Business.UI.CharacterTasks;
 using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.Shop;
@@ -49,6 +50,17 @@ namespace Pepe.Tests
         }
     }
 
+    /// <summary>The game of a new player who owns the guard and the sneak too, with no house of theirs yet (the shop builds an owner's house).</summary>
+    public class HomelessGuardAndSneakFixture : GameFixture
+    {
+        public HomelessGuardAndSneakFixture() : base(player =>
+        {
+            foreach (string character in new[] { "hero_guard", "hero_sneak" }) Models.Set(Models.Add(player, typeof(TPlayerCharacter), character), "Quantity", 1);
+        })
+        {
+        }
+    }
+
     /// <summary>The tasks of two characters in their houses, in the task slots at once, while a character is locked.</summary>
     [Collection("Engine")]
     public class CityTaskSlotsTests : IClassFixture<GuardAtHomeFixture>
@@ -74,6 +86,16 @@ namespace Pepe.Tests
             watch.StartMission();
             Assert.True(_game.RunUntil(() => _game.Messages.Skip(started).OfType<MissionStartActionEvent>().Any() && watch.CanSpeedUp.Value), "the start not shown");
             Assert.Contains(_game.Player.Models.PlayerActionListResponse.PlayerActionList, a => a.PlayerCharacterId == "hero_guard");
+
+            // Back in the city, the slots' panel counts both tasks; the brawler's slot, tapped, goes to the brawler's tasks.
+            CityTests.ToTheCity(_game);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.GetComponentInChildren<CharacterTaskManagerViewModel>().ActionPoints.Value == "1/3"), "the action points not shown");
+            CharacterTaskSlotViewModel brawlers = UIManager.Instance.GetComponentsInChildren<CharacterTaskSlotViewModel>().Single(s => s.ActionCharacter.Value?.Id == "hero_brawler");
+            Assert.Equal((int)CharacterTaskSlot.EStates.Complete, brawlers.CurrentState.Value);
+            Assert.Equal("hero_guard", ServiceFactory.Instance.Resolve<CityFacade>().GetSelectedItem().GameItem.Id);
+            brawlers.OnClicked();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CHARACTER_MISSIONS")), "the brawler's tasks not opened");
+            Assert.Equal("hero_brawler", ServiceFactory.Instance.Resolve<CityFacade>().GetSelectedItem().GameItem.Id);
         }
     }
 
@@ -84,12 +106,12 @@ namespace Pepe.Tests
     /// from the task screen that a tap on the character opens.
     /// </summary>
     [Collection("Engine")]
-    public class CityTests : IClassFixture<GameFixture>
+    public class CityTests : IClassFixture<HomelessGuardAndSneakFixture>
     {
         private readonly GameFixture _game;
         private readonly InventoryFacade _inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
 
-        public CityTests(GameFixture game)
+        public CityTests(HomelessGuardAndSneakFixture game)
         {
             _game = game;
         }
@@ -109,6 +131,7 @@ namespace Pepe.Tests
             ShopBuildingItemViewModel sneak = null;
             Assert.True(_game.RunUntil(() => (sneak = Card("Sneak house")) != null), "the shop never listed its buildings");
             Assert.False(sneak.HasEnoughGold.Value);
+            Assert.True(sneak.ShowBuildButton.Value);
             sneak.Buy();
             Assert.DoesNotContain("PLACEMENT_CONFIRMATION", UIManager.Instance.CurrentStates);
             // The offer of the gold store that a lack of coins shows, declined by its no.
@@ -120,6 +143,7 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CITY_BUILDER")), "the shop not closed");
             Tap(_game, "ShopButton");
             Assert.True(_game.RunUntil(() => Card("Guard house") != null), "the shop not opened again");
+            Assert.True(Card("Guard house").ShowBuildButton.Value);
             Card("Guard house").Buy();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PLACEMENT_CONFIRMATION")), "no placement");
             Assert.True(View<PlacementConfirmationViewModel>().HasValidPosition.Value);
@@ -250,6 +274,33 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => _inventory.Currency.Gem == Models.Quantity(_game.Player, "gems")));
         }
 
+        [Fact]
+        public void TheBrawlersMarkerInTheCity_ShowsItsTaskInProgressThenToCollect_AndTappedClaimsIt_WhileTheSlotsPanelCountsItsActionPoint()
+        {
+            // The action points: as many free as the player's level unlocks (3 at level 1, 4 once a test levelled it up).
+            int points = ServiceFactory.Instance.Resolve<CharacterTaskSystem>().AvailableSlotsCount;
+            string free = points + "/" + points, oneUsed = points - 1 + "/" + points;
+            ToTheCity(_game);
+            var panel = View<CharacterTaskManagerViewModel>();
+            Assert.True(_game.RunUntil(() => panel.ActionPoints.Value == free), "the action points not shown");
+            CharacterMissionItemViewModel patrol = ShowTask(_game, "hero_brawler");
+            var marker = Character("hero_brawler").GetComponentInChildren<CityEventStatusItemCharacter>();
+            Assert.Equal(ECityEventStatus.Available, marker.EventType.Value);
+            patrol.StartMission();
+            Assert.True(_game.RunUntil(() => marker.EventType.Value == ECityEventStatus.InProgress && marker.IsCharacterNotificationActive.Value), "not in progress");
+
+            ToTheCity(_game);
+            Assert.Equal(oneUsed, panel.ActionPoints.Value);
+            Assert.True(_game.RunUntil(() => marker.EventType.Value == ECityEventStatus.Collect && marker.IsCharacterNotificationActive.Value), "never to collect");
+            Assert.Equal(oneUsed, panel.ActionPoints.Value);
+            int coins = Coins();
+            Assert.True(_game.RunUntil(() => UIManagerUtils.IsAtCityBuilderUIStateOnly() && !SpamBlocker.IsBlocking));
+            marker.OnClick();
+            Assert.True(_game.RunUntil(() => Coins() == coins + 50 && Actions().Count == 0), "not claimed");
+            Assert.True(_game.RunUntil(() => panel.ActionPoints.Value == free && marker.EventType.Value == ECityEventStatus.Available), "the action point not freed");
+            Assert.True(_game.RunUntil(() => _inventory.GetItemQuantity("coins") == coins + 50), "no reward");
+        }
+
         /// <summary>The one task of the character listed on its task screen, which a tap on the character in the city opens.</summary>
         internal static CharacterMissionItemViewModel ShowTask(GameFixture game, string character)
         {
@@ -278,7 +329,7 @@ namespace Pepe.Tests
         /// Into the city by home's city button, through the camera's flight (HOME_CITY_TRANSITION); where a test left the
         /// player in the city, back home first by the same button, and from the task screen back to the city by its close.
         /// </summary>
-        private static void ToTheCity(GameFixture game)
+        internal static void ToTheCity(GameFixture game)
         {
             if (UIManager.Instance.CurrentStates.Contains("CHARACTER_MISSIONS")) Tap(game, "CloseButton");
             Assert.True(game.RunUntil(() => !UIManager.Instance.CurrentStates.Contains("CHARACTER_MISSIONS")), "the task screen not closed");

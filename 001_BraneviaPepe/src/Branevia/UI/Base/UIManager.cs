@@ -11,7 +11,7 @@ namespace Branevia.UI.Base
     /// state at a time; the UIConfiguration components below this object tell which states exist
     /// and on which layer. A view (a ViewConfiguration below this object) is shown while one of the
     /// current states is in its ShowOnStateList: showing activates it and gives its view models
-    /// the state's context (SetData) and OnShow, hiding calls OnHide and deactivates it, and a view
+    /// the state's context (SetData), then OnShow, hiding calls OnHide and deactivates it, and a view
     /// that stays shown through a change gets OnTransition (and ResetData first when asked).
     /// A layer without a state is in "NONE".
     /// </summary>
@@ -251,9 +251,16 @@ namespace Branevia.UI.Base
                 _shownViews.Add(view);
                 view.gameObject.SetActive(true);
                 object viewContext = ContextFor(view);
-                foreach (ViewModel viewModel in view.GetComponentsInChildren<ViewModel>())
+                // Each view model has the context before any is shown, so that the data that a view model's OnShow
+                // gives to those below it (a list's items) stays theirs.
+                ViewModel[] viewModels = view.GetComponentsInChildren<ViewModel>();
+                foreach (ViewModel viewModel in viewModels)
                 {
                     viewModel.SetData(viewContext);
+                }
+
+                foreach (ViewModel viewModel in viewModels)
+                {
                     viewModel.OnShow();
                 }
             }

@@ -73,8 +73,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GlobalTime
             _serverDifference = Convert.ToInt64(PepePlatformFacade.Instance().GetServerTimeFromService());
 
             // Seconds to milliseconds; for example 2.5 s since the last change and a service value
-            // of 1000 give 3500.
-            return (long)(_localDeltaCounter * 1000) + _serverDifference;
+            // of 1000 give 3500. A value changed since Update last counted has no seconds counted yet.
+            return (_serverDifference != _lastDiff ? 0 : (long)(_localDeltaCounter * 1000)) + _serverDifference;
         }
     }
 }
