@@ -64,14 +64,19 @@ namespace Start
             scene.AnimatorState(popup, "open_crate", onExit: "AnimatorReadyToPop");
             scene.AnimatorState(popup, "collect");
             // The rewards of a crate that either opens drop as cards (the reward prefabs, blank art with the card's scripts)
-            // on the points of its reward grid: one a reward of the plainest data's crate.
+            // on the points of its reward grid: one a reward of the plainest data's crate. A card's clip, played as it
+            // shows, ends as its reward reaches the top bar (CollectHit), which then counts it in.
             foreach (Component view in new Component[] { manager.GetComponent<BankManagerPopupViewModel>(), popup.GetComponent<CratePopupBaseViewModel>() })
             {
                 scene.Set(view, "_rewardGrid", new[] { (RectTransform)scene.Child(view.gameObject, "RewardPoint", typeof(RectTransform)).transform });
                 foreach (string field in new[] { "_itemPrefab", "_rareItemPrefab" })
                 {
                     var card = Resources.Load<GameObject>("blank/" + view.name + "/" + field);
-                    if (card.GetComponent<CrateRewardItemViewModel>() == null) card.AddComponent<CrateRewardItemViewModel>().gameObject.AddComponent<UIRewardCard>().gameObject.AddComponent<UIRewardFollowReference>();
+                    if (card.GetComponent<CrateRewardItemViewModel>() != null) continue;
+                    card.AddComponent<CrateRewardItemViewModel>().gameObject.AddComponent<UIRewardCard>().gameObject.AddComponent<UIRewardFollowReference>();
+                    var hit = new AnimationClip { name = "in", length = 0.1f };
+                    hit.AddEvent(new AnimationEvent { functionName = "CollectHit", time = hit.length });
+                    card.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { hit } };
                 }
             }
             var crate = Resources.Load<GameObject>("prefabs/crates/crate_wood");

@@ -13,6 +13,7 @@ using Branevia.Pepe.Business.UI.Gacha.Rewards;
 using Branevia.Pepe.Business.UI.InfoPopup;
 using Branevia.Pepe.Common.Util.UI;
 using Branevia.Pepe.Core.PepePlatform;
+using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.SoloStarCrate.Model;
@@ -94,12 +95,15 @@ namespace Pepe.Tests
             BankManagerPopupViewModel manager = BankManager();
             BankCardViewModel card = Visible<BankCardViewModel>().Single();
             Assert.True(card.OpemButtonAvailable.Value);
+            int opening = _game.Messages.Count;
             card.OpenCrateCommand();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<RewardDropMessage>().Any(m => m.RewardId == crate.PlayerItemId)), "not opened");
             Assert.DoesNotContain(ServerCrates, c => c.Id == crate.PlayerItemId);
             Assert.Equal(BankSlotStatus.Available, Bank.Status);
             Assert.True(_game.RunUntil(() => manager.GetComponent<UnityEngine.Animator>().GetBool("collect")), "the rewards never dropped");
             Assert.Equal(50, manager.GetComponentsInChildren<CrateRewardItemViewModel>(true).Single(c => c.GameItem.Value?.Id == "coins").ItemAmount.Value);
+            // The coins' card's clip ends as they reach the top bar (CollectHit), which then counts them in and follows the inventory again.
+            Assert.True(_game.RunUntil(() => _game.Messages.Skip(opening).OfType<HUDInfoConfirmationMessage>().Any(m => m.PreviewType == UIRewardType.Gold && m.Amount == 50)), "the top bar still waits for the coins");
             Home(manager);
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
@@ -18,6 +19,7 @@ using Frictionless;
 using GameServer;
 using Pepe.Client.Services.Transport.Data.Player.Item.Character;
 using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Resource.QualifiedResource.CharacterPiece;
+using Pepe.Client.Services.Transport.Data.Shared.Item.Crate;
 using Xunit;
 
 namespace Pepe.Tests
@@ -186,6 +188,20 @@ namespace Pepe.Tests
             Assert.Equal("city", ServiceFactory.Instance.Resolve<GachaFacade>().CurrentGachaTag);
             var wheel = UnityEngine.Object.FindObjectOfType<GachaViewModel>();
             Assert.True(_game.RunUntil(() => wheel.GachaReady.Value), "the wheel never loaded");
+
+            // An iron crate in the player's bank gives the brawler's pieces: its card's Go shows that bank in the city.
+            _game.Server.Change(() =>
+            {
+                var call = new Call { Player = _game.Player, Server = _game.Server };
+                string crate = Models.Id(GameServer.Bank.GiveCrates(call, "crate_iron", 1));
+                GameServer.Bank.Assign(call, new TAssignSharedCrateToPlayerBankRequest { SharedCrateId = crate, PlayerBankId = "pb_bank_city", PlayerCharacterIdSet = new List<string> { "hero_brawler" } });
+            });
+            ServiceFactory.Instance.Resolve<Branevia.Pepe.Core.PepePlatform.ClientServices>().Get<Branevia.Pepe.Core.PepePlatform.IPlayerInventory>().UpdateCrates(null);
+            ShowStats(_game, "hero_brawler").FindPieces();
+            Assert.True(_game.RunUntil(() => (card = popup.GetComponentsInChildren<FindResourcesPopupItemViewModel>().SingleOrDefault(c => c.TypeIndex.Value == 1)) != null), "no crate's card");
+            card.OnClickGo();
+            Assert.Equal(new[] { UIStateConstants.CITY_BUILDER, "BANK_INFO" }, UIManager.Instance.CurrentStates);
+            Assert.Equal("bank_city", ServiceFactory.Instance.Resolve<CityFacade>().GetSelectedItem().GameItem.Id);
         }
     }
 }

@@ -493,7 +493,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
 	    /// </summary>
 	    public bool SelectCityItemByPlayerItemId(string playerItemId)
 	    {
-		    PlayerItem playerItem = _inventoryFacade.GetItem(playerItemId);
+		    PlayerItem playerItem = _inventoryFacade.GetItemByPlayerItemId(playerItemId);
 		    if (playerItem == null)
 		    {
 			    return false;
