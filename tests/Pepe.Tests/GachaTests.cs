@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Gacha;
+using Branevia.Pepe.Business.UI.CityPrizes;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.InfoPopup;
+using Branevia.Pepe.Business.UI.Notifications;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Business.UI.UIMessages;
@@ -11,7 +13,9 @@ using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.UI.Base;
 using Frictionless;
+using Pepe.Client.Services.Service.Recipe.Gacha;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
+using UnityEngine.EventSystems;
 using Object = UnityEngine.Object;
 using Xunit;
 
@@ -29,7 +33,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void ASpinTakesTheTicketAndGivesTheDrawnWedgesItemShownOnTheTopBarWithNoTicketLeftNothingIsSentAndThePremiumWheelsSideButtonBringsItsSpinForGems()
+        public void ASpinTakesTheTicketAndGivesTheDrawnWedgesItemShownOnTheTopBarWithNoTicketLeftNothingIsSentAndThePremiumWheelsSideButtonBringsItsSpinForGemsAndAFailedSpinGivesTheTicketBack()
         {
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
             var gacha = ServiceFactory.Instance.Resolve<GachaFacade>();
@@ -41,6 +45,8 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => button.IsReadyToSpin.Value), "the wheel never came in");
             Assert.Equal("city", gacha.CurrentGachaTag);
             Assert.Equal("1", button.ResourceOwnedAmount.Value);
+            // Each side button bears its wheel's name (the wheel's short description key, in the player's language).
+            Assert.Equal(new[] { "City wheel", "Premium wheel" }, UIManager.Instance.GetComponentsInChildren<GachaRegionViewModel>().Select(side => side.RegionName.Value));
 
             button.SpinGacha();
             Assert.Equal(0, inventory.Token.Tickets);
@@ -59,6 +65,7 @@ namespace Pepe.Tests
             var topBar = Object.FindObjectOfType<TopCurrenciesViewModel>();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<HUDInfoConfirmationMessage>().Any(m => m.Amount == drop.Amount)), "no prize shown");
             Assert.Equal(new[] { inventory.Currency.Gem, inventory.Currency.Gold }, new[] { topBar.Gem.Value, topBar.Gold.Value });
+            Assert.Equal(new[] { "Coins", "Gems", "The Sneak" }[drop.Index], UIManager.Instance.GetComponentsInChildren<CityPrizeGenericItemViewModel>(true).Single(p => p.GameItem.Value != null).ItemName.Value);
 
             // What the wheel's info button shows: its items, the jackpot wedge's apart.
             screen.OnInfoButtonClick();
@@ -100,6 +107,22 @@ namespace Pepe.Tests
             // Each amount that the top bar held back for a drop (a preview) is let go again, so it follows the inventory.
             Func<IEnumerable<HUDInfoMessage>, string> heldBack = messages => string.Join(",", messages.Select(m => m.PreviewType).Where(t => t != UIRewardType.Unknown).OrderBy(t => t));
             Assert.Equal(heldBack(_game.Messages.OfType<HUDInfoPreviewMessage>()), heldBack(_game.Messages.OfType<HUDInfoConfirmationMessage>()));
+
+            // The premium wheel's wedges all give two tickets (on the server): the prize, which counts them as no currency of
+            // the top bar, ends the top bar's wait with them, so it shows the tickets the player holds.
+            foreach (TRewardDrop wedge in premiumWheel.PossibleItems) (wedge.ItemId, wedge.MinAmount, wedge.MaxAmount) = ("spin_ticket", 2, 2);
+            premium.SpinGacha();
+            Assert.True(_game.RunUntil(() => inventory.Token.Tickets == 2 && topBar.Tickets.Value == 2), "the top bar's tickets: " + topBar.Tickets.Value);
+
+            // The city's wheel by its side button: a spin that the server answers with a plain HTTP 500 shows the error popup,
+            // which its close button leaves, and the ticket taken for the spin is the player's again, as the server holds it.
+            UIManager.Instance.GetComponentsInChildren<GachaRegionViewModel>().Single(side => side.GetGachaTag() == "city").SelectGacha();
+            Assert.True(_game.RunUntil(() => gacha.CurrentGachaTag == "city" && Object.FindObjectOfType<GachaSpinButtonViewModel>().IsReadyToSpin.Value), "the city's wheel never came back");
+            _game.Server.Handle<ProcessOpenGachaRecipe>(call => throw new GameServer.ServiceError(500, "failed on purpose"));
+            Object.FindObjectOfType<GachaSpinButtonViewModel>().SpinGacha();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR");
+            ExecuteEvents.Execute<IPointerClickHandler>(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+            Assert.True(_game.RunUntil(() => inventory.Token.Tickets == 2 && topBar.Tickets.Value == 2), "the ticket not given back");
         }
     }
 }

@@ -4,11 +4,13 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Advertisements;
+using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.InfoPopup;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Common.Localization;
+using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.Advertisement;
 using Branevia.UI.Base;
@@ -120,7 +122,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void AWatchedVideoAdIsClaimedAndGivesTheAdvertisingProductsReward()
+        public void AWatchedVideoAdIsClaimedAndGivesTheAdvertisingProductsRewardAndHomesQuestClaimShowsItsRewardInTheSamePopup()
         {
             int coins = GameServer.Models.Quantity(_game.Player, "coins");
             // The ad network reports an ad loaded (the stand-in fills none): the home screen's video ads slot opens its popup.
@@ -139,11 +141,29 @@ namespace Pepe.Tests
             // its close leaves it.
             var popup = Visible<StoreRewardsPopupViewModel>().Single();
             var reward = popup.GetComponentsInChildren<CrateRewardItemViewModel>().Single();
-            Assert.Equal(("coins", 50, "Free reward"), (reward.GameItem.Value.Id, reward.ItemAmount.Value, popup.TextTopTitle.Value));
+            Assert.Equal(("coins", 50, "Coins", "Free reward"), (reward.GameItem.Value.Id, reward.ItemAmount.Value, reward.ItemName.Value, popup.TextTopTitle.Value));
             TopCurrenciesViewModel topBar = Visible<TopCurrenciesViewModel>().Single();
             Assert.True(_game.RunUntil(() => topBar.Gold.Value == coins + 50), "the top bar's coins: " + topBar.Gold.Value);
             popup.Close();
             Assert.DoesNotContain("OLD_STORE_REWARDS_POPUP", UIManager.Instance.CurrentStates);
+
+            // Home's quest, claimable on its HUD: its claim shows its reward in the same popup under the quest's title, and the
+            // popup's close brings the next quest of its chain to the HUD.
+            var home = Visible<HomeWorldButtonsViewModel>().Single();
+            int gems = _inventory.Currency.Gem;
+            Assert.True(_game.RunUntil(() => home.QuestHudIsClaimable.Value), "no claimable quest on the HUD");
+            Assert.Equal("Heroes to collect: 1", home.QuestHudTitle.Value);
+            int hits = _game.Messages.OfType<HUDInfoConfirmationMessage>().Count();
+            home.OnQuestHudClicked();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("OLD_STORE_REWARDS_POPUP")), "no OLD_STORE_REWARDS_POPUP for the quest");
+            popup = Visible<StoreRewardsPopupViewModel>().Single();
+            reward = popup.GetComponentsInChildren<CrateRewardItemViewModel>().Single();
+            Assert.Equal(("gems", 5, "Gems", "Collect heroes"), (reward.GameItem.Value.Id, reward.ItemAmount.Value, reward.ItemName.Value, popup.TextTopTitle.Value));
+            Assert.True(_game.RunUntil(() => _game.Messages.OfType<HUDInfoConfirmationMessage>().Count() > hits), "the card never reached the top bar");
+            Assert.Equal((gems + 5, gems + 5), (_inventory.Currency.Gem, topBar.Gem.Value));
+            popup.Close();
+            Assert.DoesNotContain("OLD_STORE_REWARDS_POPUP", UIManager.Instance.CurrentStates);
+            Assert.True(_game.RunUntil(() => home.QuestHudTitle.Value == "Heroes to collect: 3" && !home.QuestHudIsClaimable.Value), "the HUD's next quest: " + home.QuestHudTitle.Value);
         }
 
         /// <summary>The store opened by the top bar's button, at the store of its tab; the card of that store's one product, as the store's list made it.</summary>

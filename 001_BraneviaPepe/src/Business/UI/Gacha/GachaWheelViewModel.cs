@@ -87,8 +87,11 @@ namespace Branevia.Pepe.Business.UI.Gacha
             CityPrizeGenericItemViewModel prize = _drop.ItemType == GameItemType.CharacterPiece ? _characterPiecePrize : _prize;
             prize.SetReward(new GIItemDropEntity(_drop.ItemId, _drop.Amount, _drop.IsSpecialDrop));
             // The top bar held the dropped item's amount from the drop on (GachaController's preview): that preview ends
-            // here, and the prize item's hit adds the amount.
-            MessageRouter.RaiseMessage(new HUDInfoConfirmationMessage(DroppedItem()));
+            // here, and the prize item's hit adds the amount, or this end where the prize counts it as another type (a
+            // ticket as a material).
+            var end = new HUDInfoConfirmationMessage(DroppedItem());
+            if (prize.GetComponentInChildren<UIRewardFollowReference>(true).Type != end.PreviewType) end.Amount = _drop.Amount;
+            MessageRouter.RaiseMessage(end);
             _drop = null;
         }
 

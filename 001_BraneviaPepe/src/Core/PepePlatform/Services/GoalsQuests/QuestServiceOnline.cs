@@ -90,14 +90,13 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests
         
         /// <summary>
         /// The counter must drop on every success or claiming stays counted as busy. The inventory
-        /// and leaderboard deltas from the response are applied before the quest list changes.
+        /// and leaderboard deltas from the response are applied after the callback, which shows the
+        /// reward (home's quest popup counts it into the top bar), as the gacha's and the ads' services do.
         /// </summary>
         void OnClaimQuestSuccess(ParsedServiceResponse<TClaimQuestResponse> successParsedServiceResponse, Action<bool, DailyGoalOrQuestInfo> successCallback, DailyGoalOrQuestInfo quest)
         {
             quest.State = EGoalQuestState.Claimed;
             _claimmingCount--;
-            _parent.Get<IPlayerInventory>().CacheUpdateCallback(successParsedServiceResponse);
-            EventLeaderboardDeltaDispatcher.Instance.Dispatch(successParsedServiceResponse.EventLeaderboardsDeltas);
 
             var serviceResponse = successParsedServiceResponse.ServiceResponse;
 
@@ -116,6 +115,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests
 
             else
                 successCallback(true, null);
+            _parent.Get<IPlayerInventory>().CacheUpdateCallback(successParsedServiceResponse);
+            EventLeaderboardDeltaDispatcher.Instance.Dispatch(successParsedServiceResponse.EventLeaderboardsDeltas);
         }
 
         /// <summary>

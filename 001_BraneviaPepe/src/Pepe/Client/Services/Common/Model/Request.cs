@@ -80,9 +80,15 @@ namespace Pepe.Client.Services.Common.Model
         }
     }
 
-    /// <summary>A request that sends a Thrift struct as its body.</summary>
+    /// <summary>
+    /// A request that sends a Thrift struct as its body, encoded as the request is given it: a caller may reuse what it
+    /// handed in (a pooled list) before a queued request is sent.
+    /// </summary>
     public class Request<TQ, TR, TE> : Request<TR, TE> where TQ : TBase where TR : TBase where TE : ErrorResponse
     {
+        private TQ _data;
+        private byte[] _body;
+
         public Request(string servicePath, TQ request, Action<TR> successResponseCallback, Action<TE> errorResponseCallback,
             Action<ParsedServiceResponse<TR>> successParsedServiceResponseCallback)
             : base(servicePath, successResponseCallback, errorResponseCallback, successParsedServiceResponseCallback)
@@ -90,11 +96,19 @@ namespace Pepe.Client.Services.Common.Model
             Data = request;
         }
 
-        public TQ Data { get; set; }
+        public TQ Data
+        {
+            get { return _data; }
+            set
+            {
+                _data = value;
+                _body = value == null ? new byte[0] : ThriftCodec.Serialize(value);
+            }
+        }
 
         public override byte[] GetRequestBuffer()
         {
-            return Data == null ? new byte[0] : ThriftCodec.Serialize(Data);
+            return _body;
         }
     }
 }
