@@ -3,6 +3,7 @@ using System.Linq;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Alliance;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps;
+using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Alliance;
 using Branevia.Pepe.Business.UI.Alliance.Joined;
 using Branevia.Pepe.Business.UI.Chat;
@@ -45,11 +46,10 @@ namespace Pepe.Tests
         private readonly GameFixture _game;
         private static Account _second;
 
+        /// <summary>Each test starts at home, where the one before left it by the screens' own controls.</summary>
         public AllianceTests(GameFixture game)
         {
             _game = game;
-            // Each test starts at home.
-            UIManager.Instance.ChangeState("HOME");
         }
 
         private static AllianceFacade Facade
@@ -98,6 +98,9 @@ namespace Pepe.Tests
             Assert.Equal(500, Models.Quantity(_game.Player, "coins"));
             Assert.Equal(TERoleInAlliance.TIRIA_LEADER, Alliance.Players.Single().Role);
             Assert.Equal(("flag_source_star", "flag_palette_red"), (Alliance.FlagSourceId, Alliance.FlagPaletteId));
+            // The popup's continue leads to the alliance's activities, whose close leads home.
+            Object.FindObjectOfType<AllianceCreatedJoinedPopupViewModel>().Continue();
+            Home<JoinedAllianceActivitiesViewModel>("ALLIANCE_JOINED_ACTIVITIES");
         }
 
         [Fact]
@@ -137,6 +140,7 @@ namespace Pepe.Tests
             var recommended = Tap<AllianceRecommendedViewModel>(Object.FindObjectOfType<AllianceHeaderViewModel>().OnSelectedRecommended);
             Assert.True(_game.RunUntil(() => !recommended.IsLoadingAlliancesList.Value), "recommended still loading");
             Assert.True(recommended.NoAlliancesFound.Value, "the player's own alliance is recommended");
+            Home<AllianceHeaderViewModel>("ALLIANCE_RECOMMENDED");
         }
 
         [Fact]
@@ -169,6 +173,7 @@ namespace Pepe.Tests
             }));
             Assert.True(_game.RunUntil(() => chat.ChatMessages.Value is ChatMessageData m && m.PlayerId == _second.Owner), "the player got nothing");
             other.Disconnect();
+            Home<JoinedAllianceActivitiesViewModel>("ALLIANCE_JOINED_ACTIVITIES");
         }
 
         [Fact]
@@ -274,6 +279,14 @@ namespace Pepe.Tests
             tap();
             EngineLoop.Step();
             return Object.FindObjectOfType<T>();
+        }
+
+        /// <summary>Home from the alliance's screen in the state by the close button of the screen of that view model.</summary>
+        private static void Home<T>(string state) where T : Component
+        {
+            Assert.Contains(state, UIManager.Instance.CurrentStates);
+            Object.FindObjectOfType<T>().GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
 
         /// <summary>Closes the alliance's error popup by its close button.</summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using Branevia.Pepe.Battle.Model;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.MarvinInvasion;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
+using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Bank;
 using Branevia.Pepe.Business.UI.EndMatch;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
@@ -36,15 +37,11 @@ namespace Pepe.Tests
     {
         private readonly GameFixture _game;
 
+        /// <summary>Each test starts at home, where the one before left it by the screens' own controls.</summary>
         public CampaignTests(GameFixture game)
         {
             _game = game;
-            // Each test starts at home with nothing open over it.
-            UIManager.Instance.DisableLayer(Popups);
-            UIManager.Instance.ChangeState("HOME");
         }
-
-        private const int Popups = (int)Branevia.Pepe.Business.UI.UILayerEnum.Popups;
 
         [Fact]
         public void AStageBattleIsPlayedThroughTheBattlesInputToItsEndFinishStagePaysTheWinnersRewardAndTheNextBattleBringsBackItsTeam()
@@ -80,6 +77,7 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SET_ATTACKERS")), "no SET_ATTACKERS");
             Assert.Equal("hero_brawler", Resolve<MatchMakingFacade>().Attackers.Single().GameItemId);
             Assert.True(_game.RunUntil(() => Visible<AttackerButtonViewModel>().Any(a => a.CharacterId == "hero_brawler")), "the team is not in its slot");
+            LeaveSetAttackers();
         }
 
         [Fact]
@@ -139,6 +137,15 @@ namespace Pepe.Tests
             Assert.Equal("stage_city_1", battleModes.CurrentStage.StageId);
             // The game modes screen tells the level that competitive play unlocks at, from the experience curve's rewards.
             Assert.Equal(1, Resolve<GameItemFacade>().GetFeatureUnlockLevel(Branevia.Pepe.Core.PepePlatform.Services.GameItem.GameItemType.CompetitivePlayUnlocker));
+            LeaveSetAttackers();
+        }
+
+        /// <summary>Home again by the set-attackers screen's close, which cancels the stage.</summary>
+        private static void LeaveSetAttackers()
+        {
+            Visible<ButtonBackCloseViewModel>().Single().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
+            Assert.Null(Resolve<BattleModeFacade>().CurrentStage);
         }
 
         /// <summary>The energy shop's close button tapped: the popup gone.</summary>

@@ -10,13 +10,16 @@ using Branevia.Pepe.Business.UI.CharacterStats.Messages;
 using Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces;
 using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.ResourcesPopup;
+using Branevia.Pepe.Common.MVVM.Bindings.Util;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.ResourceSearch;
 using Branevia.UI.Base;
+using Branevia.UI.Base.Components;
 using Frictionless;
 using GameServer;
 using Pepe.Client.Services.Transport.Data.Player.Item.Character;
 using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Resource.QualifiedResource.CharacterPiece;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Pepe.Tests
@@ -111,6 +114,7 @@ namespace Pepe.Tests
             _game.RunUntil(() => false, 1);
             Assert.Single(_game.Messages.OfType<CharacterRankUpMessage>());
             Assert.Equal(coins - 100, Models.Quantity(_game.Player, "coins"));
+            Home();
         }
 
         [Fact]
@@ -131,6 +135,7 @@ namespace Pepe.Tests
             TPlayerCharacter brawler = _game.Player.Models.PlayerCharacterListResponse.PlayerCharacterList.Single(c => c.ItemId == "hero_brawler");
             Assert.Equal((2, 10, 60), (brawler.Level, brawler.CurrentLevelExperience, brawler.TotalExperience));
             Assert.Equal(potions - 3, Models.Quantity(_game.Player, "potion_small"));
+            Home();
         }
 
         [Fact]
@@ -153,6 +158,8 @@ namespace Pepe.Tests
             // At the top evolution the card has nothing left to evolve.
             card.UpdateEvolutionAndSkill();
             Assert.True(_game.RunUntil(() => !card.gameObject.activeSelf), "the card still offers an evolution");
+            Back("COLLECTION_STATS");
+            Home();
         }
 
         [Fact]
@@ -169,6 +176,25 @@ namespace Pepe.Tests
             Assert.Equal("Guard pieces", source.LocalizedTitle);
             Assert.Equal(4, popup.ItemCount.Value);
             Assert.Contains(UIStateConstants.FIND_RESOURCES_POPUP, UIManager.Instance.CurrentStates);
+            popup.transform.Find("CloseButton").GetComponent<DisableLayerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal(new[] { "COLLECTION_STATS" }, UIManager.Instance.CurrentStates);
+            Home();
+        }
+
+        /// <summary>Back from the character's screen by its back button (once the spam blocker lets a next tap through), at the state.</summary>
+        private void Back(string state)
+        {
+            _game.RunUntil(() => !SpamBlocker.IsBlocking);
+            UIManager.Instance.GetComponentsInChildren<PepeChangeStateComponent>().Single(b => b.name == "BackButton").OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.SequenceEqual(new[] { state })), "not back at " + state);
+        }
+
+        /// <summary>Home again from the stats screen: its back to the collection, and the collection's close.</summary>
+        private void Home()
+        {
+            Back("COLLECTION");
+            UnityEngine.Object.FindObjectOfType<CollectionViewModel>().GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
     }
 }

@@ -1,7 +1,10 @@
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Gacha;
+using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.InfoPopup;
+using Branevia.Pepe.Business.UI.Store;
+using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
@@ -67,6 +70,16 @@ namespace Pepe.Tests
             Assert.Single(_game.Messages.OfType<GachaSpinMessage>());
             Assert.Single(_game.Messages.OfType<GachaDropMessage>());
             Assert.Equal(held, GameServer.Models.Quantity(_game.Player, drop.ItemId));
+
+            // The prompt's yes: the store, whose back in the store link's session leads back to the wheel, whose close leads home.
+            Object.FindObjectOfType<InsufficientPopupViewModel>().YesButton();
+            Assert.Equal(new[] { "SHOP_GENERIC" }, UIManager.Instance.CurrentStates);
+            var store = Object.FindObjectOfType<StoreGroupViewModel>().GetComponentInChildren<ButtonBackCloseViewModel>();
+            Assert.True(store.ActivateLeftDefender.Value);
+            store.BtnBackDefender();
+            Assert.Equal(new[] { "GACHA" }, UIManager.Instance.CurrentStates);
+            screen.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
     }
 }

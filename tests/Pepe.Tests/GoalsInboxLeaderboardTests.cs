@@ -109,6 +109,9 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => answered), "no answer to the second claim");
             Assert.Equal(EGoalQuestState.Claimed, stale.State);
             Assert.Equal(coins + 100, Quantity("coins"));
+            // Back home by the goals' close.
+            goals.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Contains("HOME", UIManager.Instance.CurrentStates);
         }
 
         [Fact]
@@ -181,9 +184,9 @@ namespace Pepe.Tests
             Registered("rookie", 100);
             Account novice = Registered("novice", 50);
             Registered("champion", 500);
-            WithTrophies(150);
-            // The test starts at home.
-            UIManager.Instance.ChangeState("HOME");
+            // The player comes home with its trophies, here from the leaderboards that the top bar's trophies' button opens.
+            Object.FindObjectOfType<TopCurrenciesViewModel>().OnTrophyButtonPressed();
+            BackHomeWithTrophies(150);
             Time.timeScale = 60 * 60;
             _game.RunUntil(() => false, 0.1f);
             Time.timeScale = 1;
@@ -258,12 +261,15 @@ namespace Pepe.Tests
             // Back down to the first league: the demotion's popup.
             BackHomeWithTrophies(100);
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS_DEMOTION")), "no demotion popup");
+            // Its close leads on to the leaderboards, whose close leads home.
+            View<LeagueDemotionViewModel>().GetComponentInChildren<DisableLayerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal(new[] { "LEADERBOARDS" }, UIManager.Instance.CurrentStates);
+            CloseLeaderboards();
         }
 
         [Fact]
         public void TheTopBarsEventButtonShowsTheWeeklyEventNewWithItsTimeLeftAndOpensTheLeaderboardsAtIt()
         {
-            UIManager.Instance.ChangeState("HOME");
             var button = Object.FindObjectOfType<TopLeaderboardEventsViewModel>();
             Assert.True(_game.RunUntil(() => button.ButtonState.Value == TopLeaderboardEventsViewModel.EButtonStates.NewEvent), "no new event on the button");
             EventLeaderboardInfo weekly = ServiceFactory.Instance.Resolve<EventLeaderboardFacade>().GetEventLeaderboardInfo("event_weekly_brawl");
@@ -273,6 +279,7 @@ namespace Pepe.Tests
 
             button.OnClick();
             Assert.Same(weekly, UIManager.Instance.CurrentStateContextMap["LEADERBOARDS"]);
+            CloseLeaderboards();
         }
 
         [Fact]
@@ -320,6 +327,12 @@ namespace Pepe.Tests
         private void BackHomeWithTrophies(int quantity)
         {
             WithTrophies(quantity);
+            CloseLeaderboards();
+        }
+
+        /// <summary>Home from the leaderboards by their close button.</summary>
+        private static void CloseLeaderboards()
+        {
             View<CompetitiveLeaderboardViewModel>().GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
             Assert.Contains("HOME", UIManager.Instance.CurrentStates);
         }

@@ -37,11 +37,10 @@ namespace Pepe.Tests
     {
         private readonly GameFixture _game;
 
+        /// <summary>Each test starts at home, where the one before left it by the screens' own controls.</summary>
         public PvpTests(GameFixture game)
         {
             _game = game;
-            // Each test starts at home.
-            UIManager.Instance.ChangeState("HOME");
         }
 
         private static MatchMakingFacade MatchMaking => ServiceFactory.Instance.Resolve<MatchMakingFacade>();
@@ -75,6 +74,7 @@ namespace Pepe.Tests
             battle.SearchOpponent();
             Assert.True(_game.RunUntil(() => battle.NoOpponentFound.Value), "a refresh past the most");
             Assert.Equal(3, _game.Player.MatchmakingRefreshes);
+            Home<BattleViewModel>();
         }
 
         [Fact]
@@ -123,6 +123,7 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PRIZE_BATTLE"), 30), "not back at the battle screen");
             Assert.Equal("CityBuilder", Start.GameStart.CurrentState);
             Assert.True(_game.RunUntil(() => !View<BattleViewModel>().IsSearching.Value), "no search");
+            Home<BattleViewModel>();
         }
 
         [Fact]
@@ -158,6 +159,7 @@ namespace Pepe.Tests
             Assert.Equal(gems + 5, inventory.GetItemQuantity(inventory.Currency.GemId));
             Assert.Contains("dl_test", player.ClaimedDefenseLogs);
             Assert.DoesNotContain("ERROR", UIManager.Instance.CurrentStates);
+            Home<BattleLogViewModel>();
         }
 
         [Fact]
@@ -259,6 +261,13 @@ namespace Pepe.Tests
             }
 
             Assert.True(_game.RunUntil(() => MatchMaking.Attackers.Count == 1), "the brawler is not an attacker");
+        }
+
+        /// <summary>Home again by the close button of the screen of that view model.</summary>
+        private static void Home<T>() where T : UnityEngine.Component
+        {
+            View<T>().GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
 
         /// <summary>The screen's view model of that very type.</summary>

@@ -24,11 +24,10 @@ namespace Pepe.Tests
     {
         private readonly GameFixture _game;
 
+        /// <summary>Each test starts at home, where the one before left it by the screens' own controls.</summary>
         public SettingsTests(GameFixture game)
         {
             _game = game;
-            // Each test starts at home.
-            UIManager.Instance.ChangeState("HOME");
         }
 
         private static T View<T>() where T : Component
@@ -79,6 +78,9 @@ namespace Pepe.Tests
         {
             DeepLinkManager.Instance.OpenInternalLink(DeepLinkConstants.BaseAppUri + "store/gems");
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SHOP_GENERIC"), 5), string.Join(",", UIManager.Instance.CurrentStates));
+            // The store's close leads home.
+            UIManager.Instance.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
     }
 

@@ -5,6 +5,7 @@ using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Advertisements;
 using Branevia.Pepe.Business.UI.InfoPopup;
+using Branevia.Pepe.Business.UI.Notifications;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Business.UI.TopBar;
@@ -14,6 +15,7 @@ using Branevia.UI.Base;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Game.Item.Store.Log;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Object = UnityEngine.Object;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -30,10 +32,9 @@ namespace Pepe.Tests
         public StoreTests(GameFixture game)
         {
             _game = game;
-            // Each test starts at home with nothing open over it (the popups and errors of the one before closed).
+            // Each test starts at home, where the one before left it by the screens' own controls; but the ad's reward
+            // popup (OLD_STORE_REWARDS_POPUP), which no view of the start shows or closes: the popups' layer closed.
             UIManager.Instance.DisableLayer((int)UILayerEnum.Popups);
-            UIManager.Instance.DisableLayer(UILayerConstants.LAYER_SEVEN);
-            UIManager.Instance.ChangeState("HOME");
         }
 
         [Fact]
@@ -75,6 +76,8 @@ namespace Pepe.Tests
             var info = Visible<LargeInfoPopupViewModel>().Single();
             Assert.True(_game.RunUntil(() => info.IsRewardLoaded.Value), "no reward info");
             Assert.Equal(500, info.GuaranteedRewards.Value.Single(i => i.Drop.ItemId == "coins").Drop.Max);
+            info.ClosePopup();
+            Home();
         }
 
         [Fact]
@@ -90,6 +93,9 @@ namespace Pepe.Tests
             card.OnPurchaseClicked();
             Assert.True(_game.RunUntil(() => card.BuyButtonInteractive.Value), "the purchase never ended");
             Assert.Contains("ERROR", UIManager.Instance.CurrentStates);
+            // The error popup's close button.
+            ExecuteEvents.Execute<IPointerClickHandler>(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+            Assert.Equal(new[] { "SHOP_GENERIC" }, UIManager.Instance.CurrentStates);
             Assert.Equal(gems, _inventory.Currency.Gem);
             Assert.Equal(gems, GameServer.Models.Quantity(_game.Player, "gems"));
             Assert.Equal(TEStorePurchaseLogState.REQUESTED, _game.Player.PurchaseLogs.Single().StorePurchaseLogState);
@@ -100,6 +106,8 @@ namespace Pepe.Tests
             Assert.Equal(gems + 50, _inventory.Currency.Gem);
             Assert.Equal(gems + 50, GameServer.Models.Quantity(_game.Player, "gems"));
             Assert.Equal(TEStorePurchaseLogState.DELIVERED, _game.Player.PurchaseLogs.Last().StorePurchaseLogState);
+            Visible<StorePurchasedItemGroupViewModel>().Single().OnContinueClick();
+            Home();
         }
 
         [Fact]
@@ -112,6 +120,8 @@ namespace Pepe.Tests
             Assert.Contains("GENERIC_MESSAGE_POPUP", UIManager.Instance.CurrentStates);
             Assert.Equal(coins, GameServer.Models.Quantity(_game.Player, "coins"));
             Assert.Equal(coins, _inventory.Currency.Gold);
+            Visible<GenericMessagePopupViewModel>().Single().OnOkButtonClick();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
 
         [Fact]
@@ -140,6 +150,14 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => Visible<StoreTabViewModel>().Any(t => t.SelectedStoreToggle.Value)), "no tab selected");
             Assert.Equal(store, Visible<StoreTabViewModel>().Single(t => t.SelectedStoreToggle.Value).TabName.Value);
             return Visible<StoreCardViewModel>().Single();
+        }
+
+        /// <summary>Home from the store by its close button.</summary>
+        private static void Home()
+        {
+            Assert.Equal(new[] { "SHOP_GENERIC" }, UIManager.Instance.CurrentStates);
+            Visible<ButtonBackCloseViewModel>().Single().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
 
         /// <summary>The active view models of the kind in the UI.</summary>
