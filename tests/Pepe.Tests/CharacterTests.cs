@@ -7,6 +7,7 @@ using Branevia.Pepe.Business.UI.CharacterEvolution;
 using Branevia.Pepe.Business.UI.CharactersCollection;
 using Branevia.Pepe.Business.UI.CharacterStats;
 using Branevia.Pepe.Business.UI.CharacterStats.Messages;
+using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces;
 using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.ResourcesPopup;
@@ -105,6 +106,8 @@ namespace Pepe.Tests
 
             footer.UpgradeQuality();
             Assert.True(_game.RunUntil(() => ((PlayerItemCharacter)inventory.GetItem("hero_brawler")).Quality == 2 && !footer.CanUpgradeQuality.Value), "no quality 2");
+            // The footer shows the new quality once the character's rank up has played (CharacterRankUpAnimationEnded).
+            Assert.True(_game.RunUntil(() => footer.Quality.Value == 2), "the footer still shows quality " + footer.Quality.Value);
             Assert.Equal(2, _game.Player.Models.PlayerCharacterListResponse.PlayerCharacterList.Single(c => c.ItemId == "hero_brawler").Quality);
             Assert.Equal(0, Models.Quantity(_game.Player, "piece_hero_brawler"));
             Assert.Equal(coins - 100, Models.Quantity(_game.Player, "coins"));
@@ -163,7 +166,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void FindPiecesOnTheStatsFooterOfALockedCharacterOpensThePopupListingTheProductThatGivesThem()
+        public void FindPiecesOnTheStatsFooterOfALockedCharacterOpensThePopupListingTheProductThatGivesThem_ACardsGoLeadsToItsSource()
         {
             CharacterStatsFooterViewModel footer = ShowStats(_game, "hero_guard");
             Assert.False(footer.IsUnlocked.Value);
@@ -176,9 +179,24 @@ namespace Pepe.Tests
             Assert.Equal("Guard pieces", source.LocalizedTitle);
             Assert.Equal(4, popup.ItemCount.Value);
             Assert.Contains(UIStateConstants.FIND_RESOURCES_POPUP, UIManager.Instance.CurrentStates);
-            popup.transform.Find("CloseButton").GetComponent<DisableLayerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
-            Assert.Equal(new[] { "COLLECTION_STATS" }, UIManager.Instance.CurrentStates);
+            // The source's card, made by the popup's list: the product's Go has no link to follow and closes the popup.
+            FindResourcesPopupItemViewModel card = popup.GetComponentsInChildren<FindResourcesPopupItemViewModel>().Single();
+            Assert.Equal("Guard pieces", card.Title.Value);
+            card.OnClickGo();
+            Assert.DoesNotContain(UIStateConstants.FIND_RESOURCES_POPUP, UIManager.Instance.CurrentStates);
             Home();
+
+            // The sneak's pieces drop from the city's wheel: its card's Go shows that wheel.
+            ShowStats(_game, "hero_sneak").FindPieces();
+            Assert.True(_game.RunUntil(() => (card = popup.GetComponentsInChildren<FindResourcesPopupItemViewModel>().SingleOrDefault(c => c.TypeIndex.Value == 3)) != null), "no wheel's card");
+            card.OnClickGo();
+            Assert.Equal(new[] { UIStateConstants.GACHA }, UIManager.Instance.CurrentStates);
+            Assert.Equal("city", ServiceFactory.Instance.Resolve<GachaFacade>().CurrentGachaTag);
+            var wheel = UnityEngine.Object.FindObjectOfType<GachaViewModel>();
+            Assert.True(_game.RunUntil(() => wheel.GachaReady.Value), "the wheel never loaded");
+            // The wheels' close leads home.
+            wheel.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
 
         /// <summary>Back from the character's screen by its back button (once the spam blocker lets a next tap through), at the state.</summary>
