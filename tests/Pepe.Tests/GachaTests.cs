@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Gacha;
+using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.InfoPopup;
 using Branevia.Pepe.Business.UI.Store;
+using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Core.PepePlatform.Events;
@@ -100,6 +102,21 @@ namespace Pepe.Tests
             // Each amount that the top bar held back for a drop (a preview) is let go again, so it follows the inventory.
             Func<IEnumerable<HUDInfoMessage>, string> heldBack = messages => string.Join(",", messages.Select(m => m.PreviewType).Where(t => t != UIRewardType.Unknown).OrderBy(t => t));
             Assert.Equal(heldBack(_game.Messages.OfType<HUDInfoPreviewMessage>()), heldBack(_game.Messages.OfType<HUDInfoConfirmationMessage>()));
+
+            // Back on the city's wheel, with no ticket, the prompt's yes: the store, whose back in the store link's session
+            // leads back to the wheels, whose close leads home.
+            UIManager.Instance.GetComponentsInChildren<GachaRegionViewModel>().Single(side => side.GetGachaTag() == "city").SelectGacha();
+            Assert.True(_game.RunUntil(() => gacha.CurrentGachaTag == "city" && Object.FindObjectOfType<GachaSpinButtonViewModel>().IsReadyToSpin.Value), "the city's wheel never came in");
+            Object.FindObjectOfType<GachaSpinButtonViewModel>().SpinGacha();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("INSUFFICIENT_GEMS")), "no prompt");
+            Object.FindObjectOfType<InsufficientPopupViewModel>().YesButton();
+            Assert.Equal(new[] { "SHOP_GENERIC" }, UIManager.Instance.CurrentStates);
+            var store = Object.FindObjectOfType<StoreGroupViewModel>().GetComponentInChildren<ButtonBackCloseViewModel>();
+            Assert.True(store.ActivateLeftDefender.Value);
+            store.BtnBackDefender();
+            Assert.Equal(new[] { "GACHA" }, UIManager.Instance.CurrentStates);
+            screen.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
     }
 }
