@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Gacha;
+using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.CityPrizes;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.InfoPopup;
 using Branevia.Pepe.Business.UI.Notifications;
 using Branevia.Pepe.Business.UI.Store;
+using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Core.PepePlatform.Events;
@@ -108,10 +110,31 @@ namespace Pepe.Tests
             Func<IEnumerable<HUDInfoMessage>, string> heldBack = messages => string.Join(",", messages.Select(m => m.PreviewType).Where(t => t != UIRewardType.Unknown).OrderBy(t => t));
             Assert.Equal(heldBack(_game.Messages.OfType<HUDInfoPreviewMessage>()), heldBack(_game.Messages.OfType<HUDInfoConfirmationMessage>()));
 
-            // The premium wheel's wedges all give two tickets (on the server): the prize, which counts them as no currency of
-            // the top bar, ends the top bar's wait with them, so it shows the tickets the player holds.
+            // Back on the city's wheel, with no ticket, the prompt's yes: the store, whose back in the store link's session
+            // leads back to the wheels, whose close leads home.
+            UIManager.Instance.GetComponentsInChildren<GachaRegionViewModel>().Single(side => side.GetGachaTag() == "city").SelectGacha();
+            Assert.True(_game.RunUntil(() => gacha.CurrentGachaTag == "city" && Object.FindObjectOfType<GachaSpinButtonViewModel>().IsReadyToSpin.Value), "the city's wheel never came in");
+            Object.FindObjectOfType<GachaSpinButtonViewModel>().SpinGacha();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("INSUFFICIENT_GEMS")), "no prompt");
+            Object.FindObjectOfType<InsufficientPopupViewModel>().YesButton();
+            Assert.Equal(new[] { "SHOP_GENERIC" }, UIManager.Instance.CurrentStates);
+            var store = Object.FindObjectOfType<StoreGroupViewModel>().GetComponentInChildren<ButtonBackCloseViewModel>();
+            Assert.True(store.ActivateLeftDefender.Value);
+            store.BtnBackDefender();
+            Assert.Equal(new[] { "GACHA" }, UIManager.Instance.CurrentStates);
+            screen.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
+
+            // The wheels again from home, the premium one by its side button, whose wedges all give two tickets (on the server):
+            // the prize, which counts them as no currency of the top bar, ends the top bar's wait with them, so it shows the
+            // tickets the player holds (tapped a moment after home shows, as a player does).
+            _game.RunUntil(() => false, 0.25f);
+            Object.FindObjectOfType<HomeScreenGachaSlot>().NotifyClick();
+            Assert.True(_game.RunUntil(() => Object.FindObjectOfType<GachaSpinButtonViewModel>()?.IsReadyToSpin.Value == true), "the wheels never came back");
+            UIManager.Instance.GetComponentsInChildren<GachaRegionViewModel>().Single(side => side.GetGachaTag() == "gacha_premium").SelectGacha();
+            Assert.True(_game.RunUntil(() => gacha.CurrentGachaTag == "gacha_premium" && Object.FindObjectOfType<GachaSpinButtonViewModel>().IsReadyToSpin.Value), "the premium wheel never came back");
             foreach (TRewardDrop wedge in premiumWheel.PossibleItems) (wedge.ItemId, wedge.MinAmount, wedge.MaxAmount) = ("spin_ticket", 2, 2);
-            premium.SpinGacha();
+            Object.FindObjectOfType<GachaSpinButtonViewModel>().SpinGacha();
             Assert.True(_game.RunUntil(() => inventory.Token.Tickets == 2 && topBar.Tickets.Value == 2), "the top bar's tickets: " + topBar.Tickets.Value);
 
             // The city's wheel by its side button: a spin that the server answers with a plain HTTP 500 shows the error popup,
