@@ -2,16 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Gacha;
+using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.CityPrizes;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.InfoPopup;
+using Branevia.Pepe.Business.UI.Notifications;
 using Branevia.Pepe.Business.UI.Store;
+using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.UI.Base;
 using Frictionless;
+using Pepe.Client.Services.Service.Recipe.Gacha;
 using Pepe.Client.Services.Transport.Data.Game.Item.Reward;
+using UnityEngine.EventSystems;
 using Object = UnityEngine.Object;
 using Xunit;
 
@@ -29,7 +35,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void ASpinTakesTheTicketAndGivesTheDrawnWedgesItemShownOnTheTopBarWithNoTicketLeftNothingIsSentAndThePremiumWheelsSideButtonBringsItsSpinForGems()
+        public void ASpinTakesTheTicketAndGivesTheDrawnWedgesItemShownOnTheTopBarWithNoTicketLeftNothingIsSentAndThePremiumWheelsSideButtonBringsItsSpinForGemsAndAFailedSpinGivesTheTicketBack()
         {
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
             var gacha = ServiceFactory.Instance.Resolve<GachaFacade>();
@@ -41,6 +47,8 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => button.IsReadyToSpin.Value), "the wheel never came in");
             Assert.Equal("city", gacha.CurrentGachaTag);
             Assert.Equal("1", button.ResourceOwnedAmount.Value);
+            // Each side button bears its wheel's name (the wheel's short description key, in the player's language).
+            Assert.Equal(new[] { "City wheel", "Premium wheel" }, UIManager.Instance.GetComponentsInChildren<GachaRegionViewModel>().Select(side => side.RegionName.Value));
 
             button.SpinGacha();
             Assert.Equal(0, inventory.Token.Tickets);
@@ -59,6 +67,7 @@ namespace Pepe.Tests
             var topBar = Object.FindObjectOfType<TopCurrenciesViewModel>();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<HUDInfoConfirmationMessage>().Any(m => m.Amount == drop.Amount)), "no prize shown");
             Assert.Equal(new[] { inventory.Currency.Gem, inventory.Currency.Gold }, new[] { topBar.Gem.Value, topBar.Gold.Value });
+            Assert.Equal(new[] { "Coins", "Gems", "The Sneak" }[drop.Index], UIManager.Instance.GetComponentsInChildren<CityPrizeGenericItemViewModel>(true).Single(p => p.GameItem.Value != null).ItemName.Value);
 
             // What the wheel's info button shows: its items, the jackpot wedge's apart.
             screen.OnInfoButtonClick();
@@ -100,6 +109,43 @@ namespace Pepe.Tests
             // Each amount that the top bar held back for a drop (a preview) is let go again, so it follows the inventory.
             Func<IEnumerable<HUDInfoMessage>, string> heldBack = messages => string.Join(",", messages.Select(m => m.PreviewType).Where(t => t != UIRewardType.Unknown).OrderBy(t => t));
             Assert.Equal(heldBack(_game.Messages.OfType<HUDInfoPreviewMessage>()), heldBack(_game.Messages.OfType<HUDInfoConfirmationMessage>()));
+
+            // Back on the city's wheel, with no ticket, the prompt's yes: the store, whose back in the store link's session
+            // leads back to the wheels, whose close leads home.
+            UIManager.Instance.GetComponentsInChildren<GachaRegionViewModel>().Single(side => side.GetGachaTag() == "city").SelectGacha();
+            Assert.True(_game.RunUntil(() => gacha.CurrentGachaTag == "city" && Object.FindObjectOfType<GachaSpinButtonViewModel>().IsReadyToSpin.Value), "the city's wheel never came in");
+            Object.FindObjectOfType<GachaSpinButtonViewModel>().SpinGacha();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("INSUFFICIENT_GEMS")), "no prompt");
+            Object.FindObjectOfType<InsufficientPopupViewModel>().YesButton();
+            Assert.Equal(new[] { "SHOP_GENERIC" }, UIManager.Instance.CurrentStates);
+            var store = Object.FindObjectOfType<StoreGroupViewModel>().GetComponentInChildren<ButtonBackCloseViewModel>();
+            Assert.True(store.ActivateLeftDefender.Value);
+            store.BtnBackDefender();
+            Assert.Equal(new[] { "GACHA" }, UIManager.Instance.CurrentStates);
+            screen.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
+
+            // The wheels again from home, the premium one by its side button, whose wedges all give two tickets (on the server):
+            // the prize, which counts them as no currency of the top bar, ends the top bar's wait with them, so it shows the
+            // tickets the player holds (tapped a moment after home shows, as a player does).
+            _game.RunUntil(() => false, 0.25f);
+            Object.FindObjectOfType<HomeScreenGachaSlot>().NotifyClick();
+            Assert.True(_game.RunUntil(() => Object.FindObjectOfType<GachaSpinButtonViewModel>()?.IsReadyToSpin.Value == true), "the wheels never came back");
+            UIManager.Instance.GetComponentsInChildren<GachaRegionViewModel>().Single(side => side.GetGachaTag() == "gacha_premium").SelectGacha();
+            Assert.True(_game.RunUntil(() => gacha.CurrentGachaTag == "gacha_premium" && Object.FindObjectOfType<GachaSpinButtonViewModel>().IsReadyToSpin.Value), "the premium wheel never came back");
+            foreach (TRewardDrop wedge in premiumWheel.PossibleItems) (wedge.ItemId, wedge.MinAmount, wedge.MaxAmount) = ("spin_ticket", 2, 2);
+            Object.FindObjectOfType<GachaSpinButtonViewModel>().SpinGacha();
+            Assert.True(_game.RunUntil(() => inventory.Token.Tickets == 2 && topBar.Tickets.Value == 2), "the top bar's tickets: " + topBar.Tickets.Value);
+
+            // The city's wheel by its side button: a spin that the server answers with a plain HTTP 500 shows the error popup,
+            // which its close button leaves, and the ticket taken for the spin is the player's again, as the server holds it.
+            UIManager.Instance.GetComponentsInChildren<GachaRegionViewModel>().Single(side => side.GetGachaTag() == "city").SelectGacha();
+            Assert.True(_game.RunUntil(() => gacha.CurrentGachaTag == "city" && Object.FindObjectOfType<GachaSpinButtonViewModel>().IsReadyToSpin.Value), "the city's wheel never came back");
+            _game.Server.Handle<ProcessOpenGachaRecipe>(call => throw new GameServer.ServiceError(500, "failed on purpose"));
+            Object.FindObjectOfType<GachaSpinButtonViewModel>().SpinGacha();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR");
+            ExecuteEvents.Execute<IPointerClickHandler>(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+            Assert.True(_game.RunUntil(() => inventory.Token.Tickets == 2 && topBar.Tickets.Value == 2), "the ticket not given back");
         }
     }
 }

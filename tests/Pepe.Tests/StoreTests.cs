@@ -4,17 +4,21 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Advertisements;
+using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.InfoPopup;
+using Branevia.Pepe.Business.UI.Notifications;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Common.Localization;
+using Branevia.Pepe.Core.PepePlatform.Events;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.Advertisement;
 using Branevia.UI.Base;
 using Frictionless;
 using Pepe.Client.Services.Transport.Data.Game.Item.Store.Log;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Object = UnityEngine.Object;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -28,13 +32,10 @@ namespace Pepe.Tests
         private readonly GameFixture _game;
         private readonly InventoryFacade _inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
 
+        /// <summary>Each test starts at home, where the one before left it by the screens' own controls.</summary>
         public StoreTests(GameFixture game)
         {
             _game = game;
-            // Each test starts at home with nothing open over it (the popups and errors of the one before closed).
-            UIManager.Instance.DisableLayer((int)UILayerEnum.Popups);
-            UIManager.Instance.DisableLayer(UILayerConstants.LAYER_SEVEN);
-            UIManager.Instance.ChangeState("HOME");
         }
 
         [Fact]
@@ -76,6 +77,8 @@ namespace Pepe.Tests
             var info = Visible<LargeInfoPopupViewModel>().Single();
             Assert.True(_game.RunUntil(() => info.IsRewardLoaded.Value), "no reward info");
             Assert.Equal(500, info.GuaranteedRewards.Value.Single(i => i.Drop.ItemId == "coins").Drop.Max);
+            info.ClosePopup();
+            Home();
         }
 
         [Fact]
@@ -91,6 +94,9 @@ namespace Pepe.Tests
             card.OnPurchaseClicked();
             Assert.True(_game.RunUntil(() => card.BuyButtonInteractive.Value), "the purchase never ended");
             Assert.Contains("ERROR", UIManager.Instance.CurrentStates);
+            // The error popup's close button.
+            ExecuteEvents.Execute<IPointerClickHandler>(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+            Assert.Equal(new[] { "SHOP_GENERIC" }, UIManager.Instance.CurrentStates);
             Assert.Equal(gems, _inventory.Currency.Gem);
             Assert.Equal(gems, GameServer.Models.Quantity(_game.Player, "gems"));
             Assert.Equal(TEStorePurchaseLogState.REQUESTED, _game.Player.PurchaseLogs.Single().StorePurchaseLogState);
@@ -101,6 +107,8 @@ namespace Pepe.Tests
             Assert.Equal(gems + 50, _inventory.Currency.Gem);
             Assert.Equal(gems + 50, GameServer.Models.Quantity(_game.Player, "gems"));
             Assert.Equal(TEStorePurchaseLogState.DELIVERED, _game.Player.PurchaseLogs.Last().StorePurchaseLogState);
+            Visible<StorePurchasedItemGroupViewModel>().Single().OnContinueClick();
+            Home();
         }
 
         [Fact]
@@ -117,10 +125,12 @@ namespace Pepe.Tests
             Assert.Equal(("Free reward", "There is no video to watch right now. Please try again later."), (texts.Localize(message.Title.Value), texts.Localize(message.Message.Value)));
             Assert.Equal(coins, GameServer.Models.Quantity(_game.Player, "coins"));
             Assert.Equal(coins, _inventory.Currency.Gold);
+            Visible<GenericMessagePopupViewModel>().Single().OnOkButtonClick();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
 
         [Fact]
-        public void AWatchedVideoAdIsClaimedAndGivesTheAdvertisingProductsReward()
+        public void AWatchedVideoAdIsClaimedAndGivesTheAdvertisingProductsRewardAndHomesQuestClaimShowsItsRewardInTheSamePopup()
         {
             int coins = GameServer.Models.Quantity(_game.Player, "coins");
             // The ad network reports an ad loaded (the stand-in fills none): the home screen's video ads slot opens its popup.
@@ -139,11 +149,29 @@ namespace Pepe.Tests
             // its close leaves it.
             var popup = Visible<StoreRewardsPopupViewModel>().Single();
             var reward = popup.GetComponentsInChildren<CrateRewardItemViewModel>().Single();
-            Assert.Equal(("coins", 50, "Free reward"), (reward.GameItem.Value.Id, reward.ItemAmount.Value, popup.TextTopTitle.Value));
+            Assert.Equal(("coins", 50, "Coins", "Free reward"), (reward.GameItem.Value.Id, reward.ItemAmount.Value, reward.ItemName.Value, popup.TextTopTitle.Value));
             TopCurrenciesViewModel topBar = Visible<TopCurrenciesViewModel>().Single();
             Assert.True(_game.RunUntil(() => topBar.Gold.Value == coins + 50), "the top bar's coins: " + topBar.Gold.Value);
             popup.Close();
             Assert.DoesNotContain("OLD_STORE_REWARDS_POPUP", UIManager.Instance.CurrentStates);
+
+            // Home's quest, claimable on its HUD: its claim shows its reward in the same popup under the quest's title, and the
+            // popup's close brings the next quest of its chain to the HUD.
+            var home = Visible<HomeWorldButtonsViewModel>().Single();
+            int gems = _inventory.Currency.Gem;
+            Assert.True(_game.RunUntil(() => home.QuestHudIsClaimable.Value), "no claimable quest on the HUD");
+            Assert.Equal("Heroes to collect: 1", home.QuestHudTitle.Value);
+            int hits = _game.Messages.OfType<HUDInfoConfirmationMessage>().Count();
+            home.OnQuestHudClicked();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("OLD_STORE_REWARDS_POPUP")), "no OLD_STORE_REWARDS_POPUP for the quest");
+            popup = Visible<StoreRewardsPopupViewModel>().Single();
+            reward = popup.GetComponentsInChildren<CrateRewardItemViewModel>().Single();
+            Assert.Equal(("gems", 5, "Gems", "Collect heroes"), (reward.GameItem.Value.Id, reward.ItemAmount.Value, reward.ItemName.Value, popup.TextTopTitle.Value));
+            Assert.True(_game.RunUntil(() => _game.Messages.OfType<HUDInfoConfirmationMessage>().Count() > hits), "the card never reached the top bar");
+            Assert.Equal((gems + 5, gems + 5), (_inventory.Currency.Gem, topBar.Gem.Value));
+            popup.Close();
+            Assert.DoesNotContain("OLD_STORE_REWARDS_POPUP", UIManager.Instance.CurrentStates);
+            Assert.True(_game.RunUntil(() => home.QuestHudTitle.Value == "Heroes to collect: 3" && !home.QuestHudIsClaimable.Value), "the HUD's next quest: " + home.QuestHudTitle.Value);
         }
 
         /// <summary>The store opened by the top bar's button, at the store of its tab; the card of that store's one product, as the store's list made it.</summary>
@@ -154,6 +182,14 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => Visible<StoreTabViewModel>().Any(t => t.SelectedStoreToggle.Value)), "no tab selected");
             Assert.Equal(store, Visible<StoreTabViewModel>().Single(t => t.SelectedStoreToggle.Value).TabName.Value);
             return Visible<StoreCardViewModel>().Single();
+        }
+
+        /// <summary>Home from the store by its close button.</summary>
+        private static void Home()
+        {
+            Assert.Equal(new[] { "SHOP_GENERIC" }, UIManager.Instance.CurrentStates);
+            Visible<ButtonBackCloseViewModel>().Single().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
 
         /// <summary>The active view models of the kind in the UI.</summary>
