@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
@@ -20,6 +21,7 @@ using Frictionless;
 using GameServer;
 using Pepe.Client.Services.Transport.Data.Player.Item.Character;
 using Pepe.Client.Services.Transport.Data.Player.Item.Consumable.Resource.QualifiedResource.CharacterPiece;
+using Pepe.Client.Services.Transport.Data.Shared.Item.Crate;
 using UnityEngine.EventSystems;
 using Xunit;
 
@@ -197,6 +199,29 @@ namespace Pepe.Tests
             // The wheels' close leads home.
             wheel.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
             Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
+
+            // An iron crate in the player's bank gives the brawler's pieces: its card's Go shows that bank in the city, whose
+            // info's close leaves it there; home again by the city's home button.
+            _game.Server.Change(() =>
+            {
+                var call = new Call { Player = _game.Player, Server = _game.Server };
+                string crate = Models.Id(GameServer.Bank.GiveCrates(call, "crate_iron", 1));
+                GameServer.Bank.Assign(call, new TAssignSharedCrateToPlayerBankRequest { SharedCrateId = crate, PlayerBankId = "pb_bank_city", PlayerCharacterIdSet = new List<string> { "hero_brawler" } });
+            });
+            ServiceFactory.Instance.Resolve<Branevia.Pepe.Core.PepePlatform.ClientServices>().Get<Branevia.Pepe.Core.PepePlatform.IPlayerInventory>().UpdateCrates(null);
+            ShowStats(_game, "hero_brawler").FindPieces();
+            Assert.True(_game.RunUntil(() => (card = popup.GetComponentsInChildren<FindResourcesPopupItemViewModel>().SingleOrDefault(c => c.TypeIndex.Value == 1)) != null), "no crate's card");
+            card.OnClickGo();
+            Assert.Equal(new[] { UIStateConstants.CITY_BUILDER, "BANK_INFO" }, UIManager.Instance.CurrentStates);
+            Assert.Equal("bank_city", ServiceFactory.Instance.Resolve<CityFacade>().GetSelectedItem().GameItem.Id);
+            UIManager.Instance.GetComponentsInChildren<DisableLayerComponent>().Single(c => c.transform.parent.name == "BankViewModel").OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal(new[] { UIStateConstants.CITY_BUILDER }, UIManager.Instance.CurrentStates);
+            var homeButton = UIManager.Instance.GetComponentInChildren<HomeWorldButtonsViewModel>();
+            Assert.True(_game.RunUntil(() => homeButton.CityBuilderReady.Value && !homeButton.DisableHomeCityButton.Value), "the home button disabled");
+            // Tapped a moment after the city shows, as a player does (its cameras are handed over the frame after).
+            _game.RunUntil(() => false, 0.25f);
+            homeButton.SwitchHomeCity();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.SequenceEqual(new[] { "HOME" })), "not home");
         }
 
         /// <summary>Back from the character's screen by its back button (once the spam blocker lets a next tap through), at the state.</summary>
