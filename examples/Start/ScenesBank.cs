@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using Branevia.Pepe.Business.Gameplay.HomeScreen;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Alliance;
@@ -64,11 +65,11 @@ namespace Start
             scene.AnimatorState(popup, "open_crate", onExit: "AnimatorReadyToPop");
             scene.AnimatorState(popup, "collect");
             // The rewards of a crate that either opens drop as cards (the reward prefabs, blank art with the card's scripts)
-            // on the points of its reward grid: one a reward of the plainest data's crate. A card's clip, played as it
+            // on the points of its reward grid, five as the store's. A card's clip, played as it
             // shows, ends as its reward reaches the top bar (CollectHit), which then counts it in.
             foreach (Component view in new Component[] { manager.GetComponent<BankManagerPopupViewModel>(), popup.GetComponent<CratePopupBaseViewModel>() })
             {
-                scene.Set(view, "_rewardGrid", new[] { (RectTransform)scene.Child(view.gameObject, "RewardPoint", typeof(RectTransform)).transform });
+                scene.Set(view, "_rewardGrid", Enumerable.Range(0, 5).Select(i => (RectTransform)scene.Child(view.gameObject, "RewardPoint" + i, typeof(RectTransform)).transform).ToArray());
                 foreach (string field in new[] { "_itemPrefab", "_rareItemPrefab" })
                 {
                     var card = Resources.Load<GameObject>("blank/" + view.name + "/" + field);
