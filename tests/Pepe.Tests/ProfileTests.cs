@@ -94,7 +94,7 @@ namespace Pepe.Tests
             Assert.True(row.IsChecked.Value);
             titles.OnConfirmButtonPressed();
 
-            Assert.True(_game.RunUntil(() => profile.Title.Value == "player_title_rookie" && profile.ActivatorElements.Value == 1), "title not shown: " + profile.Title.Value);
+            Assert.True(_game.RunUntil(() => profile.Title.Value == "Rookie" && profile.ActivatorElements.Value == 1), "title not shown: " + profile.Title.Value);
             Assert.Equal("title_rookie", AccountSystem.Instance.TitleId);
             Assert.Equal("title_rookie", _game.Player.ActiveTitle);
         }
