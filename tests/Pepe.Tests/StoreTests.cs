@@ -42,7 +42,7 @@ namespace Pepe.Tests
         public void AGemPurchaseFromTheTopBarsGoldStorePaysItsPriceAndGivesItsItemsAndWithTooFewGemsIsRefusedWithNothingSent()
         {
             TopCurrenciesViewModel topBar = Visible<TopCurrenciesViewModel>().Single();
-            StoreCardViewModel card = Card(topBar.GoToGoldStore, "store_gold");
+            StoreCardViewModel card = Card(topBar.GoToGoldStore, "Gold");
             int gems = _inventory.Currency.Gem, coins = _inventory.Currency.Gold;
             Assert.Equal(new[] { gems, coins }, new[] { topBar.Gem.Value, topBar.Gold.Value });
             card.OnPurchaseClicked();
@@ -85,9 +85,9 @@ namespace Pepe.Tests
         public void ARealMoneyPurchaseFromTheGemsTabGivesNothingUnpaidAndGivesItsItemsOnceTheTestPaysTheAppStore()
         {
             // The top bar's tickets open the store at the tickets' tab; the gems' tab tapped shows the gems' card.
-            Card(Visible<TopCurrenciesViewModel>().Single().GoToTicketStore, "store_tickets");
-            Visible<StoreTabViewModel>().Single(t => t.TabName.Value == "store_gems").OnStoreClicked();
-            Assert.True(_game.RunUntil(() => Visible<StoreTabViewModel>().Single(t => t.SelectedStoreToggle.Value).TabName.Value == "store_gems"), "the gems' tab not selected");
+            Card(Visible<TopCurrenciesViewModel>().Single().GoToTicketStore, "Tickets");
+            Visible<StoreTabViewModel>().Single(t => t.TabName.Value == "Gems").OnStoreClicked();
+            Assert.True(_game.RunUntil(() => Visible<StoreTabViewModel>().Single(t => t.SelectedStoreToggle.Value).TabName.Value == "Gems"), "the gems' tab not selected");
             StoreCardViewModel card = null;
             Assert.True(_game.RunUntil(() => (card = Visible<StoreCardViewModel>().SingleOrDefault(c => c.IsTransaction.Value)) != null), "no gems' card");
             int gems = _inventory.Currency.Gem;
@@ -174,7 +174,7 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => home.QuestHudTitle.Value == "Heroes to collect: 3" && !home.QuestHudIsClaimable.Value), "the HUD's next quest: " + home.QuestHudTitle.Value);
         }
 
-        /// <summary>The store opened by the top bar's button, at the store of its tab; the card of that store's one product, as the store's list made it.</summary>
+        /// <summary>The store opened by the top bar's button, at the store of its tab, which shows its name in the player's language; the card of that store's one product, as the store's list made it.</summary>
         private StoreCardViewModel Card(System.Action button, string store)
         {
             button();
