@@ -68,8 +68,10 @@ namespace Pepe.Tests
             Assert.Single(_game.Player.ConversionLogs);
             Assert.Equal(gems - 80, GameServer.Models.Quantity(_game.Player, "gems"));
 
-            // The prompt declined, what the card's info button shows: the product's items.
-            Visible<InsufficientPopupViewModel>().Single().NoButton();
+            // The prompt, for the gems that the player lacks, declined; what the card's info button shows: the product's items.
+            var prompt = Visible<InsufficientPopupViewModel>().Single();
+            Assert.Equal(("Not enough gems", "Get more gems in the store?", true), (prompt.Title.Value, prompt.Message.Value, prompt.IsGems.Value));
+            prompt.NoButton();
             Assert.True(_game.RunUntil(() => !UIManager.Instance.CurrentStates.Contains("INSUFFICIENT_GEMS")), "the prompt stays");
             Assert.Contains("SHOP_GENERIC", UIManager.Instance.CurrentStates);
             card.OnInfoClicked();

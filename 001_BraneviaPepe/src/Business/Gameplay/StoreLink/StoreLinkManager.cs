@@ -81,6 +81,7 @@ namespace Branevia.Pepe.Business.Gameplay.StoreLink {
 		public void PromptStoreSession(EStoreElement sessionType) {
 			// Replaces any unconfirmed prompt without cancelling it.
 			_currentSession = new StoreLinkSession(sessionType);
+			_currentSession.PromptStoreLink(sessionType);
 		}
 	}
 }

@@ -2,22 +2,20 @@ using Branevia.Pepe.Business.Gameplay.RecipeChecker;
 
 namespace Branevia.Pepe.Business.Gameplay.StoreLink.Session {
 	public class StoreLinkSession : IStoreLinkSession {
-		private readonly IPromptController _promptController;
+		private IPromptController _promptController;
 		private IStoreController _storeController;
 		private readonly EStoreElement _storeElement;
 
 		public StoreLinkSession(EStoreElement storeElement) {
 			_storeElement = storeElement;
-			// Creating the session opens the prompt at once, because the PromptController
-			// constructor switches the UI state.
-			_promptController = new PromptController();
 			_storeController = null;
 		}
 		/// <summary>
-		/// Does nothing; the prompt is already shown by the constructor.
+		/// Opens the prompt: the PromptController constructor switches the UI state, whose popup
+		/// reads this session from the manager, so it is called once the manager holds it.
 		/// </summary>
 		public void PromptStoreLink(EStoreElement storeElement) {
-			
+			_promptController = new PromptController();
 		}
 
 		public EStoreElement GetSessionType() {
