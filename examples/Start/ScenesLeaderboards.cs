@@ -4,6 +4,7 @@ using Branevia.Pepe.Business.UI.EventLeaderboard;
 using Branevia.Pepe.Business.UI.Goals;
 using Branevia.Pepe.Business.UI.Inbox;
 using Branevia.Pepe.Business.UI.Leaderboards;
+using Branevia.Pepe.Business.UI.Leaderboards.Promotions;
 using Branevia.Pepe.Common.MVVM;
 using UnityEngine;
 
@@ -16,7 +17,7 @@ namespace Start
         /// The goals' tabs and lists of cards (daily goals, achievements, event quests), the inbox's content pane beside its
         /// list of rows and its close back to the home world (INBOX), and the leaderboards' tabs, the rows of the players
         /// after the podium and the rewards of the player's rank (LEADERBOARDS); each reward of a card, a message or the
-        /// rank a reward's item.
+        /// rank a reward's item; the league promotion popup (LEADERBOARDS_PROMOTION).
         /// </summary>
         private static void LeaderboardsAndInboxUi(SceneContent scene, GameObject ui)
         {
@@ -43,6 +44,33 @@ namespace Start
                 "EventLeaderboardTabs", typeof(EventLeaderboardTabItemViewModel));
             ListOf(scene, ViewOf<LeaderboardCompetitorsViewModel>(ui), "RemainingPlayerList", typeof(LeaderboardItemViewModel));
             ListOf(scene, ViewOf<CompetitiveLeaderboardViewModel>(ui).transform.Find("_rewardsItem").gameObject, "RewardsListBinding", typeof(RewardViewModel));
+            PromotionPopup(scene, ViewOf<LeaguePromotionViewModel>(ui));
+        }
+
+        /// <summary>
+        /// The promotion popup's animator: its in, played as the popup shows, whose end reveals the reward, if any
+        /// (OnPopupAnimationIn), and which leads to its idle, whose start brings the confirm button in where there is no
+        /// reward (OnIdleAnimationStart); the confirm button's in and out, entered by the triggers of their names that the
+        /// popup binds (Trigger...ConfirmAnimation). Its reward's list, shown while the popup has rewards (HasRewards).
+        /// </summary>
+        private static void PromotionPopup(SceneContent scene, GameObject popup)
+        {
+            foreach (string state in new[] { "in", "idle", "InConfirm", "OutConfirm" }) scene.AnimatorState(popup, state);
+            RuntimeAnimatorController controller = popup.GetComponent<Animator>().runtimeAnimatorController;
+            controller.exitTransitions["in"] = "idle";
+            controller.animationClips[0].AddEvent(new AnimationEvent { functionName = "OnPopupAnimationIn", time = controller.animationClips[0].length });
+            controller.animationClips[1].AddEvent(new AnimationEvent { functionName = "OnIdleAnimationStart", time = 0 });
+            foreach (string confirm in new[] { "InConfirm", "OutConfirm" })
+            {
+                var trigger = popup.AddComponent<AnimatorParameterBinding>();
+                scene.Set(trigger, "_bindingPropertyName", "Trigger" + confirm + "Animation");
+                scene.Set(trigger, "_parameterName", confirm);
+                scene.Set(trigger, "_parameterType", AnimatorParameterBinding.EParameterType.Trigger);
+            }
+
+            GameObject rewards = scene.Child(popup, "Rewards", typeof(RectTransform), typeof(ActiveBinding));
+            scene.Set(rewards.GetComponent<ActiveBinding>(), "_bindingPropertyName", "HasRewards");
+            ListOf(scene, rewards, "RewardsListBinding", typeof(RewardViewModel));
         }
 
         /// <summary>

@@ -247,7 +247,11 @@ namespace Pepe.Tests
             for (int promotions = 1; promotions <= 2; promotions++)
             {
                 Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LEADERBOARDS_PROMOTION")), "no promotion popup " + promotions);
-                Object.FindObjectOfType<LeaguePromotionViewModel>().OnConfirmPressed();
+                // Its reward shown once the popup has come in (its animation's end).
+                var promotion = Object.FindObjectOfType<LeaguePromotionViewModel>();
+                Assert.True(_game.RunUntil(() => promotion.HasRewards.Value), "the promotion's reward not shown " + promotions);
+                Assert.NotNull(promotion.GetComponentInChildren<RewardViewModel>());
+                promotion.OnConfirmPressed();
                 Assert.True(_game.RunUntil(() => _game.Player.ClaimedPromotions.Count == promotions && !UIManager.Instance.CurrentStates.Contains("LEADERBOARDS_PROMOTION")), "popup " + promotions + " stays");
             }
 
