@@ -56,8 +56,9 @@ namespace Branevia.Pepe.Business.UI.Leaderboards.Promotions
         {
             base.OnHide();
 
-            // Resets the out-animation trigger so the next show starts from the idle state.
+            // Resets the confirm button's triggers so the next show starts from the idle state and can set them again.
             TriggerOutConfirmAnimation.Value = false;
+            TriggerInConfirmAnimation.Value = false;
 
             // The last popup in a promotion chain routes to the leaderboards once the tutorial is
             // done; earlier ones let the queue show the next popup instead.
