@@ -186,12 +186,18 @@ namespace Pepe.Tests
             Registered("rookie", 100);
             Account novice = Registered("novice", 50);
             Registered("champion", 500);
-            // The player comes home with its trophies, here from the leaderboards that the top bar's trophies' button opens.
+            // The player comes home with its trophies, here from the leaderboards that the top bar's trophies' button opens,
+            // closed before their league's rewards are in: the closed screen leaves that late answer alone (no exception).
+            var exceptions = new List<string>();
+            Application.LogCallback logged = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            Application.logMessageReceived += logged;
             Object.FindObjectOfType<TopCurrenciesViewModel>().OnTrophyButtonPressed();
             BackHomeWithTrophies(150);
             Time.timeScale = 60 * 60;
             _game.RunUntil(() => false, 0.1f);
             Time.timeScale = 1;
+            Application.logMessageReceived -= logged;
+            Assert.Empty(exceptions);
 
             // At home, the top bar's trophies, the payout timer shown within the payout's last hour, and the trophies'
             // button, which opens the leaderboards.

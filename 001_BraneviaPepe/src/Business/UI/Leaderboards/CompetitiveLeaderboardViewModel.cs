@@ -243,6 +243,7 @@ namespace Branevia.Pepe.Business.UI.Leaderboards
                 _leaderboardPalleteLoader = null;
             }
 
+            _isCompetitive = false;
             _selectedLeagueId = null;
             _isPlayerLeagueSelected = false;
             _isTopLeagueSelected = false;
