@@ -3,8 +3,10 @@ using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.PlayerProfile;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
 using Branevia.Pepe.Business.UI.Notifications;
+using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors;
 using Branevia.UI.Base;
+using Frictionless;
 using GameServer;
 using Pepe.Client.Services.Service.Title;
 using UnityEngine.EventSystems;
@@ -68,6 +70,7 @@ namespace Pepe.Tests
             var profile = View<PlayerProfileViewModel>();
             Assert.True(_game.RunUntil(() => profile.ActivatorElements.Value == 1), "profile not loaded");
             Assert.True(profile.CanEditTitle.Value);
+            Assert.Equal("No title", ServiceFactory.Instance.Resolve<LocalizationService>().Localize(profile.Title.Value));
 
             // A change that the server answers with a plain HTTP 500: the ERROR popup, an unexpected client error, no title.
             _game.Server.Handle<ChangeActivePlayerTitle>(call => throw new ServiceError(500, "failed on purpose"));
