@@ -11,7 +11,7 @@ namespace Start
         /// <summary>The alliance's chat, beside the joined alliance's activities (where the home screen's chat button leads a member);
         /// the create screen's lists of flags and palettes; the recommended alliances' cards, each with its join; the search's
         /// rows and, beside them, the details of the row selected with its join; the joined alliance's activities' cards; the
-        /// error popup's close button, which closes the popups' layer, and its texts' keys.</summary>
+        /// error popup's close button, which closes the popups' layer, and its texts' keys; the created/joined popup's line's keys.</summary>
         private static void AllianceUi(SceneContent scene, GameObject ui)
         {
             GameObject create = ViewOf<AllianceCreateViewModel>(ui), search = ViewOf<AllianceSearchViewModel>(ui);
@@ -45,6 +45,9 @@ namespace Start
                 scene.Set(error, field + "HeaderLocKey", key + "_title");
                 scene.Set(error, field + "MsgLocKey", key + "_message");
             }
+            var createdJoined = ui.GetComponentInChildren<AllianceCreatedJoinedPopupViewModel>(true);
+            scene.Set(createdJoined, "_allianceCreatedLocKey", "alliance_created");
+            scene.Set(createdJoined, "_allianceJoinedLocKey", "alliance_joined");
 
             scene.View(ui, "AllianceChat", new[] { "ALLIANCE_JOINED_ACTIVITIES" }, typeof(AllianceChatViewModel));
         }

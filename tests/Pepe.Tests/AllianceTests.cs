@@ -98,8 +98,10 @@ namespace Pepe.Tests
             Assert.Equal(500, Models.Quantity(_game.Player, "coins"));
             Assert.Equal(TERoleInAlliance.TIRIA_LEADER, Alliance.Players.Single().Role);
             Assert.Equal(("flag_source_star", "flag_palette_red"), (Alliance.FlagSourceId, Alliance.FlagPaletteId));
-            // The popup's continue leads to the alliance's activities, whose close leads home.
-            Object.FindObjectOfType<AllianceCreatedJoinedPopupViewModel>().Continue();
+            // The popup's line under the alliance's name; its continue leads to the alliance's activities, whose close leads home.
+            var popup = Object.FindObjectOfType<AllianceCreatedJoinedPopupViewModel>();
+            Assert.Equal(("Pranksters", "Alliance created!"), (popup.AllianceName.Value, texts.Localize(popup.AllianceCreatedJoinedLocKey.Value)));
+            popup.Continue();
             Home<JoinedAllianceActivitiesViewModel>("ALLIANCE_JOINED_ACTIVITIES");
         }
 

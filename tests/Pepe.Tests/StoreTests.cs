@@ -43,6 +43,7 @@ namespace Pepe.Tests
         {
             TopCurrenciesViewModel topBar = Visible<TopCurrenciesViewModel>().Single();
             StoreCardViewModel card = Card(topBar.GoToGoldStore, "Gold");
+            Assert.Equal("Bag of coins", card.Title.Value);
             int gems = _inventory.Currency.Gem, coins = _inventory.Currency.Gold;
             Assert.Equal(new[] { gems, coins }, new[] { topBar.Gem.Value, topBar.Gold.Value });
             card.OnPurchaseClicked();
@@ -90,6 +91,7 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => Visible<StoreTabViewModel>().Single(t => t.SelectedStoreToggle.Value).TabName.Value == "Gems"), "the gems' tab not selected");
             StoreCardViewModel card = null;
             Assert.True(_game.RunUntil(() => (card = Visible<StoreCardViewModel>().SingleOrDefault(c => c.IsTransaction.Value)) != null), "no gems' card");
+            Assert.Equal("Pile of gems", card.Title.Value);
             int gems = _inventory.Currency.Gem;
             card.OnPurchaseClicked();
             Assert.True(_game.RunUntil(() => card.BuyButtonInteractive.Value), "the purchase never ended");
