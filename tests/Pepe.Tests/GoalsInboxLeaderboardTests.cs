@@ -5,6 +5,7 @@ using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.EventLeaderboard;
+using Branevia.Pepe.Business.UI.GameModes;
 using Branevia.Pepe.Business.UI.Goals;
 using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.Inbox;
@@ -111,8 +112,12 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => answered), "no answer to the second claim");
             Assert.Equal(EGoalQuestState.Claimed, stale.State);
             Assert.Equal(coins + 100, Quantity("coins"));
-            // Back home by the goals' close.
-            goals.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            // The win battles' card's Go leads to the game modes, which tell the open competitive play; home by their close.
+            cards.Single(c => c.Name.Value == "Win battles").Go();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("GAME_MODES")), "no GAME_MODES");
+            var modes = View<GameModesViewModel>();
+            Assert.Equal((false, "Battle other players, win trophies and climb the leagues."), (modes.CompetitivePlayLocked.Value, modes.CompetitivePlayDesc.Value));
+            modes.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
             Assert.Contains("HOME", UIManager.Instance.CurrentStates);
         }
 

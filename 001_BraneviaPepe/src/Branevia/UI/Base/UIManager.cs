@@ -104,10 +104,16 @@ namespace Branevia.UI.Base
             RegisterNewViews();
         }
 
-        protected virtual void Start()
+        protected virtual void Update()
         {
             // Every object of the scene is awake before any starts, the views too (their view models listen from
-            // Awake while hidden): from here on, a view that no current state shows is hidden.
+            // Awake while hidden), and each starts with the scene: once they have, before the first frame's updates
+            // run on, a view that no current state shows is hidden.
+            if (_viewsAwake)
+            {
+                return;
+            }
+
             _viewsAwake = true;
             foreach (ViewConfiguration view in _views)
             {
@@ -298,7 +304,7 @@ namespace Branevia.UI.Base
 
         /// <summary>
         /// Takes in the states and views found below this object that are not known yet; a new
-        /// view stays hidden until a state shows it (the scene's own views once they are awake, at Start).
+        /// view stays hidden until a state shows it (the scene's own views once they have started, at the first Update).
         /// </summary>
         private void RegisterNewViews()
         {
