@@ -21,7 +21,7 @@ namespace Start
         /// <summary>
         /// The top bar over the screens that its configuration names: the currencies (their amounts, the campaign
         /// energy's countdown, the payout timer, the stores' and the energy's buttons) and, at home beside the trophies,
-        /// the leaderboards' event button.
+        /// the leaderboards' event button; the event points that fly to it.
         /// </summary>
         private static void TopBarUi(SceneContent scene, GameObject ui)
         {
@@ -30,6 +30,11 @@ namespace Start
             scene.Set(currencies, "_topBarItemsConfiguration", TopBarItems.ToList());
             scene.Set(currencies, "_defaultConfiguration", TopBarEntry("", ECurrencyType.Gold, ECurrencyType.Gem));
             scene.View(ui, "TopLeaderboardEvents", new[] { "HOME" }, typeof(TopLeaderboardEventsViewModel));
+            // The event points' feedback ("+N" of a win during an event, RewardDropFeedback): it listens from its Start to
+            // its OnDisable, so it is no view that a state hides but stays active over all of them (END_MATCH_*, HOME).
+            GameObject points = scene.Child(ui, "EventPointsFeedback", typeof(RectTransform), typeof(EventPointsFeedbackViewModel));
+            scene.Serialized(points.GetComponent<EventPointsFeedbackViewModel>(), 0);
+            ListOf(scene, points, "EventPoints", typeof(EventPointViewModel));
         }
 
         private static TopBarItemsConfig TopBarEntry(string states, params ECurrencyType[] items)

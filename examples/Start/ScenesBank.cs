@@ -14,6 +14,7 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.Shop;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Bank;
+using Branevia.Pepe.Business.UI.CharacterTazo;
 using Branevia.Pepe.Business.UI.Gacha.Rewards;
 using Branevia.Pepe.Common.Util;
 using UnityEngine;
@@ -41,7 +42,7 @@ namespace Start
 
         /// <summary>
         /// The bank's screens in scene_ui: the defender slots that SET_DEFENDERS fills from its list of characters, the
-        /// bank cards of the bank manager and of the crate popup, their animators' states that the code waits for.
+        /// bank cards of the bank manager and of the crate popup, their animators' states that the code waits for, BANK_INFO's defenders.
         /// </summary>
         private static void BankUi(SceneContent scene, GameObject ui)
         {
@@ -98,6 +99,8 @@ namespace Start
             CharacterList(scene, defenders.gameObject);
             // SET_DEFENDERS' close button, which leaves the crate undefended.
             CloseButton(scene, defenders.gameObject);
+            // BANK_INFO's defenders (over the city), each a character that a tap selects in the city.
+            ListOf(scene, ui.transform.Find("BankViewModel").gameObject, "DefenderList", typeof(TappableCharacterTazoViewModel));
         }
 
         /// <summary>A screen's close button (ButtonBackCloseViewModel), back to the home world it came from.</summary>

@@ -8,6 +8,7 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Spaw
 using Branevia.Pepe.Business.Loading;
 using Branevia.Pepe.Business.UI.Bank;
 using Branevia.Pepe.Business.UI.BattleLog;
+using Branevia.Pepe.Business.UI.CharacterTazo;
 using Branevia.Pepe.Business.UI.Gacha.Rewards;
 using Branevia.Pepe.Business.UI.GameModes;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
@@ -17,6 +18,7 @@ using Branevia.Pepe.Business.UI.Prank;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util.Animation;
 using Branevia.Pepe.Core.Audio;
+using Fenteria.Pepe.Common.MVVM;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -70,6 +72,11 @@ namespace Start
             // The battle log's entries, each a row of the log's height.
             ListOf(scene, ViewOf<BattleLogViewModel>(ui), "DefenseLogList", typeof(BattleLogItemViewModel));
             ViewOf<BattleLogViewModel>(ui).GetComponentInChildren<BattleLogItemViewModel>(true).gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
+            // Each log row's characters, the attackers' and the defenders' (snapshots), and each stage card's defenders.
+            GameObject logRow = ViewOf<BattleLogViewModel>(ui).GetComponentInChildren<BattleLogItemViewModel>(true).gameObject;
+            ListOf(scene, logRow, "AttackerCharacterList", typeof(BattleLogItemTazoViewModel));
+            ListOf(scene, logRow, "DefenderCharacterList", typeof(BattleLogItemTazoViewModel));
+            ListOf(scene, ViewOf<CampaignActViewModel>(ui).GetComponentInChildren<CampaignStageViewModel>(true).gameObject, "Defenders", typeof(CharacterTazoViewModel));
             // The act's view listens for the act that an act button selects as it shows: it is shown before them.
             ViewOf<CampaignActViewModel>(ui).transform.SetSiblingIndex(ViewOf<CampaignCollectionViewModel>(ui).transform.GetSiblingIndex());
 
@@ -98,12 +105,19 @@ namespace Start
             return ui.GetComponentInChildren<T>(true).gameObject;
         }
 
-        /// <summary>The list of the player's characters that a team's screen picks from (the attackers', the defenders').</summary>
+        /// <summary>
+        /// The list of the player's characters that a team's screen picks from (the attackers', the defenders'), and
+        /// beside it the dropdown of its order (FilterViewModel): its options, and the order that BankFacade keeps, which a
+        /// choice sets (DropDownOptionBinding of the view model's Get/SetCurrentSortingOption) and the list follows.
+        /// </summary>
         private static void CharacterList(SceneContent scene, GameObject screen)
         {
             GameObject characters = scene.Child(screen, "Characters", typeof(RectTransform));
             scene.Serialized(characters.AddComponent<SetDefenderCharactersViewModel>(), 0);
             ListOf(scene, characters, "CharactersList", typeof(SetCharacterItemViewModel));
+            GameObject filter = scene.Child(screen, "Filter", typeof(RectTransform), typeof(FilterViewModel), typeof(UnityEngine.UI.Dropdown), typeof(DropDownContentBinding), typeof(DropDownOptionBinding));
+            scene.Set(filter.GetComponent<DropDownContentBinding>(), "_bindingPropertyName", "SortingOptions");
+            scene.Set(filter.GetComponent<DropDownOptionBinding>(), "_bindingPropertyName", "CurrentSortingOption");
         }
 
         /// <summary>The list that the view model's property fills; its item holds the item's view model.</summary>

@@ -23,20 +23,24 @@ using GameServer;
 using Pepe.Client.Services.Transport.Data.Player.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.Bank;
 using Pepe.Client.Services.Transport.Data.Shared.Item.Crate;
+using UnityEngine.EventSystems;
 using Xunit;
 using BankCardViewModel = Branevia.Pepe.Business.UI.Gacha.Rewards.CratePopupItemViewModel;
 using CratePopupViewModel = Branevia.Pepe.Business.UI.Bank.CratePopupViewModel;
 
 namespace Pepe.Tests
 {
-    /// <summary>The bank and its crates (delivery, assign with defenders, instant open), the home screen's bank slot, the solo star crate.</summary>
+    /// <summary>
+    /// The bank and its crates (delivery, assign with defenders picked from the player's brawler and guard, instant open),
+    /// the home screen's bank slot, the solo star crate.
+    /// </summary>
     [Collection("Engine")]
-    public class BankTests : IClassFixture<GameFixture>
+    public class BankTests : IClassFixture<GuardAtHomeFixture>
     {
         private readonly GameFixture _game;
 
         /// <summary>Each test starts at home, where the one before left it by the screens' own controls.</summary>
-        public BankTests(GameFixture game)
+        public BankTests(GuardAtHomeFixture game)
         {
             _game = game;
         }
@@ -59,6 +63,17 @@ namespace Pepe.Tests
             var screen = View<SetDefendersBankViewModel>();
             Assert.Equal(crate.GameItem.TierLocKey, screen.CrateTier.Value);
             CharacterDataInfo defender = ServiceFactory.Instance.Resolve<CharacterFacade>().GetCharacterByGameItemId("hero_brawler");
+            // The list's order, which the dropdown beside it sets: by level (then rank, rarity, name from Z) the guard first,
+            // by rarity (then name) the brawler.
+            var sort = screen.GetComponentInChildren<UnityEngine.UI.Dropdown>();
+            Assert.Equal(new[] { "Power", "Rank", "Level", "Tune-up", "Rarity" }, sort.options.Select(o => o.text));
+            foreach ((BankFacade.ESortingOptions order, string[] names) in new[] { (BankFacade.ESortingOptions.LevelUp, new[] { "Guard", "Brawler" }), (BankFacade.ESortingOptions.Rarity, new[] { "Brawler", "Guard" }) })
+            {
+                sort.value = (int)order;
+                ExecuteEvents.Execute(sort.gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.selectHandler);
+                Assert.True(_game.RunUntil(() => Visible<SetCharacterItemViewModel>().Select(c => c.GameItemName.Value).SequenceEqual(names)), order + " order");
+            }
+
             int picked = _game.Messages.OfType<NewDefenderMessage>().Count();
             SetCharacterItemViewModel brawler = null;
             Assert.True(_game.RunUntil(() => (brawler = Visible<SetCharacterItemViewModel>().FirstOrDefault(c => c.GameItem.Value == defender.GameItem)) != null), "no brawler");
@@ -71,6 +86,9 @@ namespace Pepe.Tests
 
             BraneviaNotificationConfig earlier = CrateOpenNotification();
             screen.BtnDefend();
+            // One defender where two characters could defend: the confirmation popup asks first.
+            Assert.True(_game.RunUntil(() => UIManagerUtils.IsAtUIState("CONFIRMATION_POPUP")), "no CONFIRMATION_POPUP");
+            View<Branevia.Pepe.Business.UI.Notifications.ConfirmationPopupViewModel>().ConfirmAction();
             Assert.True(_game.RunUntil(() => _game.Messages.OfType<AssignCrateMessage>().Any(m => m.Assigned && m.CratePlayerItem == crate.PlayerItemCrate)), "no AssignCrateMessage");
             Assert.Equal(ECrateState.Assigned, crate.PlayerItemCrate.State);
             // The device keeps the crate's reminder for its hour.

@@ -6,6 +6,7 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.MarvinInvasion;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Bank;
+using Branevia.Pepe.Business.UI.CharacterTazo;
 using Branevia.Pepe.Business.UI.EndMatch;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Business.UI.GameModes.Campaign.Stage;
@@ -49,7 +50,7 @@ namespace Pepe.Tests
         {
             Account player = _game.Player;
             int stars = Progress("stage_city_1").Stars;
-            int energy = Models.Quantity(player, "campaign_energy"), coins = Models.Quantity(player, "coins");
+            int energy = Models.Quantity(player, "campaign_energy"), coins = Models.Quantity(player, "coins"), points = player.EventPoints.Values.Sum();
             // The solo star crate's round a star short of its first tier (5 stars, data/solo-crate.json).
             GameServer.Bank.SoloCrateStatus(_game.Server.State, player).CurrentStars = 4;
             ShowStage("Stage 1").SelectStage();
@@ -82,6 +83,10 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("END_MATCH_CAMPAIGN")), "no END_MATCH_CAMPAIGN");
             EndMatchViewModel endMatch = Visible<EndMatchViewModel>().Single();
             Assert.Equal(result.WonBattle, endMatch.IsVictory.Value);
+            // The points that a win scores in the weekly event, before its claim period, fly to the top bar: "+N" shows.
+            string[] scored = player.EventPoints.Values.Sum() > points ? new[] { (player.EventPoints.Values.Sum() - points).ToString() } : new string[0];
+            var eventPoints = UIManager.Instance.GetComponentInChildren<EventPointsFeedbackViewModel>();
+            Assert.True(_game.RunUntil(() => eventPoints.GetComponentsInChildren<EventPointViewModel>().Where(p => p.ShowCard.Value).Select(p => p.PointAmount.Value).SequenceEqual(scored)), "no event points");
             Assert.Equal(result.Stars >= 1, endMatch.Star1.Value);
             Visible<EndMatchRightButtonViewModel>().Single().Click();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CAMPAIGN"), 30), "not back at the campaign");
@@ -117,6 +122,8 @@ namespace Pepe.Tests
             Assert.Equal(energy - 1, Models.Quantity(player, "campaign_energy"));
             Assert.Equal(energy - 1, Resolve<InventoryFacade>().Token.CampaignEnergy);
 
+            // Stage 2's card shows its defenders, each a character tile of its list.
+            Assert.Equal(new[] { ("Guard", 2), ("Sneak", 2) }, Stage("Stage 2").GetComponentsInChildren<CharacterTazoViewModel>().Select(d => (d.GameItemName.Value, d.Level.Value)));
             // Stage 2 costs more energy than is left: the energy shop, and no stage started.
             Stage("Stage 2").SelectStage();
             _game.RunUntil(() => false, 0.5f);

@@ -6,6 +6,7 @@ using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.CharacterEvolution;
 using Branevia.Pepe.Business.UI.CharactersCollection;
+using Branevia.Pepe.Business.UI.CharacterTazo;
 using Branevia.Pepe.Business.UI.CharacterStats;
 using Branevia.Pepe.Business.UI.CharacterStats.Messages;
 using Branevia.Pepe.Business.UI.Gacha;
@@ -214,6 +215,8 @@ namespace Pepe.Tests
             card.OnClickGo();
             Assert.Equal(new[] { UIStateConstants.CITY_BUILDER, "BANK_INFO" }, UIManager.Instance.CurrentStates);
             Assert.Equal("bank_city", ServiceFactory.Instance.Resolve<CityFacade>().GetSelectedItem().GameItem.Id);
+            // The bank's info shows its defender, the brawler.
+            Assert.True(_game.RunUntil(() => UIManager.Instance.transform.Find("BankViewModel").GetComponentsInChildren<TappableCharacterTazoViewModel>().SingleOrDefault()?.GameItemName.Value == "Brawler"), "no defender");
             UIManager.Instance.GetComponentsInChildren<DisableLayerComponent>().Single(c => c.transform.parent.name == "BankViewModel").OnPointerClick(new PointerEventData(EventSystem.current));
             Assert.Equal(new[] { UIStateConstants.CITY_BUILDER }, UIManager.Instance.CurrentStates);
             var homeButton = UIManager.Instance.GetComponentInChildren<HomeWorldButtonsViewModel>();

@@ -13,8 +13,10 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.Maestro;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.InputHandler;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
 using Branevia.Pepe.Business.UI.NewPrank;
+using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.FileManagement;
+using Branevia.Pepe.Core.PepePlatform.Facade.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
 using Branevia.UI.Base;
 using Branevia.Util;
@@ -81,6 +83,12 @@ namespace Pepe.Tests
             RecipeChecker.Reset();
             typeof(PepeStaticContentManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(PrankDataProviderFactory).GetField("_dataProvider", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // The event points' feedback, over the event leaderboard facade of its game, and the dispatcher that it listens to.
+            foreach (Type single in new[] { typeof(RewardDropFeedback), typeof(EventLeaderboardDeltaDispatcher) })
+            {
+                single.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+
             foreach (string chat in new[] { "_cachedChatService", "_cachedChatStorageService" })
             {
                 typeof(ChatFacade).GetField(chat, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

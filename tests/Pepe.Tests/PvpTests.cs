@@ -133,14 +133,15 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void TheBattleLogsDefenseRewardIsClaimedOnceEvenWithASecondTapInARow()
+        public void TheBattleLogsRowShowsItsCharactersAndItsDefenseRewardIsClaimedOnceEvenWithASecondTapInARow()
         {
             Account player = _game.Player;
             var log = new TPlayerCompetitivePlayDefenseLogEntry
             {
                 Id = "dl_test", AttackerPlayerId = Other.Owner, AttackerName = Other.Name, AttackerLevel = 1, BankId = Bank(player).Id, NumberOfStars = 2,
                 DefenderReward = new List<TItemDrop> { new TItemDrop { ItemId = "gems", Amount = 5 } },
-                AttackerCharacters = new List<TPlayerCharacterSnapshot>(), DefenderCharacters = new List<TPlayerCharacterSnapshot>()
+                AttackerCharacters = new List<TPlayerCharacterSnapshot> { new TPlayerCharacterSnapshot { CharacterItemId = "hero_sneak", Level = 3, Quality = 2, Evolution = 1 } },
+                DefenderCharacters = new List<TPlayerCharacterSnapshot> { new TPlayerCharacterSnapshot { CharacterItemId = "hero_brawler", Level = 1, Quality = 1, Evolution = 1 } }
             };
             player.DefenseLogs.Add(log);
             int gems = Models.Quantity(player, "gems"), claims = _game.Messages.OfType<BattleLogClaimedMessage>().Count();
@@ -153,6 +154,10 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => (item = UIManager.Instance.GetComponentsInChildren<BattleLogItemViewModel>(false).FirstOrDefault()) != null), "no log entry");
             Assert.Equal(Other.Name, item.AttackerName.Value);
             Assert.Equal(5, item.RewardAmount.Value);
+            // The row's characters, each a tile of its list: the attacker's sneak and the defending brawler.
+            BattleLogItemTazoViewModel Tile(string list) => item.transform.Find(list).GetComponentsInChildren<BattleLogItemTazoViewModel>().Single();
+            Assert.Equal(("hero_sneak", 3, 2), (Tile("AttackerCharacterList").Character.Value.Id, Tile("AttackerCharacterList").Level.Value, Tile("AttackerCharacterList").QualityIndex.Value));
+            Assert.Equal(("hero_brawler", 1), (Tile("DefenderCharacterList").Character.Value.Id, Tile("DefenderCharacterList").Level.Value));
 
             item.ClaimDefenderReward();
             item.ClaimDefenderReward();
