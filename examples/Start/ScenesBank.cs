@@ -99,8 +99,11 @@ namespace Start
             CharacterList(scene, defenders.gameObject);
             // SET_DEFENDERS' close button, which leaves the crate undefended.
             CloseButton(scene, defenders.gameObject);
-            // BANK_INFO's defenders (over the city), each a character that a tap selects in the city.
-            ListOf(scene, ui.transform.Find("BankViewModel").gameObject, "DefenderList", typeof(TappableCharacterTazoViewModel));
+            // BANK_INFO's defenders (over the city), each a character that a tap selects in the city. The list empties as
+            // the popup hides (CollectionBinding), so each show sets the defenders again, the same ones too.
+            GameObject bankInfo = ui.transform.Find("BankViewModel").gameObject;
+            ListOf(scene, bankInfo, "DefenderList", typeof(TappableCharacterTazoViewModel));
+            scene.Set(bankInfo.GetComponent<BankViewModel>(), "_ignoreSameDefendersCheck", true);
         }
 
         /// <summary>A screen's close button (ButtonBackCloseViewModel), back to the home world it came from.</summary>

@@ -215,10 +215,18 @@ namespace Pepe.Tests
             card.OnClickGo();
             Assert.Equal(new[] { UIStateConstants.CITY_BUILDER, "BANK_INFO" }, UIManager.Instance.CurrentStates);
             Assert.Equal("bank_city", ServiceFactory.Instance.Resolve<CityFacade>().GetSelectedItem().GameItem.Id);
-            // The bank's info shows its defender, the brawler.
-            Assert.True(_game.RunUntil(() => UIManager.Instance.transform.Find("BankViewModel").GetComponentsInChildren<TappableCharacterTazoViewModel>().SingleOrDefault()?.GameItemName.Value == "Brawler"), "no defender");
-            UIManager.Instance.GetComponentsInChildren<DisableLayerComponent>().Single(c => c.transform.parent.name == "BankViewModel").OnPointerClick(new PointerEventData(EventSystem.current));
-            Assert.Equal(new[] { UIStateConstants.CITY_BUILDER }, UIManager.Instance.CurrentStates);
+            // The bank's info shows its defender, the brawler, and again when the bank's marker in the city opens it again.
+            for (int shown = 0; shown < 2; shown++)
+            {
+                Assert.True(_game.RunUntil(() => UIManager.Instance.transform.Find("BankViewModel").GetComponentsInChildren<TappableCharacterTazoViewModel>().SingleOrDefault()?.GameItemName.Value == "Brawler"), "no defender");
+                UIManager.Instance.GetComponentsInChildren<DisableLayerComponent>().Single(c => c.transform.parent.name == "BankViewModel").OnPointerClick(new PointerEventData(EventSystem.current));
+                Assert.Equal(new[] { UIStateConstants.CITY_BUILDER }, UIManager.Instance.CurrentStates);
+                if (shown > 0) break;
+                // The marker also taps the bank, whose info the city opens at the frame's end.
+                UnityEngine.Object.FindObjectOfType<Branevia.Pepe.Business.UI.CityBuilding.CityEventStatusItemBuilding>().OnClick();
+                _game.RunUntil(() => false, 0.1f);
+            }
+
             var homeButton = UIManager.Instance.GetComponentInChildren<HomeWorldButtonsViewModel>();
             Assert.True(_game.RunUntil(() => homeButton.CityBuilderReady.Value && !homeButton.DisableHomeCityButton.Value), "the home button disabled");
             // Tapped a moment after the city shows, as a player does (its cameras are handed over the frame after).
