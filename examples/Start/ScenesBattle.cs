@@ -1,11 +1,14 @@
 using System;
 using System.Linq;
+using Branevia.Animation;
+using Branevia.Pepe.Battle.Model;
 using Branevia.Pepe.Business.Gameplay.NewPrank.Maestro;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Components;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Helpers;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Spawners;
 using Branevia.Pepe.Business.Loading;
+using Branevia.Pepe.Business.Manager.Audio;
 using Branevia.Pepe.Business.UI.Bank;
 using Branevia.Pepe.Business.UI.BattleLog;
 using Branevia.Pepe.Business.UI.Gacha.Rewards;
@@ -13,6 +16,7 @@ using Branevia.Pepe.Business.UI.GameModes;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Business.UI.GameModes.Campaign.Stage;
 using Branevia.Pepe.Business.UI.NewPrank;
+using Branevia.Pepe.Business.UI.NewPrank.TextFeedback;
 using Branevia.Pepe.Business.UI.Prank;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util.Animation;
@@ -86,11 +90,65 @@ namespace Start
             ListOf(scene, scene.View(ui, "PrankActions", new[] { "PRANK" }, typeof(PrankActionsViewModel)), "PrankSkills", typeof(PrankActionsItemViewModel));
             GameObject characterButtons = scene.View(ui, "PrankCharacterButtons", new[] { "PRANK" }, typeof(PrankCharacterButtonViewModel));
             scene.Set(characterButtons.GetComponent<PrankCharacterButtonViewModel>(), "_prankCharacterButtonItemPrefab", Prefab<PrankCharacterButtonItemViewModel>(scene, characterButtons));
+            PrankFeedbackViews(scene, ui);
 
             GameObject loading = scene.View(ui, "Loading", new[] { "LOADING_01" }, typeof(Animator), typeof(LoadingMessageDispatcher));
             var clip = new AnimationClip { name = "loading", length = 0.25f, wrapMode = WrapMode.Loop };
             clip.AddEvent(new AnimationEvent { functionName = "OnLoadingAnimationEnded", time = clip.length });
             loading.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { clip } };
+        }
+
+        /// <summary>
+        /// PRANK's views of the messages that the battle's view raises (PepeUIView): each fighter's status bar, a copy
+        /// of its prefab (health and its pips, action timer, buffs, the pings of its animator); the damage and status
+        /// effect texts, each fighter's a copy of its prefab, each text one of its style's, which its clip's end
+        /// (state End) takes away; the portraits of the turn's attacker and defender; and the speed and auto battle
+        /// buttons, whose auto battle click the battle's input waits for.
+        /// </summary>
+        private static void PrankFeedbackViews(SceneContent scene, GameObject ui)
+        {
+            var bars = scene.View(ui, "PrankStatusBars", new[] { "PRANK" }, typeof(PrankStatusBarViewModel)).GetComponent<PrankStatusBarViewModel>();
+            var bar = Prefab<CharacterStatusBarViewModel>(scene, bars.gameObject);
+            Pips(scene, bar.gameObject, "_healthPip");
+            // The buff stack's template stays hidden: its copies show the buffs.
+            bar.GetComponentInChildren<CharacterBuffStackItem>(true).gameObject.SetActive(false);
+            foreach (string state in new[] { "idle", "action_timer_ping", "status_effect_ping" }) scene.AnimatorState(bar.gameObject, state);
+            scene.Set(bars, "_statusBarPrefab", bar);
+
+            var texts = scene.View(ui, "PrankTextFeedback", new[] { "PRANK" }, typeof(PrankTextFeedbackViewModel)).GetComponent<PrankTextFeedbackViewModel>();
+            scene.Set(texts, "_feedbackPrefab", Prefab<CharacterTextFeedbackViewModel>(scene, texts.gameObject));
+            foreach (string style in new[] { "_damageFeedbackPrefab", "_healFeedbackPrefab", "_singleLineNeutralFeedbackPrefab", "_doubleLineNeutralFeedbackPrefab" })
+            {
+                var text = Prefab<PrankTextFeedback>(scene, texts.gameObject, style);
+                scene.AnimatorState(text.gameObject, "show");
+                scene.AnimatorState(text.gameObject, "End");
+                RuntimeAnimatorController controller = text.GetComponent<Animator>().runtimeAnimatorController;
+                controller.exitTransitions["show"] = "End";
+                controller.stateBehaviours["End"] = new StateMachineBehaviour[] { ScriptableObject.CreateInstance<StateMachineEventDispatcher>() };
+                scene.Set(texts, style, text);
+            }
+
+            var archetypes = ScriptableObject.CreateInstance<ArchetypeIconSetup>();
+            scene.Set(archetypes, "_archetypeIconMap", new[] { ECharacterArchetype.Attacker, ECharacterArchetype.Defender, ECharacterArchetype.Support }
+                .Select(a => new ArchetypeIconSetup.TagIconPair { Archetype = a, Icon = "icon_archetype_" + a.ToString().ToLowerInvariant() }).ToList());
+            foreach (Type avatar in new[] { typeof(PrankAttackerAvatarViewModel), typeof(PrankDefenderAvatarViewModel) })
+            {
+                GameObject portrait = scene.View(ui, avatar.Name, new[] { "PRANK" }, avatar);
+                Pips(scene, portrait, "_hpPip");
+                scene.Set(portrait.GetComponent(avatar), "_archetypeIconSetup", archetypes);
+            }
+
+            var speed = scene.View(ui, "PrankFastForward", new[] { "PRANK" }, typeof(PrankFastForwardViewModel)).GetComponent<PrankFastForwardViewModel>();
+            // x1 and x2, each with the mixer's snapshot of its name (no mixer here).
+            scene.Set(speed, "_fastForwardTimeScales", new[] { 1f, 2f });
+            scene.Set(speed.GetComponentInChildren<PrankFastForwardSoundController>(true), "_prankFastForwardsAudioData",
+                new[] { new PrankFastForwardAudioData { SnapshotName = "Snapshot" }, new PrankFastForwardAudioData { SnapshotName = "FastForward" } });
+        }
+
+        /// <summary>A health bar's pip, whose copies the view adds beside it: in a row of its own.</summary>
+        private static void Pips(SceneContent scene, GameObject view, string pip)
+        {
+            view.transform.Find(pip).SetParent(scene.Child(view, "HealthPips", typeof(RectTransform)).transform, false);
         }
 
         private static GameObject ViewOf<T>(GameObject ui) where T : Component
@@ -116,11 +174,11 @@ namespace Start
         }
 
         /// <summary>A prefab of a UI item that the view model makes copies of: kept below the view, out of the scene's play.</summary>
-        private static T Prefab<T>(SceneContent scene, GameObject view) where T : Component
+        private static T Prefab<T>(SceneContent scene, GameObject view, string name = null) where T : Component
         {
-            GameObject prefabs = scene.Child(view, "Prefabs");
+            GameObject prefabs = view.transform.Find("Prefabs")?.gameObject ?? scene.Child(view, "Prefabs");
             prefabs.SetActive(false);
-            var prefab = scene.Child(prefabs, typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
+            var prefab = scene.Child(prefabs, name ?? typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
             scene.Serialized(prefab, 0);
             return prefab;
         }

@@ -143,10 +143,12 @@ namespace Pepe.Tests
 
         /// <summary>
         /// Plays the battle that the set-attackers screen's battle button starts, as the player would: each of the
-        /// player's turns a defender's button and an available skill's, to the battle's end, with no skill of the
-        /// battle unregistered. Returns the battle's end.
+        /// player's turns (<paramref name="turn"/> told first, with the battle's model) a defender's button and an
+        /// available skill's, to the battle's end, or, <paramref name="autoBattle"/>, from the first turn on by the speed
+        /// button (x2) and the auto battle button, after which no turn waits for the player; with no skill of the battle
+        /// unregistered. Returns the battle's end.
         /// </summary>
-        public EndMatchMessage PlayBattle()
+        public EndMatchMessage PlayBattle(bool autoBattle = false, Action<PrankModel> turn = null)
         {
             int battleStart = Messages.Count;
             var unregistered = new List<string>();
@@ -160,7 +162,21 @@ namespace Pepe.Tests
             {
                 Assert.True(RunUntil(() => end() != null || turns() > answered && Visible<PrankActionsItemViewModel>().Any(s => s.IsAvailable.Value), 30), "no turn");
                 if (end() != null) break;
-                PrankCharacter defender = Messages.OfType<PrankMaestroInitializationFinishedMessage>().Last().PrankModel.Team2.First(c => !c.IsKnockedOut);
+                PrankModel battle = Messages.OfType<PrankMaestroInitializationFinishedMessage>().Last().PrankModel;
+                turn?.Invoke(battle);
+                if (autoBattle)
+                {
+                    PrankFastForwardViewModel speed = Visible<PrankFastForwardViewModel>().Single();
+                    speed.OnFastForwardClick();
+                    Assert.Equal((1, 2f), (speed.FastForwardIndex.Value, Time.timeScale));
+                    speed.OnAutoBattleClick();
+                    Assert.True(speed.AutoBattle.Value);
+                    Assert.True(RunUntil(() => end() != null, 60), "the auto battle does not end");
+                    Assert.Equal(1, turns());
+                    break;
+                }
+
+                PrankCharacter defender = battle.Team2.First(c => !c.IsKnockedOut);
                 Visible<PrankCharacterButtonItemViewModel>().Single(b => (string)characterId.GetValue(b) == defender.UniqueId).SelectCharacter();
                 Visible<PrankActionsItemViewModel>().Last(s => s.IsAvailable.Value).OnClick();
             }

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using Branevia.Pepe.Battle.Model;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Bank;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Battle;
 using Branevia.Pepe.Business.Gameplay.Inventory;
@@ -10,6 +12,7 @@ using Branevia.Pepe.Business.UI.BattleLog;
 using Branevia.Pepe.Business.UI.EndMatch;
 using Branevia.Pepe.Business.UI.Gacha.Rewards;
 using Branevia.Pepe.Business.UI.InfoPopup;
+using Branevia.Pepe.Business.UI.NewPrank;
 using Branevia.Pepe.Business.UI.Notifications;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
@@ -95,7 +98,21 @@ namespace Pepe.Tests
             int trophies = Models.Quantity(player, "trophies"), coins = Models.Quantity(player, "coins"), energy = Models.Quantity(player, "battle_energy");
             int logs = other.DefenseLogs.Count, start = _game.Messages.Count, soloStars = GameServer.Bank.SoloCrateStatus(_game.Server.State, player).CurrentStars;
 
-            EndMatchMessage result = _game.PlayBattle();
+            // Each turn, the defender's status bar follows the health that the battle's view shows for it, and its portrait
+            // shows its health.
+            bool damaged = false;
+            EndMatchMessage result = _game.PlayBattle(turn: battle =>
+            {
+                PrankCharacter defender = battle.Team2.Single();
+                int health = defender.Stats.Health.CurrentValue, max = defender.Stats.Health.BaseValue;
+                HealthStatusBarMessage shown = _game.Messages.Skip(start).OfType<HealthStatusBarMessage>().Last(m => m.SceneObject.Identifier == defender.UniqueId);
+                CharacterStatusBarViewModel bar = UIManager.Instance.GetComponentsInChildren<CharacterStatusBarViewModel>().Single(b => b.TutorialMarker.Value == "defender_brawler");
+                Assert.True(_game.RunUntil(() => Math.Abs(bar.HealthFill.Value - (float)shown.Current / shown.Max) < 0.001f), "the bar does not follow the health");
+                Assert.Equal(health + " / " + max, View<PrankDefenderAvatarViewModel>().HealthText.Value);
+                damaged |= health < max;
+            });
+            Assert.True(damaged);
+            Assert.DoesNotContain(View<PrankStatusBarViewModel>().GetComponentsInChildren<CharacterStatusBarViewModel>(true), b => b.TutorialMarker.Value != null);
             Assert.Equal(energy - 1, Models.Quantity(player, "battle_energy"));
             Assert.True(_game.RunUntil(() => _game.Messages.Skip(start).OfType<TownRaidStatusMessage>().Any(m => m.Status == EPlayerRaidState.Ended)), "no EndRaid");
             Assert.Equal(EPlayerRaidState.Started, _game.Messages.Skip(start).OfType<TownRaidStatusMessage>().First().Status);
@@ -169,7 +186,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void ARevengeFromTheBankOfTheStolenCrateFightsItsThief()
+        public void ARevengeFromTheBankOfTheStolenCrateFightsItsThiefByAutoBattle()
         {
             // The other player won a raid on the player's crate.
             Account player = _game.Player, other = Other;
@@ -200,7 +217,7 @@ namespace Pepe.Tests
             SetAttackers();
             Assert.Equal(other.Owner, MatchMaking.SelectedRaidTarget.PlayerId);
             int logs = other.DefenseLogs.Count;
-            EndMatchMessage result = _game.PlayBattle();
+            EndMatchMessage result = _game.PlayBattle(autoBattle: true);
             Assert.True(_game.RunUntil(() => other.DefenseLogs.Count == logs + 1), "no EndRaid");
             Assert.Equal(player.Owner, other.DefenseLogs.Last().AttackerPlayerId);
             Assert.Equal(result.WonBattle ? null : other.Owner, crate.ContestantId);

@@ -92,6 +92,8 @@ namespace Branevia.Pepe.Business.UI.NewPrank
             // Listeners are added on show and removed on hide, so messages reach only a shown
             // panel.
             base.OnHide();
+            // The next battle's first update redraws the panel, even for the character it last showed.
+            _isDirty = true;
 
             MessageRouter.RemoveListener<ShowAvatarMessage>(ShowAvatarMessageListener);
             MessageRouter.RemoveListener<HideAvatarMessage>(HideAvatarMessageListener);

@@ -87,6 +87,9 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.FlowEventHandler
                     break;
 
                 case BattleEndFlowEvent battleEnd:
+                    // The standing fighters' bars and every fighter's texts go with the battle.
+                    _prankViewManager.RemoveAllStatusBars();
+                    _prankViewManager.ResetFeedbackSystem();
                     _prankViewManager.ShowEndMatch(battleEnd.EndedBattleInstance, battleEnd.Stars);
                     break;
             }
