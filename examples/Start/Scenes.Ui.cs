@@ -37,6 +37,7 @@ using Branevia.Pepe.Business.UI.Merchandisings;
 using Branevia.Pepe.Business.UI.Notifications;
 using Branevia.Pepe.Business.UI.PlayerProfile;
 using Branevia.Pepe.Business.UI.ResourcesPopup;
+using Branevia.Pepe.Business.UI.Rewards;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.Store.V2;
@@ -239,6 +240,31 @@ namespace Start
             scene.Serialized(tutorial.GetComponent<TutorialManagerV2>(), 0);
             tutorial.GetComponentInChildren<TutorialArrowView>(true).gameObject.AddComponent<Animator>();
             TutorialOverlay(scene, tutorial);
+        }
+
+        /// <summary>
+        /// The reward tooltips over the UI, shown with the screens whose rewards a tap shows one of (ShowRewardTooltipMessage:
+        /// the goals', the inbox's, the leaderboards', the info popups', a purchase's and a level up's), so that a tooltip
+        /// goes with its screen: the group makes each tooltip from its template (RewardTooltipViewModel) below its parent,
+        /// one at a time. The template's animator: a tooltip hidden (ShowTooltip off) plays its out, whose end hands it back
+        /// to the group (OnStateExit, through the game's StateMachineEventDispatcher); the stand-in's animator has no
+        /// conditions, so that is out_up on either side (out_down is the bottom balloon's).
+        /// </summary>
+        private static void RewardTooltipsUi(SceneContent scene, GameObject ui)
+        {
+            Type[] screens = { typeof(GoalsViewModel), typeof(InboxViewModel), typeof(CompetitiveLeaderboardViewModel), typeof(LeaguePromotionViewModel),
+                typeof(LargeInfoPopupViewModel), typeof(StoreRewardsPopupViewModel), typeof(LevelUpPopupViewModel) };
+            string[] states = GameUiStates.Where(row => screens.Contains(row.ViewModel)).SelectMany(row => row.States).ToArray();
+            GameObject group = scene.View(ui, "RewardTooltips", states, typeof(RewardTooltipGroupViewModel));
+            GameObject template = group.GetComponentInChildren<RewardTooltipViewModel>(true).gameObject;
+            var controller = new RuntimeAnimatorController { animationClips = new[] { "in", "out_up" }.Select(state => new AnimationClip { name = state, length = 0.1f }).ToArray() };
+            controller.stateBehaviours["out_up"] = new StateMachineBehaviour[] { ScriptableObject.CreateInstance<Branevia.Animation.StateMachineEventDispatcher>() };
+            template.AddComponent<Animator>().runtimeAnimatorController = controller;
+            var hide = template.AddComponent<AnimatorParameterBinding>();
+            scene.Set(hide, "_bindingPropertyName", "ShowTooltip");
+            scene.Set(hide, "_parameterName", "out_up");
+            scene.Set(hide, "_parameterType", AnimatorParameterBinding.EParameterType.Trigger);
+            scene.Set(hide, "_inverseBoolean", true);
         }
 
         private static UiRow Row(int layer, Type viewModel, params string[] states)

@@ -3,6 +3,8 @@ using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.Gacha;
+using Branevia.Pepe.Business.UI.Goals;
+using Branevia.Pepe.Business.UI.InfoPopup;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.Store.V2;
@@ -52,6 +54,19 @@ namespace Start
                 hit.AddEvent(new AnimationEvent { functionName = "CollectHit", time = hit.length });
                 card.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { hit } };
             }
+        }
+
+        /// <summary>
+        /// The info popups' rewards (GENERIC_INFO_POPUP_*: the store card's, the wheel's and the crates' info buttons), each
+        /// list as the popup fills it from the reward's info: the guaranteed, the possible and the jackpot ones, each reward
+        /// an item (RewardViewModel), and their odds, a group each (RewardChanceGroupViewModel). No reward's info that the
+        /// server sends has rewards of which one is given (OneGuaranteedRewards).
+        /// </summary>
+        private static void InfoPopupUi(SceneContent scene, GameObject ui)
+        {
+            GameObject popup = ViewOf<LargeInfoPopupViewModel>(ui);
+            foreach (string list in new[] { "GuaranteedRewards", "PossibleRewards", "JackpotRewards" }) ListOf(scene, popup, list, typeof(RewardViewModel));
+            ListOf(scene, popup, "RewardOdds", typeof(RewardChanceGroupViewModel));
         }
 
         /// <summary>

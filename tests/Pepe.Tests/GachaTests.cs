@@ -5,6 +5,7 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.Gacha;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.CityPrizes;
 using Branevia.Pepe.Business.UI.Gacha;
+using Branevia.Pepe.Business.UI.Goals;
 using Branevia.Pepe.Business.UI.InfoPopup;
 using Branevia.Pepe.Business.UI.Notifications;
 using Branevia.Pepe.Business.UI.Store;
@@ -76,6 +77,10 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => info.IsRewardLoaded.Value), "no reward info");
             Assert.Equal(new[] { "piece_hero_sneak" }, info.JackpotRewards.Value.Select(i => i.Drop.ItemId));
             Assert.Equal(new[] { "coins", "gems" }, info.PossibleRewards.Value.Select(i => i.Drop.ItemId));
+            // As the popup's lists made them: its rewards, and their odds, each as likely as the others, the jackpot's apart.
+            Assert.Equal(new[] { "Coins_name", "Gems_name", "Sneak_name" }, info.GetComponentsInChildren<RewardViewModel>().Select(r => r.GameItemName.Value));
+            Assert.Equal(new[] { ("Possible rewards", "100-100 Coins: 50.00%\n5-5 Gems: 50.00%"), ("Jackpot", "10-10 Character pieces: 100.00%") },
+                info.GetComponentsInChildren<RewardChanceGroupViewModel>().Select(o => (o.Title.Value, o.OddString.Value.TrimEnd().Replace(System.Environment.NewLine, "\n"))));
             info.ClosePopup();
 
             // No ticket left: the store link prompt instead of a spin; nothing is sent.

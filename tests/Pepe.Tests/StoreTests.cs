@@ -4,9 +4,11 @@ using Branevia.Pepe.Business.Gameplay.HomeScreen.VideoAds;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Advertisements;
+using Branevia.Pepe.Business.UI.Goals;
 using Branevia.Pepe.Business.UI.HomeScreen;
 using Branevia.Pepe.Business.UI.InfoPopup;
 using Branevia.Pepe.Business.UI.Notifications;
+using Branevia.Pepe.Business.UI.Rewards;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.Store.V2;
 using Branevia.Pepe.Business.UI.TopBar;
@@ -80,6 +82,19 @@ namespace Pepe.Tests
             var info = Visible<LargeInfoPopupViewModel>().Single();
             Assert.True(_game.RunUntil(() => info.IsRewardLoaded.Value), "no reward info");
             Assert.Equal(500, info.GuaranteedRewards.Value.Single(i => i.Drop.ItemId == "coins").Drop.Max);
+            // The popup's lists, as they made them: the reward and its odds; the reward tapped shows its tooltip.
+            RewardViewModel shown = info.GetComponentsInChildren<RewardViewModel>().Single();
+            Assert.Equal(("Coins_name", "500"), (shown.GameItemName.Value, shown.Amount.Value));
+            RewardChanceGroupViewModel odds = info.GetComponentsInChildren<RewardChanceGroupViewModel>().Single();
+            Assert.Equal(("Guaranteed rewards", "500-500 Coins: 100.00%"), (odds.Title.Value, odds.OddString.Value.TrimEnd()));
+            shown.OnTooltipClick((RectTransform)shown.transform);
+            RewardTooltipViewModel tooltip = Visible<RewardTooltipViewModel>().Single();
+            Assert.True(tooltip.ShowTooltip.Value);
+            Assert.Equal(("Coins", "You own " + _inventory.Currency.Gold), (tooltip.TitleText.Value, tooltip.AmountText.Value));
+            // Tapped again, it goes out and is put away.
+            shown.OnTooltipClick((RectTransform)shown.transform);
+            Assert.False(tooltip.ShowTooltip.Value);
+            Assert.True(_game.RunUntil(() => !tooltip.gameObject.activeSelf), "the tooltip stays");
             info.ClosePopup();
             Home();
         }
