@@ -2,7 +2,13 @@ using System.Collections.Generic;
 using Branevia.Pepe.Business.Gameplay.CityBuilding;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Characters;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Transition;
+using Branevia.Pepe.Business.UI;
+using Branevia.Pepe.Business.UI.CharacterMission;
 using Branevia.Pepe.Business.UI.CharacterTasks;
+using Branevia.Pepe.Business.UI.CharacterTazo;
+using Branevia.Pepe.Business.UI.CityBuilding;
+using Branevia.Pepe.Business.UI.CityBuilding.ProgressTooltip;
+using Branevia.Pepe.Business.UI.CityPrizes;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.MVVM.Helpers;
 using UnityEngine;
@@ -99,6 +105,47 @@ namespace Start
                 scene.Set(changing, "_parameterName", "IsChangingTask");
                 scene.Set(changing, "_parameterType", AnimatorParameterBinding.EParameterType.Boolean);
             }
+        }
+
+        /// <summary>
+        /// The city's screens' parts that their code fills: on the task screen (CHARACTER_MISSIONS), each task row's rewards
+        /// and the action points' icons of a start, a speed-up or a collect (ActionFeedbackItems); the selected building's
+        /// residents (BUILDING_SELECTED), each a character card that a tap leads to; over the city, on a canvas of their own,
+        /// the rewards of a task's claim that fly up from its character (CityPrizeGenericViewModel), each prize's clip ending
+        /// as the gacha's prizes do, in the top bar (CollectHit) and put away (CollectAnimationFinished); the quest-progress toast at home and in the city, entered by
+        /// its display bool, whose stay on screen (its fill and filled durations) leads to its out, whose end lets the queue
+        /// run its next command (OnAnimationStateOut).
+        /// </summary>
+        private static void CityScreensUi(SceneContent scene, GameObject ui)
+        {
+            GameObject missions = ViewOf<CharacterMissionViewModel>(ui);
+            ListOf(scene, missions.GetComponentInChildren<CharacterMissionItemViewModel>(true).gameObject, "RewardItems", typeof(SmallIconViewModel));
+            ListOf(scene, missions, "ActionFeedbackItems", typeof(ActionFeedbackViewModel));
+            ListOf(scene, ViewOf<BuildingSelectedViewModel>(ui), "ResidentCharacters", typeof(TappableCharacterTazoViewModel));
+            GameObject prizes = scene.View(ui, "CityPrizes", new[] { "CITY_BUILDER" }, typeof(Canvas), typeof(CityPrizeGenericViewModel));
+            foreach (string field in new[] { "_itemPrefab", "_rareItemPrefab", "_characterPiecePrefab" })
+            {
+                var prize = Resources.Load<GameObject>("blank/" + prizes.name + "/" + field);
+                if (prize.GetComponent<CityPrizeGenericItemViewModel>() != null) continue;
+                // Kept inactive: its pool's copies play their clip once fetched for a reward.
+                prize.SetActive(false);
+                var follow = prize.AddComponent<UIRewardFollowReference>();
+                // A character's pieces show on no amount of the top bar.
+                if (field == "_characterPiecePrefab") follow.Type = UIRewardType.Unknown;
+                scene.Set(prize.AddComponent<CityPrizeGenericItemViewModel>(), "_rewardFollow", follow);
+                scene.Serialized(prize.GetComponent<CityPrizeGenericItemViewModel>(), 0);
+                prize.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { Flight("collect", "CollectHit", "CollectAnimationFinished") } };
+            }
+
+            GameObject toast = scene.View(ui, "ProgressTooltip", new[] { "HOME", "CITY_BUILDER" });
+            var animator = toast.AddComponent<Animator>();
+            scene.Set(toast.AddComponent<ProgressTooltipViewModel>(), "_animator", animator);
+            scene.Serialized(toast.GetComponent<ProgressTooltipViewModel>(), 0);
+            animator.runtimeAnimatorController = new RuntimeAnimatorController
+            {
+                animationClips = new[] { new AnimationClip { name = "Idle" }, new AnimationClip { name = "display", length = 3f }, Flight("out", "OnAnimationStateOut") }
+            };
+            animator.runtimeAnimatorController.exitTransitions["display"] = "out";
         }
 
         /// <summary>

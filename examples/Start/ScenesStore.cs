@@ -3,9 +3,11 @@ using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.Gacha;
+using Branevia.Pepe.Business.UI.Materials;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.Store.V2;
+using Branevia.Pepe.Common.MVVM.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -58,7 +60,7 @@ namespace Start
         /// The buildings shop's list, which the screen fills as its entry's clip ends and as its change of data ends
         /// (AnimatorChangeDataDone); its region tabs, one per region (region_city), each a toggle of the tabs' group whose
         /// change starts the list's change of data; the city's shop button, which opens it, and its close button, back to
-        /// the city; the building upgrade screen's close.
+        /// the city; the building upgrade screen's close; the cards' and the upgrade screen's rows.
         /// </summary>
         private static void ShopBuildingsUi(SceneContent scene, GameObject ui)
         {
@@ -77,6 +79,14 @@ namespace Start
             StateButton(scene, shop, "CloseButton", "CITY_BUILDER");
             // The building upgrade screen's close, back to the home world that the player came from.
             scene.Serialized(scene.Child(ViewOf<BuildingUpgradeViewModel>(ui), "CloseButton", typeof(RectTransform)).AddComponent<ButtonBackCloseViewModel>(), 0);
+            // A card's cost rows; the upgrade screen's level rows (the views of its row helper, one for each of the
+            // screen's ten upgrade entries), its residents and its cost rows.
+            ListOf(scene, shop.GetComponentInChildren<ShopBuildingItemViewModel>(true).gameObject, "MaterialList", typeof(MaterialRequirementItemViewModel));
+            GameObject upgrade = ViewOf<BuildingUpgradeViewModel>(ui);
+            GameObject levels = upgrade.GetComponentInChildren<StaticViewModelsHelper>(true).gameObject;
+            for (int i = 0; i < 10; i++) scene.Serialized(scene.Child(levels, "Level" + i, typeof(RectTransform), typeof(BuildingUpgradeItemViewModel)).GetComponent<BuildingUpgradeItemViewModel>(), 0);
+            ListOf(scene, upgrade, "ResidentsList", typeof(BuildingUpgradeCharacterTazoViewModel));
+            ListOf(scene, upgrade, "RequiredItemsForUpgrading", typeof(MaterialRequirementItemViewModel));
         }
 
         /// <summary>A button of a view whose tap changes the UI to the state (the game's PepeChangeStateComponent).</summary>

@@ -12,8 +12,11 @@ using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Business.UI.CharacterMission;
 using Branevia.Pepe.Business.UI.CharacterTasks;
+using Branevia.Pepe.Business.UI.CharacterTazo;
 using Branevia.Pepe.Business.UI.CityBuilding;
+using Branevia.Pepe.Business.UI.CityPrizes;
 using Branevia.Pepe.Business.UI.HomeScreen;
+using Branevia.Pepe.Business.UI.Materials;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.UIMessages;
@@ -196,10 +199,17 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => City.Find("house_brawler") != null), "the house is not placed");
             TapOnScreen(_game, City.Find("house_brawler").Target.position);
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_SELECTED")));
+            // Its resident, the brawler, at level 1.
+            Assert.Equal(("hero_brawler", 1), View<BuildingSelectedViewModel>().GetComponentsInChildren<TappableCharacterTazoViewModel>().Select(c => (c.CharacterGameItem.Value.Id, c.Level.Value)).Single());
             View<BuildingSelectedViewModel>().OpenUpgradeScreen();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_UPGRADE")));
             var upgrade = View<BuildingUpgradeViewModel>();
             Assert.True(upgrade.CanUpgrade.Value);
+            // Its level rows, the first done and the next highlighted, its resident and the next level's cost: 200 coins, which the player has.
+            Assert.Equal(new[] { ("1", 0), ("2", 2) }, upgrade.GetComponentsInChildren<BuildingUpgradeItemViewModel>().Take(2).Select(r => (r.Level.Value, r.CurrentUpgradeState.Value)));
+            Assert.Equal("hero_brawler", upgrade.GetComponentsInChildren<BuildingUpgradeCharacterTazoViewModel>().Single().GameItem.Value.Id);
+            MaterialRequirementItemViewModel cost = upgrade.GetComponentsInChildren<MaterialRequirementItemViewModel>().Single();
+            Assert.Equal(("200", true), (cost.MaterialAmount.Value, cost.MaterialAvailable.Value));
 
             upgrade.UpgradeBuilding();
             Assert.False(upgrade.CanUpgrade.Value);
@@ -239,11 +249,16 @@ namespace Pepe.Tests
             CharacterMissionItemViewModel patrol = ShowTask(_game, "hero_brawler");
             var screen = View<CharacterMissionViewModel>();
             Assert.False(screen.ThinView.Value);
+            // The task's rewards on its row: the coins of its reward.
+            Assert.True(_game.RunUntil(() => patrol.GetComponentInChildren<SmallIconViewModel>() != null), "the task's rewards not shown");
+            Assert.Equal("coins", patrol.GetComponentsInChildren<SmallIconViewModel>().Single().GameItem.Value.Id);
 
             patrol.CollectReward();
             Assert.Empty(Actions());
             patrol.StartMission();
             Assert.True(screen.ThinView.Value);
+            // Its action point flies from the screen to the top bar's points.
+            Assert.False(screen.GetComponentsInChildren<ActionFeedbackViewModel>().Single().Reverse.Value);
             Assert.True(_game.RunUntil(() => patrol.CanSpeedUp.Value), "the start not shown");
             Assert.Equal("hero_brawler", Actions().Single().PlayerCharacterId);
             Assert.Equal(slots - 1, tasks.AvailableSlotsCount);
@@ -251,6 +266,8 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => patrol.CanCollect.Value), "the task never done");
             int coins = Coins();
             patrol.CollectReward();
+            // Its action point goes back from the top bar.
+            Assert.True(screen.GetComponentsInChildren<ActionFeedbackViewModel>().Single().Reverse.Value);
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CITY_BUILDER")), "not back to the city");
             Assert.False(screen.ActionFeedback.Value);
             Assert.True(_game.RunUntil(() => Coins() == coins + 50 && _inventory.GetItemQuantity("coins") == coins + 50), "no reward");
@@ -295,8 +312,14 @@ namespace Pepe.Tests
             Assert.Equal(oneUsed, panel.ActionPoints.Value);
             int coins = Coins();
             Assert.True(_game.RunUntil(() => UIManagerUtils.IsAtCityBuilderUIStateOnly() && !SpamBlocker.IsBlocking));
+            int claim = _game.Messages.Count;
             marker.OnClick();
             Assert.True(_game.RunUntil(() => Coins() == coins + 50 && Actions().Count == 0), "not claimed");
+            // The reward flies up from the brawler into the top bar's coins.
+            var prize = View<CityPrizeGenericViewModel>().GetComponentsInChildren<CityPrizeGenericItemViewModel>(true).Single(p => p.GameItem.Value != null);
+            Assert.Equal(("Coins", 50), (prize.ItemName.Value, prize.ItemAmount.Value));
+            Assert.True(_game.RunUntil(() => !prize.gameObject.activeSelf), "the reward never reached the top bar");
+            Assert.Contains(_game.Messages.Skip(claim).OfType<HUDInfoConfirmationMessage>(), m => m.PreviewType == UIRewardType.Gold && m.Amount == 50);
             Assert.True(_game.RunUntil(() => panel.ActionPoints.Value == free && marker.EventType.Value == ECityEventStatus.Available), "the action point not freed");
             Assert.True(_game.RunUntil(() => _inventory.GetItemQuantity("coins") == coins + 50), "no reward");
         }
