@@ -12,7 +12,7 @@ done
 rm -f run/gameserver.pem run/gameserver.log
 dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll 0 --cert run/gameserver.pem > run/gameserver.log 2>&1 &
 server=$!
-trap 'kill $server 2>/dev/null || true' EXIT
+trap 'kill $server 2>/dev/null && wait $server; true' EXIT
 for _ in $(seq 1 100); do
     grep -q "listening on" run/gameserver.log 2>/dev/null && break
     kill -0 $server 2>/dev/null || { cat run/gameserver.log; exit 1; }
