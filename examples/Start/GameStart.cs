@@ -49,8 +49,10 @@ namespace Start
         public static void Launch(bool ageGate)
         {
             _homeScenesLoaded = false;
-            MessageRouter.AddListener<SceneFinishedLoadMessage>(OnSceneFinishedLoad);
-            MessageRouter.AddListener<LoadingStepStartedMessage>(OnLoadingStepStarted);
+            Listen();
+            // The game's reset (PepeSceneManager.ResetGame) drops every message's listeners and loads the initialization again.
+            SceneManager.sceneLoaded -= OnSceneLoaded;
+            SceneManager.sceneLoaded += OnSceneLoaded;
             Scenes.Register(ageGate);
             SceneManager.LoadScene(0);
         }
@@ -73,6 +75,19 @@ namespace Start
                     ? ServiceFactory.Instance.Resolve<PepeStateManager>().CurrentState.ToString()
                     : "none";
             }
+        }
+
+        private static void Listen()
+        {
+            MessageRouter.RemoveListener<SceneFinishedLoadMessage>(OnSceneFinishedLoad);
+            MessageRouter.AddListener<SceneFinishedLoadMessage>(OnSceneFinishedLoad);
+            MessageRouter.RemoveListener<LoadingStepStartedMessage>(OnLoadingStepStarted);
+            MessageRouter.AddListener<LoadingStepStartedMessage>(OnLoadingStepStarted);
+        }
+
+        private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+        {
+            if (scene.name == "scene_initialization") Listen();
         }
 
         private static void OnSceneFinishedLoad(SceneFinishedLoadMessage message)

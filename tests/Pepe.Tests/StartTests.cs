@@ -1,10 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
 using Branevia.Messaging;
+using Branevia.Pepe.Business.UI.COPPA;
 using Branevia.Pepe.Core;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
 using Branevia.UI.Base;
 using GameServer;
+using Pepe.Client.Services.Service.content;
 using Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -59,7 +62,25 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void TheAgeGateResetsASavedAgeUnder13AndShowsTooYoungToPlayAndLetsThirteenOnToTheInitialization()
+        public void ALoadingStepThatTheServerFailsShowsTheLoadingErrorsMessageWhoseButtonStartsTheGameAgain()
+        {
+            using (Server server = StartServer())
+            {
+                // The content list answered with a plain HTTP 500: the content's error handler tells a bundle error.
+                server.Handle<GetGameContentVersionConfig>(call => throw new ServiceError(500, "failed on purpose"), true);
+                GameStart.Launch(false);
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance != null && UIManager.Instance.CurrentStates.Contains("LOADING_ERROR"), 60), "no LOADING_ERROR");
+                var error = UIManager.Instance.GetComponentInChildren<LoadingErrorViewModel>();
+                Assert.Equal("Bundle error", error.ErrorMsgDetails.Value);
+
+                Handlers.Register(server);
+                error.OnClick();
+                Assert.True(EngineLoop.RunUntil(() => GameStart.AtHome, 120), "home state not reached again; game state " + GameStart.CurrentState);
+            }
+        }
+
+        [Fact]
+        public void TheAgeGateResetsASavedAgeUnder13AndShowsTooYoungToPlayAndLetsThirteenPickedFromItsListOnToTheInitialization()
         {
             // The saved age is kept per environment, the server's.
             using Server server = StartServer();
@@ -68,11 +89,21 @@ namespace Pepe.Tests
             Assert.True(EngineLoop.RunUntil(() => UIManager.Instance != null && UIManager.Instance.CurrentStates.Contains("TOO_YOUNG_TO_PLAY"), 5));
             Assert.Equal(0, AgeGateInitializer.SelectedAge);
 
+            // No age saved: SELECT_AGE, whose list shows "-" and the ages; the picker hands the position of the item picked.
             EngineLoop.Reset();
-            AgeGateInitializer.SelectedAge = 13;
             GameStart.Launch(true);
             // The rest of the game is not under test here: the initialization scene holds nothing.
             SceneManager.RegisterScene("scene_initialization", () => { });
+            Assert.True(EngineLoop.RunUntil(() => UIManager.Instance != null && UIManager.Instance.CurrentStates.Contains("SELECT_AGE"), 5));
+            var select = UIManager.Instance.GetComponentInChildren<SelectAgeViewModel>();
+            string[] ages = select.GetComponentsInChildren<AgeChoiceViewModel>().Select(item => item.AgeChoice.Value).ToArray();
+            Assert.Equal(new[] { "-", "1", "2" }, ages.Take(3));
+            Assert.Equal(100, ages.Length);
+            select.SetCurrentAge(Array.IndexOf(ages, "-"));
+            Assert.False(select.IsValidAge.Value);
+            select.SetCurrentAge(Array.IndexOf(ages, "13"));
+            Assert.True(select.IsValidAge.Value);
+            select.OnConfirmClick();
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetSceneByName("scene_initialization").isLoaded, 5));
             Assert.Equal(13, AgeGateInitializer.SelectedAge);
         }

@@ -262,7 +262,11 @@ namespace Branevia.UI.Base
                 ViewModel[] viewModels = view.GetComponentsInChildren<ViewModel>();
                 foreach (ViewModel viewModel in viewModels)
                 {
-                    viewModel.SetData(viewContext);
+                    // A list's item keeps the data of its list, which may have filled it before the view showed.
+                    if (viewModel.transform.parent.GetComponent<CollectionBinding>() == null)
+                    {
+                        viewModel.SetData(viewContext);
+                    }
                 }
 
                 foreach (ViewModel viewModel in viewModels)
