@@ -96,17 +96,24 @@ namespace Pepe.Tests
         [Fact]
         public void TheCampaignsSlotOpensTheCampaignAutoWinPaysAStageWithoutEnergyOpensBuyEnergyAsTheTopBarsEnergyDoesWhichCountsDownOnceSpentAndOneWithEnergyGoesToSetAttackers()
         {
-            // Stage 1 was won with three stars before; the client asks for the campaign again, as at a period's reset.
+            // Stage 1 not won yet: stage 2's card is locked and tells the stars that unlock it.
             Account player = _game.Player;
-            player.Stages["stage_city_1"] = new StageProgress { Stars = 3 };
+            player.Stages.Remove("stage_city_1");
             var battleModes = Resolve<BattleModeFacade>();
+            Resolve<ClientServices>().Get<BaseBattleModeService>().RequestUpdatedCampaignInfo("campaign_city");
+            Assert.True(_game.RunUntil(() => !battleModes.Stages["stage_city_2"].Status.Enabled), "no campaign update");
+            CampaignStageViewModel locked = ShowStage("Stage 2");
+            Assert.Equal((false, "Stars needed on Stage 1: 1"), (locked.Enabled.Value, locked.LockedDescription.Value));
+
+            // Stage 1 was won with three stars before; the client asks for the campaign again, as at a period's reset.
+            player.Stages["stage_city_1"] = new StageProgress { Stars = 3 };
             Resolve<ClientServices>().Get<BaseBattleModeService>().RequestUpdatedCampaignInfo("campaign_city");
             Assert.True(_game.RunUntil(() => battleModes.Stages["stage_city_1"].MaximumStarCount == 3), "no campaign update");
             int energy = Models.Quantity(player, "campaign_energy"), coins = Models.Quantity(player, "coins");
 
             // An auto win that the server answers with a plain HTTP 500: the loading blocker goes, nothing is paid.
             _game.Server.Handle<AutoWin>(call => throw new ServiceError(500, "failed on purpose"));
-            ShowStage("Stage 1").AutoWin();
+            Stage("Stage 1").AutoWin();
             Assert.True(_game.RunUntil(() => !UIManager.Instance.CurrentStates.Contains("BLOCKER_LOADING")), "the blocker stays");
             Assert.Equal(coins, Models.Quantity(player, "coins"));
             GameServer.Campaign.Register(_game.Server);

@@ -154,6 +154,12 @@ namespace Pepe.Tests
             Assert.Equal((2, true, true), (card.EvolutionLevel.Value, card.IsNextEvolution.Value, card.CanEvolve.Value));
             Assert.Equal("brawler_3", card.UnlockedSkill.Value.Id);
             Assert.Equal((3, 3), (card.Requirements.Value.Single().RequiredAmount, card.Requirements.Value.Single().OwnedAmount));
+            // The card's find resources: the popup of its gears, left by its close.
+            card.FindResources();
+            var popup = UnityEngine.Object.FindObjectOfType<FindResourcesPopupViewModel>();
+            Assert.Equal("Get Gear from:", popup.NameBasedDescription.Value);
+            popup.transform.Find("CloseButton").GetComponent<DisableLayerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal(new[] { "CHARACTER_EVOLUTION" }, UIManager.Instance.CurrentStates);
 
             card.Evolve();
             Assert.True(_game.RunUntil(() => ((PlayerItemCharacter)inventory.GetItem("hero_brawler")).EvolutionLevel == 2), "no evolution 2");

@@ -229,6 +229,12 @@ namespace Pepe.Tests
             // The popup's continue closes it, back to the city alone.
             View<LevelUpPopupViewModel>().Continue();
             Assert.True(_game.RunUntil(UIManagerUtils.IsAtCityBuilderUIStateOnly), "the level up not closed");
+            // Tapped again at its top level, the house tells so; left by its close.
+            TapOnScreen(_game, City.Find("house_brawler").Target.position);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_SELECTED")));
+            Assert.Equal((true, "This house is at its highest level."), (View<BuildingSelectedViewModel>().IsHouseMaxLevel.Value, View<BuildingSelectedViewModel>().DescriptionText.Value));
+            View<BuildingSelectedViewModel>().GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.True(UIManagerUtils.IsAtCityBuilderUIStateOnly());
         }
 
         [Fact]

@@ -180,6 +180,14 @@ namespace Pepe.Tests
             ServiceFactory.Instance.Resolve<InboxFacade>().Claim(message, drops => { }, () => refused = true);
             Assert.True(_game.RunUntil(() => refused), "a second claim not refused");
             Assert.Equal(gems + 50, Quantity("gems"));
+
+            // With no message left, the inbox tells it is empty.
+            _game.Server.Change(() => _game.Player.Inbox.Clear());
+            mail.GoToInbox();
+            Assert.True(_game.RunUntil(() => inbox.IsEmpty.Value), "the inbox is not empty");
+            Assert.Equal("No messages yet.", inbox.EmptyInboxText.Value);
+            inbox.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Contains("HOME", UIManager.Instance.CurrentStates);
         }
 
         [Fact]
