@@ -24,11 +24,9 @@ namespace Branevia.Pepe.Business.UI.Chat
             }
         }
 
-        protected override void Awake()
+        private void Start()
         {
-            base.Awake();
-            // Set on waking (a view wakes with its scene, hidden; it starts only once shown, after its first OnShow),
-            // so the first OnShow also schedules a full reload.
+            // Start sets loading to true, so the first OnShow also schedules a full reload.
             LoadingChat.Value = true;
         }
 
