@@ -296,6 +296,16 @@ namespace Pepe.Tests
 
             button.OnClick();
             Assert.Same(weekly, UIManager.Instance.CurrentStateContextMap["LEADERBOARDS"]);
+            // The competitive tab, as the tabs' list made it, shows the player's league without an exception.
+            var exceptions = new List<string>();
+            Application.LogCallback logged = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            Application.logMessageReceived += logged;
+            Object.FindObjectOfType<EventLeaderboardTabGroupViewModel>().GetComponentsInChildren<EventLeaderboardTabItemViewModel>().Single(t => t.TabTitle.Value == "Competitive").OnClick();
+            var leaderboard = Object.FindObjectOfType<CompetitiveLeaderboardViewModel>();
+            bool shown = _game.RunUntil(() => leaderboard.ShowCompetitiveLeaderboard.Value && leaderboard.ShowRewardsBinding.Value);
+            Application.logMessageReceived -= logged;
+            Assert.Empty(exceptions);
+            Assert.True(shown, "the competitive leaderboard not shown");
             CloseLeaderboards();
         }
 

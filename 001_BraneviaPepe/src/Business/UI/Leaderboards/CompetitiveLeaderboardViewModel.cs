@@ -213,6 +213,11 @@ namespace Branevia.Pepe.Business.UI.Leaderboards
             _isCompetitive = eventInfo.IsCompetitive;
             if (_isCompetitive)
             {
+                if (_competitorsViewModel != null)
+                {
+                    _competitorsViewModel.ClearState();
+                }
+
                 LoadMyLeague();
             }
         }
