@@ -8,7 +8,7 @@ namespace Start
 {
     public static partial class Scenes
     {
-        /// <summary>The alliance's chat, beside the joined alliance's activities (where the home screen's chat button leads a member);
+        /// <summary>The alliance's chat with its messages' rows, beside the joined alliance's activities (where the home screen's chat button leads a member);
         /// the create screen's lists of flags and palettes; the recommended alliances' cards, each with its join; the search's
         /// rows and, beside them, the details of the row selected with its join; the joined alliance's activities' cards; the
         /// error popup's close button, which closes the popups' layer, and its texts' keys; the created/joined popup's line's keys.</summary>
@@ -49,7 +49,14 @@ namespace Start
             scene.Set(createdJoined, "_allianceCreatedLocKey", "alliance_created");
             scene.Set(createdJoined, "_allianceJoinedLocKey", "alliance_joined");
 
-            scene.View(ui, "AllianceChat", new[] { "ALLIANCE_JOINED_ACTIVITIES" }, typeof(AllianceChatViewModel));
+            GameObject chat = scene.View(ui, "AllianceChat", new[] { "ALLIANCE_JOINED_ACTIVITIES" }, typeof(AllianceChatViewModel));
+            // Its messages, a row each in the scroll view's content, made from the row below it (kept inactive by the binding).
+            GameObject rows = scene.Child(chat, "ChatMessages", typeof(RectTransform), typeof(ScrollRect));
+            rows.GetComponent<ScrollRect>().content = scene.Child(rows, "Content", typeof(RectTransform)).GetComponent<RectTransform>();
+            var messages = rows.AddComponent<NonOptimizedChatMessagesBinding>();
+            scene.Set(messages, "_bindingPropertyName", "ChatMessages");
+            messages.ChatPrefab = scene.Child(rows, "Row", typeof(RectTransform)).AddComponent<ChatMessageViewModel>();
+            scene.Serialized(messages.ChatPrefab, 0);
         }
     }
 }

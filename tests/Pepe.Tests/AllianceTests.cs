@@ -174,6 +174,9 @@ namespace Pepe.Tests
                 { "playerId", _second.Owner }, { "playerName", _second.Name }, { "message", "welcome" }, { "timestamp", _game.Server.State.Now() }
             }));
             Assert.True(_game.RunUntil(() => chat.ChatMessages.Value is ChatMessageData m && m.PlayerId == _second.Owner), "the player got nothing");
+            // Each message a row of the chat, in the order sent, with its sender and text.
+            Assert.Equal(new[] { ("<color=red>[" + _game.Player.Name + "]</color>", "[" + _game.Player.Name + "] hi there"), ("<color=blue>[" + _second.Name + "]</color>", "[" + _second.Name + "] welcome") },
+                chat.GetComponentsInChildren<ChatMessageViewModel>().Select(r => (r.MessageOwner.Value, r.MessageBody.Value)));
             other.Disconnect();
             Home<JoinedAllianceActivitiesViewModel>("ALLIANCE_JOINED_ACTIVITIES");
         }
