@@ -14,7 +14,7 @@ namespace Start
     public static partial class Scenes
     {
         /// <summary>
-        /// The goals' tabs and lists of cards (daily goals, achievements, event quests), the inbox's content pane beside its
+        /// The goals' tabs and lists of cards (daily goals, achievements, event quests) and the daily goals' header card, the inbox's content pane beside its
         /// list of rows and its close back to the home world (INBOX), and the leaderboards' tabs, the rows of the players
         /// after the podium and the rewards of the player's rank (LEADERBOARDS); each reward of a card, a message or the
         /// rank a reward's item; the league promotion popup (LEADERBOARDS_PROMOTION).
@@ -35,6 +35,20 @@ namespace Start
                 ListOf(scene, item, "RewardsList", typeof(RewardViewModel));
                 ClaimAnimator(scene, item);
             }
+
+            // The daily goals' header card (their all-done goal) beside the lists, shown while the header is: a card's claim animator,
+            // and the cooldown state of a header claimed, entered by the bool that it binds (InCooldown), which ends its claim.
+            GameObject header = scene.Child(goals, "GoalHeader", typeof(RectTransform), typeof(ActiveBinding));
+            scene.Set(header.GetComponent<ActiveBinding>(), "_bindingPropertyName", "IsGoalHeaderVisible");
+            GameObject headerCard = scene.Child(header, "Card", typeof(RectTransform));
+            scene.Serialized(headerCard.AddComponent<GoalsHeaderViewModel>(), 0);
+            ListOf(scene, headerCard, "RewardsList", typeof(RewardViewModel));
+            ClaimAnimator(scene, headerCard);
+            scene.AnimatorState(headerCard, "Cooldown", onEnter: "OnEnterCooldownState");
+            var cooldown = headerCard.AddComponent<AnimatorParameterBinding>();
+            scene.Set(cooldown, "_bindingPropertyName", "InCooldown");
+            scene.Set(cooldown, "_parameterName", "Cooldown");
+            scene.Set(cooldown, "_parameterType", AnimatorParameterBinding.EParameterType.Boolean);
 
             PooledListOf(scene, ViewOf<InboxViewModel>(ui), "InboxItems", typeof(InboxScrollableBinding));
             CloseButton(scene, ViewOf<InboxViewModel>(ui));

@@ -231,6 +231,7 @@ namespace UnityEngine
         float stateStart;
         float clipTime = -1f;
         AnimationClip stateClip;
+        readonly List<int> turnedTrue = new List<int>();
 
         public Animator() => animators.Add(this);
 
@@ -243,6 +244,11 @@ namespace UnityEngine
 
         void Advance(float deltaTime)
         {
+            // The transitions of the bools turned true since the last update, taken as the engine does, at its update: the
+            // last one whose bool is still true (a bool turned true and false again in one frame leads nowhere).
+            int taken = turnedTrue.FindLastIndex(id => Get<bool>(id));
+            if (taken >= 0) Enter(turnedTrue[taken]);
+            turnedTrue.Clear();
             AnimationClip clip = stateClip ?? (runtimeAnimatorController != null && runtimeAnimatorController.animationClips.Length > 0 ? runtimeAnimatorController.animationClips[0] : null);
             if (clip == null || !isActiveAndEnabled)
             {
@@ -320,12 +326,12 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
-        /// <summary>A bool that turns true enters the state of its name, as the controller's transition on it does.</summary>
+        /// <summary>A bool that turns true enters the state of its name at the next update, as the controller's transition on it does.</summary>
         public void SetBool(int id, bool value)
         {
             bool was = Get<bool>(id);
             parameters[id] = value;
-            if (value && !was) Enter(id);
+            if (value && !was) turnedTrue.Add(id);
         }
         public bool GetBool(string name) => Get<bool>(StringToHash(name));
         public bool GetBool(int id) => Get<bool>(id);

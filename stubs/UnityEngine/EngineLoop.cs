@@ -235,6 +235,8 @@ namespace UnityEngine
                     }
                 }
                 else if (c is Animator animator && !nowActive) animator.ResetState();
+            // An object that its own components deactivated as they woke (an ActiveBinding's false) keeps its children asleep.
+            if (nowActive && !go.activeInHierarchy) return;
             foreach (Transform child in go.transformRef.children.ToArray()) WalkActiveChange(top, child.gameObject, nowActive);
         }
 

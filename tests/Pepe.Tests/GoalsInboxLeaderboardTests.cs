@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Inventory;
+using Branevia.Pepe.Business.Manager.NotificationBadge;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.EventLeaderboard;
 using Branevia.Pepe.Business.UI.GameModes;
@@ -17,6 +18,7 @@ using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Common.MVVM.Bindings.Util;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.Inbox;
@@ -103,6 +105,9 @@ namespace Pepe.Tests
             cards = goals.transform.Find("GoalsList").GetComponentsInChildren<GoalsItemViewModel>();
             Assert.Equal(goals.GoalsList.Value.Count, cards.Length);
             Assert.DoesNotContain(claimedName, cards.Select(c => c.Name.Value));
+            // Beside the lists, the header's goal (all of them claimed) counts the one claimed, shown with the screen.
+            var header = goals.GetComponentInChildren<GoalsHeaderViewModel>(true);
+            Assert.True(_game.RunUntil(() => header.isActiveAndEnabled && header.Rate.Value == "1/2"), "the header's goal not shown: " + header.Rate.Value);
 
             // The quest claimed again, as a card left behind would still show it claimable: the server's "already
             // claimed" marks it claimed and gives nothing.
@@ -118,6 +123,36 @@ namespace Pepe.Tests
             var modes = View<GameModesViewModel>();
             Assert.Equal((false, "Battle other players, win trophies and climb the leagues."), (modes.CompetitivePlayLocked.Value, modes.CompetitivePlayDesc.Value));
             modes.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Contains("HOME", UIManager.Instance.CurrentStates);
+
+            // Its battles won (on the server), the daily goals asked for again as after a battle: home's task button leads to
+            // the goals, their tab to the daily goals, where its card is claimed. The header's goal (all of them claimed) is then
+            // claimable, and claimed on the header once: its cooldown ends the claim, and the daily goals' badge is gone, home's too.
+            TQuestInfo battles = _game.Player.DailyQuests.Single(q => q.QuestIdentifer == "daily_win_battles");
+            _game.Server.Change(() => { battles.CurrentProgress = 3; battles.QuestState = TEQuestState.CLAIMABLE; });
+            var facade = ServiceFactory.Instance.Resolve<DailyGoalsAndQuestsFacade>();
+            facade.ForceGetAllQuestsRequest();
+            Assert.True(_game.RunUntil(() => facade.AllDailyGoalsCached.Any(q => q.UniqueId == "daily_win_battles" && q.State == EGoalQuestState.Claimable)), "battles not refreshed");
+            View<HomeWorldButtonsViewModel>().OnTaskButtonPressed();
+            // The tab tapped once taps are taken again (the spam blocker's half second after the task button's).
+            _game.RunUntil(() => !SpamBlocker.IsBlocking);
+            goals.transform.Find("DAILY_GOALS").GetComponent<ChangeStateComponent>().OnPointerClick(null);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("DAILY_GOALS")), "the daily goals' tab did not lead to them");
+            goals.transform.Find("GoalsList").GetComponentsInChildren<GoalsItemViewModel>().Single(c => c.ClaimableAnimParam.Value).Claim();
+            Assert.True(_game.RunUntil(() => header.isActiveAndEnabled && header.ClaimableAnimParam.Value && goals.GoalsNotificationBinding.Value != null), "the header is not claimable");
+            Assert.Equal(("Finish all daily missions", "2/2"), (header.Name.Value, header.Rate.Value));
+            Assert.Single(header.GetComponentsInChildren<RewardViewModel>());
+            int gems = Quantity("gems");
+            header.Claim();
+            Assert.True(_game.RunUntil(() => header.InCooldown.Value && !header.Claimed.Value && goals.GoalsNotificationBinding.Value == null), "the header's claim did not end in its cooldown, or the badge stayed");
+            Assert.Equal(gems + 10, Quantity("gems"));
+            Assert.Equal((EGoalQuestState.Claimed, TEQuestState.CLAIMED), (facade.HeaderDailyGoal.State, _game.Player.DailyQuestHeader.QuestState));
+            // Claimed, its claim does nothing; home's badge counts no daily goal (the data's claimable event quest lights it).
+            header.Claim();
+            _game.RunUntil(() => false, 0.5f);
+            Assert.Equal(gems + 10, Quantity("gems"));
+            Assert.Equal(0, NotificationBadgeManager.Instance.GetNotificationValue<DailyGoalsNotificationBadgeNode>());
+            goals.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
             Assert.Contains("HOME", UIManager.Instance.CurrentStates);
         }
 

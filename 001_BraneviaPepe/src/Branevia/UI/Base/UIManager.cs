@@ -231,7 +231,7 @@ namespace Branevia.UI.Base
             foreach (ViewConfiguration view in toHide)
             {
                 _shownViews.Remove(view);
-                foreach (ViewModel viewModel in view.GetComponentsInChildren<ViewModel>())
+                foreach (ViewModel viewModel in ViewModelsOf(view))
                 {
                     viewModel.OnHide();
                 }
@@ -241,7 +241,7 @@ namespace Branevia.UI.Base
 
             foreach (ViewConfiguration view in staying)
             {
-                foreach (ViewModel viewModel in view.GetComponentsInChildren<ViewModel>())
+                foreach (ViewModel viewModel in ViewModelsOf(view))
                 {
                     if (resetData)
                     {
@@ -259,7 +259,7 @@ namespace Branevia.UI.Base
                 object viewContext = ContextFor(view);
                 // Each view model has the context before any is shown, so that the data that a view model's OnShow
                 // gives to those below it (a list's items) stays theirs.
-                ViewModel[] viewModels = view.GetComponentsInChildren<ViewModel>();
+                List<ViewModel> viewModels = ViewModelsOf(view);
                 foreach (ViewModel viewModel in viewModels)
                 {
                     viewModel.SetData(viewContext);
@@ -270,6 +270,30 @@ namespace Branevia.UI.Base
                     viewModel.OnShow();
                 }
             }
+        }
+
+        /// <summary>
+        /// The view models of the view: those active in it and those that a bool of the view hides (below an ActiveBinding's
+        /// object), which are shown and hidden with it; not the inactive ones that the view keeps to copy (a list's item).
+        /// </summary>
+        private static List<ViewModel> ViewModelsOf(ViewConfiguration view)
+        {
+            List<ViewModel> viewModels = new List<ViewModel>();
+            foreach (ViewModel viewModel in view.GetComponentsInChildren<ViewModel>(true))
+            {
+                Transform hidden = viewModel.transform;
+                while (hidden != view.transform && (hidden.gameObject.activeSelf || hidden.GetComponent<ActiveBinding>() != null))
+                {
+                    hidden = hidden.parent;
+                }
+
+                if (hidden == view.transform)
+                {
+                    viewModels.Add(viewModel);
+                }
+            }
+
+            return viewModels;
         }
 
         private bool IsShownInCurrentStates(ViewConfiguration view)
