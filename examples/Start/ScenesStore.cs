@@ -3,9 +3,13 @@ using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.Gacha;
+using Branevia.Pepe.Business.UI.Goals;
+using Branevia.Pepe.Business.UI.InfoPopup;
+using Branevia.Pepe.Business.UI.Materials;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.Store.V2;
+using Branevia.Pepe.Common.MVVM.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -55,10 +59,23 @@ namespace Start
         }
 
         /// <summary>
+        /// The info popups' rewards (GENERIC_INFO_POPUP_*: the store card's, the wheel's and the crates' info buttons), each
+        /// list as the popup fills it from the reward's info: the guaranteed, the possible and the jackpot ones, each reward
+        /// an item (RewardViewModel), and their odds, a group each (RewardChanceGroupViewModel). No reward's info that the
+        /// server sends has rewards of which one is given (OneGuaranteedRewards).
+        /// </summary>
+        private static void InfoPopupUi(SceneContent scene, GameObject ui)
+        {
+            GameObject popup = ViewOf<LargeInfoPopupViewModel>(ui);
+            foreach (string list in new[] { "GuaranteedRewards", "PossibleRewards", "JackpotRewards" }) ListOf(scene, popup, list, typeof(RewardViewModel));
+            ListOf(scene, popup, "RewardOdds", typeof(RewardChanceGroupViewModel));
+        }
+
+        /// <summary>
         /// The buildings shop's list, which the screen fills as its entry's clip ends and as its change of data ends
         /// (AnimatorChangeDataDone); its region tabs, one per region (region_city), each a toggle of the tabs' group whose
         /// change starts the list's change of data; the city's shop button, which opens it, and its close button, back to
-        /// the city; the building upgrade screen's close.
+        /// the city; the building upgrade screen's close; the cards' and the upgrade screen's rows.
         /// </summary>
         private static void ShopBuildingsUi(SceneContent scene, GameObject ui)
         {
@@ -77,6 +94,14 @@ namespace Start
             StateButton(scene, shop, "CloseButton", "CITY_BUILDER");
             // The building upgrade screen's close, back to the home world that the player came from.
             scene.Serialized(scene.Child(ViewOf<BuildingUpgradeViewModel>(ui), "CloseButton", typeof(RectTransform)).AddComponent<ButtonBackCloseViewModel>(), 0);
+            // A card's cost rows; the upgrade screen's level rows (the views of its row helper, one for each of the
+            // screen's ten upgrade entries), its residents and its cost rows.
+            ListOf(scene, shop.GetComponentInChildren<ShopBuildingItemViewModel>(true).gameObject, "MaterialList", typeof(MaterialRequirementItemViewModel));
+            GameObject upgrade = ViewOf<BuildingUpgradeViewModel>(ui);
+            GameObject levels = upgrade.GetComponentInChildren<StaticViewModelsHelper>(true).gameObject;
+            for (int i = 0; i < 10; i++) scene.Serialized(scene.Child(levels, "Level" + i, typeof(RectTransform), typeof(BuildingUpgradeItemViewModel)).GetComponent<BuildingUpgradeItemViewModel>(), 0);
+            ListOf(scene, upgrade, "ResidentsList", typeof(BuildingUpgradeCharacterTazoViewModel));
+            ListOf(scene, upgrade, "RequiredItemsForUpgrading", typeof(MaterialRequirementItemViewModel));
         }
 
         /// <summary>A button of a view whose tap changes the UI to the state (the game's PepeChangeStateComponent).</summary>
