@@ -7,6 +7,7 @@ using Branevia.Pepe.Business.UI.Leaderboards;
 using Branevia.Pepe.Business.UI.Leaderboards.Promotions;
 using Branevia.Pepe.Common.MVVM;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Start
 {
@@ -22,10 +23,15 @@ namespace Start
         private static void LeaderboardsAndInboxUi(SceneContent scene, GameObject ui)
         {
             GameObject goals = ViewOf<GoalsViewModel>(ui);
-            // Its tabs, each a button to its state.
+            // Its animator's change of data, whose end loads the tab's goals and title (AnimatorChangeDataDone); its tabs, each
+            // a button to its state that starts that change.
+            scene.AnimatorState(goals, "idle");
+            scene.AnimatorState(goals, "change_data", onExit: "AnimatorChangeDataDone");
             foreach (string tab in new[] { "DAILY_GOALS", "ACHIEVEMENTS", "EVENT_QUESTS" })
             {
-                scene.Set(scene.Child(goals, tab, typeof(RectTransform), typeof(PepeChangeStateComponent)).GetComponent<PepeChangeStateComponent>(), "_state", tab);
+                GameObject button = scene.Child(goals, tab, typeof(RectTransform), typeof(PepeChangeStateComponent), typeof(Button));
+                scene.Set(button.GetComponent<PepeChangeStateComponent>(), "_state", tab);
+                button.GetComponent<Button>().onClick.AddListener(() => goals.GetComponent<Animator>().SetTrigger("change_data"));
             }
 
             foreach (var (list, card) in new[] { ("GoalsList", typeof(GoalsItemViewModel)), ("AchievementsList", typeof(GoalsItemViewModel)), ("EventQuestsList", typeof(EventQuestsItemViewModel)) })

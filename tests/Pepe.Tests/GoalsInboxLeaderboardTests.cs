@@ -59,6 +59,11 @@ namespace Pepe.Tests
             return UIManager.Instance.GetComponentInChildren<T>(true);
         }
 
+        private static void Click(GameObject control)
+        {
+            ExecuteEvents.Execute<IPointerClickHandler>(control, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+        }
+
         private int Quantity(string itemId)
         {
             return ServiceFactory.Instance.Resolve<InventoryFacade>().GetItem(itemId).Quantity;
@@ -70,8 +75,13 @@ namespace Pepe.Tests
             // Home's task button leads to the goals (the tab of the first claimable kind), whose daily goals' tab to the daily goals.
             View<HomeWorldButtonsViewModel>().OnTaskButtonPressed();
             var goals = View<GoalsViewModel>();
-            goals.transform.Find("DAILY_GOALS").GetComponent<ChangeStateComponent>().OnPointerClick(null);
-            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("DAILY_GOALS")), "the daily goals' tab did not lead to them");
+            // Each tab's change of data ends in its title.
+            foreach (var (tab, title) in new[] { ("ACHIEVEMENTS", "Achievements"), ("DAILY_GOALS", "Daily missions") })
+            {
+                Assert.True(_game.RunUntil(() => !Branevia.Pepe.Common.MVVM.Bindings.Util.SpamBlocker.IsBlocking), "taps blocked");
+                Click(goals.transform.Find(tab).gameObject);
+                Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains(tab) && goals.Title.Value == title), tab + "'s tab: " + goals.Title.Value);
+            }
             Assert.True(_game.RunUntil(() => goals.GoalsList.Value != null && goals.GoalsList.Value.Any(q => q.State == EGoalQuestState.Claimable)), "no claimable daily quest");
             Assert.NotNull(goals.GoalsNotificationBinding.Value);
             DailyGoalOrQuestInfo quest = goals.GoalsList.Value.First(q => q.State == EGoalQuestState.Claimable);
@@ -91,7 +101,7 @@ namespace Pepe.Tests
             Assert.Equal(("Error", "Something went wrong. Please try again."), (error.ErrorTitle.Value, error.ErrorMessage.Value));
             GameServer.Goals.Register(_game.Server);
             // The error popup's close button.
-            ExecuteEvents.Execute<IPointerClickHandler>(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+            Click(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject);
             Assert.DoesNotContain("ERROR", UIManager.Instance.CurrentStates);
             card.Claim();
 
