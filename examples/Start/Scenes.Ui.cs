@@ -110,7 +110,7 @@ namespace Start
             Row(Screens, typeof(AllianceCreatedJoinedPopupViewModel), "ALLIANCE_CREATED"),
             Row(Screens, typeof(JoinedAllianceActivitiesViewModel), "ALLIANCE_JOINED_ACTIVITIES"),
 
-            Row(Popups, null, "LOADING_01", "LOADING_INTRO", "BUY_ENERGY_POPUP", "AUTO_WIN_MESSAGE_POPUP", "LEADERBOARDS_INFO"),
+            Row(Popups, null, "LOADING_01", "LOADING_INTRO", "BUY_ENERGY_POPUP", "AUTO_WIN_MESSAGE_POPUP"),
             Row(Popups, typeof(PlayerProfileViewModel), "PLAYER_PROFILE"),
             Row(Popups, typeof(EditPlayerNameViewModel), "EDIT_PLAYER_NAME"),
             Row(Popups, typeof(PlayerTitlesViewModel), "PLAYER_TITLES"),

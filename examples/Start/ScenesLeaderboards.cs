@@ -18,7 +18,7 @@ namespace Start
         /// The goals' tabs and lists of cards (daily goals, achievements, event quests) and the daily goals' header card, the inbox's content pane beside its
         /// list of rows and its close back to the home world (INBOX), and the leaderboards' tabs, the rows of the players
         /// after the podium and the rewards of the player's rank (LEADERBOARDS); each reward of a card, a message or the
-        /// rank a reward's item; the league promotion popup (LEADERBOARDS_PROMOTION).
+        /// rank a reward's item; the leaderboard's info popup (LEADERBOARDS_INFO) with its league's rewards and its close; the league promotion popup (LEADERBOARDS_PROMOTION).
         /// </summary>
         private static void LeaderboardsAndInboxUi(SceneContent scene, GameObject ui)
         {
@@ -64,6 +64,15 @@ namespace Start
                 "EventLeaderboardTabs", typeof(EventLeaderboardTabItemViewModel));
             ListOf(scene, ViewOf<LeaderboardCompetitorsViewModel>(ui), "RemainingPlayerList", typeof(LeaderboardItemViewModel));
             ListOf(scene, ViewOf<CompetitiveLeaderboardViewModel>(ui).transform.Find("_rewardsItem").gameObject, "RewardsListBinding", typeof(RewardViewModel));
+            // The leaderboard's info popup (LEADERBOARDS_INFO, which the leaderboard's info button opens with its league): the
+            // leaderboard's view model of the info popup's kind, whose league's rewards are its list's cards, each reward an item,
+            // and its close (CloseInfoPopup, which closes its layer).
+            scene.Layer(ui, Popups, "LEADERBOARDS_INFO");
+            GameObject info = scene.View(ui, "LeaderboardsInfo", new[] { "LEADERBOARDS_INFO" }, typeof(CompetitiveLeaderboardViewModel));
+            scene.Set(info.GetComponent<CompetitiveLeaderboardViewModel>(), "_viewModelType", ELeaderboardViewModelType.InfoPopup);
+            ListOf(scene, info, "RewardGroupsListBinding", typeof(LeaderboardRewardsItemViewModel));
+            ListOf(scene, info.transform.Find("RewardGroupsListBinding").GetChild(0).gameObject, "RewardsListBinding", typeof(RewardViewModel));
+            scene.Child(info, "CloseButton", typeof(RectTransform), typeof(Button)).GetComponent<Button>().onClick.AddListener(info.GetComponent<CompetitiveLeaderboardViewModel>().CloseInfoPopup);
             PromotionPopup(scene, ViewOf<LeaguePromotionViewModel>(ui));
         }
 

@@ -40,6 +40,7 @@ using Pepe.Client.Services.Transport.quests;
 using Pepe.Client.Services.Service.Quest;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -359,6 +360,16 @@ namespace Pepe.Tests
             Application.logMessageReceived -= logged;
             Assert.Empty(exceptions);
             Assert.True(shown, "the competitive leaderboard not shown");
+            // Its payout time, and its info button's popup: the payout's header, the description and the league's rewards, left by its close.
+            int payout = (int)ServiceFactory.Instance.Resolve<LeaderboardFacade>().GetPayoutTime(out _).TotalSeconds;
+            Assert.Contains(leaderboard.NextPayoutTime.Value, Enumerable.Range(payout - 2, 4).Select(t => TimeFormat.FormatTime(t)));
+            leaderboard.OnInfoButtonClick();
+            var info = Assert.Single(UIManager.Instance.GetComponentsInChildren<CompetitiveLeaderboardViewModel>(), v => v != leaderboard);
+            Assert.Equal("Bronze league payout", info.InfoHeaderText.Value);
+            Assert.Equal("Win battles for trophies and climb the leagues: at each payout, every player gets the rewards of their league.", info.DescriptionText.Value);
+            Assert.True(_game.RunUntil(() => info.GetComponentsInChildren<LeaderboardRewardsItemViewModel>().Any(r => r.GetComponentInChildren<RewardViewModel>() != null)), "the league's rewards not shown");
+            info.transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(new[] { "LEADERBOARDS" }, UIManager.Instance.CurrentStates);
             CloseLeaderboards();
         }
 

@@ -218,6 +218,7 @@ namespace Branevia.Pepe.Business.UI.Leaderboards
                     _competitorsViewModel.ClearState();
                 }
 
+                SetupRewardTimer();
                 LoadMyLeague();
             }
         }
