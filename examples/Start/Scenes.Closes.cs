@@ -5,6 +5,7 @@ using Branevia.Pepe.Business.UI.BattleLog;
 using Branevia.Pepe.Business.UI.CharacterEvolution;
 using Branevia.Pepe.Business.UI.CharactersCollection;
 using Branevia.Pepe.Business.UI.CharacterStats;
+using Branevia.Pepe.Business.UI.CharacterStatus;
 using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.Gacha.Rewards;
@@ -36,8 +37,8 @@ namespace Start
         /// gacha's, the collection's, the goals', the game modes', the campaign's, the battle screen's, the battle log's,
         /// the set-attackers screen's (leaving it cancels the stage), the selected building's and the alliance's screens';
         /// the character's stats back to the collection and its tune-up back to the stats; the league demotion's popup
-        /// (whose hiding leads on to the leaderboards), the find-resources popups', the alliance member's info's and the
-        /// bank's info's (BANK_INFO, over the city) close,
+        /// (whose hiding leads on to the leaderboards), the find-resources popups', the alliance member's info's, the
+        /// bank's info's (BANK_INFO, over the city) and the skill description popup's close,
         /// the confirmation popup's cancel, which closes its layer; the crate popup's close (CratePopupViewModel.Close:
         /// once a crate is opened, on to where it came from).
         /// </summary>
@@ -63,7 +64,7 @@ namespace Start
             foreach (GameObject popup in new[]
             {
                 ViewOf<LeagueDemotionViewModel>(ui), ViewOf<FindResourcesPopupViewModel>(ui), ViewOf<FindMultipleResourcesPopupViewModel>(ui),
-                ViewOf<AlliancePlayerInfoViewModel>(ui), ui.transform.Find("BankViewModel").gameObject
+                ViewOf<AlliancePlayerInfoViewModel>(ui), ui.transform.Find("BankViewModel").gameObject, ViewOf<SkillsDescriptionPopupViewModel>(ui)
             })
             {
                 LayerCloseButton(scene, popup, Popups);

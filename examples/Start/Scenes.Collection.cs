@@ -1,10 +1,14 @@
 using System;
 using System.Linq;
+using Branevia.Pepe.Business.UI.CharacterEvolution;
 using Branevia.Pepe.Business.UI.CharactersCollection;
+using Branevia.Pepe.Business.UI.CharacterStats;
+using Branevia.Pepe.Business.UI.CharacterStatus;
 using Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces;
 using Branevia.Pepe.Business.UI.ResourcesPopup;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.MVVM.Bindings.Util;
+using Branevia.Pepe.UI.CharactersCollection;
 using UnityEngine;
 
 namespace Start
@@ -14,7 +18,9 @@ namespace Start
     {
         /// <summary>
         /// The collection's scroll view of rows, which its pooled binding fills from the screen's rows of characters
-        /// (RowContainersBinding), each row a list of the characters' cells; a cell tapped leads to the stats screen.
+        /// (RowContainersBinding), each row a list of the characters' cells; a cell tapped leads to the stats screen; its
+        /// sort (CollectionFilterViewModel), whose choice the collection reorders by. The stats screen's skills in their
+        /// scroll view, a skill tapped opening its description popup (its upgrades' list); the evolution card's requirements.
         /// The character's view (PrizeCharacterViewModel, over the stats, evolution and unlocked character's screens): its
         /// default state and its rank up and level up, whose clip's end tells the screens that the character's animation
         /// has ended. The find-resources popup's cards, one a source of the item, whose Go leads to it.
@@ -23,6 +29,10 @@ namespace Start
         {
             Component row = PooledListOf(scene, ViewOf<CollectionViewModel>(ui), "RowContainersBinding", typeof(CollectionPooledScrollableBinding));
             ListOf(scene, row.gameObject, "ItemsBinding", typeof(CollectionItemViewModel));
+            scene.Serialized(scene.Child(ViewOf<CollectionViewModel>(ui), "Sort", typeof(RectTransform)).AddComponent<CollectionFilterViewModel>(), 0);
+            PooledListOf(scene, ViewOf<CharacterStatsSkillsViewModel>(ui), "SkillsList", typeof(CharacterStatsSkillsScrollableBinding));
+            ListOf(scene, ViewOf<SkillsDescriptionPopupViewModel>(ui), "UpgradeSkills", typeof(SkillsDescriptionPopupItemViewModel));
+            ListOf(scene, ui.GetComponentInChildren<CharacterEvolutionViewModel>(true).NextEvolutionViewModel.gameObject, "Requirements", typeof(CharacterEvolutionRequirementViewModel));
             GameObject character = ViewOf<PrizeCharacterViewModel>(ui);
             scene.AnimatorState(character, "idle");
             foreach ((string state, string ended) in new[] { ("rank_up", "CharacterRankUpAnimationEnded"), ("level_up", "CharacterLevelUpAnimationEnded") })

@@ -79,10 +79,12 @@ namespace Start
             Row(Screens, typeof(CollectionViewModel), "COLLECTION"),
             Row(Screens, typeof(CharacterStatsAttributesViewModel), "COLLECTION_STATS"),
             Row(Screens, typeof(CharacterStatsFooterViewModel), "COLLECTION_STATS"),
+            Row(Screens, typeof(CharacterStatsSkillsViewModel), "COLLECTION_STATS"),
             Row(Screens, typeof(CharacterEvolutionViewModel), "CHARACTER_EVOLUTION"),
             Row(Screens, typeof(PrizeCharacterViewModel), "PRIZE_CHARACTER", "COLLECTION_STATS", "CHARACTER_EVOLUTION"),
             Row(Screens, typeof(PrizeCharacterOkViewModel), "PRIZE_CHARACTER"),
             Row(Screens, typeof(PrizeCharacterFooterViewModel), "PRIZE_CHARACTER"),
+            Row(Screens, typeof(PrizeCharacterHeaderViewModel), "PRIZE_CHARACTER"),
             Row(Screens, typeof(GoalsViewModel), "DAILY_GOALS", "ACHIEVEMENTS", "EVENT_QUESTS"),
             Row(Screens, typeof(InboxViewModel), "INBOX"),
             Row(Screens, typeof(CompetitiveLeaderboardViewModel), "LEADERBOARDS"),
@@ -212,6 +214,12 @@ namespace Start
             scene.AnimatorState(ViewOf<PrizeCharacterFooterViewModel>(ui), "in", onExit: "FooterInDone");
             // The character stats screen's potions, each allocated to the level up by a tap on its row (AllocateOne).
             ListOf(scene, ViewOf<CharacterStatsAttributesViewModel>(ui), "AvailableXpPotions", typeof(CharacterStatsXpPotionViewModel));
+            // The level up popup: its rewards and unlocks, each drop an icon; its background, whose tap skips its clip (skip).
+            GameObject levelUp = ViewOf<LevelUpPopupViewModel>(ui);
+            foreach (string drops in new[] { "LevelUpRewards", "LevelUpUnlocks" }) ListOf(scene, levelUp, drops, typeof(GIItemDropIconViewModel));
+            scene.AnimatorState(levelUp, "in");
+            scene.AnimatorState(levelUp, "skip");
+            scene.Child(levelUp, "Background", typeof(RectTransform), typeof(Branevia.Pepe.Business.UI.Rewards.RewardScreenBackgroundBlocker));
             // The characters' task screen: the character's tasks in its scroll view, and the states that its bound bools
             // enter: the action points' feedback, whose end leaves a collect or a speed-up for the city and shows a start
             // (EndedActionPointsAnimation), and the thin view, whose start scrolls to the task tapped (PopupThinEnter); its

@@ -35,6 +35,8 @@ namespace Start
             GameObject purchased = scene.View(ui, "StorePurchasedItems", new[] { "STORE_REWARDS_POPUP" }, typeof(Animator), typeof(StorePurchasedItemGroupViewModel));
             ListOf(scene, purchased, "OtherRewards", typeof(StorePurchasedMaterialViewModel));
             purchased.GetComponentInChildren<StorePurchasedMaterialViewModel>(true).gameObject.AddComponent<Animator>();
+            // Its background, whose tap skips the reward being revealed.
+            scene.Child(purchased, "Background", typeof(RectTransform), typeof(Branevia.Pepe.Business.UI.Rewards.RewardScreenBackgroundBlocker));
             // The rewards popup of a reward given with its drops (a watched ad's, home's quest's; also over a purchase): each
             // drop a card (the item prefabs, blank art with the card's scripts) on a point of its grid of five, and the
             // scrolled element, cloned for more, in its scroll view. A card's clip, played as it shows, ends as its reward

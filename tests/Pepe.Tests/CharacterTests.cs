@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.CharacterTasks;
@@ -8,6 +9,7 @@ using Branevia.Pepe.Business.UI.CharacterEvolution;
 using Branevia.Pepe.Business.UI.CharactersCollection;
 using Branevia.Pepe.Business.UI.CharacterStats;
 using Branevia.Pepe.Business.UI.CharacterStats.Messages;
+using Branevia.Pepe.Business.UI.CharacterStatus;
 using Branevia.Pepe.Business.UI.Gacha;
 using Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces;
 using Branevia.Pepe.Business.UI.HomeScreen;
@@ -15,6 +17,7 @@ using Branevia.Pepe.Business.UI.ResourcesPopup;
 using Branevia.Pepe.Common.MVVM.Bindings.Util;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Services.ResourceSearch;
+using Branevia.Pepe.UI.CharactersCollection;
 using Branevia.UI.Base;
 using Branevia.UI.Base.Components;
 using Frictionless;
@@ -61,6 +64,8 @@ namespace Pepe.Tests
             Assert.Equal("10/10", prize.TicketProgress.Value);
             Assert.Equal(1f, prize.Progress.Value);
             Assert.Equal(1, prize.Level.Value);
+            var header = UnityEngine.Object.FindObjectOfType<PrizeCharacterHeaderViewModel>();
+            Assert.Equal(("The Sneak", 0), (header.Name.Value, header.UnlockedQualityIndex.Value));
             Assert.Contains(_game.Player.Models.PlayerCharacterListResponse.PlayerCharacterList, c => c.ItemId == "hero_sneak");
             Assert.Equal(0, Models.Quantity(_game.Player, "piece_hero_sneak"));
             Assert.Equal(0, inventory.GetItemQuantity("piece_hero_sneak"));
@@ -119,7 +124,20 @@ namespace Pepe.Tests
             _game.RunUntil(() => false, 1);
             Assert.Single(_game.Messages.OfType<CharacterRankUpMessage>());
             Assert.Equal(coins - 100, Models.Quantity(_game.Player, "coins"));
-            Home();
+            // The collection's sort: by rarity the rare sneak comes before the guard, by power after it.
+            Back("COLLECTION");
+            var collection = UnityEngine.Object.FindObjectOfType<CollectionViewModel>();
+            var sort = collection.GetComponentInChildren<CollectionFilterViewModel>();
+            Func<string> cells = () => string.Join(" ", collection.GetComponentsInChildren<CollectionItemViewModel>().Select(cell => cell.GameItem.Value.Id));
+            Assert.Equal(("Power", "hero_brawler hero_guard hero_sneak"), (sort.SelectedFilter.Value, cells()));
+            sort.ToggleMenu();
+            Assert.True(sort.DropDownIsActive.Value);
+            sort.SortByRarity();
+            Assert.Equal(("Rarity", false, "hero_brawler hero_sneak hero_guard"), (sort.SelectedFilter.Value, sort.DropDownIsActive.Value, cells()));
+            sort.SortByPower();
+            Assert.Equal("hero_brawler hero_guard hero_sneak", cells());
+            collection.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
 
         [Fact]
@@ -147,13 +165,32 @@ namespace Pepe.Tests
         public void TheTuneUpScreensNextEvolutionCardShowsWhatItUnlocksAndItsEvolvePaysTheGearsForTheNextEvolution()
         {
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
-            ShowStats(_game, "hero_brawler").TuneUp();
+            CharacterStatsFooterViewModel stats = ShowStats(_game, "hero_brawler");
+            // The stats screen's skills, the unlocked first; the third comes with evolution 2. A skill's tap opens its description, closed by its close.
+            var skills = UnityEngine.Object.FindObjectOfType<CharacterStatsSkillsViewModel>();
+            Func<(string, string, bool)[]> listed = () => skills.GetComponentsInChildren<CharacterStatsSkillsItemViewModel>().Select(s => (s.Name.Value, s.SkillType.Value, s.IsUnlocked.Value)).ToArray();
+            Assert.True(_game.RunUntil(() => listed().Length == 3), "the skills are not listed");
+            Assert.Equal(new[] { ("Punch", "Basic attack", true), ("Uppercut", "Special attack", true), ("Brawl", "Special attack", false) }, listed());
+            skills.GetComponentsInChildren<CharacterStatsSkillsItemViewModel>().First().ShowDetails();
+            var popup = UnityEngine.Object.FindObjectOfType<SkillsDescriptionPopupViewModel>();
+            Assert.Equal(("Punch", "Punches one enemy.", "Basic attack"), (popup.Name.Value, popup.Description.Value, popup.SkillType.Value));
+            popup.GetComponentInChildren<DisableLayerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal(new[] { "COLLECTION_STATS" }, UIManager.Instance.CurrentStates);
+            stats.TuneUp();
             Assert.Contains("CHARACTER_EVOLUTION", UIManager.Instance.CurrentStates);
             CharacterEvolutionItemViewModel card = UnityEngine.Object.FindObjectOfType<CharacterEvolutionViewModel>().NextEvolutionViewModel;
             Assert.True(_game.RunUntil(() => card.HasData.Value), "the screen lists no evolution");
             Assert.Equal((2, true, true), (card.EvolutionLevel.Value, card.IsNextEvolution.Value, card.CanEvolve.Value));
             Assert.Equal("brawler_3", card.UnlockedSkill.Value.Id);
             Assert.Equal((3, 3), (card.Requirements.Value.Single().RequiredAmount, card.Requirements.Value.Single().OwnedAmount));
+            // The card's requirement, whose tap, with enough of it, shows the item's info, closed by its close.
+            var gears = card.GetComponentInChildren<CharacterEvolutionRequirementViewModel>();
+            Assert.Equal(("material_gear", "3/3", true), (gears.GameItem.Value.Id, gears.AmountLabel.Value, gears.HasEnough.Value));
+            gears.FindMaterial();
+            var info = UnityEngine.Object.FindObjectOfType<InfoRewardsPopupViewModel>();
+            Assert.Equal(new[] { "CHARACTER_EVOLUTION", "INFO_REWARDS_POPUP" }, UIManager.Instance.CurrentStates);
+            Assert.Equal("material_gear", info.GameItem.Value.Id);
+            info.ClosePopup();
 
             card.Evolve();
             Assert.True(_game.RunUntil(() => ((PlayerItemCharacter)inventory.GetItem("hero_brawler")).EvolutionLevel == 2), "no evolution 2");
@@ -164,6 +201,7 @@ namespace Pepe.Tests
             card.UpdateEvolutionAndSkill();
             Assert.True(_game.RunUntil(() => !card.gameObject.activeSelf), "the card still offers an evolution");
             Back("COLLECTION_STATS");
+            Assert.True(_game.RunUntil(() => listed().Length == 3 && listed().All(skill => skill.Item3)), "the third skill is not unlocked");
             Home();
         }
 

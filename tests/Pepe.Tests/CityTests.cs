@@ -14,6 +14,7 @@ using Branevia.Pepe.Business.UI.CharacterMission;
 using Branevia.Pepe.Business.UI.CharacterTasks;
 using Branevia.Pepe.Business.UI.CityBuilding;
 using Branevia.Pepe.Business.UI.HomeScreen;
+using Branevia.Pepe.Business.UI.Rewards;
 using Branevia.Pepe.Business.UI.Shop;
 using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.UIMessages;
@@ -221,6 +222,12 @@ namespace Pepe.Tests
             Assert.True(View<LevelUpPopupViewModel>().ContinueTrigger.Value);
             // The level's reward, paid by the server, and the action points that the level raises, shown on the popup.
             Assert.Equal(new[] { ("action_points", 1), ("coins", 100) }, View<LevelUpPopupViewModel>().LevelUpRewards.Value.Select(r => (r.ItemDropEntity.ItemId, r.ItemDropEntity.Amount)));
+            GIItemDropIconViewModel[] drops = View<LevelUpPopupViewModel>().transform.Find("LevelUpRewards").GetComponentsInChildren<GIItemDropIconViewModel>();
+            Assert.Equal((true, 3, 4, "coins"), (drops[0].ShowActionPoints.Value, drops[0].CurrentActionPoints.Value, drops[0].NextActionPoints.Value, drops[1].GameItem.Value.Id));
+            Assert.True(View<LevelUpPopupViewModel>().OnlyRewards.Value);
+            // A tap on its background skips its clip.
+            View<LevelUpPopupViewModel>().GetComponentInChildren<RewardScreenBackgroundBlocker>().HandleBackgroundClick();
+            Assert.True(View<LevelUpPopupViewModel>().GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("skip"));
             Assert.Equal((3, 4), (_game.Messages.OfType<LevelUpMessage>().Single().PreviousActionPoints, _game.Messages.OfType<LevelUpMessage>().Single().CurrentActionPoints));
             Assert.Equal(serverCoins - 100, Coins());
             Assert.True(_game.RunUntil(() => _inventory.GetItemQuantity("coins") == serverCoins - 100), "the level's coins are not the player's");

@@ -117,7 +117,8 @@ namespace Pepe.Tests
 
             Assert.Equal(new[] { "NONE>HOME@0", "HOME>SHOP@0" }, changes);
             Assert.Equal(new List<string> { "SHOP" }, uiManager.CurrentStates);
-            Assert.Equal(new[] { "SetData:", "OnShow", "OnHide" }, home.Calls);
+            // A state entered without a context leaves its views' data as it is (no SetData).
+            Assert.Equal(new[] { "OnShow", "OnHide" }, home.Calls);
             Assert.Equal(new[] { "SetData:gems", "OnShow" }, shop.Calls);
             Assert.False(home.gameObject.activeSelf);
             Assert.True(shop.gameObject.activeSelf);

@@ -11,7 +11,7 @@ namespace Branevia.UI.Base
     /// state at a time; the UIConfiguration components below this object tell which states exist
     /// and on which layer. A view (a ViewConfiguration below this object) is shown while one of the
     /// current states is in its ShowOnStateList: showing activates it and gives its view models
-    /// the state's context (SetData), then OnShow, hiding calls OnHide and deactivates it, and a view
+    /// the state's context, where it has one (SetData), then OnShow, hiding calls OnHide and deactivates it, and a view
     /// that stays shown through a change gets OnTransition (and ResetData first when asked).
     /// A layer without a state is in "NONE".
     /// </summary>
@@ -258,11 +258,12 @@ namespace Branevia.UI.Base
                 view.gameObject.SetActive(true);
                 object viewContext = ContextFor(view);
                 // Each view model has the context before any is shown, so that the data that a view model's OnShow
-                // gives to those below it (a list's items) stays theirs.
+                // gives to those below it (a list's items) stays theirs; a state entered without one leaves each the
+                // data it holds (the skill description popup's, which its selection message gave it).
                 ViewModel[] viewModels = view.GetComponentsInChildren<ViewModel>();
                 foreach (ViewModel viewModel in viewModels)
                 {
-                    viewModel.SetData(viewContext);
+                    if (viewContext != null) viewModel.SetData(viewContext);
                 }
 
                 foreach (ViewModel viewModel in viewModels)

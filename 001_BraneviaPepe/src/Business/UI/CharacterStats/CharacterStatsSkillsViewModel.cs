@@ -165,22 +165,19 @@ namespace Branevia.Pepe.Business.UI.CharacterStats
 		private void PopulateProperSkillList(IDictionary<string, ISkill> skillMap, ICollection<string> unlockedSkillIds, HashSet<string> skillIdSet, IList<ISkill> allSkills, ICollection<CharacterSkillModel> outputSkillList)
 		{
 			var charAttribute = _charInfo.GetAttributes();
-			var counter = 0;
 			var firstIndex = -1;
 			foreach (var skillId in skillIdSet)
 			{
-				// Counter is incremented before the skip checks, so it tracks the position in the
-				// set, not in the output list.
-				counter += 1;
 				if (string.IsNullOrEmpty(skillId))
 					continue;
 				var skill = skillMap[skillId];
 				if (!ShouldShowSkill(skill))
 					continue;
+				// The skill's index in allSkills, where GetBaseDependencyIndex finds its chain's root.
+				var index = allSkills.IndexOf(skill);
 				if (firstIndex < 0)
-					firstIndex = counter;
-				// Compares a position in the hash set with an index into allSkills.
-				var isBasicAttack = counter == firstIndex || (GetBaseDependencyIndex(allSkills, counter) == firstIndex);
+					firstIndex = index;
+				var isBasicAttack = index == firstIndex || (GetBaseDependencyIndex(allSkills, index) == firstIndex);
 				var skillModel = new CharacterSkillModel(skill, charAttribute, _localizationService, isBasicAttack)
 				{
 					IsUnlocked = unlockedSkillIds.Contains(skill.Id)
