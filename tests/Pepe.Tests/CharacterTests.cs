@@ -172,9 +172,9 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => listed().Length == 3), "the skills are not listed");
             Assert.Equal(new[] { ("Punch", "Basic attack", true), ("Uppercut", "Special attack", true), ("Brawl", "Special attack", false) }, listed());
             skills.GetComponentsInChildren<CharacterStatsSkillsItemViewModel>().First().ShowDetails();
-            var popup = UnityEngine.Object.FindObjectOfType<SkillsDescriptionPopupViewModel>();
-            Assert.Equal(("Punch", "Punches one enemy.", "Basic attack"), (popup.Name.Value, popup.Description.Value, popup.SkillType.Value));
-            popup.GetComponentInChildren<DisableLayerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
+            var description = UnityEngine.Object.FindObjectOfType<SkillsDescriptionPopupViewModel>();
+            Assert.Equal(("Punch", "Punches one enemy.", "Basic attack"), (description.Name.Value, description.Description.Value, description.SkillType.Value));
+            description.GetComponentInChildren<DisableLayerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
             Assert.Equal(new[] { "COLLECTION_STATS" }, UIManager.Instance.CurrentStates);
             stats.TuneUp();
             Assert.Contains("CHARACTER_EVOLUTION", UIManager.Instance.CurrentStates);
@@ -191,6 +191,12 @@ namespace Pepe.Tests
             Assert.Equal(new[] { "CHARACTER_EVOLUTION", "INFO_REWARDS_POPUP" }, UIManager.Instance.CurrentStates);
             Assert.Equal("material_gear", info.GameItem.Value.Id);
             info.ClosePopup();
+            // The card's find resources: the popup of its gears, left by its close.
+            card.FindResources();
+            var popup = UnityEngine.Object.FindObjectOfType<FindResourcesPopupViewModel>();
+            Assert.Equal("Get Gear from:", popup.NameBasedDescription.Value);
+            popup.transform.Find("CloseButton").GetComponent<DisableLayerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal(new[] { "CHARACTER_EVOLUTION" }, UIManager.Instance.CurrentStates);
 
             card.Evolve();
             Assert.True(_game.RunUntil(() => ((PlayerItemCharacter)inventory.GetItem("hero_brawler")).EvolutionLevel == 2), "no evolution 2");

@@ -263,7 +263,11 @@ namespace Branevia.UI.Base
                 ViewModel[] viewModels = view.GetComponentsInChildren<ViewModel>();
                 foreach (ViewModel viewModel in viewModels)
                 {
-                    if (viewContext != null) viewModel.SetData(viewContext);
+                    // A list's item keeps the data of its list, which may have filled it before the view showed.
+                    if (viewContext != null && viewModel.transform.parent.GetComponent<CollectionBinding>() == null)
+                    {
+                        viewModel.SetData(viewContext);
+                    }
                 }
 
                 foreach (ViewModel viewModel in viewModels)
