@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Inventory;
+using Branevia.Pepe.Business.Manager.NotificationBadge;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.EventLeaderboard;
 using Branevia.Pepe.Business.UI.GameModes;
@@ -17,6 +18,7 @@ using Branevia.Pepe.Business.UI.Store;
 using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Common.Util;
 using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Common.MVVM.Bindings.Util;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.Pepe.Core.PepePlatform.Facade.Inbox;
@@ -59,6 +61,11 @@ namespace Pepe.Tests
             return UIManager.Instance.GetComponentInChildren<T>(true);
         }
 
+        private static void Click(GameObject control)
+        {
+            ExecuteEvents.Execute<IPointerClickHandler>(control, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+        }
+
         private int Quantity(string itemId)
         {
             return ServiceFactory.Instance.Resolve<InventoryFacade>().GetItem(itemId).Quantity;
@@ -70,8 +77,13 @@ namespace Pepe.Tests
             // Home's task button leads to the goals (the tab of the first claimable kind), whose daily goals' tab to the daily goals.
             View<HomeWorldButtonsViewModel>().OnTaskButtonPressed();
             var goals = View<GoalsViewModel>();
-            goals.transform.Find("DAILY_GOALS").GetComponent<ChangeStateComponent>().OnPointerClick(null);
-            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("DAILY_GOALS")), "the daily goals' tab did not lead to them");
+            // Each tab's change of data ends in its title.
+            foreach (var (tab, title) in new[] { ("ACHIEVEMENTS", "Achievements"), ("DAILY_GOALS", "Daily missions") })
+            {
+                Assert.True(_game.RunUntil(() => !Branevia.Pepe.Common.MVVM.Bindings.Util.SpamBlocker.IsBlocking), "taps blocked");
+                Click(goals.transform.Find(tab).gameObject);
+                Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains(tab) && goals.Title.Value == title), tab + "'s tab: " + goals.Title.Value);
+            }
             Assert.True(_game.RunUntil(() => goals.GoalsList.Value != null && goals.GoalsList.Value.Any(q => q.State == EGoalQuestState.Claimable)), "no claimable daily quest");
             Assert.NotNull(goals.GoalsNotificationBinding.Value);
             DailyGoalOrQuestInfo quest = goals.GoalsList.Value.First(q => q.State == EGoalQuestState.Claimable);
@@ -91,7 +103,7 @@ namespace Pepe.Tests
             Assert.Equal(("Error", "Something went wrong. Please try again."), (error.ErrorTitle.Value, error.ErrorMessage.Value));
             GameServer.Goals.Register(_game.Server);
             // The error popup's close button.
-            ExecuteEvents.Execute<IPointerClickHandler>(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+            Click(UIManager.Instance.GetComponentInChildren<ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject);
             Assert.DoesNotContain("ERROR", UIManager.Instance.CurrentStates);
             card.Claim();
 
@@ -103,6 +115,9 @@ namespace Pepe.Tests
             cards = goals.transform.Find("GoalsList").GetComponentsInChildren<GoalsItemViewModel>();
             Assert.Equal(goals.GoalsList.Value.Count, cards.Length);
             Assert.DoesNotContain(claimedName, cards.Select(c => c.Name.Value));
+            // Beside the lists, the header's goal (all of them claimed) counts the one claimed, shown with the screen.
+            var header = goals.GetComponentInChildren<GoalsHeaderViewModel>(true);
+            Assert.True(_game.RunUntil(() => header.isActiveAndEnabled && header.Rate.Value == "1/2"), "the header's goal not shown: " + header.Rate.Value);
 
             // The quest claimed again, as a card left behind would still show it claimable: the server's "already
             // claimed" marks it claimed and gives nothing.
@@ -118,6 +133,36 @@ namespace Pepe.Tests
             var modes = View<GameModesViewModel>();
             Assert.Equal((false, "Battle other players, win trophies and climb the leagues."), (modes.CompetitivePlayLocked.Value, modes.CompetitivePlayDesc.Value));
             modes.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Contains("HOME", UIManager.Instance.CurrentStates);
+
+            // Its battles won (on the server), the daily goals asked for again as after a battle: home's task button leads to
+            // the goals, their tab to the daily goals, where its card is claimed. The header's goal (all of them claimed) is then
+            // claimable, and claimed on the header once: its cooldown ends the claim, and the daily goals' badge is gone, home's too.
+            TQuestInfo battles = _game.Player.DailyQuests.Single(q => q.QuestIdentifer == "daily_win_battles");
+            _game.Server.Change(() => { battles.CurrentProgress = 3; battles.QuestState = TEQuestState.CLAIMABLE; });
+            var facade = ServiceFactory.Instance.Resolve<DailyGoalsAndQuestsFacade>();
+            facade.ForceGetAllQuestsRequest();
+            Assert.True(_game.RunUntil(() => facade.AllDailyGoalsCached.Any(q => q.UniqueId == "daily_win_battles" && q.State == EGoalQuestState.Claimable)), "battles not refreshed");
+            View<HomeWorldButtonsViewModel>().OnTaskButtonPressed();
+            // The tab tapped once taps are taken again (the spam blocker's half second after the task button's).
+            _game.RunUntil(() => !SpamBlocker.IsBlocking);
+            goals.transform.Find("DAILY_GOALS").GetComponent<ChangeStateComponent>().OnPointerClick(null);
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("DAILY_GOALS")), "the daily goals' tab did not lead to them");
+            goals.transform.Find("GoalsList").GetComponentsInChildren<GoalsItemViewModel>().Single(c => c.ClaimableAnimParam.Value).Claim();
+            Assert.True(_game.RunUntil(() => header.isActiveAndEnabled && header.ClaimableAnimParam.Value && goals.GoalsNotificationBinding.Value != null), "the header is not claimable");
+            Assert.Equal(("Finish all daily missions", "2/2"), (header.Name.Value, header.Rate.Value));
+            Assert.Single(header.GetComponentsInChildren<RewardViewModel>());
+            int gems = Quantity("gems");
+            header.Claim();
+            Assert.True(_game.RunUntil(() => header.InCooldown.Value && !header.Claimed.Value && goals.GoalsNotificationBinding.Value == null), "the header's claim did not end in its cooldown, or the badge stayed");
+            Assert.Equal(gems + 10, Quantity("gems"));
+            Assert.Equal((EGoalQuestState.Claimed, TEQuestState.CLAIMED), (facade.HeaderDailyGoal.State, _game.Player.DailyQuestHeader.QuestState));
+            // Claimed, its claim does nothing; home's badge counts no daily goal (the data's claimable event quest lights it).
+            header.Claim();
+            _game.RunUntil(() => false, 0.5f);
+            Assert.Equal(gems + 10, Quantity("gems"));
+            Assert.Equal(0, NotificationBadgeManager.Instance.GetNotificationValue<DailyGoalsNotificationBadgeNode>());
+            goals.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
             Assert.Contains("HOME", UIManager.Instance.CurrentStates);
         }
 
@@ -304,6 +349,16 @@ namespace Pepe.Tests
 
             button.OnClick();
             Assert.Same(weekly, UIManager.Instance.CurrentStateContextMap["LEADERBOARDS"]);
+            // The competitive tab, as the tabs' list made it, shows the player's league without an exception.
+            var exceptions = new List<string>();
+            Application.LogCallback logged = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            Application.logMessageReceived += logged;
+            Object.FindObjectOfType<EventLeaderboardTabGroupViewModel>().GetComponentsInChildren<EventLeaderboardTabItemViewModel>().Single(t => t.TabTitle.Value == "Competitive").OnClick();
+            var leaderboard = Object.FindObjectOfType<CompetitiveLeaderboardViewModel>();
+            bool shown = _game.RunUntil(() => leaderboard.ShowCompetitiveLeaderboard.Value && leaderboard.ShowRewardsBinding.Value);
+            Application.logMessageReceived -= logged;
+            Assert.Empty(exceptions);
+            Assert.True(shown, "the competitive leaderboard not shown");
             CloseLeaderboards();
         }
 
