@@ -207,7 +207,8 @@ namespace Pepe.Tests
             var upgrade = View<BuildingUpgradeViewModel>();
             Assert.True(upgrade.CanUpgrade.Value);
             // Its level rows, the first done and the next highlighted, its resident and the next level's cost: 200 coins, which the player has.
-            Assert.Equal(new[] { ("1", 0), ("2", 2) }, upgrade.GetComponentsInChildren<BuildingUpgradeItemViewModel>().Take(2).Select(r => (r.Level.Value, r.CurrentUpgradeState.Value)));
+            Assert.Equal(new[] { ("1", 0, "The Brawler moves in."), ("2", 2, "More tasks for the Brawler.") },
+                upgrade.GetComponentsInChildren<BuildingUpgradeItemViewModel>().Take(2).Select(r => (r.Level.Value, r.CurrentUpgradeState.Value, r.BonusThePlayerGetsByUpgrading.Value)));
             Assert.Equal("hero_brawler", upgrade.GetComponentsInChildren<BuildingUpgradeCharacterTazoViewModel>().Single().GameItem.Value.Id);
             MaterialRequirementItemViewModel cost = upgrade.GetComponentsInChildren<MaterialRequirementItemViewModel>().Single();
             Assert.Equal(("200", true), (cost.MaterialAmount.Value, cost.MaterialAvailable.Value));
