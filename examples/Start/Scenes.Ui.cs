@@ -220,7 +220,7 @@ namespace Start
             foreach (string drops in new[] { "LevelUpRewards", "LevelUpUnlocks" }) ListOf(scene, levelUp, drops, typeof(GIItemDropIconViewModel));
             scene.AnimatorState(levelUp, "in");
             scene.AnimatorState(levelUp, "skip");
-            scene.Child(levelUp, "Background", typeof(RectTransform), typeof(Branevia.Pepe.Business.UI.Rewards.RewardScreenBackgroundBlocker));
+            scene.Child(levelUp, "Background", typeof(RectTransform), typeof(RewardScreenBackgroundBlocker));
             // The characters' task screen: the character's tasks in its scroll view, and the states that its bound bools
             // enter: the action points' feedback, whose end leaves a collect or a speed-up for the city and shows a start
             // (EndedActionPointsAnimation), and the thin view, whose start scrolls to the task tapped (PopupThinEnter); its

@@ -112,9 +112,9 @@ namespace Start
         /// and the action points' icons of a start, a speed-up or a collect (ActionFeedbackItems); the selected building's
         /// residents (BUILDING_SELECTED), each a character card that a tap leads to; over the city, on a canvas of their own,
         /// the rewards of a task's claim that fly up from its character (CityPrizeGenericViewModel), each prize's clip ending
-        /// as the gacha's prizes do, in the top bar (CollectHit) and put away (CollectAnimationFinished); the quest-progress toast at home and in the city, entered by
-        /// its display bool, whose stay on screen (its fill and filled durations) leads to its out, whose end lets the queue
-        /// run its next command (OnAnimationStateOut).
+        /// as the gacha's prizes do, in the top bar (CollectHit) and put away (CollectAnimationFinished); the quest-progress
+        /// toast at home and in the city, entered by its display bool, whose stay on screen (its fill and filled durations)
+        /// leads to its out, whose end lets the queue run its next command (OnAnimationStateOut).
         /// </summary>
         private static void CityScreensUi(SceneContent scene, GameObject ui)
         {
