@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Branevia.Animation;
 using Branevia.Pepe.Battle.Model;
+using Branevia.Pepe.Business.Gameplay.NewPrank.AnimationToolNew.Model;
 using Branevia.Pepe.Business.Gameplay.NewPrank.Maestro;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
 using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.Components;
@@ -21,7 +23,6 @@ using Branevia.Pepe.Business.UI.NewPrank.TextFeedback;
 using Branevia.Pepe.Business.UI.Prank;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.Util.Animation;
-using Branevia.Pepe.Core.Audio;
 using Fenteria.Pepe.Common.MVVM;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -40,9 +41,9 @@ namespace Start
             SceneManager.RegisterScene("new_scene_prank_live", () => Build(scene =>
             {
                 // The playback's scene object: the helpers' parent, where the characters of each team stand, and the
-                // default parent of what the battle shows.
-                GameObject maestro = scene.Root("Maestro", typeof(MaestroSceneObject), typeof(PepeSoundDispatcher), typeof(EventDispatcherComponent),
-                    typeof(AnimationComponent), typeof(AnimationBuffer), typeof(MaestroCameraComponent));
+                // default parent of what the battle shows; its sound dispatcher, event dispatcher and animation component come
+                // with it, once (RequireComponent).
+                GameObject maestro = scene.Root("Maestro", typeof(MaestroSceneObject), typeof(AnimationBuffer), typeof(MaestroCameraComponent), typeof(Animator));
                 var maestroObject = maestro.GetComponent<MaestroSceneObject>();
                 GameObject helpers = scene.Child(maestro, "Helpers");
                 scene.Set(maestroObject, "_helpersParent", helpers);
@@ -55,6 +56,14 @@ namespace Start
                 scene.Set(maestroObject, "_defenderHelperSpawner", Spawner(scene, maestro, "Defenders", 1));
                 scene.Set(maestroObject, "_defaultParentTransform", scene.Child(maestro, "Default").transform);
                 scene.Root("Initialization", typeof(PrankMaestroInitialization)).GetComponent<PrankMaestroInitialization>().MaestroObject = maestroObject;
+
+                // Each skill's control clip, a blank placeholder that the maestro's animator (idle by default) plays as its buffer
+                // names it: its event, at its end, sends the "damage" command, which shows the skill's hits (their texts and
+                // bars, every feedback step's) as they land.
+                var hit = new AnimationClip { name = "hit", length = 0.1f };
+                hit.AddEvent(new AnimationEvent { functionName = "SendCommand", stringParameter = "damage", time = hit.length });
+                maestro.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "idle", length = 1f, wrapMode = WrapMode.Loop }, hit } };
+                foreach (SkillImplNew skill in Resources.LoadAll<SkillImplNew>("data/prank/skills")) skill.ControlClips = new List<AnimationClip> { hit };
             }));
             SceneManager.RegisterScene("prank_city", () => Build(scene => { }));
         }

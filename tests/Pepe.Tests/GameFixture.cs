@@ -13,6 +13,7 @@ using Branevia.Pepe.Business.Gameplay.NewPrank.Maestro;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.InputHandler;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
 using Branevia.Pepe.Business.UI.NewPrank;
+using Branevia.Pepe.Business.UI.NewPrank.TextFeedback;
 using Branevia.Pepe.Business.UI.TopBar;
 using Branevia.Pepe.Common.MVVM;
 using Branevia.Pepe.Common.FileManagement;
@@ -154,7 +155,7 @@ namespace Pepe.Tests
         /// player's turns (<paramref name="turn"/> told first, with the battle's model) a defender's button and an
         /// available skill's, to the battle's end, or, <paramref name="autoBattle"/>, from the first turn on by the speed
         /// button (x2) and the auto battle button, after which no turn waits for the player; with no skill of the battle
-        /// unregistered. Returns the battle's end.
+        /// unregistered, each tapped hit shown in its turn and the killing blow's text shown. Returns the battle's end.
         /// </summary>
         public EndMatchMessage PlayBattle(bool autoBattle = false, Action<PrankModel> turn = null)
         {
@@ -185,10 +186,30 @@ namespace Pepe.Tests
                 }
 
                 PrankCharacter defender = battle.Team2.First(c => !c.IsKnockedOut);
+                int health = defender.Stats.Health.CurrentValue, tapped = Messages.Count;
+                CharacterStatusBarViewModel bar = Visible<CharacterStatusBarViewModel>().Single(b => b.TutorialMarker.Value == "defender_" + defender.Name.ToLower());
+                float fill = bar.HealthFill.Value;
                 Visible<PrankCharacterButtonItemViewModel>().Single(b => (string)characterId.GetValue(b) == defender.UniqueId).SelectCharacter();
                 Visible<PrankActionsItemViewModel>().Last(s => s.IsAvailable.Value).OnClick();
+                // The hit shows as it lands, before the next turn's skill pings its targets or the battle ends: the defender's
+                // "-N" text (the killing blow's: at least the health it took), and its bar falling (a knocked out one's goes),
+                // which reaches its new health by the player's next turn. A dodge deals none.
+                int dealt = health - defender.Stats.Health.CurrentValue, tappedTurns = turns();
+                bool text = false, falls = false;
+                Func<bool> filled = () => defender.IsKnockedOut || Math.Abs(bar.HealthFill.Value - (float)defender.Stats.Health.CurrentValue / defender.Stats.Health.BaseValue) < 0.001f;
+                Assert.True(dealt == 0 || RunUntil(() =>
+                {
+                    text |= Visible<PrankTextFeedback>().Any(t => t.TextFeedback.Value == "-" + dealt || defender.IsKnockedOut && int.TryParse(t.TextFeedback.Value, out int n) && -n >= dealt);
+                    falls |= defender.IsKnockedOut || bar.HealthFill.Value < fill;
+                    return text && falls || end() != null || Messages.Skip(tapped).OfType<PingPrankTargets>().Count() > 1;
+                }, 30) && text && falls, "the hit does not show in its turn");
+                Assert.True(RunUntil(() => filled() || end() != null || turns() > tappedTurns, 30) && (filled() || end() != null), "the bar does not reach the defender's health");
             }
 
+            // The battle's last hit, the killing blow, shows its text before the battle's end takes the texts away.
+            object[] shown = Messages.Skip(battleStart).TakeWhile(m => !(m is ResetTextFeedbackSystemMessage)).ToArray();
+            HealthStatusBarMessage knockout = shown.OfType<HealthStatusBarMessage>().Last();
+            Assert.Equal((0, knockout.SceneObject), (knockout.Current, shown.OfType<TextFeedbackMessageDamageFeedbackPayload>().Last().SceneObject));
             Application.logMessageReceived -= skillLog;
             Assert.Empty(unregistered);
             return end();
