@@ -73,6 +73,13 @@ namespace Pepe.Tests
                 var error = UIManager.Instance.GetComponentInChildren<LoadingErrorViewModel>();
                 Assert.Equal("Bundle error", error.ErrorMsgDetails.Value);
 
+                // A retry while the server still fails: the error comes back and stays shown past the loading's end.
+                error.OnClick();
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.CurrentStates.Contains("LOADING_ERROR"), 60), "no LOADING_ERROR after the failed retry");
+                Assert.False(EngineLoop.RunUntil(() => !UIManager.Instance.CurrentStates.Contains("LOADING_ERROR"), 5), "LOADING_ERROR cleared after the failed retry");
+                error = UIManager.Instance.GetComponentInChildren<LoadingErrorViewModel>();
+                Assert.Equal("Bundle error", error.ErrorMsgDetails.Value);
+
                 Handlers.Register(server);
                 error.OnClick();
                 Assert.True(EngineLoop.RunUntil(() => GameStart.AtHome, 120), "home state not reached again; game state " + GameStart.CurrentState);
