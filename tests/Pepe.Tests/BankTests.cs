@@ -184,6 +184,15 @@ namespace Pepe.Tests
             string won = WinCrate();
             CratePopupViewModel popup = CratePopupBackHome(BankManager(), won);
             Assert.True(_game.RunUntil(() => !popup.ShowLoadingFeedback.Value), "the crate never came");
+            // Its info button: the crate's time to open under its label. The info's close leaves the popups' layer, the
+            // crate popup's too (both in layer 1): home, where the bank manager's close brings the crate popup back.
+            popup.OnInfoButtonClick();
+            Assert.True(_game.RunUntil(() => UIManagerUtils.IsAtUIState("GENERIC_INFO_POPUP_CRATE")), "no GENERIC_INFO_POPUP_CRATE");
+            Assert.Equal(("Opens in", "1h 00m"), (View<LargeInfoPopupViewModel>().TimeLimitLabel.Value, View<LargeInfoPopupViewModel>().Timer.Value));
+            View<LargeInfoPopupViewModel>().ClosePopup();
+            Assert.True(UIManagerUtils.IsAtUIState("HOME"));
+            popup = CratePopupBackHome(BankManager(), won);
+            Assert.True(_game.RunUntil(() => !popup.ShowLoadingFeedback.Value), "the crate never came again");
             BankCardViewModel card = popup.GetComponentsInChildren<BankCardViewModel>().Single();
             card.AssignCrate();
             Assert.True(_game.RunUntil(() => UIManagerUtils.IsAtUIState("SET_DEFENDERS")), "no SET_DEFENDERS");

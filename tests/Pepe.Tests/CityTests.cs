@@ -219,6 +219,11 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => house.Level == 2));
             Assert.Equal(2, Houses().Single(h => h.Id == house.PlayerItemId).Level);
             Assert.Equal(serverCoins - 200, Coins());
+            // The screen follows the answer: the next level, 3, its rows and its cost, 300 coins, which the player has.
+            Assert.Equal(("Brawler house - Level 3", "Level 3 gives the Brawler even more tasks.", true), (upgrade.BuildingNameAndNextLevel.Value, upgrade.NextUpgradeDescription.Value, upgrade.CanUpgrade.Value));
+            Assert.Equal(new[] { ("2", 1), ("3", 3) }, upgrade.GetComponentsInChildren<BuildingUpgradeItemViewModel>().Skip(1).Take(2).Select(r => (r.Level.Value, r.CurrentUpgradeState.Value)));
+            cost = upgrade.GetComponentsInChildren<MaterialRequirementItemViewModel>().Single();
+            Assert.Equal(("300", true), (cost.MaterialAmount.Value, cost.MaterialAvailable.Value));
             // The level up waits in the queue while the upgrade screen is up, until the player is back in the city by its close.
             _game.RunUntil(() => false, 0.5f);
             Assert.DoesNotContain(_game.Messages, m => m is LevelUpMessage);
@@ -247,9 +252,15 @@ namespace Pepe.Tests
             // The popup's continue closes it, back to the city alone.
             View<LevelUpPopupViewModel>().Continue();
             Assert.True(_game.RunUntil(UIManagerUtils.IsAtCityBuilderUIStateOnly), "the level up not closed");
-            // Tapped again at its top level, the house tells so; left by its close.
+            // Tapped again, upgraded to its top level (3): the upgrade screen leaves for the house, which tells so; left by its close.
             TapOnScreen(_game, City.Find("house_brawler").Target.position);
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_SELECTED")));
+            View<BuildingSelectedViewModel>().OpenUpgradeScreen();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("BUILDING_UPGRADE")));
+            upgrade.UpgradeBuilding();
+            Assert.True(_game.RunUntil(() => house.Level == 3 && !UIManager.Instance.CurrentStates.Contains("BUILDING_UPGRADE")), "the upgrade screen not left");
+            Assert.Equal(3, Houses().Single(h => h.Id == house.PlayerItemId).Level);
+            Assert.Contains("BUILDING_SELECTED", UIManager.Instance.CurrentStates);
             Assert.Equal((true, "This house is at its highest level."), (View<BuildingSelectedViewModel>().IsHouseMaxLevel.Value, View<BuildingSelectedViewModel>().DescriptionText.Value));
             View<BuildingSelectedViewModel>().GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
             Assert.True(UIManagerUtils.IsAtCityBuilderUIStateOnly());

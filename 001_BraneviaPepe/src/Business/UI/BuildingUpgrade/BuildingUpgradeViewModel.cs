@@ -151,9 +151,7 @@ namespace Branevia.Pepe.Business.UI.BuildingUpgrade {
                 return;
             }
 
-            // ItemId here, while upgrade checks use PlayerItemId; the two are kept separate on
-            // purpose by the calls below.
-            _playerItemId = _playerItem.ItemId;
+            _playerItemId = _playerItem.PlayerItemId;
 
             // At maximum level there is nothing to show, so the screen leaves, returning to the
             // state it was opened from with the arguments that state expects, or to the city
