@@ -132,6 +132,7 @@ namespace GameServer
             if (quest.QuestState != TEQuestState.CLAIMABLE) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "quest " + id + " is not done");
             foreach (TItemDrop reward in quest.Rewards) Models.Give(call, reward.ItemId, reward.Amount);
             quest.QuestState = TEQuestState.CLAIMED;
+            call.Player.ClaimedQuests.Add(quest.Title);
         }
 
         /// <summary>An achievement or a repeatable goal of the player's models (TPlayerGoal) claimed: its rewards are the drops.</summary>

@@ -77,12 +77,12 @@ namespace GameServer
             server.Handle<GetPlayerPosition>(call =>
             {
                 int league = LeagueOf(data, call.Player, content);
-                return new TGetPlayerPositionResponse { CurrentLeagueIndex = league, LastLeaguesUpdate = server.State.Now(), Ranking = Ranking(data, call, league) };
+                return new TGetPlayerPositionResponse { CurrentLeagueIndex = league, LastLeaguesUpdate = server.State.Now(), Ranking = Ranking(data, call.Server, call.Player, league) };
             });
             server.Handle<GetTopPlayers>(call =>
             {
                 int league = IndexOf(data, call.Get<TGetTopPlayersRequest>().LeagueId);
-                return new TGetTopPlayersResponse { CurrentLeagueIndex = league, LastLeaguesUpdate = server.State.Now(), Ranking = Ranking(data, call, league) };
+                return new TGetTopPlayersResponse { CurrentLeagueIndex = league, LastLeaguesUpdate = server.State.Now(), Ranking = Ranking(data, call.Server, call.Player, league) };
             });
             // The player's league now and the highest reached, beside those the player was last told of.
             server.Handle<GetCurrentLeague>(call =>
@@ -184,14 +184,30 @@ namespace GameServer
             return index;
         }
 
-        /// <summary>The server's accounts in the league, most trophies first; the call's player's index among them, or -1.</summary>
-        private static TLeaderboardRankingInfo Ranking(Data data, Call call, int league)
+        /// <summary>
+        /// The account's standing, as its profile shows it: its league, its place in the league's ranking, its trophies,
+        /// and the most it has held (those it holds now, or those it held before its last loss of some).
+        /// </summary>
+        public static TLeague Standing(Server server, Account account)
         {
-            Content content = call.Server.Content;
-            List<Account> ranked = call.Server.State.Accounts.Where(a => LeagueOf(data, a, content) == league).OrderByDescending(a => Trophies(a, content)).ToList();
+            var data = server.Content.Read<Data>(DataFile);
+            int league = LeagueOf(data, account, server.Content), trophies = Trophies(account, server.Content);
+            account.HighestTrophies = Math.Max(account.HighestTrophies, trophies);
+            return new TLeague
+            {
+                Id = data.Leagues[league].LeagueIdentifier, Position = Ranking(data, server, account, league).CurrentPlayerIndex + 1,
+                CurrentTrophies = trophies, HighestTrophies = account.HighestTrophies
+            };
+        }
+
+        /// <summary>The server's accounts in the league, most trophies first; the player's index among them, or -1.</summary>
+        private static TLeaderboardRankingInfo Ranking(Data data, Server server, Account player, int league)
+        {
+            Content content = server.Content;
+            List<Account> ranked = server.State.Accounts.Where(a => LeagueOf(data, a, content) == league).OrderByDescending(a => Trophies(a, content)).ToList();
             return new TLeaderboardRankingInfo
             {
-                CurrentPlayerIndex = ranked.IndexOf(call.Player),
+                CurrentPlayerIndex = ranked.IndexOf(player),
                 PlayersRanking = ranked.Select((a, i) => new TLeaderboardEntryInfo
                 {
                     Id = a.Owner, Name = a.Name, Level = Handlers.Level(a), ActiveTitle = a.ActiveTitle, RankingPosition = i + 1, TrophyCount = Trophies(a, content)

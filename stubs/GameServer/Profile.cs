@@ -1,4 +1,4 @@
-// Stand-in for the game's server, part of it: the players' profiles, their titles and the changes of their names.
+// Stand-in for the game's server, part of it: the players' profiles (with their alliance, league standing, quests and last raid), their titles and the changes of their names.
 using System.Collections.Generic;
 using System.Linq;
 using Pepe.Client.Services.Service.Account.Player;
@@ -8,10 +8,14 @@ using Pepe.Client.Services.Service.Title;
 using Pepe.Client.Services.Transport.Account.Player.V1;
 using Pepe.Client.Services.Transport.Data.Game.Config.Name;
 using Pepe.Client.Services.Transport.Data.Game.Item;
+using Pepe.Client.Services.Transport.Data.Game.Item.Alliance;
+using Pepe.Client.Services.Transport.Data.Player.Item.Alliance;
 using Pepe.Client.Services.Transport.Data.Player.Item.Character;
 using Pepe.Client.Services.Transport.error;
 using Pepe.Client.Services.Transport.Name;
 using Pepe.Client.Services.Transport.PlayerProfileCharacter;
+using Pepe.Client.Services.Transport.PlayerProfilePvp;
+using Pepe.Client.Services.Transport.PlayerProfileQuests;
 using Pepe.Client.Services.Transport.PlayerProfileRequest;
 using Pepe.Client.Services.Transport.PlayerProfileResponse;
 using Pepe.Client.Services.Transport.Title;
@@ -26,13 +30,13 @@ namespace GameServer
             // How often a name may be changed in a reset period, and its price by the changes made (data/game-name-config.json).
             TGameNameConfig names = server.Content.Read<TGameNameConfig>("game-name-config.json");
 
-            server.Handle<GetMyProfile>(call => new TPlayerProfileResponse { PlayerProfile = Of(call.Player) });
+            server.Handle<GetMyProfile>(call => new TPlayerProfileResponse { PlayerProfile = Of(server, call.Player) });
             server.Handle<GetPlayerProfile>(call =>
             {
                 string id = call.Get<TPlayerProfileRequest>().PlayerIdentifier;
                 Account player = state.Accounts.Find(a => a.Owner == id);
                 if (player == null) throw new ServiceError(TECustomErrorType.PepeBusinessLogicError, "no player " + id);
-                return new TPlayerProfileResponse { PlayerProfile = Of(player) };
+                return new TPlayerProfileResponse { PlayerProfile = Of(server, player) };
             });
 
             // The active title: one that the player holds, or none.
@@ -83,18 +87,35 @@ namespace GameServer
             });
         }
 
-        /// <summary>The player's profile: name, level, active title and the characters held.</summary>
-        private static TPlayerProfile Of(Account player)
+        /// <summary>
+        /// The player's profile: name, level, active title, the characters held, the alliance the player is in (none
+        /// outside one), its league standing, the quests claimed and the characters of its last raid (none before one).
+        /// </summary>
+        private static TPlayerProfile Of(Server server, Account player)
         {
             var characters = player.Models.PlayerCharacterListResponse;
+            List<TPlayerCharacter> held = characters == null ? new List<TPlayerCharacter>() : characters.PlayerCharacterList;
+            TPlayerAlliance alliance = GameServer.Alliance.Of(player);
+            bool member = GameServer.Alliance.IsMember(alliance);
             return new TPlayerProfile
             {
                 Id = player.Owner,
                 Name = player.Name,
                 Level = Handlers.Level(player),
                 Title = player.ActiveTitle,
-                Characters = (characters == null ? new List<TPlayerCharacter>() : characters.PlayerCharacterList).Where(c => c.Quantity > 0)
-                    .Select(c => new TPlayerProfileCharacter { Id = c.ItemId, Level = c.Level, Quality = c.Quality, Evolution = c.Evolution }).ToList()
+                Characters = held.Where(c => c.Quantity > 0)
+                    .Select(c => new TPlayerProfileCharacter { Id = c.ItemId, Level = c.Level, Quality = c.Quality, Evolution = c.Evolution }).ToList(),
+                Alliance = !member ? null : new TAlliance
+                {
+                    Id = alliance.AllianceId, Name = alliance.Name, Source = alliance.FlagSourceId, Palette = alliance.FlagPaletteId,
+                    Leader = alliance.Players != null && alliance.Players.Any(p => p.Id == player.Owner && p.Role == TERoleInAlliance.TIRIA_LEADER)
+                },
+                League = Leaderboards.Standing(server, player),
+                Quests = new TPlayerProfileQuests { CompletedCount = player.ClaimedQuests.Count, LatestCompletedTitle = player.ClaimedQuests.LastOrDefault() },
+                Pvp = player.LastBattleCharacters == null ? null : new TPlayerProfilePvp
+                {
+                    LastBattleCharacterIds = player.LastBattleCharacters.Select(id => held.Find(c => c.Id == id)).Where(c => c != null).Select(c => c.ItemId).ToList()
+                }
             };
         }
 

@@ -167,6 +167,7 @@ namespace GameServer
             TSharedCrate crate = Bank.Crates(player).Concat(Bank.Crates(target)).FirstOrDefault(c => c.Id == player.RaidCrate);
             call.Remove(raid);
             player.RaidTarget = player.RaidCrate = null;
+            player.LastBattleCharacters = request.PlayerCharacterIds;
 
             var defense = new Call { Player = target, Server = call.Server };
             int lost = request.Win ? MoveTrophies(defense, call) : MoveTrophies(call, defense);
@@ -216,6 +217,7 @@ namespace GameServer
         {
             string trophy = Models.GameItems(loser.Server.Content).OfType<TCurrency>().First(c => c.CurrencyBehaviour == TECurrencyBehaviour.TROPHY).Id;
             int lost = Math.Min(TrophiesAtStake, Models.Quantity(loser.Player, trophy));
+            loser.Player.HighestTrophies = Math.Max(loser.Player.HighestTrophies, Models.Quantity(loser.Player, trophy));
             Models.Take(loser, trophy, lost);
             Models.Give(winner, trophy, TrophiesAtStake);
             return lost;

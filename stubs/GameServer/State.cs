@@ -47,17 +47,23 @@ namespace GameServer
         /// <summary>The raid being fought: its target's id, and the id of the crate at stake (null: none).</summary>
         public string RaidTarget;
         public string RaidCrate;
+        /// <summary>The player's characters (their player item ids) that fought its last raid; null before the first.</summary>
+        public List<string> LastBattleCharacters;
 
         // Goals, leaderboards and the inbox (Goals.cs, Leaderboards.cs, Inbox.cs).
         /// <summary>The header of the daily quests and the UTC day they were given for (null: none given yet).</summary>
         public TQuestInfo DailyQuestHeader;
         public string DailyQuestsDay;
+        /// <summary>The titles of the quests the player claimed, the latest last.</summary>
+        public List<string> ClaimedQuests = new List<string>();
         /// <summary>The player's inbox (null until the player first looks: then a new player's messages from the data).</summary>
         public List<TInboxMessage> Inbox;
         /// <summary>The league the player was last told of, the highest reached then, the highest ever, and the promotions claimed.</summary>
         public int ToldLeague;
         public int ToldMaxLeague;
         public int MaxLeague;
+        /// <summary>The most trophies the player held, as last counted (its profile shows them).</summary>
+        public int HighestTrophies;
         public List<string> ClaimedPromotions = new List<string>();
         /// <summary>The points the player made in each event leaderboard's instance, by instance id.</summary>
         public Dictionary<string, int> EventPoints = new Dictionary<string, int>();

@@ -8,6 +8,7 @@ using Branevia.Pepe.Business.UI.Alliance;
 using Branevia.Pepe.Business.UI.Alliance.Joined;
 using Branevia.Pepe.Business.UI.Chat;
 using Branevia.Pepe.Business.UI.HomeScreen;
+using Branevia.Pepe.Business.UI.PlayerProfile;
 using Branevia.Pepe.Common.Localization;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Events;
@@ -103,6 +104,16 @@ namespace Pepe.Tests
             Assert.Equal(("Pranksters", "Alliance created!"), (popup.AllianceName.Value, texts.Localize(popup.AllianceCreatedJoinedLocKey.Value)));
             popup.Continue();
             Home<JoinedAllianceActivitiesViewModel>("ALLIANCE_JOINED_ACTIVITIES");
+
+            // The player's profile, from the home screen's header: the alliance it leads, its flag, and the league banner; its close leads home.
+            UIManager.Instance.GetComponentInChildren<UIViewModel>(true).OnPlayerNamePressed();
+            var profile = Object.FindObjectOfType<PlayerProfileViewModel>();
+            Assert.True(_game.RunUntil(() => profile.ActivatorElements.Value == 1 && profile.HasLeague.Value), "profile not loaded");
+            Assert.Equal(("Pranksters", "Leader", false), (profile.AllianceName.Value, profile.AllianceRole.Value, profile.ShowDefaultFlag.Value));
+            Assert.Equal(("flag_source_star", "flag_palette_red"), (profile.AllianceIcon.Value.FlagSourceAssetId, profile.AllianceIcon.Value.FlagPaletteAssetId));
+            Assert.Equal("Bronze league", profile.LeagueTitle.Value);
+            profile.GetComponentInChildren<DisableLayerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
 
         [Fact]

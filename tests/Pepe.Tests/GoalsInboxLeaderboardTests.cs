@@ -288,6 +288,10 @@ namespace Pepe.Tests
             var profile = View<PlayerProfileViewModel>();
             Assert.True(_game.RunUntil(() => profile.Name.Value == novice.Name && profile.ActivatorElements.Value == 1), "the novice's profile not shown");
             Assert.False(profile.CanEditName.Value);
+            // Its league banner and standing: fourth of the bronze league with its 50 trophies, in no alliance.
+            Assert.True(_game.RunUntil(() => profile.HasLeague.Value), "no league banner");
+            Assert.Equal(("Bronze league", "50", "4", "50"), (profile.LeagueTitle.Value, profile.Trophies.Value, profile.Position.Value, profile.HighestTrophies.Value));
+            Assert.Equal(("No alliance", "-"), (profile.AllianceName.Value, profile.AllianceRole.Value));
             // The popup's close button.
             profile.GetComponentInChildren<DisableLayerComponent>().OnPointerClick(new PointerEventData(EventSystem.current));
             Assert.DoesNotContain("PLAYER_PROFILE", UIManager.Instance.CurrentStates);

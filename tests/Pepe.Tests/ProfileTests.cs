@@ -38,6 +38,10 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => profile.ActivatorElements.Value == 1), "profile not loaded: " + profile.ActivatorElements.Value);
             Assert.Equal(_game.Player.Name, profile.Name.Value);
             Assert.Equal(1, profile.Level.Value);
+            // The player's league banner and standing: the server's one player, first of the bronze league with no trophies.
+            Assert.True(_game.RunUntil(() => profile.HasLeague.Value), "no league banner");
+            Assert.Equal(("Bronze league", "1"), (profile.LeagueTitle.Value, profile.LeagueNumber.Value));
+            Assert.Equal(("0", "1", "0"), (profile.Trophies.Value, profile.Position.Value, profile.HighestTrophies.Value));
 
             profile.OnChangeNamePressed();
             var edit = View<EditPlayerNameViewModel>();
