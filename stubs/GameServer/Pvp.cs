@@ -212,7 +212,7 @@ namespace GameServer
             owner.Changed(crate);
         }
 
-        /// <summary>The winner wins the trophies at stake; the loser loses them, or as many as it has: returns how many it lost.</summary>
+        /// <summary>The winner wins the trophies at stake; the loser loses them, or as many as it has (the most it held counted first): returns how many it lost.</summary>
         private static int MoveTrophies(Call loser, Call winner)
         {
             string trophy = Models.GameItems(loser.Server.Content).OfType<TCurrency>().First(c => c.CurrencyBehaviour == TECurrencyBehaviour.TROPHY).Id;

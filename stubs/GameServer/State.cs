@@ -62,9 +62,9 @@ namespace GameServer
         public int ToldLeague;
         public int ToldMaxLeague;
         public int MaxLeague;
+        public List<string> ClaimedPromotions = new List<string>();
         /// <summary>The most trophies the player held, as last counted (its profile shows them).</summary>
         public int HighestTrophies;
-        public List<string> ClaimedPromotions = new List<string>();
         /// <summary>The points the player made in each event leaderboard's instance, by instance id.</summary>
         public Dictionary<string, int> EventPoints = new Dictionary<string, int>();
 
