@@ -370,6 +370,27 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => info.GetComponentsInChildren<LeaderboardRewardsItemViewModel>().Any(r => r.GetComponentInChildren<RewardViewModel>() != null)), "the league's rewards not shown");
             info.transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(new[] { "LEADERBOARDS" }, UIManager.Instance.CurrentStates);
+
+            // Back home with 175 trophies, below another player's 250, and in again a minute later (the game keeps the player's
+            // league for a minute) by the same button and tab: the player's own progress and rank as they are now, on the tab
+            // and in its info popup (the Rank 1 card not highlighted).
+            Account leader = Registered("leader", 250);
+            BackHomeWithTrophies(175);
+            Time.timeScale = 60 * 60;
+            _game.RunUntil(() => false, 0.1f);
+            Time.timeScale = 1;
+            button.OnClick();
+            Object.FindObjectOfType<EventLeaderboardTabGroupViewModel>().GetComponentsInChildren<EventLeaderboardTabItemViewModel>().Single(t => t.TabTitle.Value == "Competitive").OnClick();
+            Assert.True(_game.RunUntil(() => leaderboard.TrophyProgressionText.Value == "175/400" && leaderboard.ShowRewardsBinding.Value), "own progress: " + leaderboard.TrophyProgressionText.Value);
+            var rank = leaderboard.transform.Find("_rewardsItem").GetComponent<LeaderboardRewardsItemViewModel>();
+            Assert.Equal((true, "Rank 2 - 100000"), (rank.IsHighlightedBinding.Value, rank.MyRankRangeText.Value));
+            leaderboard.OnInfoButtonClick();
+            Assert.Equal("175/400", info.TrophyProgressionText.Value);
+            Assert.True(_game.RunUntil(() => !info.IsLoadingRewards.Value), "the league's rewards not shown");
+            Assert.Equal("Rank 2 - 100000", info.GetComponentsInChildren<LeaderboardRewardsItemViewModel>().Single(r => r.IsHighlightedBinding.Value).MyRankRangeText.Value);
+            info.transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+            // The other player leaves the server again: the class's other leaderboard test counts its league's players.
+            _game.Server.Change(() => _game.Server.State.Accounts.Remove(leader));
             CloseLeaderboards();
         }
 

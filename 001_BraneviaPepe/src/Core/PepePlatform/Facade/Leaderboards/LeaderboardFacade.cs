@@ -62,11 +62,12 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Leaderboards
         }
 
         /// <summary>
-        /// The ranking of the league; with no league id, the ranking of the player's own league.
+        /// The ranking of the league; with no league id or the player's own league's, the ranking of the
+        /// player's own league, which refreshes the player's league and entry.
         /// </summary>
         public void GetLeagueRankInfo(string leagueId, Action<LeaderboardRankingInfo> callback)
         {
-            if (leagueId != null)
+            if (leagueId != null && leagueId != PlayerLeagueId)
             {
                 _strategy.GetLeagueTopPlayers(leagueId, callback);
                 return;
