@@ -119,9 +119,12 @@ namespace Pepe.Tests
         [Fact]
         public void B_ASecondPlayerFindsItBySearchAndJoinsAndASearchOfNoAllianceShowsTheEmptyState()
         {
-            _second = _game.Server.State.Register("second-device");
-            var found = GameServer.Alliance.Search(_game.Server, _second, "prank").SearchedAllianceList.Single();
-            GameServer.Alliance.Join(_game.Server, _second, found.Id);
+            // The second player's requests made on the server between the game's own, each of which saves the whole state.
+            _game.Server.Change(() =>
+            {
+                _second = _game.Server.State.Register("second-device");
+                GameServer.Alliance.Join(_game.Server, _second, GameServer.Alliance.Search(_game.Server, _second, "prank").SearchedAllianceList.Single().Id);
+            });
             Assert.Equal(2, Alliance.Players.Count);
 
             // No control of the code leads a member to the search: the header with its tabs shows to a player outside an
@@ -202,8 +205,11 @@ namespace Pepe.Tests
 
             // Its claim date come, with 5 of its 10 points (the second member's raid won): refused, the event stays claimable.
             var second = new Call { Player = _second, Server = _game.Server };
-            Models.GiveReward(second, "reward_raid_win");
-            crateEvent.ClaimDate = _game.Server.State.Now();
+            _game.Server.Change(() =>
+            {
+                Models.GiveReward(second, "reward_raid_win");
+                crateEvent.ClaimDate = _game.Server.State.Now();
+            });
             PlayerItemAllianceEvent client = Refresh<PlayerItemAllianceEvent>(id);
             Assert.Equal(ELiveOpsEventState.Claim, client.GetCurrentState());
             int updates = _game.Messages.OfType<AllianceUpdatedMessage>().Count();
@@ -212,7 +218,7 @@ namespace Pepe.Tests
             Assert.NotEqual(TEAllianceCrateClaimState.Claimed, crateEvent.ClaimState);
             Assert.Equal(ELiveOpsEventState.Claim, client.GetCurrentState());
 
-            Models.GiveReward(second, "reward_raid_win");
+            _game.Server.Change(() => Models.GiveReward(second, "reward_raid_win"));
             var inventory = ServiceFactory.Instance.Resolve<InventoryFacade>();
             int gold = inventory.Currency.Gold;
             Facade.ClaimReward(client);
@@ -256,9 +262,12 @@ namespace Pepe.Tests
             Assert.DoesNotContain(_game.Messages.Skip(start), m => m is AllianceErrorNotificationMessage);
 
             // The second player back as an officer kicks the player: the player's refresh reads the kick.
-            GameServer.Alliance.Join(_game.Server, _second, Alliance.AllianceId);
-            Alliance.Players.Single(p => p.Id == _second.Owner).Role = TERoleInAlliance.TIRIA_OFFICER;
-            GameServer.Alliance.Kick(_game.Server, _second, _game.Player.Owner);
+            _game.Server.Change(() =>
+            {
+                GameServer.Alliance.Join(_game.Server, _second, Alliance.AllianceId);
+                Alliance.Players.Single(p => p.Id == _second.Owner).Role = TERoleInAlliance.TIRIA_OFFICER;
+                GameServer.Alliance.Kick(_game.Server, _second, _game.Player.Owner);
+            });
             Facade.ForceRefreshAlliance();
             Assert.True(_game.RunUntil(() => !Facade.IsPlayerInAlliance()), "the player is still in the alliance");
             Assert.Equal(EStateInAlliance.Kicked, Facade.PlayerItemAlliance.State);
@@ -269,7 +278,7 @@ namespace Pepe.Tests
         private List<TPlayerScore> Score(string eventId, int player, int second)
         {
             var scores = new List<TPlayerScore> { new TPlayerScore { Id = _game.Player.Owner, Score = player }, new TPlayerScore { Id = _second.Owner, Score = second } };
-            Alliance.Events.Add(new TAllianceEvent { LiveOpsEventIdentifier = eventId, PlayersScore = scores });
+            _game.Server.Change(() => Alliance.Events.Add(new TAllianceEvent { LiveOpsEventIdentifier = eventId, PlayersScore = scores }));
             return scores;
         }
 
