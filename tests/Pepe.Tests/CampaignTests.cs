@@ -103,7 +103,7 @@ namespace Pepe.Tests
         {
             // Stage 1 not won yet: stage 2's card is locked and tells the stars that unlock it.
             Account player = _game.Player;
-            player.Stages.Remove("stage_city_1");
+            _game.Server.Change(() => player.Stages.Remove("stage_city_1"));
             var battleModes = Resolve<BattleModeFacade>();
             Resolve<ClientServices>().Get<BaseBattleModeService>().RequestUpdatedCampaignInfo("campaign_city");
             Assert.True(_game.RunUntil(() => !battleModes.Stages["stage_city_2"].Status.Enabled), "no campaign update");
@@ -111,7 +111,7 @@ namespace Pepe.Tests
             Assert.Equal((false, "Stars needed on Stage 1: 1"), (locked.Enabled.Value, locked.LockedDescription.Value));
 
             // Stage 1 was won with three stars before; the client asks for the campaign again, as at a period's reset.
-            player.Stages["stage_city_1"] = new StageProgress { Stars = 3 };
+            _game.Server.Change(() => player.Stages["stage_city_1"] = new StageProgress { Stars = 3 });
             Resolve<ClientServices>().Get<BaseBattleModeService>().RequestUpdatedCampaignInfo("campaign_city");
             Assert.True(_game.RunUntil(() => battleModes.Stages["stage_city_1"].MaximumStarCount == 3), "no campaign update");
             int energy = Models.Quantity(player, "campaign_energy"), coins = Models.Quantity(player, "coins");

@@ -49,7 +49,15 @@ namespace Pepe.Tests
         private static MatchMakingFacade MatchMaking => ServiceFactory.Instance.Resolve<MatchMakingFacade>();
 
         /// <summary>The second player, registered on the server as a new player (with its brawler) the first time.</summary>
-        private Account Other => _game.Server.State.Accounts.FirstOrDefault(a => a.DeviceId == "pvp-opponent") ?? _game.Server.State.Register("pvp-opponent");
+        private Account Other
+        {
+            get
+            {
+                Account other = null;
+                _game.Server.Change(() => other = _game.Server.State.Accounts.FirstOrDefault(a => a.DeviceId == "pvp-opponent") ?? _game.Server.State.Register("pvp-opponent"));
+                return other;
+            }
+        }
 
         [Fact]
         public void TheBattleScreenListsTheOtherPlayerWithItsCrateButNotAPlayerWithoutOneAndARefreshCountsDown()
@@ -58,9 +66,12 @@ namespace Pepe.Tests
             TSharedCrate crate = CrateInBank(other);
             // A new player, whose bank holds no crate, first of the server's other players: no opponent to raid.
             List<Account> accounts = _game.Server.State.Accounts;
-            Account noCrate = _game.Server.State.Register("pvp-no-crate");
-            accounts.Remove(noCrate);
-            accounts.Insert(1, noCrate);
+            _game.Server.Change(() =>
+            {
+                Account noCrate = _game.Server.State.Register("pvp-no-crate");
+                accounts.Remove(noCrate);
+                accounts.Insert(1, noCrate);
+            });
             BattleViewModel battle = ShowBattle();
             MatchmakingEntry entry = battle.BankList.Value.Single();
             Assert.Equal(other.Owner, entry.PlayerId);
@@ -160,7 +171,7 @@ namespace Pepe.Tests
                 AttackerCharacters = new List<TPlayerCharacterSnapshot> { new TPlayerCharacterSnapshot { CharacterItemId = "hero_sneak", Level = 3, Quality = 2, Evolution = 1 } },
                 DefenderCharacters = new List<TPlayerCharacterSnapshot> { new TPlayerCharacterSnapshot { CharacterItemId = "hero_brawler", Level = 1, Quality = 1, Evolution = 1 } }
             };
-            player.DefenseLogs.Add(log);
+            _game.Server.Change(() => player.DefenseLogs.Add(log));
             int gems = Models.Quantity(player, "gems"), claims = _game.Messages.OfType<BattleLogClaimedMessage>().Count();
             // The bank manager (the home screen's bank slot) and its battle log button.
             UnityEngine.Object.FindObjectOfType<HomeScreenBankSlot>().NotifyClick();
@@ -251,9 +262,13 @@ namespace Pepe.Tests
             TSharedCrate held = GameServer.Bank.Crates(player).FirstOrDefault(c => c.OwnerId == player.Owner && c.CrateState == TECrateState.ASSIGNED && c.ContestantId == null);
             if (held != null) return held;
             var call = new Call { Player = player, Server = _game.Server };
-            bank.PlayerCrateSlots = new List<string>();
-            var crate = (TSharedCrate)GameServer.Bank.GiveCrates(call, "crate_wood", 1);
-            GameServer.Bank.Assign(call, new TAssignSharedCrateToPlayerBankRequest { SharedCrateId = crate.Id, PlayerBankId = bank.Id, PlayerCharacterIdSet = new List<string> { "hero_brawler" } });
+            TSharedCrate crate = null;
+            _game.Server.Change(() =>
+            {
+                bank.PlayerCrateSlots = new List<string>();
+                crate = (TSharedCrate)GameServer.Bank.GiveCrates(call, "crate_wood", 1);
+                GameServer.Bank.Assign(call, new TAssignSharedCrateToPlayerBankRequest { SharedCrateId = crate.Id, PlayerBankId = bank.Id, PlayerCharacterIdSet = new List<string> { "hero_brawler" } });
+            });
             return crate;
         }
 
