@@ -340,8 +340,9 @@ namespace Pepe.Tests
             int claim = _game.Messages.Count;
             marker.OnClick();
             Assert.True(_game.RunUntil(() => Coins() == coins + 50 && Actions().Count == 0), "not claimed");
-            // The reward flies up from the brawler into the top bar's coins.
-            var prize = View<CityPrizeGenericViewModel>().GetComponentsInChildren<CityPrizeGenericItemViewModel>(true).Single(p => p.GameItem.Value != null);
+            // The reward flies up from the brawler into the top bar's coins, once the game has the server's answer.
+            CityPrizeGenericItemViewModel prize = null;
+            Assert.True(_game.RunUntil(() => (prize = View<CityPrizeGenericViewModel>().GetComponentsInChildren<CityPrizeGenericItemViewModel>(true).SingleOrDefault(p => p.GameItem.Value != null)) != null), "no reward shown");
             Assert.Equal(("Coins", 50), (prize.ItemName.Value, prize.ItemAmount.Value));
             Assert.True(_game.RunUntil(() => !prize.gameObject.activeSelf), "the reward never reached the top bar");
             Assert.Contains(_game.Messages.Skip(claim).OfType<HUDInfoConfirmationMessage>(), m => m.PreviewType == UIRewardType.Gold && m.Amount == 50);

@@ -101,7 +101,7 @@ namespace Pepe.Tests
             if (registered != null)
             {
                 if (!EngineLoop.RunUntil(() => server.State.Accounts.Count > 0, 60)) throw new TimeoutException("no player registered; " + Waiting());
-                registered(server.State.Accounts[0]);
+                server.Change(() => registered(server.State.Accounts[0]));
             }
 
             if (!EngineLoop.RunUntil(() => GameStart.AtHome, 120)) throw new TimeoutException("home state not reached; " + Waiting());
