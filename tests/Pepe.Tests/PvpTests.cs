@@ -124,8 +124,9 @@ namespace Pepe.Tests
             });
             Assert.True(damaged);
             Assert.DoesNotContain(View<PrankStatusBarViewModel>().GetComponentsInChildren<CharacterStatusBarViewModel>(true), b => b.TutorialMarker.Value != null);
-            Assert.Equal(energy - 1, Models.Quantity(player, "battle_energy"));
+            // The server's models read once its EndRaid is answered, not while it changes them.
             Assert.True(_game.RunUntil(() => _game.Messages.Skip(start).OfType<TownRaidStatusMessage>().Any(m => m.Status == EPlayerRaidState.Ended)), "no EndRaid");
+            Assert.Equal(energy - 1, Models.Quantity(player, "battle_energy"));
             Assert.Equal(EPlayerRaidState.Started, _game.Messages.Skip(start).OfType<TownRaidStatusMessage>().First().Status);
             TownRaidStatusMessage ended = _game.Messages.Skip(start).OfType<TownRaidStatusMessage>().Last();
             Assert.True(ended.Success);
