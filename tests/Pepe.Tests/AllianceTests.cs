@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Alliance;
+using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Inventory.LiveOps;
 using Branevia.Pepe.Business.UI;
@@ -173,7 +174,13 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => stored.GetMessages(channel) != null), "the home screen's chat has no messages");
             // Home's chat button leads a member to its alliance's activities, beside which its chat is.
             var chat = Tap<AllianceChatViewModel>(Object.FindObjectOfType<HomeWorldButtonsViewModel>().OnChatClick);
-            Assert.True(_game.RunUntil(() => !chat.LoadingChat.Value && other.Channels[channel].IsSubscribed), "chat still loading");
+            // Loaded, and both members on its channel; the game's subscription, when its answer comes while the channel's
+            // messages are asked for, asks for them again in the frame after, and each answer replaces the chat's rows:
+            // the player writes once they are in.
+            var facade = ServiceFactory.Instance.Resolve<ChatFacade>();
+            Assert.True(_game.RunUntil(() => !chat.LoadingChat.Value && other.Channels[channel].IsSubscribed && facade.IsSubscribedToChannel(channel)), "chat still loading");
+            EngineLoop.Step();
+            Assert.True(_game.RunUntil(() => _game.RequestsAnswered), "the chat's messages still asked for");
 
             chat.OnSendChatMessageClick();
             chat.MessageFieldChanged("hi there");

@@ -150,6 +150,16 @@ namespace Pepe.Tests
             return EngineLoop.RunUntil(done, seconds);
         }
 
+        /// <summary>True when no request of the game waits in the platform's queue or for its answer.</summary>
+        public bool RequestsAnswered
+        {
+            get
+            {
+                var facade = PepePlatformFacade.Instance();
+                return new[] { "_queue", "_inFlightQueued" }.All(name => !((System.Collections.IEnumerable)typeof(PepeServiceFacade).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(facade)).Cast<object>().Any());
+            }
+        }
+
         /// <summary>
         /// Plays the battle that the set-attackers screen's battle button starts, as the player would: each of the
         /// player's turns (<paramref name="turn"/> told first, with the battle's model) a defender's button and an
