@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Branevia.Pepe.Battle.Model;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.MarvinInvasion;
+using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.InputHandler;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Bank;
@@ -53,12 +54,19 @@ namespace Pepe.Tests
             int energy = Models.Quantity(player, "campaign_energy"), coins = Models.Quantity(player, "coins"), points = player.EventPoints.Values.Sum();
             // The solo star crate's round a star short of its first tier (5 stars, data/solo-crate.json).
             GameServer.Bank.SoloCrateStatus(_game.Server.State, player).CurrentStars = 4;
+            // The brawler at evolution 2, which unlocks its third skill (brawler_3): the battle taps it too.
+            _game.Server.Change(() => player.Models.PlayerCharacterListResponse.PlayerCharacterList.Single(c => c.ItemId == "hero_brawler").Evolution = 2);
+            bool refreshed = false;
+            Resolve<InventoryFacade>().RefreshItemByUniqueId("hero_brawler", items => refreshed = true);
+            Assert.True(_game.RunUntil(() => refreshed), "the brawler not refreshed");
+            int battleStart = _game.Messages.Count;
             ShowStage("Stage 1").SelectStage();
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("SET_ATTACKERS")), "no SET_ATTACKERS");
             Visible<SetCharacterItemViewModel>().Single(c => c.GameItemName.Value == "Brawler").OnSelect();
             Assert.True(_game.RunUntil(() => Resolve<MatchMakingFacade>().Attackers.Count == 1), "the brawler is not an attacker");
 
             EndMatchMessage result = _game.PlayBattle();
+            Assert.Contains(_game.Messages.Skip(battleStart).OfType<OnSelectedSkill>(), s => s.SkillId == "brawler_3");
             Assert.Equal(result.EndedBattleInstance.GetWinnerTeam() == EPrankTeam.Team1, result.WonBattle);
             Assert.True(_game.RunUntil(() => player.StartedStage == null && UIManager.Instance.CurrentStates.Contains("END_MATCH")), "no FinishStage");
             Assert.Equal(energy - 1, Models.Quantity(player, "campaign_energy"));
