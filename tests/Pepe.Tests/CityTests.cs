@@ -302,6 +302,28 @@ namespace Pepe.Tests
         }
 
         [Fact]
+        public void TheTaskScreensUpgradeButton_OpensTheCharactersHouse_AsTheSessionsFirstUpgradeScreenToo_WhoseTopLevelGoesBackToTheCharactersTasks()
+        {
+            // A new session of the game (the upgrade screen not yet shown), the brawler's house one level short of its top (3).
+            _game.Server.Change(() => Houses().Single(h => h.ItemId == "house_brawler").Level = 2);
+            _game.Restart(_game.Server);
+            var house = (PlayerItemBuildingHouse)ServiceFactory.Instance.Resolve<InventoryFacade>().GetItem("house_brawler");
+            ShowTask(_game, "hero_brawler");
+            var screen = View<CharacterMissionViewModel>();
+            Assert.True(screen.IsUpgradeBuildingActive.Value);
+            screen.UpgradeBuilding();
+            Assert.Contains("BUILDING_UPGRADE", UIManager.Instance.CurrentStates);
+            var upgrade = View<BuildingUpgradeViewModel>();
+            Assert.Equal(("Brawler house - Level 3", true), (upgrade.BuildingNameAndNextLevel.Value, upgrade.CanUpgrade.Value));
+
+            // Upgraded to its top: the upgrade screen leaves for the brawler's tasks, which show the brawler and its task again.
+            upgrade.UpgradeBuilding();
+            Assert.True(_game.RunUntil(() => house.Level == 3 && UIManager.Instance.CurrentStates.Contains("CHARACTER_MISSIONS")), "not back to the tasks");
+            Assert.Equal(("THE BRAWLER'S TASKS", false), (screen.CharacterName.Value, screen.IsUpgradeBuildingActive.Value));
+            Assert.True(_game.RunUntil(() => UIManager.Instance.GetComponentsInChildren<CharacterMissionItemViewModel>(false).SingleOrDefault()?.MissionName.Value == "Patrol"), "its task not listed");
+        }
+
+        [Fact]
         public void TheTaskScreensSpeedUpOfTheBrawlersStartedTask_ClaimsItAtOnceForTheGemsItShows_ItsShareOfTheTimeLeft()
         {
             CharacterMissionItemViewModel patrol = ShowTask(_game, "hero_brawler");

@@ -6,6 +6,7 @@ using Branevia.Pepe.Business.Gameplay.CityBuilding.Events;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data;
+using Branevia.Pepe.Business.UI.BuildingUpgrade;
 using Branevia.Pepe.Business.UI.CharactersMission;
 using Branevia.Pepe.Business.UI.UIMessages;
 using Branevia.Pepe.Common.Assets;
@@ -441,13 +442,11 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
         #region UI Events
 
         /// <summary>
-        /// Opens the building upgrade screen with the character's house selected.
+        /// Opens the building upgrade screen for the character's house, which comes back to this screen at its top level.
         /// </summary>
         public void UpgradeBuilding()
         {
-            var character = _inventory.GetItem(_charInfo.HouseId);
-            _cityFacade.SelectCityItemByPlayerItemId(character.PlayerItemId);  
-            UIManager.Instance.ChangeState("BUILDING_UPGRADE");
+            UIManager.Instance.ChangeState("BUILDING_UPGRADE", new BuildUpgradeContext { BuildingId = _charInfo.HouseId, UIStateOrigin = "CHARACTER_MISSIONS" });
         }
         #endregion UI Events
     }
