@@ -484,7 +484,7 @@ namespace Branevia.Pepe.Business.Management
         {
             // A FORCE_UPDATE error code wins over the message's behaviour and changes the UI
             // without stopping downloads.
-            if(msg.Code == (int)Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors.EServerErrorType.ErrorClientMustForceUpdate)
+            if(msg.Code == (int)ErrorCode.FORCE_UPDATE)
               UIManager.Instance.ChangeState("FORCE_UPDATE");
             else
             switch (msg.Behaviour)
