@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading;
 using Branevia.Pepe.Business.Gameplay.CityBuilding.Entities;
+using Branevia.Pepe.Common.Mapping;
 using Frictionless;
 using UnityEngine;
 

@@ -158,11 +158,11 @@ namespace Branevia.Pepe.Business.UI.BuildingUpgrade {
             // builder when no origin was given.
             if (_building.MaximumLevel(_playerItemId)) {
                 switch (_uiStateOrigin) {
-                    case UIStateConstants.CHARACTER_MISSIONS:
+                    case UIManagerStates.CHARACTER_MISSIONS:
                         UIManager.Instance.ChangeState(_uiStateOrigin, false, _buildingId);
                         break;
                     
-                    case UIStateConstants.BUILDING_SELECTED:
+                    case UIManagerStates.BUILDING_SELECTED:
                         UIManager.Instance.ChangeState(_uiStateOrigin, false, true);
                         break;
                     
@@ -170,7 +170,7 @@ namespace Branevia.Pepe.Business.UI.BuildingUpgrade {
                         if (!string.IsNullOrEmpty(_uiStateOrigin)) {
                             UIManager.Instance.ChangeState(_uiStateOrigin);
                         } else {
-                            UIManager.Instance.ChangeState(UIStateConstants.CITY_BUILDER);
+                            UIManager.Instance.ChangeState(UIManagerStates.CITY_BUILDER);
                         }
                         break;
                 }

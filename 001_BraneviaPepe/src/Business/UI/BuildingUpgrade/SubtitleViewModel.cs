@@ -23,7 +23,7 @@ namespace Branevia.Pepe.Business.UI.BuildingUpgrade {
 
             base.OnShow();
             LocalizationService localizationService = ServiceFactory.Instance.Resolve<LocalizationService>();
-            if (UIManagerUtils.IsAtUIState(UIStateConstants.BUILDING_UPGRADE)) {
+            if (UIManagerUtils.IsAtUIState(UIManagerStates.BUILDING_UPGRADE)) {
                 CityItemData cityItemData = _cityFacade.GetSelectedItem();
                 BuildingDataInfo buildingData = _cityFacade.GetBuildingData();
 
@@ -32,7 +32,7 @@ namespace Branevia.Pepe.Business.UI.BuildingUpgrade {
                 if (buildingData != null && cityItemData.GameItem.Id == buildingData.GameItem.Id) {
                     Subtitle.Value = localizationService.Localize(buildingData.GameItem.Name + "_name");
                 }
-            } else if (UIManagerUtils.IsAtUIState(UIStateConstants.CHARACTER_EVOLUTION)) {
+            } else if (UIManagerUtils.IsAtUIState(UIManagerStates.CHARACTER_EVOLUTION)) {
                 CharacterDataInfo characterDataInfo = ServiceFactory.Instance.Resolve<CollectionFacade>().GetSelectedCharacterInfo();
                 if (characterDataInfo != null) {
                     Subtitle.Value = localizationService.Localize(characterDataInfo.GameItem.Name + "_name");

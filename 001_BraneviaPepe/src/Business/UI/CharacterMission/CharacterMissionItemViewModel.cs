@@ -230,8 +230,8 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
                 rewardItems.Add(new MissionRewardItem
                 {
                     EvoLevel = 0,
-                    GameItemId = rewardDrop.GetGameItem().Id,
-                    IsCharacter = rewardDrop.GetGameItem() is GICharacterPiece,
+                    GameItemId = rewardDrop.GameItem.Id,
+                    IsCharacter = rewardDrop.GameItem is GICharacterPiece,
                     IsSpecial = rewardDrop.IsSpecial
                 });
                 yield return null;
@@ -364,51 +364,51 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
 
             if (aOrderIndex == bOrderIndex)
             {
-                if (a.GetGameItem() is GICurrency)
+                if (a.GameItem is GICurrency)
                 {
-                    var aBehaviour = ((GICurrency)a.GetGameItem()).Behaviour;
-                    var bBehaviour = ((GICurrency)b.GetGameItem()).Behaviour;
+                    var aBehaviour = ((GICurrency)a.GameItem).Behaviour;
+                    var bBehaviour = ((GICurrency)b.GameItem).Behaviour;
 
                     if (aBehaviour == bBehaviour)
-                        return string.Compare(a.GetGameItem().Name, b.GetGameItem().Name, System.StringComparison.OrdinalIgnoreCase);
+                        return string.Compare(a.GameItem.Name, b.GameItem.Name, System.StringComparison.OrdinalIgnoreCase);
                     // Between currencies with different behaviours, the one whose behaviour is 0
                     // comes first.
                     return (int) aBehaviour == 0 ? -1 : 1;
                 }
 
-                if (a.GetGameItem() is GIToken)
+                if (a.GameItem is GIToken)
                 {
-                    var aOrderTokenIndex = GetTokenOrderIndex(((GIToken) a.GetGameItem()).Behaviour);
-                    var bOrderTokenIndex = GetTokenOrderIndex(((GIToken) b.GetGameItem()).Behaviour);
+                    var aOrderTokenIndex = GetTokenOrderIndex(((GIToken) a.GameItem).Behaviour);
+                    var bOrderTokenIndex = GetTokenOrderIndex(((GIToken) b.GameItem).Behaviour);
 
                     if (aOrderTokenIndex == bOrderTokenIndex)
-                        return string.Compare(a.GetGameItem().Name, b.GetGameItem().Name, System.StringComparison.OrdinalIgnoreCase);
+                        return string.Compare(a.GameItem.Name, b.GameItem.Name, System.StringComparison.OrdinalIgnoreCase);
                     // Token behaviours not in the list get index -1 and sort before PvP refills
                     // and spin refills.
                     return aOrderTokenIndex - bOrderTokenIndex;
                 }
 
-                if (a.GetGameItem() is GICharacterPiece)
+                if (a.GameItem is GICharacterPiece)
                 {
-                    var aCharacterPieceOrderIndex = GetCharacterPieceOrderIndex(((GICharacterPiece)a.GetGameItem()).Qualifier);
-                    var bCharacterPieceOrderIndex = GetCharacterPieceOrderIndex(((GICharacterPiece)b.GetGameItem()).Qualifier);
+                    var aCharacterPieceOrderIndex = GetCharacterPieceOrderIndex(((GICharacterPiece)a.GameItem).Qualifier);
+                    var bCharacterPieceOrderIndex = GetCharacterPieceOrderIndex(((GICharacterPiece)b.GameItem).Qualifier);
 
                     if (aCharacterPieceOrderIndex == bCharacterPieceOrderIndex)
-                        return string.Compare(a.GetGameItem().Name, b.GetGameItem().Name, System.StringComparison.OrdinalIgnoreCase);
+                        return string.Compare(a.GameItem.Name, b.GameItem.Name, System.StringComparison.OrdinalIgnoreCase);
                     // Rarer pieces come first: VeryRare sorts before Common.
                     return aCharacterPieceOrderIndex - bCharacterPieceOrderIndex;
                 }
 
-                if (a.GetGameItem() is GIMaterial)
+                if (a.GameItem is GIMaterial)
                 {
                     // Materials compare names case-sensitively, while currencies, tokens and
                     // pieces ignore case.
-                    return string.Compare(a.GetGameItem().Name, b.GetGameItem().Name, System.StringComparison.Ordinal);
+                    return string.Compare(a.GameItem.Name, b.GameItem.Name, System.StringComparison.Ordinal);
                 }
-                if (a.GetGameItem() is GIPotion)
+                if (a.GameItem is GIPotion)
                 {
-                    var aPotionExp = ((GIPotion)a.GetGameItem()).ExperiencePoints;
-                    var bPotionExp = ((GIPotion)b.GetGameItem()).ExperiencePoints;
+                    var aPotionExp = ((GIPotion)a.GameItem).ExperiencePoints;
+                    var bPotionExp = ((GIPotion)b.GameItem).ExperiencePoints;
                     // Potions with fewer experience points come first.
                     return aPotionExp - bPotionExp;
                 }
@@ -420,12 +420,12 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
 
             // Reached for experience and unlisted types whose index matches; they are ordered by
             // name.
-            return string.Compare(a.GetGameItem().Name, b.GetGameItem().Name, System.StringComparison.Ordinal);
+            return string.Compare(a.GameItem.Name, b.GameItem.Name, System.StringComparison.Ordinal);
         }
 
         private int GetTypeOrderIndex(RewardDrop drop)
         {
-            var type = drop.GetGameItem().GetType();
+            var type = drop.GameItem.GetType();
             return _typeOrder.IndexOf(type);
         }
 

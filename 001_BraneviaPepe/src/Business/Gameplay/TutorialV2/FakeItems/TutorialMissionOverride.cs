@@ -61,7 +61,7 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2.FakeItems
                     // Only guaranteed items are turned into drops, each at its Min quantity; the
                     // Select is lazy, so it is evaluated each time Rewards is enumerated.
                     Rewards = GameItem.RewardReference.GuaranteedItems.Select(
-                        i => new GIItemDropEntity(i.GetGameItem().Id, i.Min, false));
+                        i => new GIItemDropEntity(i.GameItem.Id, i.Min, false));
                 }
             }
 

@@ -22,6 +22,7 @@ using UnityEngine;
 using ESocialConnectionState = Branevia.Pepe.Core.Mobile.Social.ESocialConnectionState;
 using MobileFacade = Branevia.Pepe.Core.PepePlatform.Facade.MobileFacade;
 using SocialData = Branevia.Pepe.Core.PepePlatform.Account.SocialData;
+using LoginData = Branevia.Pepe.Core.PepePlatform.Account.LoginData;
 using DeviceType = Branevia.Pepe.Core.PepePlatform.Services.UserDevice.DeviceType;
 using DebugLog = Branevia.Util.DebugLog;
 using ELogCategory = Branevia.Util.ELogCategory;

@@ -20,6 +20,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         public GICharacterEvolution(TCharacterEvolution characterEvolution)
             : base(characterEvolution.Id, string.Empty, -1, null)
         {
+            Id = characterEvolution.Id;
+
             _attackValues = new Dictionary<int, int>();
             _defenseValues = new Dictionary<int, int>();
             _comebackValues = new Dictionary<int, int>();

@@ -13,6 +13,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         public GICharacterGroup(TCharacterGroup obj)
             : base(obj.Id, obj.Name, obj.RequiredPlayerLevel, null)
         {
+            Name = obj.Name;
+            Id = obj.Id;
             MaximumInstances = obj.MaximumInstances;
             // Keeps the transport list itself, so later changes to that list show through
             // MemberIds.

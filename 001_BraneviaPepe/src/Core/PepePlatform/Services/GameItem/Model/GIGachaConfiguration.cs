@@ -95,6 +95,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         public GIGachaConfiguration(TGachaPrioritization gachaPrioritizationData)
             : base(gachaPrioritizationData.Id, gachaPrioritizationData.Name)
         {
+            Id = gachaPrioritizationData.Id;
             _gachaConfigurationGroups = new Dictionary<string, GachaConfigurationGroup>();
 
             // Search for the gachas appearing on the rotation

@@ -12,6 +12,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         public GIPrankSkill(TPrankSkill item)
             : base(item.Id, item.Name, item.RequiredPlayerLevel)
         {
+            Id = item.Id;
+            Name = item.Name;
             MaximumInstances = item.MaximumInstances;
             PowerType = GetPowerType(item.PowerType);
         }

@@ -12,6 +12,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         public GISkin(TSkin obj)
             : base(obj.Id, obj.Name, obj.RequiredPlayerLevel, null)
         {
+            Name = obj.Name;
+            Id = obj.Id;
             MaximumInstances = obj.MaximumInstances;
         }
 

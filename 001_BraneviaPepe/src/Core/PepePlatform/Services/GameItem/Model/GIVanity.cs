@@ -13,6 +13,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model
         public GIVanity(TVanity obj)
             : base(obj.Id, obj.Name, obj.RequiredPlayerLevel, null)
         {
+            Name = obj.Name;
+            Id = obj.Id;
             MaximumInstances = obj.MaximumInstances;
             RelatedRegionList = obj.RelatedRegionList;
         }

@@ -11,7 +11,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Queue.Commands
     public class BattleModesChangeStateCommand : ChangeStateFromHomeScreenCommand
     {
         private static readonly List<string> _validStates = new List<string>
-            {UIStateConstants.HOME, "LOADING_01", UIStateConstants.LOADING_ROADRUNNER};
+            {UIStates.HOME, "LOADING_01", UIStates.LOADING_ROADRUNNER};
 
         public BattleModesChangeStateCommand(string uiState) : base(uiState, EQueuePriority.PrioritizedChangeUiState, true)
         {

@@ -19,8 +19,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Queue.Commands
             // && binds before ||, so on either alliance screen this is true even when base
             // constraints fail.
             return base.CanExecute() && UIManagerUtils.IsAtCityBuilderUIStateOnly() || 
-                   UIManagerUtils.IsAtUIState(UIStateConstants.ALLIANCE_RECOMMENDED) ||
-                   UIManagerUtils.IsAtUIState(UIStateConstants.ALLIANCE_JOINED_DETAILS);
+                   UIManagerUtils.IsAtUIState(UIStates.ALLIANCE_RECOMMENDED) ||
+                   UIManagerUtils.IsAtUIState(UIStates.ALLIANCE_JOINED_DETAILS);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Queue.Commands
         private Pepe.Business.Gameplay.IntegrationFacade.Data.CharacterDataInfo _characterDataInfo;
 
         public CharacterManualClaimQueueCommand(string characterItemId) :
-            base(UIStateConstants.MANUAL_CLAIM, EQueuePriority.ManualClaim)
+            base(UIStates.MANUAL_CLAIM, EQueuePriority.ManualClaim)
         {
             _characterItemId = characterItemId;
             _characterFacade = ServiceFactory.Instance.Resolve<CharacterFacade>();

@@ -41,7 +41,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Queue.Commands
         {
             // City builder must be the only UI state, while other target states need only be
             // present.
-            return base.CanExecute() && (_uiState == UIStateConstants.CITY_BUILDER ? UIManagerUtils.IsAtCityBuilderUIStateOnly() :
+            return base.CanExecute() && (_uiState == UIStates.CITY_BUILDER ? UIManagerUtils.IsAtCityBuilderUIStateOnly() :
                        UIManagerUtils.IsAtUIState(_uiState));
         }
 
