@@ -6,6 +6,6 @@ namespace Branevia.Pepe.Business.UI
     public enum UILayerEnum
     {
         Popups       = UILayerConstants.LAYER_ONE,
-        Confirmation = UILayerConstants.LAYER_THREE,
+        Confirmation = UILayerConstants.YES_NO_DIALOGUE_LAYER,
     }
 }

@@ -16,7 +16,7 @@ namespace Branevia.Pepe.Business.UI.Account
     {
         public PropertyBinding<string> Title;
         public PropertyBinding<string> Message;
-        private const int _confirmationLayer = UILayerConstants.YES_NO_DIALOGUE_LAYER;
+        private const int _confirmationLayer = (int)UILayerEnum.Confirmation;
         private AreYouSureData _data;
 
         public override void SetData(object data)

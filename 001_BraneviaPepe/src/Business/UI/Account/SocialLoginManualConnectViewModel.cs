@@ -23,7 +23,7 @@ namespace Branevia.Pepe.Business.UI.Account
         public PropertyBinding<string> PlayerLevel;
 
         private ManualConnectData _data;
-        private const int _confirmationLayer = UILayerConstants.YES_NO_DIALOGUE_LAYER;
+        private const int _confirmationLayer = (int) UILayerEnum.Confirmation;
 
         public override void SetData(object data)
         {

@@ -165,7 +165,7 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
             var houseDataInfo = _charInfo.GetHouseDataInfo();
             // A house item with empty ClientData is taken as owned but not yet placed; if one
             // exists it is edited, otherwise a new building is added.
-            var playerHouseItem = houseDataInfo.PlayerItem != null && string.IsNullOrEmpty(houseDataInfo.PlayerItem.ClientData) ? houseDataInfo.PlayerItem : null;
+            var playerHouseItem = houseDataInfo.PlayerItems.FirstOrDefault(i => string.IsNullOrEmpty(i.ClientData));
 
             // Too little gold sends the player to the gold store instead of starting placement.
             if (houseDataInfo.PurchaseCost > houseDataInfo.Gold)
