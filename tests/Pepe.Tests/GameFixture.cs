@@ -162,8 +162,8 @@ namespace Pepe.Tests
 
         /// <summary>
         /// Plays the battle that the set-attackers screen's battle button starts, as the player would: each of the
-        /// player's turns (<paramref name="turn"/> told first, with the battle's model) a defender's button and an
-        /// available skill's, to the battle's end, or, <paramref name="autoBattle"/>, from the first turn on by the speed
+        /// player's turns (<paramref name="turn"/> told first, with the battle's model) a defender's button and an active
+        /// skill's (off its cooldown), to the battle's end, or, <paramref name="autoBattle"/>, from the first turn on by the speed
         /// button (x2) and the auto battle button, after which no turn waits for the player; with no skill of the battle
         /// unregistered, each tapped hit shown in its turn and the killing blow's text shown. Returns the battle's end.
         /// </summary>
@@ -179,7 +179,7 @@ namespace Pepe.Tests
             Func<EndMatchMessage> end = () => Messages.Skip(battleStart).OfType<EndMatchMessage>().SingleOrDefault();
             for (int answered = 0; end() == null; answered = turns())
             {
-                Assert.True(RunUntil(() => end() != null || turns() > answered && Visible<PrankActionsItemViewModel>().Any(s => s.IsAvailable.Value), 30), "no turn");
+                Assert.True(RunUntil(() => end() != null || turns() > answered && Visible<PrankActionsItemViewModel>().Any(s => s.IsActive.Value), 30), "no turn");
                 if (end() != null) break;
                 PrankModel battle = Messages.OfType<PrankMaestroInitializationFinishedMessage>().Last().PrankModel;
                 turn?.Invoke(battle);
@@ -200,7 +200,7 @@ namespace Pepe.Tests
                 CharacterStatusBarViewModel bar = Visible<CharacterStatusBarViewModel>().Single(b => b.TutorialMarker.Value == "defender_" + defender.Name.ToLower());
                 float fill = bar.HealthFill.Value;
                 Visible<PrankCharacterButtonItemViewModel>().Single(b => (string)characterId.GetValue(b) == defender.UniqueId).SelectCharacter();
-                Visible<PrankActionsItemViewModel>().Last(s => s.IsAvailable.Value).OnClick();
+                Visible<PrankActionsItemViewModel>().Last(s => s.IsActive.Value).OnClick();
                 // The hit shows as it lands, before the next turn's skill pings its targets or the battle ends: the defender's
                 // "-N" text (the killing blow's: at least the health it took), and its bar falling (a knocked out one's goes),
                 // which reaches its new health by the player's next turn. A dodge deals none.
