@@ -48,11 +48,6 @@ namespace Cymetec_SimpleJSON
             get { float v; return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : 0f; }
         }
 
-        public double AsDouble
-        {
-            get { double v; return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : 0d; }
-        }
-
         public bool AsBool
         {
             get { bool v; return bool.TryParse(Value, out v) ? v : !string.IsNullOrEmpty(Value); }

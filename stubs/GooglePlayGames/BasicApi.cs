@@ -27,9 +27,7 @@ namespace GooglePlayGames.BasicApi
 
     public enum CommonStatusCodes
     {
-        SuccessCached = -1,
         Success = 0,
-        ServiceMissing = 1,
         SignInRequired = 4,
         NetworkError = 7,
         InternalError = 8,
@@ -41,10 +39,7 @@ namespace GooglePlayGames.BasicApi
     public enum ResponseStatus
     {
         Success = 1,
-        SuccessWithStale = 2,
-        LicenseCheckFailed = -1,
         InternalError = -2,
-        NotAuthorized = -3,
         VersionUpdateRequired = -4,
         Timeout = -5,
     }
@@ -83,7 +78,6 @@ namespace GooglePlayGames.BasicApi.Quests
 {
     public enum QuestState
     {
-        Upcoming = 1,
         Open = 2,
         Accepted = 3,
         Completed = 4,
@@ -93,9 +87,6 @@ namespace GooglePlayGames.BasicApi.Quests
 
     public enum MilestoneState
     {
-        NotStarted = 1,
-        NotCompleted = 2,
-        CompletedNotClaimed = 3,
         Claimed = 4,
     }
 }

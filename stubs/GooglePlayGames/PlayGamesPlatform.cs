@@ -87,11 +87,6 @@ namespace GooglePlayGames
             _platform = platform;
         }
 
-        public bool authenticated
-        {
-            get { return _platform.IsAuthenticated(); }
-        }
-
         public void Authenticate(Action<bool> callback)
         {
             _platform.Authenticate(callback);

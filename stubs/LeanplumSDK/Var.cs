@@ -55,11 +55,8 @@ namespace LeanplumSDK.SocketIOClient
         Connect = 1,
         Heartbeat = 2,
         Message = 3,
-        JSONMessage = 4,
         Event = 5,
-        ACK = 6,
         Error = 7,
-        Noop = 8,
     }
 }
 
@@ -76,9 +73,7 @@ namespace LeanplumSDK.WebSocketSharp.Net
     public enum AuthenticationSchemes
     {
         None = 0,
-        Digest = 1,
         Basic = 8,
-        Anonymous = 0x8000,
     }
 
     public class HttpListenerRequest

@@ -19,8 +19,7 @@ namespace PusherClient
         {
             None,
             Error,
-            Warning,
-            Verbose
+            Warning
         }
 
         public static ELogLevel LogLevel { get; set; }

@@ -11,7 +11,6 @@ namespace UnityEngine
     public enum AnimatorCullingMode
     {
         AlwaysAnimate = 0,
-        CullUpdateTransforms = 1,
         CullCompletely = 2
     }
 
@@ -96,10 +95,7 @@ namespace UnityEngine
     public enum WrapMode
     {
         Default = 0,
-        Once = 1,
-        Loop = 2,
-        PingPong = 4,
-        ClampForever = 8
+        Loop = 2
     }
 
     public sealed class AnimationClip : Object

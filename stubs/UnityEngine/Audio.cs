@@ -4,9 +4,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; set; }
-        public int samples { get; set; }
-        public int channels { get; set; } = 1;
-        public int frequency { get; set; } = 44100;
     }
 
     public sealed class AudioSource : Behaviour
@@ -30,7 +27,6 @@ namespace UnityEngine
 
         public void Play() => startedAt = Time.time;
         public void Stop() => startedAt = -1f;
-        public void Pause() => startedAt = -1f;
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
@@ -38,7 +34,6 @@ namespace UnityEngine
     public sealed class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }
 

@@ -19,8 +19,8 @@ namespace UnityEngine
     /// <item><see cref="RunUntil"/> runs paced frames until <c>done()</c> or until <c>maxSeconds</c> of real time have passed; returns <c>done()</c>.</item>
     /// <item><see cref="Reset"/> destroys every object and clears registered scenes, timers, coroutines, Time and the PlayerPrefs cache,
     /// so tests can run one after another in one process.</item>
-    /// <item><see cref="DataFolder"/> is the run directory: Application.persistentDataPath (DataFolder/persistent),
-    /// Application.temporaryCachePath (DataFolder/cache) and the PlayerPrefs file (DataFolder/PlayerPrefs.json) live under it.
+    /// <item><see cref="DataFolder"/> is the run directory: Application.persistentDataPath (DataFolder/persistent)
+    /// and the PlayerPrefs file (DataFolder/PlayerPrefs.json) live under it.
     /// Default: &lt;current directory&gt;/run.</item>
     /// </list>
     /// <item><see cref="TrustedCertificates"/>: certificates the device trusts besides the system's roots (a server of this machine).</item>

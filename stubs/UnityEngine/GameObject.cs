@@ -380,8 +380,6 @@ namespace UnityEngine
         public void CancelInvoke() => EngineLoop.CancelInvoke(this, null);
 
         public void CancelInvoke(string methodName) => EngineLoop.CancelInvoke(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

@@ -199,8 +199,7 @@ namespace UnityEngine
         {
             Visible = 0,
             Done = 1,
-            Canceled = 2,
-            LostFocus = 3
+            Canceled = 2
         }
 
         TouchScreenKeyboard(string text) { this.text = text; }
@@ -244,7 +243,7 @@ namespace UnityEngine.SocialPlatforms
 
 namespace UnityEngine.U2D
 {
-    /// <summary>An atlas with no file.</summary>
+    /// <summary>An atlas with no file. The game imports this namespace and calls none of its members.</summary>
     public class SpriteAtlas : Object
     {
     }
@@ -252,6 +251,7 @@ namespace UnityEngine.U2D
 
 namespace UnityEngine.Rendering
 {
+    /// <summary>The game imports this namespace and calls none of its members.</summary>
     public enum ShadowCastingMode
     {
         Off = 0,
@@ -282,7 +282,6 @@ namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult
     {
-        Ok = 0,
         NotInitialized = 1
     }
 

@@ -117,9 +117,6 @@ namespace UnityEngine.AI
     public enum ObstacleAvoidanceType
     {
         NoObstacleAvoidance = 0,
-        LowQualityObstacleAvoidance = 1,
-        MedQualityObstacleAvoidance = 2,
-        GoodQualityObstacleAvoidance = 3,
         HighQualityObstacleAvoidance = 4
     }
 

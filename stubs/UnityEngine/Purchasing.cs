@@ -7,9 +7,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable = 0,
-        NonConsumable = 1,
-        Subscription = 2
+        Consumable = 0
     }
 
     public enum AndroidStore
@@ -34,7 +32,6 @@ namespace UnityEngine.Purchasing
         SignatureInvalid = 3,
         UserCancelled = 4,
         PaymentDeclined = 5,
-        DuplicateTransaction = 6,
         Unknown = 7
     }
 

@@ -134,8 +134,7 @@ namespace UnityEngine
         WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        LinuxPlayer = 13
     }
 
     public enum NetworkReachability
@@ -159,7 +158,7 @@ namespace UnityEngine
         Unknown = 42
     }
 
-    /// <summary>A desktop player (not the editor) on this machine: persistentDataPath and temporaryCachePath are folders under
+    /// <summary>A desktop player (not the editor) on this machine: persistentDataPath is a folder under
     /// <see cref="EngineLoop.DataFolder"/>; dataPath is the game's folder.</summary>
     public static class Application
     {
@@ -214,8 +213,6 @@ namespace UnityEngine
         }
 
         public static string persistentDataPath => Folder("persistent");
-
-        public static string temporaryCachePath => Folder("cache");
 
         static string projectFolder;
 
@@ -382,7 +379,6 @@ namespace UnityEngine
     {
         Began = 0,
         Moved = 1,
-        Stationary = 2,
         Ended = 3,
         Canceled = 4
     }

@@ -6,13 +6,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
-    }
-
     public enum TextAnchor
     {
         UpperLeft = 0,
@@ -41,13 +34,7 @@ namespace UnityEngine
     public enum TouchScreenKeyboardType
     {
         Default = 0,
-        ASCIICapable = 1,
-        NumbersAndPunctuation = 2,
-        URL = 3,
-        NumberPad = 4,
-        PhonePad = 5,
-        NamePhonePad = 6,
-        EmailAddress = 7
+        NumberPad = 4
     }
 
     [Serializable]
@@ -75,8 +62,6 @@ namespace UnityEngine
     {
         None = 0,
         TexCoord1 = 1,
-        TexCoord2 = 2,
-        TexCoord3 = 4,
         Normal = 8,
         Tangent = 16
     }
@@ -85,21 +70,9 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        RenderMode mode = RenderMode.ScreenSpaceOverlay;
-
-        public RenderMode renderMode
-        {
-            get => mode;
-            set
-            {
-                mode = value;
-                Attached();
-            }
-        }
-
         internal override void Attached()
         {
-            if (mode == RenderMode.WorldSpace || !(transform is RectTransform rt) || rt.parent != null) return;
+            if (!(transform is RectTransform rt) || rt.parent != null) return;
             rt.anchorMin = rt.anchorMax = Vector2.zero;
             rt.pivot = new Vector2(0.5f, 0.5f);
             rt.sizeDelta = new Vector2(Screen.width, Screen.height);
@@ -136,7 +109,6 @@ namespace UnityEngine
         public void SetAlpha(float alpha) => this.alpha = alpha;
         public void SetColor(Color color) => this.color = color;
         public Color GetColor() => color;
-        public bool cull { get; set; }
         public bool hasMoved => false;
         public int materialCount { get; set; }
         public Mesh mesh { get; private set; }
@@ -289,8 +261,6 @@ namespace UnityEngine.UI
         public enum Type
         {
             Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
             Filled = 3
         }
 
@@ -568,16 +538,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool wholeNumbers
-        {
-            get => m_WholeNumbers;
-            set
-            {
-                m_WholeNumbers = value;
-                Set(m_Value, true);
-            }
-        }
-
         public virtual float value
         {
             get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
@@ -606,7 +566,6 @@ namespace UnityEngine.UI
     {
         public enum MovementType
         {
-            Unrestricted = 0,
             Elastic = 1,
             Clamped = 2
         }
@@ -628,7 +587,6 @@ namespace UnityEngine.UI
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
-        public bool inertia { get; set; } = true;
         public Vector2 velocity { get; set; }
 
         public Vector2 normalizedPosition
@@ -664,14 +622,8 @@ namespace UnityEngine.UI
         public enum ContentType
         {
             Standard = 0,
-            Autocorrected = 1,
-            IntegerNumber = 2,
-            DecimalNumber = 3,
-            Alphanumeric = 4,
             Name = 5,
-            EmailAddress = 6,
             Password = 7,
-            Pin = 8,
             Custom = 9
         }
 
@@ -714,7 +666,6 @@ namespace UnityEngine.UI
         public OnValidateInput onValidateInput { get; set; }
         public int characterLimit { get; set; }
         public ContentType contentType { get; set; }
-        public Graphic placeholder { get; set; }
         public bool isFocused => focused;
 
         public void ActivateInputField() => focused = IsActive() && IsInteractable();
@@ -837,7 +788,6 @@ namespace UnityEngine.UI
         public enum Constraint
         {
             Flexible = 0,
-            FixedColumnCount = 1,
             FixedRowCount = 2
         }
 

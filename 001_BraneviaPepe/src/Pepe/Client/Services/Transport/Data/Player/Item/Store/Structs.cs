@@ -35,8 +35,4 @@ namespace Pepe.Client.Services.Transport.Data.Player.Item.Store
         [ThriftField(12)] public TEStoreIdentifier StoreIdentifier { get; set; }
         [ThriftField(13)] public int Version { get; set; }
     }
-
-    public class TProductReferenceGroup : ThriftStruct
-    {
-    }
 }
