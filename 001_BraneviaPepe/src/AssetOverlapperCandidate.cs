@@ -14,7 +14,7 @@ public class AssetOverlapperCandidate : MonoBehaviour
 	public Shader OpaqueReplacementShader;
 
 	float _alphaSpeed;
-	float _currentAlpha;
+	float _currentAlpha = 1.0f;
 	/// <summary>
 	/// Seconds left in the current fade, derived from the remaining alpha distance and FadeSpeed.
 	/// </summary>
