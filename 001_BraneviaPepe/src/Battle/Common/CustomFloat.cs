@@ -239,9 +239,9 @@ namespace Branevia.Pepe.Battle.Common
             var precision = 0;
 
             // The numerator is scaled to give about 8 significant digits more than the
-            // denominator; e.g. 1 divided by 3 scales 1 by 10^8 to give (33333333, -8), then the
-            // constructor clamps it to (333333, -6).
-            var divPrecision = Math.Min(dValueBase10 + _divisionPrecision, dValueBase10 + _divisionPrecision - nValueBase10);
+            // denominator, keeping it within 18 digits so it fits in a long; e.g. 1 divided by 3
+            // scales 1 by 10^8 to give (33333333, -8), then the constructor clamps it to (333333, -6).
+            var divPrecision = Math.Min(Math.Min(dValueBase10 + _divisionPrecision, dValueBase10 + _divisionPrecision - nValueBase10), 18 - nValueBase10);
             if (divPrecision > 0)
             {
                 nValue_ *= GetExponentPower(divPrecision);
