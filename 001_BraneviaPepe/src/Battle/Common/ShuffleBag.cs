@@ -124,6 +124,7 @@ namespace Branevia.Pepe.Battle.Common
         public void RemoveAt(int index)
         {
             _data.RemoveAt(index);
+            ResetCursor();
         }
 
         public T this[int index]
@@ -147,9 +148,13 @@ namespace Branevia.Pepe.Battle.Common
                 {
                     _currentLast = _data.Count - 1;
                 }
-                if (_data.Count < 1) 
+                if (_data.Count < 1 || _currentLast < 0) 
                     return default(T);
-                return condition == null || condition(_data[0]) ? _data[0] : default(T);
+                if (condition != null && !condition(_data[0]))
+                    return default(T);
+                if (!resetBagIfEmpty)
+                    _currentLast--;
+                return _data[0];
             }
 
             int randomIndex;
