@@ -21,7 +21,7 @@ namespace Branevia.Pepe.Battle.DataImport.Factories
         {
             { "none", (_,__) => new ConstantCondition(true) },
             { "never", (_,__) => new ConstantCondition(false) },
-            { "chance", (_,parameter) => new ChanceCondition(float.Parse(parameter)) },
+            { "chance", (_,parameter) => new ChanceCondition(float.Parse(parameter, System.Globalization.CultureInfo.InvariantCulture)) },
             { "count tag", (targetType,tag) => new CountTagCondition(targetType, tag) },
             { "while x is alive or dead and has tag y", ToggleConditionParser.WhileXIsAliveOrDeadAndHasTagY },
             { "while x is alive or dead and does not have tag y", ToggleConditionParser.WhileXIsAliveOrDeadAndNotHasTagY },
