@@ -16,13 +16,13 @@ namespace Branevia.Pepe.Battle.DataImport.Parsers
             switch(dmgNumbers.Length)
             {
                 case 1:                     
-                    // A failed TryParse leaves the value at 0 and raises nothing, so "abc" becomes
-                    // an interval of 0.
-                    int.TryParse(dmgNumbers[0], out int intervalMin);
+                    // A part that is not a number, such as "abc", throws.
+                    if (!int.TryParse(dmgNumbers[0], out int intervalMin))
+                        throw new ArgumentException("Invalid power value: \"" + parameter + "\"");
                     return new Interval<int>(intervalMin);    
                 case 2:
-                    int.TryParse(dmgNumbers[0], out int intervalMin2);
-                    int.TryParse(dmgNumbers[1], out int intervalMax2); 
+                    if (!int.TryParse(dmgNumbers[0], out int intervalMin2) || !int.TryParse(dmgNumbers[1], out int intervalMax2))
+                        throw new ArgumentException("Invalid power value: \"" + parameter + "\"");
                     return new Interval<int>(intervalMin2, intervalMax2);                   
                 // An empty cell gives zero parts and "1-2-3" gives three; both throw.
                 default:
