@@ -89,8 +89,8 @@ namespace Branevia.Pepe.Battle.Model
 
         private static PrankCharacterStats CreateStats(IGlobalPrankDataProvider data, int baseHealth, float baseAttack, float baseDefense, float baseSpeed, float baseCriticalChance, float baseCounterChance, float baseDodge, float baseLifesteal, float baseIgnoreDefense, float baseIgnoreDodge)
         {
-            // Health range is 1 to 100000 times base, e.g. base 500 gives a cap of 50,000,000.
-            HealthStat health = new HealthStat(baseHealth, 1, 100000 * baseHealth);
+            // Health range is 1 to 100000 times base (at most int.MaxValue), e.g. base 500 gives a cap of 50,000,000.
+            HealthStat health = new HealthStat(baseHealth, 1, (int)System.Math.Min(100000L * baseHealth, int.MaxValue));
             
             float attackMin = baseAttack * data[EGlobalPrankVariable.AttackMinPercentage];
             float attackMax = baseAttack * data[EGlobalPrankVariable.AttackMaxPercentage];
