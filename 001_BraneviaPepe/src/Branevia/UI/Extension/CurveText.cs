@@ -76,7 +76,7 @@ namespace Branevia.UI.Extension
 					case TextAnchor.LowerRight:
 						for (int i = 0; i < vertsArray.Length; i++)
 						{
-							if (offsetPos < vertsArray[i].x)
+							if (i == 0 || -offsetPos < vertsArray[i].x)
 								offsetPos = -vertsArray[i].x;
 						}
 						break;
