@@ -189,11 +189,12 @@ namespace Branevia.Pepe.Business.Gameplay.CharacterTasks
 		/// <summary>
 		/// The cost scales with the remaining share of the duration. For example, 10 gems with 40
 		/// of 60 s left gives 6.67, which rounds up to 7. The result is never below 1 while
-		/// Duration is positive, even with nothing left.
+		/// Duration is positive and the recipe costs gems, even with nothing left; without a gem
+		/// ingredient it is 0.
 		/// </summary>
 		public virtual int GetSpeedUpCost(long serverTime)
 		{
-			if (GameItem.Duration <= 0)
+			if (GameItem.Duration <= 0 || _gemRecipeIngredient == null)
 			{
 				return 0;
 			}
