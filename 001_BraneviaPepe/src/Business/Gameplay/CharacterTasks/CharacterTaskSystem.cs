@@ -387,7 +387,7 @@ namespace Branevia.Pepe.Business.Gameplay.CharacterTasks
                 return;
             }
             // Only one claim can be waiting for the server at a time. The flag is cleared in
-            // OnTaskClaimed, but not in OnError.
+            // OnTaskClaimed and in OnError.
             if (_semaphoreClaimReward)
             {
                 return;
@@ -473,9 +473,11 @@ namespace Branevia.Pepe.Business.Gameplay.CharacterTasks
         private void OnError()
         {
             // On failure every pending request is forgotten and all in-progress tasks are
-            // re-evaluated. The list is empty here, so only the slot reassignment runs.
+            // re-evaluated.
+            _semaphoreClaimReward = false;
             _charactersWaitingResponse.Clear();
             _updatedCharacterTasks.Clear();
+            _updatedCharacterTasks.AddRange(_tasksInProgress);
             UpdateCrossDependantCharacterTaskStates(_globalTimeFacade.ServerTime(), _updatedCharacterTasks, true);
         }
 
