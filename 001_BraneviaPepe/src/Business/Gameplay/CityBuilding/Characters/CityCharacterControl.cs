@@ -144,13 +144,13 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding.Characters {
 		}
 
 		private void OnNewBuildingReadyMessage( NewBuildingReadyMessage obj ) {
-			if ( obj.NewItem.ItemId == this._characterDataInfo.HouseId ) {
+			if ( this._characterDataInfo != null && obj.NewItem.ItemId == this._characterDataInfo.HouseId ) {
 				this._waitingBuildingToBeReady = false;
 			}
 		}
 
 		private void OnNewBuildingMessage( RequestedAcquireBuilding obj ) {
-			if ( obj.BuildingId == this._characterDataInfo.HouseId ) {
+			if ( this._characterDataInfo != null && obj.BuildingId == this._characterDataInfo.HouseId ) {
 				this._waitingBuildingToBeReady = true;
 			}
 		}
