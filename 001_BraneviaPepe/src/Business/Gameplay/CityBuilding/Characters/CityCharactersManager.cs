@@ -190,6 +190,7 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding.Characters
             if (currentSkinIndex != futureSkinIndex)
             {
                 ServiceFactory.Instance.Resolve<CityFacade>().DestroyCityEntity(gameItem.Id);
+                _spawnedCharacterList.RemoveAll(t => t.PlayerItem.ItemId == msg.Character.PlayerItem.ItemId);
                 SpawnCharacter(msg.Character.PlayerItem, futureSkinIndex);
             }
         }
