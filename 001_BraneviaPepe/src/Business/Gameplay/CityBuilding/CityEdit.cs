@@ -271,6 +271,10 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding
                 // When the building already exists, the add is done as fakeAdd, which skips the
                 // confirmation UI. A confirmed placement result is then raised at once, so the
                 // building is finalised without player input.
+                if (finalBuilding != null)
+                {
+                    _editCurrentBuildingCell = finalBuilding.Collision.Cell;
+                }
                 Event_SetStateAdd(obj, _editCurrentBuildingCell, id, null, finalBuilding != null);
 
                 if (finalBuilding != null)
