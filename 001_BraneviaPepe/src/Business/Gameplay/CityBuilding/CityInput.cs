@@ -152,6 +152,7 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding
         private void OnDestroy()
         {
             MessageRouter.RemoveListener<SetInputMessage>(InputChanged);
+            MessageRouter.RemoveListener<EventForceDraggingImmediate>(OnForceDraggingImmediate);
         }
 
         private void InputChanged(SetInputMessage messageObject)
