@@ -143,17 +143,18 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding
                 return;
             }
 
-            // Clears previous building marks back to Open without changing cells that are already
-            // Closed, then marks every building again.
+            // Resets every cell to its base state (listed cells Open, others default), then marks
+            // every building again.
             for (var x = _cell.GetLength(0); x-- > 0;)
             {
                 for (var y = _cell.GetLength(1); y-- > 0;)
                 {
-                    if (_cell[x, y] != CellState.Closed)
-                    {
-                        _cell[x, y] = CellState.Open;
-                    }
+                    _cell[x, y] = default(CellState);
                 }
+            }
+            for (var i = 0; i < _matrix.Length; i++)
+            {
+                SetCell(_matrix[i].X, _matrix[i].Z, CellState.Open);
             }
 
             for (var i = 0; i < buildings.Count; i++)
@@ -175,10 +176,9 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding
                 for (var y = 0; y < building.Collision.Height; y++)
                 {
                     var ypos = building.Collision.Cell.Z + y;
-                    // Skips coordinates of 0 or below, coordinates at or beyond the limits, and
-                    // cells that are already Closed. Opening a closed cell through this path
-                    // therefore never happens.
-                    if (xpos < MaxX && xpos > 0 && ypos < MaxZ && ypos > 0 && GetCell(xpos, ypos) != CellState.Closed)
+                    // Skips coordinates of 0 or below and coordinates at or beyond the limits.
+                    // Closing skips cells that are already Closed; opening only changes Closed cells.
+                    if (xpos < MaxX && xpos > 0 && ypos < MaxZ && ypos > 0 && (tryClose ? GetCell(xpos, ypos) != CellState.Closed : GetCell(xpos, ypos) == CellState.Closed))
                     {
                         SetCell(xpos, ypos, tryClose ? CellState.Closed : CellState.Open);
                     }
