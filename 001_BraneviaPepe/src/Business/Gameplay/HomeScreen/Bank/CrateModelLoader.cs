@@ -40,12 +40,14 @@ namespace Branevia.Pepe.Business.Gameplay.HomeScreen.Bank
         public void Unload()
         {
             _desiredCrate = null;
-            // The handle is unloaded here but not cleared. The model and handle are always
-            // replaced together in OnAssetLoaded.
+            // The handle is unloaded and cleared here together with the model. The model and
+            // handle are always replaced together in OnAssetLoaded.
             UnityEngine.Object.Destroy(_loadedModel);
+            _loadedModel = null;
 
             if (_assetHandle != null)
                 _assetHandle.Unload();
+            _assetHandle = null;
         }
 
         private void OnAssetLoaded(IAssetHandle handle, GICrate thisCrate)
