@@ -75,11 +75,13 @@ namespace Branevia.Pepe.Business.Gameplay.HomeScreen.Battle
             {
                 _leaderboardFacade.GetLeagueRankInfo(null, OnGetMyLeagueCallback);
 
-                // The loader must exist before the league callback runs, because UpdateObject
-                // calls into it. If that callback fired synchronously inside GetLeagueRankInfo, it
-                // would hit a null loader.
-                _shieldAssetLoader = new BundleAssetContainer<GameObject>();
-                _shieldAssetLoader.OnAssetLoaded = OnShieldLoaded;
+                // UpdateObject calls into the loader and creates it when it does not exist yet.
+                // Here it is created only if no earlier callback or league message has made one.
+                if (_shieldAssetLoader == null)
+                {
+                    _shieldAssetLoader = new BundleAssetContainer<GameObject>();
+                    _shieldAssetLoader.OnAssetLoaded = OnShieldLoaded;
+                }
                 _leaderboardInitialized = true;
             }
         }
@@ -143,6 +145,12 @@ namespace Branevia.Pepe.Business.Gameplay.HomeScreen.Battle
             string[] splittedLeagueName = leagueInfo.LeagueNameLocalizationKey.Split(new char[] { '_' });
             string leagueName = splittedLeagueName.Length > 0 ? splittedLeagueName[0].ToLower() : string.Empty;
             string uipath = string.Format("{0}/{1}.prefab", "Assets/UI/Prefabs/Home/league", leagueName);
+
+            if (_shieldAssetLoader == null)
+            {
+                _shieldAssetLoader = new BundleAssetContainer<GameObject>();
+                _shieldAssetLoader.OnAssetLoaded = OnShieldLoaded;
+            }
 
             // Same league art is already loaded or loading, so no new shield is spawned.
             if (_shieldAssetLoader.CurrentAssetPath == uipath)
