@@ -112,8 +112,9 @@ namespace Branevia.Pepe.Business.Gameplay.HomeScreen.EventCampaign
         /// </summary>
         private string GetCampaignBackgroudAsset(CampaignInfo campaignInfo)
         {
-            var gicampaignEvent = ServiceFactory.Instance.Resolve<LiveOpsEventFacade>()
-                .GetPlayerEventByCampaignId(campaignInfo.CampaignId).GetGameItem<GICampaignEvent>();
+            var playerEvent = ServiceFactory.Instance.Resolve<LiveOpsEventFacade>()
+                .GetPlayerEventByCampaignId(campaignInfo.CampaignId);
+            var gicampaignEvent = playerEvent == null ? null : playerEvent.GetGameItem<GICampaignEvent>();
 
             if (gicampaignEvent == null || string.IsNullOrEmpty(gicampaignEvent.BannerBackground)) return null;
 
