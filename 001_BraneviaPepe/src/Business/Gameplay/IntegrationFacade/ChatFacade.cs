@@ -183,9 +183,9 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
             if (String.IsNullOrEmpty(channelName))
                 return;
 
-            // History is fetched only on the first subscribe since the last unsubscribe or
-            // Dispose.
-            if (_firstTimeRetrieveMessagesAfterSubscribe)
+            // History is fetched on the first subscribe since the last unsubscribe or
+            // Dispose, or when none is stored yet for this channel.
+            if (_firstTimeRetrieveMessagesAfterSubscribe || GetChatStorageService().GetMessages(channelName) == null)
             {
                 var chatService = GetChatService();
                 chatService.RetrieveMessages(channelName, OnGetMessagesSuccess);
