@@ -250,10 +250,13 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
 					SetupHouseNotificationPopup(id, obj);
 				}
 				
-				// Only the callback of the request that started this load is queued again. Other
-				// callbacks waiting under this id have already been removed, by DestroyCityAsset
-				// or by a previous completion.
-				_buildingLoadRequests.Add(id, new List<Action<string, BuildingAssetInstance>>{callback});
+				// When no request list remains under this id, only the callback of the request that
+				// started this load is queued again. Other callbacks may have been removed by
+				// DestroyCityAsset or by a previous completion.
+				if (!_buildingLoadRequests.ContainsKey(id))
+				{
+					_buildingLoadRequests.Add(id, new List<Action<string, BuildingAssetInstance>>{callback});
+				}
 			}
 			else
 			{
