@@ -90,7 +90,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
             for (int i = _dismissedUnlockedCharacters.Count - 1; i >= 0; i--)
             {
                 var characterGI = _charFacade.GetCharacterByGameItemId(_dismissedUnlockedCharacters[i]);
-                if (characterGI.Unlocked)
+                if (characterGI != null && characterGI.Unlocked)
                 {
                     _dismissedUnlockedCharacters.RemoveAt(i);
                 }
