@@ -306,7 +306,11 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade {
                     // The goal is released whether the claim succeeded or failed, so it can be
                     // claimed again.
                     _questsWaitingBackend.Remove(dailyGoal);
-                    ClaimGoalQuestCallback(goalCopy, callback);
+                    if(success) {
+                        ClaimGoalQuestCallback(goalCopy, callback);
+                    } else {
+                        callback.Invoke(null);
+                    }
                 });
             }
         }
@@ -315,7 +319,11 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade {
             var questCopy = new DailyGoalOrQuestInfo(quest, false);
             
             EventQuestsService.ClaimQuest(quest, (success, nextQuest) => {
-                ClaimGoalQuestCallback(questCopy, callback, nextQuest);
+                if(success) {
+                    ClaimGoalQuestCallback(questCopy, callback, nextQuest);
+                } else {
+                    callback.Invoke(nextQuest);
+                }
             });
         }
 
@@ -323,7 +331,11 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade {
             var questCopy = new DailyGoalOrQuestInfo(quest, false);
             
             QuestsService.ClaimQuest(quest, (success, nextQuest) => {
-                ClaimGoalQuestCallback(questCopy, callback, nextQuest);
+                if(success) {
+                    ClaimGoalQuestCallback(questCopy, callback, nextQuest);
+                } else {
+                    callback.Invoke(nextQuest);
+                }
             });
         }
 
