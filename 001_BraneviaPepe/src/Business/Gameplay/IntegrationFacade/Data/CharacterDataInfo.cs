@@ -64,9 +64,8 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data
             UpgradeRecipes.Level = this._gameItemFacade.GetGameItemsByType<GIRecipeUpgradeCharacterLevel>().FindAll(item => item.ApplicableToHash.Contains(gameItem.HashId));
             UpgradeRecipes.Potions = this._gameItemFacade.GetGameItemsByType<GIRecipeConsumePotion>();
             UpgradeRecipes.Quality = this._gameItemFacade.GetGameItemsByType<GIRecipeUpgradeCharacterQuality>().FindAll(item => item.ApplicableToHash.Contains(gameItem.HashId));
-            // Takes the first evolution recipe; [0] throws if none applies to this character, so
-            // the null check below only catches a null entry.
-            UpgradeRecipes.Evolution = this._gameItemFacade.GetGameItemsByType<GIRecipeCharacterEvolution>().FindAll(item => item.ApplicableToHash.Contains(gameItem.HashId))[0];
+            // Takes the first evolution recipe; null if none applies to this character.
+            UpgradeRecipes.Evolution = this._gameItemFacade.GetGameItemsByType<GIRecipeCharacterEvolution>().Find(item => item.ApplicableToHash.Contains(gameItem.HashId));
             // Sorted by ascending TargetQuality, so the Find calls below pick the lowest
             // applicable step first.
             UpgradeRecipes.Quality.Sort(TargetQualityComparer);
@@ -380,7 +379,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data
         {
             // Levels up while the remaining XP covers a whole level; a zero requirement stops the
             // loop rather than leveling for free.
-            while (xp > 0)
+            while (xp > 0 && level < CharacterMaxLevel && level < Experience.ExperiencePerLevel.Count)
             {
                 int requiredXp = Experience.ExperiencePerLevel[level];
                 if (requiredXp > 0 && xp >= requiredXp)
