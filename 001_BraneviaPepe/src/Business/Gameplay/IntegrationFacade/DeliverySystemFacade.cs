@@ -96,9 +96,9 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
         }
 
         /// <summary>
-        /// Side effect: every slot scanned before the first ready one is cleared, so a crate that
-        /// is missing, of another type or not yet ready is dropped from its slot. Returns null when
-        /// nothing is ready.
+        /// Side effect: a slot scanned before the first ready one is cleared when its crate is
+        /// missing or of another type; an assigned crate that is not yet ready keeps its slot.
+        /// Returns null when nothing is ready.
         /// </summary>
         private PlayerItemDeliverySlot FirstUsedSlot()
         {
@@ -121,6 +121,9 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade
                 {
                     return slot;
                 }
+
+                if (crate != null && crate.State == ECrateState.Assigned)
+                    continue;
 
                 slot.StoredCrate = null;
             }
