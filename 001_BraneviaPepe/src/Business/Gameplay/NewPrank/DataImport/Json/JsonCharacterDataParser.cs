@@ -138,7 +138,10 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.DataImport.Json
 
 					// skills from evolution sheet
 					charData.SkillsUnlockedAtEvo = evoSkills.Get(curveName);
-					charData.StartingSkills = evoStartingSkills.Get(curveName);
+					foreach (var startingSkill in evoStartingSkills.Get(curveName))
+					{
+						charData.StartingSkills.Add(startingSkill);
+					}
 				}
 				else if (child.Key.ToLowerInvariant().Contains("curve"))
 				{
@@ -215,9 +218,9 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.DataImport.Json
 				}
 				else if (child.Key.ToLowerInvariant().Contains("tags"))
 				{
-					// Tags is assigned only when the row has a tags column; the group name is not
-					// lowercased here, while ParseTags lowercases its keys.
-					charData.Tags = tagGroups.Get((string)child.Value);
+					// Tags is assigned only when the row has a tags column; the group name is
+					// lowercased here to match the keys stored by ParseTags.
+					charData.Tags = tagGroups.Get(child.Value.Value.ToLowerInvariant());
 				}
 				else
 				{
