@@ -156,15 +156,15 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
                     PlayMaterialEventArgs playMaterialEvent = new PlayMaterialEventArgs();
                     playMaterialEvent.EffectColor = _feedbackAssetHolder.ColorChange;
                     playMaterialEvent.EffectType = _effectType;
-                    // Convert.ToSingle uses the current culture, so the decimal separator in clip
-                    // data has to match it.
-                    playMaterialEvent.TransitionDuration = System.Convert.ToSingle(result[1]);
+                    // Clip data uses a dot as decimal separator, so values are parsed with the
+                    // invariant culture.
+                    playMaterialEvent.TransitionDuration = System.Convert.ToSingle(result[1], System.Globalization.CultureInfo.InvariantCulture);
                     playMaterialEvent.Modifier = result2;
                     playMaterialEvent.Target = _sceneObject;
                     playMaterialEvent.ChangeCount = _changeCount;
                     if (result[2].Equals(_blinkModString, System.StringComparison.OrdinalIgnoreCase))
                     {
-                        playMaterialEvent.BlinkWaitAmount = System.Convert.ToSingle(result[3]);
+                        playMaterialEvent.BlinkWaitAmount = System.Convert.ToSingle(result[3], System.Globalization.CultureInfo.InvariantCulture);
                     }
 
                     _battleEffectFeedbackManager.PlayMaterialCall(playMaterialEvent);
@@ -185,7 +185,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
 
                 if (result[0].Equals(_matString))
                 {
-                    _battleEffectFeedbackManager.UpdateMaterialEffectCount(_effectType, _sceneObject, _changeCount, System.Convert.ToSingle(result[1]));
+                    _battleEffectFeedbackManager.UpdateMaterialEffectCount(_effectType, _sceneObject, _changeCount, System.Convert.ToSingle(result[1], System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
         }        
