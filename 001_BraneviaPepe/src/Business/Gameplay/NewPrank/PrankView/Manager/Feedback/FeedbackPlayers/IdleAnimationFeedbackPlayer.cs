@@ -30,9 +30,10 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback.Fe
 
         public void ChangeIdleAnimation(object sender, IdleAnimationEventArgs e)
         {
-            // When there is no entry and the change is not positive, list stays null and the loop
-            // below would throw on list.Count.
+            // When there is no entry and the change is not positive, list stays null and is
+            // treated as empty.
             UpdateState(e, out List<StateCount> list);
+            if (list == null) list = new List<StateCount>();
 
             bool isStunned = false;
             for (int i = 0; i < list.Count; i++)
@@ -85,9 +86,8 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback.Fe
 
                 if (updatedState == null && e.ChangeAmount > 0)
                 {
-                    // Added with Amount left at zero, unlike the new-map branch. A later decrease
-                    // of 1 brings it to -1 and removes it.
-                    list.Add(new StateCount { State = e.IdleStateName });
+                    // Added with Amount set to the change, as in the new-map branch.
+                    list.Add(new StateCount { State = e.IdleStateName, Amount = e.ChangeAmount });
                 }
             }
             else if (e.ChangeAmount > 0)
