@@ -36,6 +36,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
         private Coroutine _runningRoutine;
 
         private bool _isTransparent;
+        private int _transparentEffectCount;
 
         public MaterialSwapManager()
         {
@@ -64,11 +65,15 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
 
                 EffectSetup effectSetup = _effectColorSetupList.Find(x => x.EffectName == effectName);
 
-                // Re-inserts a copy before the last entry without removing the first one, so the
-                // same effect can then appear twice in the stack.
-                if (effectSetup.EffectName != _effectColorSetupList.Last().EffectName
+                // Moves an effect that is in the stack but not on top to just below the last entry,
+                // so the color shown does not change.
+                if (!string.IsNullOrEmpty(effectSetup.EffectName)
+                    && effectSetup.EffectName != _effectColorSetupList.Last().EffectName
                     && statusEffectCount > 0)
+                {
+                    _effectColorSetupList.Remove(effectSetup);
                     _effectColorSetupList.Insert(_effectColorSetupList.Count - 1, effectSetup);
+                }
             }
 
             // Removing the color runs before the key is deleted. The removal routine reads the
@@ -99,6 +104,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
             {
                 // On the first application only, the alpha fades from 1 to color.a. The cutout
                 // shader is set only when no tint has already set it.
+                _transparentEffectCount++;
                 _isTransparent = true;
                 if (_effectColorSetupList.Count == 0)
                     ChangeMaterialShader(_cutoutShader, _materialList);
@@ -111,9 +117,13 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
             // is checked in the routine once it ends.
             if (statusEffectCount <= 0)
             {
-                _isTransparent = false;
-                EventProxy.StartCoroutine(
-                       LerpTransparencyRoutine(color.a, 1f, _materialList, _defaultShaderList, transitionDuration, true));
+                _transparentEffectCount--;
+                if (_transparentEffectCount <= 0)
+                {
+                    _isTransparent = false;
+                    EventProxy.StartCoroutine(
+                           LerpTransparencyRoutine(color.a, 1f, _materialList, _defaultShaderList, transitionDuration, true));
+                }
 
                 _activeEffectsMap.Remove(effectName);
             }
@@ -222,6 +232,9 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
 
         private void RemovePersistentEffectColor(float transitionDuration, string effectToRemove)
         {
+            if (_effectColorSetupList.Count == 0)
+                return;
+
             var effectSetup = _effectColorSetupList.Find(x => x.EffectName == effectToRemove);
             var lastSetup = _effectColorSetupList.Last();
 
@@ -349,8 +362,6 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
 
             if (revertMaterialShader && _effectColorSetupList.Count == 0)
                 ChangeMaterialShader(defaultShaderList, materialList);
-
-            _runningRoutine = null;
         }
 
         private IEnumerator BlinkColorRoutine(Color currentColor,
