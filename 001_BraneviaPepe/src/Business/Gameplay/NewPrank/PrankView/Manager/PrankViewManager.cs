@@ -506,7 +506,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager
             // Busy is cleared once the animation has been started, not when it ends; anything
             // after that must keep the view busy in some other way.
             _runningSkill = false;
-            IsBusy = false;
+            UpdateBusyState();
         }
 
         #endregion ISkillManager
