@@ -89,6 +89,11 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Skill
             // The selection is overwritten before playing, so GetCurrentSkillInfo reflects the
             // last request even when it failed.
             _selectedSkill = GetSkillInfo(sceneObjectId, prankId);
+            if (_selectedSkill == null)
+            {
+                return;
+            }
+
             _animationView.PlaySceneMaestroAnimation(_selectedSkill.ControlClips);
         }
     }
