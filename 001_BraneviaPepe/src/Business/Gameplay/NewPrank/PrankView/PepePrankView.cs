@@ -563,7 +563,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView
 			while (!isLoadingPropsFinished || !isLoadingPropVfxsFinished || !isLoadingSkillVfxsFinished)
 			{
 				var finishedLoadingProps = loadedProps >= propList.Count;
-				var finishedLoadingPropVfxs = loadedPropVfxs >= totalPropVfxs;
+				var finishedLoadingPropVfxs = finishedLoadingProps && loadedPropVfxs >= totalPropVfxs;
 				var finishedLoadingSkillVfxs = loadedSkillVfxs >= skillVfxList.Count;
 				if (!isLoadingPropsFinished && finishedLoadingProps)
 				{
