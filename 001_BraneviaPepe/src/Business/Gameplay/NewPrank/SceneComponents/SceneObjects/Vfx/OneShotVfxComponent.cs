@@ -55,7 +55,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects.
             }
             _isInitialized = true;
             
-            _particleSystem = GetComponentInChildren<ParticleSystem>();
+            _particleSystem = GetComponentInChildren<ParticleSystem>(true);
         }
 
         #endregion
