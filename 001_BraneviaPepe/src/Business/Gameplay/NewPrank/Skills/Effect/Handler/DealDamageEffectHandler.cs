@@ -96,9 +96,8 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills.Effect.Handler {
             if(lifestealPercent > 0f && lifestealHealthObtained > 0) {
                 _effectOwner.Stats.Health.Heal(lifestealHealthObtained);
 
-                // Heal runs before this line, so this adds the heal amount on top of health that
-                // already includes it.
-                var newHealExpectation = _effectOwner.Stats.Health.CurrentValue + lifestealHealthObtained;
+                // Heal runs before this line, so current health already includes the heal amount.
+                var newHealExpectation = _effectOwner.Stats.Health.CurrentValue;
                 var lifesteal = new HealOutcome(_effect, _effectOwner, _effectOwner, lifestealHealthObtained, newHealExpectation);
 
                 // Order is damage, then lifesteal, then knockout.
