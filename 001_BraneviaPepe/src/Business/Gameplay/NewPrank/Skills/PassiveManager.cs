@@ -55,6 +55,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills
         public static void ResetPassiveSkills()
         {
             _availableSkills.Clear();
+            _lastLastSkillUser = null;
             var actionValidator = _prankModel.GetActionValidator();
             for (int i = 0; i < _prankModel.AllCharacters.Count; i++)
             {
@@ -138,12 +139,12 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills
                     _cachedFlowEvents.AddRange(flowEvents);
                     _newOutcomes.AddRange(outcomes);
                 }
-                // Chaining is queued even when RunSkill fails, using an empty outcome list in that
-                // case.
-                QueuePassiveSkills(EActivationMoment.AfterSkill, _newOutcomes, executionInfo.Owner);
                 // Removing the skill after it runs means each passive fires at most once until
                 // ResetPassiveSkills runs again; this is what ends the chain.
                 RemoveSkillFromList(executionInfo.Skill, executionInfo.Owner);
+                // Chaining is queued even when RunSkill fails, using an empty outcome list in that
+                // case.
+                QueuePassiveSkills(EActivationMoment.AfterSkill, _newOutcomes, executionInfo.Owner);
             }
             _newOutcomes.Clear();
             return _cachedFlowEvents;
@@ -171,10 +172,14 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills
             }
             _lastLastSkillUser = lastSkillUser;
             // Ties between other owners sort by ordinal unique id so the order does not depend on
-            // list position. Two entries both owned by the last user return -1 each way, so their
+            // list position. Two entries both owned by the last user compare equal, so their
             // relative order is not defined.
             _availableSkills.Sort((leftInfo, rightInfo) =>
                                       {
+                                          if (leftInfo.Owner == lastSkillUser && rightInfo.Owner == lastSkillUser)
+                                          {
+                                              return 0;
+                                          }
                                           if (leftInfo.Owner == lastSkillUser)
                                           {
                                               return -1;
