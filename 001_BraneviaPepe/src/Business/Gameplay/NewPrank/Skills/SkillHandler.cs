@@ -42,10 +42,11 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills
         private static readonly List<ConditionEvaluation> _cachedEvaluations = new List<ConditionEvaluation>();
 
         /// <summary>
-        /// These two queues run in lockstep: each queued skill has one matching entry of initial
-        /// evaluations, null when none were checked.
+        /// These queues run in lockstep: each queued skill has one matching owner and one matching
+        /// entry of initial evaluations, null when none were checked.
         /// </summary>
         private static readonly Queue<ISkill> _runningSkills = new Queue<ISkill>();
+        private static readonly Queue<PrankCharacter> _runningOwners = new Queue<PrankCharacter>();
         private static readonly Queue<IList<ConditionEvaluation>> _runningEvaluations = 
             new Queue<IList<ConditionEvaluation>>();
 
@@ -125,6 +126,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills
             }
 
             _runningSkills.Enqueue(skill);
+            _runningOwners.Enqueue(owner);
             // A null entry makes RunSkill treat every initial evaluation as failed, so only fresh
             // evaluation can trigger this skill.
             _runningEvaluations.Enqueue(null); // no conditions verified in this case
@@ -171,6 +173,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills
             var isActiveSkill = (skill.SkillType == ESkillType.OnTap);
 
             _runningSkills.Enqueue(skill);
+            _runningOwners.Enqueue(owner);
             _runningEvaluations.Enqueue(initialEvaluations);
             while (_runningSkills.Count > 0)
             {
@@ -179,6 +182,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills
 
                 var currentSkill = _runningSkills.Dequeue();
                 var currentInitialEvaluations = _runningEvaluations.Dequeue();
+                var currentOwner = _runningOwners.Dequeue();
                 var skillOutcomes = _outcomeListPool.FetchInstance();
                 for (var i = 0; i < currentSkill.Triggers.Count; i++)
                 {
@@ -187,7 +191,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills
                     // we still have to evaluate everything in case effects must me applied in the Global stack,
                     // but we check the initial evaluations in order to not re-evaluate conditions that already passed
                     // before (the condition would be false anyway, because of the new bonus achieved by the skill active state)
-                    ConditionEvaluation newEvaluation = trigger.Condition.Evaluate(owner, _prankModel, moment, allOutcomes);
+                    ConditionEvaluation newEvaluation = trigger.Condition.Evaluate(currentOwner, _prankModel, moment, allOutcomes);
                     // Initial evaluations are matched to triggers by index; a shorter or null list
                     // counts the missing triggers as failed.
                     ConditionEvaluation initialEvaluation = 
@@ -196,7 +200,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills
 
                     if (evaluation.HasPassed)
                     {
-                        var triggerOutcomes = ApplyTrigger(evaluation, trigger, owner, EEffectStack.Global);
+                        var triggerOutcomes = ApplyTrigger(evaluation, trigger, currentOwner, EEffectStack.Global);
                         _newOutcomes.AddRange(triggerOutcomes);
 
                         skillOutcomes.AddRange(triggerOutcomes);
@@ -209,7 +213,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills
 
                     // Called after every trigger, whether it passed or not, so skill-ended cleanup
                     // outcomes are also reported.
-                    var effManOutcomes = _effectManager.NotifySkillEnded(owner);
+                    var effManOutcomes = _effectManager.NotifySkillEnded(currentOwner);
                     var effManHCleanUpOutcomes = _outcomeListPool.FetchInstance();
                     effManHCleanUpOutcomes.AddRange(effManOutcomes);
 
@@ -225,7 +229,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills
 
                 // Events are added per skill, so a chained skill's events follow those of the
                 // skill that queued it.
-                CreateSkillEvents(isActiveSkill, currentSkill, owner, skillOutcomes);
+                CreateSkillEvents(isActiveSkill, currentSkill, currentOwner, skillOutcomes);
                 _outcomeListPool.RecycleInstance(skillOutcomes);
             }
 
