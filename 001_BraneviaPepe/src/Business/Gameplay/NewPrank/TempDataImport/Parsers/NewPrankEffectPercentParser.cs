@@ -6,9 +6,9 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.TempDataImport.Parsers
         {
             float result;
 
-            // Uses the current culture's number format, and values are taken as they stand, so
+            // Uses the invariant culture's number format, and values are taken as they stand, so
             // "50" stays 50.
-            if (float.TryParse(percentContent, out result))
+            if (float.TryParse(percentContent, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out result))
             {
                 return result;
             }
