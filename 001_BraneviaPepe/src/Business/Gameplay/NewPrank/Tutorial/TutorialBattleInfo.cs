@@ -92,7 +92,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Tutorial
                 if (turnInfo.TargetIndex >= 0)
                 {
                     // Select the first if the defender chosen is out of range
-                    turnTarget = enemies.Count > turnInfo.TargetIndex ? enemiesSetupList[turnInfo.TargetIndex] : enemiesSetupList.First();
+                    turnTarget = enemiesSetupList.Count > turnInfo.TargetIndex ? enemiesSetupList[turnInfo.TargetIndex] : enemiesSetupList.First();
                 }
                 else
                 {
