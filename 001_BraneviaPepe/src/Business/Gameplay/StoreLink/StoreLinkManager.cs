@@ -60,9 +60,9 @@ namespace Branevia.Pepe.Business.Gameplay.StoreLink {
 
 		//Action called after exiting a storelink session. Changes the ui and close the session
 		public bool EndSession() {
-			IStoreLinkSession currentSession = GetCurrentSession();
-			// Pops even when an open prompt was the session returned above; in that case the
-			// prompt is ended and a stacked session is discarded unended.
+			IStoreLinkSession currentSession = _storeLinkStack.Count > 0 ? _storeLinkStack.Peek() : GetCurrentSession();
+			// The session at the top of the stack is the one ended; an open prompt is used only
+			// when no session is stacked.
 			if (_storeLinkStack.Count > 0) {
 				_storeLinkStack.Pop();
 			}
