@@ -87,8 +87,8 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Agents
 
         public TutorialAgentLoadingOperation LoadAgents()
         {
-            // A reload frees the earlier build handles, but map entries stay; their IDs are
-            // skipped below and get no new character.
+            // A reload frees the earlier build handles and pivots, so every ID is built again
+            // below.
             if (_agentsLoadingInfo != null)
                 Release();
 
@@ -149,6 +149,11 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2.Agents
             }
 
             _characterInstanceHandles.Clear();
+
+            foreach (var pivot in _agentGameObjectMap.Values)
+                UnityEngine.Object.Destroy(pivot);
+            _agentGameObjectMap.Clear();
+            _activeAgentPivot = null;
         }
     }
 }
