@@ -273,7 +273,7 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2
 
             var stepData = step != null ? _tutorialFacade.GetStepData(step.Id) : null;
 
-            if (stepData == null || stepData.Configurations.Count < _currentStepIndex)
+            if (stepData == null || stepData.Configurations.Count <= _currentStepIndex)
             {
 	            _tutorialFacade.DeliveryEnabled = false;
             }
@@ -588,7 +588,7 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2
 
 		private void OnMessageReceived (object obj)
 		{
-            if(obj.GetType() == _msgBasedType)
+            if(obj.GetType() == _msgBasedType && Instance._currentStep != null)
             {
 				var data = _tutorialFacade.GetStepData (Instance._currentStep.Id);
 
@@ -868,6 +868,14 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2
         {
             if (TutorialFacade.DisableTutorial || !_started)
             {
+                return;
+            }
+
+            // Advancing the last configuration completes the step, as AdvanceTutorial does, so
+            // the index never passes the configurations.
+            if (_currentStep != null && _currentStepIndex + 1 >= _tutorialFacade.GetStepData(_currentStep.Id).Configurations.Count)
+            {
+                AdvanceTutorial();
                 return;
             }
 
