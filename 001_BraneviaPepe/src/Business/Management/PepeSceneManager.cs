@@ -161,7 +161,7 @@ namespace Branevia.Pepe.Business.Management
         /// <summary>
         /// Computes which scenes to unload and load for the new state, then runs the transition as
         /// a coroutine. A repeated state, an unconfigured state, or a scene set where every loaded
-        /// scene is kept causes no transition.
+        /// scene is kept and none is added causes no transition.
         /// </summary>
         private void GameStateChangeHandler(GameState oldState, GameState newState)
         {
@@ -186,9 +186,9 @@ namespace Branevia.Pepe.Business.Management
 
             var commonScenes = currentlyLoadedScenes.Intersect(scenesToLoad).ToList();
 
-            // Every loaded scene is also wanted by the new state. Nothing is unloaded, and scenes
-            // the new state adds are not loaded either.
-            if (commonScenes.Count == currentlyLoadedScenes.Count)
+            // Every loaded scene is also wanted by the new state and it adds none, so there is
+            // nothing to unload or load.
+            if (commonScenes.Count == currentlyLoadedScenes.Count && !scenesToLoad.Except(currentlyLoadedScenes).Any())
             {
                 return;
             }
