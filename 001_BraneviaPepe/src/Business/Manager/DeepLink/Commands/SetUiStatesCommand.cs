@@ -82,9 +82,9 @@ namespace Branevia.Pepe.Business.Manager.DeepLink.Commands
                 _updatedUiStates[0] = "HOME";
             }
 
-            // Loops while i is less than the maximum layer number, so the highest layer itself is
-            // never changed or disabled here.
-            for (int i = 0; i < maxLayers; i++)
+            // Loops up to and including the maximum layer number, so the highest layer itself is
+            // also changed or disabled here.
+            for (int i = 0; i <= maxLayers; i++)
             {
                 if (_updatedUiStates.TryGetValue(i, out string uiState))
                 {
