@@ -41,15 +41,17 @@ namespace Branevia.Pepe.Business.Manager.DeepLink.Processors
                             // If any UI is already showing, the campaign is selected on the facade
                             // directly and uiCommand stays null, so the method returns null. With
                             // no UI, it opens the CAMPAIGN state at the first chapter.
-                            if (UIManager.Instance.CurrentStates.Count > 0)
+                            if (UIManager.Instance.CurrentStates.Count > 0 && campaignInfo != null)
                             {
-                                // Find returns null when no campaign name matches. That null is
-                                // passed here, or dereferenced by Chapters in the else branch.
+                                // Find returns null when no campaign name matches; the else branch
+                                // then opens the game modes screen instead.
                                 ServiceFactory.Instance.Resolve<BattleModeFacade>().SelectCampaign(campaignInfo);
                             }
                             else
                             {
-                                uiCommand = new SetUiStatesCommand("CAMPAIGN", null, campaignInfo.Chapters[0]);
+                                uiCommand = campaignInfo != null
+                                    ? new SetUiStatesCommand("CAMPAIGN", null, campaignInfo.Chapters[0])
+                                    : new SetUiStatesCommand("GAME_MODES", null, CampaignsProvider.ECampaignGroupFlags.Fixed);
                             }
                         }
                         else
