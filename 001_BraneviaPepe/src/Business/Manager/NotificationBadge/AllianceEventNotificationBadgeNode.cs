@@ -11,14 +11,17 @@ using Frictionless;
 namespace Branevia.Pepe.Business.Manager.NotificationBadge
 {
     /// <summary>
-    /// Leaf badge for one alliance event. Its value is the number of alliance events the player can
-    /// claim right now, counted across all events and not just its own.
+    /// Leaf badge for one alliance event. Its value is 1 when the player can claim this event
+    /// right now, and 0 otherwise.
     /// </summary>
     public class AllianceEventNotificationBadgeNode : NotificationBadgeNode
     {
+        private readonly PlayerItemAllianceEvent _piAllianceEvent;
+
         public AllianceEventNotificationBadgeNode(PlayerItemAllianceEvent piAllianceEvent)
             : base(piAllianceEvent.ItemId)
         {
+            _piAllianceEvent = piAllianceEvent;
             UpdateNotificationValue();
         }
 
@@ -46,7 +49,7 @@ namespace Branevia.Pepe.Business.Manager.NotificationBadge
 
                 // Live-ops events of other kinds are skipped, so only alliance events can add to
                 // the count.
-                if (allianceEvent == null)
+                if (allianceEvent == null || allianceEvent.ItemId != _piAllianceEvent.ItemId)
                 {
                     continue;
                 }

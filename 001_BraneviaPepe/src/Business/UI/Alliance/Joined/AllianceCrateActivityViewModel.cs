@@ -186,7 +186,7 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
                 gameObject.SetActive(true);
 
             UpdateTime();
-            var unclaimedRewards = NotificationBadgeManager.Instance.GetNotificationValue<AllianceEventNotificationBadgeNode>(null, false);
+            var unclaimedRewards = NotificationBadgeManager.Instance.GetNotificationValue<AllianceEventNotificationBadgeNode>(_allianceEventPlayerItem.ItemId, false);
             ClaimNotificationText.Value = InGameNotificationUtils.FormatSingle(unclaimedRewards);
         }
 

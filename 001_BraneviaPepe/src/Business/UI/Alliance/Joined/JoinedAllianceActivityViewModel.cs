@@ -168,7 +168,7 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
 
             UpdateTime();
 
-            var numReward = NotificationBadgeManager.Instance.GetNotificationValue<AllianceEventNotificationBadgeNode>(null, false);
+            var numReward = NotificationBadgeManager.Instance.GetNotificationValue<AllianceEventNotificationBadgeNode>(_allianceEventPlayerItem.ItemId, false);
             ClaimNotificationText.Value = InGameNotificationUtils.FormatSingle(numReward);
         }
 
