@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Branevia.DataStructures;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.Inventory.Enumerations;
@@ -80,16 +81,19 @@ namespace Branevia.Pepe.Business.Manager.NotificationBadge
             }
 
             // Remove legacy gacha store badge (we now use buyables store node in gacha windows)
-            foreach (var node in _children)
+            for (var node = _children.First; node != null;)
             {
-                if (node is GachaNotificationBadgeNode gachaStoreNode)
+                var nextNode = node.Next;
+                if (node.Value is GachaNotificationBadgeNode gachaStoreNode)
                 {
-                    _children.Remove(gachaStoreNode);
+                    _children.Remove(node);
                 }
+                node = nextNode;
             }
 
-            // Runs on every update that gets this far.
-            AddChild(new StaticStoreNotificationBadge());
+            // Added only when no static reatomizer badge is present.
+            if (!_children.Any(n => n is StaticStoreNotificationBadge))
+                AddChild(new StaticStoreNotificationBadge());
         }
 
         /// <summary>
