@@ -49,7 +49,7 @@ namespace Branevia.Pepe.Business.UI.Account
         }
 
         /// <summary>
-        /// Reads _data.Other.Name without a null check, unlike OnShow.
+        /// Reads _data.Other.Name only when another player is set, like OnShow.
         /// </summary>
         public void Overwrite()
         {
@@ -58,7 +58,8 @@ namespace Branevia.Pepe.Business.UI.Account
             UIManager.Instance.ChangeState("MANUAL_CONNECT_ARE_YOU_SURE", false, new AreYouSureData()
             {
                 Description = string.Format("{0} {1}",
-                    localization.GetLocalizedString("ui_overwrite_account_message_1"), _data.Other.Name),
+                    localization.GetLocalizedString("ui_overwrite_account_message_1"),
+                    _data.Other != null ? _data.Other.Name : string.Empty),
                 OnConfirm = _data.OnOverwrite
             });
         }
