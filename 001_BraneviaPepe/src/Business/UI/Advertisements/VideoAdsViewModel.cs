@@ -95,8 +95,8 @@ namespace Branevia.Pepe.Business.UI.Advertisements
 				default:
 					{
 						Interactable.Value = AdvertisementManager.RewardedVideo.State == EAdvertisementState.Loaded;
-						// Every state other than Loading, Loaded included, sets LoadFailed here.
-						LoadFailed.Value = AdvertisementManager.RewardedVideo.State != EAdvertisementState.Loading;
+						// Every state other than Loading and Loaded sets LoadFailed here.
+						LoadFailed.Value = AdvertisementManager.RewardedVideo.State != EAdvertisementState.Loading && AdvertisementManager.RewardedVideo.State != EAdvertisementState.Loaded;
 						break;
 					}
 			}
