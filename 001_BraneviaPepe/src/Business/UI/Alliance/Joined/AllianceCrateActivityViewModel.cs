@@ -72,8 +72,8 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
         private LiveOpsEventFacade _liveOpsFacade;
 
         /// <summary>
-        /// Runs on every SetData with an item, so the listener is added again each time; OnHide
-        /// removes it once.
+        /// Runs on every SetData with an item; the listener is removed before it is added, so
+        /// only one stays registered and OnHide removes it.
         /// </summary>
         private void Initialize()
         {
@@ -89,6 +89,7 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
             _liveOpsFacade = ServiceFactory.Instance.Resolve<LiveOpsEventFacade>();
             StartUpAllianceList();
 
+            MessageRouter.RemoveListener<LiveOpsEventsUpdatedMessage>(OnLiveOpsEventsUpdated);
             MessageRouter.AddListener<LiveOpsEventsUpdatedMessage>(OnLiveOpsEventsUpdated);
         }
 
