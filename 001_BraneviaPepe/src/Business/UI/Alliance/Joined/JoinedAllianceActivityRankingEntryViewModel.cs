@@ -20,6 +20,9 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
         /// </summary>
         private static int _rankPos;
 
+        // Number of entries currently shown.
+        private static int _shownCount;
+
         public override void SetData(object data)
         {
             _playerScore = data as PlayerScore;
@@ -28,6 +31,7 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
         public override void OnShow()
         {
             base.OnShow();
+            _shownCount++;
             
             if (_playerScore != null)
             {
@@ -49,8 +53,12 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
         public override void OnHide()
         {
             base.OnHide();
-            // Hiding any one entry resets the shared counter for the next list.
-            _rankPos = 0;
+            // Hiding the last shown entry resets the shared counter for the next list.
+            if (--_shownCount <= 0)
+            {
+                _shownCount = 0;
+                _rankPos = 0;
+            }
         }
 
         public void OnPlayerNamePressed()
