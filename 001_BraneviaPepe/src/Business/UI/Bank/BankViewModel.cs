@@ -65,6 +65,8 @@ namespace Branevia.Pepe.Business.UI.Bank
 
 		private bool _isRevengeRequestInProgress;
 
+		private bool _crateThiefLookupFailed;
+
 		private IAssetHandle _crateInstanceHandle;
 
 		private string _lastOpponentContestantId;
@@ -183,6 +185,7 @@ namespace Branevia.Pepe.Business.UI.Bank
 			if (_crateInstanceHandle != null)
 			{
 				_assets.FreeInstance(_crateInstanceHandle.Asset);
+				_crateInstanceHandle = null;
 			}
 
 			// Removal runs even if OnShow never added these listeners, as on the locked or
@@ -200,6 +203,7 @@ namespace Branevia.Pepe.Business.UI.Bank
 			base.OnShow();
 			IsLoadingData.Value = false;
 			_isRevengeRequestInProgress = false;
+			_crateThiefLookupFailed = false;
 
 			// A bank with no PlayerItemId shows only its region and unlock level. No message
 			// listeners are added on this path.
@@ -327,7 +331,7 @@ namespace Branevia.Pepe.Business.UI.Bank
 							errorResposne => OnGetBankStolenCrateEntryError(playerId));
 					}
 				}
-				else if (_bank.PlayerItem.HadCrateStolen)
+				else if (_bank.PlayerItem.HadCrateStolen && !_crateThiefLookupFailed)
 				{
 					IsLoadingData.Value = !IsOpponentInfoCached.Value;
 					GetBankStolenCrateEntry(_bank.Status, AccountSystem.Instance.Owner, _bank.PlayerItemId,
@@ -443,6 +447,7 @@ namespace Branevia.Pepe.Business.UI.Bank
 			RevengeOpponentTitle.Value = string.Empty;
 			IsOpponentInfoCached.Value = false;
 			IsLoadingData.Value = false;
+			_crateThiefLookupFailed = true;
 
 			UpdateData();
 		}
