@@ -65,6 +65,7 @@ namespace Branevia.Pepe.Business.UI.Bank
       {
         AttackerDefenderLoadHelper.FreeCharacter(instanceHandle);
         AttackerDefenderLoadHelper.FreeCharacter(_characterInstanceHandle);
+        _characterInstanceHandle = null;
         return;
       }
 
