@@ -210,7 +210,11 @@ namespace Branevia.Pepe.Business.UI.Bank
 			Messaging.MessageRouter.RemoveListener<InventoryItemsMessage>(OnInventoryUpdate);
 
 			// Releases the crate icon handle taken in Init.
-			_tempHandle.Unload();
+			if (_tempHandle != null)
+			{
+				_tempHandle.Unload();
+				_tempHandle = null;
+			}
 
 			base.OnHide();
 		}
