@@ -31,6 +31,7 @@ namespace Branevia.Pepe.Business.UI.BattleLog
 		private BankFacade _bank;
 		private LocalizationService _locale;
 		private BattleLogFacade _battleLog;
+		private bool _rewardClaimed;
 
         private LayoutElement _itemLayout;
         private RectTransform _gridLayoutRectTransform;
@@ -77,7 +78,12 @@ namespace Branevia.Pepe.Business.UI.BattleLog
 		{
 			base.SetData(data);
 
-			_defenseLogItem = data as DefenseLogItemModel;
+			var newItem = data as DefenseLogItemModel;
+			if (!ReferenceEquals(_defenseLogItem, newItem))
+			{
+				_rewardClaimed = false;
+			}
+			_defenseLogItem = newItem;
         }
 
 		#endregion
@@ -144,9 +150,9 @@ namespace Branevia.Pepe.Business.UI.BattleLog
 
 			Stars.Value = _defenseLogItem.NumberOfStars;
 			EarnedTrophies.Value = _defenseLogItem.EarnedTrophies;
-			// Each load resets the claimed state to false, including reloads when the row scrolls
+			// Each load restores the claimed state of the current entry, including reloads when the row scrolls
 			// back into view.
-			Claimed.Value = false;
+			Claimed.Value = _rewardClaimed;
 		}
 
         private void Update()
@@ -184,6 +190,7 @@ namespace Branevia.Pepe.Business.UI.BattleLog
 
 		public void ClaimDefenderReward()
 		{
+			_rewardClaimed = true;
 			Claimed.Value = true;
 
 			// Only competitive play rewards are claimed; quick play logs an error, yet both
