@@ -214,6 +214,7 @@ namespace Branevia.Pepe.Business.UI.BuildingPopup
             }
             
             Characters.Value = characters;
+            OnNotificationStateChange(_housesNotificationFacade.Value.IsShowingNotification);
         }
     }
 }
