@@ -238,8 +238,8 @@ namespace Branevia.Pepe.Business.UI.BuildingUpgrade {
 
             List<GIRecipe> buildingProgressionRecipes = _building.GetBuildingProgressionRecipes();
             for (var i = 0; i < buildingProgressionRecipes.Count; i++) {
-                // Entries are created lazily and then overwritten in place, so stale entries
-                // beyond the current recipe count stay from earlier buildings.
+                // Entries are created lazily and then overwritten in place; only the entries of
+                // the current recipe count are shown, and the rows beyond it are hidden.
                 if (_buildingUpgradeItemInfoList[i] == null) {
                     _buildingUpgradeItemInfoList[i] = new BuildingUpgradeItemInfo();
                 }
@@ -250,7 +250,7 @@ namespace Branevia.Pepe.Business.UI.BuildingUpgrade {
                 _buildingUpgradeItemInfoList[i].BuildingData = _building;
             }
 
-            _staticViewModelsHelper.SetData(_buildingUpgradeItemInfoList);
+            _staticViewModelsHelper.SetData(_buildingUpgradeItemInfoList.Take(buildingProgressionRecipes.Count).ToList(), true);
         }
 
         public void UpgradeBuilding() {
