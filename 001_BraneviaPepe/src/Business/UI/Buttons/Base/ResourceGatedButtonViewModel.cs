@@ -99,7 +99,7 @@ namespace Branevia.Pepe.Business.UI.Buttons.Base
             // wrapper, so the button stays clickable and the click can open the shop.
             var decoratedState =
                 new BindingStateDecorator<Color>(ResourceButtonColor,
-                    _refreshEnabledTextColor, _refreshDisabledTextColor, lockStateDecorator);
+                    _refreshDisabledTextColor, _refreshEnabledTextColor, lockStateDecorator);
 
             _notEnoughResourceState = new ActionButtonStateDecorator(SendShopEnergyMessage, decoratedState);
             
