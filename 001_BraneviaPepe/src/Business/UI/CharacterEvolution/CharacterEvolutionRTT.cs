@@ -41,7 +41,11 @@ namespace Branevia.Pepe.Business.UI.CharacterEvolution
             {
                 GameObject charPartGo = CharacterParts[i].gameObject;
                 // Reuses an existing alpha component so repeated calls do not stack duplicates.
-                OnRenderSetAlphaParameter alphaComponent = charPartGo.GetComponent<OnRenderSetAlphaParameter>() ?? charPartGo.AddComponent<OnRenderSetAlphaParameter>();
+                OnRenderSetAlphaParameter alphaComponent = charPartGo.GetComponent<OnRenderSetAlphaParameter>();
+                if (alphaComponent == null)
+                {
+                    alphaComponent = charPartGo.AddComponent<OnRenderSetAlphaParameter>();
+                }
                 alphaComponent.rend = CharacterParts[i];
                 alphaComponent.TargetCamera = CameraToRTT;
                 Material[] sharedMaterials = CharacterParts[i].sharedMaterials;
