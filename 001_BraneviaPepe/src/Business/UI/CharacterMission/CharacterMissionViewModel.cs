@@ -373,14 +373,14 @@ namespace Branevia.Pepe.Business.UI.CharacterMission
             CharacterQuality.Value = _charInfo.PlayerItem.Quality;
 
             UpdateNoHouseIcon();
-            // Unlike UpdateNoHouseIcon, this path uses the house without a null check, and it
-            // needs an item with ClientData.
+            // Without a house only tutorial missions are listed. With a house, it needs an item
+            // with ClientData.
             var bInfo = _charInfo.GetHouseDataInfo();
-            var characterBuilding = bInfo.PlayerItems.First(i => !String.IsNullOrEmpty(i.ClientData));
+            var characterBuilding = bInfo?.PlayerItems.First(i => !String.IsNullOrEmpty(i.ClientData));
 
             var missionList = _missionSystem.GetCharacterActions(
                     _charInfo.PlayerItem.ItemId, _charInfo.PlayerItem.PlayerItemId)
-                .Where(i => (characterBuilding.Level >= i.GameItem.HouseMinimumLevel && 
+                .Where(i => (characterBuilding != null && characterBuilding.Level >= i.GameItem.HouseMinimumLevel && 
                              characterBuilding.Level <= i.GameItem.HouseMaximumLevel) || i.PlayerItem.IsTutorialItem)
                 .ToList();
             
