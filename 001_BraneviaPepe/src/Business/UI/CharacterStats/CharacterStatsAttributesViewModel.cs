@@ -161,7 +161,7 @@ namespace Branevia.Pepe.Business.UI.CharacterStats
 		{
 			if (_shouldFlip)
 			{
-				LevelUpTrigger.Value = true;
+				LevelUpTrigger.Value = false;
 				_shouldFlip = false;
 			}
 		}
