@@ -24,6 +24,8 @@ namespace Branevia.Pepe.Business.UI.CharacterTasks
 
         private string _characterId;
 
+        private bool _isListening;
+
         private List<CharacterTask> _characterTasks;
 
         protected override void Initialize()
@@ -39,14 +41,16 @@ namespace Branevia.Pepe.Business.UI.CharacterTasks
         {
             base.OnShow();
             // A listener is registered under the current id; if SetData changes the id while
-            // visible, the old registration stays until OnHide, which removes the new id instead.
+            // visible, the registration is moved to the new id.
             _characterTaskSystem.AddCharacterTasksListener(_characterId, UpdateData);
+            _isListening = true;
         }
 
         public override void OnHide()
         {
             base.OnHide();
             _characterTaskSystem.RemoveCharacterTasksListener(_characterId, UpdateData);
+            _isListening = false;
         }
 
         public override void OnTransition()
@@ -70,6 +74,10 @@ namespace Branevia.Pepe.Business.UI.CharacterTasks
             // An empty id or an unknown character keeps the previous id, but the tasks are still
             // refreshed.
             if (!string.IsNullOrEmpty(characterId) && _characterFacade.GetCharacterByPlayerItemId(characterId) != null) {
+                if (_isListening && _characterId != characterId) {
+                    _characterTaskSystem.RemoveCharacterTasksListener(_characterId, UpdateData);
+                    _characterTaskSystem.AddCharacterTasksListener(characterId, UpdateData);
+                }
                 _characterId = characterId;
             }
             UpdateData();
