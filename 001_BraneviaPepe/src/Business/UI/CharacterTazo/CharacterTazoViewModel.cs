@@ -94,11 +94,11 @@ namespace Branevia.Pepe.Business.UI.CharacterTazo
 			CharacterGameItem.Value = _characterDataInfo.GameItem;
 
 			// This runs before EvoLevel is set further down, so the skin is picked from the
-			// previous EvoLevel value.
+			// current character's evolution level worked out here.
 			SkinModel.Value = new CharacterSkinInfo
 			{
 				Character = _characterDataInfo.GameItem,
-				SkinId = _characterDataInfo.GameItem.RetrieveSkinIndex(EvoLevel.Value),
+				SkinId = _characterDataInfo.GameItem.RetrieveSkinIndex(_townRaidChar != null ? _townRaidChar.Evolution : (_characterDataInfo.Unlocked ? _characterDataInfo.PlayerItem.EvolutionLevel : 0)),
 				IsLocked = !_characterDataInfo.Unlocked
 			};
 
