@@ -96,7 +96,7 @@ namespace Branevia.Pepe.Business.UI.CharacterTazo
             SkinModel.Value = new CharacterSkinInfo()
             {
                 Character = _characterDataInfo.GameItem,
-                SkinId = _characterDataInfo.GameItem.RetrieveSkinIndex(EvoLevel.Value),
+                SkinId = _characterDataInfo.GameItem.RetrieveSkinIndex(_characterDataInfo.Unlocked ? _characterDataInfo.PlayerItem.EvolutionLevel : 0),
                 IsLocked = !_characterDataInfo.Unlocked
             };
             TazoIndex.Value = _characterFacade.GetTazoIndex(_characterDataInfo);
