@@ -139,8 +139,8 @@ namespace Branevia.Pepe.Business.UI.CharactersCollection
             CanUpgrade.Value = InGameNotificationUtils.FormatSingle(value);
             Unlocked.Value = true;
             CanUnlock.Value = false;
-            // At max rank requiredPieces is at most 0, so this is true at any piece count.
-            CanRankUp.Value = _character.Pieces >= requiredPieces;
+            // At max rank requiredPieces is at most 0, so this stays false at any piece count.
+            CanRankUp.Value = requiredPieces > 0 && _character.Pieces >= requiredPieces;
             Pieces.Value = _piecesStringBuilder.ToString();
             TazoIndex.Value = ServiceFactory.Instance.Resolve<CharacterFacade>().GetTazoIndex(_character);
         }
