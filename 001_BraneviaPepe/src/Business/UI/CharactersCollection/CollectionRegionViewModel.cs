@@ -89,7 +89,7 @@ namespace Branevia.Pepe.Business.UI.CharactersCollection
                 {
                     // Refreshes only for character-piece items whose item id matches this region's
                     // id, or for the All tab.
-                    if (string.IsNullOrEmpty(_regionId) || playerItem.ItemId == _region.Id)
+                    if (string.IsNullOrEmpty(_regionId) || (_region != null && playerItem.ItemId == _region.Id))
                     {
                         UpdateData();
                         break;
