@@ -363,9 +363,9 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
 
 		private void ActionCollectReward(PlayerAction action)
 		{
-			var itemId = action.CharacterId;
-			// The notification is removed by CharacterId here, while it was added under the
-			// character's ItemId.
+			var itemId = _characterFacade.GetCharacterByPlayerItemId(action.CharacterId).PlayerItem.ItemId;
+			// The notification is removed by the character's ItemId, the same id it was added
+			// under.
 			_cityFacade.RemoveNotification(itemId);
 			action.ClaimReward();
 		}
