@@ -58,7 +58,7 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
 		private void OnAssignCrateMessageReceived(AssignCrateMessage obj)
 		{
 			// Relies on _bank being set; matches banks by PlayerItemId.
-			if (obj.BankPlayerItem != null && obj.BankPlayerItem.PlayerItemId == _bank.PlayerItemId)
+			if (_bank != null && obj.BankPlayerItem != null && obj.BankPlayerItem.PlayerItemId == _bank.PlayerItemId)
 			{
 				CreateBankNotification();
 			}
@@ -107,7 +107,7 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
 		private void OnCrateContestStateChangedMessageReceived(CrateContestStateChangedMessage obj)
 		{
 			// If the bank being notified is the bank we listen to:
-			if (obj.LocalBankId == _bank.PlayerItemId)
+			if (_bank != null && obj.LocalBankId == _bank.PlayerItemId)
 			{
 				CreateBankNotification();
 			}
