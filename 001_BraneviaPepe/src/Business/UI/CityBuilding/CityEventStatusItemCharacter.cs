@@ -43,8 +43,7 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
         protected override void Start()
         {
             base.Start();
-            // With no item id there is no character data, and UpdateNotificationState would
-            // dereference _characterDataInfo, so the badge is simply switched off.
+            // With no item id there is no character data, so the badge is simply switched off.
             if (string.IsNullOrEmpty(_entityItemId))
                 NotificationReady.Value = false;
             else
@@ -94,8 +93,8 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
         public override void SetEntityItemId(string itemId)
         {
             base.SetEntityItemId(itemId);
-            // Must run before Start, because UpdateNotificationState reads _characterDataInfo
-            // without a null check.
+            // Must run before Start, because UpdateNotificationState needs _characterDataInfo
+            // to compute the badge.
             _characterDataInfo = ServiceFactory.Instance.Resolve<CharacterFacade>().GetCharacterByGameItemId(itemId);
         }
 
@@ -131,6 +130,9 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
         /// </summary>
         private void UpdateNotificationState()
         {
+            if (_characterDataInfo == null)
+                return;
+
             if (_characterDataInfo.HasHouse())
             {
                 CharacterTaskSlot taskSlot = null;
