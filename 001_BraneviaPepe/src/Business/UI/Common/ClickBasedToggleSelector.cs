@@ -69,11 +69,11 @@ namespace Branevia.Pepe.Business.UI.Common
 			var count = _togglesList.Count;
 			for (var i = 0; i < count; i++)
 			{
-				if(toggleObj != _togglesList[i])
+				if(value && toggleObj != _togglesList[i])
 				{
-					// Turning a toggle off turns all the others on, so toggles only stay exclusive
-					// when one is switched on.
-					_togglesList[i].isOn = !value;
+					// Switching a toggle on turns all the others off; switching one off changes
+					// nothing else.
+					_togglesList[i].isOn = false;
 				}
 			}
 		}
