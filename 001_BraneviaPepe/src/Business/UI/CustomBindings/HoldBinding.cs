@@ -64,9 +64,9 @@ namespace Branevia.Pepe.Business.UI.CustomBindings
 
 		public void OnPointerUp(PointerEventData evt)
 		{
-			if (TutorialManagerV2.Instance.StepActive) return;
+			bool stepActive = TutorialManagerV2.Instance.StepActive;
 			
-			if (_triggered)
+			if (_triggered && !stepActive)
 			{
 				if (GetAlsoInvokeOnRelease())
 				{
