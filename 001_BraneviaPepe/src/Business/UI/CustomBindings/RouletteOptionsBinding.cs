@@ -99,9 +99,12 @@ namespace Branevia.Pepe.Business.UI.CustomBindings
 			lastWedge.name = "ExtraWedgeForAlignment";
 			this._instantiatedObjects.Add(lastWedge.gameObject);
 			
-			// Handlers are added again on every value set as well as in OnEnable, with no removal
-			// in between.
-			this.AddHandlers();
+			// Handlers are refreshed on every value set while enabled; AddHandlers removes any
+			// earlier registration first.
+			if (this.isActiveAndEnabled)
+			{
+				this.AddHandlers();
+			}
 		}
 
 		private void ReleaseWedges()
@@ -121,8 +124,11 @@ namespace Branevia.Pepe.Business.UI.CustomBindings
 
 		private void AddHandlers()
 		{
+			MessageRouter.RemoveListener<GachaDropMessage>(this.HandleGachaDropMessageReceived);
 			MessageRouter.AddListener<GachaDropMessage>(this.HandleGachaDropMessageReceived);
-			this.GetComponentInParent<AnimationEventDispatcher>().AddHandler(this.TriggerJackpotAnimator);
+			AnimationEventDispatcher evDispatcher = this.GetComponentInParent<AnimationEventDispatcher>();
+			evDispatcher.RemoveHandler(this.TriggerJackpotAnimator);
+			evDispatcher.AddHandler(this.TriggerJackpotAnimator);
 		}
 
 		protected override void OnEnable()
