@@ -37,7 +37,7 @@ namespace Branevia.Pepe.Business.UI.CustomBindings
 			} else
 			{
 				ViewModel.PropertyBinding<float> sliderBinding = (ViewModel.PropertyBinding<float>)bindingInfo.PropertyBindingInstance;
-				sliderBinding.Value = value;
+				sliderBinding.Value = this._slider.normalizedValue;
 			}
 		}
 
