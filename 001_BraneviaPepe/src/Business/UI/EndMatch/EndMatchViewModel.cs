@@ -68,6 +68,10 @@ namespace Branevia.Pepe.Business.UI.EndMatch
             if (endMatchFacade.IsOnEndMatch)
             {
                 OnEndMatchBinding.Value = true;
+                ServiceFactory.Instance.Resolve<EndMatchService>().OnEndMatchRequestResponseReceived += OnEndMatchRequestSuccess;
+                IsCampaign.Value = _stage != null;
+                IsCompetitive.Value = _stage == null;
+                IsVictory.Value = ServiceFactory.Instance.Resolve<EndMatchService>().IsVictory;
                 SetEndMatchValueBindings();
             }
             else
@@ -75,7 +79,7 @@ namespace Branevia.Pepe.Business.UI.EndMatch
                 endMatchFacade.StartEndMatch();
                 base.OnShow();
                 var endMatchService = ServiceFactory.Instance.Resolve<EndMatchService>();
-                // Subscribed only on a fresh end match; OnHide removes it.
+                // Subscribed on every show; OnHide removes it.
                 endMatchService.OnEndMatchRequestResponseReceived += OnEndMatchRequestSuccess;
 
                 IsCampaign.Value = _stage != null;
