@@ -52,6 +52,7 @@ namespace Branevia.Pepe.Business.UI.EventLeaderboard
 
         private EventLeaderboardFacade _eventLeaderboardFacade;
         private EventLeaderboardClaimRewardsContext _context;
+        private EventLeaderboardClaimRewardsContext _claimedContext;
         private float _timeToAnimOut;
 
         private IDownloadableAsset<Texture2D> _iconDownloadableHandle;
@@ -151,6 +152,7 @@ namespace Branevia.Pepe.Business.UI.EventLeaderboard
             _timeToAnimOut = Time.time + _delayBeforeOutAnimation;
 
             // Rewards are claimed when this animation starts, not when the view is shown.
+            _claimedContext = _context;
             _eventLeaderboardFacade.ClaimRewards(_context.EventInfo.InstanceId, OnRewardsReceived);
         }
 
@@ -172,8 +174,8 @@ namespace Branevia.Pepe.Business.UI.EventLeaderboard
             _rankingsAnimator.SetTrigger(_animOutParamHash);
 
             var rewardPopupFacade = ServiceFactory.Instance.Resolve<RewardPopupFacade>();
-            string rewardTitle = ServiceFactory.Instance.Resolve<LocalizationService>().Localize(_context.EventInfo.Config.NameLocKey);
-            rewardPopupFacade.ShowStoreRewardsPopup(rewardTitle, rewards, _context.EventInfo.InstanceId);
+            string rewardTitle = ServiceFactory.Instance.Resolve<LocalizationService>().Localize(_claimedContext.EventInfo.Config.NameLocKey);
+            rewardPopupFacade.ShowStoreRewardsPopup(rewardTitle, rewards, _claimedContext.EventInfo.InstanceId);
         }
     }
 }
