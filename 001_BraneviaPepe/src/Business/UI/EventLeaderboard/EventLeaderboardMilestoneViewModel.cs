@@ -130,14 +130,14 @@ namespace Branevia.Pepe.Business.UI.EventLeaderboard
             float val0 = _selectMilestone / (float)config.Milestones.Count;
             
             var milestone = config.Milestones[_selectMilestone].MilestoneScore;
+            var previousMilestone = _selectMilestone > 0 ? config.Milestones[_selectMilestone - 1].MilestoneScore : 0;
               
-            // Adds the player's score as a fraction of the target milestone, scaled to one
-            // segment. With 4 milestones of 100, 200, 300, 400 and a score of 150: index 1, so
-            // 0.25 + 150/200/4 = 0.4375.
-            float val1 = (float)playerScore / (float)milestone / config.Milestones.Count;
+            // Adds the player's gain since the previous milestone as a fraction of the gap to the
+            // target milestone, scaled to one segment. With 4 milestones of 100, 200, 300, 400 and
+            // a score of 150: index 1, so 0.25 + (150-100)/(200-100)/4 = 0.375.
+            float val1 = (float)(playerScore - previousMilestone) / (float)(milestone - previousMilestone) / config.Milestones.Count;
 
-            // Clamped because the segment term uses the whole score rather than the gain since the
-            // previous milestone, so the sum can pass 1.
+            // Clamped because a score past the last milestone can push the sum beyond 1.
             float result = Mathf.Clamp01(val0 + val1);
             
             MilestoneProgression.Value = result;
