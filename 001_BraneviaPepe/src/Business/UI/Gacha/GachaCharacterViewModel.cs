@@ -68,14 +68,19 @@ namespace Branevia.Pepe.Business.UI.Gacha
 			// region do nothing.
 			if (_currentRegionId != _gachaFacade.CurrentGacha.RegionId)
 			{
+				// Does nothing if the character id for this region has not arrived yet, so a later
+				// call can still build it.
+				string instanceId;
+				if (!_regionCharacters.TryGetValue(_gachaFacade.CurrentGacha.RegionId, out instanceId))
+				{
+					return;
+				}
 				if (_currentObject != null)
 				{
 					_characterFactory.FreeCharacter(_currentObject);
+					_currentObject = null;
 				}
 				_currentRegionId = _gachaFacade.CurrentGacha.RegionId;
-				// Throws KeyNotFoundException if the character id for this region has not arrived
-				// yet.
-				string instanceId = _regionCharacters[_currentRegionId];
 				GachaCharacterObjectInfo data = new GachaCharacterObjectInfo()
 				{
 					LocalScale = new Vector3(1f, 1f, 1f),
@@ -87,7 +92,11 @@ namespace Branevia.Pepe.Business.UI.Gacha
 
 		private void OnGetCharacterGameObject(string characterId, GameObject newInstance)
 		{
-			// Set asynchronously, so a region switch before this runs leaves nothing to free.
+			// Set asynchronously; an instance from an earlier build that arrived first is freed here.
+			if (_currentObject != null)
+			{
+				_characterFactory.FreeCharacter(_currentObject);
+			}
 			_currentObject = newInstance;
 		}
 	}
