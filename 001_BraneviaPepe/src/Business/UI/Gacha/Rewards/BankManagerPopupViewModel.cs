@@ -126,7 +126,8 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards
             GenerateBanksList();
 
             // OnHide removes this listener. Init runs on every show, and also from Update and
-            // Close, so the listener can be added more than once while shown.
+            // Close, so any earlier registration is removed before the listener is added.
+            MessageRouter.RemoveListener<RewardDropMessage>(OpenCrateHandler);
             MessageRouter.AddListener<RewardDropMessage>(OpenCrateHandler);
 
             CrateInteractable.Value = true;
@@ -456,6 +457,8 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards
         {
             if (_currentCrate == null || !_currentCrate.OpenCrate(true))
                 return;
+
+            _idleState = false;
 
             // The delivered model becomes the crate being opened. Close detects this and then
             // loads the next crate.
