@@ -245,7 +245,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
             CrateOpening.Value = _crateFacade.OpeningCrate != null;
 
             // Positioning and entry animation here apply only to a model this method spawned.
-            if (!_importedCrateModel)
+            if (!_importedCrateModel && _crateModel != null)
             {
                 SetCrateModelPosition();
                 // A crate already opening skips the header stage and goes straight to the open
