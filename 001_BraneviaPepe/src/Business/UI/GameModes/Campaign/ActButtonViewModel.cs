@@ -177,7 +177,7 @@ namespace Branevia.Pepe.Business.UI.GameModes.Campaign
     {
       // The button that raised the selection keeps Selected true and only refreshes its badge; the
       // other buttons deselect unless the ids match.
-      if (Selected.Value)
+      if (Selected.Value && msg.SelectedAct.ActId.Equals(_act.ActId))
       {
         // If I am the message sender, I just need to update the badge
         UpdateAndSetBadge();
