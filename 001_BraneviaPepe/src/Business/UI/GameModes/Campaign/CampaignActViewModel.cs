@@ -154,8 +154,15 @@ namespace Branevia.Pepe.Business.UI.GameModes.Campaign
             // listeners never see another act's data.
             _actInfo.RewardHashInfoMap.Clear();
 
+            var requestedAct = _actInfo;
             ServiceFactory.Instance.Resolve<InfoButtonFacade>().ListRewardHashInfo(_hashIds,
-                OnRewardHashListSucceeded);
+                result =>
+                {
+                    if (requestedAct == _actInfo)
+                    {
+                        OnRewardHashListSucceeded(result);
+                    }
+                });
         }
 
         private void OnRewardHashListSucceeded(Dictionary<string, RewardInfoList> obj)
