@@ -186,9 +186,9 @@ namespace Branevia.Pepe.Business.UI.GameModes.Campaign
                 return 1;
             }
 
-            // Only x's lock reasons are checked here; the result of GetUnlockRequirement for y is
+            // Both chapters' lock reasons are checked here; the result of GetUnlockRequirement is
             // cast and used directly.
-            if (x.Status.LockReasons.Contains(ELockReason.LockedByDay))
+            if (x.Status.LockReasons.Contains(ELockReason.LockedByDay) && y.Status.LockReasons.Contains(ELockReason.LockedByDay))
             {
                 _weekdayX = x.GameItem.GetUnlockRequirement(ELockReason.LockedByDay) as WeekDayRequirement;
                 _weekdayY = y.GameItem.GetUnlockRequirement(ELockReason.LockedByDay) as WeekDayRequirement;
