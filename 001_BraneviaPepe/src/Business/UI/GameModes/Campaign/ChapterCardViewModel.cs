@@ -58,6 +58,7 @@ namespace Branevia.Pepe.Business.UI.GameModes.Campaign
             base.SetData(data);
             
             _chapter = data as ChapterInfo;
+            _presentDay = -1;
         }
 
 
