@@ -200,9 +200,9 @@ namespace Branevia.Pepe.Business.UI.GameModes
                 // Zero marks the top league: SetAllianceProgress then shows the trophy count alone
                 // with a full bar.
                 _trophiesToNextLeague = 0;
+                _nextLeaguePallete = null;
                 LeaderboardFacade.LoadLeaderboardLeagueAssets(_leaderboardPalleteLoader,
-                    myLeague, OnLeagueAssetLoaded);
-                SetAllianceProgress();
+                    myLeague, OnLeagueIconLoaded);
             }
         }
 
