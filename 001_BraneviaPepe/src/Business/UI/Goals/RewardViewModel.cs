@@ -407,6 +407,7 @@ namespace Branevia.Pepe.Business.UI.Goals
                 GameItemName.Value = _viewData.GameItemName;
                 TazoIndex.Value = _viewData.TazoIndex;
                 ShowXpIcon.Value = _viewData.IsXP;
+                Icon.Value = _viewData.Icon;
                 IsCrate.Value = _viewData.IsCrate;
                 IsCrateOrCharacter.Value = (_viewData.IsCrate || _viewData.IsCharacter);
                 Amount.Value = _viewData.Amount;
@@ -414,8 +415,8 @@ namespace Branevia.Pepe.Business.UI.Goals
         }
 
         /// <summary>
-        /// The raw texture is released on hide, so it is only reloaded through SetData after a
-        /// change.
+        /// The raw texture is released on hide, and the cached item is cleared so the next
+        /// SetData reloads it.
         /// </summary>
         public override void OnHide()
         {
@@ -425,6 +426,7 @@ namespace Branevia.Pepe.Business.UI.Goals
             {
                 _handle.Unload();
                 _handle = null;
+                _viewData.GameItem = null;
             }
             base.OnHide();
         }
