@@ -175,9 +175,9 @@ namespace Branevia.Pepe.Business.UI.InfoPopup.Strategies {
 
         public override void OnSecondaryAction() {
             ResetContext();
-            // Jumps back to the player's current tier; Level is one-based, e.g. Level 3 selects
-            // index 2.
-            _model.CurrentRewardIndex = UnityEngine.Mathf.Max(0, _model.Tier.Level - 1);
+            // Jumps back to the player's current tier, or the first tier when none is known; Level
+            // is one-based, e.g. Level 3 selects index 2.
+            _model.CurrentRewardIndex = _model.Tier == null ? 0 : UnityEngine.Mathf.Max(0, _model.Tier.Level - 1);
             UpdateView();
         }
     }
