@@ -59,7 +59,7 @@ namespace Branevia.Pepe.Business.UI.InfoPopup.Strategies
             _viewModel.SetPopupExpanded(true);
             _viewModel.EnableAutoPopupExpansion = true;
 
-            _viewModel.HeaderText.Value = gachaFacade.CurrentGachaTag + "_name";
+            _viewModel.HeaderText.Value = localizationService.Localize(gachaFacade.CurrentGachaTag + "_name");
 
             _viewModel.SetBodyText(_gacha, localizationService, _assetFacade);
 
