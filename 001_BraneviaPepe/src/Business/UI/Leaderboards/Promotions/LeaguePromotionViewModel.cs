@@ -137,9 +137,8 @@ namespace Branevia.Pepe.Business.UI.Leaderboards.Promotions
             LoadAssets(message.Info);
 
             _leagueId = message.Info.LeagueId;
-            // Assumes at least one reward entry; an empty Rewards list throws here even when no
-            // reward will be shown.
-            _rewardId = message.Rewards.Rewards[0].Reward.Id;
+            // Read only when rewards will be shown, since only then is a reward entry needed.
+            _rewardId = _hasRewards ? message.Rewards.Rewards[0].Reward.Id : null;
             LeagueImage.Value = message.LeagueImage;
             
             _isLastPopup = message.IsLastPromotion;
