@@ -53,7 +53,7 @@ namespace Branevia.Pepe.Business.UI.NewPrank
         /// </summary>
         public void HideAllFeedbacks()
         {
-            for (var i = 0; i < _activeFeedbacks.Count; i++)
+            for (var i = _activeFeedbacks.Count - 1; i >= 0; i--)
                 DestroyFeedback(_activeFeedbacks[i]);
 
             _activeFeedbacks.Clear();
