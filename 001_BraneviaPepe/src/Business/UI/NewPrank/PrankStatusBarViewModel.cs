@@ -54,8 +54,10 @@ namespace Branevia.Pepe.Business.UI.NewPrank {
             MessageRouter.RemoveListener<BossBuffStatusBarMessage>(HandleBossBuffStatusBarMessage);
             MessageRouter.RemoveListener<SpecialBuffStatusBarMessage>(HandleSpecialBuffStatusBarMessage);
             MessageRouter.RemoveListener<PingStatusEffectStatusBarMessage>(HandlePingStatusEffectStatusBarMessage);
-            // Only the map entries are dropped here, not the bar objects themselves. A later Add
+            // The bar objects are destroyed and the map entries dropped here. A later Add
             // for the same scene object will create a fresh bar.
+            foreach (var statusBar in _statusBarMap.Values)
+                Destroy(statusBar.gameObject);
             _statusBarMap.Clear();
         }
 
