@@ -393,9 +393,9 @@ namespace Branevia.Pepe.Business.UI.ResourcesPopup
             switch (_item.Type)
             {
                 case ESourceType.Crate:
-                    // First throws when the related items are empty, unlike CrateCard, which
-                    // checks the count.
-                    var gameItem = _item.RelatedItems.First() as GIBaseItem;
+                    // Empty related items give null here, matching CrateCard, which checks the
+                    // count.
+                    var gameItem = _item.RelatedItems.FirstOrDefault() as GIBaseItem;
                     if (gameItem != null)
                     {
                         var element = _inventoryFacade.GetItem(gameItem.Id) as PlayerItemBuildingBank;
