@@ -39,6 +39,7 @@ namespace Branevia.Pepe.Business.UI
             private GIItemDropEntity _giItemDropEntity;
             private StorePurchasedMaterialData _storePurchasedMaterialData;
             private RewardInfoList _rewardInfoList;
+            private RewardInfoList _rewardInfoListSource;
 
             /// <summary>
             /// Converted forms are cached per AdditionalReward, so repeated requests return the
@@ -60,13 +61,14 @@ namespace Branevia.Pepe.Business.UI
             }
 
             /// <summary>
-            /// The first call clones the given list and appends this reward as guaranteed with
-            /// weight 0. Later calls return that cached clone and ignore the list passed in.
+            /// Clones the given list and appends this reward as guaranteed with weight 0. The
+            /// clone is reused only while the same list instance is passed in.
             /// </summary>
             public RewardInfoList AsRewardInfoList(RewardInfoList original, GameItemFacade gameItemFacade)
             {
-                if (_rewardInfoList == null)
+                if (_rewardInfoList == null || !ReferenceEquals(_rewardInfoListSource, original))
                 {
+                    _rewardInfoListSource = original;
                     _rewardInfoList = (RewardInfoList)original.Clone();
                     
                     _rewardInfoList.Guaranteed.Add(new RewardInfoItem(new global::Pepe.Client.Services.Transport.InfoButton.TRewardItem
@@ -205,8 +207,8 @@ namespace Branevia.Pepe.Business.UI
             return result;
         }
         /// <summary>
-        /// With several additional rewards, each call returns that reward's own cached clone, so
-        /// only the last reward's result is returned.
+        /// With several additional rewards, each reward extends the list built by the previous
+        /// one, so the last reward's result holds all of them.
         /// </summary>
         public RewardInfoList GetUpdatedRewards(string rewardId, RewardInfoList originalRewards)
         {
