@@ -83,7 +83,7 @@ namespace Branevia.Pepe.Business.UI.Shop
 		{
 			// Only a change to the region item itself (e.g. unlocking it) triggers a refresh;
 			// house counts are not refreshed by building changes.
-			if (obj.Items.Any(i => i.ItemId == _region.Id))
+			if (_region != null && obj.Items.Any(i => i.ItemId == _region.Id))
 			{
 				UpdateData();
 			}
