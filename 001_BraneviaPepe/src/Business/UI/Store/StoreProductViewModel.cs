@@ -248,10 +248,10 @@ namespace Branevia.Pepe.Business.UI.Store
             BuyButtonInteractive.Value = true;
 
             // With a null product the badge count is 0, so no notification shows.
-            int notificationValue = _product == null ? 0 : NotificationBadgeManager.Instance.GetNotificationValue<ProductNotificationBadgeNode>(_product.BaseProduct.Id, false);
+            int notificationValue = _product == null || _product.BaseProduct == null ? 0 : NotificationBadgeManager.Instance.GetNotificationValue<ProductNotificationBadgeNode>(_product.BaseProduct.Id, false);
             NotificationBadge.Value = InGameNotificationUtils.FormatSingle(notificationValue);
 
-            ShopGenericIconPath.Value = _product == null ? null : assetFacade.GetMappedAssetUnityPath((GIBaseItem)_product.BaseProduct, EAssetType.Icon, "Assets/UI/Textures/Shop/");
+            ShopGenericIconPath.Value = _product == null || _product.BaseProduct == null ? null : assetFacade.GetMappedAssetUnityPath((GIBaseItem)_product.BaseProduct, EAssetType.Icon, "Assets/UI/Textures/Shop/");
 
             if (_product == null)
             {
@@ -323,7 +323,7 @@ namespace Branevia.Pepe.Business.UI.Store
 
                 // The countdown is shown only while the event is counting down to a state change;
                 // UpdateTime fills the text at once so the first frame is not blank.
-                if (_playerItemLimitedTimeEvent.IsCountingDownToChangeState())
+                if (_playerItemLimitedTimeEvent != null && _playerItemLimitedTimeEvent.IsCountingDownToChangeState())
                 {
                     ShowTimeRemainingBinding.Value = true;
                     UpdateTime();
@@ -471,9 +471,15 @@ namespace Branevia.Pepe.Business.UI.Store
                 return;
             }
 
-            // Only SetData is called here, and it only stores the product, so bindings are not
-            // rebuilt until the next OnShow runs the setup methods.
+            // The product is stored again and the setup methods rebuild the bindings so the entry
+            // follows the updated offer.
             SetData(_product);
+
+            var assetFacade = ServiceFactory.Instance.Resolve<AssetFacade>();
+            var localizationService = ServiceFactory.Instance.Resolve<LocalizationService>();
+
+            SetupBaseProductElements(assetFacade, localizationService);
+            SetupEventElements(assetFacade, localizationService);
         }
 
         public void OnInfoButtonClick()
