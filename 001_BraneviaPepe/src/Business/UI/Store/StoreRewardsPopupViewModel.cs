@@ -272,10 +272,10 @@ namespace Branevia.Pepe.Business.UI.Store
                 if (card != null)
                 {
                     var gridPoint = card.gridPoint;
-                    if (gridPoint != null)
+                    if (gridPoint != null && Array.IndexOf(_rewardGridUnder5, gridPoint) < 0)
                     {
-                        // Grid points are destroyed even when they came from _rewardGridUnder5,
-                        // not only the clones made for longer lists.
+                        // Only the clones made for longer lists are destroyed; the fixed points
+                        // from _rewardGridUnder5 are kept for later showings.
                         Destroy(gridPoint.gameObject);
                     }
                 }
