@@ -262,7 +262,6 @@ namespace Branevia.Pepe.Business.UI.Store.V2
 		{
 			if (!string.Equals(_selectedStoreId, storeId))
 			{
-				_storeFacade.Value.NotifyStoreIsOpening(_selectedStoreId);
 				// Switching store forces the cards to fade, while the tabs redraw only if their
 				// own data changed.
 				UpdateTabsAndCards(storeId, EDataRefreshType.None, EDataRefreshType.FadeOut, true);
