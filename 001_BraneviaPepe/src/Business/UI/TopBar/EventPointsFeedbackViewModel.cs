@@ -164,10 +164,19 @@ namespace Branevia.Pepe.Business.UI.TopBar
 			}
 		}
 
+		private void OnEnable()
+		{
+			// The first subscription happens in Start; later enables subscribe again here.
+			if (_leftIconStateMap != null)
+			{
+				RewardDropFeedback.Instance.ShowFeedback += ShowFeedback;
+				UIManager.Instance.OnBeforeViewStateChange += CheckUIState;
+			}
+		}
+
 		private void OnDisable()
 		{
-			// Unsubscribing here while subscribing in Start means re-enabling does not
-			// re-subscribe.
+			// Unsubscribing here; OnEnable subscribes again when the object is re-enabled.
 			RewardDropFeedback.Instance.ShowFeedback -= ShowFeedback;
 			UIManager.Instance.OnBeforeViewStateChange -= CheckUIState;
 		}
