@@ -59,9 +59,12 @@ namespace Branevia.Pepe.Business.UI
 
         private void OnDestroy()
         {
-            // Also runs when a duplicate is destroyed in Awake, which clears the reference held by
-            // the surviving instance.
-            _instance = null;
+            // Also runs when a duplicate is destroyed in Awake, so only the instance that owns the
+            // reference clears it.
+            if (_instance == this)
+            {
+                _instance = null;
+            }
         }
     }
 }
