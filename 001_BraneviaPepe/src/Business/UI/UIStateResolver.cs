@@ -99,14 +99,15 @@ namespace Branevia.Pepe.Business.UI
                                                         zoom = _buildingCamZoom
                                                         });
 
-                        // The direct cast throws InvalidCastException for any building item that
-                        // is not a PlayerItemBuildingBank.
-                        var itemBank = (PlayerItemBuildingBank)item;
-                        ServiceFactory.Instance.Resolve<Pepe.Core.PepePlatform.Facade.BankFacade>().SelectBank(itemBank.ItemId);
+                        // Only building items that are a PlayerItemBuildingBank select a bank and
+                        // open the bank info panel.
+                        if (item is PlayerItemBuildingBank itemBank) {
+                            ServiceFactory.Instance.Resolve<Pepe.Core.PepePlatform.Facade.BankFacade>().SelectBank(itemBank.ItemId);
 
-                        // The bank must be selected first so the BANK_INFO panel reads the right
-                        // bank when it opens.
-                        UIManager.Instance.ChangeState(UIStateConstants.BANK_INFO);
+                            // The bank must be selected first so the BANK_INFO panel reads the right
+                            // bank when it opens.
+                            UIManager.Instance.ChangeState(UIStateConstants.BANK_INFO);
+                        }
 
                         break;
                     default:
