@@ -153,6 +153,7 @@ namespace Branevia.Pepe.Common.AssetBundleSystem
         {
             public readonly AssetBundle Bundle;
             public readonly List<AssetEntry> DependencyAssets;
+            public bool DependenciesClaimed;
 
             public AssetBundleLoadResult(AssetBundle bundle, List<AssetEntry> dependencies)
             {
@@ -312,7 +313,7 @@ namespace Branevia.Pepe.Common.AssetBundleSystem
         /// </summary>
         public void Initialize()
         {
-            if (_isRemoteInitialized)
+            if (_isInitialized)
             {
                 return;
             }
@@ -333,9 +334,12 @@ namespace Branevia.Pepe.Common.AssetBundleSystem
 
             // Set before the collector starts so a second Initialize call does not start a second
             // collector.
-            _isRemoteInitialized = true;
+            if (!_isRemoteInitialized)
+            {
+                _isRemoteInitialized = true;
 
-            Branevia.Util.EventProxy.StartCoroutine(CollectAssetsRoutine());
+                Branevia.Util.EventProxy.StartCoroutine(CollectAssetsRoutine());
+            }
         }
 
         private void CheckInitialized()
@@ -383,7 +387,7 @@ namespace Branevia.Pepe.Common.AssetBundleSystem
             assetPath = assetPath.ToLower();
 
             var assetEntry = LoadAssetFromBundle(assetPath, assetBundleName, null, unloadBundle);
-            return assetEntry.Asset;
+            return assetEntry != null ? assetEntry.Asset : null;
         }
 
         /// <summary>
@@ -410,6 +414,14 @@ namespace Branevia.Pepe.Common.AssetBundleSystem
                     return null;
                 }
 
+                if (loadResult.DependenciesClaimed)
+                {
+                    foreach (var dependency in loadResult.DependencyAssets)
+                    {
+                        dependency.AddReference();
+                    }
+                }
+                loadResult.DependenciesClaimed = true;
                 assetEntry = new AssetEntry(assetPath, loadedAsset, loadResult.DependencyAssets);
 
                 if (unloadBundle)
@@ -611,6 +623,14 @@ namespace Branevia.Pepe.Common.AssetBundleSystem
                         }
                     }
 
+                    if (loadResult.DependenciesClaimed)
+                    {
+                        foreach (var dependency in loadResult.DependencyAssets)
+                        {
+                            dependency.AddReference();
+                        }
+                    }
+                    loadResult.DependenciesClaimed = true;
                     assetEntry = new AssetEntry(assetPath, loadedAsset, loadResult.DependencyAssets);
 
                     _loadingAssets.Remove(assetPath);
