@@ -85,10 +85,12 @@ namespace Branevia.Pepe.Common.AssetBundleSystem
             foreach (var filePath in filesPaths)
             {
                 UnityEngine.Object loadedAsset = null;
-                Branevia.Util.EventProxy.StartCoroutine(LoadAssetFromBundleAsyncCoroutine(prefix + filePath + ".asset", filePath, (obj)=> loadedAsset = obj));
+                bool loadFinished = false;
+                Branevia.Util.EventProxy.StartCoroutine(LoadAssetFromBundleAsyncCoroutine(prefix + filePath + ".asset", filePath, (obj)=> { loadedAsset = obj; loadFinished = true; }));
 
-                yield return new WaitUntil(() => loadedAsset != null);
-                loadedAssets.Add(loadedAsset);
+                yield return new WaitUntil(() => loadFinished);
+                if (loadedAsset != null)
+                    loadedAssets.Add(loadedAsset);
             }
 
             callback(loadedAssets.ToArray());
