@@ -169,6 +169,20 @@ namespace Branevia.Pepe.Common.AssetFileSystem
 
         public void Reset()
         {
+            if (_state != AssetBundleQueueState.Off)
+            {
+                EventProxy.OnUpdate.RemoveListener(Update);
+            }
+
+            if (_webRequest != null)
+            {
+                _webRequest.Abort();
+                _webRequest.Dispose();
+                _webRequest = null;
+            }
+
+            _currentBundleEntry = null;
+            _waitingTime = 0;
             _paused = false;
             _state = AssetBundleQueueState.Off;
             _fibonacciBackoff.Reset();
@@ -386,7 +400,7 @@ namespace Branevia.Pepe.Common.AssetFileSystem
 
             // The entry stays current and the backoff wait grows. Update retries it once the wait
             // has passed.
-            if (_webRequest.isNetworkError)
+            if (_webRequest.isNetworkError || _webRequest.isHttpError)
             {
                 NotifyError(_currentBundleEntry, _webRequest);
                 _fibonacciBackoff.IncrementWaitingTime();
