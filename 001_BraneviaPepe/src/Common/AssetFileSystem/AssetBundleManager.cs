@@ -172,6 +172,7 @@ namespace Branevia.Pepe.Common.AssetFileSystem
             if (bundleEntries == null || bundleEntries.Count <= 0)
             {
                 Debug.LogWarning("No bundles found. Is this right?");
+                bundleEntries = bundleEntries ?? new List<BundleEntry>();
             }
 
             //Create a new empty file queue.
