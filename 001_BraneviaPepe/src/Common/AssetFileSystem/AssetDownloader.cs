@@ -66,9 +66,12 @@ namespace Branevia.Pepe.Common.AssetFileSystem
         {
             using (var download = new AssetDownloadOperation(uri, crc32))
             {
+                _currentOperation = download;
                 // Yielding the enumerator makes Unity step MoveNext each frame until it finishes
                 // or runs out of tries.
                 yield return download;
+                if (_currentOperation == download)
+                    _currentOperation = null;
 
                 // Called with null if every try failed.
                 if (callback != null)
