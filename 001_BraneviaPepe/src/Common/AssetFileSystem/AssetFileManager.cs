@@ -132,8 +132,8 @@ namespace Branevia.Pepe.Common.AssetFileSystem
             {
                 CurrentState = UpdateAvailableAssetsStates.RequestingContent;
 
-                // This handler is added on every call and never removed, so repeat calls run it
-                // more than once.
+                // The handler is removed before it is added, so repeat calls run it only once.
+                _bundleFacade.OnGetContentReceived -= HandleGetContentReceived;
                 _bundleFacade.OnGetContentReceived += HandleGetContentReceived;
                 _bundleFacade.GetContent(onContentError);
             }
@@ -226,7 +226,7 @@ namespace Branevia.Pepe.Common.AssetFileSystem
             // written to storage.
             if (_currentDownload != null && _currentDownload.IsDone && !_currentDownload.IsError && _currentDownload.Progress >= 1 && _currentDownload.DownloadedFile != null)
             {
-                downloadQueue.Dequeue();
+                _downloadQueue = new Queue<BundleEntry>(_downloadQueue.Where(item => !Equals(item, bundleToDownload)));
                 _currentQueueCompletedSize += (int)bundleToDownload.Size;
                 _fileSystem.AddFile(bundleToDownload.LocalPath, _currentDownload.DownloadedFile, bundleToDownload.IntegrityCheck, true);
             }
@@ -360,6 +360,10 @@ namespace Branevia.Pepe.Common.AssetFileSystem
 
         public void StartBackgroundDownload()
         {
+            if (_backgroundDownloadCoroutine != null)
+            {
+                StopAllDownloads();
+            }
             _backgroundDownloadCoroutine = EventProxy.StartCoroutine(BackgroundDownloadCoroutine());
         }
         private void StopBackgroundDownload()
@@ -457,6 +461,7 @@ namespace Branevia.Pepe.Common.AssetFileSystem
         public void Dispose()
         {
             StopAllDownloads();
+            _bundleFacade.OnGetContentReceived -= HandleGetContentReceived;
             _downloadQueue.Clear();
         }
 
