@@ -408,15 +408,19 @@ namespace Branevia.Pepe.Common.AssetFileSystem
 
         public void Save()
         {
+            Invalidate();
             if (!_running) {
                 EventProxy.OnUpdate.AddListener(OnWriterUpdate);
                 _running = true;
             }
-            Invalidate();
         }
 
         public void Invalidate()
         {
+            if (_running) {
+                EventProxy.OnUpdate.RemoveListener(OnWriterUpdate);
+                _running = false;
+            }
             // A fresh enumerator is needed because changing the dictionary invalidates the old
             // one, and the next MoveNext would then throw.
             _writeEnum = _container.GetContentEnumerator();
@@ -428,7 +432,7 @@ namespace Branevia.Pepe.Common.AssetFileSystem
         {
             if (_flush) {
                 using (var stream = new StreamWriter(_filename)) {
-                    stream.Write(_data.ToString(), 0, _data.Length);
+                    stream.Write(_data.ToString());
                 }
                 _data.Length = 0;
                 _flush = false;
