@@ -61,6 +61,10 @@ namespace Branevia.Pepe.Common.AssetFileSystem
         {
             // Equal only when the names match ignoring case and the hashes match exactly, so a
             // changed server hash makes an otherwise identical entry distinct.
+            if (ReferenceEquals(a, b))
+                return true;
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+                return false;
             return string.Equals(a.BundleName, b.BundleName, StringComparison.OrdinalIgnoreCase) && a.IntegrityCheck == b.IntegrityCheck;
         }
 
