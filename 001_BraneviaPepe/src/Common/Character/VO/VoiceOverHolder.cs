@@ -17,8 +17,13 @@ namespace Branevia.Pepe.Common.Character.VO
         {
             if (_gameObjectInstance != null)
             {
-                // Destroying the old holder also destroys voice-overs parented to it, although the
-                // loader still keeps references to them.
+                // Voice-overs parented to the old holder move to this one, since the loader still
+                // keeps references to them.
+                Transform oldTransform = _gameObjectInstance.transform;
+                while (oldTransform.childCount > 0)
+                {
+                    oldTransform.GetChild(0).parent = transform;
+                }
                 Destroy(_gameObjectInstance);
             }
 
