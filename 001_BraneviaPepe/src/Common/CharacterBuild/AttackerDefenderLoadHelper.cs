@@ -12,6 +12,10 @@ namespace Branevia.Pepe.Common.CharacterBuild
 
         public static bool ProcessCharacterInstance(string characterId, ICharacterInstanceHandle newCharacterInstanceHandle, ref ICharacterInstanceHandle currentCharacterInstanceHandle, Camera localCamera = null)
         {
+            if (newCharacterInstanceHandle == null)
+            {
+                return false;
+            }
 			// Frees the old instance only when it differs, so passing the same handle twice keeps
 			// it alive.
 			if(currentCharacterInstanceHandle != newCharacterInstanceHandle)
