@@ -26,7 +26,7 @@ namespace Branevia.Pepe.Common.CharacterPostprocessor.Components
             // A cached index is trusted only if it is in range and the entry at it still has the
             // same name; otherwise the list is rescanned.
             if (_animationIndexMap.TryGetValue(animationClipName, out int index)
-                && index >= 0 && index < _animationIndexMap.Count && string.Equals(CustomAnimation[index].Name,
+                && index >= 0 && index < CustomAnimation.Count && string.Equals(CustomAnimation[index].Name,
                     animationClipName, StringComparison.Ordinal))
             {
                 return CustomAnimation[index];
@@ -113,7 +113,7 @@ namespace Branevia.Pepe.Common.CharacterPostprocessor.Components
             public CustomAnimationCurve GetCurve(string propertyName)
             {
                 if (_curveIndexMap.TryGetValue(propertyName, out int index)
-                    && index >= 0 && index < _curveIndexMap.Count && string.Equals(Curves[index].PropertyName,
+                    && index >= 0 && index < Curves.Count && string.Equals(Curves[index].PropertyName,
                         propertyName, StringComparison.Ordinal))
                 {
                     return Curves[index];
