@@ -65,6 +65,11 @@ namespace Branevia.Pepe.Common.CharacterPostprocessor.Components
             _currentClipObject = null;
             _currentClipName = null;
             _currentAnimationDataCurves = null;
+
+            for (int i = 0; i < _renderers.Count; i++)
+            {
+                _renderers[i].ReleaseMaterials();
+            }
         }
         
         /// <summary>
@@ -262,6 +267,8 @@ namespace Branevia.Pepe.Common.CharacterPostprocessor.Components
 
             private readonly MaterialPropertyBlock _propertyBlock;
 
+            private readonly List<Material> _instances = new List<Material>();
+
             /// <summary>
             /// Eye materials are replaced by instances so this renderer's eye changes do not reach
             /// other users of the shared material.
@@ -284,18 +291,29 @@ namespace Branevia.Pepe.Common.CharacterPostprocessor.Components
                     }
                 }
 
-                // Reading renderer.materials gives a per-renderer array; it has to be assigned
+                // Reading renderer.sharedMaterials gives a copy of the array; it has to be assigned
                 // back for the instances to take effect.
-                var materials = renderer.materials;
+                var materials = renderer.sharedMaterials;
 
                 // Indices may be in non-sequential order, mainly depending on which order the materials were set in 
                 // However, this should only dip into the shared materials list, so the overhead should be minimum
                 for (int i = 0; i < _eyeMaterialIndices.Count; i++)
                 {
                     materials[_eyeMaterialIndices[i]] = UnityEngine.Object.Instantiate(materials[_eyeMaterialIndices[i]]);
+                    _instances.Add(materials[_eyeMaterialIndices[i]]);
                 }
 
-                renderer.materials = materials;
+                renderer.sharedMaterials = materials;
+            }
+
+            public void ReleaseMaterials()
+            {
+                for (int i = 0; i < _instances.Count; i++)
+                {
+                    UnityEngine.Object.Destroy(_instances[i]);
+                }
+
+                _instances.Clear();
             }
 
             public void ApplyProperties(IList<AnimatedMaterialProperty> properties)
