@@ -59,9 +59,9 @@ namespace Branevia.Pepe.Common.CharacterPostprocessor.Steps
             AnimationCurve indexCurve = new AnimationCurve();
             foreach (HeadVisibilityFrame frame in headAnimation.headData)
             {
-                // The frame limit here is compared against the raw key and not the key minus
-                // minTime, unlike the time computation below.
-                if (frame.key > newClip.length * newClip.frameRate)
+                // The frame limit here is compared against the key minus minTime, matching
+                // the time computation below.
+                if (frame.key - minTime > newClip.length * newClip.frameRate)
                     continue;
 
                 int index = headArray.IndexOf(frame.value);
