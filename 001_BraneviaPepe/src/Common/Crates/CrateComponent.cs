@@ -17,6 +17,7 @@ namespace Branevia.Pepe.Common.Crates
         
         private MatchMakingFacade _matchMakingFacade;
         private Branevia.Pepe.Common.Assets.AssetFacade _assets;
+        private GameObject _crateInstance;
 
         [UsedImplicitly]
         private void Awake()
@@ -39,6 +40,7 @@ namespace Branevia.Pepe.Common.Crates
                 var cratePrefab = UnityEngine.Object.Instantiate(prefab);
 
                 ConfigurePosition(cratePrefab);
+                _crateInstance = cratePrefab;
 
                 cratePrefab.transform.SetParent(gameObject.transform, worldPositionStays: false);
             }, Core.PepePlatform.Services.GameItem.EAssetType.Model);
@@ -60,6 +62,11 @@ namespace Branevia.Pepe.Common.Crates
         [UsedImplicitly]
         private void OnDisable()
         {
+            if (_crateInstance != null)
+            {
+                Destroy(_crateInstance);
+                _crateInstance = null;
+            }
             if (CrateObjectInstance == this)
             {
                 CrateObjectInstance = null;
