@@ -79,7 +79,8 @@ namespace Branevia.Pepe.Common.FileCompression
 
             for (int i = 0; i < fileNameLength; ++i)
             {
-                ReadFully(zipStream, buffer, 2);
+                if (ReadFully(zipStream, buffer, 2) < 2)
+                    throw new InvalidDataException("Unexpected end of archive inside an entry.");
                 char c = BitConverter.ToChar(buffer, 0);
                 builder.Append(c);
             }
@@ -87,11 +88,13 @@ namespace Branevia.Pepe.Common.FileCompression
             var fileName = builder.ToString();
 
             buffer = new byte[4];
-            ReadFully(zipStream, buffer, 4);
+            if (ReadFully(zipStream, buffer, 4) < 4)
+                throw new InvalidDataException("Unexpected end of archive inside an entry.");
             int fileLength = BitConverter.ToInt32(buffer, 0);
             // This buffer is sized from the length field in the stream.
             buffer = new byte[fileLength];
-            ReadFully(zipStream, buffer, buffer.Length);
+            if (ReadFully(zipStream, buffer, buffer.Length) < buffer.Length)
+                throw new InvalidDataException("Unexpected end of archive inside an entry.");
 
             string filePath = Path.Combine(directoryName, fileName);
             // Names such as "../x" or rooted paths would otherwise write outside the target
