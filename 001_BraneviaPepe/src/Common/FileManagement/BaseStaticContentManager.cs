@@ -184,9 +184,16 @@ namespace Branevia.Pepe.Common.FileManagement
                     string streamingContentFilePath = _data.StreamingCompressedFilePath;
                     var streamingContentFileRequest = FileIO.LoadFromStreamingAssets(streamingContentFilePath);
                     yield return streamingContentFileRequest;
-                    using (var compressedContent = new MemoryStream(streamingContentFileRequest.LoadedFile))
+                    if (streamingContentFileRequest.LoadedFile == null)
                     {
-                        yield return UpdatePersistentFiles(cdnConfig.Version, compressedContent, successInfo);
+                        successInfo.Failure();
+                    }
+                    else
+                    {
+                        using (var compressedContent = new MemoryStream(streamingContentFileRequest.LoadedFile))
+                        {
+                            yield return UpdatePersistentFiles(cdnConfig.Version, compressedContent, successInfo);
+                        }
                     }
                 }
 
