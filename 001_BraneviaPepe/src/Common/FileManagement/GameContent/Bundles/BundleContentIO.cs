@@ -62,7 +62,15 @@ namespace Branevia.Pepe.Common.FileManagement.GameContent.Bundles
         {
             // The compressed file path is appended as is; no separator is added here.
             string url = BundleBaseUrl + _compressedFilePath;
-            _eventProxy.StartCoroutine(DownloadBundleEntryListDescriptorFile(url, (file) => { DecompressContentToPersistentData(file, callback); })); ;
+            _eventProxy.StartCoroutine(DownloadBundleEntryListDescriptorFile(url, (file) =>
+            {
+                if (file == null)
+                {
+                    callback?.Invoke(false);
+                    return;
+                }
+                DecompressContentToPersistentData(file, callback);
+            })); ;
         }
 
         IEnumerator DownloadBundleEntryListDescriptorFile(string bundleCdnPath, Action<byte[]> onFileDownloadedCallback)
@@ -79,11 +87,12 @@ namespace Branevia.Pepe.Common.FileManagement.GameContent.Bundles
                     yield return null;
                 }
 
-                // On error the error service is notified and the download callback is not invoked,
-                // so the caller's callback does not fire either.
+                // On error the error service is notified and the download callback receives null,
+                // so the caller's callback is invoked with false.
                 if (request.isError)
                 {
                     HandleRequestError();
+                    onFileDownloadedCallback(null);
                 }
                 else
                 {
