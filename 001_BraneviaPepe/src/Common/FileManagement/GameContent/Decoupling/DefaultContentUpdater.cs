@@ -23,12 +23,11 @@ namespace Branevia.Pepe.Common.FileManagement.GameContent.Decoupling
 
         public void UpdateWithStreamingAssetsVersion(string version, Action<bool> onFinish)
         {
-            // The version file is rewritten before the old content is removed and the shipped copy
-            // is unpacked.
+            // The version file is removed before the old content is removed, and is only rewritten
+            // once the shipped copy is unpacked.
             _versionFileIO.DeletePersistenceVersionFile();
-            _versionFileIO.CreatePersistenceVersionFile(version);
             _contentIO.DeletePersistenceContent();
-            _contentIO.DecompressContentFromStreamingAssetsToPersistentData(onFinish);
+            _contentIO.DecompressContentFromStreamingAssetsToPersistentData((success) => { if (success) _versionFileIO.CreatePersistenceVersionFile(version); onFinish(success); });
         }
 
         public void UpdateFromReceivedVersion(string version, Action<bool> onFinish)
@@ -38,7 +37,7 @@ namespace Branevia.Pepe.Common.FileManagement.GameContent.Decoupling
             // time.
             _versionFileIO.DeletePersistenceVersionFile();
             _contentIO.DeletePersistenceContent();
-            _contentIO.DownloadContentToPersistentData((success) => { OnDownloadContentToPersistentDataSuccess(version, onFinish); });
+            _contentIO.DownloadContentToPersistentData((success) => { if (success) OnDownloadContentToPersistentDataSuccess(version, onFinish); else onFinish(false); });
         }
 
         private void OnDownloadContentToPersistentDataSuccess(string version, Action<bool> onFinish)
