@@ -110,11 +110,12 @@ namespace Branevia.Pepe.Common.MVVM.Bindings
         {
             if (_characterInstanceHandle != null)
             {
-                // Freeing waits one frame, and the handle is read only when that frame runs.
+                // Freeing waits one frame, and the handle to free is taken now.
+                var handleToFree = _characterInstanceHandle;
+                _characterInstanceHandle = null;
                 EventProxy.InvokeNextFrame(() =>
                 {
-                    AttackerDefenderLoadHelper.FreeCharacter(_characterInstanceHandle);
-                    _characterInstanceHandle = null;
+                    AttackerDefenderLoadHelper.FreeCharacter(handleToFree);
                 });
             }
         }
