@@ -22,6 +22,7 @@ namespace Branevia.Pepe.Common.MVVM.Bindings
 
 			// The loading state is shown right away, and the callback swaps in the texture or the
 			// not-available state.
+			UnloadAsset();
 			base.SetValue(RawImageBindingSetup.Loading);
 			_downloadHandle = DownloadableAssetSystem.Instance.LoadAsset(path, DownloadableAssetConversion.ToTexture2D, OnAssetLoaded);
 		}
