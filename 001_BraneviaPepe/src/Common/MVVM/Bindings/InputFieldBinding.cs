@@ -88,7 +88,7 @@ namespace Branevia.Pepe.Common.MVVM.Bindings
             }
             
             // These listeners are added unconditionally. OnEnable adds them again only when a
-            // handler was found, so a handler can end up registered twice.
+            // handler was found, removing any existing copy first so each is registered once.
             _input.onValueChanged.AddListener(ValueChanged);
             _input.onEndEdit.AddListener(OnEndEdit);
         }
@@ -106,11 +106,13 @@ namespace Branevia.Pepe.Common.MVVM.Bindings
             base.OnEnable();
             if (_onChangeValueData != null)
             {
+                _input.onValueChanged.RemoveListener(ValueChanged);
                 _input.onValueChanged.AddListener(ValueChanged);
             }
 
             if (_onEndEditData != null)
             {
+                _input.onEndEdit.RemoveListener(OnEndEdit);
                 _input.onEndEdit.AddListener(OnEndEdit);
             }
             
