@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Branevia.Pepe.Business.UI.Leaderboards;
 using Branevia.Pepe.Common.MVVM.Attributes;
 using Branevia.Pepe.FontFX.Scripts;
@@ -32,6 +33,18 @@ namespace Branevia.Pepe.Common.MVVM.Bindings{
         public FontFX.Scripts.FontFX NumberTitleFontFx;
         public RawImage LeagueIcon;
         public LeaderboardPaletteBadgeBindedItem[] Bindings;
+
+        private readonly Dictionary<Image, Material> _instancedMaterials = new Dictionary<Image, Material>();
+
+        private Material GetInstancedMaterial(Image image){
+            Material instanced;
+            if (!_instancedMaterials.TryGetValue(image, out instanced) || image.material != instanced){
+                instanced = new Material(image.material);
+                image.material = instanced;
+                _instancedMaterials[image] = instanced;
+            }
+            return instanced;
+        }
 
         protected override void SetValue(object val){
             var data = val as LeaderboardPaletteSO;
@@ -67,15 +80,15 @@ namespace Branevia.Pepe.Common.MVVM.Bindings{
 
                     case BadgeBindingType.ImageMaterialColor1Property:
                     {
-                        // Image.material returns the shared material when none is instanced, so
-                        // this colour can reach every Image that uses that material.
-                        binding.ImageComponent.material.SetColor("_Color1", color);
+                        // The colour is set on a per-Image copy of the material, so other
+                        // Images that use the original material are not affected.
+                        GetInstancedMaterial(binding.ImageComponent).SetColor("_Color1", color);
                         break;
                     }
 
                     case BadgeBindingType.ImageMaterialColor2Property:
                     {
-                        binding.ImageComponent.material.SetColor("_Color2", color);
+                        GetInstancedMaterial(binding.ImageComponent).SetColor("_Color2", color);
                         break;
                     }
 
