@@ -227,14 +227,20 @@ namespace Branevia.Pepe.Common.MVVM.Bindings
                     // calls stay paired.
                     if (IsGameObjectActiveSelfAndNotNull(item))
                     {
-                        vm.OnHide();
+                        if (vm != null)
+                        {
+                            vm.OnHide();
+                        }
                     }
                     else
                     {
-                        vm.gameObject.SetActive(true);
+                        item.SetActive(true);
                     }
-                    vm.SetData(_dataSource[_index]);
-                    vm.OnShow();
+                    if (vm != null)
+                    {
+                        vm.SetData(_dataSource[_index]);
+                        vm.OnShow();
+                    }
                 }
                 else
                 {
