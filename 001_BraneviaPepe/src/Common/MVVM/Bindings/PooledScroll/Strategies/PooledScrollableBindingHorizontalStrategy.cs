@@ -44,6 +44,8 @@ namespace Branevia.Pepe.Common.MVVM.Bindings.PooledScroll.Strategies
             // Waits one frame first so layout has sized the content before the position is set.
             yield return null;
 
+            var viewport = _scrollRect.viewport != null ? _scrollRect.viewport : (RectTransform)_scrollRect.transform;
+
             do
             {
                 // Sets the position again every two frames until it holds at the right edge,
@@ -52,7 +54,8 @@ namespace Branevia.Pepe.Common.MVVM.Bindings.PooledScroll.Strategies
                 yield return null;
                 yield return null;
             }
-            while (_scrollRect.horizontalNormalizedPosition <= 0.999f);
+            while (_scrollRect.horizontalNormalizedPosition <= 0.999f
+                   && _scrollRect.content.rect.width > viewport.rect.width);
         }
 
         public override void OnEnable()
@@ -331,8 +334,8 @@ namespace Branevia.Pepe.Common.MVVM.Bindings.PooledScroll.Strategies
                 // 0.25.
                 var maximumThreshold = 1f / _activeItemViewModelList.Count;
 
-                // This reads the vertical position, although the strategy scrolls horizontally.
-                if (_scrollRect.verticalNormalizedPosition < maximumThreshold)
+                // Near the right end the horizontal position is within the threshold of 1.
+                if (_scrollRect.horizontalNormalizedPosition > 1f - maximumThreshold)
                 {
                     shouldAddToActiveList = true;
                 }
@@ -340,12 +343,23 @@ namespace Branevia.Pepe.Common.MVVM.Bindings.PooledScroll.Strategies
 
             if (shouldAddToActiveList)
             {
+                var isFirstView = _activeItemViewModelList.Count <= 0;
+                if (isFirstView)
+                {
+                    _topItemIndex = _allItems.Count - 1;
+                    _botItemIndex = _topItemIndex - 1;
+                }
+
                 ++_botItemIndex;
 
                 TItemViewModel botItemViewModel;
                 if (_itemViewModelPool.Count > 0)
                 {
                     botItemViewModel = _itemViewModelPool.Pop();
+                }
+                else if (isFirstView)
+                {
+                    botItemViewModel = Object.Instantiate(_binding.ViewModelPrefab, _scrollRect.content);
                 }
                 else
                 {
