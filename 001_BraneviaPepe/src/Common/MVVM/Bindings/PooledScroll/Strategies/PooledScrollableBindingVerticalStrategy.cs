@@ -325,12 +325,23 @@ namespace Branevia.Pepe.Common.MVVM.Bindings.PooledScroll.Strategies
 
             if (shouldAddToActiveList)
             {
+                var isFirstView = _activeItemViewModelList.Count <= 0;
+                if (isFirstView)
+                {
+                    _topItemIndex = _allItems.Count - 1;
+                    _botItemIndex = _topItemIndex - 1;
+                }
+
                 ++_botItemIndex;
 
                 TItemViewModel botItemViewModel;
                 if (_itemViewModelPool.Count > 0)
                 {
                     botItemViewModel = _itemViewModelPool.Pop();
+                }
+                else if (isFirstView)
+                {
+                    botItemViewModel = Object.Instantiate(_binding.ViewModelPrefab, _scrollRect.content);
                 }
                 else
                 {
