@@ -95,9 +95,9 @@ namespace Branevia.Pepe.Common.MVVM.Bindings
 
       if (_targetValue != _currentValue)
       {
-        // CountingTime cancels out: the ratio grows by Time.deltaTime, so the target is reached
-        // after about one second.
-        _elapsedCountingTime += CountingTime*Time.deltaTime;
+        // The ratio grows by Time.deltaTime/CountingTime, so the target is reached
+        // after about CountingTime seconds.
+        _elapsedCountingTime += Time.deltaTime;
         _currentValue =
           Mathf.Lerp(_currentValue, _targetValue, _elapsedCountingTime/CountingTime);
         // The int cast truncates, so 2.9 shows as 2.
