@@ -25,6 +25,8 @@ namespace Branevia.Pepe.Common.MVVM
 
 		private Sprite _cachedSprite;
 
+		private int _requestId;
+
 		public GenericItemIconBinding()
 		{
 		}
@@ -36,6 +38,8 @@ namespace Branevia.Pepe.Common.MVVM
 		protected override void SetValue(object val)
 		{
 			_cachedSprite = null;
+			_requestId++;
+			var requestId = _requestId;
 			var item = val as GIBaseItem;
 			if (item == null)
 			{
@@ -58,9 +62,9 @@ namespace Branevia.Pepe.Common.MVVM
 				gameObject.AddComponent<RelativePositionAsUV1>();
 			}
 
-			// Only a graphic still on its default material gets changed, so a material set by hand
-			// is kept.
-			if (graphic != null && graphic.material == graphic.defaultMaterial)
+			// Only a graphic on its default material or on the material icon's gets changed, so a
+			// material set by hand is kept.
+			if (graphic != null && (graphic.material == graphic.defaultMaterial || graphic.material == Resources.Load<Material>("material_icon_material")))
 			{
 				graphic.material = item.Type == GameItemType.Material? Resources.Load<Material>("material_icon_material") : null;
 			}
@@ -107,7 +111,7 @@ namespace Branevia.Pepe.Common.MVVM
                         LoadingWheelSetActive(true);
 						var crate = (GICrate) item;
 
-						assetFacade.GetAssetFromAssetMapByType(crate.Name, crate.AssetsMap, (AssetBundleSystem.IAssetHandle handle) => ShowCrateAsset(image, handle), EAssetType.Icon);
+						assetFacade.GetAssetFromAssetMapByType(crate.Name, crate.AssetsMap, (AssetBundleSystem.IAssetHandle handle) => { if (requestId == _requestId) ShowCrateAsset(image, handle); }, EAssetType.Icon);
 					}
 					break;
 				}
@@ -127,7 +131,7 @@ namespace Branevia.Pepe.Common.MVVM
                         LoadingWheelSetActive(true);
 						var leaderboardPoint = (GILeaderboardPoint) item;
 						// Assumes the AssetsMap of a leaderboard point has an Icon entry.
-						DownloadableAssetSystem.Instance.LoadAsset(leaderboardPoint.AssetsMap[EAssetType.Icon], DownloadableAssetConversion.ToTexture2D, (IDownloadableAsset<Texture2D> handle) => ShowLeaderboardPoint(image, handle));
+						DownloadableAssetSystem.Instance.LoadAsset(leaderboardPoint.AssetsMap[EAssetType.Icon], DownloadableAssetConversion.ToTexture2D, (IDownloadableAsset<Texture2D> handle) => { if (requestId == _requestId) ShowLeaderboardPoint(image, handle); });
 					}
 					break;
 				}
