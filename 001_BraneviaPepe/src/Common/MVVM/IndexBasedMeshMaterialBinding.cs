@@ -17,7 +17,7 @@ namespace Branevia.Pepe.Common.MVVM
 
         protected override void Awake()
         {
-            _renderer = GetComponent<MeshRenderer>();
+            _renderer = GetComponent<Renderer>();
             base.Awake();
         }
 
