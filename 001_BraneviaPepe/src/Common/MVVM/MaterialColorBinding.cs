@@ -37,15 +37,18 @@ namespace Branevia.Pepe.Common.MVVM
                 // Renderer.material gives an instance owned by this renderer, so the shared
                 // material is not changed.
                 _material = _renderer.material;
+                base.Awake();
                 return;
             }
             Graphic _uiRenderer = GetComponent<Graphic>();
             if (_uiRenderer != null)
             {
                 _material = _uiRenderer.material;
+                base.Awake();
                 return;
             }
             Debug.LogError("No components found for fetching materials.");
+            base.Awake();
         }
 
         protected override void SetValue(object val)
