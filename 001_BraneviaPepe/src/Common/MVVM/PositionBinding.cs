@@ -27,21 +27,22 @@ namespace Branevia.Pepe.Common.MVVM
 		{
 			// A null value or a value of another type becomes the origin.
 			Vector3 pos = (obj as Vector3?) ?? new Vector3();
+			Transform target = _rect != null ? (Transform)_rect : transform;
 			if (_localPosition)
 			{
-				float x = _updateX ? pos.x : _rect.localPosition.x;
-				float y = _updateY ? pos.y : _rect.localPosition.y;
-				float z = _updateZ ? pos.z : _rect.localPosition.z;
+				float x = _updateX ? pos.x : target.localPosition.x;
+				float y = _updateY ? pos.y : target.localPosition.y;
+				float z = _updateZ ? pos.z : target.localPosition.z;
 
-				_rect.localPosition = new Vector3(x, y, z);
+				target.localPosition = new Vector3(x, y, z);
 			}
 			else
 			{
-				float x = _updateX ? pos.x : _rect.position.x;
-				float y = _updateY ? pos.y : _rect.position.y;
-				float z = _updateZ ? pos.z : _rect.position.z;
+				float x = _updateX ? pos.x : target.position.x;
+				float y = _updateY ? pos.y : target.position.y;
+				float z = _updateZ ? pos.z : target.position.z;
 
-				_rect.position = new Vector3(x, y, z);
+				target.position = new Vector3(x, y, z);
 			}
 		}
 	}
