@@ -22,11 +22,14 @@ namespace Branevia.Pepe.Common.MVVM
 
     private Sprite _cachedSprite;
 
+    private int _loadVersion;
+
     /// <inheritdoc />
     protected override void SetValue(object val)
     {
       // Anything that is not a GIModel, including null, clears the base value.
       var giItem = val as GIModel;
+      var version = ++_loadVersion;
 
       if (giItem == null)
       {
@@ -73,6 +76,10 @@ namespace Branevia.Pepe.Common.MVVM
               DownloadableAssetConversion.ToTexture2D,
               handle =>
               {
+                if (version != _loadVersion)
+                {
+                  return;
+                }
                 ShowLeaderboardPoint(_image, handle);
               });
           }
