@@ -6,21 +6,12 @@ namespace Branevia.Pepe.Common.Util
     public static class EnumerableExtensionMethods
     {
         /// <summary>
-        /// One set per type argument, reused across calls so no set is allocated per call.
-        /// </summary>
-        private static class Collections<T>
-        {
-            public static readonly HashSet<T> HashSet = new HashSet<T>();
-        }
-
-        /// <summary>
         /// Lazily yields the first element seen for each key and skips later ones with an equal
         /// key.
         /// </summary>
         public static IEnumerable<TSource> DistinctBy<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
         {
-            HashSet<TKey> seenKeys = Collections<TKey>.HashSet;
-            seenKeys.Clear();
+            HashSet<TKey> seenKeys = new HashSet<TKey>();
             foreach (TSource element in source)
                 if (seenKeys.Add(keySelector(element)))
                     yield return element;
