@@ -41,26 +41,23 @@ namespace Branevia.Pepe.Common.Util
         #region Private methods
 
         /// <summary>
-        /// The lists are cleared and _executing reset in finally, even if a callback throws.
-        /// Callbacks after the throwing one are not run. Both lists are cleared whichever outcome
-        /// arrives.
+        /// The lists are cleared and _executing reset before any callback runs, so a callback may
+        /// start a new request. Callbacks after a throwing one are not run. Both lists are cleared
+        /// whichever outcome arrives.
         /// </summary>
         private void SendCallbacks<TW>(List<Action<TW>> callbacks, TW obj)
         {
-            try
-            {
-                for (int i = 0; i < callbacks.Count; i++)
-                {
-                    var callback = callbacks[i];
-                    callback(obj);
-                }
-            }
-            finally
-            {
-                _executing = false;
+            var pending = callbacks.ToArray();
 
-                _responseCallbackList.Clear();
-                _errorCallbackList.Clear();
+            _executing = false;
+
+            _responseCallbackList.Clear();
+            _errorCallbackList.Clear();
+
+            for (int i = 0; i < pending.Length; i++)
+            {
+                var callback = pending[i];
+                callback(obj);
             }
         }
 
