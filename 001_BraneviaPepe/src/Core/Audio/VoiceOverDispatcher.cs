@@ -24,8 +24,8 @@ namespace Branevia.Pepe.Core.Audio
 
         #region Private Fields
         /// <summary>
-        /// Defaults to Unlock, the first enum value, and is never set back to it, so after any
-        /// level-up or rank-up every later call plays the upgrade event.
+        /// Defaults to Unlock, the first enum value, and is set back to it once a voice-over event
+        /// has been picked, so only the next call after a level-up or rank-up plays the upgrade event.
         /// </summary>
         private CollectionContext _collectionContext;
         #endregion
@@ -52,6 +52,7 @@ namespace Branevia.Pepe.Core.Audio
             {
                 string characterName = GetCharacterName();
                 string eventName = GetEventName();
+                _collectionContext = CollectionContext.Unlock;
                 // Unlike the facade, the character name is not checked, so a missing selection or
                 // game item throws here.
                 audioFacade.PlayVoiceOver(eventName, characterName);
