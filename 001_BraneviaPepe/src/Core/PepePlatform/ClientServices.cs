@@ -157,13 +157,13 @@ namespace Branevia.Pepe.Core.PepePlatform
             RegisterService<Account.Services.IOnlineAccountService>(new Services.Account.Services.OnlineAccountService(this));
             RegisterService<Account.Services.IFBServiceProvider>(new Account.Services.OnlineFBServiceProvider(this));
 
-            // This waits for each service in dictionary order. A service that never reaches Ready
-            // stalls start-up forever, and Initialized is then never set.
+            // This waits for each service in dictionary order. A service whose status stays before
+            // Ready stalls start-up forever, and Initialized is then never set.
             Dictionary<Type, IClientSubService>.Enumerator it = _cacheServices.GetEnumerator();
 
             while (it.MoveNext())
             {
-                while (it.Current.Value.Status != EStatus.Ready)
+                while (it.Current.Value.Status < EStatus.Ready)
                 {
                     yield return null;
                 }
