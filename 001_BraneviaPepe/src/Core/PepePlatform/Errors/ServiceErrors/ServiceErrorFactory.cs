@@ -89,11 +89,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors
                         return GetServiceError(serviceError, EClientErrorType.UnexpectedError);
                     }
                     // A custom error that matches none of the checks above lands here, and the
-                    // method returns null.
+                    // method returns a client UnexpectedError.
                     break;
             }
 
-            return null;
+            return GetServiceError(serviceError, EClientErrorType.UnexpectedError);
         }
 
         private bool IsPlayerOrDeviceBanError(TECustomErrorType errorType)
