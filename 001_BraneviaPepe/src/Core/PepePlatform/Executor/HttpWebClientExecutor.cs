@@ -102,12 +102,12 @@ namespace Branevia.Pepe.Core.PepePlatform.Executor
         }
 
         /// <summary>
-        /// 306 is returned as a placeholder code while no request has finished; after a failed
-        /// connection Response may be null and this throws.
+        /// 306 is returned as a placeholder code while no request has finished; a request that
+        /// ended with no response, as after a failed connection, gives 0.
         /// </summary>
         public int GetResponseCode()
         {
-            return _requestState == null || !_requestState.IsDone ? 306 : (int)_requestState.Response.StatusCode;
+            return _requestState == null || !_requestState.IsDone ? 306 : _requestState.Response == null ? 0 : (int)_requestState.Response.StatusCode;
         }
 
         public byte[] GetData()
@@ -140,6 +140,14 @@ namespace Branevia.Pepe.Core.PepePlatform.Executor
                     requestState.LastException = e;
                     requestState.IsDone = true;
                     requestState.IsError = true;
+                }
+            }
+            catch (IOException)
+            {
+                if (requestState != null)
+                {
+                    requestState.IsError = true;
+                    requestState.IsDone = true;
                 }
             }
         }
@@ -189,9 +197,29 @@ namespace Branevia.Pepe.Core.PepePlatform.Executor
             {
                 if (requestState != null)
                 {
+                    if (requestState.Response == null)
+                    {
+                        requestState.Response = e.Response as HttpWebResponse;
+                    }
+                    if (e.Response != null)
+                    {
+                        var errorStream = e.Response.GetResponseStream();
+                        if (errorStream != null)
+                        {
+                            errorStream.Close();
+                        }
+                    }
                     requestState.LastException = e;
                     requestState.IsDone = true;
                     requestState.IsError = true;
+                }
+            }
+            catch (IOException)
+            {
+                if (requestState != null)
+                {
+                    requestState.IsError = true;
+                    requestState.IsDone = true;
                 }
             }
         }
