@@ -161,7 +161,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
 				OnDisconnectedFromServer ();
 			}
 			// Reset calls ChangeGlobalState(Disconnected), which returns early here because the
-			// state is already Disconnected when this runs from a transition.
+			// state is set to Disconnected just before it.
+			_accountState = EAccountState.Disconnected;
 			Reset ();
 		}
 		private void BindingSuccessListener (bool needReset, LoginData newLogin)
