@@ -10,7 +10,7 @@ namespace Branevia.Pepe.Battle.DataImport.Parsers
 		/// </summary>
 		public static float Parse(string percentContent, float defaultValue)
 		{
-			if (float.TryParse(percentContent, out var value))
+			if (float.TryParse(percentContent, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out var value))
 			{
 				return value;
 			}
