@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Branevia.Pepe.Battle;
@@ -6,6 +7,7 @@ using Branevia.Pepe.Battle.DataImport.Json;
 using Branevia.Pepe.Battle.Flow;
 using Branevia.Pepe.Battle.Flow.Events;
 using Branevia.Pepe.Battle.Model;
+using Branevia.Pepe.Battle.Skills.Effect.Model;
 using Branevia.Pepe.Business.Gameplay.NewPrank.DataImport;
 using Xunit;
 
@@ -115,6 +117,25 @@ namespace Pepe.Tests
             Assert.Contains(events, x => x is StateChangePrankFlowEvent change && change.FromState == EPrankFlowState.Prank && change.ToState == EPrankFlowState.TurnEnd);
             Assert.Equal(EBattleState.WaitingForInput, battle.BattleState);
             Assert.IsType<WaitForInputPrankFlowEvent>(events.Last());
+        }
+
+        [Fact]
+        public void SkillDataReadsTheSameOnAMachineWithCommaDecimals()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                // brawler_2 deals damage of power "1.8" with parameter "0.1" in the shipped data.
+                var damage = (DamageEffect) LoadBattleData().GetSkillDataProvider().GetSkill("brawler_2").Triggers[0].Effects[0];
+
+                Assert.Equal(1.8f, damage.Power);
+                Assert.Equal(0.1f, damage.Variance);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }
