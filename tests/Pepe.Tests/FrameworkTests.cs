@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Branevia.Messaging;
 using Branevia.Pepe.Common.MVVM;
+using Branevia.Pepe.Common.MVVM.Bindings;
 using Branevia.UI.Base;
 using Branevia.UI.Base.Config;
 using UnityEngine;
@@ -31,6 +32,11 @@ namespace Pepe.Tests
         public class ColorViewModel : ViewModel
         {
             public PropertyBinding<Color> Tint;
+        }
+
+        public class NamesViewModel : ViewModel
+        {
+            public PropertyBinding<List<string>> Names;
         }
 
         public class RecordingViewModel : ViewModel
@@ -122,6 +128,44 @@ namespace Pepe.Tests
             Assert.Equal(new[] { "SetData:gems", "OnShow" }, shop.Calls);
             Assert.False(home.gameObject.activeSelf);
             Assert.True(shop.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ListOfItemsWithoutViewModelIsFilledAgainWhenItsValueIsSetASecondTime()
+        {
+            GameObject view = new GameObject("view");
+            NamesViewModel viewModel = view.AddComponent<NamesViewModel>();
+            GameObject list = new GameObject("list");
+            list.transform.SetParent(view.transform);
+            // The item template, a plain object under the list, as a scene holds it.
+            GameObject template = new GameObject("item");
+            template.transform.SetParent(list.transform);
+            list.SetActive(false);
+            ListBinding binding = AddComponentWithField<ListBinding>(list, "_bindingPropertyName", "Names");
+            binding.ItemPrefab = template;
+            list.SetActive(true);
+            viewModel.Names.Value = new List<string> { "a", "b" };
+            EngineLoop.RunUntil(() => ActiveChildren(list) == 2, 2);
+
+            viewModel.Names.Value = new List<string> { "a", "b", "c" };
+            EngineLoop.RunUntil(() => ActiveChildren(list) == 3, 2);
+
+            Assert.Equal(3, ActiveChildren(list));
+            Assert.Equal(4, list.transform.childCount);
+        }
+
+        private static int ActiveChildren(GameObject parent)
+        {
+            int count = 0;
+            foreach (Transform child in parent.transform)
+            {
+                if (child.gameObject.activeSelf)
+                {
+                    count++;
+                }
+            }
+
+            return count;
         }
 
         private static RecordingViewModel AddView(GameObject root, string state)
