@@ -7,7 +7,7 @@ namespace Branevia.Pepe.Common.MVVM.Bindings
   [BindingTypes(new [] {typeof(Vector3)})]
   public class ScaleBinding : Binding
   {
-    private RectTransform _rect;
+    private Transform _rect;
     [SerializeField, UsedImplicitly] private bool _updateX = true;
     [SerializeField, UsedImplicitly] private bool _updateY = true;
     [SerializeField, UsedImplicitly] private bool _updateZ = true;
@@ -15,7 +15,7 @@ namespace Branevia.Pepe.Common.MVVM.Bindings
     /// <inheritdoc />
     protected override void Awake()
     {
-      _rect = GetComponent<RectTransform>();
+      _rect = transform;
       base.Awake();
     }
 
