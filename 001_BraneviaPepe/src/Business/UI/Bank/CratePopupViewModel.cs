@@ -191,12 +191,6 @@ namespace Branevia.Pepe.Business.UI.Bank
                         OnCrateModelCreated();
                     }, IntServices.EAssetType.Model);
                 }
-                else
-                {
-                    // With no crate, the model callbacks still run so the popup reaches a
-                    // consistent state.
-                    OnCrateModelCreated();
-                }
 
                 CrateOpening.Value = _crateFacade.OpeningCrate != null;
             }
