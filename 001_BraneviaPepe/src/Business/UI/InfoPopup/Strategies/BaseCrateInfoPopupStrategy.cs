@@ -23,6 +23,7 @@ namespace Branevia.Pepe.Business.UI.InfoPopup.Strategies {
             if (_crateInstanceHandle != null) {
                 var assetFacade = ServiceFactory.Instance.Resolve<AssetFacade>();
                 assetFacade.FreeInstance(_crateInstanceHandle.Asset);   
+                _crateInstanceHandle = null;
             }
         }
 
