@@ -489,6 +489,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
                 _uiFlowFacade.CrateUiState = UiStateHelper.EndMatch;
 
                 _matchMakingFacade.RaidEnd(null, true);
+                _idleState = false;
                 _crateToOpen = _crateModel;
                 GoToCenter();
 
@@ -511,6 +512,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
                 _uiFlowFacade.CrateUiState = UiStateHelper.EndMatch;
             }
             
+            _idleState = false;
             _crateToOpen = _crateModel;
             GoToCenter();
         }
