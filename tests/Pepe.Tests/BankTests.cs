@@ -20,6 +20,7 @@ using Branevia.Pepe.Core.PepePlatform.Services.SoloStarCrate.Model;
 using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
+using Pepe.Client.Services.Service.Prank;
 using Pepe.Client.Services.Transport.Data.Player.Item.Crate;
 using Pepe.Client.Services.Transport.Data.Player.Item.Placeable.Building.Bank;
 using Pepe.Client.Services.Transport.Data.Shared.Item.Crate;
@@ -229,6 +230,39 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => !string.IsNullOrEmpty(View<LargeInfoPopupViewModel>().Timer.Value)));
             Assert.Equal("2h 30m", View<LargeInfoPopupViewModel>().Timer.Value);
             View<LargeInfoPopupViewModel>().ClosePopup();
+        }
+
+        [Fact]
+        public void ABankThatHadItsCrateStolenAsksForItsThiefOnceWhenTheLookupFails_TheBankManagersCard()
+        {
+            // The player's bank had its crate stolen and holds none (the server's bank says so, the client's refresh of it
+            // brings it); the thief lookup of the bank manager's card fails (a plain HTTP 404): it is sent once, not again
+            // on each failure, and the error popup's close button leaves the bank manager's card without a thief.
+            IPlayerInventory playerInventory = ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>();
+            Assert.Null(Bank.GetCrate());
+            _game.Server.Change(() => ServerBank.HadCrateStolen = true);
+            playerInventory.RefreshItemByUniqueId(new List<string> { ServerBank.Id });
+            Assert.True(_game.RunUntil(() => Bank.PlayerItem.HadCrateStolen), "the bank never had its crate stolen");
+            int asked = 0;
+            _game.Server.Handle<GetBankStolenCrateEntry>(call =>
+            {
+                System.Threading.Interlocked.Increment(ref asked);
+                throw new ServiceError(404, "not found on purpose");
+            });
+            BankManagerPopupViewModel manager = BankManager();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("ERROR")), "no ERROR");
+            _game.RunUntil(() => false, 1);
+            GameServer.Pvp.Register(_game.Server);
+            Assert.Equal(1, System.Threading.Volatile.Read(ref asked));
+            Assert.False(Visible<BankCardViewModel>().Single().IsLoadingData.Value);
+            ExecuteEvents.Execute<IPointerClickHandler>(UIManager.Instance.GetComponentInChildren<Branevia.Pepe.Business.UI.Notifications.ErrorNotificationViewModel>().transform.Find("CloseButton").gameObject, new PointerEventData(EventSystem.current), (handler, data) => handler.OnPointerClick((PointerEventData)data));
+            Assert.DoesNotContain("ERROR", UIManager.Instance.CurrentStates);
+            Home(manager);
+
+            // The crate stolen no more, as a bank's next crate leaves it.
+            _game.Server.Change(() => ServerBank.HadCrateStolen = false);
+            playerInventory.RefreshItemByUniqueId(new List<string> { ServerBank.Id });
+            Assert.True(_game.RunUntil(() => !Bank.PlayerItem.HadCrateStolen), "the bank still had its crate stolen");
         }
 
         /// <summary>
