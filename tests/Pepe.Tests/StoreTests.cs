@@ -193,6 +193,31 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => home.QuestHudTitle.Value == "Heroes to collect: 3" && !home.QuestHudIsClaimable.Value), "the HUD's next quest: " + home.QuestHudTitle.Value);
         }
 
+        [Fact]
+        public void AVideoAdWatchedAgainShowsItsRewardsCardOnAPointOfThePopupsRewardGridAgain()
+        {
+            // Two ads watched one after the other: each one's rewards popup stands its card on a point of its reward grid,
+            // the second one's too, after the first popup's close.
+            for (int watched = 0; watched < 2; watched++)
+            {
+                Assert.True(_game.RunUntil(() => AdvertisementManager.RewardedVideo.State == EAdvertisementState.LoadFailed), "the ad never failed to load");
+                AdvertisementManager.RewardedVideo.ChangeState(EAdvertisementState.Loaded);
+                Object.FindObjectOfType<HomeScreenVideoAdsSlot>().NotifyClick();
+                Assert.Contains("VIDEOS_ADS_POPUP", UIManager.Instance.CurrentStates);
+                AdvertisementManager.RewardedVideo.ChangeState(EAdvertisementState.Shown);
+                AdvertisementManager.RewardedVideo.ChangeState(EAdvertisementState.Rewarded);
+                Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("OLD_STORE_REWARDS_POPUP")), "no OLD_STORE_REWARDS_POPUP");
+                var popup = Visible<StoreRewardsPopupViewModel>().Single();
+                CrateRewardItemViewModel card = null;
+                Assert.True(_game.RunUntil(() => (card = popup.GetComponentsInChildren<CrateRewardItemViewModel>().SingleOrDefault()) != null), "no reward card");
+                RectTransform point = card.GetComponentInChildren<UIRewardCard>().gridPoint;
+                Assert.True(point != null, "the card's point of the grid is gone, ad " + (watched + 1));
+                popup.Close();
+                Assert.DoesNotContain("OLD_STORE_REWARDS_POPUP", UIManager.Instance.CurrentStates);
+                _game.RunUntil(() => false, 0.25f);
+            }
+        }
+
         /// <summary>The store opened by the top bar's button, at the store of its tab, which shows its name in the player's language; the card of that store's one product, as the store's list made it.</summary>
         private StoreCardViewModel Card(System.Action button, string store)
         {
