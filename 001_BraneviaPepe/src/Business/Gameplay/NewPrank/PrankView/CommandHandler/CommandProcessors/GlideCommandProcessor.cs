@@ -61,7 +61,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.CommandHandler.Comm
             ISceneObject target = LoadSceneObject(args[2], false);
             
             // float.Parse throws on a malformed time instead of defaulting.
-            float time = float.Parse(args[3]);
+            float time = float.Parse(args[3], System.Globalization.CultureInfo.InvariantCulture);
 
 			float delay = 1.0f;
 			bool resetRotation = true;
@@ -72,7 +72,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.CommandHandler.Comm
 			if (args.Count > 4)
             {                
                 // TryParse writes 0 on failure, so delay is restored to the default of 1.
-                if (!float.TryParse(args[4], out delay))
+                if (!float.TryParse(args[4], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out delay))
                 {
                     delay = 1.0f;
                     resetRotation = string.Equals(args[4], _glideNoReset, System.StringComparison.OrdinalIgnoreCase) == false;
