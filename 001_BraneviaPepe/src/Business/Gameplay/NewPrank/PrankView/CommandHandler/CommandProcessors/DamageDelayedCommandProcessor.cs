@@ -18,7 +18,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.CommandHandler.Comm
 			{
 				// A missing or unparsable delay leaves 0, so the feedbacks are flushed with no
 				// delay.
-				float.TryParse(args[0], out delay);
+				float.TryParse(args[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out delay);
 			}
 			
 			_prankViewManager.FlushFeedbacksDelayed(delay);
