@@ -5,10 +5,12 @@ using Branevia.Pepe.Battle.Model;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.MarvinInvasion;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.InputHandler;
 using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.UI;
+using Branevia.Pepe.Business.Manager.DeepLink;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.Bank;
 using Branevia.Pepe.Business.UI.CharacterTazo;
 using Branevia.Pepe.Business.UI.EndMatch;
+using Branevia.Pepe.Business.UI.GameModes;
 using Branevia.Pepe.Business.UI.GameModes.Campaign;
 using Branevia.Pepe.Business.UI.GameModes.Campaign.Stage;
 using Branevia.Pepe.Business.UI.Prank;
@@ -173,6 +175,24 @@ namespace Pepe.Tests
             // The game modes screen tells the level that competitive play unlocks at, from the experience curve's rewards.
             Assert.Equal(1, Resolve<GameItemFacade>().GetFeatureUnlockLevel(Branevia.Pepe.Core.PepePlatform.Services.GameItem.GameItemType.CompetitivePlayUnlocker));
             LeaveSetAttackers();
+        }
+
+        [Fact]
+        public void ACampaignLinkOpensItsCampaignAndOneNamingNoCampaignOpensTheGameModes()
+        {
+            // A game modes link to the campaign by its name, followed at home: the campaign's one chapter.
+            Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
+            DeepLinkManager.Instance.OpenInternalLink(DeepLinkConstants.BaseAppUri + "gamemodes/campaign?name=City");
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("CAMPAIGN"), 5), string.Join(",", UIManager.Instance.CurrentStates));
+            Assert.Equal("chapter_city_1", Resolve<BattleModeFacade>().SelectedChapter.ChapterId);
+            Visible<CampaignCollectionViewModel>().Single().GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
+
+            // One naming a campaign that there is none of (an old link's): the game modes screen, whose close leads home.
+            DeepLinkManager.Instance.OpenInternalLink(DeepLinkConstants.BaseAppUri + "gamemodes/campaign?name=Nowhere");
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("GAME_MODES"), 5), string.Join(",", UIManager.Instance.CurrentStates));
+            Visible<GameModesViewModel>().Single().GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
         }
 
         /// <summary>Home again by the set-attackers screen's close, which cancels the stage.</summary>
