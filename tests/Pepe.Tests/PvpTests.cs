@@ -247,6 +247,36 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
         }
 
+        [Fact]
+        public void ARaidWhoseEndTheServerFailsGoesHomeAndTheNextRaidsEndMatchScreenStillShowsItsResult()
+        {
+            // A raid whose end the server answers with a plain HTTP 500: the game leaves the battle for home.
+            CrateInBank(Other);
+            ShowBattle();
+            Card().OnInfoButtonClick();
+            View<LargeInfoPopupViewModel>().OnPrimaryAction();
+            SetAttackers();
+            _game.Server.Handle<Pepe.Client.Services.Service.Prank.PlayerRaid.EndRaid>(call => throw new ServiceError(500, "failed on purpose"));
+            _game.PlayBattle();
+            Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
+            GameServer.Pvp.Register(_game.Server);
+
+            // The next raid's end match screen shows its result once the end is answered, and its buttons.
+            ShowBattle();
+            Card().OnInfoButtonClick();
+            View<LargeInfoPopupViewModel>().OnPrimaryAction();
+            SetAttackers();
+            EndMatchMessage result = _game.PlayBattle();
+            var next = EndMatchButton<EndMatchRightButtonViewModel>();
+            EndMatchViewModel endMatch = View<EndMatchViewModel>();
+            Assert.True(endMatch.ResponseReceived.Value && endMatch.IsCompetitive.Value);
+            Assert.Equal(result.WonBattle, endMatch.IsVictory.Value);
+            next.Click();
+            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PRIZE_BATTLE"), 30), "not back at the battle screen");
+            Assert.True(_game.RunUntil(() => !View<BattleViewModel>().IsSearching.Value), "no search");
+            Home<BattleViewModel>();
+        }
+
         /// <summary>The end match screen's button of that very type, once the screen's animation has shown its buttons.</summary>
         private T EndMatchButton<T>() where T : LeaveBattleButtonViewModel
         {
