@@ -149,6 +149,29 @@ namespace Pepe.Tests
         }
 
         [Fact]
+        public void TheVideoAdsPopupOfALoadedAdShowsNoLoadFailureAndShowsOneWhenTheNextLoadFails()
+        {
+            // The ad network reports an ad loaded: the home screen's video ads slot opens its popup, the ad watchable.
+            Assert.True(_game.RunUntil(() => AdvertisementManager.RewardedVideo.State == EAdvertisementState.LoadFailed), "the ad never failed to load");
+            AdvertisementManager.RewardedVideo.ChangeState(EAdvertisementState.Loaded);
+            Object.FindObjectOfType<HomeScreenVideoAdsSlot>().NotifyClick();
+            Assert.Contains("VIDEOS_ADS_POPUP", UIManager.Instance.CurrentStates);
+            VideoAdsViewModel popup = Visible<VideoAdsViewModel>().Single();
+            Assert.Equal((true, false), (popup.Interactable.Value, popup.LoadFailed.Value));
+            // The network then reports the ad's load failed (the slot reloads once, the stand-in fills none): the popup
+            // shows the failure; its close leaves it.
+            var states = new List<EAdvertisementState>();
+            System.Action<EAdvertisementState> seen = states.Add;
+            AdvertisementManager.RewardedVideo.OnChanged += seen;
+            AdvertisementManager.RewardedVideo.ChangeState(EAdvertisementState.LoadFailed);
+            Assert.True(_game.RunUntil(() => states.Contains(EAdvertisementState.Loading) && AdvertisementManager.RewardedVideo.State == EAdvertisementState.LoadFailed), "the slot's reload did not fail");
+            AdvertisementManager.RewardedVideo.OnChanged -= seen;
+            Assert.Equal((false, true), (popup.Interactable.Value, popup.LoadFailed.Value));
+            popup.ClosePopup();
+            Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
+        }
+
+        [Fact]
         public void AWatchedVideoAdIsClaimedAndGivesTheAdvertisingProductsRewardAndHomesQuestClaimShowsItsRewardInTheSamePopup()
         {
             int coins = GameServer.Models.Quantity(_game.Player, "coins");
