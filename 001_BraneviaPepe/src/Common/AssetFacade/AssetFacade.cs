@@ -508,13 +508,15 @@ namespace Branevia.Pepe.Common.AssetFacade
                 }
 
                 AnimationClip animClip = null;
+                bool clipReturned = false;
                 AssetBundleLoadFacade.AssetLoader.LoadAssetAsync(GetClipPath(sharedName, description.OverrideClipName), (asset) =>
                 {
                     animClip = asset as AnimationClip;
+                    clipReturned = true;
                 }, bundle, true, 0f);
-                // This waits for a non-null clip, so a clip that fails to load stalls the
-                // coroutine and the callback never runs.
-                yield return new WaitUntil(() => animClip != null);
+                // This waits for the load to report, so a clip that fails to load leaves the base
+                // clip in place instead of stalling the coroutine.
+                yield return new WaitUntil(() => clipReturned);
                 overrideController[animationClipPair.Key.name] = animClip;
             }
                 
