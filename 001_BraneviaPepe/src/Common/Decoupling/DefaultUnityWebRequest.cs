@@ -21,9 +21,9 @@ namespace Branevia.Pepe.Common.Decoupling
 
         public bool isDone => _unityWebRequest.isDone;
         /// <summary>
-        /// Reports network errors only, through Unity's isNetworkError.
+        /// Reports network errors and HTTP error statuses, such as not found or server error.
         /// </summary>
-        public bool isError => _unityWebRequest.isNetworkError;
+        public bool isError => _unityWebRequest.isNetworkError || _unityWebRequest.isHttpError;
         /// <summary>
         /// A new wrapper is created on each access.
         /// </summary>
