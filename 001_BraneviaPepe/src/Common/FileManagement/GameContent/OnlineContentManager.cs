@@ -133,8 +133,8 @@ namespace Branevia.Pepe.Common.FileManagement.GameContent
 
         private void FinishUpdateFiles(bool wasSuccessful)
         {
-            // Set whatever the outcome; listeners read success from the event.
-            IsUpToDate = true;
+            // A failed update leaves the content out of date, so a later update round waits for it.
+            IsUpToDate = wasSuccessful;
             if (UpdateFilesFinished != null)
                 UpdateFilesFinished(this, new UpdateFilesEventArgs(wasSuccessful));
         }
