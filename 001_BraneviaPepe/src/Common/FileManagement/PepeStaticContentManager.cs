@@ -24,6 +24,7 @@ namespace Branevia.Pepe.Common.FileManagement
         private bool _instanceInitialized;
         private bool _isInitialized;
         private bool _isUpToDate;
+        private UpdateTracker _updateTracker;
 
         private PepeStaticContentManager()
         {
@@ -140,7 +141,10 @@ namespace Branevia.Pepe.Common.FileManagement
 
         private void OnGetContentConfigSuccess(TGetGameContentVersionConfigResponse staticConfigResponse)
         {
-            var updateTracker =
+            // A round left unfinished, as by a reset of the game after a failed download, no longer
+            // reports, so its outcome does not end this one.
+            _updateTracker?.Stop();
+            var updateTracker = _updateTracker =
                 new UpdateTracker(OnUpdateTrackingFinished);
             for (var i = 0; i < _staticContentManagers.Length; i++)
             {
@@ -240,6 +244,15 @@ namespace Branevia.Pepe.Common.FileManagement
             {
                 _isTrackingStarted = true;
                 CheckUpdateFinished();
+            }
+
+            public void Stop()
+            {
+                foreach (var trackedManager in _toUpdateSet)
+                {
+                    trackedManager.MatchVersionFinished -= OnVersionMatchFinished;
+                    trackedManager.UpdateFilesFinished -= OnUpdateFilesFinished;
+                }
             }
 
             public void Update(IStaticContentManager trackedManager, IStaticContentCdnConfig cdnConfig)
