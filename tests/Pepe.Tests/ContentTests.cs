@@ -65,7 +65,7 @@ namespace Pepe.Tests
         }
 
         /// <summary>The server's data copied into the folder (its content folders made absolute) with one more bundle in its list.</summary>
-        private static string NewerData(string copy)
+        internal static string NewerData(string copy)
         {
             string data = GameServer.Program.FindDataFolder();
             foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))

@@ -1,13 +1,18 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Branevia.Messaging;
 using Branevia.Pepe.Business.UI.COPPA;
+using Branevia.Pepe.Common.AssetFileSystem;
+using Branevia.Pepe.Common.FileManagement;
+using Branevia.Pepe.Common.FileManagement.GameContent.Bundles;
 using Branevia.Pepe.Core;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
 using Branevia.UI.Base;
 using GameServer;
 using Pepe.Client.Services.Service.content;
+using Pepe.Client.Services.Transport.GameContentVersion;
 using Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -83,6 +88,40 @@ namespace Pepe.Tests
                 Handlers.Register(server);
                 error.OnClick();
                 Assert.True(EngineLoop.RunUntil(() => GameStart.AtHome, 120), "home state not reached again; game state " + GameStart.CurrentState);
+            }
+        }
+
+        [Fact]
+        public void ABundleListThatTheContentServerDoesNotHoldYetShowsTheLoadingError_AndTheRetryOnceItHoldsItDownloadsItsBundles()
+        {
+            using (Server server = StartServer())
+            using (var cdn = new Server(ContentTests.NewerData(Path.Combine(_folder, "newer-data")), Path.Combine(_folder, "cdn.json"), TextWriter.Null))
+            {
+                // The game's first start in its process: no static content manager of an earlier one.
+                typeof(PepeStaticContentManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                // The content config names the server's versions on a content server whose bundle list is another
+                // version: its bundle list of this version is answered 404, the rest of the content is there.
+                cdn.Start(0);
+                EngineLoop.TrustedCertificates.Add(cdn.Certificate);
+                server.Handle<GetGameContentVersionConfig>(call => new TGetGameContentVersionConfigResponse
+                {
+                    GameContentInfo = new TGameContentInfo
+                    {
+                        CdnPath = "127.0.0.1:" + cdn.Port + "/" + Content.CdnFolder,
+                        GameContentVersion = server.Content.Types.ToDictionary(type => Enum.Parse<TEGameContentType>(type), server.Content.Version)
+                    }
+                }, true);
+                GameStart.Launch(false);
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance != null && UIManager.Instance.CurrentStates.Contains("LOADING_ERROR"), 60), "no LOADING_ERROR; game state " + GameStart.CurrentState);
+                var error = UIManager.Instance.GetComponentInChildren<LoadingErrorViewModel>();
+                Assert.Equal("Bundle error", error.ErrorMsgDetails.Value);
+
+                // The retry once the content server holds it: the bundle list of that version is downloaded, and its bundles.
+                Handlers.Register(server);
+                error.OnClick();
+                Assert.True(EngineLoop.RunUntil(() => GameStart.AtHome, 120), "home state not reached again; game state " + GameStart.CurrentState);
+                Assert.Contains(PepeStaticContentManager.Instance.GetManager<OnlineBundleContentManager>().GetContent().BundleEntryList, entry => entry.LocalPath == "scenes/prank/prank_city");
+                Assert.True(EngineLoop.RunUntil(() => AssetBundleManager.Instance.Contains("scenes/prank/prank_city"), 10), "the bundles are not downloaded");
             }
         }
 
