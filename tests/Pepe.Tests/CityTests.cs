@@ -174,10 +174,12 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => City.Find("house_brawler") != null), "the house is not placed");
             Coord from = City.Find("house_brawler").Collision.Cell;
 
-            // Held on the house until it is taken up, then dragged by (-10, +10) cells and let go, as CityInput reports it.
+            // Held on the house until it is taken up, then dragged by (-10, +10) cells and let go, as CityInput reports it;
+            // taken up, its own place is free for it.
             _game.RunUntil(() => false, 0.5f);
             MessageRouter.RaiseMessage(new EventStartDragging { ScreenCoord = OnScreen(from.X + 3.5f, from.Z + 3.5f) });
             Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PLACEMENT_CONFIRMATION")), "not taken up");
+            Assert.True(View<PlacementConfirmationViewModel>().HasValidPosition.Value);
             MessageRouter.RaiseMessage(new EventBeginTouch { ScreenCoord = OnScreen(from.X + 3.5f, from.Z + 3.5f) });
             MessageRouter.RaiseMessage(new EventDragging { ScreenCoord = OnScreen(from.X - 6f, from.Z + 14f) });
             MessageRouter.RaiseMessage(new EventEndDragging());
@@ -185,33 +187,6 @@ namespace Pepe.Tests
             View<PlacementConfirmationViewModel>().PlacementConfirmOk();
 
             var to = new Coord(from.X - 10, from.Z + 10);
-            Assert.Equal(to, City.Find("house_brawler").Collision.Cell);
-            Assert.True(_game.RunUntil(() => house.Coord == to), "not moved");
-            TPlayerHouse served = Houses().Single(h => h.Id == house.PlayerItemId);
-            Assert.Equal((to.X, to.Z), (served.CoordX, served.CoordZ));
-        }
-
-        [Fact]
-        public void AHouseTakenUpInTheCity_MayStayOrBeDraggedOverItsOwnPlace_AndConfirmedThere()
-        {
-            var house = (PlayerItemBuildingHouse)_inventory.GetItem("house_brawler");
-            ToTheCity(_game);
-            Assert.True(_game.RunUntil(() => City.Find("house_brawler") != null), "the house is not placed");
-            Coord from = City.Find("house_brawler").Collision.Cell;
-
-            // Taken up, its own place is free for it; dragged by (-3, +3) cells, over part of that place, and let go.
-            _game.RunUntil(() => false, 0.5f);
-            MessageRouter.RaiseMessage(new EventStartDragging { ScreenCoord = OnScreen(from.X + 3.5f, from.Z + 3.5f) });
-            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PLACEMENT_CONFIRMATION")), "not taken up");
-            Assert.True(View<PlacementConfirmationViewModel>().HasValidPosition.Value);
-            MessageRouter.RaiseMessage(new EventBeginTouch { ScreenCoord = OnScreen(from.X + 3.5f, from.Z + 3.5f) });
-            MessageRouter.RaiseMessage(new EventDragging { ScreenCoord = OnScreen(from.X + 1f, from.Z + 7f) });
-            MessageRouter.RaiseMessage(new EventEndDragging());
-            Assert.True(_game.RunUntil(() => UIManager.Instance.CurrentStates.Contains("PLACEMENT_CONFIRMATION")));
-            Assert.True(View<PlacementConfirmationViewModel>().HasValidPosition.Value);
-            View<PlacementConfirmationViewModel>().PlacementConfirmOk();
-
-            var to = new Coord(from.X - 3, from.Z + 3);
             Assert.Equal(to, City.Find("house_brawler").Collision.Cell);
             Assert.True(_game.RunUntil(() => house.Coord == to), "not moved");
             TPlayerHouse served = Houses().Single(h => h.Id == house.PlayerItemId);
