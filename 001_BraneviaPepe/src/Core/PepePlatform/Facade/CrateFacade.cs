@@ -61,7 +61,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
                 var newPPCrate =
                     _inventory.GetItems(crateDropsInfo.Select(i => i.ItemId))
                         .Cast<PlayerItemCrate>()
-                        .Where(i => !_crates.ContainsKey(i.ItemId) && i.State == ECrateState.Unassigned)
+                        .Where(i => !_crates.ContainsKey(i.PlayerItemId) && i.State == ECrateState.Unassigned)
                         .FirstOrDefault();
 
                 RegisterNewCrate(newPPCrate);
