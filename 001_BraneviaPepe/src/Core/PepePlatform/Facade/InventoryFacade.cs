@@ -969,11 +969,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade
 						GIExperience experience = modelServices
 							.GetGameItemById(gameItem.ExperienceCurveReference, GameItemType.Experience) as GIExperience;
 
-						if (experience != null)
+						if (experience != null && playerItem.Level < experience.ExperiencePerLevel.Count)
 						{
 							// ExperiencePerLevel is indexed by the character's current level, so a
-							// character at or beyond the end of the curve throws here rather than
-							// being skipped.
+							// character at or beyond the end of the curve is skipped above.
 							int requiredXP = experience.ExperiencePerLevel[playerItem.Level];
 							if (playerItem.CurrentLevelExperience >= requiredXP)
 							{
