@@ -133,9 +133,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Leaderboards.Strategies {
 
         public LeaderboardLeagueInfo GetLeagueByIndex(int index) {
             LeaderboardLeagueInfo leagueInfo = null;
-            // _leagues must already be loaded; before OnGetLeaguesSuccess this throws instead of
-            // logging.
-            if (index >= 0 && index < _leagues.Count) {
+            // Before OnGetLeaguesSuccess _leagues is null, and this logs and returns null.
+            if (_leagues != null && index >= 0 && index < _leagues.Count) {
                 leagueInfo = _leagues[index];
             } else {
                 UnityEngine.Debug.LogWarningFormat("[LeaderboardStrategy] League index {0} is out of range!", index);
@@ -321,9 +320,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Leaderboards.Strategies {
         private int GetLeagueIndexFromId(string leagueId)
         {
             int index = -1;
-            // Unlike GetIndexByLeague, this needs _leagues loaded and logs when the id is not
-            // found.
-            for (int i = 0; i < _leagues.Count; i++)
+            // Unlike GetIndexByLeague, this logs when the id is not found.
+            for (int i = 0; _leagues != null && i < _leagues.Count; i++)
             {
                 if (_leagues[i].LeagueId.Equals(leagueId))
                 {
