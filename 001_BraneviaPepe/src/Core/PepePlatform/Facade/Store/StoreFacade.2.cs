@@ -130,11 +130,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
 
         private Sprite GetCostIcon(GIConversionProduct product)
         {   
-            // A curve with steps whose first step is empty still reaches firstItem.ItemId with a
-            // null item.
+            // A curve with steps whose first step is empty yields no item and so no icon.
             if (product == null || product.PaymentItemCurve.PaymentItems.Count == 0) return null;
 
             var firstItem = GetFirstPaymentItem(product);
+            if (firstItem == null) return null;
             return _assetFacade.GetIconById(firstItem.ItemId);
         }
 
@@ -148,7 +148,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
             if (conversionProduct != null && conversionProduct.PaymentItemCurve.PaymentItems.Count > 0)
             {
                 var firstItem = GetFirstPaymentItem(conversionProduct);
-                return firstItem.Amount.ToString();
+                if (firstItem != null) return firstItem.Amount.ToString();
             }
 
             var transactionProduct = product as GITransactionProduct;
