@@ -165,16 +165,15 @@ namespace Branevia.Pepe.Core.PepePlatform.Facade.Store
         /// </summary>
         private bool NotifyIapResult(MobilePurchase mobilePurchase)
         {
-            bool success = true;
-            // A cancellation by the user counts as success here, so no error is shown and the
-            // chain carries on.
+            bool handled = !mobilePurchase.Success;
+            // A cancellation by the user shows no error, but ends the chain as a failed purchase
+            // does: no finishing step ran for either.
             if (!mobilePurchase.Success && !mobilePurchase.UserCanceled)
             {
-                success = false;
                 NotifyMessage(EErrorBehaviour.StoreProductUnavailable);
             }
 
-            return success;
+            return handled;
         }
         
         /// <summary>
