@@ -206,12 +206,12 @@ namespace Branevia.Pepe.Core.PepePlatform.Model
         
         /// <summary>
         /// The message text is a localization key for the template and each parameter is also
-        /// localized before being inserted as {0}, {1} and so on; null parameters throw here.
+        /// localized before being inserted as {0}, {1} and so on; a null list gives no parameters.
         /// </summary>
         private static ChatMessageBody GetSystemMessageBody(string message, List<string> systemMessageParameters, LocalizationService localizationService)
         {
             var format = localizationService.Localize(message);
-            var count = systemMessageParameters.Count;
+            var count = systemMessageParameters?.Count ?? 0;
             var args = new object[count];
             for (var i = 0; i < count; i++)
                 args[i] = localizationService.Localize(systemMessageParameters[i]);
