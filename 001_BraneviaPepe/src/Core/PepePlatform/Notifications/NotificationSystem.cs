@@ -21,7 +21,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Notifications
             // Guards against running twice, since both Start and focus gain call Init.
             if (_init) return;
 
-            // Pending local notifications are cleared once at startup, before workers are added.
+            // Pending local notifications are cleared at startup, before workers are added.
             Cymetec.CymetecPlatform.Instance.ClearLocalPushNotifications();
             Cymetec.CymetecPlatform.Instance.TryToApproveNotifications();
 
@@ -47,6 +47,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Notifications
 
         void ExecuteEnter()
         {
+            Cymetec.CymetecPlatform.Instance.ClearLocalPushNotifications();
             for (int i = 0; i < _notificators.Count; i++)
             {
                 // Workers receive the literal text "null" as their argument.
