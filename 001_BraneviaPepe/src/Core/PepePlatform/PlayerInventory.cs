@@ -975,10 +975,10 @@ namespace Branevia.Pepe.Core.PepePlatform
 						item => new PlayerScheduledPeriodicReward(_periodicRewardList.FirstOrDefault(i => i.Id == item.ItemId), item)));
 			}
 
-			// The outer response object is not null-checked, unlike the other sections. First()
+			// The outer response object is null-checked, like the other sections. First()
 			// throws if a step's ItemId has no matching tutorial step game item loaded in
 			// Initialize.
-			if (msg.PlayerTutorialStepListResponse.PlayerTutorialStepList != null && msg.PlayerTutorialStepListResponse.PlayerTutorialStepList.Any())
+			if (msg.PlayerTutorialStepListResponse != null && msg.PlayerTutorialStepListResponse.PlayerTutorialStepList != null && msg.PlayerTutorialStepListResponse.PlayerTutorialStepList.Any())
 			{
                 list.AddRange(
 					msg.PlayerTutorialStepListResponse.PlayerTutorialStepList.Select(
