@@ -144,10 +144,9 @@ namespace Branevia.Pepe.Core.PepePlatform
                     });
             }
 
-            // Only revenge entries in the Available state count. The revenge crate is not checked
-            // against the requested item here, so an available revenge with an existing bank is
-            // listed whatever the item.
-            var playerRevenge = _parent.Get<IPlayerInventory>().GetItemsByType(EPlayerItemType.Revenge).OfType<PlayerItemRevenge>().Where(i=> i.State == EPlayerRevengeState.Available).ToList();
+            // Only revenge entries in the Available state count, and only when the revenge crate
+            // is one of the valid crates whose rewards include the requested item.
+            var playerRevenge = _parent.Get<IPlayerInventory>().GetItemsByType(EPlayerItemType.Revenge).OfType<PlayerItemRevenge>().Where(i=> i.State == EPlayerRevengeState.Available && validCrates.Exists(a => a.Id == i.CrateId)).ToList();
 
             foreach (var revenge in playerRevenge)
             {
