@@ -92,8 +92,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Revenge
         {
           if (_revengeStateHolder[revengeState.PlayerItemId] != revengeState.State)
           {
+            changedItems.Add(new RevengeStateChanged.ChangedItem() { RevengeItem = revengeState, PreviousState = _revengeStateHolder[revengeState.PlayerItemId] });
             _revengeStateHolder[revengeState.PlayerItemId] = revengeState.State;
-            changedItems.Add(new RevengeStateChanged.ChangedItem() { RevengeItem = revengeState, PreviousState = revengeState.State });
           }
         }
         else
