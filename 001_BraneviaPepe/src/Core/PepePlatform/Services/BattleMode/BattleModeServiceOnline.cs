@@ -97,7 +97,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.BattleMode
                 (
                     null,
                     ListCampaignsSuccessCallback,
-                    ErrorCallback
+                    error =>
+                    {
+                        _campaignRequested = false;
+                        ErrorCallback(error);
+                    }
                 );
                 PepePlatformFacade.Instance().MakeRequest(request);
                 _campaignRequested = true;
@@ -127,17 +131,17 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.BattleMode
             {
                 TCampaignInfo campaignInfo = obj.CampaignInfo[i];
                 // Campaign ids already seen are skipped, so a repeated list response never adds a
-                // campaign twice. The id is recorded even when the campaign is unavailable, so a
-                // later listing will not add it either.
+                // campaign twice. The id is recorded only when the campaign is available, so a
+                // later listing can still add one that becomes available.
                 if (_campaignsId.Contains(campaignInfo.CampaignId))
                 {
                     continue;
                 }
-                _campaignsId.Add(campaignInfo.CampaignId);
 
                 var campaignModel = gameitemService.GetGameItemById<GICampaign>(campaignInfo.CampaignId, GameItemType.Unknown);
                 if (campaignModel != null && campaignModel.IsAvailable)
                 {
+                    _campaignsId.Add(campaignInfo.CampaignId);
                     // A campaign with no matching reference in the first BattleMode item, or with
                     // no BattleMode item at all, gets a weight of 1.
                     var reference = gameMode?.BattleModesReferences.Find(p => p.ModelReferenceId == campaignModel.Id);
@@ -145,13 +149,13 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.BattleMode
                         new CampaignInfo(
                             campaignInfo,
                             reference?.Weight ?? 1));
-                }
 
-                // Before the first list has loaded, status requests are left to AfterInitialize.
-                // After that, each newly added id has its status requested here.
-                if (Status == EStatus.Ready)
-                {
-                    RequestGetPlayerCoreCampaignStatus(campaignInfo.CampaignId);
+                    // Before the first list has loaded, status requests are left to AfterInitialize.
+                    // After that, each newly added id has its status requested here.
+                    if (Status == EStatus.Ready)
+                    {
+                        RequestGetPlayerCoreCampaignStatus(campaignInfo.CampaignId);
+                    }
                 }
             }
 
@@ -164,7 +168,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.BattleMode
             Status = EStatus.Ready;
             // Cleared only once Setup has run to the end. Until then RequestListCampaigns ignores
             // new triggers, so at most one list request is in flight. If the list request fails,
-            // this flag is never cleared by the code shown.
+            // the error handler clears this flag.
             _campaignRequested = false;
         }
 
@@ -187,8 +191,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.BattleMode
             {
                 Debug.LogErrorFormat("[BattleModeServiceOnline] 'timeToReset' is lower than 0! ({0})!", timeToReset);
             }
-            // Find returns null for an id that is not in _campaigns, for example an unavailable
-            // campaign, and Update would then throw.
+            // Status is requested only for campaigns in _campaigns, so Find gives the entry to update.
             CampaignInfo info = _campaigns.Find(p => p.CampaignId == obj.CampaignId);
             info.Update(obj);
 
