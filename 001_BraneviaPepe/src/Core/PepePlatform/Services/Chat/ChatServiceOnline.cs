@@ -36,19 +36,26 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Chat {
             }
 
             public void AddEvent(Action eventToAdd) {
-                _eventQueue.Enqueue(eventToAdd);
+                lock (_eventQueue) {
+                    _eventQueue.Enqueue(eventToAdd);
+                }
             }
 
             public void Clear() {
-                _eventQueue.Clear();
+                lock (_eventQueue) {
+                    _eventQueue.Clear();
+                }
             }
 
             [UsedImplicitly]
             private void Update() {
-                if (_eventQueue.Count > 0) {
-                    var e = _eventQueue.Dequeue();
-                    e?.Invoke();
+                Action e = null;
+                lock (_eventQueue) {
+                    if (_eventQueue.Count > 0) {
+                        e = _eventQueue.Dequeue();
+                    }
                 }
+                e?.Invoke();
             }
         }
         
@@ -184,9 +191,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Chat {
             }
 
             if (_pusherClient.State != ConnectionState.Connected) {
-                _connectedActions.Enqueue(() => {
-                    RetrieveMessages(channelName, callback);
-                });
+                lock (_connectedActions) {
+                    _connectedActions.Enqueue(() => {
+                        RetrieveMessages(channelName, callback);
+                    });
+                }
                 HandlePusherConnection();
                 return;
             }
@@ -218,9 +227,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Chat {
             }
 
             if (_pusherClient.State != ConnectionState.Connected) {
-                _connectedActions.Enqueue(() => {
-                    SendMessage(channelName, message, callback);
-                });
+                lock (_connectedActions) {
+                    _connectedActions.Enqueue(() => {
+                        SendMessage(channelName, message, callback);
+                    });
+                }
                 HandlePusherConnection();
                 return;
             }
@@ -284,9 +295,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Chat {
             }
 
             if (_pusherClient.State != ConnectionState.Connected) {
-                _connectedActions.Enqueue(() => {
-                    SubscribeToChannel(channelName, callback);
-                });
+                lock (_connectedActions) {
+                    _connectedActions.Enqueue(() => {
+                        SubscribeToChannel(channelName, callback);
+                    });
+                }
                 HandlePusherConnection();
                 return;
             }
@@ -326,9 +339,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Chat {
             }
 
             if (_pusherClient.State != ConnectionState.Connected) {
-                _connectedActions.Enqueue(() => {
-                    UnsubscribeFromChannel(channelName, callback);
-                });
+                lock (_connectedActions) {
+                    _connectedActions.Enqueue(() => {
+                        UnsubscribeFromChannel(channelName, callback);
+                    });
+                }
                 HandlePusherConnection();
                 return;
             }
@@ -383,9 +398,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Chat {
         }
 
         private void OnConnected(object sender) {
-            while (_connectedActions.Count > 0) {
-                var action = _connectedActions.Dequeue();
-                _eventDispatcher.AddEvent(action);
+            lock (_connectedActions) {
+                while (_connectedActions.Count > 0) {
+                    var action = _connectedActions.Dequeue();
+                    _eventDispatcher.AddEvent(action);
+                }
             }
         }
 
@@ -393,7 +410,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Chat {
             if (connectionState == ConnectionState.Failed) {
                 _isPusherStarted = false;
                 _pusherClient = null;
-                _connectedActions.Clear();
+                lock (_connectedActions) {
+                    _connectedActions.Clear();
+                }
                 _eventDispatcher.Clear();
             }
         }
