@@ -82,7 +82,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.EventLeaderboard
 				if (playerIndex == -1)
 				{
 					_cache.RemoveCompetitorsInTier(info.InstanceId, info.Competitor.Tier - 1);
-					return;
+					continue;
 				}
 
 
