@@ -42,6 +42,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
         
         private DateTime _analyticsListModelsRequestStart;
 
+        private readonly object _cacheLock = new object();
+
         public GameItemServiceOnline(ClientServices pParent) : base(pParent)
         {
             _itemsById = new Dictionary<string, GIModel>();
@@ -263,9 +265,12 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
         private List<GIModel> GetGameItemSource(GameItemType giType)
         {
             List<GIModel> source;
-            if(_itemsByType.TryGetValue(giType, out source)) return source;
-            source = new List<GIModel>();
-            _itemsByType.Add(giType, source);
+            lock(_cacheLock)
+            {
+                if(_itemsByType.TryGetValue(giType, out source)) return source;
+                source = new List<GIModel>();
+                _itemsByType.Add(giType, source);
+            }
             return source;
         }
 
@@ -276,7 +281,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
 
         /// <summary>
         /// Runs on a worker thread started by OnSuccess. It writes the same dictionaries that
-        /// main-thread lookups read, with no locking, so readers can see a half-filled cache until
+        /// main-thread lookups read, with no locking on reads, so readers can see a half-filled cache until
         /// Status turns Ready. The blocks are ordered by dependency: rewards before anything that
         /// resolves rewards, gacha before gacha prioritisation, crates before alliance crate
         /// events.
@@ -932,41 +937,44 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
         {
             if(items == null || items.Count <= 0) return;
             
-            List<GIModel> result;
-            List<GIModel> building = null;
-            // The Unknown list is created in the constructor, so this indexer never misses.
-            List<GIModel> allItems = _itemsByType[GameItemType.Unknown];
-            if(!_itemsByType.TryGetValue(type, out result))
+            lock(_cacheLock)
             {
-                result = new List<GIModel>(items.Count);
-                _itemsByType.Add(type, result);
-            }
-            
-            // Houses and banks are also listed under the combined Building type. For example, 3
-            // houses and 2 banks give Building 5 entries.
-            if(type == GameItemType.BuildingBank || type == GameItemType.BuildingHouse)
-            {
-                if(!_itemsByType.TryGetValue(GameItemType.Building, out building))
+                List<GIModel> result;
+                List<GIModel> building = null;
+                // The Unknown list is created in the constructor, so this indexer never misses.
+                List<GIModel> allItems = _itemsByType[GameItemType.Unknown];
+                if(!_itemsByType.TryGetValue(type, out result))
                 {
-                    building = new List<GIModel>(items.Count);
-                    _itemsByType.Add(GameItemType.Building, building);
+                    result = new List<GIModel>(items.Count);
+                    _itemsByType.Add(type, result);
                 }
-            }
-            
-            for(int i = 0; i < items.Count; i++)
-            {
-                GIModel item = items[i];
-                GIModel localCopy;
-                if(_itemsById.TryGetValue(item.Id, out localCopy))
+                
+                // Houses and banks are also listed under the combined Building type. For example, 3
+                // houses and 2 banks give Building 5 entries.
+                if(type == GameItemType.BuildingBank || type == GameItemType.BuildingHouse)
                 {
-                    localCopy.Copy(item);
+                    if(!_itemsByType.TryGetValue(GameItemType.Building, out building))
+                    {
+                        building = new List<GIModel>(items.Count);
+                        _itemsByType.Add(GameItemType.Building, building);
+                    }
                 }
-                else
+                
+                for(int i = 0; i < items.Count; i++)
                 {
-                    result.Add(item);
-                    allItems.Add(item);
-                    _itemsById.Add(item.Id, item);
-                    if(building != null) building.Add(item);
+                    GIModel item = items[i];
+                    GIModel localCopy;
+                    if(_itemsById.TryGetValue(item.Id, out localCopy))
+                    {
+                        localCopy.Copy(item);
+                    }
+                    else
+                    {
+                        result.Add(item);
+                        allItems.Add(item);
+                        _itemsById.Add(item.Id, item);
+                        if(building != null) building.Add(item);
+                    }
                 }
             }
         }
