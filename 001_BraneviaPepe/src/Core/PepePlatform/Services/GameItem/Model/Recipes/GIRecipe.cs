@@ -41,8 +41,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Recipes
 				}
 			}
 
-			// With no ingredients from the server, Ingredients stays null, which also makes Copy
-			// throw on this instance.
+			// With no ingredients from the server, Ingredients stays null.
 			if (ctorData.Ingredients != null)
 			{
 				this.Ingredients = new List<RecipeIngredient>(ctorData.Ingredients.Count);
@@ -93,8 +92,12 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Recipes
 				ApplicableToHash.Add(applicableTo);
 			}
 			// Ingredient objects are shared with the source recipe, not cloned.
+			if (Ingredients == null)
+			{
+				Ingredients = new List<RecipeIngredient>();
+			}
 			Ingredients.Clear();
-			for (int i = 0; i < recipe.Ingredients.Count; i++)
+			for (int i = 0; recipe.Ingredients != null && i < recipe.Ingredients.Count; i++)
 			{
 				Ingredients.Add(recipe.Ingredients[i]);
 			}
@@ -176,6 +179,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Recipes
 			}
 			
 			MaxEvolution = recipe.MaxEvolution;
+			if (EvolutionIngredientsPerEvoLevel == null)
+			{
+				EvolutionIngredientsPerEvoLevel = new Dictionary<int, List<KeyValuePair<string, int>>>();
+			}
 			EvolutionIngredientsPerEvoLevel.Clear();
 			foreach (var pair in recipe.EvolutionIngredientsPerEvoLevel)
 			{
@@ -420,8 +427,12 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Recipes
 			
 			StartingLevel = recipe.StartingLevel;
 			TargetLevel = recipe.TargetLevel;
+			if (BestPossibleRewards == null)
+			{
+				BestPossibleRewards = new List<GIItemDropEntity>();
+			}
 			BestPossibleRewards.Clear();
-			for (int i = 0; i < recipe.BestPossibleRewards.Count; i++)
+			for (int i = 0; recipe.BestPossibleRewards != null && i < recipe.BestPossibleRewards.Count; i++)
 			{
 				// Drop entities are shared with the source recipe, not cloned.
 				BestPossibleRewards.Add(recipe.BestPossibleRewards[i]);
