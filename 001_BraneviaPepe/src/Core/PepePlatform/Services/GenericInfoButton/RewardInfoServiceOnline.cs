@@ -24,7 +24,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GenericInfoButton
         #region VARS
         private IPlayerInventory _inventory;
         /// <summary>
-        /// Reused for every list call; it is cleared and refilled each time, so duplicate ids
+        /// Replaced with a new set on every list call and filled from the ids, so duplicate ids
         /// collapse into one entry.
         /// </summary>
         private THashSet<string> _rewardIdList;
@@ -64,9 +64,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GenericInfoButton
 
         public override void ListRewardInfo(List<string> rewardIds, Action<List<RewardInfoList>> callback, Action errorCallback = null)
         {
-            // The request holds a reference to this shared set, so a second list call made before
-            // the first is sent replaces its ids.
-            _rewardIdList.Clear();
+            // The request holds a reference to this set, so each list call builds a new one and
+            // earlier requests keep their own ids.
+            _rewardIdList = new THashSet<string>();
             for (int i = 0, count = rewardIds.Count; i < count; i++)
             {
                 _rewardIdList.Add(rewardIds[i]);
@@ -88,7 +88,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GenericInfoButton
         /// </summary>
         public override void ListRewardHashInfo(List<string> hashIds, Action<Dictionary<string, RewardInfoList>> callback, Action errorCallback = null)
         {
-            _hashIdList.Clear();
+            _hashIdList = new THashSet<string>();
             for (int i = 0, count = hashIds.Count; i < count; i++)
             {
                 _hashIdList.Add(hashIds[i]);
