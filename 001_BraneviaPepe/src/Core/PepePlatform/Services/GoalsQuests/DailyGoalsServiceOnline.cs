@@ -61,7 +61,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests
             AnalyticsManager.Instance
                             .AddGoalInitialization(
                                  AnalyticsInitSuccess,
-                                 _initializeTime.Milliseconds,
+                                 (int)_initializeTime.TotalMilliseconds,
                                  DateTime.Now.Millisecond);
         }
         public override void ClaimDailyQuest(DailyGoalOrQuestInfo dailyGoal, Action<bool> callback)
