@@ -1080,7 +1080,16 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Inventory
                         // removed item is also kept in _removedPlayerItemsList so
                         // GetRemovedItemsByType can report it later.
                         _itemsByPlayerItemId.Remove(item.PlayerItemId);
-                        _itemsByItemId.Remove(item.ItemId);
+                        PlayerItem indexedItem;
+                        if (item.ItemId != null && _itemsByItemId.TryGetValue(item.ItemId, out indexedItem) && indexedItem == item)
+                        {
+                            _itemsByItemId.Remove(item.ItemId);
+                            var nextItem = _itemsByPlayerItemId.Values.FirstOrDefault(p => p.ItemId == item.ItemId);
+                            if (nextItem != null)
+                            {
+                                _itemsByItemId.Add(item.ItemId, nextItem);
+                            }
+                        }
                         _itemsByType[item.Type].Remove(item);
                         CacheUpdateHandleRemoveException(item);
                         _removedPlayerItemsList.Add(item);
@@ -1117,8 +1126,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Inventory
                         _itemsByType.Add(item.Type, new List<PlayerItem> { item });
                     }
                     // _itemsByItemId keeps only the first cached item for each ItemId; later items
-                    // sharing that ItemId are reachable only by PlayerItemId or type. Items with a
-                    // null ItemId are never indexed here.
+                    // sharing that ItemId are reachable only by PlayerItemId or type until the
+                    // indexed one is removed. Items with a null ItemId are never indexed here.
                     if (item.ItemId != null && !_itemsByItemId.ContainsKey(item.ItemId))
                     {
                         _itemsByItemId.Add(item.ItemId, item);
