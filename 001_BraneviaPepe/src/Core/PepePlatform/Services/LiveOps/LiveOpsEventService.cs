@@ -552,7 +552,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.LiveOps
             }
 
             Interstitial interstitial = gameItem.GetMerchandising<Interstitial>();
-            IAssetHandle assetHandle = _loadedInterstitials[interstitial];
+            IAssetHandle assetHandle;
+            if (!_loadedInterstitials.TryGetValue(interstitial, out assetHandle))
+            {
+                return;
+            }
             _loadedInterstitials.Remove(interstitial);
             assetHandle.Unload();
         }
