@@ -94,6 +94,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.SoloStarCrate.Model
         public int GetCurrentCrateTierIndex()
         {
             // Returns -1 when there is no current tier.
+            if (AvailableSoloStarCrateTiers == null)
+                return -1;
+
             return AvailableSoloStarCrateTiers.IndexOf(GetCurrentTier());
         }
 
