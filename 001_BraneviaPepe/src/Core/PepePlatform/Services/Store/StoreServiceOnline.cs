@@ -72,9 +72,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Store
             gameItemService.GetGameItemsByType<GITransactionProduct>(_transactionProducts, GameItemType.TransactionProduct);
 
             _conversionProducts = new List<GIConversionProduct>();
-            // Unlike the other waits, this one ignores Status, so it never ends if conversion
-            // products never arrive, and the service never becomes Ready.
-            while (!gameItemService.HasType(GameItemType.ConversionProduct))
+            // Like the other waits, this one ends once the service is Ready or the type is present.
+            while (gameItemService.Status != EStatus.Ready && !gameItemService.HasType(GameItemType.ConversionProduct))
             {
                 yield return null;
             }
