@@ -271,6 +271,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Tutorial
 			((PepeServiceFacade)PepePlatformFacade.Instance()).Resume();
 			// Clearing the handle lets a later failure start a new coroutine.
 			_waitForConnectionAndResendTutorialStepRoutine = null;
+			if (HasPendingSteps())
+			{
+				// A step that failed again during the delay is picked up by a new coroutine.
+				_waitForConnectionAndResendTutorialStepRoutine = EventProxy.StartCoroutine(WaitForConnectionAndResendTutorialStep());
+			}
 		}
 
 		private void ResendLastTutorialStep()
