@@ -1615,9 +1615,9 @@ public class AnalyticsService : MonoBehaviour
         String id = PersistPendingBatch(batchToSend);
         byte[] payload = batchToSend.Serialize();
 
-        // Retries until another batch is counted as posted. After a permanent failure the
-        // persisted batch has already been deleted, and the loop keeps posting the same payload.
-        while (numBatchesPosted <= origNumBatchesPosted)
+        // Posts once; PostEventBuffer retries transient errors itself, and a batch kept while
+        // offline stays persisted for a later flush.
+        if (numBatchesPosted <= origNumBatchesPosted)
         {
             yield return StartCoroutine(PostEventBuffer(payload, id));
         }
