@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace Cymetec
@@ -73,12 +74,12 @@ namespace Cymetec
             }
             else if (myType == typeof(float))
             {
-                // float.Parse and ToString use the current culture, so "1.5" written under one
-                // culture may not parse under another.
-                LeanplumSDK.Var<float> floatVar = LeanplumSDK.Var.Define(varName, float.Parse(varValue));
+                // float.Parse and ToString use the invariant culture, so "1.5" reads the same
+                // under every device culture.
+                LeanplumSDK.Var<float> floatVar = LeanplumSDK.Var.Define(varName, float.Parse(varValue, CultureInfo.InvariantCulture));
                 floatVar.ValueChanged += () =>
                 {
-                    varValue = floatVar.Value.ToString();
+                    varValue = floatVar.Value.ToString(CultureInfo.InvariantCulture);
                 };
             }
             else if (myType == typeof(List<object>))
@@ -116,9 +117,14 @@ namespace Cymetec
                 LeanplumSDK.Var<Dictionary<string, System.Object>> dictVar = LeanplumSDK.Var.Define(variableName, dictionary);
                 dictVar.ValueChanged += () =>
                 {
-                    // This only rebinds the local parameter, so the caller's dictionary and
-                    // dictVal do not see the new value.
-                    dictionary = dictVar.Value;
+                    // The tracked dictionary is refilled in place, so the caller's dictionary
+                    // and dictVal see the new value.
+                    var newValue = new Dictionary<string, object>(dictVar.Value);
+                    dictionary.Clear();
+                    foreach (KeyValuePair<string, object> entry in newValue)
+                    {
+                        dictionary[entry.Key] = entry.Value;
+                    }
                 };
             }
             else
@@ -198,7 +204,7 @@ namespace Cymetec
         public void SetValue(string variableName, float floatValue)
         {
             varName = variableName;
-            varValue = floatValue.ToString();
+            varValue = floatValue.ToString(CultureInfo.InvariantCulture);
             type = VariableType.Float;
         }
 
@@ -250,7 +256,7 @@ namespace Cymetec
                     {
                         return (T)Convert.ChangeType(dictVal, typeof(T));
                     }
-                    return (T)conv.ConvertFromString(varValue);
+                    return (T)conv.ConvertFromInvariantString(varValue);
                 }
                 catch
                 {
