@@ -9,6 +9,9 @@ namespace Branevia.Pepe.Misc
         public RectTransform TargetRectToFix;
         public float AspectRatioToChangeBorders = 2.6f;
 
+        private bool _hasOriginalSizeDelta;
+        private Vector2 _originalSizeDelta;
+
         private void OnEnable()
         {
             UpdateRect();
@@ -20,7 +23,12 @@ namespace Branevia.Pepe.Misc
             {
                 if (TargetCamera.aspect >= AspectRatioToChangeBorders)
                 {
-                    TargetRectToFix.sizeDelta = new Vector2(TargetRectToFix.sizeDelta.x - Margin, TargetRectToFix.sizeDelta.y);
+                    if (!_hasOriginalSizeDelta)
+                    {
+                        _originalSizeDelta = TargetRectToFix.sizeDelta;
+                        _hasOriginalSizeDelta = true;
+                    }
+                    TargetRectToFix.sizeDelta = new Vector2(_originalSizeDelta.x - Margin, _originalSizeDelta.y);
                 }
             }
         }
