@@ -12,7 +12,7 @@ namespace Branevia.Pepe.Misc
         {
             for (int i = 0; i < _ratioXScaleList.Count; i++)
             {
-                if (Mathf.Round((Screen.width/Screen.height)) == Mathf.Round(_ratioXScaleList[i].Ratio))
+                if (Mathf.Round(((float)Screen.width/Screen.height)) == Mathf.Round(_ratioXScaleList[i].Ratio))
                 {
                     transform.localScale = _ratioXScaleList[i].GetScale();
                 }
