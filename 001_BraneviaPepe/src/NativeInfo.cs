@@ -233,7 +233,7 @@ public static class NativeInfo
     {
         string os = SystemInfo.operatingSystem;
         string[] osParts = os.Split(new string[] { "OS" }, System.StringSplitOptions.RemoveEmptyEntries);
-        osParts = osParts[1].Split(new string[] { " " }, System.StringSplitOptions.RemoveEmptyEntries);
+        osParts = osParts[Math.Min(1, osParts.Length - 1)].Split(new string[] { " " }, System.StringSplitOptions.RemoveEmptyEntries);
         return escapeUrl ? WWW.EscapeURL(osParts[0]) : osParts[0];
     }
     
