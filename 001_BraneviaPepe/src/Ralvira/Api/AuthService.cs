@@ -144,6 +144,7 @@ namespace Ralvira.Api
 			float startTime = Time.realtimeSinceStartup;
 			// One instance is reused for every 2-second pause.
 			WaitForSeconds waiter = new WaitForSeconds(2);
+			bool polled = false;
 			RalviraApi api = Frictionless.ServiceFactory.Instance.Resolve<RalviraApi>();
 			// Stops once a token is stored or 60 seconds of real time have passed;
 			// realtimeSinceStartup ignores Time.timeScale and pauses.
@@ -154,6 +155,7 @@ namespace Ralvira.Api
 				if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor || Application.isFocused)
 				{
 					bool isRequesting = true;
+					polled = true;
 					api.Get<AuthTokenResponse>( "users/fulfilledAuthToken/" + preregKey, delegate(AuthTokenResponse response)
 					{
 						isRequesting = false;
@@ -177,6 +179,8 @@ namespace Ralvira.Api
 				}
 				yield return waiter;
 			}
+			if (!polled && onComplete != null)
+				onComplete();
 		}
 
 	}
