@@ -18,6 +18,7 @@ public class RectLerpReordableList : MonoBehaviour
 
 	void PopulateList()
 	{
+		UIRectLerps.Clear();
 		for (int i = 0; i < transform.childCount; i++)
 		{
 			// A child with no UIRectLerpGlobal anywhere below it makes index 0 throw.
@@ -36,7 +37,8 @@ public class RectLerpReordableList : MonoBehaviour
 		// highlighted index.
 		for (int i = 1; i < UIRectLerps.Count; i++)
 		{
-			UIRectLerps[i].positionEnd = UIRectLerps[i + 1].positionStart;
+			if (i + 1 < UIRectLerps.Count)
+				UIRectLerps[i].positionEnd = UIRectLerps[i + 1].positionStart;
 			UIRectLerps[i].GetComponentInParent<Animator>().SetTrigger("MoveDown");
 
 			if (i == IndexToHighlight)
