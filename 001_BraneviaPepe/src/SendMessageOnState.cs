@@ -5,6 +5,11 @@ public class SendMessageOnState : StateMachineBehaviour
 	public string Receiver;
 	public GameObject Target;
 
+	public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+	{
+		OnStateEnter();
+	}
+
 	public void OnStateEnter()
 	{
 		if (Target != null)
