@@ -33,6 +33,7 @@ namespace UnityEngine.UI
                     vh.PopulateUIVertex(ref vert, x);
                     int persquareindex = x;
                     persquareindex = persquareindex / 4;
+                    if (persquareindex >= ListOfColorPerLetter.Count) continue;
                     vert.color = ListOfColorPerLetter[persquareindex];
                     vh.SetUIVertex(vert, x);
                 }
