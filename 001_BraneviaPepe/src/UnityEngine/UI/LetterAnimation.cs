@@ -35,7 +35,8 @@ namespace UnityEngine.UI
                     vh.PopulateUIVertex(ref vert, x);
                     int persquareindex=x;
                     persquareindex = persquareindex / 4;
-                    vert.position +=  ListOfTransforms[persquareindex].localPosition;
+                    if (persquareindex < ListOfTransforms.Count)
+                        vert.position +=  ListOfTransforms[persquareindex].localPosition;
                     vh.SetUIVertex(vert, x);
                 }
             }
