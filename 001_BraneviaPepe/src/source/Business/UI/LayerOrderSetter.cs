@@ -21,8 +21,8 @@ namespace Branevia.Pepe.source.Business.UI
         
         private Canvas[] _canvasInChildren;
         private Button[] _buttonInChildren;
-        private Dictionary<Canvas, bool> _defaultOverrideSetting;
-        private Dictionary<Canvas,int> _defaultSortingValue;
+        private Dictionary<Canvas, bool> _defaultOverrideSetting = new Dictionary<Canvas, bool>();
+        private Dictionary<Canvas,int> _defaultSortingValue = new Dictionary<Canvas, int>();
 
         private bool _pushedCanvas;
 
@@ -33,8 +33,8 @@ namespace Branevia.Pepe.source.Business.UI
         /// </summary>
         private void Start()
         {
-            // OnEnable can run before Start, and PushCanvasForward would then find these
-            // dictionaries still null.
+            // OnEnable can run before Start, so these dictionaries are also created where they
+            // are declared.
             if(_defaultSortingValue == null)
             {
                 _defaultSortingValue = new Dictionary<Canvas, int>();
