@@ -1539,7 +1539,7 @@ namespace Cymetec
         }
 
         /// <summary>
-        /// Posts one batch right away, repeating until the posted counter goes up. Each
+        /// Posts one batch right away and waits for that post to finish. The
         /// PostEventBuffer call can itself make up to four attempts.
         /// </summary>
         private IEnumerator FlushAndWait()
@@ -1551,9 +1551,9 @@ namespace Cymetec
             this._numEventsFlushed += batchToSend.Events.Count;
             var bufferId = PersistPendingBatch(batchToSend);
             var resp = batchToSend.Serialize();
-            // The counter is shared, so a different batch finishing in the meantime also ends this
-            // wait.
-            while (this.NumBatchesPosted <= origNumBatchesPosted)
+            // The batch is posted once; PostEventBuffer retries transient errors itself, and a
+            // batch kept while offline stays persisted for FlushPersistedBatches to pick up later.
+            if (this.NumBatchesPosted <= origNumBatchesPosted)
             {
                 yield return StartCoroutine(this.PostEventBuffer(resp, bufferId));
             }
