@@ -69,6 +69,7 @@ namespace TelriLia
         private const string AdsUserIdPrefsKey = "Cymetec.AdsUserId";
         private const string DeviceTokenPrefKey = "Cymetec.Analytics.DeviceToken";
         private string UserId;
+        private string _deviceToken;
 
         public const string AdTypeInterstitial = "interstitial";
         public const string AdTypeBanner = "banner";
@@ -181,7 +182,7 @@ namespace TelriLia
             }
 
             // Both of these operations are performed again in SetUserId
-            string deviceToken = PlayerPrefs.GetString(DeviceTokenPrefKey);
+            string deviceToken = string.IsNullOrEmpty(_deviceToken) ? PlayerPrefs.GetString(DeviceTokenPrefKey) : _deviceToken;
             // An empty token is passed through when none is stored.
             _mopubAdapter.Init(_telriLiaSdkConfiguration.MopubInitAdUnitId, UserId, deviceToken);
             _tapjoyAdapter.Init(_telriLiaSdkConfiguration.TapjoyOfferwallApiKey, UserId, deviceToken);
@@ -213,6 +214,10 @@ namespace TelriLia
             OnRewardedShown = null;
             OnRewardedFinished = null;
             OnRewardedShowFailed = null;
+            OnRewardedReward = null;
+            OnRewardedWillShow = null;
+
+            OnRemoveAdsTapped = null;
 
             OnOfferWallLoaded = null;
             OnOfferWallLoadFailed = null;
@@ -221,9 +226,11 @@ namespace TelriLia
             OnOfferWallFinished = null;
             OnOfferWallInitSuccess = null;
             OnOfferWallInitFailure = null;
+            OnOfferwallWillShow = null;
 
             OnBannerAdLoaded = null;
             OnBannerAdLoadFailed = null;
+            OnBannerWillShow = null;
         }
 
         /// <summary>
@@ -244,6 +251,8 @@ namespace TelriLia
             // Persisted so that Start on the next launch can pass this id to the adapters before
             // any SetUserId call.
             PlayerPrefs.SetString(AdsUserIdPrefsKey, userId);
+            UserId = userId;
+            _deviceToken = deviceToken;
             // A null token becomes an empty string before it reaches the helper.
             _helper.SetUserId(userId, string.IsNullOrEmpty(deviceToken) ? string.Empty : deviceToken);
 
