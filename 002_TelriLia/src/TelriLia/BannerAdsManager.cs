@@ -121,6 +121,7 @@ namespace TelriLia
         {
             if (ShowFunnel.IsShowing())
             {
+                ShowFunnel.SetIsDismissed();
                 ResetFunnels(ShowFunnel.Placement);
 
                 LoadFunnel.SetIsOppReached(true);
