@@ -46,9 +46,9 @@ namespace Branevia.Pepe.Core.PepePlatform.CharacterTasks
         {
             AnalyticsInitComplete = true;
             AnalyticsInitSuccess = true;
-            // Both values are only the millisecond component (0-999), not a total or a timestamp,
-            // so the reported numbers wrap every second.
-            AnalyticsManager.Instance.AddOnlineMissionServiceInitialization(AnalyticsInitSuccess, _initializeTime.Milliseconds, DateTime.Now.Millisecond);
+            // The timestamp is only the millisecond component (0-999) of the current time, so it
+            // wraps every second.
+            AnalyticsManager.Instance.AddOnlineMissionServiceInitialization(AnalyticsInitSuccess, (long)_initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
         }
         public void StartCharacterTask(string characterPlayerItemId, string actionId, Action onSuccess, Action onError)
         {
