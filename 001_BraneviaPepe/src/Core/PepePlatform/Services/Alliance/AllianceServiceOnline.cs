@@ -61,11 +61,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Alliance
         {
             AnalyticsInitComplete = true;
             AnalyticsInitSuccess = true;
-            // Reports the Milliseconds component of the TimeSpan, not the total, so a span of 1.25
-            // seconds is sent as 250.
             AnalyticsManager.Instance.AddAllianceServiceInitialization(
                 AnalyticsInitSuccess,
-                _initializeTime.Milliseconds,
+                (long)_initializeTime.TotalMilliseconds,
                 DateTime.Now.Millisecond
             );
         }
