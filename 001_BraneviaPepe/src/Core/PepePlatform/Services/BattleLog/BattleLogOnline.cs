@@ -76,9 +76,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.BattleLog
 
         public override void AfterInitialize()
         {
-            // Reports only the Milliseconds component of the init time, so a duration of 1.2 s is
-            // sent as 200.
-            AnalyticsManager.Instance.AddBattleLogInitialization(AnalyticsInitSuccess, _initializeTime.Milliseconds, DateTime.Now.Millisecond);
+            AnalyticsManager.Instance.AddBattleLogInitialization(AnalyticsInitSuccess, (long)_initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
             // Fetches the log once at startup; each success then schedules the next refresh.
             ListDefenseLogs();
         }
