@@ -177,7 +177,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Chat {
         }
 
         private void ChatServiceInitialization() {
-            AnalyticsManager.Instance.AddChatServiceInitialization(AnalyticsInitSuccess, _initializeTime.Milliseconds, DateTime.Now.Millisecond);
+            AnalyticsManager.Instance.AddChatServiceInitialization(AnalyticsInitSuccess, (long)_initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
         }
 
         public override void RetrieveMessages(string channelName, Action<string, ChatMessage[]> callback) {
