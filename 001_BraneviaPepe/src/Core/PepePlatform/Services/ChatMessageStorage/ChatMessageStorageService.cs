@@ -22,7 +22,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.ChatMessageStorage {
         public override void AfterInitialize() {
             AnalyticsInitComplete = true;
             AnalyticsInitSuccess = true;
-            AnalyticsManager.Instance.AddChatMessageStorageServiceInitialization(AnalyticsInitSuccess, _initializeTime.Milliseconds, DateTime.Now.Millisecond);
+            AnalyticsManager.Instance.AddChatMessageStorageServiceInitialization(AnalyticsInitSuccess, (long)_initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
         }
 
         public override ChatMessage[] GetMessages(string channelName) {
