@@ -88,10 +88,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.CrateDelivery
 		
 		public override void AfterInitialize()
 		{
-			// Both values passed are the millisecond component only, not a total duration; an init
-			// of 1.25 s reports 250.
+			// The timestamp passed is the millisecond component of the current time only.
 			AnalyticsManager.Instance.AddCrateDeliveryServiceInitialization(AnalyticsInitSuccess,
-				_initializeTime.Milliseconds, DateTime.Now.Millisecond);
+				(long)_initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
 		}
 
 		private void SetupLocalNotification(int nextDeliveryTime)
