@@ -42,9 +42,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Gacha
         {
             AnalyticsInitComplete = true;
             AnalyticsInitSuccess = true;
-            // Milliseconds is only the milliseconds part of the span, so a span of 1.25 s reports
-            // 250, not 1250.
-            AnalyticsManager.Instance.AddGachaServiceInitialization(AnalyticsInitSuccess, _initializeTime.Milliseconds, DateTime.Now.Millisecond);
+            AnalyticsManager.Instance.AddGachaServiceInitialization(AnalyticsInitSuccess, (long)_initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
         }
 
         public override bool OpenGacha(string gachaId, string recipeId)
