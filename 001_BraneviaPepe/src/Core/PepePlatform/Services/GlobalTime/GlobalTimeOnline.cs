@@ -48,7 +48,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GlobalTime
 
         public override void AfterInitialize()
         {
-            AnalyticsManager.Instance.AddGoalInitialization(AnalyticsInitSuccess, _initializeTime.Milliseconds, DateTime.Now.Millisecond);
+            AnalyticsManager.Instance.AddGoalInitialization(AnalyticsInitSuccess, (long)_initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
         }
 
         private void Update()
