@@ -36,10 +36,9 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Matchmaking.V1
         {
             base.AnalyticsInitComplete = true;
             base.AnalyticsInitSuccess = true;
-            // Milliseconds is only the millisecond part of the span (0 to 999), and
             // DateTime.Now.Millisecond is the millisecond part of the current time, not a
             // timestamp.
-            AnalyticsManager.Instance.AddMatchmakingServiceInitialization(base.AnalyticsInitSuccess, this._initializeTime.Milliseconds, DateTime.Now.Millisecond);
+            AnalyticsManager.Instance.AddMatchmakingServiceInitialization(base.AnalyticsInitSuccess, (long)this._initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
         }
 
         /// <summary>
