@@ -52,9 +52,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.ResourceSearch
         {
             AnalyticsInitComplete = true;
             AnalyticsInitSuccess = true;
-            // The Milliseconds component is passed here, not the total, so a duration of 1.2 s is
-            // reported as 200.
-            AnalyticsManager.Instance.AddResourceSearchLocalInitialization(AnalyticsInitSuccess, _initializeTime.Milliseconds, DateTime.Now.Millisecond);
+            AnalyticsManager.Instance.AddResourceSearchLocalInitialization(AnalyticsInitSuccess, (long)_initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
         }
 
         public override IList<ItemSource> FindResource(string gameItemId)
