@@ -101,9 +101,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Revenge
 
         public override void AfterInitialize()
         {
-            // _initializeTime.Milliseconds is only the millisecond part of the span, and
-            // DateTime.Now.Millisecond is 0–999 of the current second, not a duration.
-            Facade.AnalyticsManager.Instance.AddRevengeServiceInitialization(AnalyticsInitSuccess, this._initializeTime.Milliseconds, DateTime.Now.Millisecond);
+            // DateTime.Now.Millisecond is 0–999 of the current second, not a timestamp.
+            Facade.AnalyticsManager.Instance.AddRevengeServiceInitialization(AnalyticsInitSuccess, (long)this._initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
             List<PepeInventory.PlayerItem> items = _parent.Get<IPlayerInventory>().GetItemsByType(Business.Gameplay.Inventory.Enumerations.EPlayerItemType.Crate);
             UpdateCrateState(items);
 
