@@ -105,9 +105,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Store
 
         public override void AfterInitialize()
         {
-            // Milliseconds is only the 0-999 component of the TimeSpan, not the total; an init
-            // time of 2.3 s is reported as 300.
-            AnalyticsManager.Instance.AddStoreServiceInitialization(AnalyticsInitSuccess, _initializeTime.Milliseconds, DateTime.Now.Millisecond);
+            AnalyticsManager.Instance.AddStoreServiceInitialization(AnalyticsInitSuccess, (long)_initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
         }
         
         /// <summary>
