@@ -133,9 +133,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Tutorial
 		{
 			AnalyticsInitComplete = true;
 			AnalyticsInitSuccess = true;
-			// TimeSpan.Milliseconds is only the 0-999 part, so 1.25 s reports 250;
-			// DateTime.Millisecond is likewise the millisecond of the current second.
-			AnalyticsManager.Instance.AddTutorialServiceInitialization(AnalyticsInitSuccess, _initializeTime.Milliseconds, DateTime.Now.Millisecond);
+			// DateTime.Millisecond is only the millisecond of the current second.
+			AnalyticsManager.Instance.AddTutorialServiceInitialization(AnalyticsInitSuccess, (long)_initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
 		}
 
 		public override void RequestTutorialStepStart(PlayerItemTutorialStep step, Action onSuccess = null)
