@@ -393,19 +393,19 @@ namespace Branevia.Pepe.Business.Gameplay.Gacha
         /// </summary>
         private GameObject GetCachedPrefabs(GameObject prefab, Transform targetHolder)
         {
-            if (!_cachedPrefabs.TryGetValue(prefab.GetInstanceID(), out var temp))
+            if (!_cachedPrefabs.TryGetValue(prefab.GetInstanceID(), out var instance))
             {
-                temp = Instantiate(prefab);
-                temp.SetActive(false);
-                _cachedPrefabs.Add(prefab.GetInstanceID(), temp);
+                instance = Instantiate(prefab);
+                instance.SetActive(false);
+                _cachedPrefabs.Add(prefab.GetInstanceID(), instance);
 
                 if (targetHolder != null)
                 {
-                    temp.transform.SetParent(targetHolder, false);
+                    instance.transform.SetParent(targetHolder, false);
                 }
             }
 
-            return temp;
+            return instance;
         }
     }
 
