@@ -235,8 +235,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data
 
         public int GetCostForXpUpgrade(int totalXp)
         {
-            var cost = GetCostForXpUpgrade(totalXp, PlayerItem.CurrentLevelExperience, Level, CharacterMaxLevel, Experience.ExperiencePerLevel, _potionConsumeRecipe.LevelMultipliers);
-            return cost;
+            return GetCostForXpUpgrade(totalXp, PlayerItem.CurrentLevelExperience, Level, CharacterMaxLevel, Experience.ExperiencePerLevel, _potionConsumeRecipe.LevelMultipliers);
         }
 
         /// <summary>
@@ -407,8 +406,7 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data
                 return -1;
             }
 
-            int total = Experience.ExperiencePerLevel[level];
-            return total;
+            return Experience.ExperiencePerLevel[level];
         }
 
         public bool UseXpPotions(List<GIPotion> potions, Action<bool> callback)

@@ -65,14 +65,12 @@ namespace Branevia.Pepe.Business.Gameplay.Inventory.Campaign
         /// </summary>
         public string GetRewardHashReference()
         {
-            string rewardHashReference = AlreadyBeatenStage ? GameItem.SubsequentHashReference : GameItem.InitialRewardHashReference;
-            return rewardHashReference;
+            return AlreadyBeatenStage ? GameItem.SubsequentHashReference : GameItem.InitialRewardHashReference;
         }
 
         public string GetRewardReference()
         {
-            string rewardReference = AlreadyBeatenStage? GameItem.SubsequentRewardReference : GameItem.InitialRewardReference;
-            return rewardReference;
+            return AlreadyBeatenStage? GameItem.SubsequentRewardReference : GameItem.InitialRewardReference;
         }
     }
 }

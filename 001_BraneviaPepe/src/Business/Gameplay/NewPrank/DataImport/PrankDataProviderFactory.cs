@@ -115,8 +115,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.DataImport
             string statsPath = statsManager.ContentFolder + "temp_combat_attributes_v2.json";
             string activeSkillsPath = skillManager.ContentFolder;
 
-            var factory = new JsonPrankDataProvider(statsPath, activeSkillsPath, UnityJsonParserWrapper.Instance);
-            return factory;
+            return new JsonPrankDataProvider(statsPath, activeSkillsPath, UnityJsonParserWrapper.Instance);
         }
     }
 

@@ -103,8 +103,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Maestro
             }
 
             // Seed is passed through, so the same input and data give the same battle instance.
-            var battleInstanceData = new BattleInstanceData(attackerTeam, defenderTeam, input.Seed, input.InjectedSkill, input.Region, prankDataProvider);
-            return battleInstanceData;
+            return new BattleInstanceData(attackerTeam, defenderTeam, input.Seed, input.InjectedSkill, input.Region, prankDataProvider);
         }
 
         private PrankMaestro CreatePrankMaestro(BattleInstance battleInstance)

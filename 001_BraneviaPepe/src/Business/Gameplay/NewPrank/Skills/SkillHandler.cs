@@ -373,8 +373,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills
 
         private static IEnumerable<IEffectOutcome> RemoveTargetBasedEffects(PrankCharacter buffOwner)
         {
-            var effec = _effectManager.NotifyTargetChanged(buffOwner);
-            return effec;
+            return _effectManager.NotifyTargetChanged(buffOwner);
         }
 
         private static bool IsSuccessfulPassiveSkill(IList<IEffectOutcome> effectOutcomes)

@@ -17,8 +17,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Exception.PrankView.Commands
 		{
 			// The command name appears twice, for example "Invalid move command arguments list :
 			// 'move a b'".
-			string exceptionMessage = "Invalid " + commandName + " command arguments list : '" + commandName + " " + string.Join(" ", args.ToArray()) + "'";
-			return exceptionMessage;
+			return "Invalid " + commandName + " command arguments list : '" + commandName + " " + string.Join(" ", args.ToArray()) + "'";
 		}
 	}
 }

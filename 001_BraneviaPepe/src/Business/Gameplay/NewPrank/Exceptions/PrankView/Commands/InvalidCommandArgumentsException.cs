@@ -23,8 +23,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Exceptions.PrankView.Commands
         /// </summary>
         private static string GetExceptionMessage(string commandName, IList<string> args)
         {
-            string exception = "Invalid " + commandName + " command arguments list : '" + commandName + " " + string.Join(" ", args.ToArray()) + "'";
-            return exception;
+            return "Invalid " + commandName + " command arguments list : '" + commandName + " " + string.Join(" ", args.ToArray()) + "'";
         }
     }
 }

@@ -51,8 +51,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.CommandHandler.Comm
                 objId = "currentdefender";
             }
 
-            ISceneObject sceneObject = _prankViewManager.GetSceneObject(objId, true);
-            return sceneObject;
+            return _prankViewManager.GetSceneObject(objId, true);
         }
 
         protected void GetSceneObjects(

@@ -51,8 +51,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Loader.ToolImplLoad
             // A null or empty region id falls back to the default region.
             if (string.IsNullOrEmpty(regionId)) { regionId = _defaultRegion; }
 
-            var regionConfig = RegionSetup.Instance.GetRegion(regionId);
-            return regionConfig;
+            return RegionSetup.Instance.GetRegion(regionId);
         }
 
         /// <summary>
