@@ -285,16 +285,16 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding.Characters {
 			// Each axis gets an offset whose size is between _walkMinDistance and
 			// _walkMaxDistance, with a random sign. Example: min 1 and max 3 give an x offset in
 			// -3..-1 or 1..3.
-			float k = Random.Range(_walkMinDistance, _walkMaxDistance);
+			float offsetX = Random.Range(_walkMinDistance, _walkMaxDistance);
 			if (Random.value < 0.5f) {
-				k *= -1;
+				offsetX *= -1;
 			}
-			float j = Random.Range(_walkMinDistance, _walkMaxDistance);
+			float offsetZ = Random.Range(_walkMinDistance, _walkMaxDistance);
 			if (Random.value < 0.5f) {
-				j *= -1;
+				offsetZ *= -1;
 			}
 			
-			Vector3 possiblePoint = new Vector3(transform.position.x + k, transform.position.y, transform.position.z + j);
+			Vector3 possiblePoint = new Vector3(transform.position.x + offsetX, transform.position.y, transform.position.z + offsetZ);
 			NavMeshHit hit;
 			// Snaps the candidate point to the nearest NavMesh point within _navMeshRange. If
 			// nothing is found, no destination is set and the next Update tries again.
