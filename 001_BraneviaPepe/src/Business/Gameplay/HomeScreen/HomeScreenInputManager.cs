@@ -251,8 +251,8 @@ namespace Branevia.Pepe.Business.Gameplay.HomeScreen
 
         private Vector3 ScreenToWorldPos(Vector2 screenPos)
         {
-            var ray2 = _homeScreenCamera.ScreenPointToRay(screenPos);
-            return ray2.origin + ray2.direction;
+            var ray = _homeScreenCamera.ScreenPointToRay(screenPos);
+            return ray.origin + ray.direction;
         }
 
         private void CancelInteraction()

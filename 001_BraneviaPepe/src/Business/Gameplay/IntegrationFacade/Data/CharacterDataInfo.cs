@@ -41,16 +41,16 @@ namespace Branevia.Pepe.Business.Gameplay.IntegrationFacade.Data
             _gameItemFacade = gameItemFacade;
             _inventoryFacade = inventoryFacade;
             _assetFacade = assetFacade;
-            var gameIL = _gameItemFacade.GetGameItemsByType<GICharacterPiece>();
-            var gpieces = gameIL.Find(item => item.CharacterId == gameItem.Id);
-            var gameIL2 = _gameItemFacade.GetGameItemsByType<GIHouseBuilding>(GameItemType.BuildingHouse);
+            var characterPieces = _gameItemFacade.GetGameItemsByType<GICharacterPiece>();
+            var characterPiece = characterPieces.Find(item => item.CharacterId == gameItem.Id);
+            var houseBuildings = _gameItemFacade.GetGameItemsByType<GIHouseBuilding>(GameItemType.BuildingHouse);
 
-            var gihouse = gameIL2.Find(house =>
+            var ownerHouse = houseBuildings.Find(house =>
                 house != null && house.OwnerIds != null && house.OwnerIds.Contains(gameItem.Id));
-            HouseId = gihouse != null ? gihouse.Id : String.Empty;
+            HouseId = ownerHouse != null ? ownerHouse.Id : String.Empty;
 
             this.PlayerItem = _inventoryFacade.GetItem(gameItem.Id) as PlayerItemCharacter;
-            this.GICharPieces = gpieces;
+            this.GICharPieces = characterPiece;
             this.GameItem = gameItem;
             this.Experience = _gameItemFacade.GetGameItemById(gameItem.ExperienceCurveReference, GameItemType.Experience) as GIExperience;
             // Assumes exactly one character config item exists; only the first is used.
