@@ -110,12 +110,12 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
         /// </summary>
         private void PlayFeedback(string functionName)
         {
-            string[] result = functionName.Split(_spaceSeparator);
+            string[] commandParts = functionName.Split(_spaceSeparator);
 
-            if (string.Equals(result[0], _idleAnimationString, System.StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(commandParts[0], _idleAnimationString, System.StringComparison.OrdinalIgnoreCase))
             {
                 string sceneObjectId = _sceneObject.Identifier;
-                string idleStateName = result[1];
+                string idleStateName = commandParts[1];
 
                 var eventArgs = new IdleAnimationEventArgs
                 {
@@ -127,44 +127,44 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
                 return;
             }
 
-            if (result.Length < 3)
+            if (commandParts.Length < 3)
             {
                 Debug.LogError(_effectType + " VFX wrong command: " + functionName);
                 return;
             }
 
-            string result2 = result[2];
+            string modifier = commandParts[2];
 
             bool playFeedback = _battleEffectFeedbackManager.CanFeedbackPlay(_sceneObject, _feedbackAssetHolder);
 
             if (playFeedback)
             {
-                if (result[0].Equals(_vfxString, System.StringComparison.OrdinalIgnoreCase))
+                if (commandParts[0].Equals(_vfxString, System.StringComparison.OrdinalIgnoreCase))
                 {
                     var playVfxEvent = new PlayVfxEventArgs
                     {
                         Target = _sceneObject,
-                        VfxTag = result[1],
-                        VfxModifier = result2,
+                        VfxTag = commandParts[1],
+                        VfxModifier = modifier,
                         EffectType = _effectType, 
                         ChangeCount = _changeCount
                     };
                     _battleEffectFeedbackManager.PlayVfxCall(playVfxEvent);
                 }
-                else if (result[0].Equals(_matString))
+                else if (commandParts[0].Equals(_matString))
                 {
                     PlayMaterialEventArgs playMaterialEvent = new PlayMaterialEventArgs();
                     playMaterialEvent.EffectColor = _feedbackAssetHolder.ColorChange;
                     playMaterialEvent.EffectType = _effectType;
                     // Clip data uses a dot as decimal separator, so values are parsed with the
                     // invariant culture.
-                    playMaterialEvent.TransitionDuration = System.Convert.ToSingle(result[1], System.Globalization.CultureInfo.InvariantCulture);
-                    playMaterialEvent.Modifier = result2;
+                    playMaterialEvent.TransitionDuration = System.Convert.ToSingle(commandParts[1], System.Globalization.CultureInfo.InvariantCulture);
+                    playMaterialEvent.Modifier = modifier;
                     playMaterialEvent.Target = _sceneObject;
                     playMaterialEvent.ChangeCount = _changeCount;
-                    if (result[2].Equals(_blinkModString, System.StringComparison.OrdinalIgnoreCase))
+                    if (commandParts[2].Equals(_blinkModString, System.StringComparison.OrdinalIgnoreCase))
                     {
-                        playMaterialEvent.BlinkWaitAmount = System.Convert.ToSingle(result[3], System.Globalization.CultureInfo.InvariantCulture);
+                        playMaterialEvent.BlinkWaitAmount = System.Convert.ToSingle(commandParts[3], System.Globalization.CultureInfo.InvariantCulture);
                     }
 
                     _battleEffectFeedbackManager.PlayMaterialCall(playMaterialEvent);
@@ -178,14 +178,14 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback
             {
                 // A refused "persist" material command still updates the effect count, which keeps
                 // status tints balanced when the visual itself is skipped.
-                if (!result2.Equals("persist"))
+                if (!modifier.Equals("persist"))
                 {
                     return;
                 }
 
-                if (result[0].Equals(_matString))
+                if (commandParts[0].Equals(_matString))
                 {
-                    _battleEffectFeedbackManager.UpdateMaterialEffectCount(_effectType, _sceneObject, _changeCount, System.Convert.ToSingle(result[1], System.Globalization.CultureInfo.InvariantCulture));
+                    _battleEffectFeedbackManager.UpdateMaterialEffectCount(_effectType, _sceneObject, _changeCount, System.Convert.ToSingle(commandParts[1], System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
         }        
