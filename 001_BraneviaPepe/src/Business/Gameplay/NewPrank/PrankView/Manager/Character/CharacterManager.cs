@@ -200,11 +200,11 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Character
 				return;
 			}
 
-			const string helpPlayer1 = nameof(EHelper.Attacker);
+			const string attackerHelperName = nameof(EHelper.Attacker);
 			var playerAtScene = _sceneView.GetSceneObject(sceneObjectId);
 			// The attacker helper is looked up by the plain enum name, without the numbered
 			// suffix.
-			var helpAtScene = _sceneView.GetSceneObject(helpPlayer1, false);
+			var helpAtScene = _sceneView.GetSceneObject(attackerHelperName, false);
 
 			// The selection is kept even when the lookup fails, so a later selection will still
 			// try to reset this id.
@@ -214,7 +214,7 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Character
 				return;
 			}
 		
-			_sceneView.AddSubHelpers(playerAtScene, helpPlayer1);
+			_sceneView.AddSubHelpers(playerAtScene, attackerHelperName);
 			_sceneView.AddSceneObject("currentattacker", playerAtScene);
 			UpdateHelpersLayers(helpAtScene, playerAtScene);
 		}
@@ -241,16 +241,16 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Character
 				SelectedDefenders.Add(sceneId);
 			}
 
-			const string helpGk = nameof(EHelper.Defender);
+			const string defenderHelperName = nameof(EHelper.Defender);
 			using (var help = PooledList<ISceneObject>.Get())
 			{
-				_sceneView.GetSceneObjects(helpGk, true, help);
+				_sceneView.GetSceneObjects(defenderHelperName, true, help);
 				// Helpers and ids are paired by index, so extra ids beyond the helper count stay
 				// selected but get no helper.
 				for(var j = 0; j < help.Count && j < sceneObjectIds.Count; j++)
 				{
 					var playerAtScene = _sceneView.GetSceneObject(sceneObjectIds[j]);
-					_sceneView.AddSubHelpers(playerAtScene, helpGk);
+					_sceneView.AddSubHelpers(playerAtScene, defenderHelperName);
 					// Each loop pass re-registers "currentdefender", so which object holds it at
 					// the end depends on how AddSceneObject handles a name already in use.
 					_sceneView.AddSceneObject("currentdefender", playerAtScene);
