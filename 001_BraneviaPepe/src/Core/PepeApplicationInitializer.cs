@@ -51,15 +51,15 @@ namespace Branevia.Pepe.Core
             UnitySystemConsoleRedirector.Redirect(EConsoleRedirect.Error);
             Application.targetFrameRate = 30;
             // The call only forces the singleton into existence; its result is discarded.
-            var unused = CymetecPlatform.Instance.GetInstanceID();
+            CymetecPlatform.Instance.GetInstanceID();
 
             var stage = ServiceFactory.Instance.Resolve<PepeStateManager>();
-            var unused2 = ServiceFactory.Instance.Resolve<PepeSceneManager>();
+            ServiceFactory.Instance.Resolve<PepeSceneManager>();
 
             IClientDataStorage clientDataStorage = new ClientDataStorage();
             // The storage is registered before DeviceService and AnalyticsService are resolved.
             ServiceFactory.Instance.RegisterSingleton(clientDataStorage);
-            var unused3 = ServiceFactory.Instance.Resolve<DeviceService>();
+            ServiceFactory.Instance.Resolve<DeviceService>();
             ServiceFactory.Instance.Resolve<PepePlatform.Services.Analytics.AnalyticsService>();
 
             var mobileFacade = new MobileFacade(stage);
@@ -73,7 +73,7 @@ namespace Branevia.Pepe.Core
             ServiceFactory.Instance.RegisterSingleton(audioScheduler);
             // The scheduler is also registered as the player facade, so the voice-over dispatcher
             // plays through it.
-            ServiceFactory.Instance.RegisterSingleton<IAudioPlayerFacade>((IAudioPlayerFacade)audioScheduler);
+            ServiceFactory.Instance.RegisterSingleton<IAudioPlayerFacade>(audioScheduler);
 
             AnalyticsManager.Instance.TrackSysAppOpen();
             ServiceFactory.Instance.Resolve<ClientServices>().PreInit();
