@@ -70,8 +70,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Executor {
 			// transform is null.
 			var executorGameObject = new GameObject (executorName + "_" + _executorCount); _executorCount++;
 			executorGameObject.transform.parent = _executorContainer.transform;
-			T executor = (T)executorGameObject.AddComponent<T>();
-			return executor;
+			return executorGameObject.AddComponent<T>();
 		}
 
 		private class Container : MonoBehaviour {

@@ -205,8 +205,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Matchmaking.V1
             {
                 matchmakingEntryList.Add(new Branevia.Pepe.Core.PepePlatform.Model.MatchmakingEntry(tSearchResult.MatchmakingEntryList[i]));
             }
-            MatchmakingSearchResult obj2 = new MatchmakingSearchResult(matchmakingEntryList, tSearchResult.ResultExpirationTimeout, tSearchResult.CurrentSearchRefreshes);
-            callback(obj2);
+            callback(new MatchmakingSearchResult(matchmakingEntryList, tSearchResult.ResultExpirationTimeout, tSearchResult.CurrentSearchRefreshes));
         }
 
         /// <summary>
@@ -229,10 +228,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Matchmaking.V1
             base.IsInRaid = true;
             IPlayerInventory inventory = base._parent.Get<IPlayerInventory>();
             // The result is built even when no callback is given, unlike the start-raid path.
-            StartRevengeResult obj2 = new StartRevengeResult(inventory.GetItemByPlayerItemId(tResponse.PlayerRaidId) as PlayerItemRaid, tResponse.Seed);
+            StartRevengeResult revengeResult = new StartRevengeResult(inventory.GetItemByPlayerItemId(tResponse.PlayerRaidId) as PlayerItemRaid, tResponse.Seed);
             if (callback != null)
             {
-                callback(obj2);
+                callback(revengeResult);
             }
         }
 
