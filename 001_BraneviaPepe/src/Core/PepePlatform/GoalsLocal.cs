@@ -26,7 +26,7 @@ namespace Branevia.Pepe.Core.PepePlatform
             DateTime unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             // Same milliseconds-since-epoch formula as the local clock, plus 7,200,000 ms, so
             // every test goal resets two hours after Initialize.
-            long currentTimeStamp = (long) (DateTime.Now.ToUniversalTime().Ticks - unixEpoch.Ticks) / 10000 +
+            long currentTimeStamp = (DateTime.Now.ToUniversalTime().Ticks - unixEpoch.Ticks) / 10000 +
                                   (long)(new TimeSpan(2,0,0)).TotalMilliseconds;
 
             // Two goals start Claimable with progress at its total, so claiming can be exercised;

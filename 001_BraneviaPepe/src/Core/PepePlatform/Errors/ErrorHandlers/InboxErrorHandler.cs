@@ -28,7 +28,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Errors.ErrorHandlers
 
             // The inbox item race is reported as an info-level warning instead of an error; every
             // other inbox type is amendable.
-            var isWarning = (int)serverError.ServerErrorType == (int)TECustomErrorType.INBOX_ITEM_RACE_EXCEPTION;
+            var isWarning = serverError.ServerErrorType == TECustomErrorType.INBOX_ITEM_RACE_EXCEPTION;
 
             SendErrorMessage(error.Service, error.ErrorCode, new ErrorNotificationMessage
             {

@@ -33,7 +33,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Errors.ErrorHandlers
             
             // A second claim of promotion rewards only logs a warning and sends no notification,
             // which keeps the leaderboard usable after a double tap.
-            if ((int)serverError.ServerErrorType == (int)TECustomErrorType.LEADERBOARDS_PROMOTION_REWARDS_ALREADY_CLAIMED)
+            if (serverError.ServerErrorType == TECustomErrorType.LEADERBOARDS_PROMOTION_REWARDS_ALREADY_CLAIMED)
             {
                 Debug.LogWarning($"[{nameof(LeaderboardsErrorHandler)}] LeaderboardsPromotionRewardsAlreadyCaimed ignored.");
                 return;

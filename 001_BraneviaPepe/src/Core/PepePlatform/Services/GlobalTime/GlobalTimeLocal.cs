@@ -30,7 +30,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GlobalTime
         {
             // Ticks are 100 ns, so dividing by 10000 gives milliseconds since the Unix epoch, e.g.
             // 1 s past the epoch is 10,000,000 ticks, which gives 1000.
-            return (long)(DateTime.Now.ToUniversalTime().Ticks - _unixEpoch.Ticks) / 10000;
+            return (DateTime.Now.ToUniversalTime().Ticks - _unixEpoch.Ticks) / 10000;
         }
     }
 }

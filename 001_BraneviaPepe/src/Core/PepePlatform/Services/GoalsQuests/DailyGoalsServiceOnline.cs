@@ -155,7 +155,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GoalsQuests
         {
             // Reference check only; equal-content objects with different references go on to the
             // id check.
-            bool noNeedToDeleteDailyQuests = (object)currentHeaderDailyGoal == newHeaderDailyGoal;
+            bool noNeedToDeleteDailyQuests = currentHeaderDailyGoal == newHeaderDailyGoal;
             // This SHOULD BE checked first, otherwise would force to check IsValidDailyGoalOrQuest() every time the method is called
             if (noNeedToDeleteDailyQuests) 
                 return;

@@ -88,7 +88,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents.
             foreach (var kvp in this.Merchandisings)
             {
                 // Compares references, so an equal but different instance is not found.
-                if ((object)kvp.Value == (object)merchandising)
+                if (kvp.Value == merchandising)
                 {
                     return true;
                 }
