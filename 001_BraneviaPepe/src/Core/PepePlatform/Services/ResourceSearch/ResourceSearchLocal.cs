@@ -136,7 +136,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.ResourceSearch
                 var prioritizedModelReference = gachaReferences[i];
                 // Only the model at the reference's current position is checked, so a gacha whose
                 // item appears in another position of its rotation is not reported.
-                var gachaReference = prioritizedModelReference.ModelReferences[(int)prioritizedModelReference.CurrentPosition].Model as GIGacha;
+                var gachaReference = prioritizedModelReference.ModelReferences[prioritizedModelReference.CurrentPosition].Model as GIGacha;
                 if (gachaReference == null)
                     continue;
 

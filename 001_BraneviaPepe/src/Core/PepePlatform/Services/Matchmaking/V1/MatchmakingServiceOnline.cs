@@ -95,7 +95,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Matchmaking.V1
             DateTime now = DateTime.Now;
             // Both times are read back to back, so this span measures almost nothing; the init
             // work above happens before the start time is read.
-            this._initializeTime = (TimeSpan) (DateTime.Now - now);
+            this._initializeTime = DateTime.Now - now;
             base.Status = EStatus.Ready;
         }
 
