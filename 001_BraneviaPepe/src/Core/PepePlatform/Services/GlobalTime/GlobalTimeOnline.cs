@@ -54,7 +54,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GlobalTime
         private void Update()
         {
             // Called only so that _serverDifference is refreshed before it is compared.
-            long actualServerTime = ServerTime();
+            ServerTime();
 
             // Unscaled time, so pausing or slow motion through timeScale does not slow the clock.
             _localDeltaCounter += Time.unscaledDeltaTime;

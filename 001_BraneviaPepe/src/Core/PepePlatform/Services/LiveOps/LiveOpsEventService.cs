@@ -181,8 +181,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.LiveOps
         /// </summary>
         private bool IsTimedEventStateSupposedToChange(PlayerItemLiveOpsEvent timedEvent, long serverTime)
         {
-            long dateToChangeState = -1L;
-            dateToChangeState = timedEvent.GetDateToChangeState();
+            long dateToChangeState = timedEvent.GetDateToChangeState();
             // -1 from GetDateToChangeState means the event has no pending change.
             bool changeState = dateToChangeState != -1L && dateToChangeState <= serverTime;
             if (changeState)
