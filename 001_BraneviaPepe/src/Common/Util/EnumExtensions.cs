@@ -10,11 +10,11 @@ namespace Branevia.Pepe.Common.Util
         /// </summary>
         public static bool Any(this Enum keys, params Enum[] flags)
         {
-            ulong num = Convert.ToUInt64(keys);
+            ulong keyBits = Convert.ToUInt64(keys);
             for (int i = 0; i < flags.Length; i++)
             {
-                ulong num2 = Convert.ToUInt64(flags[i]);
-                if ((num & num2) == num2)
+                ulong flagBits = Convert.ToUInt64(flags[i]);
+                if ((keyBits & flagBits) == flagBits)
                     return true;
             }
             return false;
@@ -25,12 +25,12 @@ namespace Branevia.Pepe.Common.Util
         /// </summary>
         public static bool All(this Enum keys, params Enum[] flags)
         {
-            ulong num = Convert.ToUInt64(keys);
+            ulong keyBits = Convert.ToUInt64(keys);
             bool result = true;
             for (int i = 0; i < flags.Length; i++)
             {
-                ulong num2 = Convert.ToUInt64(flags[i]);
-                result &= ((num & num2) == num2);
+                ulong flagBits = Convert.ToUInt64(flags[i]);
+                result &= ((keyBits & flagBits) == flagBits);
             }
             return result;
         }
