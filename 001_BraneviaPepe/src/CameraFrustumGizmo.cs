@@ -7,7 +7,7 @@ public class CameraFrustumGizmo : MonoBehaviour
 {
     public virtual void OnDrawGizmos()
     {
-        var temp = Gizmos.matrix;
+        var previousMatrix = Gizmos.matrix;
         // Draws in this transform's space at unit scale, so the shapes sit at the origin along
         // local z.
         Gizmos.matrix = Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one);
@@ -28,6 +28,6 @@ public class CameraFrustumGizmo : MonoBehaviour
             Gizmos.DrawFrustum(Vector3.zero, cam.fieldOfView, cam.farClipPlane, cam.nearClipPlane, cam.aspect);
         }
         // Restores the previous matrix for later gizmos.
-        Gizmos.matrix = temp;
+        Gizmos.matrix = previousMatrix;
     }
 }

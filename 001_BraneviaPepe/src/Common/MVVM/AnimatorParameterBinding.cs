@@ -64,9 +64,9 @@ namespace Branevia.Pepe.Common.MVVM
 			{
 				// The stored value is cleared before SetValue so that, if the object is still
 				// inactive, SetValue can store it again instead of losing it.
-				var temp = _targetValue;
+				var pendingValue = _targetValue;
 				_targetValue = null;
-				SetValue( temp );
+				SetValue( pendingValue );
 			}
 		}
 
