@@ -16,10 +16,10 @@ namespace Branevia.Pepe.Battle.Common
                 return false;
             }
 
-            string text = s.Trim();
-            if (text.StartsWith("cf(") && text.EndsWith(")"))
+            string trimmed = s.Trim();
+            if (trimmed.StartsWith("cf(") && trimmed.EndsWith(")"))
             {
-                string[] parts = text.Substring(3, text.Length - 4).Split(',');
+                string[] parts = trimmed.Substring(3, trimmed.Length - 4).Split(',');
                 if (parts.Length != 2
                     || !long.TryParse(parts[0].Trim(), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out long value)
                     || !int.TryParse(parts[1].Trim(), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out int exponent))
@@ -31,7 +31,7 @@ namespace Branevia.Pepe.Battle.Common
                 return true;
             }
 
-            if (!decimal.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal number))
+            if (!decimal.TryParse(trimmed, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal number))
             {
                 return false;
             }

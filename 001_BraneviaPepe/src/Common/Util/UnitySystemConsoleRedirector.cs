@@ -67,18 +67,18 @@ namespace Branevia.Pepe.Common.Util
                     _console.Flush();
                     return;
                 }
-                string text = _line.ToString();
+                string line = _line.ToString();
                 _line.Length = 0;
                 _logging = true;
                 try
                 {
                     if (_isError)
                     {
-                        Debug.LogError(text);
+                        Debug.LogError(line);
                     }
                     else
                     {
-                        Debug.Log(text);
+                        Debug.Log(line);
                     }
                 }
                 finally

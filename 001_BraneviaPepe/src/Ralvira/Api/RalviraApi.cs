@@ -41,10 +41,10 @@ namespace Ralvira.Api
                 yield return request.SendWebRequest();
 
                 T response = null;
-                string text = request.downloadHandler != null ? request.downloadHandler.text : null;
+                string responseText = request.downloadHandler != null ? request.downloadHandler.text : null;
                 try
                 {
-                    response = string.IsNullOrEmpty(text) ? null : JsonConvert.DeserializeObject<T>(text);
+                    response = string.IsNullOrEmpty(responseText) ? null : JsonConvert.DeserializeObject<T>(responseText);
                 }
                 catch (JsonException)
                 {
