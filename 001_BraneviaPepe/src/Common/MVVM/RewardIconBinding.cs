@@ -33,7 +33,7 @@ namespace Branevia.Pepe.Common.MVVM
 
       if (giItem == null)
       {
-        base.SetValue((object)null);
+        base.SetValue(null);
         return;
       }
 
@@ -61,7 +61,7 @@ namespace Branevia.Pepe.Common.MVVM
         case GameItemType.LeaderboardPoint:
           // This icon comes from the downloadable asset system; the image stays hidden and the
           // loading wheel on until the callback shows it.
-          base.SetValue((object)null);
+          base.SetValue(null);
 
           if (_image != null)
           {
@@ -86,7 +86,7 @@ namespace Branevia.Pepe.Common.MVVM
           break;
 
         default:
-          base.SetValue((object)null);
+          base.SetValue(null);
           // Other types take a regular-size setup icon by id, set directly on the image.
           _image.sprite = assetFacade.GetGameItemSetupIconById(giItem.Id, AssetFacade.EIconType.Regular);
           break;

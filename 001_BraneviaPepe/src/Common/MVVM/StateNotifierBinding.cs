@@ -18,7 +18,7 @@ namespace Branevia.Pepe.Common.MVVM
 		{
 			if (!string.IsNullOrEmpty(_onStateEnterMethodBinding))
 			{
-				TryInvoke((animator).gameObject, _onStateEnterMethodBinding, animator, stateInfo, layerIndex);
+				TryInvoke(animator.gameObject, _onStateEnterMethodBinding, animator, stateInfo, layerIndex);
 				base.OnStateEnter(animator, stateInfo, layerIndex);
 			}
 		}
@@ -27,7 +27,7 @@ namespace Branevia.Pepe.Common.MVVM
 		{
 			if (!string.IsNullOrEmpty(_onStateExitMethodBinding))
 			{
-				TryInvoke((animator).gameObject, _onStateExitMethodBinding, animator, stateInfo, layerIndex);
+				TryInvoke(animator.gameObject, _onStateExitMethodBinding, animator, stateInfo, layerIndex);
 				base.OnStateEnter(animator, stateInfo, layerIndex);
 			}
 		}
@@ -37,7 +37,7 @@ namespace Branevia.Pepe.Common.MVVM
 			MethodInfo resolvedMethod = null;
 			// Only public methods with exactly (Animator, AnimatorStateInfo, int) parameters
 			// qualify.
-			MethodInfo commandMethodInfo = ((object)candidateViewModel).GetType().GetMethod(methodBinding);
+			MethodInfo commandMethodInfo = candidateViewModel.GetType().GetMethod(methodBinding);
 
 			if (commandMethodInfo != null)
 			{
