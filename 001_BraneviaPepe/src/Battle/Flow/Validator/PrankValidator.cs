@@ -477,14 +477,12 @@ namespace Branevia.Pepe.Battle.Flow.Validator
             // e.g. [2, 5] yields values 2 to 5.
             var range = new Interval<int>(interval.LowerBound, interval.UpperBound + 1);
             
-            var result = range.GetValueInInterval(GetRandomInt);
-            return result;
+            return range.GetValueInInterval(GetRandomInt);
         }
 
         public float GetRandomValueInInterval(Interval<float> interval)
         {
-            var result = interval.GetValueInInterval(GetRandomFloat);
-            return result;
+            return interval.GetValueInInterval(GetRandomFloat);
         }
         
         #endregion
@@ -497,8 +495,7 @@ namespace Branevia.Pepe.Battle.Flow.Validator
         {
             // Scales the provider's double onto [minValue, maxValueInclusive), e.g. min 2 and max
             // 6 with 0.5 gives 4.
-            float result = (float)(_rngProvider.NextDouble() * (maxValueInclusive - minValue) + minValue);
-            return result;
+            return (float)(_rngProvider.NextDouble() * (maxValueInclusive - minValue) + minValue);
         }
         
         public int GetRandomInt() => _rngProvider.Next();

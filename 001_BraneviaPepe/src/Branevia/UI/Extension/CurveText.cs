@@ -109,7 +109,7 @@ namespace Branevia.UI.Extension
 
 		public UIVertex Copy(UIVertex reference, Vector3 pPosition)
 		{
-			var iReturn = new UIVertex
+			return new UIVertex
 			{
 				position = pPosition,
 				color = reference.color,
@@ -118,7 +118,6 @@ namespace Branevia.UI.Extension
 				uv0 = reference.uv0,
 				uv1 = reference.uv1
 			};
-			return iReturn;
 		}
 
 		#endregion Public Methods
