@@ -43,7 +43,7 @@ public class LongShadow : Shadow
 
 		for (int n = 1; n <= iterations; ++n)
 		{
-			float t = (float)n / (float)iterations;
+			float t = (float)n / iterations;
 
 			for (int i = start; i < end; ++i)
 			{

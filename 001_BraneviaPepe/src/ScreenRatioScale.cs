@@ -23,7 +23,7 @@ public class ScreenRatioScale : MonoBehaviour
     private void AdjustScale()
     {
 
-        var aspectRatio = (float)Screen.width / (float)Screen.height;
+        var aspectRatio = (float)Screen.width / Screen.height;
         // Aspect ratios outside the range clamp to the ends. For example 1.55 gives about 0.5 and
         // so a scale of about 1.125 with the defaults.
         var lerpFactor = Mathf.InverseLerp(MinAspectRatio, MaxAspectRatio, aspectRatio);

@@ -19,7 +19,7 @@ namespace Branevia.Pepe.Misc
             var targetCamera = GetComponent<Camera>();
             var finalFOV = targetCamera.fieldOfView;
 
-            var currentAspectRatio = (float)targetCamera.pixelWidth / (float)targetCamera.pixelHeight;
+            var currentAspectRatio = (float)targetCamera.pixelWidth / targetCamera.pixelHeight;
 
             if (currentAspectRatio >= 2.1f)
             {
