@@ -33,8 +33,8 @@ namespace Branevia.Pepe.source.Business.UI
             }
             RemainingSecs = _relativeEndTime - Time.realtimeSinceStartup;
 
-            var ceiledRemainingSecs = (int) Mathf.CeilToInt(RemainingSecs);
-            var relevantTimeToUpdate = TimeFormat.GetRelevantTimeToUpdate((ceiledRemainingSecs));
+            var ceiledRemainingSecs = Mathf.CeilToInt(RemainingSecs);
+            var relevantTimeToUpdate = TimeFormat.GetRelevantTimeToUpdate(ceiledRemainingSecs);
             // Never refreshes more often than once a second.
             if(relevantTimeToUpdate < 1)
             {
@@ -42,7 +42,7 @@ namespace Branevia.Pepe.source.Business.UI
             }
             // Aligns the next tick to when the rounded-up seconds change: 7.3 s left with a 1 s
             // step gives now + 1 − 0.7 = now + 0.3.
-            _nextTick  = Time.realtimeSinceStartup + (relevantTimeToUpdate) - (1 - (RemainingSecs - (int)RemainingSecs));
+            _nextTick  = Time.realtimeSinceStartup + relevantTimeToUpdate - (1 - (RemainingSecs - (int)RemainingSecs));
         }
 
         public void SetDateTimeReference(long dateTime)
