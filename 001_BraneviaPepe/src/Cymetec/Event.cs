@@ -103,7 +103,7 @@ namespace Cymetec {
               // Converts the other value to this value's type, so an int 5 and a ulong 5 still
               // compare equal. Throws if the value cannot be converted.
               object convertedOtherValue = System.Convert.ChangeType(otherValue, kvp.Value.GetType());
-              comparison = kvp.Value.Equals(convertedOtherValue) == true;
+              comparison = kvp.Value.Equals(convertedOtherValue);
             } else {
               comparison = kvp.Value == otherValue;
             }

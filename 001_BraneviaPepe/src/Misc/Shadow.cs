@@ -33,7 +33,7 @@ namespace Branevia.Pepe.Misc
         {
             if (Target == null)
             {
-                Debug.LogWarning(string.Concat("Target not found in ", this), this);
+                Debug.LogWarning("Target not found in " + this, this);
                 return;
             }
 
