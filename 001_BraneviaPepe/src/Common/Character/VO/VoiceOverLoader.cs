@@ -131,10 +131,10 @@ namespace Branevia.Pepe.Common.Character.VO
 
                 if (_loadedVoiceOvers.ContainsKey(familyName))
                 {
-                    GameObject obj = _loadedVoiceOvers[familyName];
+                    GameObject voiceOver = _loadedVoiceOvers[familyName];
                     _loadedVoiceOvers.Remove(familyName);
 
-                    UnityEngine.Object.Destroy(obj);
+                    UnityEngine.Object.Destroy(voiceOver);
                 }
             }
         }
