@@ -40,24 +40,24 @@ namespace Branevia.Pepe.Common.Util
                 return value.Length > 3 ? value.Insert(value.Length - 3, ",") : value;
             }
 
-            // n is the number of three-digit groups stripped: 1 gives "k", 2 gives "M".
-            int n = Mathf.FloorToInt(value.Length / 3.5f);
-            int m = value.Length - n * 3;
+            // The number of three-digit groups stripped: 1 gives "k", 2 gives "M".
+            int groups = Mathf.FloorToInt(value.Length / 3.5f);
+            int leadingDigits = value.Length - groups * 3;
 
-            if (n == 0)
+            if (groups == 0)
                 return value;
 
             _stringBuilder.Length = 0;
 
-            _stringBuilder.Append(value.Substring(0, m));
+            _stringBuilder.Append(value.Substring(0, leadingDigits));
 
-            if (n > minSeparator && value[m] != '0')
+            if (groups > minSeparator && value[leadingDigits] != '0')
             {
                 _stringBuilder.Append(".");
-                _stringBuilder.Append(value[m]);
+                _stringBuilder.Append(value[leadingDigits]);
             }
 
-            _stringBuilder.Append(n == 1 ? "k" : "M");
+            _stringBuilder.Append(groups == 1 ? "k" : "M");
 
             return _stringBuilder.ToString();
         }
