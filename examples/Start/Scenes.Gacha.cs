@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace Start
 {
-    /// <summary>The prize wheels' screen (GACHA): its side buttons and its wheels (their spin buttons are the store's, ScenesStore.cs).</summary>
+    /// <summary>The prize wheels' screen (GACHA): its side buttons and its wheels (their spin buttons are the store's, Scenes.Store.cs).</summary>
     public static partial class Scenes
     {
         /// <summary>The wheels of the plainest data (game-items/gacha.json: asset_gacha_city_wheel, asset_gacha_premium_wheel).</summary>

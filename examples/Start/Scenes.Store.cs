@@ -15,7 +15,7 @@ using UnityEngine.UI;
 
 namespace Start
 {
-    /// <summary>The scene content of the store, the buildings shop and the prize wheel (their home screen slots are the hub's, ScenesBank.cs).</summary>
+    /// <summary>The scene content of the store, the buildings shop and the prize wheel (their home screen slots are the hub's, Scenes.Bank.cs).</summary>
     public static partial class Scenes
     {
         /// <summary>
