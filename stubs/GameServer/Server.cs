@@ -78,7 +78,7 @@ namespace GameServer
         /// <summary>Removes the player item from the player's models (or shared models), and tells the client so.</summary>
         public void Remove(object playerItem)
         {
-            Models.List(Models.IsShared(playerItem.GetType()) ? (object)Player.SharedModels : Player.Models, playerItem.GetType(), true).Remove(playerItem);
+            Models.List(Models.IsShared(playerItem.GetType()) ? Player.SharedModels : Player.Models, playerItem.GetType(), true).Remove(playerItem);
             Removed.Add(Models.Id(playerItem));
         }
     }

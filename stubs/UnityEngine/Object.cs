@@ -96,7 +96,7 @@ namespace UnityEngine
             }
             if (position.HasValue) t.position = position.Value;
             if (rotation.HasValue) t.rotation = rotation.Value;
-            EngineLoop.RegisterTree(clone, parent == null ? SceneManager.SceneForNewObject() : (Scene?)null);
+            EngineLoop.RegisterTree(clone, parent == null ? SceneManager.SceneForNewObject() : null);
             return original is GameObject ? clone : map[original];
         }
 

@@ -271,7 +271,7 @@ namespace UnityEngine
                     var stored = JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath));
                     if (stored != null)
                         foreach (var pair in stored)
-                            values[pair.Key] = pair.Value is long l ? (object)(int)l : pair.Value is double d ? (object)(float)d : pair.Value;
+                            values[pair.Key] = pair.Value is long l ? (int)l : pair.Value is double d ? (float)d : pair.Value;
                 }
                 return values;
             }
