@@ -117,7 +117,7 @@ namespace Branevia.Pepe.Business.UI.CharacterTasks
             // object always applies immediately.
             IsInTransitionState.Value = (CurrentState.Value != _task.CurrentState) &&
                                         ((CurrentState.Value != CharacterTask.EState.Starting || _task.CurrentState != CharacterTask.EState.Started)) &&
-                                         (object)_task == (object)_lastTask;
+                                         _task == _lastTask;
             if (IsInTransitionState.Value) return;
 
             // Remembering the task lets the next update tell a state change on this task from a

@@ -154,7 +154,7 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
 			// the key "Mill_name".
 			Name.Value = _localeService.Localize(string.Format(_houseNameFormat, house.GameItem.Name));
 			var collectionFacade = ServiceFactory.Instance.Resolve<CollectionFacade>();
-			var characters = collectionFacade.GetCollectableCharactersByGameItemId(((GIHouseBuilding)(object)house.GameItem).OwnerIds);
+			var characters = collectionFacade.GetCollectableCharactersByGameItemId(((GIHouseBuilding)house.GameItem).OwnerIds);
 			ResidentCharacters.Value = characters;
 			// The inhabitant flag is true if at least one resident character is unlocked.
 			HasAnyInhabitant.Value = characters.Exists(r => r.Unlocked);
@@ -176,7 +176,7 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
 			var name = _localeService.Localize(string.Format(_houseNameFormat, house.GameItem.Name));
 			Name.Value = name;
 			var collectionFacade = ServiceFactory.Instance.Resolve<CollectionFacade>();
-			ResidentCharacters.Value = collectionFacade.GetCollectableCharactersByGameItemId(((GIHouseBuilding)(object)house.GameItem).OwnerIds);
+			ResidentCharacters.Value = collectionFacade.GetCollectableCharactersByGameItemId(((GIHouseBuilding)house.GameItem).OwnerIds);
 			var playerItemId = house.PlayerItem.PlayerItemId;
 			IsHouseMaxLevel.Value = house.MaximumLevel(playerItemId);
 			var levelKey = _localeService.Localize(_levelFormatLocKey);

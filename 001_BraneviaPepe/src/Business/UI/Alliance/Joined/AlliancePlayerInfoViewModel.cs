@@ -56,7 +56,7 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
         public void OnPlayerNamePressed()
         {
             // This reads _alliancePlayer.Id without a null check, unlike OnShow.
-            Branevia.UI.Base.UIManager.Instance.ChangeState("PLAYER_PROFILE", (object) _alliancePlayer.Id);
+            Branevia.UI.Base.UIManager.Instance.ChangeState("PLAYER_PROFILE", _alliancePlayer.Id);
         }
     }
 }
