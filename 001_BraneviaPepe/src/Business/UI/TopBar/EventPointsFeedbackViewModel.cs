@@ -104,13 +104,13 @@ namespace Branevia.Pepe.Business.UI.TopBar
 			FeedbackListPosition.Value = _pointListPosition;
 			for (int i = 0; i < eventPoints.Count; i++)
 			{
-				float num = (float)i * _perItemDelay;
+				float itemDelay = i * _perItemDelay;
 				eventPoints[i].CollectPointFeedback = CollectPointFeedback;
-				eventPoints[i].ShowDelay = num + showRewardDelay;
+				eventPoints[i].ShowDelay = itemDelay + showRewardDelay;
 				// Every point hides together once the last one has shown. For example, 3 points,
 				// 0.2 s apart, with a delay of 0.5 and a hide delay of 1 give 0.4 + 0.5 + 1 = 1.9
 				// s.
-				eventPoints[i].HideDelay = (float)(eventPoints.Count - 1) * _perItemDelay + showRewardDelay + _hideItemsDelay;
+				eventPoints[i].HideDelay = (eventPoints.Count - 1) * _perItemDelay + showRewardDelay + _hideItemsDelay;
 			}
 			if (!_showAltButton)
 			{
