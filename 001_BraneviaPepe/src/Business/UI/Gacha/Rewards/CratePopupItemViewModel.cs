@@ -84,12 +84,12 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards
 
 		private bool OpenCrate(Func<bool> OpenMethod)
 		{
-			bool flag = false;
+			bool opened = false;
 			try
 			{
 				// Short-circuit order: the popup's crate is opened only after the base open
 				// succeeds.
-				flag = OpenMethod() && _popupData != null && _popupData.OpenCrate(_crate.GameItem);
+				opened = OpenMethod() && _popupData != null && _popupData.OpenCrate(_crate.GameItem);
 			}
 			catch (NullReferenceException e)
 			{
@@ -99,7 +99,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards
 				Branevia.Util.DebugLog.Exception(e);
 			}
 
-			return flag;
+			return opened;
 		}
 	}
 }

@@ -569,9 +569,9 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards {
             if (_onComplete != null) {
                 // Cleared before invoking so a callback that starts another move can set a new
                 // completion without it being wiped afterward.
-                var temp = _onComplete;
+                var onComplete = _onComplete;
                 _onComplete = null;
-                temp();
+                onComplete();
             }
         }
 
