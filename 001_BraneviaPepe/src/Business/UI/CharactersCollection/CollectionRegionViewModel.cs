@@ -102,14 +102,14 @@ namespace Branevia.Pepe.Business.UI.CharactersCollection
         {
 
             List<CharacterDataInfo> collectionList = _collection.GetCollectionList(_regionId);
-            int num = 0;
+            int unlockedCount = 0;
             if (collectionList != null)
             {
                 for (int i = 0; i < collectionList.Count; i++)
                 {
                     if (collectionList[i].Unlocked)
                     {
-                        num++;
+                        unlockedCount++;
                     }
                 }
             }
@@ -125,28 +125,28 @@ namespace Branevia.Pepe.Business.UI.CharactersCollection
             NotificationBadgeManager notificationBadgeManager = NotificationBadgeManager.Instance;
             // Unlocked over total, e.g. "5/12". The list is fetched again here, so a null from
             // GetCollectionList throws even though the loop above allowed it.
-            Items.Value = num + "/" + _collection.GetCollectionList(_regionId).Count;
-            string s;
+            Items.Value = unlockedCount + "/" + _collection.GetCollectionList(_regionId).Count;
+            string name;
             if (string.IsNullOrEmpty(_regionId))
             {
-                s = _localeService.Localize("ui_text_collection_overview_all");
+                name = _localeService.Localize("ui_text_collection_overview_all");
                 int value = notificationBadgeManager.GetNotificationValue<CollectionNotificationBadgeNode>(null);
                 NotificationText.Value = InGameNotificationUtils.Format(value);
             }
             else if (Blocked.Value)
             {
                 // Locked regions show their level text and no badge.
-                s = _localeService.GetRegionFormattedLevel(_region);
+                name = _localeService.GetRegionFormattedLevel(_region);
                 NotificationText.Value = null;
             }
             else
             {
-                string text = (_region != null && !string.IsNullOrEmpty(_region.Name)) ? _region.Name.ToLower() : string.Empty;
-                s = _localeService.GetRegionNameFormatted(text);
-                int value2 = notificationBadgeManager.GetNotificationValue<CollectionRegionNotificationBadgeNode>(_regionId);
-                NotificationText.Value = InGameNotificationUtils.Format(value2);
+                string regionName = (_region != null && !string.IsNullOrEmpty(_region.Name)) ? _region.Name.ToLower() : string.Empty;
+                name = _localeService.GetRegionNameFormatted(regionName);
+                int value = notificationBadgeManager.GetNotificationValue<CollectionRegionNotificationBadgeNode>(_regionId);
+                NotificationText.Value = InGameNotificationUtils.Format(value);
             }
-            Name.Value = string.IsNullOrEmpty(s) ? string.Empty : s.ToUpper();
+            Name.Value = string.IsNullOrEmpty(name) ? string.Empty : name.ToUpper();
         }
 
         public override void OnSelect()
