@@ -310,7 +310,7 @@ namespace Branevia.Pepe.Business.UI
 			// The bar is hidden until more than a tenth of the needed pieces are owned.
 			ShowProgressBar.Value = CharacterProgressBarValue.Value > 0.1f;
 
-            string text;
+            string amountText;
             // Zero or negative means enough pieces are owned; e.g. 50 needed and 38 owned leaves
             // 12 to collect.
             int pieceInShort = qualityModel.CharacterPiecesNeeded - qualityModel.CharacterPiecesOwned;
@@ -319,28 +319,28 @@ namespace Branevia.Pepe.Business.UI
 			{
 		        if (qualityModel.IsAtMaxQuality)
 		        {
-			        text = string.Empty;
+			        amountText = string.Empty;
 		        }
 		        else if (pieceInShort <= 0)
 		        {
-					text = string.Format(_formatReadyToRankUpToX, nextQualityLevel);
+					amountText = string.Format(_formatReadyToRankUpToX, nextQualityLevel);
                 }
                 else
                 {
-					text = string.Format(_formatCollectXMoreRankupToX, pieceInShort, nextQualityLevel);
+					amountText = string.Format(_formatCollectXMoreRankupToX, pieceInShort, nextQualityLevel);
                 }
             }
             else if (characterDataInfo.CanUnlock)
             {
-				text = _readyToUnlockMsg;
+				amountText = _readyToUnlockMsg;
             }
             else
             {
-	            text = string.Format(_formatCollectXMoreToUnlock, pieceInShort);
+	            amountText = string.Format(_formatCollectXMoreToUnlock, pieceInShort);
             }
 
 		    ShowItemAmount.Value = true;
-			CharacterAmountText.Value = text;
+			CharacterAmountText.Value = amountText;
             ItemName.Value = string.Format("{0}_name", _gameItem.Name);
 		    IsCharacter.Value = true;	                
 		}
