@@ -149,11 +149,11 @@ namespace Branevia.Pepe.Business.UI.Goals
             bool needToClaim = DailyGoalOrQuest.State == EGoalQuestState.Claimable || DailyGoalOrQuest.State == EGoalQuestState.Claiming;
 
             string goButtonText = locService.Localize(needToClaim ? _claimTextLocKey : _goTextLocKey);
-            // totalVal is the clamped current progress and currentVal is the target, despite the
-            // names. For example, progress 12 of 10 shows "10/10".
-            long totalVal = Math.Min(DailyGoalOrQuest.CurrentProgress, DailyGoalOrQuest.TotalProgress);
-            long currentVal = (long)DailyGoalOrQuest.TotalProgress;
-            string rateText = $"{totalVal}/{currentVal}";
+            // The current progress is clamped to the target. For example, progress 12 of 10 shows
+            // "10/10".
+            long currentProgress = Math.Min(DailyGoalOrQuest.CurrentProgress, DailyGoalOrQuest.TotalProgress);
+            long totalProgress = DailyGoalOrQuest.TotalProgress;
+            string rateText = $"{currentProgress}/{totalProgress}";
             if (_rewardInjection == null)
             {
                 _rewardInjection = ServiceFactory.Instance.Resolve<RewardInjection>();
@@ -165,8 +165,8 @@ namespace Branevia.Pepe.Business.UI.Goals
             GameItemName.Value = DailyGoalOrQuest.ItemName;
             // Title and description are format strings that receive the target value, so "Win {0}
             // matches" with a target of 5 reads "Win 5 matches".
-            Name.Value = string.Format(titleText, currentVal);
-            Description.Value = string.Format(description, currentVal);
+            Name.Value = string.Format(titleText, totalProgress);
+            Description.Value = string.Format(description, totalProgress);
             ButtonText.Value = goButtonText;
             Rate.Value = rateText;
             RateFloat.Value = DailyGoalOrQuest.RateProgress;
