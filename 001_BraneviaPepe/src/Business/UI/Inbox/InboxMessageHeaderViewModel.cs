@@ -164,7 +164,7 @@ namespace Branevia.Pepe.Business.UI.Inbox
             // Worked example: an arrival 5,400,000 ms ago gives 5400 s, which falls in the Hours
             // bucket with a count of 1.
             float arrivalTimeSecsDist = GetTimeDistInSecs(currentServerTime, _inboxItem.ArrivalTime);
-            ArrivalTimeInfo newArrivalTimeInfo = GetExpirationInfo(arrivalTimeSecsDist);
+            ArrivalTimeInfo newArrivalTimeInfo = GetArrivalTimeInfo(arrivalTimeSecsDist);
 
             if (forceUpdateArrival || !newArrivalTimeInfo.Equals(_lastArrivalTime))
             {
@@ -191,11 +191,11 @@ namespace Branevia.Pepe.Business.UI.Inbox
         }
 
         /// <summary>
-        /// Despite its name, this buckets the arrival age. Counts round down, so 59 s gives 0
+        /// Buckets the arrival age. Counts round down, so 59 s gives 0
         /// minutes and 7199 s gives 1 hour. Clock skew can give a negative age and a negative
         /// count.
         /// </summary>
-        private ArrivalTimeInfo GetExpirationInfo(float secs)
+        private ArrivalTimeInfo GetArrivalTimeInfo(float secs)
         {
             int count;
             ETimeScope scope;
