@@ -87,9 +87,9 @@ namespace Branevia.Pepe.Business.Loading
         /// </summary>
         public ILoadingStep Build()
         {
-            // Despite the name this is serial, with one child; it only wraps LoadAccount so it can
+            // Serial, with one child; it only wraps LoadAccount so it can
             // run beside the bundle setup.
-            var paralelInitializeServicesAccount = new SerialStepComposite(
+            var loadAccountSequence = new SerialStepComposite(
                 _messageRouter,
                 new LoadAccount(
                     _messageRouter,
@@ -101,14 +101,14 @@ namespace Branevia.Pepe.Business.Loading
 
                 // Bundle manager init, the initial content check and loader init must run in this
                 // order; the content check waits on the manager.
-                var parallelGetStaticData = new SerialStepComposite(_messageRouter,
+                var assetBundleSetup = new SerialStepComposite(_messageRouter,
                 new InitializeAssetBundleManager(_messageRouter, _assetBundleManager),
                 new Steps.CheckInitialContent(_messageRouter, _assetBundleManager),
                 new InitializeAssetBundleLoader(_messageRouter, _assetBundleLoadFacade));
                 
                 // Runs serially, so client services are initialized before the inventory facade,
                 // which receives them as a dependency.
-                var parallelComposite = new SerialStepComposite(_messageRouter,
+                var servicesSetup = new SerialStepComposite(_messageRouter,
                 new InitializeRegions(_messageRouter, _regionSetup),
                 new InitializeClientServices(_messageRouter, _pepeSceneManager, _clientServices),
                 new InitializeInventoryFacade(
@@ -129,7 +129,7 @@ namespace Branevia.Pepe.Business.Loading
 
             // Root sequence. The two parallel groups run one after the other, so scenes are
             // preloaded only after the account and bundles are ready.
-            var parallelVerifications = new SerialStepComposite(_messageRouter,
+            var rootSequence = new SerialStepComposite(_messageRouter,
                 new CheckInternetConnection(_messageRouter, _connectionStatus),
                 new CheckPlayerAge(_messageRouter, ServiceFactory.Instance.Resolve<AgeSelectionFacade>()),
                 new InitializeStaticContent(_messageRouter, _pepeStaticContentManager),
@@ -137,14 +137,14 @@ namespace Branevia.Pepe.Business.Loading
                 new InitializeLocalization(_messageRouter),
                 new ParallelStepComposite(_messageRouter,
                     _eventProxy,
-                    paralelInitializeServicesAccount,
-                    parallelGetStaticData),
+                    loadAccountSequence,
+                    assetBundleSetup),
                 new ParallelStepComposite(_messageRouter,
                     _eventProxy,
-                    parallelComposite,
+                    servicesSetup,
                     new InitializePrankDataProviderFactory(_messageRouter, _loadingPrankDataProviderFactory)));
 
-            return parallelVerifications;
+            return rootSequence;
         }
     }
 }
