@@ -194,9 +194,8 @@ namespace Branevia.Pepe.Business.Management
             }
 
             var scenesToUnload = currentlyLoadedScenes.Except(commonScenes).ToList();
-            // Despite the name, these are the new state's scenes that are not loaded yet, and they
-            // are passed as the scenes to load.
-            var scenesToMaintain = scenesToLoad.Except(currentlyLoadedScenes).ToList();
+            // The new state's scenes that are not loaded yet; they are passed as the scenes to load.
+            var newScenes = scenesToLoad.Except(currentlyLoadedScenes).ToList();
 
             if (newState == GameState.CityBuilder)
             {
@@ -212,7 +211,7 @@ namespace Branevia.Pepe.Business.Management
 
             float loadingDelay = _configuration.GetLoadingDelayForState(newState);
             EventProxy.StartCoroutine(
-                SceneTransitionCoroutine(scenesToUnload, scenesToMaintain, commonScenes, oldState, newState, loadingDelay,
+                SceneTransitionCoroutine(scenesToUnload, newScenes, commonScenes, oldState, newState, loadingDelay,
                     null, () => IsReadyToHideLoadingUI(newState)));
         }
 
