@@ -167,7 +167,7 @@ namespace Branevia.Pepe.Business.UI
         public void OnCloseButtonPressed()
         {
             // Closes the whole UI layer this screen lives on, not just this view.
-            UIManager.Instance.DisableLayer(7);
+            UIManager.Instance.DisableLayer(UILayerConstants.GAME_SETTINGS_LAYER);
         }
 
         public void OnFacebookButtonPressed()

@@ -285,8 +285,7 @@ namespace Branevia.Pepe.Business.UI.Inbox
 
         private void UnblockUI()
         {
-            // Layer 6 is passed as is; it is assumed to be the layer that BLOCKER_LOADING puts up.
-            Branevia.UI.Base.UIManager.Instance.DisableLayer(6);
+            Branevia.UI.Base.UIManager.Instance.DisableLayer(UILayerConstants.BLOCKER_LOADING_LAYER);
         }
     }
 }

@@ -56,10 +56,10 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
         private void OnKickAllianceMemberSuccess()
         {
             // The alliance is refreshed first so the member list drops the removed player, then
-            // layers 1 and 6 are closed.
+            // the kick-out popup and the loading blocker are closed.
             _allianceFacade.ForceRefreshAlliance();
-            UIManager.Instance.DisableLayer(1);
-            UIManager.Instance.DisableLayer(6);
+            UIManager.Instance.DisableLayer(UILayerConstants.ALLIANCE_KICKOUT_LAYER);
+            UIManager.Instance.DisableLayer(UILayerConstants.BLOCKER_LOADING_LAYER);
         }
     }
 }
