@@ -742,8 +742,7 @@ namespace Branevia.Pepe.Business.UI.Bank
 				return string.Empty;
 			}
 
-			string localizedName = _local.GetLocalizedShortRegionName(giRegion.Name, true);
-			return localizedName;
+			return _local.GetLocalizedShortRegionName(giRegion.Name, true);
 		}
 
 		private void SetIsOpponentInfoCached(string contestantId)

@@ -76,8 +76,7 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
 		private static string GetLocalizationKey(AssetFacade assetFacade, GIBaseItem gameItem, string keyType, EAssetType assetType)
 		{
 			ILocalizableItem localizableItem = gameItem as ILocalizableItem;
-			string key = LocalizationFacade.GetLocalizationKey(localizableItem, keyType, assetFacade, gameItem, assetType);
-			return key;
+			return LocalizationFacade.GetLocalizationKey(localizableItem, keyType, assetFacade, gameItem, assetType);
 		}
 	}
 }

@@ -105,8 +105,7 @@ namespace Branevia.Pepe.Business.UI.Rewards
             // tooltip below the item, zero or less puts it above.
             float y = _corners[1].y + _corners[0].y;
             
-            ETooltipPositionHint position = y > 0 ? ETooltipPositionHint.Bottom : ETooltipPositionHint.Top;
-            return position;
+            return y > 0 ? ETooltipPositionHint.Bottom : ETooltipPositionHint.Top;
         }
 
         private void OnDisable()
