@@ -19,8 +19,7 @@ namespace Branevia.Pepe.Business.Manager.DeepLink.Processors
             if (url.Query.TryGetValue("character", out var characterId))
             {
                 IDeepLinkCommand setCharacterCommand = new SetCollectionCharCommand(characterId);
-                IDeepLinkCommand setUiStateCommand = new SetUiStatesCommand("CHARACTER_EVOLUTION", setCharacterCommand);
-                return setUiStateCommand;
+                return new SetUiStatesCommand("CHARACTER_EVOLUTION", setCharacterCommand);
             }
             
             Debug.LogError($"[{nameof(CharacterEvolutionProcessor)}::ProcessLink] character param not found on {url.RawLink}");
