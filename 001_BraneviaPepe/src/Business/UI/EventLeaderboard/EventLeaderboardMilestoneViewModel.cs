@@ -125,9 +125,9 @@ namespace Branevia.Pepe.Business.UI.EventLeaderboard
             if (_selectMilestone >= config.Milestones.Count)
                     _selectMilestone = config.Milestones.Count - 1;
             
-            // Progress splits into equal segments, one per milestone; val0 counts the segments
-            // already completed.
-            float val0 = _selectMilestone / (float)config.Milestones.Count;
+            // Progress splits into equal segments, one per milestone; completedProgress counts the
+            // segments already completed.
+            float completedProgress = _selectMilestone / (float)config.Milestones.Count;
             
             var milestone = config.Milestones[_selectMilestone].MilestoneScore;
             var previousMilestone = _selectMilestone > 0 ? config.Milestones[_selectMilestone - 1].MilestoneScore : 0;
@@ -135,10 +135,10 @@ namespace Branevia.Pepe.Business.UI.EventLeaderboard
             // Adds the player's gain since the previous milestone as a fraction of the gap to the
             // target milestone, scaled to one segment. With 4 milestones of 100, 200, 300, 400 and
             // a score of 150: index 1, so 0.25 + (150-100)/(200-100)/4 = 0.375.
-            float val1 = (float)(playerScore - previousMilestone) / (float)(milestone - previousMilestone) / config.Milestones.Count;
+            float segmentProgress = (float)(playerScore - previousMilestone) / (float)(milestone - previousMilestone) / config.Milestones.Count;
 
             // Clamped because a score past the last milestone can push the sum beyond 1.
-            float result = Mathf.Clamp01(val0 + val1);
+            float result = Mathf.Clamp01(completedProgress + segmentProgress);
             
             MilestoneProgression.Value = result;
 

@@ -221,9 +221,9 @@ namespace Branevia.Pepe.Business.UI.EventLeaderboard
 
                 //number of badges cannot be known since scores rules can be added with more than 1 qtd
                 //at the moment  "1" is set to be the default state.
-                var val = _eventLeaderboardInfo.BadgeActive ? 1 : 0; 
+                var badgeCount = _eventLeaderboardInfo.BadgeActive ? 1 : 0; 
                 // The badge shows 1 or 0 because the real count cannot be known.
-                TabNotification.Value = InGameNotificationUtils.FormatSingle(val);
+                TabNotification.Value = InGameNotificationUtils.FormatSingle(badgeCount);
             }
             else if (_eventLeaderboardInfo.State == EEventLeaderboardState.Claim && _eventLeaderboardInfo.Claimed == false)
             {
