@@ -216,7 +216,7 @@ namespace Branevia.Pepe.Business.UI.BuildingUpgrade {
             }
 
             List<Core.PepePlatform.Services.GameItem.Model.Recipes.RecipeIngredient> recipeItemList =
-                _buildingUpgradeItemInfoList[(int) _playerItem.Level].Recipe.Ingredients;
+                _buildingUpgradeItemInfoList[_playerItem.Level].Recipe.Ingredients;
             List<MaterialRequirementItemInfo> materialRequirementInfo =
                 new List<MaterialRequirementItemInfo>();
             for (var index = 0; index < recipeItemList.Count; index++) {

@@ -218,7 +218,7 @@ namespace Branevia.Pepe.Business.UI.CharacterTasks
             // recipe instead.
             if (!_characterTaskSystem.CanSpeedUpCharacterTask(_task))
             {
-                ServiceFactory.Instance.Resolve<StoreLinkFacade>().LinkToStore((GIRecipe)_task.SpeedUpRecipe);
+                ServiceFactory.Instance.Resolve<StoreLinkFacade>().LinkToStore(_task.SpeedUpRecipe);
                 return;
             }
 

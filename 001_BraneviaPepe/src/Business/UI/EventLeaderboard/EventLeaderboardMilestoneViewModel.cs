@@ -135,7 +135,7 @@ namespace Branevia.Pepe.Business.UI.EventLeaderboard
             // Adds the player's gain since the previous milestone as a fraction of the gap to the
             // target milestone, scaled to one segment. With 4 milestones of 100, 200, 300, 400 and
             // a score of 150: index 1, so 0.25 + (150-100)/(200-100)/4 = 0.375.
-            float segmentProgress = (float)(playerScore - previousMilestone) / (float)(milestone - previousMilestone) / config.Milestones.Count;
+            float segmentProgress = (float)(playerScore - previousMilestone) / (milestone - previousMilestone) / config.Milestones.Count;
 
             // Clamped because a score past the last milestone can push the sum beyond 1.
             float result = Mathf.Clamp01(completedProgress + segmentProgress);

@@ -566,7 +566,7 @@ namespace Branevia.Pepe.Business.UI.Leaderboards
             // The divisor is floored at Vector3.kEpsilon so a threshold of zero or less divides by
             // a tiny positive value instead of zero. Example: 150 trophies toward 600 gives 0.25;
             // 700 toward 600 clamps to 1; zero trophies gives 0.
-            float progressFillPercent = Mathf.Clamp01((float) numTrophies / Mathf.Max(Vector3.kEpsilon, maxTrophies));
+            float progressFillPercent = Mathf.Clamp01(numTrophies / Mathf.Max(Vector3.kEpsilon, maxTrophies));
             TrophyProgressionText.Value = string.Format("{0}/{1}", numTrophies, maxTrophies);
 
             // The fill is only shown above 5%, and its value never drops below 0.05, so the bar

@@ -110,7 +110,7 @@ namespace Branevia.Pepe.Business.UI.NewPrank
                 return;
             }
 
-            button = (PrankCharacterButtonItemViewModel) Instantiate(_prankCharacterButtonItemPrefab,
+            button = Instantiate(_prankCharacterButtonItemPrefab,
                 _characterButtonParent, false);
             button.SetData(new PrankCharacterButtonData
                 {CharacterId = message.SceneObject.Identifier, TutorialMarkerPrefix = message.TutorialMarkerPrefix});

@@ -251,7 +251,7 @@ namespace Branevia.Pepe.Business.UI.Store
             int notificationValue = _product == null || _product.BaseProduct == null ? 0 : NotificationBadgeManager.Instance.GetNotificationValue<ProductNotificationBadgeNode>(_product.BaseProduct.Id, false);
             NotificationBadge.Value = InGameNotificationUtils.FormatSingle(notificationValue);
 
-            ShopGenericIconPath.Value = _product == null || _product.BaseProduct == null ? null : assetFacade.GetMappedAssetUnityPath((GIBaseItem)_product.BaseProduct, EAssetType.Icon, "Assets/UI/Textures/Shop/");
+            ShopGenericIconPath.Value = _product == null || _product.BaseProduct == null ? null : assetFacade.GetMappedAssetUnityPath(_product.BaseProduct, EAssetType.Icon, "Assets/UI/Textures/Shop/");
 
             if (_product == null)
             {

@@ -74,7 +74,7 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces
                 TicketProgress.Value = data.TicketsCurrent + "/" + data.TicketsMax;
                 // Fraction of tickets collected. For example, 3/10 gives 0.3. TicketsMax is used
                 // as the divisor unchecked.
-                Progress.Value = (float) (data.TicketsCurrent) / (float) data.TicketsMax;
+                Progress.Value = (float) (data.TicketsCurrent) / data.TicketsMax;
                 TazoIndex.Value = new Indexed2DValue((int) _character.GameItem.Rarity, 0);
                 Unlocked.Value = false;
                 CharacterGameItem.Value = _character.GameItem;
