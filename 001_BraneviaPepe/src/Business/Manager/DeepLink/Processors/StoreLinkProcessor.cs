@@ -145,7 +145,7 @@ namespace Branevia.Pepe.Business.Manager.DeepLink.Processors
             if (uiCommand == null) {
                 IDeepLinkCommand setStoreLocationCommand = new SetShopLocationCommand(startingStore);
                 UIContext context = new UIContext();
-                ((SerializableDictionary<string, string>)context).Add("context", startingStore.ToString());
+                context.Add("context", startingStore.ToString());
                 uiCommand = new SetUiStatesCommand("SHOP_GENERIC", setStoreLocationCommand, context);
             }
             
