@@ -149,8 +149,8 @@ namespace Branevia.Pepe.Business.UI.CharacterTazo
 			if (_characterDataInfo.Unlocked)
 				return;
 
-			var _piecesToUnlock = new Dictionary<string, int>() { { _characterDataInfo.GICharPieces.Id, _characterDataInfo.PiecesToUnlock() } };
-			ServiceFactory.Instance.Resolve<ResourceSearchFacade>().FindResources(_piecesToUnlock);
+			var piecesToUnlock = new Dictionary<string, int>() { { _characterDataInfo.GICharPieces.Id, _characterDataInfo.PiecesToUnlock() } };
+			ServiceFactory.Instance.Resolve<ResourceSearchFacade>().FindResources(piecesToUnlock);
 		}
 	}
 }

@@ -108,7 +108,7 @@ namespace Branevia.Pepe.Business.UI.EventLeaderboard
             
             // Ends as one past the highest milestone whose score the player has reached, or 0 if
             // none is reached.
-            int _selectMilestone = 0;
+            int selectedMilestone = 0;
             
             for (int i = 0; i < config.Milestones.Count; i++)
             {
@@ -117,20 +117,20 @@ namespace Branevia.Pepe.Business.UI.EventLeaderboard
                     // Writes the achieved flag into the shared config list that EventMilestones
                     // binds, so the milestone rows see it.
                     config.Milestones[i].IsMilestoneAchieved = true;
-                    _selectMilestone = i + 1;
+                    selectedMilestone = i + 1;
                 }   
             }
 
             //set to max relative to the size of it.
-            if (_selectMilestone >= config.Milestones.Count)
-                    _selectMilestone = config.Milestones.Count - 1;
+            if (selectedMilestone >= config.Milestones.Count)
+                    selectedMilestone = config.Milestones.Count - 1;
             
             // Progress splits into equal segments, one per milestone; completedProgress counts the
             // segments already completed.
-            float completedProgress = _selectMilestone / (float)config.Milestones.Count;
+            float completedProgress = selectedMilestone / (float)config.Milestones.Count;
             
-            var milestone = config.Milestones[_selectMilestone].MilestoneScore;
-            var previousMilestone = _selectMilestone > 0 ? config.Milestones[_selectMilestone - 1].MilestoneScore : 0;
+            var milestone = config.Milestones[selectedMilestone].MilestoneScore;
+            var previousMilestone = selectedMilestone > 0 ? config.Milestones[selectedMilestone - 1].MilestoneScore : 0;
               
             // Adds the player's gain since the previous milestone as a fraction of the gap to the
             // target milestone, scaled to one segment. With 4 milestones of 100, 200, 300, 400 and

@@ -79,41 +79,41 @@ namespace Branevia.Pepe.Business.UI.NewPrank {
         }
 
         void HandleActionTimerPingMessage(ActionTimerPingMessage message) {
-            if (!_statusBarMap.TryGetValue(message.SceneObject, out var _statusBar))
+            if (!_statusBarMap.TryGetValue(message.SceneObject, out var statusBar))
                 return;
             
-            _statusBar.PingActionTimerBar();
+            statusBar.PingActionTimerBar();
         }
 
         void HandleAddStatusBarMessage(AddStatusBarMessage message) {
             // A second Add for the same object keeps the existing bar instead of creating a
             // duplicate.
-            if (_statusBarMap.TryGetValue(message.SceneObject, out var _statusBar))
+            if (_statusBarMap.TryGetValue(message.SceneObject, out var statusBar))
                 return;
 
             // Passing false keeps the prefab's local layout under the parent rather than
             // preserving its world position.
-            _statusBar = Instantiate(_statusBarPrefab, _statusBarParent, false);
-            _statusBarMap.Add(message.SceneObject, _statusBar);
+            statusBar = Instantiate(_statusBarPrefab, _statusBarParent, false);
+            _statusBarMap.Add(message.SceneObject, statusBar);
             // The position is set once at creation and is not updated afterwards.
-            SetStatusBarPosition(_statusBar, message.SceneObject);
-            _statusBar.Setup(message.CharacterId, message.TutorialMarkerPrefix,
+            SetStatusBarPosition(statusBar, message.SceneObject);
+            statusBar.Setup(message.CharacterId, message.TutorialMarkerPrefix,
                 _healthBarSetup.HealthGradient);
         }
 
         void HandleHealthStatusBarMessage(HealthStatusBarMessage message) {
-            if (!_statusBarMap.TryGetValue(message.SceneObject, out var _statusBar))
+            if (!_statusBarMap.TryGetValue(message.SceneObject, out var statusBar))
                 return;
             // A Max of zero or less gives an empty bar instead of a division by zero. For example,
             // 30 of 120 gives 0.25.
             var newValue = message.Max <= 0 ? 0 : message.Current / (float) message.Max;
-            _statusBar.SetupHealthDivisions(message.Max, _healthBarSetup.HealthPerPip);
+            statusBar.SetupHealthDivisions(message.Max, _healthBarSetup.HealthPerPip);
             // An animated transition is requested by passing false for the immediate flag.
-            _statusBar.UpdateHealthValue(newValue, !message.AnimateTransition);
+            statusBar.UpdateHealthValue(newValue, !message.AnimateTransition);
         }
         
         void HandlePersonalityStatusBarMessage(PersonalityStatusBarMessage message){
-            if (!_statusBarMap.TryGetValue(message.SceneObject, out var _statusBar))
+            if (!_statusBarMap.TryGetValue(message.SceneObject, out var statusBar))
                 return;
             // This initial value is always overwritten or the method returns. Skill types other
             // than Rivalry and Friendship are ignored.
@@ -133,18 +133,18 @@ namespace Branevia.Pepe.Business.UI.NewPrank {
             }
             
             if(message.ToggleValue)
-                _statusBar.AddPersonalityBuff(personalityType, message.RelatedSkill);
+                statusBar.AddPersonalityBuff(personalityType, message.RelatedSkill);
             else
-                _statusBar.RemovePersonalityBuff(personalityType, message.RelatedSkill);
+                statusBar.RemovePersonalityBuff(personalityType, message.RelatedSkill);
         }
 
         void HandleRemoveStatusBarMessage(RemoveStatusBarMessage message) {
-            if (!_statusBarMap.TryGetValue(message.SceneObject, out var _statusBar))
+            if (!_statusBarMap.TryGetValue(message.SceneObject, out var statusBar))
                 return;
 
             // The bar object is destroyed before its map entry is removed; both happen only for a
             // known object.
-            Destroy(_statusBar.gameObject);
+            Destroy(statusBar.gameObject);
             _statusBarMap.Remove(message.SceneObject);
 
             // Any open stats tooltip may refer to the removed character, so it is cleared.
@@ -152,14 +152,14 @@ namespace Branevia.Pepe.Business.UI.NewPrank {
         }
 
         void HandleShowStatusBarMessage(ShowStatusBarMessage message) {
-            if (!_statusBarMap.TryGetValue(message.SceneObject, out var _statusBar))
+            if (!_statusBarMap.TryGetValue(message.SceneObject, out var statusBar))
                 return;
 
-            _statusBar.UpdateVisibility(message.Visibility);
+            statusBar.UpdateVisibility(message.Visibility);
         }
 
         void HandleBossBuffStatusBarMessage(BossBuffStatusBarMessage message) {
-            if (!_statusBarMap.TryGetValue(message.SceneObject, out var _statusBar))
+            if (!_statusBarMap.TryGetValue(message.SceneObject, out var statusBar))
                 return;
 
             // Count is a signed change. For example, -2 removes the buff twice and +3 adds it
@@ -168,16 +168,16 @@ namespace Branevia.Pepe.Business.UI.NewPrank {
 
             if (message.Count > 0) {
                 for (var i = 0; i < changeCount; i++)
-                    _statusBar.AddBossBuff(message.BossBuffSkillId);
+                    statusBar.AddBossBuff(message.BossBuffSkillId);
             }
             else {
                 for (var i = 0; i < changeCount; i++)
-                    _statusBar.RemoveBossBuff(message.BossBuffSkillId);
+                    statusBar.RemoveBossBuff(message.BossBuffSkillId);
             }
         }
 
         void HandleSpecialBuffStatusBarMessage(SpecialBuffStatusBarMessage message) {
-            if (!_statusBarMap.TryGetValue(message.SceneObject, out var _statusBar))
+            if (!_statusBarMap.TryGetValue(message.SceneObject, out var statusBar))
                 return;
 
             // Count works the same way as for boss buffs: the sign picks add or remove, and the
@@ -186,36 +186,36 @@ namespace Branevia.Pepe.Business.UI.NewPrank {
 
             if (message.Count > 0) {
                 for (var i = 0; i < changeCount; i++) {
-                    _statusBar.AddSpecialBuff(message.SpecialBuffSkillId);
+                    statusBar.AddSpecialBuff(message.SpecialBuffSkillId);
                 }
             }
             else {
                 for (var i = 0; i < changeCount; i++) {
-                    _statusBar.RemoveSpecialBuff(message.SpecialBuffSkillId);
+                    statusBar.RemoveSpecialBuff(message.SpecialBuffSkillId);
                 }
             }
         }
 
         void HandlePingStatusEffectStatusBarMessage(PingStatusEffectStatusBarMessage message) {
-            if (!_statusBarMap.TryGetValue(message.SceneObject, out var _statusBar))
+            if (!_statusBarMap.TryGetValue(message.SceneObject, out var statusBar))
                 return;
 
-            _statusBar.PingStatusEffect(message.StatusEffectType);
+            statusBar.PingStatusEffect(message.StatusEffectType);
         }
 
         void HandleSpeedStatusBarMessage(ActionTimerStatusBarMessage message) {
-            if (!_statusBarMap.TryGetValue(message.SceneObject, out var _statusBar))
+            if (!_statusBarMap.TryGetValue(message.SceneObject, out var statusBar))
                 return;
 
             // Timer values are on a 0–100 scale. For example, 150 clamps to 1 and 40 becomes 0.4.
             var from = Mathf.Clamp01(message.FromValue / 100f);
             var to = Mathf.Clamp01(message.ToValue / 100f);
 
-            _statusBar.UpdateSpeedValue(from, to, message.Duration);
+            statusBar.UpdateSpeedValue(from, to, message.Duration);
         }
 
         void HandleStatusEffectStatusBarMessage(StatusEffectStatusBarMessage message) {
-            if (!_statusBarMap.TryGetValue(message.SceneObject, out var _statusBar))
+            if (!_statusBarMap.TryGetValue(message.SceneObject, out var statusBar))
                 return;
 
             // The sign picks add or remove, and the magnitude is the number of stacks changed.
@@ -223,12 +223,12 @@ namespace Branevia.Pepe.Business.UI.NewPrank {
             var changeCount = Mathf.Abs(message.ChangeCount);
             if (message.ChangeCount > 0) {
                 for (var i = 0; i < changeCount; i++) {
-                    _statusBar.AddStatusEffectBuff(message.StatusEffectType, message.BuffPolarity);
+                    statusBar.AddStatusEffectBuff(message.StatusEffectType, message.BuffPolarity);
                 }
             }
             else {
                 for (var i = 0; i < changeCount; i++) {
-                    _statusBar.RemoveStatusEffectBuff(message.StatusEffectType, message.BuffPolarity);
+                    statusBar.RemoveStatusEffectBuff(message.StatusEffectType, message.BuffPolarity);
                 }
             }
         }
