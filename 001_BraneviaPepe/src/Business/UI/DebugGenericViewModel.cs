@@ -262,20 +262,20 @@ namespace Branevia.Pepe.Business.UI
             }
 
             // A view can match both casts; each matching branch sends its own request.
-            DebugGenericItemView inboxMessageItem = pOrigin.View as DebugGenericItemView;
+            DebugGenericItemView genericItem = pOrigin.View as DebugGenericItemView;
 
-            if (inboxMessageItem != null)
+            if (genericItem != null)
             {
                 this.DebugItemInteractable.Value = false;
-                switch (inboxMessageItem.Type)
+                switch (genericItem.Type)
                 {
                     case EGenericItemType.InboxMessage:
                         // The amount is in minutes, so 5 becomes 300000 ms. The product is
                         // computed as int before widening to long.
-                        long milliseconds = inboxMessageItem.Amount * 60 * 1000;
+                        long milliseconds = genericItem.Amount * 60 * 1000;
 
                         this._debugFacade.RequestSendInboxMessage(
-                            inboxMessageItem.Id,
+                            genericItem.Id,
                             milliseconds,
                             this.Reset);
                         break;
@@ -287,11 +287,11 @@ namespace Branevia.Pepe.Business.UI
                         // left out of the bulk grant.
                         materials.RemoveAll(x => x.Name.IndexOf("legacy", StringComparison.OrdinalIgnoreCase) >= 0
                                                  || x.Name.IndexOf("deprecated", StringComparison.OrdinalIgnoreCase) >= 0);
-                        this._debugFacade.RequestMultipleItems(materials, inboxMessageItem.Amount, Reset);
+                        this._debugFacade.RequestMultipleItems(materials, genericItem.Amount, Reset);
                         break;
                     case EGenericItemType.AllCharacters:
                         var characters = ServiceFactory.Instance.Resolve<GameItemFacade>().GetGameItemsByType(GameItemType.Character);
-                        this._debugFacade.RequestMultipleItems(characters, inboxMessageItem.Amount, Reset);
+                        this._debugFacade.RequestMultipleItems(characters, genericItem.Amount, Reset);
                         break;
                 }
             }
