@@ -428,9 +428,9 @@ namespace Branevia.Pepe.Business.UI
             {
                 // The callback is cleared before it runs, so a repeated close does not run it
                 // twice.
-                System.Action disposedtDelegate = _onDisposeDelegate;
+                System.Action onDisposeDelegate = _onDisposeDelegate;
                 _onDisposeDelegate = null;
-                disposedtDelegate();
+                onDisposeDelegate();
             }
         }
 

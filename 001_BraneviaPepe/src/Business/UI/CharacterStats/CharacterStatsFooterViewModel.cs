@@ -384,12 +384,12 @@ namespace Branevia.Pepe.Business.UI.CharacterStats
             }
         }
 
-        IEnumerator CheckAndDispatchLevelUpMessage(int currrentLevel, int nextLevel)
+        IEnumerator CheckAndDispatchLevelUpMessage(int currentLevel, int nextLevel)
         {
             // The delay comes from the serialized field and defaults to half a second.
             yield return new WaitForSeconds(_levelUpAnimationWaitTime);
             //propagate this event through the system
-            MessageRouter.RaiseMessage(new CharacterLevelUpMessage(_charInfo, currrentLevel, nextLevel));
+            MessageRouter.RaiseMessage(new CharacterLevelUpMessage(_charInfo, currentLevel, nextLevel));
         }
     }
 }
