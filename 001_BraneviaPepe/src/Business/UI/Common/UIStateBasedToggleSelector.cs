@@ -40,7 +40,7 @@ namespace Branevia.Pepe.Business.UI.Common
             UIManager.Instance.OnAfterViewStateChange -= OnAfterViewStateChanged;
         }
 
-        private void OnAfterViewStateChanged(string arg1, string arg2, int arg3, object arg4)
+        private void OnAfterViewStateChanged(string previousState, string currentState, int layer, object context)
         {
             CheckToggle();
         }

@@ -165,7 +165,7 @@ namespace Branevia.Pepe.Business.UI.TopBar
             MessageRouter.RemoveListener<EventLeaderboardTabMessage>(OnLeaderboardOpened);
         }
         
-        private void HandleAfterViewStateChange(string arg1, string arg2, int arg3, object arg4) {
+        private void HandleAfterViewStateChange(string previousState, string currentState, int layer, object context) {
             SetupButton();
         }
 
