@@ -199,9 +199,9 @@ namespace Branevia.Pepe.Business.UI.TopBar
             _payoutTimeTotalSeconds = isCompetitiveOpen.TotalSeconds;
 
             // This is 60 minutes, so it equals 3600 seconds.
-            double minuteInSeconds = TimeSpan.FromMinutes(60).TotalSeconds;
+            double hourInSeconds = TimeSpan.FromMinutes(60).TotalSeconds;
 
-            bool value = !isCount && _payoutTimeTotalSeconds <= minuteInSeconds;
+            bool value = !isCount && _payoutTimeTotalSeconds <= hourInSeconds;
 
             // Writing only on change avoids re-triggering bound views every frame, because this
             // can run once per frame from UpdateLeaderboardPayoutTimer.
