@@ -91,10 +91,10 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
 		private void OpenBankDialog()
 		{
 			var facade = ServiceFactory.Instance.Resolve<CityFacade>();
-			var obj = facade.GetEntity(_bank.Id);
+			var bankEntity = facade.GetEntity(_bank.Id);
 			// Unity's bool check fails for a missing or destroyed entity. The bank is still
 			// selected and the panel still opens.
-			if (obj)
+			if (bankEntity)
 			{
 				MessageRouter.RaiseMessage(new EventTapping {ItemId = _bank.Id});
 				facade.SelectCityItemByPlayerItemId(_bank.PlayerItemId);

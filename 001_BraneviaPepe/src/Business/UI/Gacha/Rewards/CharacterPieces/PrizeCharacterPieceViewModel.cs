@@ -98,32 +98,32 @@ namespace Branevia.Pepe.Business.UI.Gacha.Rewards.CharacterPieces
                 return;
             }
 
-            // result is used without a null check, so the drop's ItemId must map to a known
-            // character piece.
-            CharacterDataInfo result = _characterFacade.GetCharacterByCharPieceId(_itemDrop.ItemId);
+            // The character is used without a null check, so the drop's ItemId must map to a
+            // known character piece.
+            CharacterDataInfo character = _characterFacade.GetCharacterByCharPieceId(_itemDrop.ItemId);
 
             PrizeAmount.Value = _itemDrop.Amount;
             Special.Value = _itemDrop.IsSpecialDrop;
-            PrizeName.Value = _locale.Localize(result.GameItem.Name + "_name");
-            Rarity.Value = (int) result.GameItem.Rarity;
-            EvoLevel.Value = result.Unlocked ? result.PlayerItem.EvolutionLevel : 0;
+            PrizeName.Value = _locale.Localize(character.GameItem.Name + "_name");
+            Rarity.Value = (int) character.GameItem.Rarity;
+            EvoLevel.Value = character.Unlocked ? character.PlayerItem.EvolutionLevel : 0;
             TazoIndex.Value = ServiceFactory.Instance
                                             .Resolve<CharacterFacade>()
-                                            .GetTazoIndex(result, 0);
-            Unlocked.Value = result.Unlocked;
-            PictureColor.Value = result.Unlocked ? _defaultColor : _disabledColor;
-            // result.Pieces already includes this prize, so the counter starts at the old total
+                                            .GetTazoIndex(character, 0);
+            Unlocked.Value = character.Unlocked;
+            PictureColor.Value = character.Unlocked ? _defaultColor : _disabledColor;
+            // character.Pieces already includes this prize, so the counter starts at the old total
             // and IncrementPiecesValueOverTime adds the prize back, e.g. 12 owned after winning 3
             // starts at 9.
-            Pieces.Value = result.Pieces - _itemDrop.Amount;
+            Pieces.Value = character.Pieces - _itemDrop.Amount;
             // Unlocked characters count toward the next quality rank, locked ones toward
             // unlocking.
-            _piecesLimitValue = result.Unlocked ? result.PiecesToUpgradeQuality() : result.PiecesToUnlock();
+            _piecesLimitValue = character.Unlocked ? character.PiecesToUpgradeQuality() : character.PiecesToUnlock();
             // A negative limit means there is no further rank, so the localized max-rank text is
             // shown instead of a number.
             PiecesLimit.Value = _piecesLimitValue < 0 ? _locale.GetLocalizedString(_charScreenRankMax) : _piecesLimitValue.ToString();
             PiecesTextColor.Value = Pieces.Value >= _piecesLimitValue ? _highlightPieceTextColor : _defaultPieceTextColor;
-            CharacterGameItem.Value = result.GameItem;
+            CharacterGameItem.Value = character.GameItem;
         }
 
         /// <summary>
