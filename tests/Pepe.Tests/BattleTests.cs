@@ -120,6 +120,20 @@ namespace Pepe.Tests
         }
 
         [Fact]
+        public void ClonedTagsStandOnTheirOwn()
+        {
+            var tags = new PrankCharacterTags("brawler");
+            PrankCharacterTags clone = tags.Clone();
+            clone.AddTag("brawler");
+            clone.RemoveTag("brawler");
+            clone.RemoveTag("brawler");
+
+            Assert.False(clone.HasTag("brawler"));
+            Assert.Equal(1, tags.GetTagCount("brawler"));
+            Assert.Equal(0, tags.GetTagAge("brawler"));
+        }
+
+        [Fact]
         public void SkillDataReadsTheSameOnAMachineWithCommaDecimals()
         {
             CultureInfo culture = CultureInfo.CurrentCulture;

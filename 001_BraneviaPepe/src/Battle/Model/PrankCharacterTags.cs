@@ -32,11 +32,14 @@ namespace Branevia.Pepe.Battle.Model {
     }
 
     /// <summary>
-    /// The copy has its own dictionary, so adding or removing tags on the clone leaves this one
-    /// unchanged. The TagInfo entries themselves are shared.
+    /// The copy has its own dictionary and its own TagInfo entries, so adding or removing tags on
+    /// the clone leaves this one unchanged.
     /// </summary>
     private PrankCharacterTags(PrankCharacterTags other) {
-      _currentTags = new Dictionary<string, TagInfo>(other._currentTags, StringComparer.OrdinalIgnoreCase);
+      _currentTags = new Dictionary<string, TagInfo>(StringComparer.OrdinalIgnoreCase);
+      foreach (KeyValuePair<string, TagInfo> otherTagPair in other._currentTags) {
+        _currentTags.Add(otherTagPair.Key, new TagInfo { Count = otherTagPair.Value.Count, Age = otherTagPair.Value.Age });
+      }
       _tagAge = other._tagAge;
     }
 
