@@ -8,6 +8,8 @@ using Branevia.Pepe.Battle.Flow;
 using Branevia.Pepe.Battle.Flow.Events;
 using Branevia.Pepe.Battle.Model;
 using Branevia.Pepe.Battle.Skills.Effect.Model;
+using Branevia.Pepe.Battle.Skills.Parameter;
+using Branevia.Pepe.Battle.Skills.Parameter.Model;
 using Branevia.Pepe.Business.Gameplay.NewPrank.DataImport;
 using Xunit;
 
@@ -120,7 +122,7 @@ namespace Pepe.Tests
         }
 
         [Fact]
-        public void ClonedTagsStandOnTheirOwn()
+        public void ClonedTagsAndValueComparisonsStandOnTheirOwn()
         {
             var tags = new PrankCharacterTags("brawler");
             PrankCharacterTags clone = tags.Clone();
@@ -131,6 +133,10 @@ namespace Pepe.Tests
             Assert.False(clone.HasTag("brawler"));
             Assert.Equal(1, tags.GetTagCount("brawler"));
             Assert.Equal(0, tags.GetTagAge("brawler"));
+
+            // 0.5 and 0.5009 are equal within the comparison's tolerance.
+            ILogicalParameter equal = new ConstantFloatParameter(0.5f).Equal(new ConstantFloatParameter(0.5009f));
+            Assert.True(equal.Evaluate(null, null));
         }
 
         [Fact]

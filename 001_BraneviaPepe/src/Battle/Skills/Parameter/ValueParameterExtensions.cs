@@ -8,11 +8,10 @@ namespace Branevia.Pepe.Battle.Skills.Parameter
     public static class ValueParameterExtensions
     {
         /// <summary>
-        /// Written as left.Equals(right), this binds to the instance method object.Equals, which
-        /// returns bool. Call ValueParameterExtensions.Equals(left, right) to get the comparison
-        /// node.
+        /// Named Equal, not Equals, so that left.Equal(right) binds here and not to the instance
+        /// method object.Equals, which returns bool.
         /// </summary>
-        public static ILogicalParameter Equals(this IValueParameter left, IValueParameter right)
+        public static ILogicalParameter Equal(this IValueParameter left, IValueParameter right)
         {
             return new ComparisonParameter(left, EComparisonOperator.Equals, right);
         }

@@ -14,10 +14,10 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.Skills.Parameter
         /// <param name="left">Left hand side of the logical expression</param>
         /// <param name="right">Right hand side of the logical expression</param>
         /// <returns>A parameter equivalent to (left == right)</returns>
-        public static ILogicalParameter Equals(this IValueParameter left, IValueParameter right)
+        public static ILogicalParameter Equal(this IValueParameter left, IValueParameter right)
         {
-            // This static Equals shadows object.Equals only when called with an IValueParameter
-            // argument. Two-argument calls on the class resolve by overload.
+            // Named Equal, not Equals, so that left.Equal(right) binds here and not to the
+            // instance method object.Equals, which returns bool.
             return new ComparisonParameter(left, EComparisonOperator.Equals, right);
         }
 
