@@ -23,8 +23,14 @@ namespace Pepe.Tests
         private static JsonPrankDataProvider LoadBattleData()
         {
             string folder = Path.Combine(FindRepositoryRoot(), "001_BraneviaPepe", "StreamingAssets");
+            return LoadBattleData(Path.Combine(folder, "PrankSkillsData", "Content"));
+        }
+
+        private static JsonPrankDataProvider LoadBattleData(string skillsFolder)
+        {
+            string folder = Path.Combine(FindRepositoryRoot(), "001_BraneviaPepe", "StreamingAssets");
             return new JsonPrankDataProvider(Path.Combine(folder, "PrankStatsData", "Content", "temp_combat_attributes_v2.json"),
-                Path.Combine(folder, "PrankSkillsData", "Content") + Path.DirectorySeparatorChar, UnityJsonParserWrapper.Instance);
+                skillsFolder + Path.DirectorySeparatorChar, UnityJsonParserWrapper.Instance);
         }
 
         private static string FindRepositoryRoot()
@@ -57,7 +63,12 @@ namespace Pepe.Tests
         /// </summary>
         private static BattleInstance StartBattle(List<BasePrankFlowEvent> events)
         {
-            var data = new BattleInstanceData(Team("hero_brawler", "hero_sneak"), Team("hero_guard"), 20240601, null, "region_city", LoadBattleData());
+            return StartBattle(events, LoadBattleData());
+        }
+
+        private static BattleInstance StartBattle(List<BasePrankFlowEvent> events, JsonPrankDataProvider battleData)
+        {
+            var data = new BattleInstanceData(Team("hero_brawler", "hero_sneak"), Team("hero_guard"), 20240601, null, "region_city", battleData);
             var battle = new BattleInstance(data);
             battle.BattleEvent += (sender, e) => events.Add(e.PrankFlowEvent);
             battle.StartBattle();
@@ -119,6 +130,59 @@ namespace Pepe.Tests
             Assert.Contains(events, x => x is StateChangePrankFlowEvent change && change.FromState == EPrankFlowState.Prank && change.ToState == EPrankFlowState.TurnEnd);
             Assert.Equal(EBattleState.WaitingForInput, battle.BattleState);
             Assert.IsType<WaitForInputPrankFlowEvent>(events.Last());
+        }
+
+        /// <summary>
+        /// Skill data in the shipped form, with the brawler's two starting skills replaced: brawler_1
+        /// marks the enemy, takes the mark off again, hits it for a share of its health and then tags
+        /// its previous target; brawler_2 is a passive that tags the enemy who lost the mark, and on
+        /// damage tags the brawler himself.
+        /// </summary>
+        [Fact]
+        public void TagLossAndOnDamagePassivesHitTheCharactersTheSkillNames()
+        {
+            string shipped = Path.Combine(FindRepositoryRoot(), "001_BraneviaPepe", "StreamingAssets", "PrankSkillsData", "Content");
+            string skills = Directory.CreateTempSubdirectory("skills").FullName;
+            foreach (string file in Directory.GetFiles(shipped))
+            {
+                File.Copy(file, Path.Combine(skills, Path.GetFileName(file)));
+            }
+            const string none = "\"ToggleCondition\": {\"Condition\": \"\", \"Subject\": \"\", \"Parameter\": \"\"}";
+            string effect(string name, string parameter, string power, string target) =>
+                $"{{\"Effect\": \"{name}\", \"Duration\": \"instant\", \"Parameter\": \"{parameter}\", \"Power\": \"{power}\", \"Target\": \"{target}\", \"Chance\": \"1\", \"FeedbackEvent\": \"1\"}}";
+            string trigger(string condition, string subject, string parameter, params string[] effects) =>
+                $"{{\"Condition\": {{\"Condition\": \"{condition}\", \"Subject\": \"{subject}\", \"Parameter\": \"{parameter}\"}}, \"EffectList\": [{string.Join(", ", effects)}]}}";
+            File.WriteAllText(Path.Combine(skills, "ac_brawler.json"), "{\"SkillList\": [" +
+                $"{{\"SkillId\": \"brawler_1\", \"SkillType\": \"on tap\", \"CooldownTurns\": \"0\", \"WarmupTurns\": \"0\", {none}, \"TriggerList\": [" +
+                trigger("none", "", "", effect("grant tag", "probe_mark", "1", "Target Enemy"), effect("remove tag", "probe_mark", "1", "Target Enemy"),
+                    effect("deal percent damage", "0", "0.1", "Target Enemy"), effect("grant tag", "probe_hit", "1", "Previous Target")) + "]}, " +
+                $"{{\"SkillId\": \"brawler_2\", \"SkillType\": \"passive\", \"CooldownTurns\": \"0\", \"WarmupTurns\": \"0\", {none}, \"TriggerList\": [" +
+                trigger("x loses tag y", "Any Enemy", "probe_mark", effect("grant tag", "probe_lost", "1", "Conditional Target X")) + ", " +
+                trigger("x hp is above y on damage activation", "Self", "0", effect("grant tag", "probe_boost", "1", "Self")) + "]}]}");
+
+            var events = new List<BasePrankFlowEvent>();
+            BattleInstance battle = StartBattle(events, LoadBattleData(skills));
+            Directory.Delete(skills, true);
+            var input = (WaitForInputPrankFlowEvent) events.Last(x => x is WaitForInputPrankFlowEvent);
+            while (input.TurnOwner.GameItemId != "hero_brawler")
+            {
+                input.Input(input.ValidTargets[0], input.TurnOwner.ActiveSkills[0].Id);
+                input = (WaitForInputPrankFlowEvent) events.Last(x => x is WaitForInputPrankFlowEvent);
+            }
+            PrankCharacter brawler = input.TurnOwner;
+            PrankCharacter guard = input.ValidTargets.Single();
+            int guardHealth = guard.Stats.Health.CurrentValue;
+
+            input.Input(guard, "brawler_1");
+
+            // The guard lost the mark, so the passive tags him; the hit's passive tags the brawler,
+            // and the skill's last effect still reaches the guard it hit.
+            Assert.True(guard.Stats.Health.CurrentValue < guardHealth);
+            Assert.True(brawler.Tags.HasTag("probe_boost"));
+            Assert.True(guard.Tags.HasTag("probe_lost"));
+            Assert.False(brawler.Tags.HasTag("probe_lost"));
+            Assert.True(guard.Tags.HasTag("probe_hit"));
+            Assert.False(brawler.Tags.HasTag("probe_hit"));
         }
 
         [Fact]

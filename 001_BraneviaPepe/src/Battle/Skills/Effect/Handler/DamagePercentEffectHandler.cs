@@ -44,9 +44,11 @@ namespace Branevia.Pepe.Battle.Skills.Effect.Handler
 
 		private static void HandleOnDamageActivationPassives(PrankSkillContext skillContext, EffectHandlerPayload<DamagePercentEffect> payload)
 		{
-			// Only SelectedTarget is saved and restored here; the target list is left as it is.
+			// SelectedTarget and the target list are swapped for the passive triggers and restored
+			// afterwards, in reverse order, so the running skill keeps its own targets.
 			PrankCharacter prevTarget = skillContext.PrankModel.SelectedTarget;
 			skillContext.PrankModel.SelectedTarget = payload.Target;
+			skillContext.PrankModel.TargetValidator.SavePreviousTargetList();
 
 			List<PrankPassiveSkill> passiveSkills = payload.Perpetrator.PassiveSkills;
 
@@ -62,6 +64,7 @@ namespace Branevia.Pepe.Battle.Skills.Effect.Handler
 				}
 			}
 
+			skillContext.PrankModel.TargetValidator.RestorePreviousTargetList();
 			skillContext.PrankModel.SelectedTarget = prevTarget;
 		}
 		

@@ -25,9 +25,9 @@ namespace Branevia.Pepe.Battle.Skills.Condition.Constraint.Outcome
                     // so later duplicates are not checked.
                     if (string.Equals(_tag, tags[i], StringComparison.OrdinalIgnoreCase))
                     {
-                        // X reports who caused the outcome, Z the character it affected.
-                        xTarget = outcome.Perpetrator;
-                        zTarget = outcome.Target;
+                        // X is the character that lost the tag, Z the one that caused it.
+                        xTarget = outcome.Target;
+                        zTarget = outcome.Perpetrator;
                         return true;
                     }
                 }
