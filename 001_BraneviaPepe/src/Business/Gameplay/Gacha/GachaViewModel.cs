@@ -59,6 +59,11 @@ namespace Branevia.Pepe.Business.Gameplay.Gacha
         /// before showing the new machine.
         /// </summary>
         private bool _semaphore;
+        /// <summary>
+        /// The swap still running; a new selection stops it, so only the last one waits on the
+        /// semaphore.
+        /// </summary>
+        private Coroutine _enterNewGacha;
 
         private GameObject _currentGacha;
         private GameObject _currentSpinBtn;
@@ -357,7 +362,9 @@ namespace Branevia.Pepe.Business.Gameplay.Gacha
         {
             if (_gachaComponentInstance.ContainsKey(gachaTag))
             {
-                var oldGacha = _currentGachaTag != null ? _gachaComponentInstance[_currentGachaTag] : null;
+                // The entry whose character is shown, which is not the last selection's while
+                // that swap still waits.
+                var oldGacha = _gachaComponentInstance.Values.FirstOrDefault(i => i.Character == _currentCharacter);
                 var newGacha = _gachaComponentInstance[gachaTag];
 
                 // gacha out
@@ -378,12 +385,19 @@ namespace Branevia.Pepe.Business.Gameplay.Gacha
                     HideCharacter.Value = true;
                 }
                 // There is no out animation to wait for when nothing is shown, the tag is
-                // unchanged or the machine is already inactive, so the semaphore opens at once.
-                _semaphore = _currentGacha == null || _currentGachaTag == gachaTag || !_currentGacha.activeSelf;
+                // unchanged, the machine is already inactive or it stays (the tags share it and
+                // no earlier swap waits), so the semaphore opens at once.
+                _semaphore = _currentGacha == null || _currentGachaTag == gachaTag || !_currentGacha.activeSelf ||
+                             _currentGacha == newGacha.Gacha && _currentGacha == _gachaComponentInstance[_currentGachaTag].Gacha;
 
                 _currentGachaTag = gachaTag;
 
-                StartCoroutine(EnterNewGacha( oldGacha, newGacha ));
+                if (_enterNewGacha != null)
+                {
+                    StopCoroutine(_enterNewGacha);
+                }
+
+                _enterNewGacha = StartCoroutine(EnterNewGacha( oldGacha, newGacha ));
             }
         }
 
