@@ -24,6 +24,8 @@ namespace Branevia.Pepe.Business.Manager.NotificationBadge
         {
             _playerItemGachaPrioritizationList = new List<PlayerItemGachaPrioritization>();
             _inventoryFacade = inventoryFacade;
+            // Filled before the children are made, as each computes its value from it.
+            UpdateActiveGachaList();
             // The pooled list goes back to the pool when the using block ends; each child reads it
             // only in its constructor and keeps the matched recipe, not the list.
             using (var pooledList = PooledList<GIModel>.Get())
@@ -35,8 +37,6 @@ namespace Branevia.Pepe.Business.Manager.NotificationBadge
                     AddChild(new GachaNotificationBadgeNode(this, (GIGacha)gachaList[i], pooledList));
                 }
             }
-
-            UpdateActiveGachaList();
         }
 
         private void UpdateActiveGachaList()
