@@ -7,12 +7,20 @@ using Branevia.Pepe.Battle.DataImport.Json;
 using Branevia.Pepe.Battle.Flow;
 using Branevia.Pepe.Battle.Flow.Events;
 using Branevia.Pepe.Battle.Model;
+using Branevia.Pepe.Battle.Skills;
+using Branevia.Pepe.Battle.Skills.Effect;
 using Branevia.Pepe.Battle.Skills.Effect.Model;
+using Branevia.Pepe.Battle.Skills.Effect.Outcome;
+using Branevia.Pepe.Battle.Skills.Enumeration;
 using Branevia.Pepe.Business.Gameplay.NewPrank.DataImport;
+using Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback.Payload;
+using Branevia.Pepe.Business.Gameplay.NewPrank.SceneComponents.SceneObjects;
+using UnityEngine;
 using Xunit;
 
 namespace Pepe.Tests
 {
+    [Collection("Engine")]
     public class BattleTests
     {
         /// <summary>
@@ -136,6 +144,32 @@ namespace Pepe.Tests
             {
                 CultureInfo.CurrentCulture = culture;
             }
+        }
+
+        [Fact]
+        public void StatusFeedbackMergesOnlyForTheSameSceneObjectAndFeedbackStep()
+        {
+            // The feedback of a status removal, steal or conversion: on one scene object at one step it plays once; on a
+            // second object, or at a later step, it plays there too.
+            ISceneObject first = new GameObject("first").AddComponent<BaseSceneObject>();
+            ISceneObject second = new GameObject("second").AddComponent<BaseSceneObject>();
+            var stepOne = new StatusEffectUnit(EStatusEffectType.Taunt, new EffectDuration(EDurationTickEvent.TurnEnd, 2), 1f, ETargetType.SelectedTarget, 1);
+            var stepTwo = new StatusEffectUnit(EStatusEffectType.Taunt, new EffectDuration(EDurationTickEvent.TurnEnd, 2), 1f, ETargetType.SelectedTarget, 2);
+
+            var remove = new RemoveStatusFeedbackPayload(first, new RemoveStatusOutcome(stepOne, null, null));
+            Assert.Same(remove, remove.Merge(new RemoveStatusFeedbackPayload(first, new RemoveStatusOutcome(stepOne, null, null))));
+            Assert.Null(remove.Merge(new RemoveStatusFeedbackPayload(second, new RemoveStatusOutcome(stepOne, null, null))));
+            Assert.Null(remove.Merge(new RemoveStatusFeedbackPayload(first, new RemoveStatusOutcome(stepTwo, null, null))));
+
+            var steal = new StealStatusFeedbackPayload(first, new StealStatusOutcome(stepOne, null, null));
+            Assert.Same(steal, steal.Merge(new StealStatusFeedbackPayload(first, new StealStatusOutcome(stepOne, null, null))));
+            Assert.Null(steal.Merge(new StealStatusFeedbackPayload(second, new StealStatusOutcome(stepOne, null, null))));
+            Assert.Null(steal.Merge(new StealStatusFeedbackPayload(first, new StealStatusOutcome(stepTwo, null, null))));
+
+            var convert = new ConvertStatusFeedbackPayload(first, new ConvertStatusOutcome(stepOne, null, null));
+            Assert.Same(convert, convert.Merge(new ConvertStatusFeedbackPayload(first, new ConvertStatusOutcome(stepOne, null, null))));
+            Assert.Null(convert.Merge(new ConvertStatusFeedbackPayload(second, new ConvertStatusOutcome(stepOne, null, null))));
+            Assert.Null(convert.Merge(new ConvertStatusFeedbackPayload(first, new ConvertStatusOutcome(stepTwo, null, null))));
         }
     }
 }

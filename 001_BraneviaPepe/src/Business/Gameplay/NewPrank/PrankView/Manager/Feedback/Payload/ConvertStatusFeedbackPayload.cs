@@ -17,8 +17,9 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback.Pa
 
         public ConvertStatusFeedbackPayload Merge(ConvertStatusFeedbackPayload other)
         {
-            // Two payloads are interchangeable, so merging keeps one and drops the other.
-            return this;
+            // Two payloads of the same scene object and step are interchangeable, so merging keeps
+            // one and drops the other.
+            return MayBeMergedWith(other) ? this : null;
         }
 
         public override void DispatchFeedback(DispatcherData dispatcherData)

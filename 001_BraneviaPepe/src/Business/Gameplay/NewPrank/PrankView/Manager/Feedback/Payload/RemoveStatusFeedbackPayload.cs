@@ -29,9 +29,9 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback.Pa
 
         public RemoveStatusFeedbackPayload Merge(RemoveStatusFeedbackPayload other)
         {
-            // Returns this without checking target or step, so any other removal payload is
-            // absorbed and the effect plays once.
-            return this;
+            // A removal of the same scene object and step is absorbed, so the effect plays once
+            // there; null means the two stay separate events.
+            return MayBeMergedWith(other) ? this : null;
         }
 
         #endregion IFeedbackPayloadMerger

@@ -21,9 +21,9 @@ namespace Branevia.Pepe.Business.Gameplay.NewPrank.PrankView.Manager.Feedback.Pa
 
         public StealStatusFeedbackPayload Merge(StealStatusFeedbackPayload other)
         {
-            // Returns this without checking target or step, so any other steal payload is absorbed
-            // and the effect plays once.
-            return this;
+            // A steal of the same scene object and step is absorbed, so the effect plays once
+            // there; null means the two stay separate events.
+            return MayBeMergedWith(other) ? this : null;
         }
 
         #endregion IFeedbackPayloadMerger
