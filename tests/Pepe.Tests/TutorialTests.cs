@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using Branevia.Messaging;
+using Branevia.Pepe.Business.Gameplay.CityBuilding;
 using Branevia.Pepe.Business.Gameplay.Inventory;
 using Branevia.Pepe.Business.Gameplay.TutorialV2;
+using Branevia.Pepe.Business.Gameplay.TutorialV2.Markers;
 using Branevia.Pepe.Business.Management;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Facade;
@@ -10,6 +12,7 @@ using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
 using Pepe.Client.Services.Transport.Data.Player.Item.Tutorial;
+using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
@@ -76,6 +79,37 @@ namespace Pepe.Tests
             Assert.DoesNotContain(tutorial.AvailableSteps, s => s.Id == "tutorial_welcome");
             Assert.False(tutorial.StartStep("tutorial_welcome"));
             Assert.False(tutorial.StartStep("tutorial_none"));
+        }
+
+        [Fact]
+        public void TheArrowOverACityCharacterIsAnchoredAtItsPointOnTheScreenAndHidesWhenItsTargetIsCleared()
+        {
+            // The arrow that a step points at a world marker (TutorialManagerV2's arrow setup): a character of the city.
+            TutorialArrowView arrow = TutorialManagerV2.Instance.GetComponentInChildren<TutorialArrowView>(true);
+            WorldTutorialMarker character = null;
+            Assert.True(_game.RunUntil(() => (character = Object.FindObjectOfType<WorldTutorialMarker>()) != null), "no character in the city");
+            var rect = arrow.GetComponent<RectTransform>();
+            var errors = new List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
+            Application.logMessageReceived += log;
+            try
+            {
+                arrow.HandleTargetSet(character, ETutorialArrowBehaviour.Top, Vector2.zero);
+                _game.RunUntil(() => false, 0.2f);
+                Vector2 onScreen = TouchCamera.TouchCameraInst.TargetCamera.WorldToViewportPoint(character.GetPosition());
+                Assert.True(arrow.GetComponent<Animator>().GetBool("Show"));
+                Assert.Equal((onScreen, onScreen, Vector2.zero), (rect.anchorMin, rect.anchorMax, rect.anchoredPosition));
+
+                // A step with no marker to point at clears the target: the arrow hides, and no frame fails on it.
+                arrow.HandleTargetSet(null, ETutorialArrowBehaviour.Top, Vector2.zero);
+                _game.RunUntil(() => false, 0.2f);
+                Assert.False(arrow.GetComponent<Animator>().GetBool("Show"));
+                Assert.Empty(errors);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
         }
     }
 }

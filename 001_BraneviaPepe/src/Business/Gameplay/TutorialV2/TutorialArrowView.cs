@@ -40,8 +40,8 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2
 		}
 
 		/// <summary>
-		/// Anchors and position are reset first, because world targets overwrite them. The previous
-		/// target object is kept when the new target is null.
+		/// Anchors and position are reset first, because world targets overwrite them. A null target
+		/// clears the target object, so the arrow hides.
 		/// </summary>
 		public void HandleTargetSet(ITutorialMarker target, ETutorialArrowBehaviour arrowRelativePositions, Vector2 arrowOffset, float ratio = 1f)
 		{
@@ -50,6 +50,7 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2
 			_rectTransform.anchoredPosition = _defaultPosition;
 
 			_target = target;
+			_targetGameObject = null;
 			if (_target != null)
 			{
 				_targetGameObject = _target.GetGameObject();
@@ -182,7 +183,11 @@ namespace Branevia.Pepe.Business.Gameplay.TutorialV2
 			else if (TouchCamera.TouchCameraInst != null)
 			{
 				//if target is a Game Object
-				_rectTransform.anchoredPosition = TouchCamera.TouchCameraInst.TargetCamera.WorldToViewportPoint(_target.GetPosition());
+				// As for a HomeScreen object, the viewport point is the normalized anchor.
+				Vector2 targetViewportPos = TouchCamera.TouchCameraInst.TargetCamera.WorldToViewportPoint(_target.GetPosition());
+				_rectTransform.anchorMin        = targetViewportPos;
+				_rectTransform.anchorMax        = targetViewportPos;
+				_rectTransform.anchoredPosition = Vector2.zero;
 				// Only the offset is applied here, with no 1.5-unit direction spacing.
 				_rectTransform.position         = _rectTransform.position + _offset * _ratio;
 			}
