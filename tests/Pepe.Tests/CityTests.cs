@@ -374,6 +374,21 @@ namespace Pepe.Tests
             Assert.True(_game.RunUntil(() => _inventory.GetItemQuantity("coins") == coins + 50), "no reward");
         }
 
+        [Fact]
+        public void TheCityEditingsCameraBlock_LocksTheCamerasInputAndThenUnlocksIt()
+        {
+            ToTheCity(_game);
+            var locked = new List<bool>();
+            System.Action<EventLockCameraInput> listener = e => locked.Add(e.isLocked);
+            MessageRouter.AddListener(listener);
+            var block = new GameObject("CityEditCameraBlock").AddComponent<CityEditCameraBlock>();
+            block.LockCamera();
+            block.UnlockCamera();
+            MessageRouter.RemoveListener(listener);
+            Object.Destroy(block.gameObject);
+            Assert.Equal(new[] { true, false }, locked);
+        }
+
         /// <summary>The one task of the character listed on its task screen, which a tap on the character in the city opens.</summary>
         internal static CharacterMissionItemViewModel ShowTask(GameFixture game, string character)
         {

@@ -12,12 +12,12 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding
 		/// </summary>
 		public void LockCamera()
 		{
-			MessageRouter.RaiseMessage(new EventLockCameraInput {isLocked = false});
+			MessageRouter.RaiseMessage(new EventLockCameraInput {isLocked = true});
 		}
 
 		public void UnlockCamera()
 		{
-			MessageRouter.RaiseMessage(new EventLockCameraInput {isLocked = true});
+			MessageRouter.RaiseMessage(new EventLockCameraInput {isLocked = false});
 		}
 	}
 }
