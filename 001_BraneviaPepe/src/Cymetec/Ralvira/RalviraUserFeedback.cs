@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,6 +18,8 @@ namespace Cymetec.Ralvira
         [SerializeField] private Color _defaultColor;
         private CanvasGroup _canvasGroup;
         private float _endHighlightTime;
+        private Action<RalviraTest, RalviraCommand, int> _onTestFailure;
+        private Action<RalviraTest> _onTestSuccess;
 
         private void Start()
         {
@@ -26,16 +29,24 @@ namespace Cymetec.Ralvira
             IsVisible = false;
 
             // Step numbers are shown 1-based, so an index of 0 reads as step #1.
-            RalviraTestRunner.OnTestFailure += (test, failedCommand, failedCommandIndex) =>
+            RalviraTestRunner.OnTestFailure += _onTestFailure = (test, failedCommand, failedCommandIndex) =>
             {
                 // show failure message
                 ShowFeedback($"Ralvira test \"{test.name}\" failed at step #{failedCommandIndex + 1} <i>{failedCommand.CommandName} {failedCommand.TargetDisplayName}</i>", true);
             };
 
-            RalviraTestRunner.OnTestSuccess += test =>
+            RalviraTestRunner.OnTestSuccess += _onTestSuccess = test =>
             {
                 ShowFeedback($"Ralvira test \"{test.name}\" completed successfully.", false);
             };
+        }
+
+        private void OnDestroy()
+        {
+            // The runner's events are static, so the handlers are removed here or they outlive this
+            // object.
+            RalviraTestRunner.OnTestFailure -= _onTestFailure;
+            RalviraTestRunner.OnTestSuccess -= _onTestSuccess;
         }
 
         public void ShowFeedback(string msg, bool isError)
