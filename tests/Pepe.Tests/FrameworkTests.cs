@@ -39,6 +39,11 @@ namespace Pepe.Tests
             public PropertyBinding<List<string>> Names;
         }
 
+        public class ProgressViewModel : ViewModel
+        {
+            public PropertyBinding<float> Progress;
+        }
+
         public class RecordingViewModel : ViewModel
         {
             public readonly List<string> Calls = new List<string>();
@@ -152,6 +157,27 @@ namespace Pepe.Tests
 
             Assert.Equal(3, ActiveChildren(list));
             Assert.Equal(4, list.transform.childCount);
+        }
+
+        [Fact]
+        public void RollingValueOfAFilledImageFillsItThroughTheFractionsUpToTheValue()
+        {
+            GameObject view = new GameObject("view");
+            ProgressViewModel viewModel = view.AddComponent<ProgressViewModel>();
+            GameObject bar = new GameObject("bar");
+            bar.transform.SetParent(view.transform);
+            Image fill = bar.AddComponent<Image>();
+            fill.type = Image.Type.Filled;
+            fill.fillAmount = 0;
+            AddComponentWithField<RollingValueBinding>(bar, "_bindingPropertyName", "Progress");
+            EngineLoop.Step();
+
+            viewModel.Progress.Value = 0.8f;
+            List<float> shown = new List<float>();
+            EngineLoop.RunUntil(() => { shown.Add(fill.fillAmount); return fill.fillAmount == 0.8f; }, 5);
+
+            Assert.Equal(0.8f, fill.fillAmount);
+            Assert.Contains(shown, amount => amount > 0.2f && amount < 0.6f);
         }
 
         private static int ActiveChildren(GameObject parent)

@@ -234,8 +234,9 @@ namespace Branevia.Pepe.Common.MVVM.Bindings
       {
         int newValue = Mathf.RoundToInt(_currentValue);
 
-        // Save a few ticks by not updating the UI every single frame.
-        if (_previousAppliedIntValue == newValue)
+        // Save a few ticks by not updating the UI every single frame. A fill amount is a fraction
+        // of 0 to 1, so it is never rounded and follows every frame.
+        if (_previousAppliedIntValue == newValue && _filledSprite == null)
         {
           return;
         }
@@ -249,7 +250,7 @@ namespace Branevia.Pepe.Common.MVVM.Bindings
         }
         if (_filledSprite != null)
         {
-          _filledSprite.fillAmount = newValue;
+          _filledSprite.fillAmount = _currentValue;
         }
         if (_slider != null)
         {
