@@ -44,6 +44,20 @@ namespace Pepe.Tests
             public PropertyBinding<float> Progress;
         }
 
+        public class Pet
+        {
+            public string Name;
+
+            public void Feed()
+            {
+            }
+        }
+
+        public class PetsViewModel : ViewModel
+        {
+            public PropertyBinding<List<Pet>> Pets;
+        }
+
         public class RecordingViewModel : ViewModel
         {
             public readonly List<string> Calls = new List<string>();
@@ -178,6 +192,30 @@ namespace Pepe.Tests
 
             Assert.Equal(0.8f, fill.fillAmount);
             Assert.Contains(shown, amount => amount > 0.2f && amount < 0.6f);
+        }
+
+        [Fact]
+        public void AnObjectInAListsItemFindsTheItemsPropertyAndCommandThroughTheList()
+        {
+            GameObject view = new GameObject("view");
+            PetsViewModel viewModel = view.AddComponent<PetsViewModel>();
+            GameObject list = new GameObject("list");
+            list.transform.SetParent(view.transform);
+            GameObject template = new GameObject("item");
+            template.transform.SetParent(list.transform);
+            new GameObject("label").transform.SetParent(template.transform);
+            list.SetActive(false);
+            var binding = AddComponentWithField<Branevia.Pepe.Common.MVVM.CollectionBinding>(list, "_bindingPropertyName", "Pets");
+            binding.ItemPrefab = template;
+            list.SetActive(true);
+            var pets = new List<Pet> { new Pet { Name = "Rex" }, new Pet { Name = "Tom" } };
+            viewModel.Pets.Value = pets;
+            EngineLoop.Step();
+
+            GameObject label = list.transform.GetChild(1).Find("label").gameObject;
+            Assert.Equal("Tom", binding.GetInjectedPropertyBinding(label, "Name")?.Value);
+            Assert.Equal("Feed", binding.GetCommandBinding(label, "Feed", out object target)?.Name);
+            Assert.Same(pets[1], target);
         }
 
         private static int ActiveChildren(GameObject parent)

@@ -162,6 +162,7 @@ namespace Branevia.Pepe.Common.MVVM
 					{
 						viewModel.SetData(collection[i]);
 					}
+					_injectedObjects.Add(new InjectedObjectData(collection[i]));
 
 					// Keeps items in collection order right after the template; for base index 2,
 					// item 0 lands at 2 and item 3 at 5.
