@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Branevia.Native;
 using Branevia.Pepe.Business.Gameplay.HomeScreen.Bank;
 using Branevia.Pepe.Business.Gameplay.IntegrationFacade;
@@ -124,6 +125,44 @@ namespace Pepe.Tests
             // The coins' card's clip ends as they reach the top bar (CollectHit), which then counts them in and follows the inventory again.
             Assert.True(_game.RunUntil(() => _game.Messages.Skip(opening).OfType<HUDInfoConfirmationMessage>().Any(m => m.PreviewType == UIRewardType.Gold && m.Amount == 50)), "the top bar still waits for the coins");
             Home(manager);
+        }
+
+        [Fact]
+        public void TheHomeScreensBankItemShowsItsSlotBusyThenReadyThenEmptyAsItsCrateIsAssignedReadiedAndOpened_TheItemAloneAsNoSceneHoldsIt()
+        {
+            CrateDataInfo crate = DeliveredCrate();
+            Assign(crate);
+            // The home screen's featured bank (no scene of the start holds it), its one slot's animator for the one bank.
+            var slot = new UnityEngine.GameObject("BankSlot", typeof(UnityEngine.Animator), typeof(UnityEngine.MeshRenderer));
+            var slotAnimator = slot.GetComponent<UnityEngine.Animator>();
+            slotAnimator.runtimeAnimatorController = new UnityEngine.RuntimeAnimatorController();
+            var item = new UnityEngine.GameObject("HomeScreenBank", typeof(UnityEngine.Animator)).AddComponent<HomeScreenBankItem>();
+            foreach ((string field, object value) in new (string, object)[] { ("_bankSlotAnimators", new[] { slotAnimator }), ("_bankSlotIndicatorRenderer", new[] { slot.GetComponent<UnityEngine.MeshRenderer>() }), ("_cratePivot", slot.transform) })
+            {
+                typeof(HomeScreenBankItem).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(item, value);
+            }
+            item.Initialize();
+            item.SetUnlocked(true);
+            item.OnShow();
+            int SlotState() => slotAnimator.GetInteger("slot_state");
+            Assert.True(_game.RunUntil(() => SlotState() == (int)BankSlotStatus.Busy), "not busy: " + SlotState());
+
+            // Its hour over on the server, the crate list's refresh shows the slot ready; once the bank manager's bank card
+            // has opened it, the slot is empty from the refresh that the crate's removal brings (before the bank tells it unassigned).
+            ServerCrates.Single(c => c.Id == crate.PlayerItemId).ReadyAtMillis = _game.Server.State.Now();
+            ServiceFactory.Instance.Resolve<ClientServices>().Get<IPlayerInventory>().UpdateCrates(null);
+            Assert.True(_game.RunUntil(() => SlotState() == (int)EBankSlotAnimationState.ReadyToOpen), "not ready: " + SlotState());
+            int atRemoval = -1;
+            System.Action<InventoryItemsMessage> removal = m => { if (m.RemovedItemIds != null && m.RemovedItemIds.Contains(crate.PlayerItemId)) atRemoval = SlotState(); };
+            Branevia.Messaging.MessageRouter.AddListener(removal);
+            BankManagerPopupViewModel manager = BankManager();
+            Visible<BankCardViewModel>().Single().OpenCrateCommand();
+            Assert.True(_game.RunUntil(() => Bank.GetCrate() == null && manager.GetComponent<UnityEngine.Animator>().GetBool("collect")), "not opened");
+            Branevia.Messaging.MessageRouter.RemoveListener(removal);
+            Assert.Equal(((int)BankSlotStatus.Available, (int)BankSlotStatus.Available), (atRemoval, SlotState()));
+            Home(manager);
+            UnityEngine.Object.Destroy(item.gameObject);
+            UnityEngine.Object.Destroy(slot);
         }
 
         [Fact]

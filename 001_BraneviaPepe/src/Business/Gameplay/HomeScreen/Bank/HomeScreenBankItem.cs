@@ -270,14 +270,6 @@ namespace Branevia.Pepe.Business.Gameplay.HomeScreen.Bank
             if (!inventoryFacade.IsPlayerFeatureAvailable(PlayerFeatureType.Bank))
                 return;
 
-            for (int i = 0; i < _bankSlotAnimators.Length; ++i)
-            {
-                // This runs before the crate refresh below, so the slot animators use crate data
-                // from the previous pass.
-                int animationStatus = GetSlotAnimationState(_allBanksAndCrates[i]);
-                _bankSlotAnimators[i].SetInteger(_slotStatusHash, animationStatus);
-            }
-
             int count = _allBanksAndCrates.Count;
             for (int i = 0; i < count; ++i)
             {
@@ -295,6 +287,14 @@ namespace Branevia.Pepe.Business.Gameplay.HomeScreen.Bank
                 {
                     _allBanksAndCrates[i].Crate = new CrateDataInfo(playerItemCrate);
                 }
+            }
+
+            for (int i = 0; i < _bankSlotAnimators.Length; ++i)
+            {
+                // This runs after the crate refresh above, so the slot animators use the current
+                // crate data.
+                int animationStatus = GetSlotAnimationState(_allBanksAndCrates[i]);
+                _bankSlotAnimators[i].SetInteger(_slotStatusHash, animationStatus);
             }
 
             var currentBankAndCrateInfo = _crateFilterProcessor.Process(_allBanksAndCrates);
