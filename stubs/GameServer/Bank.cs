@@ -56,12 +56,14 @@ namespace GameServer
             // The crates the account holds or contests (its own, and those shared with it).
             server.Handle<ListSharedCrates>(call => new TListSharedCrateResponse { SharedCrateList = Crates(call.Player) });
 
-            // Each delivery slot that is empty and whose time has come gets a new crate of the player's level.
+            // Each delivery slot that is empty and whose time has come gets a new crate of the player's level that a
+            // recipe opens (an alliance crate event's crate is claimed, not delivered).
             server.Handle<HandleCrateDelivery>(call =>
             {
                 long now = call.Server.State.Now();
                 int level = Handlers.Level(call.Player);
-                List<TCrate> crates = Models.GameItems(call.Server.Content).OfType<TCrate>().Where(c => c.RequiredPlayerLevel <= level).ToList();
+                List<string> openable = Models.GameItems(call.Server.Content).OfType<TOpenCrateRecipe>().SelectMany(r => r.ApplicableTo).ToList();
+                List<TCrate> crates = Models.GameItems(call.Server.Content).OfType<TCrate>().Where(c => c.RequiredPlayerLevel <= level && openable.Contains(c.Id)).ToList();
                 foreach (TPlayerDeliverySlot slot in (List<TPlayerDeliverySlot>)Models.List(call.Player.Models, typeof(TPlayerDeliverySlot), true))
                 {
                     if (!string.IsNullOrEmpty(slot.StoredCrate) || slot.NextDeliveryTime > now || crates.Count == 0) continue;

@@ -19,6 +19,7 @@ using Branevia.Pepe.Core.PepePlatform.Model;
 using Branevia.Pepe.Core.PepePlatform.Model.EventLeaderboard;
 using Branevia.Pepe.Core.PepePlatform.Services.Alliance.Enumeration;
 using Branevia.Pepe.Core.PepePlatform.Services.ChatMessageStorage;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.UI.Base;
 using Branevia.UI.Base.Components;
 using Frictionless;
@@ -200,6 +201,33 @@ namespace Pepe.Tests
                 chat.GetComponentsInChildren<ChatMessageViewModel>().Select(r => (r.MessageOwner.Value, r.MessageBody.Value)));
             other.Disconnect();
             Home<JoinedAllianceActivitiesViewModel>("ALLIANCE_JOINED_ACTIVITIES");
+        }
+
+        [Fact]
+        public void Ca_TheActivitiesCrateCardShowsTheCratesDropsMergedByItemEachTimeAndLeavesTheCratesOwnDropsAsTheyAre()
+        {
+            Assert.True(_game.RunUntil(() => AllianceFacade.GetPlayerAllianceEvents().Count > 0), "no alliance crate event");
+            var crate = ServiceFactory.Instance.Resolve<GameItemFacade>().GetGameItemById<GICrate>("crate_alliance");
+            // Home's chat button leads a member to the activities, whose crate card shows the guaranteed 40 coins and the
+            // possible 10 as one range of coins, each time it is shown; the crate's own drops stay as the game items give them.
+            for (int shown = 0; shown < 2; shown++)
+            {
+                var card = Tap<AllianceCrateActivityViewModel>(Object.FindObjectOfType<HomeWorldButtonsViewModel>().OnChatClick);
+                Assert.True(_game.RunUntil(() => card.PossibleRewards.Value != null), "no rewards on the card");
+                Assert.Equal(new[] { ("coins", 10, 50) }, card.PossibleRewards.Value.Select(d => (d.ItemId, d.Min, d.Max)));
+                Assert.Equal((40, 40, 10, 10), (crate.RewardReference.GuaranteedItems.Single().Min, crate.RewardReference.GuaranteedItems.Single().Max,
+                    crate.RewardReference.PossibleItems.Single().Min, crate.RewardReference.PossibleItems.Single().Max));
+                Home<JoinedAllianceActivitiesViewModel>("ALLIANCE_JOINED_ACTIVITIES");
+            }
+
+            // The joined alliance's activity view, which no screen of the code holds, given the event as a list would give it.
+            var view = new GameObject("JoinedAllianceActivity").AddComponent<JoinedAllianceActivityViewModel>();
+            view.OnShow();
+            view.SetData(AllianceFacade.GetPlayerAllianceEvents().Single());
+            Assert.Equal(new[] { ("coins", 10, 50) }, view.PossibleRewards.Value.Select(d => (d.ItemId, d.Min, d.Max)));
+            Assert.Equal((40, 40), (crate.RewardReference.GuaranteedItems.Single().Min, crate.RewardReference.GuaranteedItems.Single().Max));
+            view.OnHide();
+            Object.Destroy(view.gameObject);
         }
 
         [Fact]

@@ -342,7 +342,7 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
                     if (possibleRewards.ContainsKey(guaranteedReward.ItemId))
                         continue;
       
-                    possibleRewards.Add(guaranteedReward.ItemId, guaranteedReward);
+                    possibleRewards.Add(guaranteedReward.ItemId, new RewardDrop { ItemId = guaranteedReward.ItemId, Min = guaranteedReward.Min, Max = guaranteedReward.Max, IsSpecial = guaranteedReward.IsSpecial });
                 }
 
                 for (int i = 0; i < crate.RewardReference.PossibleItems.Length; i++)
@@ -352,8 +352,8 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
 
                     // A possible drop that matches a guaranteed one widens the range: the lowest
                     // Min wins and the Max values add up. For example, guaranteed 2–5 plus
-                    // possible 1–3 gives 1–8. This writes into the RewardDrop taken from the crate
-                    // definition.
+                    // possible 1–3 gives 1–8. This writes into the list's copy of the RewardDrop,
+                    // so the crate definition keeps its own range.
                     if (possibleRewards.TryGetValue(reward.ItemId, out sameItemInGauranteedRewards))
                     {
                         if (sameItemInGauranteedRewards.Min > reward.Min)
@@ -363,7 +363,7 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
                     }
                     else
                     {
-                        possibleRewards.Add(reward.ItemId, reward);
+                        possibleRewards.Add(reward.ItemId, new RewardDrop { ItemId = reward.ItemId, Min = reward.Min, Max = reward.Max, IsSpecial = reward.IsSpecial });
                     }
                 }
                 

@@ -332,14 +332,15 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
                     if (rewardDrops.ContainsKey(reward.ItemId))
                         continue;
 
-                    rewardDrops.Add(reward.ItemId, reward);
+                    rewardDrops.Add(reward.ItemId, new RewardDrop { ItemId = reward.ItemId, Min = reward.Min, Max = reward.Max, IsSpecial = reward.IsSpecial });
                 }
                 for (int i = 0; i < crate.RewardReference.PossibleItems.Length; i++)
                 {
                     RewardDrop possibleReward = crate.RewardReference.PossibleItems[i];
                     // When a possible item repeats an id, its Min lowers the stored Min and its
                     // Max adds to the stored Max. For example, guaranteed 2–3 plus possible 1–4
-                    // gives 1–7. The stored entry is changed in place.
+                    // gives 1–7. The stored entry is a copy, changed in place, so the crate's own
+                    // drops keep their ranges.
                     if (rewardDrops.TryGetValue(possibleReward.ItemId, out var rewardDrop))
                     {
                         if (possibleReward.Min < rewardDrop.Min)
@@ -349,7 +350,7 @@ namespace Branevia.Pepe.Business.UI.Alliance.Joined
                     }
                     else
                     {
-                        rewardDrops.Add(possibleReward.ItemId, possibleReward);
+                        rewardDrops.Add(possibleReward.ItemId, new RewardDrop { ItemId = possibleReward.ItemId, Min = possibleReward.Min, Max = possibleReward.Max, IsSpecial = possibleReward.IsSpecial });
                     }
                 }
                 PossibleRewards.Value = rewardDrops.Values;
