@@ -277,6 +277,25 @@ namespace Pepe.Tests
             Home<BattleViewModel>();
         }
 
+        [Fact]
+        public void ARaidWhoseStartTheServerRefusesGoesHomeWithNoErrorRaised()
+        {
+            // The opponent's crate is gone by the battle button's tap: the server refuses the raid's start, which only
+            // the facade's own error callback answers, by going home.
+            CrateInBank(Other);
+            ShowBattle();
+            Card().OnInfoButtonClick();
+            View<LargeInfoPopupViewModel>().OnPrimaryAction();
+            SetAttackers();
+            _game.Server.Handle<Pepe.Client.Services.Service.Prank.PlayerRaid.StartRaid>(call => throw new ServiceError(Pepe.Client.Services.Transport.error.TECustomErrorType.CRATE_NOT_AVAILABLE, "no crate to raid"));
+            int tapped = _game.Messages.Count;
+            UIManager.Instance.GetComponentsInChildren<Branevia.Pepe.Common.MVVM.ViewModel>().Single(v => v.GetType().Name == "SetAttackerPrankViewModel").SendMessage("GotoPrank");
+            Assert.True(_game.RunUntil(() => Start.GameStart.AtHome, 30), "not home");
+            GameServer.Pvp.Register(_game.Server);
+            Assert.Empty(_game.Messages.Skip(tapped).OfType<Branevia.Pepe.Core.PepePlatform.Events.ErrorNotificationMessage>());
+            Assert.Equal(EMatchmakingStatus.Idle, MatchMaking.Status);
+        }
+
         /// <summary>The end match screen's button of that very type, once the screen's animation has shown its buttons.</summary>
         private T EndMatchButton<T>() where T : LeaveBattleButtonViewModel
         {

@@ -49,11 +49,14 @@ namespace Branevia.Pepe.Core.PepePlatform.Errors.ServiceErrors
                 return;
             }
 
-            // The callback runs only after the notifier has been invoked, so handlers see the
-            // error before the caller continues.
+            // The notifier runs only when notifyService is set, and then before the callback, so
+            // handlers see the error before the caller continues.
             BaseServiceError error = ServiceErrorFactory.Instance.GetServiceError(
                 serviceError: _serviceGroup, serviceErrorResponse: errorResponse);
-            _serviceErrorNotifier(obj: error);
+            if (notifyService)
+            {
+                _serviceErrorNotifier(obj: error);
+            }
 
             if (callback != null)
             {
