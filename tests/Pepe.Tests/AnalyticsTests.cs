@@ -37,9 +37,15 @@ namespace Pepe.Tests
             Assert.Equal(analytics.DeviceToken, _game.Player.TitanDeviceToken);
             Assert.Contains(analytics.DeviceToken, _game.Server.State.AnalyticsDevices.Values);
 
+            // A registration request's timing, told apart from the get-player call's by its description.
+            AnalyticsManager.Instance.TrackAuthenticationRegister(System.TimeSpan.FromMilliseconds(12.7), "Register");
             analytics.HandleApplicationPaused(true);
 
             Assert.True(_game.RunUntil(() => Events().Any(e => e.Name == "app_open")), "no app_open batch");
+            Assert.True(_game.RunUntil(() => Events().Any(e => e.Name == "server_call_series" && e.Parameters["server_call_id"].Equals("Register"))), "no registration timing");
+            Cymetec.Event register = Events().First(e => e.Name == "server_call_series" && e.Parameters["server_call_id"].Equals("Register"));
+            Assert.Equal("authentication_v1_register", register.Parameters["server_call_description"]);
+            Assert.Equal(12L, System.Convert.ToInt64(register.Parameters["duration"]));
             Assert.Equal(_game.Player.Name, Events().First(e => e.Name == "app_open").Parameters["player_name"]);
             Assert.Contains(Events(), e => e.Name == "sys.app_open");
             Assert.All(_game.Server.State.AnalyticsBatches, b => Assert.Equal(analytics.DeviceToken, b.DeviceToken));

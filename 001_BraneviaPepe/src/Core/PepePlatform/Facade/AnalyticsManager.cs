@@ -1025,6 +1025,8 @@ using EStoreIdentifier = Branevia.Pepe.Business.Gameplay.Inventory.EStoreIdentif
         /// </summary>
         private const string _authenticationV1LoginInternal = "authentication_v1_login_internal";
 
+        private const string _authenticationV1Register = "authentication_v1_register";
+
         private const string _playerV1GetPlayer = "player_v1_getPlayer";
 
         private const string _servertimeGetServerTime = "servertime_getServerTime";
@@ -1040,7 +1042,7 @@ using EStoreIdentifier = Branevia.Pepe.Business.Gameplay.Inventory.EStoreIdentif
             var extras = new Dictionary<string, object>()
                              {
                                  { _durationString, (int)time.TotalMilliseconds },
-                                 { "server_call_description", _playerV1GetPlayer },
+                                 { "server_call_description", _authenticationV1Register },
                                  {
                                      "server_call_id",
                                      identifier
