@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -8,8 +9,11 @@ using Branevia.Pepe.Common.AssetFileSystem;
 using Branevia.Pepe.Common.FileManagement;
 using Branevia.Pepe.Common.FileManagement.GameContent.Bundles;
 using Branevia.Pepe.Core;
+using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
+using Branevia.Pepe.Core.PepePlatform.Services.GlobalTime;
 using Branevia.UI.Base;
+using Frictionless;
 using GameServer;
 using Pepe.Client.Services.Service.content;
 using Pepe.Client.Services.Transport.GameContentVersion;
@@ -57,12 +61,22 @@ namespace Pepe.Tests
         {
             using (Server server = StartServer())
             {
+                // The game's clock (not one of an earlier start) tells each change of the server's time that an answer
+                // brings by its jump.
+                Func<IGlobalTime> gameClock = () => ServiceFactory.Instance.HasInstance<ClientServices>() ? ServiceFactory.Instance.Resolve<ClientServices>().Get<IGlobalTime>(true) : null;
+                IGlobalTime earlier = gameClock(), clock = null;
+                var jumps = new List<long>();
                 GameStart.Launch(false);
+                Assert.True(EngineLoop.RunUntil(() => (clock = gameClock()) != null && clock != earlier, 60), "no clock");
+                clock.OnGlobalTimeUpdated += jumps.Add;
 
                 Assert.True(EngineLoop.RunUntil(() => GameStart.AtHome, 120), "home state not reached; game state " + GameStart.CurrentState);
                 Account registered = Assert.Single(server.State.Accounts);
                 Assert.Equal(registered.Owner, AccountSystem.Instance.Owner);
                 Assert.Equal(registered.Name, AccountSystem.Instance.Name);
+                Assert.Same(clock, gameClock());
+                Assert.NotEmpty(jumps);
+                Assert.DoesNotContain(0L, jumps);
             }
         }
 

@@ -62,8 +62,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GlobalTime
             if (_lastDiff != _serverDifference)
             {
                 _localDeltaCounter = 0.0D;
-                _lastDiff = _serverDifference;
                 TriggerUpdateEvent(_lastDiff, _serverDifference);
+                _lastDiff = _serverDifference;
             }
         }
         #endregion
