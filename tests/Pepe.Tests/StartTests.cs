@@ -12,6 +12,7 @@ using Branevia.Pepe.Core;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
 using Branevia.Pepe.Core.PepePlatform.Services.GlobalTime;
+using Branevia.Pepe.Core.PepePlatform.Services.Tutorial;
 using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
@@ -102,6 +103,32 @@ namespace Pepe.Tests
                 Handlers.Register(server);
                 error.OnClick();
                 Assert.True(EngineLoop.RunUntil(() => GameStart.AtHome, 120), "home state not reached again; game state " + GameStart.CurrentState);
+            }
+        }
+
+        [Fact]
+        public void AnInstalledTutorialWhoseModelsFileDoesNotParseShowsTheLoadingError_AndTheRetryOnceItIsGoneInstallsItAfresh()
+        {
+            using (Server server = StartServer())
+            {
+                // The game's first start in its process: no static content manager of an earlier one. The tutorial's
+                // content is installed at the server's version, but its models file does not parse.
+                typeof(PepeStaticContentManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                string version = TutorialContentConstants.PersistentVersionFolder + TutorialContentConstants.VersionFilename;
+                Directory.CreateDirectory(TutorialContentConstants.PersistentVersionFolder);
+                Directory.CreateDirectory(TutorialContentConstants.PersistentContentFolder);
+                File.WriteAllText(version, server.Content.Version("FreeToPlayTutorialV2"));
+                File.WriteAllText(TutorialContentConstants.PersistentContentFolder + TutorialContentConstants.BaseFilename, "{ not json");
+                GameStart.Launch(false);
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance != null && UIManager.Instance.CurrentStates.Contains("LOADING_ERROR"), 60), "no LOADING_ERROR; game state " + GameStart.CurrentState);
+                Assert.Equal(EStatus.Error, ServiceFactory.Instance.Resolve<ClientServices>().Get<ITutorialService>().Status);
+
+                // The retry once the broken install is gone: the tutorial's content is downloaded again.
+                File.Delete(version);
+                Directory.Delete(TutorialContentConstants.PersistentContentFolder, true);
+                UIManager.Instance.GetComponentInChildren<LoadingErrorViewModel>().OnClick();
+                Assert.True(EngineLoop.RunUntil(() => GameStart.AtHome, 120), "home state not reached again; game state " + GameStart.CurrentState);
+                Assert.Equal(EStatus.Ready, ServiceFactory.Instance.Resolve<ClientServices>().Get<ITutorialService>().Status);
             }
         }
 

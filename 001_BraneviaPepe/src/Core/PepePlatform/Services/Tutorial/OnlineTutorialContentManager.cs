@@ -35,7 +35,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Tutorial
 			if (e.Success)
 			{
 				Models = TutorialModelsContent.LoadContentFromDisk();
-				TutorialVersion = Models.TutorialVersion;
+				TutorialVersion = Models?.TutorialVersion;
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Tutorial
 			if (e.Success && e.MatchesVersion)
 			{
 				Models = TutorialModelsContent.LoadContentFromDisk();
-				TutorialVersion = Models.TutorialVersion;
+				TutorialVersion = Models?.TutorialVersion;
 			}
 		}
 

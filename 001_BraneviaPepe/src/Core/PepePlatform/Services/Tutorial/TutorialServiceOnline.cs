@@ -62,6 +62,14 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Tutorial
 
 			// Load the tutorial models from disk.
 			TutorialModelsContent tutorialModels = TutorialModelsContent.LoadContentFromDisk();
+			if (tutorialModels == null)
+			{
+				// A missing or unreadable models file gives null: the service fails rather than going
+				// Ready with no steps.
+				Status = EStatus.Error;
+				NotifyCriticalError(ServiceErrorFactory.Instance.GetServiceError(EServiceErrorGroup.Tutorial, EClientErrorType.UnexpectedError));
+				yield break;
+			}
 
 			// Wait until the player inventory has been initialized.
 			IPlayerInventory inventory = _parent.Get<IPlayerInventory>();
@@ -132,7 +140,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Tutorial
 		public override void AfterInitialize()
 		{
 			AnalyticsInitComplete = true;
-			AnalyticsInitSuccess = true;
+			AnalyticsInitSuccess = Status == EStatus.Ready;
 			// DateTime.Millisecond is only the millisecond of the current second.
 			AnalyticsManager.Instance.AddTutorialServiceInitialization(AnalyticsInitSuccess, (long)_initializeTime.TotalMilliseconds, DateTime.Now.Millisecond);
 		}
