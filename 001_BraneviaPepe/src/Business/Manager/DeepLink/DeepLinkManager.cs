@@ -116,7 +116,7 @@ namespace Branevia.Pepe.Business.Manager.DeepLink
         
         public void Block()
         {
-            // Until Initialize runs, the state stays Off; Block and UnBlock only switch between
+            // Until Initialize runs, the state stays Initializing; Block and UnBlock only switch between
             // Blocked and Ready.
             if (_invoker.State != EDeepLinkInvokerState.Initializing)
             {
@@ -134,7 +134,7 @@ namespace Branevia.Pepe.Business.Manager.DeepLink
 
         public void Initialize()
         {
-            // Only moves Off to Ready. Calling it again does nothing and leaves Blocked in place.
+            // Only moves Initializing to Ready. Calling it again does nothing and leaves Blocked in place.
             if (_invoker.State == EDeepLinkInvokerState.Initializing)
             {
                 _invoker.State = EDeepLinkInvokerState.Ready;
