@@ -94,12 +94,12 @@ namespace Branevia.Pepe.Business.UI.CharacterStats
 		}
 		
 		/// <summary>
-		/// Walks the Dependency chain backwards and drops every earlier skill from the set. Every
-		/// id on the chain must be present in skillMap, or the indexer throws.
+		/// Walks the Dependency chain backwards and drops every earlier skill from the set. The walk
+		/// stops at the first id not present in skillMap.
 		/// </summary>
 		private static void RemovePrevFromSet(IDictionary<string, ISkill> skillMap, ICollection<string> skillIdSet, string skillId)
 		{
-			for (var s = skillMap[skillId].Dependency; !string.IsNullOrEmpty(s); s = skillMap[s].Dependency)
+			for (var s = skillMap[skillId].Dependency; !string.IsNullOrEmpty(s); s = skillMap.TryGetValue(s, out var sk) ? sk.Dependency : null)
 			{
 				skillIdSet.Remove(s);
 			}
@@ -135,6 +135,9 @@ namespace Branevia.Pepe.Business.UI.CharacterStats
 		{
 			for (var i = 0; i < allSkillIds.Count; i++)
 			{
+				// An id whose skill the provider gave no entry for was skipped at load.
+				if (!skillMap.ContainsKey(allSkillIds[i]))
+					continue;
 				if (unlockedSkillIds.Contains(allSkillIds[i]))
 				{
 					//Level 0 or unlocked
