@@ -103,7 +103,8 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Account.Social
 
         /// <summary>
         /// Polls once per frame until Authenticated. If the time runs out it drops back to
-        /// Initialized, and late callbacks are then ignored.
+        /// Initialized, a caller still waiting gets an empty token, and late callbacks are then
+        /// ignored.
         /// </summary>
         private IEnumerator AuthenticateWithTimeout(Action<string> callback = null)
         {
@@ -116,6 +117,12 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Account.Social
                 _time += Time.deltaTime;
                 if (_time > _timeout)
                 {
+                    // A caller still waiting on sign-in or the token is told of the failure as a
+                    // failed sign-in tells it, with an empty string.
+                    if (_connectionState == ESocialConnectionState.Authenticating && callback != null)
+                    {
+                        callback(string.Empty);
+                    }
                     _connectionState = ESocialConnectionState.Initialized;
                     yield break;
                 }
