@@ -14,7 +14,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.Account.Social
        #region Public methods
 
         /// <summary>
-        /// Initialized rather than NotInitialized, so StateCheckSocial stops waiting at once and
+        /// Initialized rather than None, so StateCheckSocial stops waiting at once and
         /// fails.
         /// </summary>
         public ESocialConnectionState ConnectionState { get { return ESocialConnectionState.Initialized; } }
