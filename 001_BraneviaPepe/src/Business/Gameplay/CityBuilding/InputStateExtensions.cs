@@ -6,7 +6,7 @@ namespace Branevia.Pepe.Business.Gameplay.CityBuilding
     /// Values are single bits so several states can be combined in one value.
     /// </summary>
     [Flags]
-    internal enum InputState
+    internal enum PressState
     {
         None = 0,
         Generic = 1 << 0,
