@@ -22,6 +22,8 @@ namespace Branevia.Pepe.Business.UI.CityBuilding
     /// </summary>
     public class CityEventStatusMessage
     {
+        public string   Id;
+        public Transform Anchor;
         public long     TargetTime;
         public ECityEventAction Action;
         public ECityEventStatus Status;
