@@ -11,6 +11,7 @@ using Branevia.Pepe.Common.FileManagement.GameContent.Bundles;
 using Branevia.Pepe.Core;
 using Branevia.Pepe.Core.PepePlatform;
 using Branevia.Pepe.Core.PepePlatform.Services.Account;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
 using Branevia.Pepe.Core.PepePlatform.Services.GlobalTime;
 using Branevia.Pepe.Core.PepePlatform.Services.Tutorial;
 using Branevia.UI.Base;
@@ -129,6 +130,25 @@ namespace Pepe.Tests
                 UIManager.Instance.GetComponentInChildren<LoadingErrorViewModel>().OnClick();
                 Assert.True(EngineLoop.RunUntil(() => GameStart.AtHome, 120), "home state not reached again; game state " + GameStart.CurrentState);
                 Assert.Equal(EStatus.Ready, ServiceFactory.Instance.Resolve<ClientServices>().Get<ITutorialService>().Status);
+            }
+        }
+
+        [Fact]
+        public void GameItemsThatDoNotConvertShowTheLoadingError_AndTheRetryOnceTheServerHoldsThemReachesHome()
+        {
+            using (Server server = StartServer())
+            {
+                // A catalogue with no rewards: the conversion stops where it looks the rewards up.
+                var rewards = server.Content.GameItems.RewardListResponse;
+                server.Content.GameItems.RewardListResponse = null;
+                GameStart.Launch(false);
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance != null && UIManager.Instance.CurrentStates.Contains("LOADING_ERROR"), 60), "no LOADING_ERROR; game state " + GameStart.CurrentState);
+                Assert.Equal(EStatus.Error, ServiceFactory.Instance.Resolve<ClientServices>().Get<BaseGameItemService>().Status);
+
+                server.Content.GameItems.RewardListResponse = rewards;
+                UIManager.Instance.GetComponentInChildren<LoadingErrorViewModel>().OnClick();
+                Assert.True(EngineLoop.RunUntil(() => GameStart.AtHome, 120), "home state not reached again; game state " + GameStart.CurrentState);
+                Assert.Equal(EStatus.Ready, ServiceFactory.Instance.Resolve<ClientServices>().Get<BaseGameItemService>().Status);
             }
         }
 

@@ -15,6 +15,7 @@ using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.LiveOpsEvents.Base;
 using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model.Recipes;
 using Branevia.Pepe.Core.PepePlatform.Services.Tutorial;
+using Branevia.Util;
 using Pepe.Client.Services;
 using Pepe.Client.Services.Common;
 using Pepe.Client.Services.Common.Model.Request;
@@ -510,7 +511,7 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
                 // Must run after the Reward block and before every block that takes
                 // _rewardsDictionary. Throws KeyNotFoundException if no Reward type was ever
                 // cached, because CacheValues adds no key for an empty list and the catch below
-                // then leaves Status short of Ready. Duplicate reward ids would also throw here.
+                // then fails the service. Duplicate reward ids would also throw here.
                 _rewardsDictionary = _itemsByType[GameItemType.Reward].ToDictionary(item => item.Id, item => item as GIReward);
                 if(data.CrateListResponse != null)
                 {
@@ -918,10 +919,11 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
             }
             catch(Exception e)
             {
-                // Any exception stops the rest of the conversion and leaves Status at
-                // Initializing. No error is sent to NotifyCriticalError from here; it is only
-                // logged.
+                // Any exception stops the rest of the conversion. The service fails, and the error
+                // is reported on the main thread, as a failed ListModels request is.
                 Debug.LogError(e);
+                Status = EStatus.Error;
+                EventProxy.InvokeInMainThread(() => NotifyCriticalError(ServiceErrorFactory.Instance.GetServiceError(EServiceErrorGroup.GameItem, EClientErrorType.UnexpectedError)));
             }
         }
 
