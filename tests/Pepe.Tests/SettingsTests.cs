@@ -5,12 +5,16 @@ using Branevia.Pepe.Business.Manager.DeepLink;
 using Branevia.Pepe.Business.UI;
 using Branevia.Pepe.Business.UI.PlayerProfile;
 using Branevia.Pepe.Common.AssetFileSystem;
+using Branevia.Pepe.Core.PepePlatform;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem;
+using Branevia.Pepe.Core.PepePlatform.Services.GameItem.Model;
 using Branevia.Pepe.Core.PepePlatform.Facade;
 using Branevia.UI.Base;
 using Frictionless;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Pepe.Client.Services.Service.Name;
+using Pepe.Client.Services.Transport.Data.Game.Item.Consumable.Resource.QualifiedResource.Material;
 using Pepe.Client.Services.Transport.error;
 using Start;
 using UnityEngine;
@@ -81,6 +85,21 @@ namespace Pepe.Tests
             // The store's close leads home.
             UIManager.Instance.GetComponentInChildren<ButtonBackCloseViewModel>().BtnClose();
             Assert.Equal(new[] { "HOME" }, UIManager.Instance.CurrentStates);
+        }
+
+        [Fact]
+        public void TheDataModelUpdateThatAnOutdatedClientAnswerStarts_CallsItsRetryOnlyOnceTheServersNewItemsAreCached()
+        {
+            // The game item service's update, as the data model's error handler calls it with the retry of the request that
+            // the server answered outdated; the server's catalogue holds an item more than at the start.
+            var items = ServiceFactory.Instance.Resolve<ClientServices>().Get<BaseGameItemService>();
+            _game.Server.Content.GameItems.MaterialListResponse.MaterialList.Add(new TMaterial { Id = "material_new", Name = "New" });
+            EStatus status = EStatus.Uninitialized;
+            GIMaterial added = null;
+            items.UpdateDataModel(() => { status = items.Status; added = items.GetGameItemById<GIMaterial>("material_new"); });
+            Assert.True(_game.RunUntil(() => status != EStatus.Uninitialized), "the retry was not called");
+            Assert.Equal(EStatus.Ready, status);
+            Assert.NotNull(added);
         }
     }
 

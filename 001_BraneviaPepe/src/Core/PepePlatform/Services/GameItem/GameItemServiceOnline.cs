@@ -146,10 +146,10 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
             PepePlatformFacade.Instance().DataModelVersion = String.Empty;
             Action<TListModelsResponse> onSuccessAction = response =>
             {
-                // The action is invoked only on success. On error OnListItemsError runs and the
-                // action is never called.
+                // The action is invoked only on success, once the new models are cached. On error
+                // OnListItemsError runs, or the conversion fails, and the action is never called.
                 OnSuccess(response);
-                action?.Invoke();
+                EventProxy.StartCoroutine(InvokeWhenCached(action));
             };
             PepePlatformFacade.Instance().MakeRequest<TListModelsResponse, ErrorResponse>(
                 new ListModels(
@@ -157,6 +157,16 @@ namespace Branevia.Pepe.Core.PepePlatform.Services.GameItem
                     onSuccessAction,
                     OnListItemsError),
                 true);
+        }
+
+        /// <summary>
+        /// Waits for the worker thread that OnSuccess started: it leaves Status at Ready when every
+        /// model is cached, or at Error when the conversion fails.
+        /// </summary>
+        private IEnumerator InvokeWhenCached(Action action)
+        {
+            yield return new WaitUntil(() => Status != EStatus.Initializing);
+            if(Status == EStatus.Ready) action?.Invoke();
         }
         
         /// <summary>
